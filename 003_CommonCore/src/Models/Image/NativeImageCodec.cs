@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Windows.Media.Imaging;
+
+namespace Common.Core.Models.Image
+{
+    /// <summary>
+    ///     <see cref="System.Windows.Media" /> based loading and saving of JPEG preview images.
+    /// </summary>
+    public static class NativeImageCodec
+    {
+        /// <summary>
+        /// Preview files always use this extension, whatever extension the caller passes.
+        /// </summary>
+        private const string PreviewExtension = ".jpg";
+
+        /// <summary>
+        /// Returns null for an empty path, a missing preview file or any decode failure. It never
+        /// throws.
+        /// </summary>
+        public static BitmapFrame LoadImage(string path)
+        {
+            try
+            {
+                //Finding file name
+                if (String.IsNullOrEmpty(path))
+                {
+                    return null;
+                }
+
+                // The preview sits next to the given path with its extension replaced, so "a.cr2"
+                // is read as "a.jpg".
+                path = Path.ChangeExtension(path, PreviewExtension);
+                if (!File.Exists(path))
+                {
+                    return null;
+                }
+                //Reading Data
+                var decoder = new JpegBitmapDecoder(new Uri(path), BitmapCreateOptions.None,
+                    BitmapCacheOption.Default);
+                // Only the first frame is used. JPEG holds a single frame.
+                var bitmapFrame = decoder.Frames[0];
+                var converter = new ColorContextConverter();
+                // The frame is passed through the color-context converter before it is returned to
+                // the caller.
+                return converter.Convert(bitmapFrame);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        ///     Saves image to disk as JPEG.
+        /// </summary>
+        /// <param name="image">BitmapFrame</param>
+        /// <param name="path"></param>
+        public static bool SaveImage(BitmapFrame image, string path)
+        {
+            try
+            {
+                if (image == null)
+                {
+                    return false;
+                }
+                if (String.IsNullOrEmpty(path))
+                {
+                    return false;
+                }
+                path = Path.ChangeExtension(path, PreviewExtension);
+                // Creates any missing folders so that the FileStream can open the target file.
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                var encoder = new JpegBitmapEncoder();
+                encoder.Frames.Add(image);
+                using (var fileSteream = new FileStream(path, FileMode.Create))
+                {
+                    encoder.Save(fileSteream);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                // ignored
+            }
+            return false;
+        }
+
+        /// <summary>
+        ///     Saves image to disk as JPEG.
+        /// </summary>
+        /// <param name="image">BitmapSource</param>
+        /// <param name="path"></param>
+        public static bool SaveImage(BitmapSource image, string path)
+        {
+            try
+            {
+                if (image == null)
+                {
+                    return false;
+                }
+                if (String.IsNullOrEmpty(path))
+                {
+                    return false;
+                }
+                path = Path.ChangeExtension(path, PreviewExtension);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                var encoder = new JpegBitmapEncoder();
+
+                // A plain BitmapSource must be wrapped in a frame before the encoder will accept
+                // it.
+                var bf = BitmapFrame.Create(image);
+                encoder.Frames.Add(bf);
+                using (var fileSteream = new FileStream(path, FileMode.Create))
+                {
+                    encoder.Save(fileSteream);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                // ignored
+            }
+            return false;
+        }
+    }
+}

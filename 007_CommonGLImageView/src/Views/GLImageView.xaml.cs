@@ -1,0 +1,57 @@
+using System.Windows;
+using System.Windows.Controls;
+using Common.Core.Commands;
+using Common.Core.Interfaces;
+using Common.GLImageView.ViewModels;
+using SharpGL.WPF;
+using System.Windows.Controls.Primitives;
+using Common.Core.Events;
+using Core = Common.Core;
+
+namespace Common.GLImageView.Views
+{
+    public partial class GLImageView : UserControl
+    {
+        public GLImageView(IRenderManager renderManager)
+            : base()
+        {
+            InitializeComponent();
+            // The render manager must reach the image control before it draws, so this runs right
+            // after InitializeComponent has created the named children.
+            GlImageControl.SetRenderManager(renderManager);
+        }
+
+        /// <summary>
+        /// Width of the image viewbox, written from the part image size so bindings can size
+        /// overlays to the drawn image.
+        /// </summary>
+        public static readonly DependencyProperty ImageViewboxWidthProperty =
+            DependencyProperty.Register("ImageViewboxWidth", typeof(double), typeof(GLImageView), new PropertyMetadata(default(double)));
+        public double ImageViewboxWidth
+        {
+            get { return (double)GetValue(ImageViewboxWidthProperty); }
+            set { SetValue(ImageViewboxWidthProperty, value); }
+        }
+
+        public static readonly DependencyProperty ImageViewboxHeightProperty =
+            DependencyProperty.Register("ImageViewboxHeight", typeof(double), typeof(GLImageView), new PropertyMetadata(default(double)));
+        public double ImageViewboxHeight
+        {
+            get { return (double)GetValue(ImageViewboxHeightProperty); }
+            set { SetValue(ImageViewboxHeightProperty, value); }
+        }
+
+        public static readonly DependencyProperty IsMaskVisibleProperty =
+            DependencyProperty.Register("IsMaskVisible", typeof(bool), typeof(GLImageView), new PropertyMetadata(default(bool)));
+
+        /// <summary>
+        /// Copies a part image size into both viewbox properties; width and height are set one
+        /// after the other, so a listener may briefly see the new width with the old height.
+        /// </summary>
+        private void OnPartImageSizeChanged(Size size)
+        {
+            SetValue(ImageViewboxWidthProperty, size.Width);
+            SetValue(ImageViewboxHeightProperty, size.Height);
+        }
+    }
+}

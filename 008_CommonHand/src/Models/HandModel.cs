@@ -1,0 +1,39 @@
+using Common.Core.Interfaces;
+using Common.Infrastructure.Events.TopToolbarEnabledEvents;
+using Common.Infrastructure.Logics;
+using Prism.Events;
+using Common.Infrastructure.Events.EditingEvents;
+
+namespace Common.Hand.Models
+{
+    /// <summary>
+    /// Sets the layout for a document and turns on the zoom, compare and quick-compare toolbar
+    /// buttons.
+    /// </summary>
+    public class HandModel
+    {
+        protected readonly IEventAggregator _eventAggregator;
+        private readonly ILayersManager _layersManager;
+
+        public HandModel(ILayersManager layersManager)
+        {
+            // Always uses the shared aggregator, so subscribers elsewhere receive these events.
+            _eventAggregator = EventContainer.EventInstance.EventAggregator;
+            _layersManager = layersManager ?? throw new System.ArgumentNullException(nameof(layersManager));  
+        }
+
+        public void NavigateTo(IImageDocument document)
+        {
+            // The constructor rejects null, so the null check here never skips the call.
+            _layersManager?.SetCurrentModeLayout(document);
+            // The three buttons are only enabled here; nothing in this class disables them.
+            _eventAggregator.GetEvent<ZoomEnabled>().Publish(true);
+            _eventAggregator.GetEvent<CompareEnabled>().Publish(true);
+            _eventAggregator.GetEvent<QuickCompareEnabled>().Publish(true);      
+        }
+
+        public void NavigateFrom()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Common.Infrastructure.Enums.FlipRotate
+{
+    public enum RotationAngle
+    {
+        /// <summary>
+        /// Each value counts quarter turns, so degrees = value × 90, e.g. Rotate270 = 3 × 90.
+        /// </summary>
+        Rotate0 = 0,
+        Rotate90 = 1,
+        Rotate180 = 2,
+        Rotate270 = 3
+    }
+}

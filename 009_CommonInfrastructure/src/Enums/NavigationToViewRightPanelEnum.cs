@@ -1,0 +1,12 @@
+namespace Common.Infrastructure.Enums
+{
+    public enum NavigationToViewRightPanelEnum
+    {
+        /// <summary>
+        /// Implicit values from 0, with Library the default.
+        /// </summary>
+        Library,
+        Develop,
+        Info
+    }
+}

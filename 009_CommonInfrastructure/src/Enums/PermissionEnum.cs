@@ -1,0 +1,45 @@
+namespace Common.Infrastructure.Enums
+{
+    public enum PermissionEnum
+    {
+        /// <summary>
+        /// Only LoadRAWImages is explicit; every later member takes its value from declared
+        /// position, so inserting or reordering shifts all following values.
+        /// </summary>
+        LoadRAWImages = 0,
+        Load32bitImages,
+        LoadMore3ImgesToHDR,
+        LoadDocument,
+        SaveDocument,
+        LightroomPlugin,
+        PhotoshopPlugin,
+        PhotoshopElementsPlugin,
+        LuminosityMask,
+        LinearGradientMask,
+        RadialGradientMask,
+        FeatherDensity,
+        DodgeBurn,
+        ChromaticAbberationReduction,
+        Transform,
+        LensCorrection,
+        History,
+        Layers,
+        UserPresets,
+        NorlaRioPresets,
+        CaptainKimoPresets,
+        SergeRamelliPresets,
+        ExportNotOnlysRGB,
+        ResizeOnExport,
+        SharpenOnExport,
+        BatchProcessing,
+        ShowRightPanel,
+        HidePresetsList,
+        ToolsBesidesCrop,
+
+        /// <summary>
+        /// Added after ToolsBesidesCrop so earlier values keep their positions.
+        /// </summary>
+        LoadBracketsAsNewLayer,
+        LoadHDRImageFormats,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Common.Infrastructure.Enums
+{
+    public enum PriorityEnum
+    {
+        /// <summary>
+        /// Lower numbers mean higher priority; the gaps leave room for levels in between.
+        /// </summary>
+        HighestPriority = 100,
+        HighPriority = 200,
+        NormalPriority = 300,
+        LowPriority = 500,
+        LowestPriority = 900
+    }
+}

@@ -1,0 +1,11 @@
+namespace Common.Infrastructure.Enums
+{
+    public enum ViewModesEnum
+    {
+        /// <summary>
+        /// Default 0 is Gallery.
+        /// </summary>
+        Gallery = 0,
+        SingleImage = 1,
+    }
+}

@@ -1,0 +1,115 @@
+namespace Common.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// Full URL set; the Minimal and Base URLs come in through inheritance.
+    /// </summary>
+    public interface IOnlineUrls : IOnlineUrlsMinimal, IOnlineUrlsBase
+    {
+        #region
+
+        string Buy { get; }
+
+        string GetLutFiles { get; }
+
+        string GetMorePresets { get; }
+
+        string LoadImageMorePresets { get; }
+
+        string LoadImageTutorial { get; }
+
+        string LoadImageUserGuide { get; }
+
+        string MenuAccountContactEvderia { get; }
+
+        string MenuAccountExclusiveVideos { get; }
+
+        string MenuAccountLogIn { get; }
+
+        string MenuAccountMySoftware { get; }
+
+        string MenuAccountPhotoContests { get; }
+
+        string MenuAccountQuickAccess { get; }
+
+        string MenuHelpEvderiaBlog { get; }
+
+        string MenuHelpUserGuide { get; }
+
+        string MenuHelpVideoTutorials { get; }
+
+        string OnActivated { get; }
+
+        string OnFirstTrial { get; }
+
+        string Purchase { get; }
+
+        string UpdateInstaller { get; }
+
+        string UpdateServer { get; }
+
+        string Upgrade { get; }
+
+        #endregion
+    }
+
+
+    /// <summary>
+    /// Smallest URL set, inherited by every other URL contract.
+    /// </summary>
+    public interface IOnlineUrlsBase
+    {
+        #region
+
+        string LoadImageAuroraInLuminar { get; }
+
+        string LoadImageLuminarInAurora { get; }
+
+        string LoadImageSeldazaInLuminar { get; }
+
+        string EvderiaCom { get; }
+
+        string StatisticEvents { get; }
+
+        string StatisticOnActivation { get; }
+
+        string StatisticOnFirstTrial { get; }
+
+        string StatisticOnHardware { get; }
+
+        #endregion
+
+
+        /// <summary>
+        /// These sit outside the region but are still inherited by every derived URL contract.
+        /// </summary>
+        string RegistrationURL { get; }
+        string CheckURL { get; }
+        string TrialURL { get; }
+
+        string MenuHelpReferEarn { get; }
+        string MenuHelpContactEvderia { get; }
+    }
+
+
+    /// <summary>
+    /// Restating IOnlineUrlsMinimal and IOnlineUrlsBase is redundant, since IOnlineUrls already
+    /// inherits them; it does not change the members.
+    /// </summary>
+    public interface IOnlineUrlsCanUpgradeFromExpress : IOnlineUrls, IOnlineUrlsMinimal, IOnlineUrlsBase
+    {
+        string UpgradeFromExpress { get; }
+    }
+
+
+    /// <summary>
+    /// Adds only the purchase link used from plugins to the base set.
+    /// </summary>
+    public interface IOnlineUrlsMinimal : IOnlineUrlsBase
+    {
+        #region
+
+        string BuyFromPlugin { get; }
+
+        #endregion
+    }
+}

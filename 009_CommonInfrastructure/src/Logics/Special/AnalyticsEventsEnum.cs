@@ -1,0 +1,29 @@
+namespace Common.Infrastructure.Logics.Special
+{
+    public enum AnalyticsEventsEnum
+    {
+        /// <summary>
+        /// Explicit ids keep event numbers stable if members are reordered.
+        /// </summary>
+        Startup = 0,
+        FirstTrial = 1,
+        Activated = 2,
+        Hardware = 3,
+        /// <summary>
+        /// Numbering must stay contiguous when new onboarding steps are added after 16.
+        /// </summary>
+        OnboardingOnboardingLaunched = 4,
+        OnboardingGetStartedClicked = 5,
+        OnboardingAddFolder = 6,
+        OnboardingChangeCatalog = 7,
+        OnboardingModify = 8,
+        Onboarding2ScreenPassed = 9,
+        Onboarding3ScreenPassed = 10,
+        Onboarding4ScreenPassed = 11,
+        Onboarding5ScreenPassed = 12,
+        Onboarding6ScreenPassed = 13,
+        Onboarding7ScreenPassed = 14,
+        Onboarding8ScreenPassed = 15,
+        OnboardingLetsGoClicked = 16,
+    }
+}

@@ -1,0 +1,28 @@
+using System.Windows.Controls;
+using Common.Core.Interfaces.ImageView;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Extensions;
+using Common.SmartObjectBrush.ViewModels;
+using Unity;
+
+namespace Common.SmartObjectBrush.Views;
+
+public partial class SmartObjectMaskingView : UserControl
+{
+    public SmartObjectMaskingView(IImageView imageView)
+    {
+        InitializeComponent();
+        LoadDataContext(imageView);
+    }
+
+    /// <summary>
+    /// Both dependencies come from the container on every construction, so each view gets a fresh
+    /// view model around the image view it was given.
+    /// </summary>
+    private void LoadDataContext(IImageView imageView)
+    {
+        var renderManager = IOContainer.Instance.Resolve<Core.Interfaces.IRenderManager>();
+        var settingsViewModel = IOContainer.Instance.Resolve<SmartObjectMaskingSettingsViewModel>();
+        DataContext = new SmartObjectMaskingViewModel(renderManager, imageView, settingsViewModel);
+    }
+}

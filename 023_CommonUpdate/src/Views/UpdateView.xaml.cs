@@ -1,0 +1,54 @@
+using Common.Update.ViewModels;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Common.Update.Views
+{
+    public partial class UpdateView : Window
+    {
+        private readonly UpdateViewModel _updateViewModel;
+        private bool _isClosed;
+
+        public UpdateView()
+        {
+            InitializeComponent();
+            _updateViewModel = new UpdateViewModel();
+            _updateViewModel.UpdateFinished += OnUpdateFinished;
+            _updateViewModel.DescriptionShowed += OnDescriptionShowed;
+            DataContext = _updateViewModel;
+        }
+
+        private void OnUpdateFinished()
+        {
+            _isClosed = true;
+            Dispatcher.Invoke(Close);
+        }
+
+        private void OnDescriptionShowed()
+        {
+            if (_isClosed)
+            {
+                return;
+            }
+
+            Dispatcher.Invoke(Show);
+        }
+
+        public void ShowDialog(bool canShowAsDialog)
+        {
+            _updateViewModel.SetDialogState(canShowAsDialog);
+
+            if (!canShowAsDialog)
+            {
+                return;
+            }
+
+            Dispatcher.Invoke(ShowDialog);
+        }
+
+        private void OnViewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            Dispatcher.Invoke(DragMove);
+        }
+    }
+}

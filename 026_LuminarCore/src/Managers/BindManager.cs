@@ -1,0 +1,13 @@
+using Common.Core.Interfaces;
+
+namespace Luminar.Core.Managers
+{
+    public class BindManager: IBindManager
+    {
+        /// <summary>
+        /// Does nothing: update notifications are ignored here.
+        /// </summary>
+        public void DocumentUpdated(string guid = null)
+        { }
+    }
+}

@@ -1,0 +1,23 @@
+using Common.Core.Interfaces;
+using Common.Core.Models.Mediators.Image;
+using Luminar.Core.Containers;
+
+namespace Luminar.Core.Models.Image
+{
+    internal class LuminarFlipHorizontalModel : FlipHorizontalModel
+    {
+        private LuminarContainer _container;
+
+        public LuminarFlipHorizontalModel(LuminarContainer container)
+        {
+            this._container = container;
+        }
+
+        protected override IImageDocument GetCurrentDocument()
+        {
+            // This is read on every call, so the flip applies to whichever document is current,
+            // possibly null.
+            return _container.CurrentImageDocument;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Common.Core.Interfaces;
+using Common.Core.Models.Mediators.Image;
+using Luminar.Core.Containers;
+
+namespace Luminar.Core.Models.Image
+{
+    internal class LuminarRotateRightModel : RotateRightModel
+    {
+        private LuminarContainer _container;
+
+        public LuminarRotateRightModel(LuminarContainer container)
+        {
+            this._container = container;
+        }
+
+        protected override IImageDocument GetDocument()
+        {
+            // This base class uses GetDocument rather than GetCurrentDocument, and the result may
+            // be null.
+            return _container.CurrentImageDocument;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using Common.ImageProcessing.Primitives;
+using System;
+using System.Buffers;
+using System.Runtime.InteropServices;
+
+using System.Windows.Media.Imaging;
+
+namespace ImageProcessing
+{
+    public partial class CreatedImageInfo : Common.ImageProcessing.Primitives.ICommonImageInfo, IDisposable
+    {
+        /// <summary>
+        /// The four size getters all read _size, so the requested and visual dimensions always
+        /// match. GC.KeepAlive keeps the instance reachable until the field has been read.
+        /// </summary>
+        public virtual uint RequestedImageWidth()
+        {
+            var val = this._size.Width;
+            GC.KeepAlive(this);
+            return (uint)val;
+        }
+        public virtual uint RequestedImageHeight()
+        {
+            var val = this._size.Height;
+            GC.KeepAlive(this);
+            return (uint)val;
+        }
+        public virtual uint VisualWidth()
+        {
+            var val = this._size.Width;
+            GC.KeepAlive(this);
+            return (uint)val;
+        }
+        public virtual uint VisualHeight()
+        {
+            var val = this._size.Height;
+            GC.KeepAlive(this);
+            return (uint)val;
+        }
+        public virtual IntSize GetRenderSize()
+        {
+            return _renderSize;
+        }
+        public virtual IntRect GetRenderRect()
+        {
+            return _renderRect;
+        }
+        public virtual uint GetBytesCount()
+        {
+            // The unchecked cast turns a negative count into a large value, e.g. -1 becomes
+            // 4294967295.
+            return (uint)_sizeInBytes;
+        }
+        /// <summary>
+        /// U1 marshals the bool as a single byte across the interop boundary.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool IsMelissaRGB()
+        {
+            return _isMelissaRGB;
+        }
+        public virtual int GetDataFormat()
+        {
+            return _dataFormat;
+        }
+
+        public virtual IntSize Size => _size;
+        public virtual int SizeInBytes => _sizeInBytes;
+        public virtual int RawStride => _rawStride;
+
+        private void DisposeWithoutFinalization()
+        {
+            if (this != null)
+            {
+                ((IDisposable)this).Dispose();
+            }
+            GC.KeepAlive(this);
+        }
+        // Protected function from cpp/cli code
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            try
+            {
+                if (disposing)
+                {
+                    try
+                    {
+                        // The return skips DisposeWithoutFinalization, but the finally below still
+                        // runs.
+                        ReleaseNativeResources();
+                        return;
+                    }
+                    finally
+                    {
+                        // The nested finally blocks dispose _alpha before _imageData. _imageData
+                        // is disposed even if ReleaseNativeResources or _alpha's Dispose throws.
+                        try { ((IDisposable)_alpha).Dispose(); }
+                        finally { try { ((IDisposable)_imageData).Dispose(); } finally { } }
+                    }
+                }
+                DisposeWithoutFinalization();
+            }
+            finally { }
+        }
+
+        private readonly NativeImageData _imageData;
+        private readonly NativeAlphaData _alpha;
+        private IntSize _size;
+        private int    _sizeInBytes;
+        private int    _rawStride;
+        private bool   _isMelissaRGB;
+        private int    _dataFormat;
+        private nint   _pointerToImage;
+        private IntSize _renderSize;
+        private IntRect _renderRect;
+        private BitmapSource _bitmap;
+
+        public void Dispose()
+        {
+            // If Dispose(true) throws, SuppressFinalize is never reached and the finalizer stays
+            // registered.
+            Dispose(true);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using Common.ImageProcessing.Primitives;
+using System.Runtime.InteropServices;
+
+using System;
+using System.Buffers;
+using System.Dynamic;
+using System.Timers;
+using Microsoft.VisualBasic;
+using System.Windows.Controls;
+using System.Windows;
+using ImageProcessing;
+
+namespace MiplWrapper
+{
+    public partial class MiplImage : IMiplImage, IDisposable
+    {
+        public virtual unsafe MiplImageLoadStateEnum GetLoadState()
+        {
+            // KeepAlive keeps this wrapper, and with it _image, from being finalized before the
+            // native call returns.
+            var val1 = MiplImageHelpers.ImageGetLoadState(_image.op_MemberSelection());
+            GC.KeepAlive(this);
+            // Values outside the defined enum members pass through the cast unchanged.
+            return (MiplImageLoadStateEnum)val1;
+        }
+        public virtual unsafe int GetWidth()
+        {
+            var val2 = MiplImageHelpers.ImageGetWidth(_image.op_MemberSelection());
+            GC.KeepAlive(this);
+            return val2;
+        }
+        public virtual unsafe int GetHeight()
+        {
+            var val3 = MiplImageHelpers.ImageGetHeight(_image.op_MemberSelection());
+            GC.KeepAlive(this);
+            return val3;
+        }
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    // The finally disposes _image even if ReleaseNativeResources throws. When
+                    // disposing is false, nothing is released.
+                    ReleaseNativeResources();
+                    return;
+                }
+                finally { ((IDisposable)_image).Dispose(); }
+            }
+        }
+        private readonly NativeMiplImage _image;
+        private TemperatureTintData _imageTemperatureTint;
+        private IResultFactory _factory;
+        private IConvertImageHelper _helper;
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+}

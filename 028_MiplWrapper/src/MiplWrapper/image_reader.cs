@@ -1,0 +1,262 @@
+using MiplWrapper;
+using Microsoft.Win32.SafeHandles;
+using Common.ImageProcessing.Primitives;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System;
+
+namespace MiplWrapper
+{
+    /// <summary>
+    /// Wraps the native code so callers compare by value; == and != look only at the wrapped code.
+    /// </summary>
+    public struct MiplReaderErrorCode
+    {
+        private readonly mipl.ImageReaderErrorCode _code;
+
+        public static MiplReaderErrorCode IR_OK
+        {
+          get
+          {
+            // Each access builds a new value, and because equality compares the code, == with it
+            // still works.
+            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_OK);
+            return code;
+          }
+        }
+
+        public static MiplReaderErrorCode IR_NOT_SUPPORTED_FORMAT
+        {
+          get
+          {
+            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_FORMAT);
+            return code;
+          }
+        }
+
+        public static MiplReaderErrorCode IR_FILE_NOT_EXIST
+        {
+          get
+          {
+            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FILE_NOT_EXIST);
+            return code;
+          }
+        }
+
+        public static MiplReaderErrorCode IR_NOT_SUPPORTED_IMAGE_SIZE
+        {
+          get
+          {
+            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_IMAGE_SIZE);
+            return code;
+          }
+        }
+
+        public static MiplReaderErrorCode IR_FALSE
+        {
+          get
+          {
+            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FALSE);
+            return code;
+          }
+        }
+
+        /// <summary>
+        /// Lets native codes be compared directly with these constants without an explicit
+        /// conversion.
+        /// </summary>
+        public static implicit operator MiplReaderErrorCode(mipl.ImageReaderErrorCode code)
+        {
+          MiplReaderErrorCode result0 = new MiplReaderErrorCode(code);
+          return result0;
+        }
+
+        public static implicit operator mipl.ImageReaderErrorCode(MiplReaderErrorCode code)
+        {
+          mipl.ImageReaderErrorCode result0;
+          result0 = code._code;
+          return result0;
+        }
+
+        /// <summary>
+        /// Defining == needs a matching != in C#; both test the wrapped code alone.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool operator !=(MiplReaderErrorCode first, MiplReaderErrorCode second)
+        {
+          return first._code != second._code;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool operator ==(MiplReaderErrorCode first, MiplReaderErrorCode second)
+        {
+          return first._code == second._code;
+        }
+
+        private MiplReaderErrorCode(mipl.ImageReaderErrorCode code)
+        {
+          _code = code;
+        }
+    }
+
+    public class MiplExportParameters
+    {
+        public string FileName;
+
+        public string OriginalFileName;
+
+        public ColorProfileEnum Profile;
+
+        public ExportFileTypeEnum Ext;
+
+        public int ColorDepth;
+
+        public double Quality;
+
+        public int Resolution;
+
+        public ResolutionUnitsEnum ResolutionUnits;
+
+        public ExportCompressionTypeEnum Compression;
+
+        public bool IsPluginMode;
+
+        public float RotateAngle;
+
+        public bool FlipHorizontal;
+
+        public bool FlipVertical;
+
+        public bool IsSaveTransparency;
+    }
+
+    public class BatchExifData
+    {
+        public Nullable<double> ApertureValue;
+
+        public Nullable<double> FNumber;
+
+        public Nullable<int> ExposureProgram;
+
+        public Nullable<double> FocalLength;
+
+        public Nullable<double> ShutterSpeedValue;
+
+        public Nullable<double> ExposureBiasValue;
+
+        public Nullable<int> ISOSpeedRatings;
+
+        public Nullable<double> ExposureTime;
+
+        public Nullable<int> Orientation;
+
+        public Nullable<DateTime> DateTimeOriginal;
+
+        public Nullable<DateTime> Timestamp;
+    }
+
+    /// <summary>
+    /// Image is only meaningful when LoadResult is IR_OK; nothing here enforces that.
+    /// </summary>
+    public class MiplImageLoadResult
+    {
+        private MiplReaderErrorCode _LoadResult;
+
+        private IMiplImage _image;
+
+        public MiplImageLoadResult()
+        {
+        }
+
+        public MiplReaderErrorCode LoadResult
+        {
+          get
+          {
+            return this._LoadResult;
+          }
+          set
+          {
+            this._LoadResult = value;
+          }
+        }
+
+        public IMiplImage Image
+        {
+          get
+          {
+            return this._image;
+          }
+          set
+          {
+            this._image = value;
+          }
+        }
+    }
+
+    public partial class MiplImageReader : IImageReader, System.IDisposable
+    {
+        private IResultFactory _factory;
+
+        private IConvertImageHelper _helper;
+
+        public MiplImageReader(IResultFactory factory, IConvertImageHelper helper)
+        {
+          this._factory = factory;
+          this._helper = helper;
+        }
+
+        private void _InitializeInstanceFields()
+        {
+          this._factory = null;
+          this._helper = null;
+        }
+
+        public virtual IResult<MiplImageLoadResult> OpenImage(string fileName, IntSize sizeResult, long id)
+        {
+          // Uses an empty trailing string and the same raw flags as the shorter overload, so both
+          // entry points read raw files the same way.
+          return this.OpenImage(fileName, sizeResult, ImageOpenFlagWrapper.NEW_RAW_READ | ImageOpenFlagWrapper.APPLY_RAW_DEVELOP, id, "");
+        }
+
+        public virtual IResult<MiplImageLoadResult> OpenImage(string fileName, long id)
+        {
+          return this.OpenImage(fileName, ImageOpenFlagWrapper.NEW_RAW_READ | ImageOpenFlagWrapper.APPLY_RAW_DEVELOP, id);
+        }
+
+        unsafe public virtual IResult<IImageReader> CancelLoad(long id)
+        {
+          // id is cast to int, so a value outside the int range wraps and may name a different
+          // load.
+          Module1.akhc(Module1.ajvf(), (int)id);
+          System.GC.KeepAlive(this);
+          // Returns this reader rather than a status, so a caller cannot tell whether a load with
+          // that id existed.
+          return this._factory.CreateResult<IImageReader>().SetResult(this);
+        }
+
+        unsafe public virtual IResult<IImageReader> CancelAllTasks()
+        {
+          Module1.akhb(Module1.ajvf());
+          System.GC.KeepAlive(this);
+          return this._factory.CreateResult<IImageReader>().SetResult(this);
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+          if (disposing)
+          {
+            // Dropping the references is all that disposal does here; the native loader behind the
+            // cancel calls is not released by this class.
+            this._factory = null;
+            this._helper = null;
+          }
+        }
+
+        public void Dispose()
+        {
+          Dispose(true);
+          System.GC.SuppressFinalize(this);
+          System.GC.KeepAlive(this);
+        }
+    }
+}

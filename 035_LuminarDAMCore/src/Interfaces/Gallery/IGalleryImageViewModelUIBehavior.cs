@@ -1,0 +1,10 @@
+namespace Luminar.DAM.Core.Interfaces.Gallery
+{
+    /// <summary>
+    /// Notified when a tile's aspect ratio changes.
+    /// </summary>
+    public interface IGalleryImageViewModelUIBehavior
+    {
+        void UIAspectRatioChanged();
+    }
+}

@@ -1,0 +1,28 @@
+using System.ComponentModel;
+using Luminar.DAM.Core.Settings;
+using Luminar.DAM.Infrastructure.DataModels;
+using Luminar.DAM.Infrastructure.Enums;
+
+namespace Luminar.DAM.Core.Models.Filtering.ImagesFilters;
+
+/// <summary>
+/// Filter for the "recently added" view; the default sort is by date added, ascending.
+/// </summary>
+public class RecentAddedImagesFilter : CatalogNodeImagesSingleFilter
+{
+    /// <summary>
+    /// One instance per filter, so every call to GetDefaultSortSettingsDataModel returns the same
+    /// object.
+    /// </summary>
+    private readonly SortSettingsDataModel _sortSettings =
+        new(SortTypeEnum.DateAdded, ListSortDirection.Ascending);
+
+    public RecentAddedImagesFilter(IDAMSettings settings, string extendedId) : base(settings, extendedId)
+    {
+    }
+
+    protected override SortSettingsDataModel GetDefaultSortSettingsDataModel()
+    {
+        return _sortSettings;
+    }
+}

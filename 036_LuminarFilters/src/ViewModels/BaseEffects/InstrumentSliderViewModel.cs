@@ -1,0 +1,12 @@
+using Common.Filters.Interfaces;
+
+namespace Luminar.Filters.ViewModels.BaseEffects;
+
+/// <summary>
+/// Slider subtype with no behaviour of its own, distinguished only by its type.
+/// </summary>
+public class InstrumentSliderViewModel : SliderViewModel
+{
+    public InstrumentSliderViewModel(ISliderEffectModel model)
+        : base(model) { }
+}

@@ -1,0 +1,29 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Common.Core.Analytics;
+using Common.Core.Contracts;
+using Common.Filters.UserControls;
+using Common.Filters.ViewModels;
+using Common.Infrastructure.EditedImage;
+using Common.UI;
+using Luminar.Core.Filters;
+using Prism.Regions;
+
+// ReSharper disable once CheckNamespace
+namespace Luminar.Filters.Views.Filters
+{
+    /// <summary>
+    /// Логика взаимодействия для GoldenHourView.xaml
+    /// </summary>
+    public partial class GoldenHourView
+    {
+        /// <summary>
+        /// Builds the golden hour panel layout; only the markup is loaded here.
+        /// </summary>
+        public GoldenHourView()
+        {
+            InitializeComponent();
+        }
+    }
+}

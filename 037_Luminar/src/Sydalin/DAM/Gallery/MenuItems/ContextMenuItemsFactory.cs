@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+
+using Sydalin.DAM.Core.Managers;
+using Common.Infrastructure.MenuItems;
+using Sydalin.DAM.Core.Enums;
+using Sydalin.DAM.Core.Interfaces;
+using Sydalin.DAM.Core.Models.Nodes;
+using Sydalin.DAM.Gallery.Helpers;
+using Sydalin.DAM.Gallery.Interfaces;
+using Sydalin.DAM.Gallery.VIewModels;
+using Sydalin.DAM.Core.Models;
+using Common.Infrastructure.Extensions;
+
+namespace Sydalin.DAM.Gallery.MenuItems
+{
+    /// <summary>
+    /// Builds the right-click menu for the selected image, choosing items by the kind of the
+    /// current catalog node.
+    /// </summary>
+    public class ContextMenuItemsFactory : IContextMenuItemsFactory
+    {
+        #region Private fields
+
+        private readonly INodeManager _nodeManager;
+        private readonly GalleryManager _galleryManager;
+        private readonly IImageMenuItemsProvider _menuProvider;
+
+        #endregion Private fields
+
+        #region Constructor
+
+        public ContextMenuItemsFactory(INodeManager nodeManager, GalleryManager galleryManager, IImageMenuItemsProvider menuProvider)
+        {
+            _nodeManager = nodeManager.OrThrowIfNull(nameof(nodeManager));
+            _galleryManager = galleryManager.OrThrowIfNull(nameof(galleryManager));
+            _menuProvider = menuProvider.OrThrowIfNull(nameof(menuProvider));
+        }
+
+        #endregion Constructor
+        
+        #region Public methods
+
+        public List<ICommonMenuItem> GetContextMenuItems()
+        {
+            var node = _nodeManager.CurrentNode;
+
+            var result = new List<ICommonMenuItem>();
+
+            var imageModel = _galleryManager.CurrentSelectedModel;
+            // Without both a selected image and a current node, the result is an empty list, never
+            // null.
+            if (imageModel != null && node != null)
+            {
+                // The provider is given the image first, since the menu getters below build their
+                // items from it.
+                _menuProvider.SetCurrentImageModel(imageModel);
+                result = GetImageMenuItemsForNode(node);
+            }
+
+            return result;
+        }
+
+        #endregion Public methods
+
+        #region Private methods
+
+        private List<ICommonMenuItem> GetImageMenuItemsForNode(CatalogNodeModel catalogNodeModel)
+        {
+            List<ICommonMenuItem> items;
+            switch (catalogNodeModel)
+            {
+                case FolderNodeModel _:
+                    items = _menuProvider.GetFolderMenuItems();
+                    break;
+                case CollectionNodeModel _:
+                    items = _menuProvider.GetCollectionMenuItems();
+                    break;
+                case CalendarNodeModel _:
+                    items = _menuProvider.GetCalendarMenuItems();
+                    break;
+                // Smart filters are split further: trash, opened images and lost edits get their
+                // own menus, and any other filter type gets the generic smart filter menu.
+                case SmartFilterNodeModel smartFilterItem:
+                {
+                    switch (smartFilterItem.SmartFilterType)
+                    {
+                        case DefaultSmartFiltersEnum.Rubbish:
+                            items = _menuProvider.GetTrashMenuItems();
+                            break;
+                        case DefaultSmartFiltersEnum.Opened:
+                            items = _menuProvider.GetOpenedImagesMenuItems();
+                            break;
+                        case DefaultSmartFiltersEnum.LostEdits:
+                            items = _menuProvider.GetLostEditsMenuItems();
+                            break;
+                        default:
+                            items = _menuProvider.GetSmartFilterMenuItems();
+                            break;
+                    }
+
+                    break;
+                }
+                // Node kinds not matched above get the folder menu.
+                default:
+                    items = _menuProvider.GetFolderMenuItems();
+                    break;
+            }
+
+            return items;
+        }
+
+        #endregion Private methods
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Linq;
+using Common.Infrastructure.Common;
+using Sydalin.DAM.Infrastructure.Enums;
+
+namespace Sydalin.DAM.Gallery.MenuItems.GalleryHeader.Sorting
+{
+    internal class DefaultSortSettingsMenuItems : SortSettingsMenuItems
+    {
+        protected override IEnumerable<SortTypeEnum> GetSortTypes()
+        {
+            // Relevance and None are excluded from the default sort menu.
+            return EnumHelper<SortTypeEnum>.GetValues().Where( type=> type!= SortTypeEnum.Relevance && type!= SortTypeEnum.None);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using Sydalin.DAM.Gallery.VIewModels;
+using System.Windows.Controls;
+
+namespace Sydalin.DAM.Gallery.Views
+{
+    /// <summary>
+    /// Interaction logic for GalleryView.xaml
+    /// </summary>
+    public partial class GalleryView : UserControl
+    {
+        #region Public Methods
+        /// <summary>
+        /// The view model is injected by the container and becomes the binding source for the whole
+        /// view.
+        /// </summary>
+        public GalleryView(GalleryViewModel viewModel)
+        {
+            InitializeComponent();
+
+            this.DataContext = viewModel;
+        }
+        #endregion
+    }
+}

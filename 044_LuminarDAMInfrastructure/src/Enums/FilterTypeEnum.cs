@@ -1,0 +1,97 @@
+using System;
+using System.ComponentModel;
+
+namespace Luminar.DAM.Infrastructure.Enums
+{
+    /// <summary>
+    /// Member values are sequential (0, 1, 2, 3...) rather than single bits, so bitwise tests such
+    /// as IsSet also match members that share bits. For example, Rating (4) shares bit 4 with
+    /// CaptureDate (5).
+    /// </summary>
+    [Flags]
+    public enum FilterTypeEnum
+    {
+        None = 0,
+        [Description("All Photos")]
+        AllPhotos,
+        Flag,
+        Edit,
+        Rating,
+        [Description("Capture Date")]
+        CaptureDate,
+        [Description("Edit Date")]
+        EditDate,
+        Camera,
+        [Description("Focal Length")]
+        FocalLength,
+        [Description("ISO")]
+        Iso,
+        Aperture,
+        [Description("Shutter Speed")]
+        ShutterSpeed,
+        [Description("File Format")]
+        FileFormat,
+        /// <summary>
+        /// Several members share the "All" description, so display text alone cannot tell them
+        /// apart.
+        /// </summary>
+        [Description("All")]
+        AllEdit,
+        Edited,
+        Unedited,
+        [Description("All")]
+        AllFlags,
+        [Description("Favorites")]
+        Flagged,
+        Rejected,
+        Unmarked,
+        [Description("All")]
+        AllRating,
+        [Description("None")]
+        Unrated,
+        [Description("5 Stars")]
+        Stars5,
+        [Description("4 Stars")]
+        Stars4,
+        [Description("3 Stars")]
+        Stars3,
+        [Description("2 Stars")]
+        Stars2,
+        [Description("1 Stars")]
+        Stars1,
+        [Description("All")]
+        AllDate,
+        Today,
+        Yesterday,
+        [Description("This Week")]        
+        ThisWeek,
+        [Description("Last Week")]
+        LastWeek,
+        [Description("This Month")]
+        ThisMonth,
+        [Description("Last Month")]
+        LastMonth,
+        [Description("This Year")]
+        ThisYear,
+        [Description("Last Year")]
+        LastYear,
+        [Description("No Data")]
+        NoData,
+        [Description("Enter Custom...")]
+        Custom,
+        [Description("All")]
+        AllCameras,
+        [Description("All")]
+        AllIsos,
+        [Description("All")]
+        AllFocalLength,
+        [Description("All")]
+        AllApertures,
+        [Description("All")]
+        AllShutterSpeeds,
+        [Description("All")]
+        AllFormats,
+        [Description("Reset Filters")]
+        ResetFilters
+    }
+}

@@ -1,0 +1,24 @@
+using System.ComponentModel;
+
+namespace Luminar.DAM.Infrastructure.Enums;
+
+/// <summary>
+/// The first member is zero, so default-constructed node sort settings use CustomOrder.
+/// </summary>
+public enum NodeSortTypeEnum
+{
+    [Description("Custom Order")]
+    CustomOrder,
+    
+    [Description("Name")]
+    Name,
+    
+    [Description("Creation Date")]
+    CreationDate,
+    
+    [Description("Recently Updated")]
+    RecentlyUpdated,
+    
+    [Description("Photo Count")]
+    PhotoCount
+}

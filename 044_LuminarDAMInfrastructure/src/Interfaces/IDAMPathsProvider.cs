@@ -1,0 +1,24 @@
+using Common.Infrastructure.ApplicationEnvironment;
+
+namespace Luminar.DAM.Infrastructure.Interfaces;
+
+/// <summary>
+/// Adds catalog, state and error-file locations to the general paths provider.
+/// </summary>
+public interface IDAMPathsProvider : IPathsProvider
+{
+    string DefaultDbExtension { get; }
+
+    string GetStateSettingsDirectoryPath();
+
+    string GetCriticalErrorFilePath();
+
+    string GetStateSettingsFilePath();
+
+    string GetBlackListFilePath();
+
+    /// <summary>
+    /// A null or empty folderPath falls back to the Pictures folder.
+    /// </summary>
+    string CreateDefaultDBCatalogFilePath(string folderPath);
+}

@@ -1,0 +1,73 @@
+using System;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Interfaces.Filters;
+using Common.Infrastructure.Logics.Special;
+using Luminar.Core.Interfaces.Tutorial;
+using Luminar.DAM.Core.Interfaces.Tutorial;
+using Luminar5.EducationCenter.Models;
+
+namespace Luminar5.EducationCenter.ViewModels
+{
+    /// <summary>
+    /// Completes on the first mask change of its filter while hooked.
+    /// </summary>
+    public class MaskStep : IElementStep
+    {
+        public MaskStep(FilterType filterType, IHintExecutor hintExecutor)
+        {
+            _hintExecutor = hintExecutor;
+            // Subscribed for the step's lifetime and never removed.
+            _hintExecutor.DevelopCreated += OnDevelopCreated;
+            _filterType = filterType;
+            var userAction = new UserAction();
+            userAction.UserChangedMask += OnUserChangedMask;
+            _userAction = userAction;
+        }
+
+        public event Action StepExecuted;
+
+        public void HookElement()
+        {
+            UnHookElement();
+            _hintExecutor.HookUserChange(_filterType, _userAction);
+            _isHook = true;
+        }
+
+        public void UnHookElement()
+        {
+            if (_isHook)
+            {
+                _hintExecutor.UnHookUserChange(_filterType, _userAction);
+                _isHook = false;
+            }
+        }
+
+        public void NavigateTo()
+        {
+            _hintExecutor.NavigateToFilter(_filterType, AnalyticsEventsEnum.TutorialDialogLink);
+        }
+
+        private void OnUserChangedMask()
+        {
+            if (_isHook)
+            {
+                UnHookElement();
+                StepExecuted?.Invoke();
+            }
+        }
+
+        //Need for load develop with mask from file
+        private void OnDevelopCreated()
+        {
+            // Hooks and at once unhooks so a develop loaded with a mask registers this step's
+            // action.
+            HookElement();
+            UnHookElement();
+        }
+
+        private readonly IHintExecutor _hintExecutor;
+        private readonly IUserAction _userAction;
+        private FilterType _filterType;
+        private bool _isHook;
+    }
+}

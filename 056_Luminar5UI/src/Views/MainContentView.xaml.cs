@@ -1,0 +1,38 @@
+using Luminar.UI.Controls;
+using Luminar.UI.Extensions;
+using Luminar.UI.Shortcuts;
+using Luminar5.UI.MainOptimizations;
+using Luminar5.UI.ViewModels;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Luminar5.UI.Views
+{
+    /// <summary>
+    /// Logika interakcji dla klasy MainContentView.xaml
+    /// </summary>
+    public partial class MainContentView
+    {
+        public MainContentView()
+        {
+            InitializeComponent();
+            // Focus is moved on Loaded, not in the constructor, because focus cannot move before
+            // the view is in a live visual tree.
+            Loaded += MainContentLoaded;
+        }
+
+        private void MainContentLoaded(object sender, RoutedEventArgs e)
+        {
+            ChangeFocus();
+        }
+
+        private void ChangeFocus()
+        {
+            var request = new TraversalRequest(FocusNavigationDirection.Next);
+            if (request != null)
+            {
+                MoveFocus(request);
+            }
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using Common.UI.Controls;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Infrastructure.ViewModels.Instruments;
+using Luminar.RightPanel.ViewModels;
+using Luminar.RightPanel.ViewModels.TabsContent;
+using Luminar.Filters.Views.Filters;
+
+namespace Luminar5.UI.Views.RightPanel.Filters
+{
+    /// <summary>
+    /// Логика взаимодействия для L5FilterView.xaml
+    /// </summary>
+    [System.Diagnostics.DebuggerDisplay("{Data.DebugDisplay}")]
+    public partial class L5FilterView : BaseFilterView
+    {
+        #region Estructors
+
+        public L5FilterView()
+            : base()
+        {
+            InitializeComponent();
+
+            // The view starts in the enter state without a transition.
+            VisualStateManager.GoToElementState(this, nameof(EnterState), false);
+        }
+
+        public L5FilterView(IInstrument dataContext)
+            : base(dataContext)
+        {
+            InitializeComponent();
+          
+            VisualStateManager.GoToElementState(this, nameof(EnterState), false);
+        }
+        #endregion
+
+        #region Public methods
+
+        public override void Freeze()
+        {
+            base.Freeze();
+
+            // The rendered height is pinned before the exit state starts, so the exit begins from
+            // a fixed height instead of auto size.
+            Height = RenderSize.Height;
+            VisualStateManager.GoToElementState(this, nameof(ExitState), false);
+        }
+        #endregion
+
+        #region Animation storyboard
+
+        private void OnEnterStateCompleted(object sender, EventArgs e)
+        {
+            // NaN restores automatic height once the entry finishes, and then the entry scrolls
+            // itself into view.
+            Height = double.NaN;
+            FilterWrapButton.AutoBringIntoView();
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using Luminar5.Core.Masking.Tools;
+using Luminar5.UI.RightPanel.ViewModels;
+
+namespace Luminar5.UI.Views.RightPanel.Masking;
+
+public partial class LinearGradientTabPage : Page
+{
+    /// <summary>
+    /// Only loads the XAML; gradient settings come through bindings.
+    /// </summary>
+    public LinearGradientTabPage()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using Common.Infrastructure.Base;
+using Common.Infrastructure.Logging;
+using Common.IO;
+using Luminar5.Core.Masking.Tools;
+using Luminar5.UI.RightPanel.ViewModels;
+
+namespace Luminar5.UI.Views.RightPanel.Masking
+{
+    public partial class PortraitBackgroundTabPage : Page
+    {
+        /// <summary>
+        /// Only loads the XAML; portrait background state comes through bindings.
+        /// </summary>
+        public PortraitBackgroundTabPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using Luminar5.Core.Masking.Tools;
+using Luminar5.UI.RightPanel.ViewModels;
+
+namespace Luminar5.UI.Views.RightPanel.Masking;
+
+public partial class RadialGradientTabPage : Page
+{
+    /// <summary>
+    /// Only loads the XAML; radial gradient settings come through bindings.
+    /// </summary>
+    public RadialGradientTabPage()
+    {
+        InitializeComponent();
+    }
+
+}

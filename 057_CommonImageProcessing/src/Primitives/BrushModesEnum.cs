@@ -1,0 +1,19 @@
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// `Brush` - paint with margin
+///  `ExtendedBrush` -  paint without margin
+///  `Erase` - erase all
+///  `EraseDodgeNBurn` - erase `dodge and burn`
+/// </summary>
+public enum BrushModesEnum
+{
+    /// <summary>
+    /// No explicit values, so the numbers follow declaration order; inserting a member shifts the
+    /// ones after it.
+    /// </summary>
+    Brush,
+    ExtendedBrush,
+    Erase,
+    EraseDodgeNBurn
+}

@@ -1,0 +1,20 @@
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// Numbers follow declaration order; inserting a member shifts the ones after it.
+/// </summary>
+public enum ScaleMode
+{
+    ScaleToFill,
+    AspectFit,
+    AspectFill,
+    Top,
+    TopLeft,
+    TopRight,
+    Left,
+    Center,
+    Right,
+    Bottom,
+    BottomLeft,
+    BottomRight,
+}

@@ -1,0 +1,14 @@
+using System.ComponentModel;
+
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// Display text comes from the Description attribute, not the member name.
+/// </summary>
+public enum UpscaleType
+{
+    [Description("Universal")]
+    Gan,
+    [Description("Experimental")]
+    Universal
+}

@@ -1,0 +1,10 @@
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// Explicit values, with OK = 0 as the default.
+/// </summary>
+public enum WrapRenderResultStatusEnum
+{
+    OK = 0,
+    RENDER_ERROR = 1
+}

@@ -1,0 +1,13 @@
+namespace Luminar.UI.Enums
+{
+	/// <summary>
+	/// Choices offered by the reload dialog.
+	/// </summary>
+	public enum ReloadDialogResultEnum
+	{
+		RemoveCurrentState,
+		RemoveAllStates,
+		MoveImageToTrash,
+		CloseApp
+	}
+}

@@ -1,0 +1,17 @@
+using Common.Core.DataModels;
+using Common.Core.Interfaces;
+using Luminar4.Filters.Models.Textures;
+
+namespace Luminar4.Filters.ViewModels.Textures
+{
+    /// <summary>
+    /// Behaves exactly as BaseImageTextureViewModel, and only the type differs.
+    /// </summary>
+    public class OverlayTextureViewModel : BaseImageTextureViewModel
+    {
+        public OverlayTextureViewModel(ITexturesModel model, ResourceInfo resourceInfo,
+            IPreviewLoader previewLoader) : base(model, resourceInfo, previewLoader)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Common.Core.Interfaces.Filters;
+using Luminar.Filters.Interfaces;
+using Luminar4.Filters.Models.Filters;
+
+namespace Luminar5.Core.Filters.Factories;
+
+/// <summary>
+/// Adds creation of overlay filter models to the general filter factory.
+/// </summary>
+public interface IOverlayFilterFactory : IFiltersFactory
+{
+    OverlayFilterModel CreateOverlayFilterModel(IFilterDTO filter);
+}

@@ -1,0 +1,24 @@
+using Luminar5.Core.Templates.Models;
+
+namespace Luminar5.Core.Templates;
+
+/// <summary>
+/// Generates and caches template previews.
+/// </summary>
+public interface ITemplateImageCreator
+	{
+        event Action CachedCleared;
+
+        event Action PreviewGenerated;
+
+		void GenerateTemplatesPreview(IReadOnlyCollection<INewTemplateModel> templateModels);
+
+        void GenerateTemplatePreview(INewTemplateModel templateModel);
+
+        /// <summary>
+        /// Does nothing when no generation is running.
+        /// </summary>
+        void CancelPreviewGenerationIfNeed();
+
+        void ClearCache();
+    }

@@ -1,4 +1,5 @@
 using Common.Infrastructure.Mediators.Abstract;
+using Common.Infrastructure.Mediators.CommandManagers;
 
 namespace Common.Infrastructure.Mediators
 {

@@ -1,0 +1,13 @@
+using System;
+
+namespace Common.Infrastructure.Common.Enumerations
+{
+    /// <summary>
+    /// The values of an enum, read once per enum type, in the order Enum.GetValues gives them.
+    /// </summary>
+    public static class EnumValuesCache<TEnum>
+        where TEnum : struct
+    {
+        public static readonly TEnum[] Values = (TEnum[])Enum.GetValues(typeof(TEnum));
+    }
+}

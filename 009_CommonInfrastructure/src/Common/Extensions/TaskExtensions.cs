@@ -1,0 +1,49 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Common.Infrastructure.Logics.Loggers;
+
+namespace Common.Infrastructure.Common.Extensions
+{
+    public static class TaskExtensions
+    {
+        /// <summary>
+        /// Awaits without coming back to the caller's synchronization context.
+        /// </summary>
+        public static ConfiguredTaskAwaitable FreeContext(this Task task) => task.ConfigureAwait(false);
+
+        public static ConfiguredTaskAwaitable<T> FreeContext<T>(this Task<T> task) => task.ConfigureAwait(false);
+
+        /// <summary>
+        /// Lets the task run on without waiting; its failure is observed and dropped.
+        /// </summary>
+        public static void DontAwait(this Task task)
+        {
+            task.ContinueWith(t => _ = t.Exception, TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>
+        /// Lets the task run on without waiting; its failure is logged.
+        /// </summary>
+        public static void DontAwaitLogError(this Task task)
+        {
+            task.ContinueWith(t => Log.Error(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>
+        /// Waits for the result; a failed task gives the default value, and its error is logged.
+        /// </summary>
+        public static T GetResultSafe<T>(this Task<T> task)
+        {
+            try
+            {
+                return task.GetAwaiter().GetResult();
+            }
+            catch (Exception e)
+            {
+                Log.Warning(e);
+                return default;
+            }
+        }
+    }
+}

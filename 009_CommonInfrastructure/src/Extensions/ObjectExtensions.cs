@@ -1,0 +1,16 @@
+using System;
+
+namespace Common.Infrastructure.Extensions
+{
+    public static class ObjectExtensions
+    {
+        /// <summary>
+        /// The value itself, or ArgumentNullException naming the argument when it is null.
+        /// </summary>
+        public static T OrThrowIfNull<T>(this T value, string name)
+            where T : class
+        {
+            return value ?? throw new ArgumentNullException(name);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Common.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// The running application's identity: its name, version and edition.
+    /// </summary>
+    public interface IApplicationInfo
+    {
+        string AppName { get; }
+
+        Version AppVersion { get; }
+
+        bool IsChineseVersion { get; }
+
+        int DefaultPresetGroupId { get; }
+    }
+}

@@ -1,0 +1,60 @@
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.Navigation;
+using Prism.Events;
+
+namespace Common.Infrastructure.Logics
+{
+    /// <summary>
+    /// Process-wide record of the module the editor shows. Navigating keeps the module left behind
+    /// and announces the new one through NavigationToModuleEvent.
+    /// </summary>
+    public class NavigationManager
+    {
+        private static readonly object SyncRoot = new object();
+        private static NavigationManager _instance;
+
+        private readonly IEventAggregator _eventAggregator;
+
+        private NavigationToViewEnum _currentModule;
+        private NavigationToViewEnum _previousModule;
+
+        private NavigationManager()
+        {
+            _eventAggregator = EventContainer.EventInstance.EventAggregator;
+        }
+
+        public static NavigationManager Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    lock (SyncRoot)
+                    {
+                        if (_instance == null)
+                            _instance = new NavigationManager();
+                    }
+                }
+
+                return _instance;
+            }
+        }
+
+        public NavigationToViewEnum GetCurrentModule() => _currentModule;
+
+        public NavigationToViewEnum GetPreviousModule() => _previousModule;
+
+        public bool IsCurrentModule(NavigationToViewEnum module) => _currentModule == module;
+
+        public void NavigateToModule(NavigationToViewEnum module)
+        {
+            lock (SyncRoot)
+            {
+                _previousModule = _currentModule;
+                _currentModule = module;
+            }
+
+            _eventAggregator.GetEvent<NavigationToModuleEvent>().Publish(module);
+        }
+    }
+}

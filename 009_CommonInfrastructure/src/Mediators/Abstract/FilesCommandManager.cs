@@ -1,0 +1,18 @@
+using Common.Infrastructure.Mediators.Base;
+
+namespace Common.Infrastructure.Mediators.Abstract
+{
+    /// <summary>
+    /// The file command hooks; implementations assign them through the protected setters.
+    /// </summary>
+    public abstract class FilesCommandManager
+    {
+        public abstract CommandMediator Export { get; protected set; }
+        public abstract CommandMediator ExportToPlugin { get; protected set; }
+        public abstract CommandMediator Open { get; protected set; }
+        public abstract CommandMediator Print { get; protected set; }
+        public abstract CommandMediator Save { get; protected set; }
+        public abstract CommandMediator SaveAsync { get; protected set; }
+        public abstract CommandMediator Close { get; protected set; }
+    }
+}

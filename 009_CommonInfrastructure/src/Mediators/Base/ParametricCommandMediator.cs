@@ -1,0 +1,36 @@
+using System;
+using Prism.Commands;
+
+namespace Common.Infrastructure.Mediators.Base
+{
+    /// <summary>
+    /// A command hook that carries a parameter of type T to its handler.
+    /// </summary>
+    public class ParametricCommandMediator<T>
+    {
+        public Action<T> ActionExecute { get; set; }
+
+        public Func<T, bool> FunctionCanExecute { get; set; }
+
+        public virtual void Execute(T parameter)
+        {
+            if (CanExecute(parameter))
+            {
+                ActionExecute?.Invoke(parameter);
+            }
+        }
+
+        public virtual bool CanExecute(T parameter)
+        {
+            return FunctionCanExecute?.Invoke(parameter) ?? true;
+        }
+
+        /// <summary>
+        /// A parameterless command that always passes the given value, for shortcuts and menu items.
+        /// </summary>
+        public DelegateCommand ToDelegateCommand(T parameter)
+        {
+            return new DelegateCommand(() => Execute(parameter), () => CanExecute(parameter));
+        }
+    }
+}

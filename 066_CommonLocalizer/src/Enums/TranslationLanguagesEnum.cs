@@ -1,0 +1,11 @@
+namespace Common.Localizer.Enums
+{
+    public enum TranslationLanguagesEnum
+    {
+        English,
+        German,
+        French,
+        Italian,
+        Spanish
+    }
+}

@@ -1,0 +1,57 @@
+using System.IO;
+using System.Linq;
+
+namespace Common.Files.Helpers
+{
+    public static class FileSystemHelper
+    {
+        public static void CreateDirectoryIfNotExists(string path)
+        {
+            if (!Directory.Exists(path))
+            {
+                Directory.CreateDirectory(path);
+            }
+        }
+
+        /// <summary>
+        /// Copies the folder's files, and with copySubDirs its sub-folders, leaving out the files and
+        /// the sub-folders named in the exclusion lists (null for none).
+        /// </summary>
+        public static void DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs,
+            string[] excludedFiles, string[] excludedFolders, bool overwrite)
+        {
+            var source = new DirectoryInfo(sourceDirName);
+            if (!source.Exists)
+            {
+                throw new DirectoryNotFoundException($"Source directory does not exist: {sourceDirName}");
+            }
+
+            Directory.CreateDirectory(destDirName);
+
+            foreach (var file in source.GetFiles())
+            {
+                if (excludedFiles?.Contains(file.Name) == true)
+                {
+                    continue;
+                }
+
+                file.CopyTo(Path.Combine(destDirName, file.Name), overwrite);
+            }
+
+            if (!copySubDirs)
+            {
+                return;
+            }
+
+            foreach (var directory in source.GetDirectories())
+            {
+                if (excludedFolders?.Contains(directory.Name) == true)
+                {
+                    continue;
+                }
+
+                DirectoryCopy(directory.FullName, Path.Combine(destDirName, directory.Name), true, excludedFiles, excludedFolders, overwrite);
+            }
+        }
+    }
+}

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
 using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Base.Parameters;
 using Common.ImageProcessing.Interfaces;

@@ -1,3 +1,4 @@
+using System;
 using Common.ImageProcessing.Primitives;
 
 namespace Common.ImageProcessing.Base;

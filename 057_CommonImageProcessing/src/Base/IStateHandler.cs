@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Common.ImageProcessing.Primitives;
 
 namespace Common.ImageProcessing.Base;

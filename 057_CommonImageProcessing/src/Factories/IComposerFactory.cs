@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Common.ImageProcessing.Base;
 using Common.ImageProcessing.Primitives;
 

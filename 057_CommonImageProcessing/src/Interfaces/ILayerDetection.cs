@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Common.ImageProcessing.Interfaces;
 
 /// <summary>

@@ -1,3 +1,5 @@
+using System;
+
 namespace Common.ImageProcessing.Primitives;
 
 /// <summary>

@@ -1,0 +1,8 @@
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// One pixel read by ICommonImageInfo.GetPixels.
+/// </summary>
+public readonly struct ColorPickerData
+{
+}

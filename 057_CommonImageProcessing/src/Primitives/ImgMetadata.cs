@@ -1,0 +1,8 @@
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// General information about a layer's image, as GetMetadata reports it.
+/// </summary>
+public readonly struct ImgMetadata
+{
+}

@@ -1,0 +1,8 @@
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// Luminosity range of a luminosity mask; CalculateLuminosityBrackets makes one for AppendLuminosity.
+/// </summary>
+public readonly struct LuminositySettings
+{
+}

@@ -1,0 +1,8 @@
+namespace Common.ImageProcessing.Primitives;
+
+/// <summary>
+/// Input of a generative request, handed out through RequestGenerated.
+/// </summary>
+public readonly struct RequestInput
+{
+}

@@ -122,23 +122,24 @@ internal partial class Module1
 
 	internal static ImageInpaintStatuses ToPrimitiveInpaintStatus(mipl.EImageInpaintStatus imageInpaintStatus)
 	{
-		// Native inpaint statuses outside the three listed are reported as Searching.
-		ImageInpaintStatuses imageInpaintStatuses = ImageInpaintStatuses.Searching;
+		// Only Ready counts as a finished inpaint (Ok); Unknown, Searching and any other native
+		// status are reported as Canceled.
+		ImageInpaintStatuses imageInpaintStatuses = ImageInpaintStatuses.Canceled;
 		switch (imageInpaintStatus)
 		{
 			case mipl.EImageInpaintStatus.Unknown:
 			{
-				imageInpaintStatuses = ImageInpaintStatuses.Unknown;
+				imageInpaintStatuses = ImageInpaintStatuses.Canceled;
 				break;
 			}
 			case mipl.EImageInpaintStatus.Searching:
 			{
-				imageInpaintStatuses = ImageInpaintStatuses.Searching;
+				imageInpaintStatuses = ImageInpaintStatuses.Canceled;
 				break;
 			}
 			case mipl.EImageInpaintStatus.Ready:
 			{
-				imageInpaintStatuses = ImageInpaintStatuses.Ready;
+				imageInpaintStatuses = ImageInpaintStatuses.Ok;
 				break;
 			}
 		}
@@ -147,79 +148,79 @@ internal partial class Module1
 
 	internal static WrapRenderResultStatusEnum ToPrimitiveRenderResultStatus(mipl.RenderedDataResultStatus renderResult)
 	{
-		// Only CancellationInProgress is carried across; every other native status, including
-		// success states, is reported as Cancel.
-		WrapRenderResultStatusEnum wrapRenderResultStatusEnum = WrapRenderResultStatusEnum.Cancel;
-		WrapRenderResultStatusEnum wrapRenderResultStatusEnum1 = renderResult != mipl.RenderedDataResultStatus.CancellationInProgress ? wrapRenderResultStatusEnum : WrapRenderResultStatusEnum.CancellationInProgress;
+		// A render whose cancellation is in progress gave no image and is reported as
+		// RENDER_ERROR; every other native status is reported as OK.
+		WrapRenderResultStatusEnum wrapRenderResultStatusEnum = WrapRenderResultStatusEnum.OK;
+		WrapRenderResultStatusEnum wrapRenderResultStatusEnum1 = renderResult != mipl.RenderedDataResultStatus.CancellationInProgress ? wrapRenderResultStatusEnum : WrapRenderResultStatusEnum.RENDER_ERROR;
 		wrapRenderResultStatusEnum = wrapRenderResultStatusEnum1;
 		return wrapRenderResultStatusEnum;
 	}
 
 	internal static Common.ImageProcessing.Primitives.ScaleMode ToPrimitiveScaleMode(mipl.ComposerScaleMode mode)
 	{
-		// Both scale conversions map members of the same name one to one; an unlisted value
-		// becomes ScaleImage0.
-		Common.ImageProcessing.Primitives.ScaleMode scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage0;
+		// Both scale conversions map the twelve modes one to one in declaration order; an unlisted
+		// value becomes ScaleToFill.
+		Common.ImageProcessing.Primitives.ScaleMode scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleToFill;
 		switch (mode)
 		{
 			case mipl.ComposerScaleMode.ScaleImage0:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage0;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleToFill;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage1:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage1;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.AspectFit;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage2:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage2;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.AspectFill;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage3:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage3;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.Top;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage4:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage4;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.TopLeft;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage5:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage5;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.TopRight;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage6:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage6;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.Left;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage7:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage7;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.Center;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage8:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage8;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.Right;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage9:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage9;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.Bottom;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage10:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage10;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.BottomLeft;
 				break;
 			}
 			case mipl.ComposerScaleMode.ScaleImage11:
 			{
-				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.ScaleImage11;
+				scaleMode = Common.ImageProcessing.Primitives.ScaleMode.BottomRight;
 				break;
 			}
 		}
@@ -228,59 +229,59 @@ internal partial class Module1
 
 	internal static Common.ImageProcessing.Primitives.AIMaskingObject ToPrimitiveMaskingObject(mipl.AIMaskingObject miplObject)
 	{
-		Common.ImageProcessing.Primitives.AIMaskingObject aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Unknown;
+		Common.ImageProcessing.Primitives.AIMaskingObject aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.None;
 		// The native value is shifted down by one, so native 1 becomes case 0 (Background). Native
-		// 0, and any value past the ten listed cases, keep the default Unknown.
+		// 0, and any value past the ten listed cases, keep the default None.
 		switch ((int)miplObject - 1)
 		{
 			case 0:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Background;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Human;
 				break;
 			}
 			case 1:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Foreground;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Sky;
 				break;
 			}
 			case 2:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Foreground1;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Flora;
 				break;
 			}
 			case 3:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Foreground2;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Architecture;
 				break;
 			}
 			case 4:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Face;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Water;
 				break;
 			}
 			case 5:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Glasses;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Mountains;
 				break;
 			}
 			case 6:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Hair;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Transport;
 				break;
 			}
 			case 7:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Nails;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.NaturalGround;
 				break;
 			}
 			case 8:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Lips;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.ManMadeGround;
 				break;
 			}
 			case 9:
 			{
-				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.Eyes;
+				aIMaskingObject = Common.ImageProcessing.Primitives.AIMaskingObject.MainObject;
 				break;
 			}
 		}
@@ -289,46 +290,47 @@ internal partial class Module1
 
 	internal static Common.ImageProcessing.Primitives.FrameworkCategory ToPrimitiveFrameworkCategory(mipl.FrameworkCategory miplFrameworkCategory)
 	{
-		// Native categories other than AIModel and Gpu are reported as Gpu.
-		Common.ImageProcessing.Primitives.FrameworkCategory frameworkCategory = Common.ImageProcessing.Primitives.FrameworkCategory.Gpu;
+		// Native AIModel is the MLFramework category; Gpu and any other native category are
+		// reported as Platform.
+		Common.ImageProcessing.Primitives.FrameworkCategory frameworkCategory = Common.ImageProcessing.Primitives.FrameworkCategory.Platform;
 		if (miplFrameworkCategory != mipl.FrameworkCategory.AIModel)
 		{
 			if (miplFrameworkCategory == mipl.FrameworkCategory.Gpu)
 			{
-				frameworkCategory = Common.ImageProcessing.Primitives.FrameworkCategory.Gpu;
+				frameworkCategory = Common.ImageProcessing.Primitives.FrameworkCategory.Platform;
 			}
 		}
 		else
 		{
-			frameworkCategory = Common.ImageProcessing.Primitives.FrameworkCategory.AIModel;
+			frameworkCategory = Common.ImageProcessing.Primitives.FrameworkCategory.MLFramework;
 		}
 		return frameworkCategory;
 	}
 
 	internal static Common.ImageProcessing.Primitives.FrameworkConfig ToPrimitiveFrameworkConfig(mipl.ModelRunConfig.Framework miplConfig)
 	{
-		// Framework values not listed below are reported as TFRocm.
-		Common.ImageProcessing.Primitives.FrameworkConfig frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.TFRocm;
+		// Framework values not listed below are reported as DirectML, as Rocm is.
+		Common.ImageProcessing.Primitives.FrameworkConfig frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.DirectML;
 		switch (miplConfig)
 		{
 			case mipl.ModelRunConfig.Framework.Auto:
 			{
-				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.TFAuto;
+				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.AUTO;
 				break;
 			}
 			case mipl.ModelRunConfig.Framework.Cpu:
 			{
-				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.TFCpu;
+				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.NONE;
 				break;
 			}
 			case mipl.ModelRunConfig.Framework.Trt:
 			{
-				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.TFTrt;
+				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.OpenVINO;
 				break;
 			}
 			case mipl.ModelRunConfig.Framework.Rocm:
 			{
-				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.TFRocm;
+				frameworkConfig = Common.ImageProcessing.Primitives.FrameworkConfig.DirectML;
 				break;
 			}
 		}
@@ -375,7 +377,7 @@ internal partial class Module1
 	{
 		mipl.AIMaskingObject aIMaskingObject = mipl.AIMaskingObject.Background;
 		// Uses the same shift by one as ToPrimitiveMaskingObject, so editor value 1 maps to
-		// Background. Here, though, only nine cases are listed, and editor Eyes, Unknown and any
+		// Background. Here, though, only nine cases are listed, and editor MainObject, None and any
 		// other value all fall back to Background.
 		switch ((int)maskingObject - 1)
 		{
@@ -430,17 +432,17 @@ internal partial class Module1
 
 	internal static mipl.RefinementMode ConvertRefinementMode(Common.ImageProcessing.Primitives.RefinementMode mode)
 	{
-		// RefinementAgainstCurrentEditedLayer, and any value not listed below, map to the native
+		// Object, and any value not listed below, map to the native
 		// RefinementAgainstCurrentEditedLayer.
 		mipl.RefinementMode refinementMode = mipl.RefinementMode.RefinementAgainstCurrentEditedLayer;
 		switch (mode)
 		{
-			case Common.ImageProcessing.Primitives.RefinementMode.RefinementAgainstClean:
+			case Common.ImageProcessing.Primitives.RefinementMode.Background:
 			{
 				refinementMode = mipl.RefinementMode.RefinementAgainstClean;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.RefinementMode.Both:
+			case Common.ImageProcessing.Primitives.RefinementMode.Transition:
 			{
 				refinementMode = mipl.RefinementMode.Both;
 				break;
@@ -459,22 +461,22 @@ internal partial class Module1
 		mipl.ComposerBrushMode composerBrushMode = mipl.ComposerBrushMode.BrushModeNormal;
 		switch (mode)
 		{
-			case Common.ImageProcessing.Primitives.BrushModesEnum.BrushModeNormal:
+			case Common.ImageProcessing.Primitives.BrushModesEnum.Brush:
 			{
 				composerBrushMode = mipl.ComposerBrushMode.BrushModeNormal;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.BrushModesEnum.Erasing:
+			case Common.ImageProcessing.Primitives.BrushModesEnum.Erase:
 			{
 				composerBrushMode = mipl.ComposerBrushMode.Erasing;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.BrushModesEnum.Subtracting:
+			case Common.ImageProcessing.Primitives.BrushModesEnum.EraseDodgeNBurn:
 			{
 				composerBrushMode = mipl.ComposerBrushMode.Subtracting;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.BrushModesEnum.Revealing:
+			case Common.ImageProcessing.Primitives.BrushModesEnum.ExtendedBrush:
 			{
 				composerBrushMode = mipl.ComposerBrushMode.Revealing;
 				break;
@@ -485,22 +487,22 @@ internal partial class Module1
 
 	internal static DrawingMode ConvertToDrawingMode(Common.ImageProcessing.Primitives.BrushModesEnum mode)
 	{
-		// Revealing has no case here, so it is drawn as BrushDrawing, unlike ConvertBrushMode,
-		// which keeps it as Revealing.
+		// ExtendedBrush has no case here, so it is drawn as BrushDrawing, unlike ConvertBrushMode,
+		// which sends it as Revealing.
 		DrawingMode drawingMode = DrawingMode.BrushDrawing;
 		switch (mode)
 		{
-			case Common.ImageProcessing.Primitives.BrushModesEnum.BrushModeNormal:
+			case Common.ImageProcessing.Primitives.BrushModesEnum.Brush:
 			{
 				drawingMode = DrawingMode.BrushDrawing;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.BrushModesEnum.Erasing:
+			case Common.ImageProcessing.Primitives.BrushModesEnum.Erase:
 			{
 				drawingMode = DrawingMode.EraserDrawing;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.BrushModesEnum.Subtracting:
+			case Common.ImageProcessing.Primitives.BrushModesEnum.EraseDodgeNBurn:
 			{
 				drawingMode = DrawingMode.SubtractingBrushDrawing;
 				break;
@@ -512,11 +514,11 @@ internal partial class Module1
 	internal static mipl.UpscaleAISettings.UpscaleType ConvertUpscaleType(Common.ImageProcessing.Primitives.UpscaleType type)
 	{
 		mipl.UpscaleAISettings.UpscaleType upscaleType = mipl.UpscaleAISettings.UpscaleType.Leading4xUpscale;
-		// The mapping is crossed. Editor value 0 becomes native LocalUpscale, while editor
-		// LocalUpscale, and anything else, becomes Leading4xUpscale.
+		// The mapping is crossed. Editor value 0 (Gan) becomes native LocalUpscale, while editor
+		// Universal, and anything else, becomes Leading4xUpscale.
 		if (type != 0)
 		{
-			if (type == Common.ImageProcessing.Primitives.UpscaleType.LocalUpscale)
+			if (type == Common.ImageProcessing.Primitives.UpscaleType.Universal)
 			{
 				upscaleType = mipl.UpscaleAISettings.UpscaleType.Leading4xUpscale;
 			}
@@ -534,82 +536,82 @@ internal partial class Module1
 		mipl.WarpType warpType = mipl.WarpType.Skew;
 		switch (type)
 		{
-			case WarpTypeEnum.Perspective:
+			case WarpTypeEnum.Plane:
 			{
 				warpType = mipl.WarpType.Perspective;
 				break;
 			}
-			case WarpTypeEnum.Distort:
+			case WarpTypeEnum.Affine:
 			{
 				warpType = mipl.WarpType.Distort;
 				break;
 			}
-			case WarpTypeEnum.Skew:
+			case WarpTypeEnum.Cylindrical:
 			{
 				warpType = mipl.WarpType.Skew;
 				break;
 			}
-			case WarpTypeEnum.Rotate:
+			case WarpTypeEnum.Spherical:
 			{
 				warpType = mipl.WarpType.Rotate;
 				break;
 			}
-			case WarpTypeEnum.Scale:
+			case WarpTypeEnum.Fisheye:
 			{
 				warpType = mipl.WarpType.Scale;
 				break;
 			}
-			case WarpTypeEnum.Flip:
+			case WarpTypeEnum.Stereographic:
 			{
 				warpType = mipl.WarpType.Flip;
 				break;
 			}
-			case WarpTypeEnum.Cage:
+			case WarpTypeEnum.CompressedPlaneA2B1:
 			{
 				warpType = mipl.WarpType.Cage;
 				break;
 			}
-			case WarpTypeEnum.Pinch:
+			case WarpTypeEnum.CompressedPlaneA15B1:
 			{
 				warpType = mipl.WarpType.Pinch;
 				break;
 			}
-			case WarpTypeEnum.Expand:
+			case WarpTypeEnum.CompressedPlanePortraitA2B1:
 			{
 				warpType = mipl.WarpType.Expand;
 				break;
 			}
-			case WarpTypeEnum.Twist:
+			case WarpTypeEnum.CompressedPlanePortraitA15B1:
 			{
 				warpType = mipl.WarpType.Twist;
 				break;
 			}
-			case WarpTypeEnum.Vortex:
+			case WarpTypeEnum.PaniniA2B1:
 			{
 				warpType = mipl.WarpType.Vortex;
 				break;
 			}
-			case WarpTypeEnum.Reflect:
+			case WarpTypeEnum.PaniniA15B1:
 			{
 				warpType = mipl.WarpType.Reflect;
 				break;
 			}
-			case WarpTypeEnum.Smile:
+			case WarpTypeEnum.PaniniPortraitA2B1:
 			{
 				warpType = mipl.WarpType.Smile;
 				break;
 			}
-			case WarpTypeEnum.Eye:
+			case WarpTypeEnum.PaniniPortraitA15B1:
 			{
 				warpType = mipl.WarpType.Eye;
 				break;
 			}
-			case WarpTypeEnum.LowerSag:
+			case WarpTypeEnum.Mercator:
 			{
 				warpType = mipl.WarpType.LowerSag;
 				break;
 			}
-			case WarpTypeEnum.UpperSag:
+			case WarpTypeEnum.TransverseMercator:
 			{
 				warpType = mipl.WarpType.UpperSag;
 				break;
@@ -623,62 +625,62 @@ internal partial class Module1
 		mipl.ComposerScaleMode composerScaleMode = mipl.ComposerScaleMode.ScaleImage0;
 		switch (mode)
 		{
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage0:
+			case Common.ImageProcessing.Primitives.ScaleMode.ScaleToFill:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage0;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage1:
+			case Common.ImageProcessing.Primitives.ScaleMode.AspectFit:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage1;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage2:
+			case Common.ImageProcessing.Primitives.ScaleMode.AspectFill:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage2;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage3:
+			case Common.ImageProcessing.Primitives.ScaleMode.Top:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage3;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage4:
+			case Common.ImageProcessing.Primitives.ScaleMode.TopLeft:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage4;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage5:
+			case Common.ImageProcessing.Primitives.ScaleMode.TopRight:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage5;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage6:
+			case Common.ImageProcessing.Primitives.ScaleMode.Left:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage6;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage7:
+			case Common.ImageProcessing.Primitives.ScaleMode.Center:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage7;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage8:
+			case Common.ImageProcessing.Primitives.ScaleMode.Right:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage8;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage9:
+			case Common.ImageProcessing.Primitives.ScaleMode.Bottom:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage9;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage10:
+			case Common.ImageProcessing.Primitives.ScaleMode.BottomLeft:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage10;
 				break;
 			}
-			case Common.ImageProcessing.Primitives.ScaleMode.ScaleImage11:
+			case Common.ImageProcessing.Primitives.ScaleMode.BottomRight:
 			{
 				composerScaleMode = mipl.ComposerScaleMode.ScaleImage11;
 				break;

@@ -1,6 +1,7 @@
 using Common.ImageProcessing.Primitives;
 using System;
 using System.Buffers;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 using System.Windows.Media.Imaging;
@@ -62,6 +63,39 @@ namespace ImageProcessing
         public virtual int GetDataFormat()
         {
             return _dataFormat;
+        }
+
+        public virtual nint GetImageData()
+        {
+            return _pointerToImage;
+        }
+
+        /// <summary>
+        /// Reads the 8-bit BGRA pixels of the rendered image that lie inside rect; the part of rect
+        /// outside the image is skipped.
+        /// </summary>
+        public virtual unsafe IEnumerable<ColorPickerData> GetPixels(IntRect rect)
+        {
+            var pixels = new List<ColorPickerData>();
+            int right = Math.Min(rect.X + rect.Width, _size.Width);
+            int bottom = Math.Min(rect.Y + rect.Height, _size.Height);
+            for (int y = Math.Max(rect.Y, 0); y < bottom; y++)
+            {
+                byte* row = (byte*)_pointerToImage + (long)y * _rawStride;
+                for (int x = Math.Max(rect.X, 0); x < right; x++)
+                {
+                    byte* pixel = row + x * 4;
+                    pixels.Add(new ColorPickerData(new IntPoint(x, y), new PixelRGBFloat(pixel[2] / 255f, pixel[1] / 255f, pixel[0] / 255f)));
+                }
+            }
+            GC.KeepAlive(this);
+            return pixels;
+        }
+
+        private void ReleaseNativeResources()
+        {
+            _pointerToImage = 0;
+            _bitmap = null;
         }
 
         public virtual IntSize Size => _size;

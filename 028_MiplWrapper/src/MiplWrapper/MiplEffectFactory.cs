@@ -38,6 +38,25 @@ namespace MiplWrapper
           return result0;
         }
 
+        /// <summary>
+        /// The engine stand-in has no effect catalogue: any named effect is made, with no
+        /// parameters until values are set on it; an empty name makes none.
+        /// </summary>
+        private MiplEffect makeEffectWithID(string nameEffect, uint id)
+        {
+          return string.IsNullOrEmpty(nameEffect) ? null : new MiplEffect(nameEffect, id);
+        }
+
+        public object GetOptionalData(MiplEffect effect, string nameParameter)
+        {
+          return effect?.GetOptionalData(nameParameter);
+        }
+
+        public OptionalDataEnum GetOptionalDataType(MiplEffect effect, string nameParameter)
+        {
+          return Module1.GetOptionalDataKind(GetOptionalData(effect, nameParameter));
+        }
+
         public object GetOptionalData(string nameEffect, string nameParameter)
         {
           // A name the factory cannot build yields null, and that null is passed on to the

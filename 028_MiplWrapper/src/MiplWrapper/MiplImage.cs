@@ -49,6 +49,22 @@ namespace MiplWrapper
                 finally { ((IDisposable)_image).Dispose(); }
             }
         }
+        /// <summary>
+        /// Wraps an image the engine has read; the reader hands on its factory and helper.
+        /// </summary>
+        internal MiplImage(NativeMiplImage image, IResultFactory factory, IConvertImageHelper helper)
+        {
+            _image = image;
+            _factory = factory;
+            _helper = helper;
+        }
+
+        private void ReleaseNativeResources()
+        {
+            _factory = null;
+            _helper = null;
+        }
+
         private readonly NativeMiplImage _image;
         private TemperatureTintData _imageTemperatureTint;
         private IResultFactory _factory;

@@ -133,6 +133,17 @@ namespace MiplWrapper
           return RemoveEffect(effect);
         }
 
+        /// <summary>
+        /// False when the effect is not one of this layer's.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool RemoveEffect(MiplEffect effect)
+        {
+          bool removed = _effects.Remove(effect);
+          System.GC.KeepAlive(this);
+          return removed;
+        }
+
         public MiplEffect GetEffect(uint idEffect)
         {
           // Linear search that returns the first match, so if ids repeat the later effects are

@@ -223,6 +223,28 @@ namespace MiplWrapper
           return this.OpenImage(fileName, ImageOpenFlagWrapper.NEW_RAW_READ | ImageOpenFlagWrapper.APPLY_RAW_DEVELOP, id);
         }
 
+        public virtual IResult<MiplImageLoadResult> OpenImage(string fileName, ImageOpenFlagWrapper flags, long id)
+        {
+          return this.OpenImage(fileName, default(IntSize), flags, id, "");
+        }
+
+        /// <summary>
+        /// Reads the file through the engine. The result is empty only when the factory makes no
+        /// result; a failed read gives a load result with the engine's error code and no image.
+        /// </summary>
+        unsafe public virtual IResult<MiplImageLoadResult> OpenImage(string fileName, IntSize sizeResult, ImageOpenFlagWrapper flags, long id, string colorProfile)
+        {
+          MiplImageLoadResult loadResult = new MiplImageLoadResult();
+          mipl.Image* image = null;
+          loadResult.LoadResult = Module1.ReadImage(Module1.ajvf(), fileName, (int)id, &image);
+          if (loadResult.LoadResult == MiplReaderErrorCode.IR_OK)
+          {
+            loadResult.Image = new MiplImage(new NativeMiplImage(image), this._factory, this._helper);
+          }
+          System.GC.KeepAlive(this);
+          return this._factory.CreateResult<MiplImageLoadResult>().SetResult(loadResult);
+        }
+
         unsafe public virtual IResult<IImageReader> CancelLoad(long id)
         {
           // id is cast to int, so a value outside the int range wraps and may name a different

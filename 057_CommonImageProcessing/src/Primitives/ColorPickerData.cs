@@ -1,8 +1,6 @@
 namespace Common.ImageProcessing.Primitives;
 
 /// <summary>
-/// One pixel read by ICommonImageInfo.GetPixels.
+/// One pixel read by ICommonImageInfo.GetPixels: where it is and its colour.
 /// </summary>
-public readonly struct ColorPickerData
-{
-}
+public readonly record struct ColorPickerData(IntPoint Point, PixelRGBFloat Color);

@@ -1,0 +1,9 @@
+namespace MiplWrapper
+{
+    /// <summary>
+    /// Opens image files; MiplImageReader implements it.
+    /// </summary>
+    public interface IImageReader
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MiplWrapper
+{
+    /// <summary>
+    /// An image read by the engine; MiplImage implements it.
+    /// </summary>
+    public interface IMiplImage
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MiplWrapper
+{
+    /// <summary>
+    /// White balance of an image as the engine measured it.
+    /// </summary>
+    public struct TemperatureTintData
+    {
+    }
+}

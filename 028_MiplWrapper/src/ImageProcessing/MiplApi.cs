@@ -15,6 +15,14 @@ namespace ImageProcessing
 
         public virtual event Action ImageDataChanged;
 
+        /// <summary>
+        /// Creates the engine composer that this instance owns until it is disposed.
+        /// </summary>
+        public MiplApi()
+        {
+            _miplApi = Module1.CreateComposer();
+        }
+
         public void Dispose()
         {
             Dispose(true);

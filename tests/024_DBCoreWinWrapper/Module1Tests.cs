@@ -1,3 +1,5 @@
+extern alias dbcore;
+
 using System;
 using System.Text;
 using DBCore.Util;
@@ -5,6 +7,8 @@ using Xunit;
 
 namespace Tests.DBCoreWinWrapper
 {
+    using Module1 = dbcore::Module1;
+
     /// <summary>
     /// The wrapper's native glue (Module1), run against the catalogue store's stand-in.
     /// </summary>

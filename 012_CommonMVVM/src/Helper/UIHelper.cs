@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace Common.MVVM.Helper
+{
+    /// <summary>
+    /// Looks up elements in the visual tree.
+    /// </summary>
+    public static class UIHelper
+    {
+        /// <summary>
+        /// Returns the first descendant of parent whose Name is childName (depth first), or null.
+        /// </summary>
+        public static DependencyObject FindChild(this DependencyObject parent, string childName)
+        {
+            if (parent == null || string.IsNullOrEmpty(childName))
+                return null;
+
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is FrameworkElement element && element.Name == childName)
+                    return child;
+
+                DependencyObject found = FindChild(child, childName);
+                if (found != null)
+                    return found;
+            }
+
+            return null;
+        }
+    }
+}

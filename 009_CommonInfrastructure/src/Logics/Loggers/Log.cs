@@ -26,5 +26,7 @@ namespace Common.Infrastructure.Logics.Loggers
         public static void Error(Exception exception) => Logger.Error(exception);
 
         public static void Error(string message, Exception exception) => Logger.Error(exception, message);
+
+        public static void Fatal(Exception exception) => Logger.Fatal(exception);
     }
 }

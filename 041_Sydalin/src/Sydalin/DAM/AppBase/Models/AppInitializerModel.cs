@@ -2,16 +2,15 @@ using Common.Files.Helpers;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
-using Common.Infrastructure.Logics.Exceptions;
 using Common.Infrastructure.Logics.Loggers;
-using Sydalin.DAM.Infrastructure.Common;
+using Luminar.DAM.Infrastructure.Common;
 using MiplWrapper;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 
-namespace Sydalin.DAM.AppBase.Models;
+namespace Luminar.DAM.AppBase.Models;
 
 /// <summary>
 /// Class that defines main method that should be run at app startup.

@@ -4,10 +4,10 @@ using Common.Notifications;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
 using Common.Web.Scheduling;
-using Sydalin.DAM.Core.Settings;
+using Luminar.DAM.Core.Settings;
 using System;
 
-namespace Sydalin.DAM.AppBase.Models
+namespace Luminar.DAM.AppBase.Models
 {
     public class SydalinNotification
     {

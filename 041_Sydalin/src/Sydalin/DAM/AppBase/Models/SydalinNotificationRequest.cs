@@ -9,12 +9,12 @@ using Common.Web.DataModels.PushNotifications;
 using Common.Web.Enums;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
-using Sydalin.DAM.Core.Settings;
+using Luminar.DAM.Core.Settings;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 
-namespace Sydalin.DAM.AppBase.Models;
+namespace Luminar.DAM.AppBase.Models;
 
 public class SydalinNotificationRequest : ISchedulingRequest
 {

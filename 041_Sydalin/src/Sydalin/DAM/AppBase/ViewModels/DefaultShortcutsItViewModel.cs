@@ -7,7 +7,7 @@ using Common.Infrastructure.Interfaces.Plugin;
 using Prism.Events;
 using System.Windows.Input;
 
-namespace Sydalin.DAM.AppBase.ViewModels;
+namespace Luminar.DAM.AppBase.ViewModels;
 
 /// <summary>
 /// Keyboard shortcuts for the Italian keyboard layout. Only the bindings returned by

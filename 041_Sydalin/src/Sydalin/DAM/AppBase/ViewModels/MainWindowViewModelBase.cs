@@ -3,17 +3,17 @@ using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.DataModels.Migration;
 using Common.Infrastructure.Interfaces.ViewModels;
 using Common.MVVM;
-using Sydalin.DAM.AppBase.Factories;
-using Sydalin.DAM.AppBase.Interfaces;
-using Sydalin.DAM.Core.Containers;
-using Sydalin.DAM.Core.Documents;
-using Sydalin.DAM.Core.Interfaces;
+using Luminar.DAM.AppBase.Factories;
+using Luminar.DAM.AppBase.Interfaces;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Documents;
+using Luminar.DAM.Core.Interfaces;
 using System.Threading.Tasks;
 using System.Windows;
 using Unity;
 using Unity.Resolution;
 
-namespace Sydalin.DAM.AppBase.ViewModels;
+namespace Luminar.DAM.AppBase.ViewModels;
 
 /// <summary>
 /// Base for main window view models. It provides the shortcuts view model, a lazily created

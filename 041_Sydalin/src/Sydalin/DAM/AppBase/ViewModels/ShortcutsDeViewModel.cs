@@ -8,7 +8,7 @@ using Common.MVVM;
 using Prism.Events;
 using System.Windows.Input;
 
-namespace Sydalin.DAM.AppBase.ViewModels;
+namespace Luminar.DAM.AppBase.ViewModels;
 
 /// <summary>
 /// Keyboard shortcuts for the German keyboard layout. Quick compare is also remapped to Oem2.

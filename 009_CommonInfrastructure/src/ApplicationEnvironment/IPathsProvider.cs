@@ -25,5 +25,15 @@ namespace Common.Infrastructure.ApplicationEnvironment
         /// The folders of the documents in the cache folder.
         /// </summary>
         string[] GetTempDirectories();
+
+        /// <summary>
+        /// The folder of the presets the user saved.
+        /// </summary>
+        string GetUserPresetsPath();
+
+        /// <summary>
+        /// The folder of the preset packs the user installed.
+        /// </summary>
+        string GetExternalPresetsPath();
     }
 }

@@ -50,6 +50,16 @@ namespace Common.Infrastructure.ApplicationEnvironment
             return Directory.GetDirectories(GetCacheFolderPath());
         }
 
+        public string GetUserPresetsPath()
+        {
+            return Path.Combine(GetAppSettingsFolder(), DataFolderName, "Looks", "Users");
+        }
+
+        public string GetExternalPresetsPath()
+        {
+            return Path.Combine(GetAppSettingsFolder(), DataFolderName, "Looks", "Extra");
+        }
+
         protected string GetPicturesFolderPath()
         {
             return Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);

@@ -16,6 +16,7 @@ using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Settings;
 using Luminar.DAM.Infrastructure.Common;
 using Luminar.DAM.Infrastructure.Interfaces;
+using Luminar4.Core.Providers;
 using Unity;
 
 namespace Luminar4.Core.Migration
@@ -67,7 +68,7 @@ namespace Luminar4.Core.Migration
       IDBManager dbManager,
       ICommonSettings commonSettings,
       IApplicationInfo applicationInfo)
-      : this(stateSettings, pathsProvider, new DAMPathsProvider(OldProductName), dbManager, commonSettings, applicationInfo)
+      : this(stateSettings, pathsProvider, new L4PathsProvider(OldProductName), dbManager, commonSettings, applicationInfo)
     {
     }
 

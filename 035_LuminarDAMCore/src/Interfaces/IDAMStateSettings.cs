@@ -1,0 +1,32 @@
+using Common.Infrastructure.Enums;
+using Luminar.DAM.Core.Enums;
+
+namespace Luminar.DAM.Core.Interfaces
+{
+    /// <summary>
+    /// The state the catalog view was left in, kept in the state settings file.
+    /// </summary>
+    public interface IDAMStateSettings
+    {
+        string CatalogPath { get; set; }
+
+        string SelectedNodeId { get; set; }
+
+        string SelectedDocumentGuid { get; set; }
+
+        ViewModesEnum SelectedViewMode { get; set; }
+
+        NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
+
+        PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
+
+        bool IsExist();
+
+        /// <summary>
+        /// Reads the file; false when it is missing or can't be read.
+        /// </summary>
+        bool Load();
+
+        void Save();
+    }
+}

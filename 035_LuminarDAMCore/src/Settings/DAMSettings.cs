@@ -1,0 +1,62 @@
+using Common.Infrastructure.Enums;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
+
+namespace Luminar.DAM.Core.Settings
+{
+    /// <summary>
+    /// The program's catalog settings over the state settings file: read once, written on each
+    /// change.
+    /// </summary>
+    public class DAMSettings : IDAMSettings
+    {
+        private readonly IDAMStateSettings _stateSettings;
+
+        public DAMSettings(IDAMStateSettings stateSettings)
+        {
+            _stateSettings = stateSettings;
+            _stateSettings.Load();
+        }
+
+        public string LastCatalogPath
+        {
+            get => _stateSettings.CatalogPath;
+            set { _stateSettings.CatalogPath = value; _stateSettings.Save(); }
+        }
+
+        public virtual string SelectedNodeId
+        {
+            get => _stateSettings.SelectedNodeId;
+            set { _stateSettings.SelectedNodeId = value; _stateSettings.Save(); }
+        }
+
+        public virtual string SelectedDocumentGuid
+        {
+            get => _stateSettings.SelectedDocumentGuid;
+            set { _stateSettings.SelectedDocumentGuid = value; _stateSettings.Save(); }
+        }
+
+        public virtual ViewModesEnum SelectedViewMode
+        {
+            get => _stateSettings.SelectedViewMode;
+            set { _stateSettings.SelectedViewMode = value; _stateSettings.Save(); }
+        }
+
+        public virtual NavigationToViewRightPanelEnum SelectedRightPanelView
+        {
+            get => _stateSettings.SelectedRightPanelView;
+            set { _stateSettings.SelectedRightPanelView = value; _stateSettings.Save(); }
+        }
+
+        public PreferredItemHeightEnum SelectedGalleryItemHeight
+        {
+            get => _stateSettings.SelectedGalleryItemHeight;
+            set { _stateSettings.SelectedGalleryItemHeight = value; _stateSettings.Save(); }
+        }
+
+        public bool IsExist()
+        {
+            return _stateSettings.IsExist();
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Logics.Loggers;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Infrastructure.Interfaces;
+
+namespace Luminar.DAM.Core.Settings
+{
+    /// <summary>
+    /// The state settings file (XML) at the paths provider's state settings path.
+    /// </summary>
+    public class DAMStateSettings : IDAMStateSettings
+    {
+        private readonly string _filePath;
+        private StateData _data = new StateData();
+
+        public DAMStateSettings(IDAMPathsProvider pathsProvider)
+        {
+            _filePath = pathsProvider.GetStateSettingsFilePath();
+        }
+
+        public string CatalogPath { get => _data.CatalogPath; set => _data.CatalogPath = value; }
+
+        public string SelectedNodeId { get => _data.SelectedNodeId; set => _data.SelectedNodeId = value; }
+
+        public string SelectedDocumentGuid { get => _data.SelectedDocumentGuid; set => _data.SelectedDocumentGuid = value; }
+
+        public ViewModesEnum SelectedViewMode { get => _data.SelectedViewMode; set => _data.SelectedViewMode = value; }
+
+        public NavigationToViewRightPanelEnum SelectedRightPanelView { get => _data.SelectedRightPanelView; set => _data.SelectedRightPanelView = value; }
+
+        public PreferredItemHeightEnum SelectedGalleryItemHeight { get => _data.SelectedGalleryItemHeight; set => _data.SelectedGalleryItemHeight = value; }
+
+        public bool IsExist()
+        {
+            return File.Exists(_filePath);
+        }
+
+        public bool Load()
+        {
+            if (!IsExist())
+            {
+                return false;
+            }
+
+            try
+            {
+                using var stream = File.OpenRead(_filePath);
+                _data = (StateData)new XmlSerializer(typeof(StateData)).Deserialize(stream);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.Warning($"Cannot read state settings {_filePath}", ex);
+                return false;
+            }
+        }
+
+        public void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
+            using var stream = File.Create(_filePath);
+            new XmlSerializer(typeof(StateData)).Serialize(stream, _data);
+        }
+
+        /// <summary>
+        /// What the file holds.
+        /// </summary>
+        public class StateData
+        {
+            public string CatalogPath { get; set; }
+            public string SelectedNodeId { get; set; }
+            public string SelectedDocumentGuid { get; set; }
+            public ViewModesEnum SelectedViewMode { get; set; }
+            public NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
+            public PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
+        }
+    }
+}

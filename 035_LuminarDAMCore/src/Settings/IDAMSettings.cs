@@ -1,0 +1,28 @@
+using Common.Infrastructure.Enums;
+using Luminar.DAM.Core.Enums;
+
+namespace Luminar.DAM.Core.Settings
+{
+    /// <summary>
+    /// The catalog settings the program reads and changes; each change is kept at once.
+    /// </summary>
+    public interface IDAMSettings
+    {
+        string LastCatalogPath { get; set; }
+
+        string SelectedNodeId { get; set; }
+
+        string SelectedDocumentGuid { get; set; }
+
+        ViewModesEnum SelectedViewMode { get; set; }
+
+        NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
+
+        PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
+
+        /// <summary>
+        /// Whether the settings were ever written.
+        /// </summary>
+        bool IsExist();
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+
+namespace Common.Infrastructure.ApplicationEnvironment
+{
+    /// <summary>
+    /// The UI thread's dispatcher behind IDispatcher.
+    /// </summary>
+    public class ApplicationDispatcher : IDispatcher
+    {
+        private readonly Dispatcher _dispatcher;
+
+        public ApplicationDispatcher(Dispatcher dispatcher)
+        {
+            _dispatcher = dispatcher;
+        }
+
+        public bool CheckAccess() => _dispatcher.CheckAccess();
+
+        public void Invoke(Action action) => _dispatcher.Invoke(action);
+
+        public void BeginInvoke(Action action, DispatcherPriority priority = DispatcherPriority.Normal) =>
+            _dispatcher.BeginInvoke(action, priority);
+
+        public Task InvokeAsync(Action action) => _dispatcher.InvokeAsync(action).Task;
+
+        public Task<T> InvokeAsync<T>(Func<T> func) => _dispatcher.InvokeAsync(func).Task;
+    }
+}

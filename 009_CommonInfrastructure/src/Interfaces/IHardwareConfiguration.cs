@@ -1,0 +1,16 @@
+namespace Common.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// The machine the program runs on, as the start-up analytics report it.
+    /// </summary>
+    public interface IHardwareConfiguration
+    {
+        string OperatingSystem { get; }
+
+        string ProcessorArchitecture { get; }
+
+        int ProcessorCount { get; }
+
+        long TotalMemoryBytes { get; }
+    }
+}

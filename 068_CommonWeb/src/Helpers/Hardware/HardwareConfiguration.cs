@@ -1,0 +1,15 @@
+using Common.Infrastructure.Interfaces;
+
+namespace Common.Web.Helpers.Hardware
+{
+    public class HardwareConfiguration : IHardwareConfiguration
+    {
+        public string OperatingSystem { get; init; }
+
+        public string ProcessorArchitecture { get; init; }
+
+        public int ProcessorCount { get; init; }
+
+        public long TotalMemoryBytes { get; init; }
+    }
+}

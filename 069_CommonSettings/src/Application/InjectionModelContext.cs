@@ -1,0 +1,26 @@
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.UI.Helpers;
+using Prism.Events;
+
+namespace Common.Settings.Application
+{
+    /// <summary>
+    /// What the start hands to the injection models that fill the program's container.
+    /// </summary>
+    public class InjectionModelContext
+    {
+        public IPathsProvider PathsProvider { get; init; }
+
+        public IEventAggregator EventAggregator { get; init; }
+
+        public IDispatcher Dispatcher { get; init; }
+
+        public WindowBaseHelper WindowHelper { get; init; }
+
+        public bool IsPlugin { get; init; }
+
+        public bool IsProfilePerformance { get; init; }
+
+        public bool IsCustDev { get; init; }
+    }
+}

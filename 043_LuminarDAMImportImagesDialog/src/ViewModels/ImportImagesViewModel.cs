@@ -1,6 +1,6 @@
 using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Models.Import;
-using Luminar.DAM.ImportImagesDialog.Helpers;
+using Luminar.DAM.Infrastructure.Helpers;
 using System;
 using Common.MVVM;
 using System.Collections.Generic;

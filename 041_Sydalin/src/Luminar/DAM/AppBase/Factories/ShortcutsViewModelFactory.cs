@@ -10,6 +10,7 @@ using Common.Localizer;
 using Common.Localizer.Enums;
 using Common.Localizer.Interfaces;
 using Luminar.DAM.AppBase.ViewModels;
+using Luminar.DAM.ViewModels;
 using Prism.Events;
 using IShortcutsViewModelFactory = Common.Infrastructure.Interfaces.IShortcutsViewModelFactory;
 

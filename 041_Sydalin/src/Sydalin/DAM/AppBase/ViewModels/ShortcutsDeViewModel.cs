@@ -5,6 +5,7 @@ using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Interfaces.Plugin;
 using Common.MVVM;
+using Luminar.DAM.ViewModels;
 using Prism.Events;
 using System.Windows.Input;
 

@@ -4,6 +4,7 @@ using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Interfaces.Plugin;
+using Luminar.DAM.ViewModels;
 using Prism.Events;
 using System.Windows.Input;
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Common.Infrastructure.ApplicationEnvironment;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Infrastructure.Common;
 

@@ -10,4 +10,7 @@ public interface IDAMCatalogPathsProvider
 	/// </summary>
 	bool TryGetCurrentCatalogFolderPath(out string catalogPath);
 	void SetCatalogFilePath(string catalogFilePath);
+	string GetCacheFolderPath();
+	string GetCacheResourcesFolderPath();
+	string GetAppResourcePath();
 }

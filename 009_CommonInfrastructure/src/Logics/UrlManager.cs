@@ -1,0 +1,37 @@
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces;
+using Unity;
+
+namespace Common.Infrastructure.Logics
+{
+    /// <summary>
+    /// Hands out the program's web addresses, read from the URL set registered in the program's
+    /// container.
+    /// </summary>
+    public class UrlManager
+    {
+        public static UrlManager Instance { get; } = new UrlManager();
+
+        private UrlManager()
+        {
+        }
+
+        private static IOnlineUrls OnlineUrls => IOContainer.Instance.Resolve<IOnlineUrls>();
+
+        /// <summary>
+        /// The address of the document that describes the newest version.
+        /// </summary>
+        public string GetUrlUpdateServer()
+        {
+            return OnlineUrls.UpdateServer;
+        }
+
+        /// <summary>
+        /// The file name the downloaded installer is saved under.
+        /// </summary>
+        public string GetFileInstaller()
+        {
+            return OnlineUrls.UpdateInstaller;
+        }
+    }
+}

@@ -219,7 +219,7 @@ namespace Common.ProgressIndicator.ViewModels
 		{
 			IsCancelPossible = false;
 			IsIndeterminate = true;
-			Message = Localizer.TranslatorExtension.Translate(nameof(Localization.LocalizeDictionary.Canceling));
+			Message = Localizer::TranslatorExtension.Translate(nameof(Localization.LocalizeDictionary.Canceling));
 		}
 
 		void SetProgressTotalUIState(ProgressInfo progressInfo)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Common.Infrastructure.DataModels;
 using Common.Infrastructure.Events.UIEvents;
 using Common.Infrastructure.Logics.EventContainer;
@@ -17,11 +16,11 @@ namespace Tests.CommonProgressIndicator
 
         public ProgressIndicatorTests()
         {
-            // The indicator takes these events on the UI thread: the test thread stands in for it.
-            Events.GetEvent<ShowProgress>().SynchronizationContext = SynchronizationContext.Current;
-            Events.GetEvent<HideProgress>().SynchronizationContext = SynchronizationContext.Current;
-            Events.GetEvent<BlockUI>().SynchronizationContext = SynchronizationContext.Current;
-            Events.GetEvent<UnblockUI>().SynchronizationContext = SynchronizationContext.Current;
+            // No UI thread here: the indicator takes these events on the publisher's thread.
+            Events.GetEvent<ShowProgress>().SynchronizationContext = null;
+            Events.GetEvent<HideProgress>().SynchronizationContext = null;
+            Events.GetEvent<BlockUI>().SynchronizationContext = null;
+            Events.GetEvent<UnblockUI>().SynchronizationContext = null;
         }
 
         [Fact]

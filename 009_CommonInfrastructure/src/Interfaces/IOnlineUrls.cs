@@ -27,6 +27,12 @@ namespace Common.Infrastructure.Interfaces
 
         string MenuAccountMySoftware { get; }
 
+        /// <summary>
+        /// The URL sets of earlier versions have no settings page of their own: the account's quick
+        /// access page stands for it.
+        /// </summary>
+        string MenuAccountMySettings => MenuAccountQuickAccess;
+
         string MenuAccountPhotoContests { get; }
 
         string MenuAccountQuickAccess { get; }

@@ -25,5 +25,10 @@ namespace Common.Infrastructure.Logics.Special
         Onboarding7ScreenPassed = 14,
         Onboarding8ScreenPassed = 15,
         OnboardingLetsGoClicked = 16,
+        TopMenu_AccountLogout = 17,
+        TopMenu_AccountQuickAccess = 18,
+        TopMenu_AccountMySoftware = 19,
+        TopMenu_AccountMySettings = 20,
+        TopMenu_AccountContactEvderia = 21,
     }
 }

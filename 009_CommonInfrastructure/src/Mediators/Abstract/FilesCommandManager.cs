@@ -14,5 +14,10 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator Save { get; protected set; }
         public abstract CommandMediator SaveAsync { get; protected set; }
         public abstract CommandMediator Close { get; protected set; }
+
+        /// <summary>
+        /// Signs the user out; the account manager handles it.
+        /// </summary>
+        public CommandMediator AccountSignOut { get; } = new CommandMediator();
     }
 }

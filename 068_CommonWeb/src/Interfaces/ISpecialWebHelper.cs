@@ -1,0 +1,16 @@
+using System.Threading.Tasks;
+
+namespace Common.Web.Interfaces
+{
+    /// <summary>
+    /// Requests to the maker's web services.
+    /// </summary>
+    public interface ISpecialWebHelper
+    {
+        /// <summary>
+        /// The list of the people behind the program, as the About window shows it; empty when it
+        /// cannot be had.
+        /// </summary>
+        Task<string> GetEmployeesListAsync();
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Common.Web.Licensing
+{
+    /// <summary>
+    /// The account and licence of the signed-in user.
+    /// </summary>
+    public interface ILicenseChecker
+    {
+        /// <summary>
+        /// Raised with the new user's name; an empty name when no one is signed in.
+        /// </summary>
+        event Action<string> UserChanged;
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the program's analytics client (Common.Web.Helpers.Analytics), whose statistics server
+// is not to be had here: each event is written to the log instead of being sent.
+using Common.Infrastructure.Logics.Loggers;
+using Common.Infrastructure.Logics.Special;
+
+namespace Common.Web.Helpers
+{
+    public static class Analytics
+    {
+        public static void Send(AnalyticsEventsEnum analyticsEvent)
+        {
+            Log.Info("Analytics: " + analyticsEvent);
+        }
+    }
+}

@@ -1,3 +1,4 @@
+using System;
 using Common.Core.Interfaces;
 using Microsoft.Toolkit.Uwp.Notifications;
 

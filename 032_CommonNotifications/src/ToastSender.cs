@@ -1,3 +1,4 @@
+using System;
 using Common.Infrastructure.Logics.Loggers;
 using Microsoft.Toolkit.Uwp.Notifications;
 using Windows.Data.Xml.Dom;

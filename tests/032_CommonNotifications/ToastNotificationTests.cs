@@ -1,0 +1,29 @@
+using Common.Notifications;
+using Xunit;
+
+namespace Tests.CommonNotifications
+{
+    public class ToastNotificationTests
+    {
+        [Fact]
+        public void ExportNotification_HasItsHeadingTextAndLaunchButton()
+        {
+            var content = new NotificationFactory().GetExportNotificationContent();
+
+            string xml = content.GetContent();
+            Assert.Contains("launch=\"Export\"", xml);
+            Assert.Contains("<text>Your photos are waiting for you!</text>", xml);
+            Assert.Contains("arguments=\"Launch\"", xml);
+        }
+
+        [Fact]
+        public void Sending_WhereToastsAreNotSupported_FailsQuietly()
+        {
+            // No toast platform here: the sender logs the failure and the caller carries on.
+            var manager = new ToastNotificationManager(new NotificationFactory());
+
+            manager.SendWelcomeNotification();
+            manager.SendDeferredNotification("Head", "Text", System.DateTime.Now.AddDays(1));
+        }
+    }
+}

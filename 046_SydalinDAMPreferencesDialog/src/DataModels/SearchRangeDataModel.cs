@@ -18,7 +18,7 @@ namespace Sydalin.DAM.PreferencesDialog.DataModels
             
             // The attribute text is what gets translated, so editing a Description changes the
             // label lookup.
-            Description = TranslatorExtension.Translate(searchRangeType.GetDescription<SearchRangeEnum>());
+            Description = TranslatorExtension.Translate(searchRangeType.GetDescription());
             // Float division keeps the fraction: Default (755) gives 0.755, where integer division
             // would give 0.
             Value = (int)searchRangeType / 1000f;

@@ -1,5 +1,6 @@
 using Cropping.Enums;
 using Cropping.Helpers;
+using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;

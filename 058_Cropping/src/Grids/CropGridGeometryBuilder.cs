@@ -1,5 +1,6 @@
 using Common.ImageProcessing.Primitives;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
@@ -39,7 +40,7 @@ public static class CropGridGeometryBuilder
   /// <param name="flipHorizontal">Активирует горизонтальное отзеркаливание (левая/правая сторона).</param>
   /// <param name="flipVertical">Активирует вертикальное отзеркаливание (верхняя/нижняя сторона).</param>
   public static CropGridShape BuildShape(CompositionGridEnum grid, Size size, bool flipHorizontal, bool flipVertical)
-    => BuildShape(grid, size, flipHorizontal, flipVertical, CompositionGridCornerEnum.Default);
+    => BuildShape(grid, size, flipHorizontal, flipVertical, CompositionGridCornerEnum.None);
 
   /// <summary>
   /// Строит описание сетки, поворачивает его соответствующим углу образом
@@ -110,7 +111,7 @@ public static class CropGridGeometryBuilder
       CompositionGridEnum.GoldenTriangle => isPortrait
         ? CompositionGridCornerEnum.TopLeft
         : CompositionGridCornerEnum.BottomLeft,
-      _ => CompositionGridCornerEnum.Default // для остальных сеток не используется
+      _ => CompositionGridCornerEnum.None // для остальных сеток не используется
     };
 
   /// <summary>

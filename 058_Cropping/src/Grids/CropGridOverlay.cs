@@ -25,7 +25,7 @@ public class CropGridOverlay : FrameworkElement
           typeof(CompositionGridCornerEnum),
           typeof(CropGridOverlay),
           new FrameworkPropertyMetadata(
-              CompositionGridCornerEnum.Default,
+              CompositionGridCornerEnum.None,
               FrameworkPropertyMetadataOptions.AffectsRender));
 
   public static readonly DependencyProperty FlipHorizontalProperty =

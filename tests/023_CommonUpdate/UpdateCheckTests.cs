@@ -13,6 +13,7 @@ using Xunit;
 
 namespace Tests.CommonUpdate
 {
+    [Collection("IOContainer")]
     public class UpdateCheckTests : IDisposable
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
 using Unity;
@@ -6,7 +7,7 @@ namespace Common.Infrastructure.Logics
 {
     /// <summary>
     /// Hands out the program's web addresses, read from the URL set registered in the program's
-    /// container.
+    /// container, and opens web pages in the user's default browser.
     /// </summary>
     public class UrlManager
     {
@@ -17,6 +18,11 @@ namespace Common.Infrastructure.Logics
         }
 
         private static IOnlineUrls OnlineUrls => IOContainer.Instance.Resolve<IOnlineUrls>();
+
+        public static void OpenUrl(string url)
+        {
+            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+        }
 
         /// <summary>
         /// The address of the document that describes the newest version.

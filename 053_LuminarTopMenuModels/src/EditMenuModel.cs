@@ -2,7 +2,7 @@ using Common.Core.Events.HistoryEvents;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Luminar.Core.Containers;
 using Prism.Events;
 using System;

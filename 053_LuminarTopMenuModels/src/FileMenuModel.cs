@@ -4,7 +4,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.ExportEvents;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Mediators;
 using Common.Plugin;
 using Prism.Events;

@@ -3,7 +3,7 @@ using Common.Core.Interfaces;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Mediators;
 using Prism.Events;
 using System;

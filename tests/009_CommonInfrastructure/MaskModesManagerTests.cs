@@ -2,7 +2,7 @@ using Common.Infrastructure.Common;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Xunit;
 
 namespace Tests.CommonInfrastructure

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Infrastructure.DataModels;
 using Common.Infrastructure.Events.UIEvents;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.ProgressIndicator.Models;
 using Common.ProgressIndicator.ViewModels;
 using Prism.Events;

@@ -4,7 +4,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Events.UIEvents;
 using Common.Infrastructure.Interfaces;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.Web.Licensing;

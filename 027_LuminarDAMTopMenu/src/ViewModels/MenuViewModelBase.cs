@@ -1,7 +1,7 @@
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.MVVM;
 using Common.Web.Licensing;
 using Prism.Events;

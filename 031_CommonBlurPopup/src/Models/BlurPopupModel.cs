@@ -1,7 +1,6 @@
 using Common.Infrastructure.Events.PopupEvents;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics;
-using EventContainer = Common.Infrastructure.Logics.EventContainer;
 using Common.MVVM.Extensions;
 using Prism.Events;
 using System;

@@ -8,7 +8,7 @@ using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Infrastructure.Logics.Navigation;
 using Common.Infrastructure.Mediators;

@@ -16,7 +16,7 @@ using Common.Infrastructure.Interfaces.Migration;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Interfaces.Presets;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Logics.Presets;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;

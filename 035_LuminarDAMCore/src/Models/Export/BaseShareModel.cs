@@ -21,7 +21,7 @@ using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Managers;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Infrastructure.Logics.Special;
 using Common.Settings;

@@ -14,7 +14,7 @@ using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.Core.Models.Zoom.Points;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces.Loggers;

@@ -13,7 +13,7 @@ using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces.Cursors;
 using Common.Infrastructure.Interfaces.Loggers;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics.EventContainer;
+using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Infrastructure.Common.Extensions;
 using Common.MVVM;

@@ -14,7 +14,7 @@ using Common.Web.Helpers.Hardware;
 using Luminar.DAM.Infrastructure.Common;
 using Sentry;
 using Unity;
-using EventContainer = Common.Infrastructure.Logics.EventContainer;
+using Common.Infrastructure.Logics;
 
 namespace Luminar.DAM.AppBase.Models;
 

@@ -236,9 +236,9 @@ namespace Common.Core.Tasks
         {
             foreach (var action in _workAvailableActions[priority])
             {
-                // Subscribers run asynchronously through delegate BeginInvoke, so Enqueue does not
-                // wait for them; EndInvoke is the completion callback.
-                action.BeginInvoke(action.EndInvoke, null);
+                // Subscribers run asynchronously on the thread pool, so Enqueue does not wait for
+                // them (delegate BeginInvoke is not supported on this runtime).
+                System.Threading.ThreadPool.QueueUserWorkItem(_ => action());
             }
 
             // The general event fires for every priority, after the per-priority subscribers were

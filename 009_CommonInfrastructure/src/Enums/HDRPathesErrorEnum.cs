@@ -16,5 +16,18 @@ namespace Common.Infrastructure.Enums
         DifferentSize,
         DifferentOrientation,
         DifferentDepth,
+
+        /// <summary>
+        /// The same errors under the names the editor core uses; Unknown is the state before a
+        /// check.
+        /// </summary>
+        Unknown = -1,
+        BracketsLimited = Permission3Images,
+        RawLimit = PermissionNoRaw,
+        UnknownFileType = NotRecognizedFileFormat,
+        ImagesDifferentExtentions = DifferentExtensions,
+        ImagesDifferentSize = DifferentSize,
+        ImagesDifferentOrientation = DifferentOrientation,
+        ImagesDifferentBitsPerChannel = DifferentDepth,
     }
 }

@@ -7,6 +7,18 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         Enable = 0,
         DisableInHierarchy,
-        DisableByUser
+        DisableByUser,
+
+        /// <summary>
+        /// The same states under the names the editor core uses: enabled, turned off by the user,
+        /// or off because the layer it depends on is off.
+        /// </summary>
+        LayerEnabled = Enable,
+        Enabled = Enable,
+        Default = Enable,
+        ON = Enable,
+        Turned = DisableByUser,
+        Disabled = DisableByUser,
+        Dependent = DisableInHierarchy
     }
 }

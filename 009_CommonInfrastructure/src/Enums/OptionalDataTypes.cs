@@ -10,6 +10,19 @@ namespace Common.Infrastructure.Enums
         Image = 2,
         ArrayParameter = 3,
         String = 4,
-        NamedString = 5
+        NamedString = 5,
+        ColorModifycationsMask = 6,
+        Gradient = 7,
+        Luts = 8,
+        Multichannel = 9,
+        Scalars = 10,
+
+        /// <summary>
+        /// The same types under the names the editor core and the engine's documents use.
+        /// </summary>
+        TextureParameter = Image,
+        MPParameterOptionalDataNumbersArrayType = ArrayReal,
+        MPParameterOptionalDataStringType = String,
+        MPParameterOptionalDataNDataType = Image
     }
 }

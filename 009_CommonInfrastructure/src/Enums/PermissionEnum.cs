@@ -41,5 +41,14 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         LoadBracketsAsNewLayer,
         LoadHDRImageFormats,
+
+        /// <summary>
+        /// Permissions the editor core asks for.
+        /// </summary>
+        Base,
+        HDR,
+        OpenRaw,
+        Premium,
+        FilterLensCorrection,
     }
 }

@@ -9,6 +9,18 @@ namespace Common.Infrastructure.Enums
         HighPriority = 200,
         NormalPriority = 300,
         LowPriority = 500,
-        LowestPriority = 900
+        LowestPriority = 900,
+
+        /// <summary>
+        /// The same levels under the names the editor core's task manager uses; Main and Low are
+        /// its default and background levels.
+        /// </summary>
+        UrgentQueue = HighestPriority,
+        Immediate = HighPriority,
+        Normal = NormalPriority,
+        Main = NormalPriority,
+        BelowNormal = LowPriority,
+        Low = LowPriority,
+        Deferred = LowestPriority
     }
 }

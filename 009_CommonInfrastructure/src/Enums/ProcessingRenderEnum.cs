@@ -20,5 +20,10 @@ namespace Common.Infrastructure.Enums
         CopyResultToZoom = 16, // Copy Main Pic and divide it into tiles
         RenderMask = 32, // Render the mask picture
         FitToScreenResult = 64, // Resize the result of the processing to the screen picture control
+        Original = 128, // The whole image at its original size
+        Zoom = 256, // The visible part of the zoomed image
+        VisibleFitToScreen = 512, // The visible part of the image fitted to the screen
+        PartForBrush = 1024, // The part under the brush
+        PartWithRotateAndFlip = 2048, // A part taken after rotation and flips
     }
 }

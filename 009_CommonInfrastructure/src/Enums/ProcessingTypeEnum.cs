@@ -12,6 +12,8 @@ namespace Common.Infrastructure.Enums
         CopyMain = 16,
         Main = 32,
         CloneAndStamp = 64,
-        Erase = 128
+        Erase = 128,
+        GetResultImage = 256,
+        Watermark = 512
     }
 }

@@ -8,5 +8,11 @@ namespace Common.Infrastructure.Enums
         HighPriority = 200,
         NormalPriority = 400,
         LowPriority = 600,
+
+        /// <summary>
+        /// The same levels under the names the editor core's task manager uses.
+        /// </summary>
+        Middle = NormalPriority,
+        Low = LowPriority,
     }
 }

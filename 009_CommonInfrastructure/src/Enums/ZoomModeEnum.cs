@@ -6,6 +6,12 @@ namespace Common.Infrastructure.Enums
         /// Default 0 is Fit.
         /// </summary>
         Fit = 0,
-        Zoom100 = 1
+        Zoom100 = 1,
+
+        /// <summary>
+        /// The same modes under the names the editor core uses.
+        /// </summary>
+        FitToScreen = Fit,
+        Original = Zoom100
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Common.Infrastructure.Enums;
 
 namespace Common.Infrastructure.Interfaces
 {
@@ -14,5 +15,7 @@ namespace Common.Infrastructure.Interfaces
         bool IsChineseVersion { get; }
 
         int DefaultPresetGroupId { get; }
+
+        ApplicationIDEnum ApplicationID { get; }
     }
 }

@@ -8,6 +8,14 @@ namespace Common.Infrastructure.Enums.FlipRotate
         Rotate0 = 0,
         Rotate90 = 1,
         Rotate180 = 2,
-        Rotate270 = 3
+        Rotate270 = 3,
+
+        /// <summary>
+        /// The same quarter turns under the names the editor core uses.
+        /// </summary>
+        None = Rotate0,
+        Thermal_90 = Rotate90,
+        Thermal_180 = Rotate180,
+        Thermal_270 = Rotate270
     }
 }

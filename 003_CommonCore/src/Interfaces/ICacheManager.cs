@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Media.Imaging;
+using MiplWrapper;
+
+namespace Common.Core.Interfaces
+{
+    /// <summary>
+    /// A document's cache of resources on disk (images, masks, history steps) and its packing into a document file.
+    /// </summary>
+    public interface ICacheManager : IDisposable
+    {
+        string ResourcesPath { get; }
+
+        string MainFileDocumentPath { get; }
+
+        string DocumentPath { get; }
+
+        IReadOnlyCollection<DataModels.CacheInfo> CachedCollectionList { get; }
+
+        string GetNameHistoryStepFile(string nameHistoryStep);
+
+        List<byte> GetCompressData(string pathToFile, CancellationToken cancellationToken);
+
+        void AddLoadingCacheName(string sKey, string sValue);
+
+        string AddPreviewToFiltersPreviewCollection(uint idFilter, string cachePath, string pathToFile, BitmapSource texturePreview);
+
+        string GetMaskCachedFile(Guid maskState);
+
+        string AddMaskToResources(Guid maskState, List<byte> data);
+
+        string SerializeCacheName(string cacheFileName);
+
+        string GetCachedPathByFileName(string pathToFile);
+
+        string AddImageFileToCache(string pathToFile);
+
+        string AddInitialImageFileToCache(string pathToFile);
+
+        string AddBracketToCache(string pathToFile);
+
+        string AddMiplImageToCache(IMiplImage image);
+
+        void AddToTemporaryCollection(string cachedFileName);
+
+        void AddToTemporaryCollection(List<string> cachedFilesNames);
+
+        string GetPathFileByKey(string key);
+
+        string GetResourceNameByKey(string key);
+
+        string GetFullPathToResource(string resourceName);
+
+        List<byte> GetMaskFromResources(Guid fileName, CancellationToken cancellationToken);
+
+        bool LoadDocumentFile(string fileName);
+
+        bool SaveDocumentFile(string fileName);
+
+        void PackingDocument(string archiveName);
+
+        void CleanCacheBeforeSave();
+
+        void Init();
+
+        ICacheManager RemoveTempFiles();
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Windows;
+using Common.Core.DataModels;
+using Common.Core.Models.Image;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Models.FlipRotate;
+
+namespace Common.Core.Interfaces
+{
+    /// <summary>
+    /// How a document's image is shown: zoom, position, grid size and load state.
+    /// </summary>
+    public interface IImageState
+    {
+        ImageStateInfo ImageStateInfo { get; }
+
+        double MaxZoom { get; }
+
+        double MinZoom { get; }
+
+        Action<ImageStateInfo> ForceUpdateImageStateInfo { get; set; }
+
+        event Action<ImageStateInfo> ImageStateInfoChanged;
+
+        event Action<Point> PositionChanged;
+
+        event Action<double> ScaleChanged;
+
+        event Action<ZoomModeEnum> ZoomModeChanged;
+
+        event Action<bool> IsCompareVisibleChanged;
+
+        event Action<Size> ImagesGridSizeChanged;
+
+        event Action ImageUpdating;
+
+        event Action ImageUpdated;
+
+        event Action<double> FitToScreenScaleChanged;
+
+        event Action<ImageLoadState> ImageLoadStateChanged;
+
+        IImageState Reset();
+
+        void InitImageState(System.Drawing.Size fullImageSize);
+
+        void LoadMode(Size parentGridSize, bool isUseDpiScale);
+
+        void UpdateImageState(System.Drawing.Size fullImageSize, FlipRotateInfo flipRotateInfo);
+
+        void UpdateImageState(System.Drawing.Size fullImageSize, Size parentGridSize, bool isUseDpiScale, FlipRotateInfo flipRotateInfo);
+
+        void ZoomScaleToPointChange(double scale, Point newPosition);
+
+        void ZoomScaleToPointChange(Int32 scaleDelta, System.Windows.Point newPosition);
+
+        void ZoomImageToPoint(Point newZoomPosition);
+
+        void MoveImage(Vector offset, System.Windows.Point currentPosition);
+
+        void ParentGridSizeChanged(Size size);
+
+        void DpiChanged(double dpi);
+
+        void SetIsCompareVisible(bool isVisible);
+
+        void ZoomScaleStepChange(bool isIncrease);
+
+        void ZoomScaleChange(double scale);
+
+        void ZoomModeChange(ZoomModeEnum zoomMode);
+
+        void ZoomToPointWithZoomModeChange(ZoomModeEnum zoomMode, System.Windows.Point newPosition);
+
+        void SetImageLoadState(ImageLoadState imageLoadState);
+
+        ImageLoadState GetImageLoadState();
+
+        bool IsCanMoveImage();
+
+        ZoomModeEnum GetDefaultZoomMode();
+
+        System.Drawing.Rectangle GetVisibleImageRect();
+
+        System.Drawing.Point GetImagePointInPixel(Point mousePosition);
+
+        Point GetPixelPointFromImagePoint(Point imagePoint);
+
+        Point GetImagePoint(Point mousePosition);
+
+        System.Drawing.Size GetImageSize();
+
+        System.Drawing.Rectangle GetLowImageRect();
+
+        Size GetPartImageSize();
+
+        double GetFitToScreenScale();
+
+        System.Drawing.Size GetLowImageSize(System.Drawing.Size imageSize);
+
+        System.Drawing.Size GetZoomImageSize(System.Drawing.Size imageSize);
+
+        System.Drawing.Size GetZoomImageSize();
+
+        System.Drawing.Size GetFitToScreenImageSize(System.Drawing.Size imageSize);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Common.Infrastructure.Common.CrashLogging
+{
+    /// <summary>
+    /// Where a captured exception came from; sent with it as a tag.
+    /// </summary>
+    public enum CrashType
+    {
+        Unknown,
+        TasksManager
+    }
+}

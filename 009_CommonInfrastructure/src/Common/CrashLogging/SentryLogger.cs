@@ -1,0 +1,19 @@
+using System;
+using Common.Infrastructure.Logics.Loggers;
+using Sentry;
+
+namespace Common.Infrastructure.Common.CrashLogging
+{
+    /// <summary>
+    /// Reports exceptions that the program caught and went on from: written to the log, and sent
+    /// to the crash service when the program has started its client.
+    /// </summary>
+    public static class SentryLogger
+    {
+        public static void CaptureException(Exception exception, CrashType crashType = CrashType.Unknown)
+        {
+            Log.Error(crashType.ToString(), exception);
+            SentrySdk.CaptureException(exception, scope => scope.SetTag(nameof(CrashType), crashType.ToString()));
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Common.Infrastructure.Enums
+{
+    /// <summary>
+    /// The lens correction values of a layer's develop parameters.
+    /// </summary>
+    public enum DevelopParametersEnum
+    {
+        FixLensDistortion,
+        RemoveChromaticAberration,
+        Defringe
+    }
+}

@@ -1,0 +1,48 @@
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Interfaces;
+using Unity;
+
+namespace Common.Infrastructure.Logics
+{
+    /// <summary>
+    /// What the running program is and which of its licensed features it may use.
+    /// </summary>
+    public class ApplicationHelper
+    {
+        private static readonly object SyncRoot = new object();
+        private static ApplicationHelper _instance;
+
+        public static ApplicationHelper Instance
+        {
+            get
+            {
+                lock (SyncRoot)
+                {
+                    return _instance ??= new ApplicationHelper();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The identity the program registered in its container.
+        /// </summary>
+        public IApplicationInfo AppInfo => IOContainer.Instance.Resolve<IApplicationInfo>();
+
+        /// <summary>
+        /// This program is the photo editor, not the HDR program.
+        /// </summary>
+        public bool IsLuminar => true;
+
+        public bool IsAurora => false;
+
+        /// <summary>
+        /// Licensed features are granted by the licence, which this build does not hold: every
+        /// permission is refused.
+        /// </summary>
+        public bool IsEnabled(PermissionEnum permission)
+        {
+            return false;
+        }
+    }
+}

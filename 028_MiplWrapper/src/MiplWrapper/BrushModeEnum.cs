@@ -1,0 +1,14 @@
+namespace MiplWrapper
+{
+    /// <summary>
+    /// What a brush stroke does to the mask or the image.
+    /// </summary>
+    public enum BrushModeEnum
+    {
+        Add,
+        Subtract,
+        Erase,
+        Lighten,
+        Darken
+    }
+}

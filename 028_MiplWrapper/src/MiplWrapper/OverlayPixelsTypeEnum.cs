@@ -1,0 +1,11 @@
+namespace MiplWrapper
+{
+    /// <summary>
+    /// Which pixels the engine marks over the image while an effect is previewed.
+    /// </summary>
+    public enum OverlayPixelsTypeEnum
+    {
+        None,
+        SelectedPixels
+    }
+}

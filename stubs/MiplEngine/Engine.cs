@@ -83,6 +83,20 @@ namespace mipl
             return ImageReaderErrorCode.IR_OK;
         }
 
+        /// <summary>
+        /// Makes a loaded image from 8-bit BGRA pixels, row after row.
+        /// </summary>
+        public static Image* CreateImage(int width, int height, byte[] pixels)
+        {
+            Image* result = (Image*)NativeMemory.AllocZeroed((nuint)sizeof(Image));
+            result->Width = width;
+            result->Height = height;
+            result->Pixels = (byte*)NativeMemory.Alloc((nuint)pixels.Length);
+            Marshal.Copy(pixels, 0, (IntPtr)result->Pixels, pixels.Length);
+            result->LoadState = 1;
+            return result;
+        }
+
         public static void DestroyImage(Image* image)
         {
             NativeMemory.Free(image->Pixels);

@@ -113,5 +113,31 @@ namespace Common.Infrastructure.Enums
         FadeEffect = 88,
         BlacksWhitesEffect = 89,
         SkyEnhancerAdjustmentLayer = 90,
+
+        /// <summary>
+        /// Filters as the editor core names them: the same filters under their other names, then
+        /// the core's own filters from id 91 on.
+        /// </summary>
+        DevelopFilter = DEVELOP,
+        DodgeAndBurn = DodgeBurn,
+        FilterDodgeBurn = DodgeBurn,
+        FilterLensCorrection = LensCorrection,
+        SunLightRays = SunLightRaysEffect,
+        FilterSunLightRays = SunLightRaysEffect,
+        LUT = LUTMappingEffect,
+        AdjustmentLayerDevelopLayerType = 91,
+        AdjustmentLayerType = 92,
+        DCP = 93,
+        DevelopFilterForTextures = 94,
+        FilterBlackPixels = 95,
+        FilterDodgeBurnPixels = 96,
+        FilterSelectiveColorCorrection = 97,
+        FilterSmartSharpen = 98,
+        FilterWhitePixels = 99,
+        ImageOverlay = 100,
+        NeuralNetwork = 101,
+        RetouchLayer = 102,
+        TechFilters = 103,
+        TemperatureAndTintFilter = 104,
     }
 }

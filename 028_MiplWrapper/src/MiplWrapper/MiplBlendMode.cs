@@ -1,3 +1,4 @@
+using System;
 using Common.ImageProcessing.Primitives;
 
 namespace MiplWrapper
@@ -18,5 +19,27 @@ namespace MiplWrapper
         public static explicit operator MiplBlendMode(mipl.BlendModeType mode) => new MiplBlendMode(mode);
 
         public static explicit operator mipl.BlendModeType(MiplBlendMode mode) => mode._mode;
+
+        public static MiplBlendMode Normal => new MiplBlendMode(mipl.BlendModeType.Normal);
+
+        public static MiplBlendMode Overlay => new MiplBlendMode(mipl.BlendModeType.Overlay);
+
+        /// <summary>
+        /// The blend mode of this name, as ToString writes it; null for an unknown name.
+        /// </summary>
+        public static MiplBlendMode? TryParse(string name)
+        {
+            return Enum.TryParse(name, out mipl.BlendModeType mode) && Enum.IsDefined(mode) ? new MiplBlendMode(mode) : null;
+        }
+
+        public override string ToString() => _mode.ToString();
+
+        public static bool operator ==(MiplBlendMode first, MiplBlendMode second) => first._mode == second._mode;
+
+        public static bool operator !=(MiplBlendMode first, MiplBlendMode second) => first._mode != second._mode;
+
+        public override bool Equals(object obj) => obj is MiplBlendMode other && other._mode == _mode;
+
+        public override int GetHashCode() => _mode.GetHashCode();
     }
 }

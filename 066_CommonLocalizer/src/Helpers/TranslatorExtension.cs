@@ -1,3 +1,5 @@
+using System.Reflection;
+
 namespace Common.Localizer.Helpers
 {
     public static class TranslatorExtension
@@ -8,6 +10,16 @@ namespace Common.Localizer.Helpers
         public static string Translate(this string original)
         {
             return Translator.Instance.GetCurrentTranslation().Translate(original);
+        }
+
+        /// <summary>
+        /// The string with each "&lt;AppName&gt;" replaced by the running program's product name.
+        /// </summary>
+        public static string ReplaceAppName(this string text)
+        {
+            var entry = Assembly.GetEntryAssembly();
+            var appName = entry?.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? entry?.GetName().Name ?? string.Empty;
+            return text?.Replace("<AppName>", appName);
         }
     }
 }

@@ -53,5 +53,34 @@ namespace Common.Files.Helpers
                 DirectoryCopy(directory.FullName, Path.Combine(destDirName, directory.Name), true, excludedFiles, excludedFolders, overwrite);
             }
         }
+
+        /// <summary>
+        /// Copies the folder with its sub-folders, leaving out the files whose copies would land on
+        /// the given paths (null for none).
+        /// </summary>
+        public static void DirectoryCopy(string sourceDirName, string destDirName, string[] excludedDestinationFiles, bool overwrite)
+        {
+            var excluded = excludedDestinationFiles?.Select(Path.GetFullPath).ToArray();
+            var source = new DirectoryInfo(sourceDirName);
+            if (!source.Exists)
+            {
+                throw new DirectoryNotFoundException($"Source directory does not exist: {sourceDirName}");
+            }
+
+            Directory.CreateDirectory(destDirName);
+            foreach (var file in source.GetFiles())
+            {
+                var destination = Path.Combine(destDirName, file.Name);
+                if (excluded?.Contains(Path.GetFullPath(destination)) != true)
+                {
+                    file.CopyTo(destination, overwrite);
+                }
+            }
+
+            foreach (var directory in source.GetDirectories())
+            {
+                DirectoryCopy(directory.FullName, Path.Combine(destDirName, directory.Name), excludedDestinationFiles, overwrite);
+            }
+        }
     }
 }

@@ -77,6 +77,7 @@ internal unsafe partial class Module1
     internal static void akhb(ImageLoader* loader) => Engine.CancelAllLoads();
     internal static ImageReaderErrorCode ReadImage(ImageLoader* loader, string path, int id, Image** image) => Engine.ReadImage(path, id, image);
     internal static void DestroyImage(Image* image) => Engine.DestroyImage(image);
+    internal static Image* CreateImage(int width, int height, byte[] pixels) => Engine.CreateImage(width, height, pixels);
 
     // Layers: the shared pointers hold the layer's address in their first eight bytes.
     internal static AdjustmentLayer* aesg(SizedBlock05* holder) => holder == null ? null : *(AdjustmentLayer**)holder;

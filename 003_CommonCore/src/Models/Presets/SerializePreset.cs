@@ -286,7 +286,7 @@ namespace Common.Core.Models.Presets
                 {
                     // The thumbnail copy is saved with its absolute target path as the key, unlike
                     // the texture entry, which is keyed by its source path.
-                    File.Copy(ApplicationEnvironment.IOContainer.Instance.Resolve<FiltersPreviewCollection>().GetFileNameExpanded(path), previewTargetPath);
+                    File.Copy(Infrastructure.ApplicationEnvironment.IOContainer.Instance.Resolve<FiltersPreviewCollection>().GetFileNameExpanded(path), previewTargetPath);
                     ListResources.Add(new Tuple<string, string>(previewTargetPath, "/" + previewPath.Replace("\\", "/")));
                 }
 

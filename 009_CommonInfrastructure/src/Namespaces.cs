@@ -1,0 +1,22 @@
+// Some files of the editor core import namespaces of this assembly from which they use nothing.
+// These declarations only give those namespaces a type, with no members.
+namespace Common.Infrastructure.Json
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Models.LUTCollection
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Utils
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MiplWrapper
+{
+    /// <summary>
+    /// A rendered mask held as a texture for the GL image view; the view that draws it owns it.
+    /// </summary>
+    public class MiplGLImageMask
+    {
+    }
+}

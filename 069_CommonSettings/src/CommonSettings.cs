@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace Common.Settings
+{
+    /// <summary>
+    /// Settings shared by the program's parts, kept in a file in the user's application data
+    /// folder and read back at the next start.
+    /// </summary>
+    public class CommonSettings
+    {
+        private static readonly Lazy<CommonSettings> LazyInstance = new Lazy<CommonSettings>(() => new CommonSettings(DefaultFilePath));
+
+        private readonly object _sync = new object();
+        private readonly string _filePath;
+        private readonly Values _values;
+
+        public static CommonSettings Instance => LazyInstance.Value;
+
+        private static string DefaultFilePath => Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+            AppDomain.CurrentDomain.FriendlyName,
+            "CommonSettings.json");
+
+        private CommonSettings(string filePath)
+        {
+            _filePath = filePath;
+            _values = Load(filePath);
+        }
+
+        public IEnumerable<string> GetFavoritePresets()
+        {
+            lock (_sync)
+            {
+                return _values.FavoritePresets.ToList();
+            }
+        }
+
+        public void AddFavoritePreset(string uuid)
+        {
+            lock (_sync)
+            {
+                if (!_values.FavoritePresets.Contains(uuid))
+                {
+                    _values.FavoritePresets.Add(uuid);
+                    Save();
+                }
+            }
+        }
+
+        public void DeleteFavoritePreset(string uuid)
+        {
+            lock (_sync)
+            {
+                if (_values.FavoritePresets.Remove(uuid))
+                {
+                    Save();
+                }
+            }
+        }
+
+        private static Values Load(string filePath)
+        {
+            try
+            {
+                if (File.Exists(filePath))
+                {
+                    return JsonSerializer.Deserialize<Values>(File.ReadAllText(filePath)) ?? new Values();
+                }
+            }
+            catch (Exception)
+            {
+                // A damaged settings file starts the settings afresh.
+            }
+
+            return new Values();
+        }
+
+        private void Save()
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
+                File.WriteAllText(_filePath, JsonSerializer.Serialize(_values));
+            }
+            catch (Exception)
+            {
+                // Settings that cannot be written stay in effect for this run.
+            }
+        }
+
+        private class Values
+        {
+            public List<string> FavoritePresets { get; set; } = new List<string>();
+        }
+    }
+}

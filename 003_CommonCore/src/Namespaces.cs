@@ -6,3 +6,101 @@ namespace Common.Core.Constants
     {
     }
 }
+
+namespace Common.Core.Adjustments
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.EnvironmentProvider
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.ExtensionsMethods
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Factory
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Providers.SpecialProviders
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.DataModels.WorkspaceDataModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Interfaces.SessionHistory
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.MiplModels.FilterAdjustmentLayers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.CloneAndStamp
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.FlipRotate
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.UndoRedo
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Processing.AdjustmentsProcessing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Events.DocumentEvents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -20,3 +20,38 @@ namespace Common.Infrastructure.Utils
     {
     }
 }
+
+namespace Common.Infrastructure.Hotkeys
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.ServiceLocation
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.FilterCommon
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.IoC
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Converter
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

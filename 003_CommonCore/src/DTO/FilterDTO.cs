@@ -13,6 +13,11 @@ namespace Common.Core.DTO
     /// </summary>
     public class FilterDTO : IFilterDTO, IFilterMIPL
     {
+        public FilterDTO(Filters filterType, string name, uint id)
+            : this(filterType, name, id, 0, false, 0)
+        {
+        }
+
         public FilterDTO(Filters filterType, string name, uint id, uint parentID, bool isHidden, uint parentLayerID)
         {
             FilterType = filterType;

@@ -40,6 +40,6 @@ namespace Common.Core.DTO
             }
         }
 
-        public double NormalizedValue { get; set; }
+        public double NormalizedValue { get; set; } = double.NaN;
     }
 }

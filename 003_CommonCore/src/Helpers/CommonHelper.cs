@@ -13,7 +13,7 @@ namespace Common.Core.Helpers
         /// Reads a size written as its width and height, such as "{1920, 1080}"; Size.Empty when the text
         /// holds no two numbers.
         /// </summary>
-        public static Size ParseSizeFromString(string text)
+        public static Size ParseSizeFromString(this string text)
         {
             var numbers = Regex.Matches(text ?? string.Empty, @"-?\d+(\.\d+)?");
             if (numbers.Count < 2)

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 using System.Threading.Tasks;
+using PixelRGBFloat = Common.ImageProcessing.Primitives.PixelRGBFloat;
 
 namespace Common.Core.Interfaces
 {
@@ -116,7 +117,7 @@ namespace Common.Core.Interfaces
 		/// </summary>
 		void PreviewSetEffectParameter(IImageDocument document, IEffectDTO effect, double value, OverlayPixelsTypeEnum pixelsType = default(OverlayPixelsTypeEnum));
 
-		void PreviewSetEffectsParameters(IImageDocument document, IList<(IEffectDTO, double)> effectValuePairs);
+		void PreviewSetEffectsParameters(IImageDocument document, IList<(IEffectDTO effect, double newValue)> effectValuePairs);
 
 		void PreviewSetFiltersAmount(IImageDocument document, ILayer layer, double newAmount);
 
@@ -139,7 +140,7 @@ namespace Common.Core.Interfaces
 		/// <summary>
 		/// Each effect comes back with a flag that tells whether its value actually changed.
 		/// </summary>
-		List<(IEffectDTO effect, bool isChanged)> SetEffectsParameters(IImageDocument document, IList<(IEffectDTO, double)> effectValuePairs);
+		List<(IEffectDTO raw, bool mustBeInvalidated)> SetEffectsParameters(IImageDocument document, IList<(IEffectDTO effect, double newValue)> effectValuePairs);
 
 		void SetFilterWrapped(IImageDocument document, uint layerID, uint filterID, bool isFilterWrapped);
 

@@ -9,6 +9,7 @@ using Common.Infrastructure.Models.FlipRotate;
 using Common.Core.Processing.RenderSettings;
 using Prism.Events;
 using Common.Core.Models.Image;
+using EventContainer = Common.Infrastructure.Logics.EventContainer;
 
 namespace Common.Core.Managers
 {

@@ -9,6 +9,7 @@ using Common.Infrastructure.Events.PickerEvents;
 using Common.Infrastructure.Logics;
 using Prism.Events;
 using MiplWrapper;
+using EventContainer = Common.Infrastructure.Logics.EventContainer;
 
 namespace Common.Core.Managers
 {

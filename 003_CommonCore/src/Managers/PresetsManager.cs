@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using EventContainer = Common.Infrastructure.Logics.EventContainer;
 
 namespace Common.Core.Managers
 {

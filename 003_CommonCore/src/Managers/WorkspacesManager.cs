@@ -4,6 +4,7 @@ using Common.Infrastructure.Logics;
 using Prism.Events;
 using System;
 using System.IO;
+using EventContainer = Common.Infrastructure.Logics.EventContainer;
 
 namespace Common.Core.Managers
 {

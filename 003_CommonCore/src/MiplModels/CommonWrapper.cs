@@ -17,13 +17,15 @@ namespace Common.Core.MiplModels
     {
         readonly Size MinimalSupportedImageSize = new Size(50, 50);
 
+        private static readonly MiplImageReader Reader = new MiplImageReader(new ResultFactory(), null);
+
         /// <summary>
         /// Throws when the reader reports an error or when either side is under 50 pixels. It never
         /// returns null.
         /// </summary>
         public IMiplImage OpenImage(string fileName, ImageOpenFlagWrapper flag, long id = -1L)
         {
-            var loadResult = MiplImageReader.OpenImage(fileName, flag, id);
+            var loadResult = Reader.OpenImage(fileName, flag, id).GetData();
 
             if (loadResult.LoadResult != MiplReaderErrorCode.OK)
             {
@@ -116,12 +118,12 @@ namespace Common.Core.MiplModels
 
         public void CancelImageLoad(long id)
         {
-            MiplImageReader.CancelLoad(id);
+            Reader.CancelLoad(id);
         }
 
         public void CancellAllLoads()
         {
-            MiplImageReader.CancelAllTasks();
+            Reader.CancelAllTasks();
         }
 
         public MiplImageData GetImageData(IMiplImage image)
@@ -192,11 +194,11 @@ namespace Common.Core.MiplModels
         {
             switch (code)
             {
-                case MiplReaderErrorCode.SIZE_ERROR:
+                case var _ when code == MiplReaderErrorCode.SIZE_ERROR:
                     return TranslatorExtension.Translate("Incorrect image size.\nThe minimum image size is 50x50 pixels.");
-                case MiplReaderErrorCode.FORMAT_ERROR:
+                case var _ when code == MiplReaderErrorCode.FORMAT_ERROR:
                     return string.Format(TranslatorExtension.Translate("The file {0} could not be opened.\nIt may be damaged or use a file format that application doesn't recognize."), fileName);
-                case MiplReaderErrorCode.FILE_NOT_FOUND:
+                case var _ when code == MiplReaderErrorCode.FILE_NOT_FOUND:
                     return TranslatorExtension.Translate("Incorrect image. File not found.");
                 default:
                     return TranslatorExtension.Translate("Incorrect image.");

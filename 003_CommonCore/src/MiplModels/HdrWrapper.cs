@@ -78,11 +78,11 @@ namespace Common.Core.MiplModels
         {
             switch (code)
             {
-                case MiplReaderErrorCode.SIZE_ERROR:
+                case var _ when code == MiplReaderErrorCode.SIZE_ERROR:
                     return TranslatorExtension.Translate("Incorrect image size.\\nThe minimum image size is 50x50 pixels.");
-                case MiplReaderErrorCode.FORMAT_ERROR:
+                case var _ when code == MiplReaderErrorCode.FORMAT_ERROR:
                     return string.Format(TranslatorExtension.Translate("The file {0} could not be opened.\\nIt may be damaged or use a file format that application doesn't recognize."), fileName);
-                case MiplReaderErrorCode.FILE_NOT_FOUND:
+                case var _ when code == MiplReaderErrorCode.FILE_NOT_FOUND:
                     return TranslatorExtension.Translate("Incorrect image. File not found.");
                 default:
                     return TranslatorExtension.Translate("Incorrect image.");

@@ -5,13 +5,13 @@ using System.Linq;
 using System.Threading;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
-using Common.Core.Models.Filters;
 using Common.Core.Models.History;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Logics;
 using Common.Localizer.Helpers;
 using MiplWrapper;
 using Filters = Common.Infrastructure.Enums.Filters;
+using PixelRGBFloat = Common.ImageProcessing.Primitives.PixelRGBFloat;
 
 namespace Common.Core.Services
 {

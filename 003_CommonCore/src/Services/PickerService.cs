@@ -5,6 +5,7 @@ using Common.Core.Managers;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Logics;
 using Prism.Events;
+using EventContainer = Common.Infrastructure.Logics.EventContainer;
 
 namespace Common.Core.Services
 {

@@ -8,6 +8,22 @@ namespace Common.Core.Storages
     /// </summary>
     public static class FilterNamesCollection
     {
+        /// <summary>
+        /// The name the filters' descriptions know the filter by.
+        /// </summary>
+        public static string ToFiltersName(Filters filter)
+        {
+            return ToString(filter);
+        }
+
+        /// <summary>
+        /// The filter a description's identifier names; an unknown identifier throws.
+        /// </summary>
+        public static Filters ToFilterNamesEnum(string identifier)
+        {
+            return FromString(identifier) ?? throw new ArgumentException("Unknown filter: " + identifier, nameof(identifier));
+        }
+
         public static string ToString(Filters filter)
         {
             return filter.ToString();

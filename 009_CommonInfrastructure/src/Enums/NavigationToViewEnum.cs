@@ -31,6 +31,29 @@ namespace Common.Infrastructure.Enums
         Gallery,
         Picker,
         Preview,
-        PlaceCenter
+        PlaceCenter,
+
+        /// <summary>
+        /// Views as the editor core names them: the same views under their other names, then the
+        /// core's own.
+        /// </summary>
+        CloneAndStamp = Clone,
+        FlipAndRotate = SetOrientation,
+        Filter,
+        Filters,
+        Layers,
+        Info,
+        Preset,
+        Lensing,
+        Perspective,
+        Warp,
+        RetineXLayer,
+        WorkspacesList,
+        WorkspaceBasic,
+        WorkspaceAdvance,
+        SaveWorkspace,
+        RenameWorkspace,
+        EditWorkspace,
+        ApplyWorkspace
     }
 }

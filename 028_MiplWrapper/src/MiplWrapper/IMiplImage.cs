@@ -44,7 +44,7 @@ namespace MiplWrapper
 
         TemperatureTintData GetTemperatureTintForImage();
 
-        TemperatureTintData GetTemperatureTintForImagePoint(System.Windows.Point point);
+        TemperatureTintData GetTemperatureTintForImagePoint(Point point);
 
         TemperatureTintData GetTemperatureTintForImagePixel(Common.ImageProcessing.Primitives.PixelRGBFloat pixel);
     }

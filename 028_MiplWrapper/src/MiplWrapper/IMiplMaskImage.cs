@@ -5,5 +5,9 @@ namespace MiplWrapper
     /// </summary>
     public interface IMiplMaskImage
     {
+        /// <summary>
+        /// The mask packed as layouts keep it.
+        /// </summary>
+        System.Collections.Generic.List<byte> CompressMaskData();
     }
 }

@@ -8,5 +8,13 @@ namespace MiplWrapper
     {
         NEW_RAW_READ = 1,
         APPLY_RAW_DEVELOP = 2,
+
+        /// <summary>
+        /// The same flags under the names the editor core uses, and its preview reads.
+        /// </summary>
+        Default = 0,
+        RawDevelopApply = APPLY_RAW_DEVELOP,
+        Preview = 4,
+        FastRawPreview = 8,
     }
 }

@@ -84,7 +84,7 @@ namespace MiplWrapper
 
         public TemperatureTintData GetTemperatureTintForImage() => _imageTemperatureTint;
 
-        public TemperatureTintData GetTemperatureTintForImagePoint(System.Windows.Point point) => _imageTemperatureTint;
+        public TemperatureTintData GetTemperatureTintForImagePoint(Point point) => _imageTemperatureTint;
 
         public TemperatureTintData GetTemperatureTintForImagePixel(PixelRGBFloat pixel) => _imageTemperatureTint;
     }

@@ -3,7 +3,10 @@ namespace MiplWrapper
     /// <summary>
     /// White balance of an image as the engine measured it.
     /// </summary>
-    public struct TemperatureTintData
+    public class TemperatureTintData
     {
+        public float Temperature;
+
+        public float Tint;
     }
 }

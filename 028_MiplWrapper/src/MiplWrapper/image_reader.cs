@@ -52,6 +52,19 @@ namespace MiplWrapper
           }
         }
 
+        /// <summary>
+        /// The same codes under the names the editor core uses.
+        /// </summary>
+        public static MiplReaderErrorCode OK => IR_OK;
+
+        public static MiplReaderErrorCode ERROR_CODE_SUCCESS => IR_OK;
+
+        public static MiplReaderErrorCode SIZE_ERROR => IR_NOT_SUPPORTED_IMAGE_SIZE;
+
+        public static MiplReaderErrorCode FORMAT_ERROR => IR_NOT_SUPPORTED_FORMAT;
+
+        public static MiplReaderErrorCode FILE_NOT_FOUND => IR_FILE_NOT_EXIST;
+
         public static MiplReaderErrorCode IR_FALSE
         {
           get

@@ -19,14 +19,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media;
 using Common.Core.DataModels.Parameters;
-using Common.Core.Models.Filters;
 using Common.Infrastructure.Models.FlipRotate;
-using Common.Core.Models.Filters.TechFilters;
 using Common.Core.Storages;
 using Common.Infrastructure.Hotkeys;
 using Common.Infrastructure.ServiceLocation;
 using Common.Core.Models.UndoRedo;
 using Common.Infrastructure.Interfaces;
+using PixelRGBFloat = Common.ImageProcessing.Primitives.PixelRGBFloat;
 
 namespace Common.Core.Managers.Layers
 {

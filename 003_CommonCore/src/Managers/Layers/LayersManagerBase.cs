@@ -1,5 +1,4 @@
 using Common.Core.Adjustments;
-using Common.Core.Common;
 using Common.Core.DataModels;
 using Common.Core.DataModels.Parameters;
 using Common.Core.DataModels.WorkspaceDataModels;
@@ -18,7 +17,7 @@ using Common.Core.Processing;
 using Common.Core.Processing.RenderSettings;
 using Common.Core.Storages;
 using Common.Infrastructure.Enums;
-using Common.Infrastructure.Enums.Filters;
+using static Common.Infrastructure.Enums.Filters;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics;
 using Common.Native.Models;
@@ -43,6 +42,7 @@ using PixelRect = System.Drawing.Rectangle;
 using Common.Core.MiplModels;
 using Common.Core.Processing.AdjustmentsProcessing;
 using Common.Infrastructure;
+using PixelRGBFloat = Common.ImageProcessing.Primitives.PixelRGBFloat;
 
 namespace Common.Core.Managers.Layers
 {
@@ -331,7 +331,7 @@ namespace Common.Core.Managers.Layers
         }
 
         protected internal ILayer AddInitialImageLayer(IImageDocument document,
-            string cacheNameImageFile, string layerName, bool isHideLayer)
+            string cacheNameImageFile, string layerName, bool isHideLayer = false)
         {
             // The layer is added to the model before its operation is queued, so later lookups by
             // ID find it.

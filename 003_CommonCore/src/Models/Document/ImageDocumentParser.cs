@@ -6,6 +6,7 @@ using Common.Core.Models.HistoryStep;
 using Common.Infrastructure.Common;
 using Common.Infrastructure.Enums;
 using MiplWrapper;
+using PListNet;
 using PListNet.Nodes;
 using System;
 using System.Collections.Generic;
@@ -19,9 +20,9 @@ namespace Common.Core.Models.Document
     /// </summary>
     internal class ImageDocumentParser
     {
-        public readonly string LoadDocumentStepName = Translate("Load document");
+        public readonly string LoadDocumentStepName = "Load document".Translate();
 
-        public static readonly string FirstStepName = Translate("Original Image");
+        public static readonly string FirstStepName = "Original Image".Translate();
 
         internal IDeserializeDocumentResult DeserializeDocument<T>(ICacheManager cacheManager, IDocumentInfoFactory<T> infoFactory) where T : IDocumentInfo
         {

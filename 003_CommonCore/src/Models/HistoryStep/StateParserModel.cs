@@ -17,6 +17,7 @@ using PListNet.Nodes;
 using Unity;
 using MiplOptionalDataTypes = Common.Infrastructure.Enums.OptionalDataTypes;
 using FilterNames = Common.Core.Storages.FilterNamesCollection;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Common.Core.Models.HistoryStep
 {

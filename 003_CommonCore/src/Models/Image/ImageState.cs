@@ -10,6 +10,7 @@ using Common.Infrastructure.Logics;
 using Common.Infrastructure.Models.FlipRotate;
 using Common.Native.Models;
 using Prism.Events;
+using EventContainer = Common.Infrastructure.Logics.EventContainer;
 
 namespace Common.Core.Models.Image
 {

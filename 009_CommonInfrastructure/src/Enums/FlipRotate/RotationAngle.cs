@@ -16,6 +16,8 @@ namespace Common.Infrastructure.Enums.FlipRotate
         None = Rotate0,
         Thermal_90 = Rotate90,
         Thermal_180 = Rotate180,
-        Thermal_270 = Rotate270
+        Thermal_270 = Rotate270,
+        Deg90 = Rotate90,
+        Deg270 = Rotate270
     }
 }

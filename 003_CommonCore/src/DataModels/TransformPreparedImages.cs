@@ -1,7 +1,7 @@
 using System.Windows.Media.Imaging;
 using Common.Core.Interfaces;
 
-namespace Common.Core.DataModels.Parameters
+namespace Common.Core.DataModels
 {
     /// <summary>
     /// What a layer transform is edited over: the layer, its image alone and the image behind it.

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Media;
+using Common.Core.DataModels.Parameters;
+using Common.Core.DTO;
+using Common.Core.Interfaces;
+using Common.Infrastructure.Models.FlipRotate;
+using MiplWrapper;
+
+namespace Common.Core.Operations.Layers
+{
+    /// <summary>
+    /// Sets a filter's parameters back to their defaults.
+    /// </summary>
+    public class ResetFilterOperation : ProcessingOperation
+    {
+        private uint FilterID { get; }
+
+        public ResetFilterOperation(uint filterID)
+        {
+            FilterID = filterID;
+        }
+
+        public override void Execute(IProcessingExtended processingManager)
+        {
+            processingManager.ResetFilterParameters(FilterID);
+        }
+    }
+}

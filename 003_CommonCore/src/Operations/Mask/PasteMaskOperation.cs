@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Media;
+using Common.Core.DataModels.Parameters;
+using Common.Core.DTO;
+using Common.Core.Interfaces;
+using Common.Infrastructure.Models.FlipRotate;
+using MiplWrapper;
+
+namespace Common.Core.Operations.Mask
+{
+    /// <summary>
+    /// Pastes the mask clipboard onto a layout.
+    /// </summary>
+    public class PasteMaskOperation : ProcessingOperation
+    {
+        private uint LayerID { get; }
+
+        public PasteMaskOperation(uint layerID)
+        {
+            LayerID = layerID;
+        }
+
+        public override void Execute(IProcessingExtended processingManager)
+        {
+            processingManager.PasteMask(LayerID);
+        }
+    }
+}

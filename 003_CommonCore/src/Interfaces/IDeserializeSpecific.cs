@@ -1,5 +1,7 @@
 using System.Drawing;
 using System.Threading;
+using System.Threading.Tasks;
+using Common.Core.Interfaces.History;
 using Common.Infrastructure.Enums;
 using MiplWrapper;
 using PListNet.Nodes;
@@ -21,5 +23,18 @@ namespace Common.Core.Interfaces
         IMiplImage LoadImage(string fileName, CancellationToken cancellationToken, long loaderId = -1);
 
         Size GetCanvasSize();
+
+        /// <summary>
+        /// Loads the document's original image, named in the document's root node, into the
+        /// document.
+        /// </summary>
+        Task<ILoadDocumentResult<T>> LoadInitialAsync(DictionaryNode node, T document, string documentName, IRenderManager renderManager,
+            CancellationToken cancellationToken, long loaderId = -1);
+
+        /// <summary>
+        /// Loads the original image a host plugin handed over into the document.
+        /// </summary>
+        Task<ILoadDocumentResult<T>> LoadInitialPluginSmartAsync(T document, IRenderManager renderManager, CancellationToken cancellationToken,
+            string originalImagePath, string originalImageName, long loaderId = -1);
     }
 }

@@ -31,6 +31,19 @@ namespace MiplWrapper
             _image = new NativeMiplImage(Module1.CreateImage(width, height, pixels));
         }
 
+        /// <summary>
+        /// Gives the engine an image made of the pixels.
+        /// </summary>
+        public unsafe MiplImage(MiplImageData data)
+        {
+            if (data == null)
+            {
+                throw new ArgumentNullException(nameof(data));
+            }
+
+            _image = new NativeMiplImage(Module1.CreateImage(data.Width, data.Height, data.Pixels));
+        }
+
         public Size GetSize() => new Size(GetWidth(), GetHeight());
 
         /// <summary>

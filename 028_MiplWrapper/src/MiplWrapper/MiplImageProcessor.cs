@@ -126,15 +126,27 @@ namespace MiplWrapper
 
         #region Layers
 
+        /// <summary>
+        /// Adds a layer after the given one (at the top when there is none), or a filter of the
+        /// parent layer.
+        /// </summary>
         public void AddLayer(uint id, IMiplImage image, uint? insertAfterId, uint? parentId, bool isFirstChild = false)
         {
             lock (_sync)
             {
                 var layer = new LayerState { Id = id, Image = image, ParentId = parentId };
                 int index;
-                if (isFirstChild && parentId.HasValue)
+                if (parentId.HasValue && _layers.Any(item => item.Id == parentId.Value))
                 {
+                    // A filter goes first among its layer's filters, or after the last of them.
                     index = _layers.FindIndex(item => item.Id == parentId.Value) + 1;
+                    if (!isFirstChild)
+                    {
+                        while (index < _layers.Count && _layers[index].ParentId == parentId.Value)
+                        {
+                            index++;
+                        }
+                    }
                 }
                 else if (insertAfterId.HasValue && _layers.Any(item => item.Id == insertAfterId.Value))
                 {

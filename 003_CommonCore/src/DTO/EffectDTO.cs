@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Common.Core.DTO
 {
-    public class EffectDTO : IEffectDTO
+    public class EffectDTO : IEffectDTO, IEffectMIPL
     {
         public string Name { get; set; }
 

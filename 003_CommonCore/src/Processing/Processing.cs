@@ -24,7 +24,10 @@ namespace Common.Core.Processing
     {
         private readonly RenderQueueProcessing _queue;
         private readonly HashSet<uint> _renderMasks = new HashSet<uint>();
-        private readonly List<System.Windows.Point> _strokes = new List<System.Windows.Point>();
+        /// <summary>
+        /// The points of the strokes of the brush or stamp being painted.
+        /// </summary>
+        private readonly List<(double X, double Y)> _strokes = new List<(double X, double Y)>();
         private Dictionary<uint, IMiplImage> _effectContext = new Dictionary<uint, IMiplImage>();
         private MiplImageProcessor _processor;
         private Action _processorUpdated;
@@ -288,7 +291,7 @@ namespace Common.Core.Processing
 
         public void StartBrush() => _strokes.Clear();
 
-        public void Stroke(System.Windows.Point point) => _strokes.Add(point);
+        public void Stroke(System.Windows.Point point) => _strokes.Add((point.X, point.Y));
 
         /// <summary>
         /// Ends the strokes. The stand-in engine paints nothing into the mask.
@@ -330,11 +333,11 @@ namespace Common.Core.Processing
 
         public void SetClonePoint(System.Windows.Point point) => _strokes.Clear();
 
-        public void SetStampPoint(System.Windows.Point point) => _strokes.Add(point);
+        public void SetStampPoint(System.Windows.Point point) => _strokes.Add((point.X, point.Y));
 
         public void StartCloneAndStampBrush() => _strokes.Clear();
 
-        public void StrokeCloneAndStamp(System.Windows.Point point) => _strokes.Add(point);
+        public void StrokeCloneAndStamp(System.Windows.Point point) => _strokes.Add((point.X, point.Y));
 
         public void PreviewCloneAndStamp(System.Windows.Point point)
         {

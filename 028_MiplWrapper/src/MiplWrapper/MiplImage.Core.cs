@@ -95,10 +95,14 @@ namespace MiplWrapper
         /// </summary>
         public float GetImageSpecificDefaultParameter(string effectName, string parameterName) => 0f;
 
-        public TemperatureTintData GetTemperatureTintForImage() => _imageTemperatureTint;
+        /// <summary>
+        /// The white balance the engine measures; the stand-in engine measures none and reports
+        /// daylight (6500 K) without tint, for the whole image and for every point or pixel.
+        /// </summary>
+        public TemperatureTintData GetTemperatureTintForImage() => _imageTemperatureTint ?? new TemperatureTintData { Temperature = 6500, Tint = 0 };
 
-        public TemperatureTintData GetTemperatureTintForImagePoint(Point point) => _imageTemperatureTint;
+        public TemperatureTintData GetTemperatureTintForImagePoint(Point point) => GetTemperatureTintForImage();
 
-        public TemperatureTintData GetTemperatureTintForImagePixel(PixelRGBFloat pixel) => _imageTemperatureTint;
+        public TemperatureTintData GetTemperatureTintForImagePixel(PixelRGBFloat pixel) => GetTemperatureTintForImage();
     }
 }

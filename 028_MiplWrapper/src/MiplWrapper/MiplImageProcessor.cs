@@ -29,7 +29,10 @@ namespace MiplWrapper
             public float FiltersAmount = 1;
             public MiplBlendMode BlendMode = MiplBlendMode.Normal;
             public ImageMappingModes MappingMode = ImageMappingModes.NoMappingMode;
-            public Matrix? Transform;
+            /// <summary>
+            /// M11, M12, M21, M22, OffsetX, OffsetY; null for none.
+            /// </summary>
+            public double[] Transform;
             public List<byte> Mask;
             public readonly Dictionary<uint, EffectState> Effects = new Dictionary<uint, EffectState>();
 
@@ -264,9 +267,17 @@ namespace MiplWrapper
 
         public void SetImageMappingMode(uint id, ImageMappingModes mode) => Set(id, layer => layer.MappingMode = mode);
 
-        public Matrix? GetTransformMatrix(uint id) => Get(id, layer => layer.Transform);
+        public Matrix? GetTransformMatrix(uint id)
+        {
+            var values = Get(id, layer => layer.Transform);
+            return values == null ? null : new Matrix(values[0], values[1], values[2], values[3], values[4], values[5]);
+        }
 
-        public void SetTransformMatrix(uint id, Matrix matrix) => Set(id, layer => layer.Transform = matrix);
+        public void SetTransformMatrix(uint id, Matrix matrix)
+        {
+            var values = new[] { matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.OffsetX, matrix.OffsetY };
+            Set(id, layer => layer.Transform = values);
+        }
 
         #endregion
 

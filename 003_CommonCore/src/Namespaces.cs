@@ -98,9 +98,3 @@ namespace Common.Core.Processing.AdjustmentsProcessing
     }
 }
 
-namespace Common.Core.Events.DocumentEvents
-{
-    internal static class NamespaceHolder
-    {
-    }
-}

@@ -1,12 +1,9 @@
 namespace Common.Infrastructure.Enums
 {
     /// <summary>
-    /// The lens correction values of a layer's develop parameters.
+    /// Which develop parameter of a layer changed. No file of the editor core names one.
     /// </summary>
     public enum DevelopParametersEnum
     {
-        FixLensDistortion,
-        RemoveChromaticAberration,
-        Defringe
     }
 }

@@ -12,15 +12,14 @@ namespace Common.Infrastructure.Enums
         LowestPriority = 900,
 
         /// <summary>
-        /// The same levels under the names the editor core's task manager uses; Main and Low are
-        /// its default and background levels.
+        /// The same levels under the names the editor core's task manager uses; Main is its
+        /// default level.
         /// </summary>
         UrgentQueue = HighestPriority,
         Immediate = HighPriority,
         Normal = NormalPriority,
         Main = NormalPriority,
         BelowNormal = LowPriority,
-        Low = LowPriority,
         Deferred = LowestPriority
     }
 }

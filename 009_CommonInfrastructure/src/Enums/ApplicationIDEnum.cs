@@ -1,10 +1,12 @@
 namespace Common.Infrastructure.Enums
 {
     /// <summary>
-    /// The product a start belongs to; the image engine picks its context from it.
+    /// Which product the running program is; the image engine picks its context from it.
     /// </summary>
     public enum ApplicationIDEnum
     {
+        Unknown = 0,
+        ContentSDK,
         LuminarNeo,
         DamLuminarNeo = LuminarNeo,
         SydalinMac5,

@@ -9,6 +9,17 @@ namespace Common.Infrastructure.Enums
         HighPriority = 200,
         NormalPriority = 300,
         LowPriority = 500,
-        LowestPriority = 900
+        LowestPriority = 900,
+
+        /// <summary>
+        /// The same levels under the names the editor core's task manager uses; Main is its
+        /// default level.
+        /// </summary>
+        UrgentQueue = HighestPriority,
+        Immediate = HighPriority,
+        Normal = NormalPriority,
+        Main = NormalPriority,
+        BelowNormal = LowPriority,
+        Deferred = LowestPriority
     }
 }

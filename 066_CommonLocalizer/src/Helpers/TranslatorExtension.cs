@@ -15,12 +15,13 @@ namespace Common.Localizer.Helpers
         }
 
         /// <summary>
-        /// Puts the running program's product name in place of the &lt;AppName&gt; token.
+        /// The string with each "&lt;AppName&gt;" replaced by the running program's product name.
         /// </summary>
         public static string ReplaceAppName(this string text)
         {
-            var product = Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyProductAttribute>()?.Product;
-            return product == null ? text : text?.Replace(AppNameToken, product);
+            var entry = Assembly.GetEntryAssembly();
+            var appName = entry?.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? entry?.GetName().Name ?? string.Empty;
+            return text?.Replace(AppNameToken, appName);
         }
     }
 }

@@ -1,0 +1,93 @@
+// Some files import namespaces of this assembly from which they use nothing. These declarations
+// only give those namespaces a type, with no members.
+namespace Common.Core.Constants
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Adjustments
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.EnvironmentProvider
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.ExtensionsMethods
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Factory
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Providers.SpecialProviders
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.DataModels.WorkspaceDataModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Interfaces.SessionHistory
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.MiplModels.FilterAdjustmentLayers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.CloneAndStamp
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.FlipRotate
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.UndoRedo
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Processing.AdjustmentsProcessing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+

@@ -1,3 +1,5 @@
+// Stand-in for the engine's HDR merge (part of the image engine, not rebuilt): every bracket counts
+// as 0 EV and the merged image is the middle bracket as read.
 using System;
 using System.Collections.Generic;
 using System.Linq;

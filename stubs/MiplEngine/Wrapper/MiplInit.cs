@@ -1,3 +1,5 @@
+// Stand-in for the engine's start and stop (part of the image engine, not rebuilt): it answers
+// success when the engine's data folder exists and loads no ML framework.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,5 @@
+// Stand-in for the engine's reader calls that need no reader (part of the image engine, not
+// rebuilt): no thumbnails or metadata; images are written through the WPF encoders.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,3 +1,5 @@
+// Stand-in for the engine's document processor (part of the image engine, not rebuilt): it keeps
+// what is set and renders the top image layer as it is, cut and scaled; no effect is applied.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

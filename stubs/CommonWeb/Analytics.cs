@@ -11,5 +11,10 @@ namespace Common.Web.Helpers
         {
             Log.Info("Analytics: " + analyticsEvent);
         }
+
+        public static void Send(AnalyticsEventsEnum analyticsEvent, string label)
+        {
+            Log.Info($"Analytics: {analyticsEvent} {label}");
+        }
     }
 }

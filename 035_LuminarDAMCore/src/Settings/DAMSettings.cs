@@ -1,3 +1,4 @@
+using System;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Interfaces;
@@ -52,6 +53,36 @@ namespace Luminar.DAM.Core.Settings
         {
             get => _stateSettings.SelectedGalleryItemHeight;
             set { _stateSettings.SelectedGalleryItemHeight = value; _stateSettings.Save(); }
+        }
+
+        public int LaunchNumber
+        {
+            get => _stateSettings.LaunchNumber;
+            set { _stateSettings.LaunchNumber = value; _stateSettings.Save(); }
+        }
+
+        public bool IsFirstLaunch
+        {
+            get => _stateSettings.IsFirstLaunch;
+            set { _stateSettings.IsFirstLaunch = value; _stateSettings.Save(); }
+        }
+
+        public DateTime FirstLaunchDate
+        {
+            get => _stateSettings.FirstLaunchDate;
+            set { _stateSettings.FirstLaunchDate = value; _stateSettings.Save(); }
+        }
+
+        public bool ShowWelcomeNotification
+        {
+            get => _stateSettings.ShowWelcomeNotification;
+            set { _stateSettings.ShowWelcomeNotification = value; _stateSettings.Save(); }
+        }
+
+        public bool ShowSystemNotification
+        {
+            get => _stateSettings.ShowSystemNotification;
+            set { _stateSettings.ShowSystemNotification = value; _stateSettings.Save(); }
         }
 
         public bool IsExist()

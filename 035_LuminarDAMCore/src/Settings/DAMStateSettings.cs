@@ -34,6 +34,16 @@ namespace Luminar.DAM.Core.Settings
 
         public PreferredItemHeightEnum SelectedGalleryItemHeight { get => _data.SelectedGalleryItemHeight; set => _data.SelectedGalleryItemHeight = value; }
 
+        public int LaunchNumber { get => _data.LaunchNumber; set => _data.LaunchNumber = value; }
+
+        public bool IsFirstLaunch { get => _data.IsFirstLaunch; set => _data.IsFirstLaunch = value; }
+
+        public DateTime FirstLaunchDate { get => _data.FirstLaunchDate; set => _data.FirstLaunchDate = value; }
+
+        public bool ShowWelcomeNotification { get => _data.ShowWelcomeNotification; set => _data.ShowWelcomeNotification = value; }
+
+        public bool ShowSystemNotification { get => _data.ShowSystemNotification; set => _data.ShowSystemNotification = value; }
+
         public bool IsExist()
         {
             return File.Exists(_filePath);
@@ -77,6 +87,11 @@ namespace Luminar.DAM.Core.Settings
             public ViewModesEnum SelectedViewMode { get; set; }
             public NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
             public PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
+            public int LaunchNumber { get; set; }
+            public bool IsFirstLaunch { get; set; } = true;
+            public DateTime FirstLaunchDate { get; set; }
+            public bool ShowWelcomeNotification { get; set; }
+            public bool ShowSystemNotification { get; set; }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Enums;
 
@@ -19,6 +20,16 @@ namespace Luminar.DAM.Core.Settings
         NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
 
         PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
+
+        int LaunchNumber { get; set; }
+
+        bool IsFirstLaunch { get; set; }
+
+        DateTime FirstLaunchDate { get; set; }
+
+        bool ShowWelcomeNotification { get; set; }
+
+        bool ShowSystemNotification { get; set; }
 
         /// <summary>
         /// Whether the settings were ever written.

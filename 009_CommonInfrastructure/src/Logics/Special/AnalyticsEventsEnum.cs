@@ -30,5 +30,6 @@ namespace Common.Infrastructure.Logics.Special
         TopMenu_AccountMySoftware = 19,
         TopMenu_AccountMySettings = 20,
         TopMenu_AccountContactEvderia = 21,
+        Ga_Common_Deferrednotificationappearsold = 22,
     }
 }

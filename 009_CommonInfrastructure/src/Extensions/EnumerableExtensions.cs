@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 
-namespace Common.Infrastructure.Common.Extensions
+namespace Common.Infrastructure.Extensions
 {
     public static class EnumerableExtensions
     {
@@ -15,11 +14,6 @@ namespace Common.Infrastructure.Common.Extensions
         public static List<T> ToSingleItemList<T>(this T item)
         {
             return new List<T> { item };
-        }
-
-        public static ObservableCollection<T> ToObservable<T>(this IEnumerable<T> source)
-        {
-            return new ObservableCollection<T>(source);
         }
     }
 }

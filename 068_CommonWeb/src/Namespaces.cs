@@ -1,0 +1,8 @@
+// Some files import namespaces of this assembly from which they use nothing. This declaration only
+// gives the namespace a type, with no members.
+namespace Common.Web.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

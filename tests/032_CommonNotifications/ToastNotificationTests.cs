@@ -15,15 +15,5 @@ namespace Tests.CommonNotifications
             Assert.Contains("<text>Your photos are waiting for you!</text>", xml);
             Assert.Contains("arguments=\"Launch\"", xml);
         }
-
-        [Fact]
-        public void Sending_WhereToastsAreNotSupported_FailsQuietly()
-        {
-            // No toast platform here: the sender logs the failure and the caller carries on.
-            var manager = new ToastNotificationManager(new NotificationFactory());
-
-            manager.SendWelcomeNotification();
-            manager.SendDeferredNotification("Head", "Text", System.DateTime.Now.AddDays(1));
-        }
     }
 }

@@ -1,5 +1,5 @@
 using Luminar.DAM.Core.Managers;
-using Luminar.DAM.Core.Models.Import;
+using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Infrastructure.Helpers;
 using System;
 using Common.MVVM;
@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using Common.MVVM.Extensions;
 using Common.Infrastructure;
 using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.Extensions;
 
 namespace Luminar.DAM.ImportImagesDialog.ViewModels
 {
@@ -149,9 +150,9 @@ namespace Luminar.DAM.ImportImagesDialog.ViewModels
             SelectedFolder = ReferenceFolders.FirstOrDefault(x => x.Folder == nodeManager.CurrentNode) ?? ReferenceFolders.FirstOrDefault();
             // The default action is the first pair produced by the helper.
             SelectedImportImageActionType = ImportImageActions.Select(x => x.Key).FirstOrDefault();
-            // If OriginalFolders is not among the values, FirstOrDefault yields
+            // If KeepExistingFileStructure is not among the values, FirstOrDefault yields
             // default(OrganizeFoldersType).
-            SelectedOrganizeFoldersType = OrganizeFoldersTypes.Select(x => x.Key).FirstOrDefault(x => x == OrganizeFoldersType.OriginalFolders);
+            SelectedOrganizeFoldersType = OrganizeFoldersTypes.Select(x => x.Key).FirstOrDefault(x => x == OrganizeFoldersType.KeepExistingFileStructure);
             IsIncludeSubfolders = true;
         }
         /// <summary>

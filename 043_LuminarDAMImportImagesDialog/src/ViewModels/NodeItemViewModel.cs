@@ -1,4 +1,3 @@
-using Luminar.DAM.Core.Factories;
 using Luminar.DAM.Core.Models.Nodes;
 using Common.MVVM;
 using System.Windows;

@@ -54,6 +54,11 @@ namespace Common.Infrastructure.Enums
         SaveWorkspace,
         RenameWorkspace,
         EditWorkspace,
-        ApplyWorkspace
+        ApplyWorkspace,
+        Local,
+        Geometric,
+        RecordedAction,
+        Histogram,
+        Others
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Media.Media3D;
 
 namespace Common.MVVM.Helper
 {
@@ -29,6 +30,52 @@ namespace Common.MVVM.Helper
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Returns the nearest ancestor of child that is a T, or null. Content elements (a Run in a
+        /// TextBlock, say) are climbed through the logical tree.
+        /// </summary>
+        public static T FindParent<T>(this DependencyObject child) where T : DependencyObject
+        {
+            var parent = GetParent(child);
+            while (parent != null && !(parent is T))
+            {
+                parent = GetParent(parent);
+            }
+
+            return parent as T;
+        }
+
+        /// <summary>
+        /// Returns the first descendant of parent that is a T (depth first), or null.
+        /// </summary>
+        public static T FindChild<T>(this DependencyObject parent) where T : DependencyObject
+        {
+            if (parent == null)
+                return null;
+
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found)
+                    return found;
+
+                T foundBelow = FindChild<T>(child);
+                if (foundBelow != null)
+                    return foundBelow;
+            }
+
+            return null;
+        }
+
+        private static DependencyObject GetParent(DependencyObject child)
+        {
+            if (child == null)
+                return null;
+
+            return child is Visual || child is Visual3D ? VisualTreeHelper.GetParent(child) : LogicalTreeHelper.GetParent(child);
         }
     }
 }

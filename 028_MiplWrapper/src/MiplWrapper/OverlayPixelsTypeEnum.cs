@@ -6,6 +6,7 @@ namespace MiplWrapper
     public enum OverlayPixelsTypeEnum
     {
         None,
-        SelectedPixels
+        SelectedPixels,
+        Empty
     }
 }

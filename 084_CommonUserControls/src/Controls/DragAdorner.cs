@@ -18,6 +18,7 @@ namespace Common.UserControls.Controls
         private readonly AdornerLayer _adornerLayer;
         private readonly Rectangle _dragImage;
         private double _offsetTop;
+        private Point _origin;
 
         private DragAdorner(UIElement parent, UIElement draggedElement, AdornerLayer adornerLayer)
             : base(parent)
@@ -92,15 +93,19 @@ namespace Common.UserControls.Controls
 
         /// <summary>
         /// Follows the dragged element's current place in the parent, so a list that scrolls
-        /// under the drag carries the image along; OffsetTop is added on top.
+        /// under the drag carries the image along; OffsetTop is added on top. Once the element
+        /// has left the parent (a drop that rebuilds the list), its last place is kept.
         /// </summary>
         public override GeneralTransform GetDesiredTransform(GeneralTransform transform)
         {
-            var origin = _draggedElement.TranslatePoint(new Point(), AdornedElement);
+            if (_draggedElement.IsDescendantOf(AdornedElement))
+            {
+                _origin = _draggedElement.TranslatePoint(new Point(), AdornedElement);
+            }
 
             var result = new GeneralTransformGroup();
             result.Children.Add(base.GetDesiredTransform(transform));
-            result.Children.Add(new TranslateTransform(origin.X, origin.Y + OffsetTop));
+            result.Children.Add(new TranslateTransform(_origin.X, _origin.Y + OffsetTop));
 
             return result;
         }

@@ -1,0 +1,9 @@
+namespace Common.Core.Interfaces
+{
+    /// <summary>
+    /// What an export needs to know about one image; the share dialogs take it beside the document.
+    /// </summary>
+    public interface IExportInformationProvider
+    {
+    }
+}

@@ -15,6 +15,7 @@ using System;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
+using TopToolbarEnabledEvents = Common.Infrastructure.Events.TopToolbarEnabledEvents;
 
 
 namespace Common.Crop.Models
@@ -184,9 +185,9 @@ namespace Common.Crop.Models
             if (!Equals(cropAdjustment, initCropAdjustment))
             {
                 // No flip/rotate info counts as NONE, so the crop is used as given.
-                var orientation = document.ImageStorage.FlipRotateInfo?.GetImageOrientation() ?? ImageOrientationEnum.NONE;
+                var orientation = document.ImageStorage.FlipRotateInfo?.GetImageOrientation() ?? ImageOrientationEnum.None;
 
-                if (orientation != ImageOrientationEnum.NONE && cropAdjustment != null)
+                if (orientation != ImageOrientationEnum.None && cropAdjustment != null)
                 {
                     // The crop is laid out on the oriented image, but CropImage works in stored
                     // image coordinates. Size and center are mapped back before use.

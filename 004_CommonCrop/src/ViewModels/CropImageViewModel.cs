@@ -752,7 +752,7 @@ namespace Common.Crop.ViewModels
 			var flipInfo = iDoc.ImageStorage.FlipRotateInfo;
 
 			// A document with no flip/rotate info is treated as unrotated top-left orientation.
-			var orientation = flipInfo != null ? flipInfo.GetImageOrientation() : ImageOrientationEnum.PhotoshopTopLeft;
+			var orientation = flipInfo != null ? flipInfo.GetImageOrientation() : ImageOrientationEnum.kMiplImageOrientationNormal;
 
 			// A stored crop means the rendered image is already cropped, so the control is given
 			// the uncropped image and the stored crop is mapped into the current orientation.

@@ -10,5 +10,8 @@ namespace Common.Infrastructure.Enums
         LuminarNeo,
         DamLuminarNeo = LuminarNeo,
         SydalinMac5,
+        Lumriver,
+        Luminar,
+        LuminarAI,
     }
 }

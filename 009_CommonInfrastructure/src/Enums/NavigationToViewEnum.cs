@@ -54,6 +54,7 @@ namespace Common.Infrastructure.Enums
         SaveWorkspace,
         RenameWorkspace,
         EditWorkspace,
-        ApplyWorkspace
+        ApplyWorkspace,
+        RetouchMain
     }
 }

@@ -1,0 +1,52 @@
+namespace Common.Infrastructure.Enums
+{
+    /// <summary>
+    /// Crop aspect modes. The first run mirrors the crop control's ratios (Cropping.Enums.CropRatioEnum);
+    /// the second is the list the crop toolbar offers, where ImageRatio keeps the image's own ratio,
+    /// Free holds none and CustomApect is the user's own.
+    /// </summary>
+    public enum CropModeEnum
+    {
+        Unchecked,
+        Square,
+        Ratio_3_2,
+        Ratio_2_3,
+        Ratio_4_3,
+        Ratio_3_4,
+        Ratio_5_4,
+        Ratio_4_5,
+        Ratio_7_5,
+        Ratio_5_7,
+        Ratio_16_9,
+        Ratio_9_16,
+        Ratio_24_36,
+        Ratio_36_24,
+        Ratio_2_1,
+        Ratio_1_2,
+        Ratio_3_1,
+        Ratio_1_3,
+        Ratio_4_1,
+        Ratio_1_4,
+        Custom,
+        Free,
+        ImageRatio,
+        Ratio1_67,
+        Ratio1_85,
+        Ratio2_35,
+        Ratio2_39,
+        Ratio1_2,
+        Ratio2_3,
+        Ratio3_4,
+        Ratio4_5,
+        Ratio8_10,
+        Ratio5_7,
+        Ratio16_20,
+        Ratio4_6,
+        Ratio5_2,
+        Ratio10_13,
+        Ratio15_10,
+        Ratio4_3,
+        Ratio3_2,
+        CustomApect
+    }
+}

@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Common.Infrastructure.Events.TopToolbarEnabledEvents
+{
+    /// <summary>
+    /// Turns the top toolbar's zoom on or off.
+    /// </summary>
+    public class ZoomEnabled : PubSubEvent<bool>
+    {
+    }
+}

@@ -59,6 +59,7 @@ namespace Common.Infrastructure.Enums
         Geometric,
         RecordedAction,
         Histogram,
-        Others
+        Others,
+        RetouchMain
     }
 }

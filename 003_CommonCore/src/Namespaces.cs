@@ -91,3 +91,16 @@ namespace Common.Core.Processing.AdjustmentsProcessing
     }
 }
 
+namespace Common.Core.DataModels.Processing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

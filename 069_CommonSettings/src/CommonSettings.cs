@@ -62,6 +62,29 @@ namespace Common.Settings
             }
         }
 
+        /// <summary>
+        /// The looks group the user last chose; 0 until one is chosen.
+        /// </summary>
+        public int GetLastSelectedGroupPresetId()
+        {
+            lock (_sync)
+            {
+                return _values.LastSelectedGroupPresetId;
+            }
+        }
+
+        public void SetLastSelectedGroupPresetId(int idGroup)
+        {
+            lock (_sync)
+            {
+                if (_values.LastSelectedGroupPresetId != idGroup)
+                {
+                    _values.LastSelectedGroupPresetId = idGroup;
+                    Save();
+                }
+            }
+        }
+
         private static Values Load(string filePath)
         {
             try
@@ -95,6 +118,8 @@ namespace Common.Settings
         private class Values
         {
             public List<string> FavoritePresets { get; set; } = new List<string>();
+
+            public int LastSelectedGroupPresetId { get; set; }
         }
     }
 }

@@ -16,6 +16,15 @@ namespace Common.Core.Containers
             public static ProcessingSettings ProcessingSettings { get; set; }
 
             public static bool IsRawDevelopApplyInLoadImage { get; set; }
+
+            /// <summary>
+            /// The extension of a look file, such as ".lmp", or "lmp" without the dot.
+            /// </summary>
+            public static string GetPresetExtension(bool withDot)
+            {
+                var extension = ProcessingSettings.PresetFileExtension;
+                return withDot ? extension : extension.TrimStart('.');
+            }
         }
     }
 }

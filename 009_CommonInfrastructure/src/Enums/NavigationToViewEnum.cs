@@ -54,6 +54,13 @@ namespace Common.Infrastructure.Enums
         SaveWorkspace,
         RenameWorkspace,
         EditWorkspace,
-        ApplyWorkspace
+        ApplyWorkspace,
+
+        /// <summary>
+        /// The editor's modules as the looks panel names them.
+        /// </summary>
+        EditorCrop,
+        EditorHistogram,
+        EditorAdjustmentMasks
     }
 }

@@ -30,5 +30,25 @@ namespace Common.MVVM.Helper
 
             return null;
         }
+
+        /// <summary>
+        /// Returns the first descendant of parent of type T (depth first), or null.
+        /// </summary>
+        public static T FindChild<T>(this DependencyObject parent) where T : DependencyObject
+        {
+            if (parent == null)
+                return null;
+
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                T found = child as T ?? FindChild<T>(child);
+                if (found != null)
+                    return found;
+            }
+
+            return null;
+        }
     }
 }

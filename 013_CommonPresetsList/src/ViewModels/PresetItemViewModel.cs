@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Forms;
 using System.Windows.Media.Imaging;
 using Common.Core.Containers;
+using static Common.Core.Containers.AppStorages;
 using Common.Core.DataModels;
 using Common.Core.Helpers.OperationsHelper;
 using Common.Infrastructure.MenuItems;

@@ -24,6 +24,7 @@ using Prism.Commands;
 using Common.Localizer.Helpers;
 using Unity;
 using Common.Core.Containers;
+using static Common.Core.Containers.AppStorages;
 using Common.Core.Helpers.OperationsHelper;
 
 namespace Common.PresetsList.ViewModels

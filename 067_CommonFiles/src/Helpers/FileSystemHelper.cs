@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
@@ -5,6 +6,14 @@ namespace Common.Files.Helpers
 {
     public static class FileSystemHelper
     {
+        /// <summary>
+        /// Opens the file's folder in the Windows file manager with the file selected.
+        /// </summary>
+        public static void FileSelect(string filePath)
+        {
+            Process.Start("explorer.exe", "/select,\"" + filePath + "\"");
+        }
+
         public static void CreateDirectoryIfNotExists(string path)
         {
             if (!Directory.Exists(path))

@@ -11,7 +11,7 @@ namespace Common.Core.Helpers.OperationsHelper
         /// <summary>
         /// Replaces each character a file name cannot hold with an underscore.
         /// </summary>
-        public static string ReplaceIllegalChartersInPresetName(string name)
+        public static string ReplaceIllegalChartersInPresetName(this string name)
         {
             var invalid = Path.GetInvalidFileNameChars().Concat(new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' }).ToArray();
             return new string((name ?? string.Empty).Select(c => invalid.Contains(c) ? '_' : c).ToArray());

@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Common.Core.Events.DocumentEvents
+{
+    /// <summary>
+    /// The current document left the editor.
+    /// </summary>
+    public class DocumentUnloaded : PubSubEvent
+    {
+    }
+}

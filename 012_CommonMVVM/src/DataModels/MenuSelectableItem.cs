@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+using Common.Infrastructure.MenuItems;
+
+namespace Common.MVVM.DataModels
+{
+    /// <summary>
+    /// A menu entry that runs its command when chosen.
+    /// </summary>
+    public class MenuSelectableItem : ObservableItem, ICommonMenuItem
+    {
+        private bool _isChecked;
+
+        public MenuSelectableItem(string name, ICommand command)
+        {
+            Name = name;
+            Command = command;
+        }
+
+        public bool CanDelete { get; set; }
+        public List<ICommonMenuItem> Children { get; set; }
+        public ICommand Command { get; set; }
+        public ICommand DeleteCommand { get; set; }
+        public bool HasInputGestureText => !string.IsNullOrEmpty(InputGestureText);
+        public bool HasSubItems => Children != null && Children.Any();
+        public double ImageHeight { get; set; }
+        public BitmapImage Image { get; set; }
+        public FrameworkElement ImageControl => Image == null ? null : new Image { Source = Image, Width = ImageWidth, Height = ImageHeight };
+        public string InputGestureText { get; set; }
+        public object ItemData { get; set; }
+        public ICommand MouseEnterCommand { get; set; }
+        public string Name { get; set; }
+        public double ImageWidth { get; set; }
+
+        public bool IsChecked
+        {
+            get => _isChecked;
+            set => SetProperty(ref _isChecked, value);
+        }
+
+        /// <summary>
+        /// Checks the entry when data is its ItemData, and unchecks it otherwise.
+        /// </summary>
+        public bool UpdateIsChecked(object data)
+        {
+            IsChecked = Equals(ItemData, data);
+            return IsChecked;
+        }
+
+        public void Uncheck()
+        {
+            IsChecked = false;
+        }
+    }
+}

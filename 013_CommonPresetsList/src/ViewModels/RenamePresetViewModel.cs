@@ -42,6 +42,7 @@ namespace Common.PresetsList.ViewModels
                 {
                     _name = value;
                     RaisePropertyChanged(() => Name);
+                    _renameCommand?.RaiseCanExecuteChanged();
                 }
             }
         }

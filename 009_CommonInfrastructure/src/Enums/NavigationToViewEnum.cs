@@ -60,6 +60,13 @@ namespace Common.Infrastructure.Enums
         RecordedAction,
         Histogram,
         Others,
-        RetouchMain
+        RetouchMain,
+
+        /// <summary>
+        /// The editor's modules as the looks panel names them.
+        /// </summary>
+        EditorCrop,
+        EditorHistogram,
+        EditorAdjustmentMasks
     }
 }

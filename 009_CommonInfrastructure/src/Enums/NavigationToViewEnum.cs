@@ -54,6 +54,10 @@ namespace Common.Infrastructure.Enums
         SaveWorkspace,
         RenameWorkspace,
         EditWorkspace,
-        ApplyWorkspace
+        ApplyWorkspace,
+        CurrentView,
+        ViewImageLuminar,
+        GLImageViewer,
+        Home
     }
 }

@@ -12,6 +12,7 @@ namespace Common.Infrastructure.Enums
         /// The same modes under the names the editor core uses.
         /// </summary>
         FitToScreen = Fit,
-        Original = Zoom100
+        Original = Zoom100,
+        ZoomedToScreen = Zoom100
     }
 }

@@ -10,5 +10,7 @@ namespace Common.Infrastructure.Enums
         LuminarNeo,
         DamLuminarNeo = LuminarNeo,
         SydalinMac5,
+        LuminarFlex,
+        AirBrush,
     }
 }

@@ -16,6 +16,7 @@ namespace Common.Transform.ViewModels
   using Common.Settings;
   using Common.Transform.Models;
   using Common.Transform.Views;
+  using Luminar.PreviewImage.ViewModels;
   using Prism.Events;
   using Unity;
 
@@ -435,7 +436,7 @@ namespace Common.Transform.ViewModels
       {
         case ApplicationIDEnum.LuminarFlex:
         case ApplicationIDEnum.AirBrush:
-          ToolbarView = new TransformToolbarLuminarView();
+          ToolbarView = new TransformToolbarSydalinView();
           break;
       }
 
@@ -522,7 +523,7 @@ namespace Common.Transform.ViewModels
       _model.NavigateTo(_document);
       ViewboxSize = _model.ViewboxSize;
       TextureSize = _model.TextureSize;
-      _zoomImageViewModel.LoadControlSettings(document);
+      _zoomImageViewModel.LoadControlSettings(ControlSettings);
       // The grid scale resets to 1 on each entry, so a flip sign from an earlier visit does not
       // carry over to a new document.
       GridScaleX = GridScaleY = 1;

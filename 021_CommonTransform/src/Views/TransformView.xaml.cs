@@ -4,6 +4,7 @@ using Common.Infrastructure;
 using Common.Transform.Models;
 using Common.Transform.ViewModels;
 using Unity;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Common.Transform.Views
 {

@@ -1,4 +1,5 @@
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.ImageView;
 using Common.Infrastructure.Enums;
 using Common.MVVM;
 using Luminar.PreviewImage.Models;
@@ -277,6 +278,21 @@ namespace Luminar.PreviewImage.ViewModels
         public void UnloadModel()
         {
             _zoomImageModel.UnloadModel();
+        }
+
+        /// <summary>
+        /// Loads the zoom model, then starts in the zoom mode the settings ask for, if any.
+        /// </summary>
+        public void LoadControlSettings(IControlSettings controlSettings)
+        {
+            LoadModel();
+            _moveModel.LoadControlSettings(controlSettings);
+        }
+
+        public void ResetControlSettings()
+        {
+            UnloadModel();
+            _moveModel.ResetControlSettings();
         }
 
         /// <summary>

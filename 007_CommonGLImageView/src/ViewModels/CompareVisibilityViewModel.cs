@@ -1,5 +1,6 @@
 using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.Models;
+using Luminar.PreviewImage.Models;
 using Common.MVVM;
 using Common.Core.Interfaces;
 

@@ -8,6 +8,7 @@ using Common.Core.Events;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.Models;
+using Luminar.PreviewImage.ViewModels;
 using Prism.Commands;
 using Common.Settings;
 using Common.GLImageView.UserControls;

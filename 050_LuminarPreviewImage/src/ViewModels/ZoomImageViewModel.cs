@@ -16,7 +16,7 @@ namespace Luminar.PreviewImage.ViewModels
     /// Forwards mouse, wheel and touch input to the move model and mirrors zoom mode, scale and
     /// position from the zoom model into bindable properties.
     /// </summary>
-    public class ZoomImageViewModel : ObservableItem
+    public class ZoomImageViewModel : ObservableItem, IZoomImageViewModel
     {
         #region Fields
 
@@ -293,6 +293,11 @@ namespace Luminar.PreviewImage.ViewModels
         {
             UnloadModel();
             _moveModel.ResetControlSettings();
+        }
+
+        public void SetCurrentValues()
+        {
+            _zoomImageModel.SetCurrentValues();
         }
 
         /// <summary>

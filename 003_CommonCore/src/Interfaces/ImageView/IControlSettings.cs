@@ -1,10 +1,12 @@
+using System;
+using System.Windows;
 using Common.Infrastructure.Enums;
 
 namespace Common.Core.Interfaces.ImageView
 {
     /// <summary>
-    /// What a tool allows the image view while the tool is shown: compare modes and the zoom mode
-    /// it starts in.
+    /// What a tool allows the image view while the tool is shown: compare modes, the zoom mode
+    /// it starts in, and the callbacks that receive its strokes.
     /// </summary>
     public interface IControlSettings
     {
@@ -16,5 +18,19 @@ namespace Common.Core.Interfaces.ImageView
         /// Null keeps the zoom mode the view already has.
         /// </summary>
         ZoomModeEnum? StartZoomMode { get; }
+
+        /// <summary>
+        /// Stroke callbacks, with points in image pixels; any of them may be null.
+        /// </summary>
+        Action<Point> StartDraw { get; }
+
+        Action<Point> Drawing { get; }
+
+        Action StopDraw { get; }
+
+        /// <summary>
+        /// The pointer moving over the image while no stroke is drawn.
+        /// </summary>
+        Action<Point> Moving { get; }
     }
 }

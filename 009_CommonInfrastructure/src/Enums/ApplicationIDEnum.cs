@@ -13,5 +13,7 @@ namespace Common.Infrastructure.Enums
         Lumriver,
         Luminar,
         LuminarAI,
+        LuminarFlex,
+        AirBrush,
     }
 }

@@ -67,6 +67,10 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         EditorCrop,
         EditorHistogram,
-        EditorAdjustmentMasks
+        EditorAdjustmentMasks,
+        CurrentView,
+        ViewImageLuminar,
+        GLImageViewer,
+        Home
     }
 }

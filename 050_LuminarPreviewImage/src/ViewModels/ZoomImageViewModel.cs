@@ -1,4 +1,5 @@
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.ImageView;
 using Common.Infrastructure.Enums;
 using Common.MVVM;
 using Luminar.PreviewImage.Models;
@@ -15,7 +16,7 @@ namespace Luminar.PreviewImage.ViewModels
     /// Forwards mouse, wheel and touch input to the move model and mirrors zoom mode, scale and
     /// position from the zoom model into bindable properties.
     /// </summary>
-    public class ZoomImageViewModel : ObservableItem
+    public class ZoomImageViewModel : ObservableItem, IZoomImageViewModel
     {
         #region Fields
 
@@ -277,6 +278,26 @@ namespace Luminar.PreviewImage.ViewModels
         public void UnloadModel()
         {
             _zoomImageModel.UnloadModel();
+        }
+
+        /// <summary>
+        /// Loads the zoom model, then starts in the zoom mode the settings ask for, if any.
+        /// </summary>
+        public void LoadControlSettings(IControlSettings controlSettings)
+        {
+            LoadModel();
+            _moveModel.LoadControlSettings(controlSettings);
+        }
+
+        public void ResetControlSettings()
+        {
+            UnloadModel();
+            _moveModel.ResetControlSettings();
+        }
+
+        public void SetCurrentValues()
+        {
+            _zoomImageModel.SetCurrentValues();
         }
 
         /// <summary>

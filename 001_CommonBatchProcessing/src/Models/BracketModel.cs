@@ -4,7 +4,6 @@ using System.Linq;
 using Common.BatchProcessing.Helpers;
 using Common.BatchProcessing.ViewModels;
 using Common.Core.MiplModels;
-using Common.Files.Models;
 using MiplWrapper;
 
 namespace Common.BatchProcessing.Models

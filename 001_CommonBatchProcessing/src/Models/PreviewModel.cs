@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Threading.Tasks;
 using Common.BatchProcessing.DataModels;
 using Common.Core.MiplModels;
-using Common.Files.Models;
+using Common.Core.Models;
 using MiplWrapper;
 
 namespace Common.BatchProcessing.Models

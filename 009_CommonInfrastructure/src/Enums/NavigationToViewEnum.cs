@@ -54,6 +54,16 @@ namespace Common.Infrastructure.Enums
         SaveWorkspace,
         RenameWorkspace,
         EditWorkspace,
-        ApplyWorkspace
+        ApplyWorkspace,
+
+        /// <summary>
+        /// The editor's modules, in which batch processing is not offered.
+        /// </summary>
+        ImageAdjustmentModule,
+        RawDevelopModule,
+        ExportModule,
+        ColorGradingModule,
+        SlideShowModule,
+        FilmModule
     }
 }

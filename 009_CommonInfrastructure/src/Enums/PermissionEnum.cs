@@ -50,5 +50,10 @@ namespace Common.Infrastructure.Enums
         OpenRaw,
         Premium,
         FilterLensCorrection,
+
+        /// <summary>
+        /// The batch permission under the name the batch dialog uses.
+        /// </summary>
+        FEATURE_BATCH = BatchProcessing,
     }
 }

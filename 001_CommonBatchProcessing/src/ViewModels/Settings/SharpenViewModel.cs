@@ -1,4 +1,5 @@
 using Common.BatchProcessing.DataModels;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.DataModels.Export.Enums;
 using Common.MVVM;
 

@@ -1,0 +1,9 @@
+using Common.ImageProcessing.Primitives;
+
+namespace Common.BatchProcessing.DataModels
+{
+    public class SharpenSettings
+    {
+        public SharpenTypes SharpenType { get; set; }
+    }
+}

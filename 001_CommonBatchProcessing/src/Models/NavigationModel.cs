@@ -64,6 +64,11 @@ namespace Common.BatchProcessing.Models
 
             _window.ShowDialog();
 
+            // A dialog the user closed, rather than CloseBatch, is closed down the same way.
+            if (_window != null)
+            {
+                CloseBatch();
+            }
         }
 
         /// <summary>
@@ -87,6 +92,9 @@ namespace Common.BatchProcessing.Models
         /// </summary>
         public void CloseBatch()
         {
+            // The page shown is told first, so that a running batch stops.
+            _batchViewModel?.CurrentViewModel?.OnClose();
+
             _errorViewModel = null;
             _finishViewModel = null;
             _errorListViewModel = null;

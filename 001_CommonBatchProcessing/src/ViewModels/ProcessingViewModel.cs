@@ -28,6 +28,7 @@ namespace Common.BatchProcessing.ViewModels
         private readonly IFiltersInfo _filtersInfo;
         private BatchData _data;
         private CancellationTokenSource _cancellation;
+        private volatile bool _isClosed;
         private int _progress;
         private string _currentFileName;
 
@@ -92,8 +93,12 @@ namespace Common.BatchProcessing.ViewModels
                     Progress++;
                 }
 
-                var next = _data.Errors.Count > 0 ? BatchNavigationEnum.Error : BatchNavigationEnum.Finish;
-                Application.Current.Dispatcher.Invoke(() => NavgateTo?.Invoke(next, _data));
+                // A closed dialog has no page to move to.
+                if (!_isClosed)
+                {
+                    var next = _data.Errors.Count > 0 ? BatchNavigationEnum.Error : BatchNavigationEnum.Finish;
+                    Application.Current.Dispatcher.Invoke(() => NavgateTo?.Invoke(next, _data));
+                }
             });
         }
 
@@ -105,6 +110,7 @@ namespace Common.BatchProcessing.ViewModels
 
         public override void OnClose()
         {
+            _isClosed = true;
             _cancellation?.Cancel();
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Common.BatchProcessing.DataModels;
 using Common.BatchProcessing.Enums;
 using Common.BatchProcessing.ViewModels.Base;
@@ -16,7 +17,7 @@ namespace Common.BatchProcessing.ViewModels
         public BatchFinishViewModel(BatchData data)
         {
             _data = data;
-            NewBatchCommand = new DelegateCommand(() => NavgateTo?.Invoke(BatchNavigationEnum.Load, new BatchData()));
+            NewBatchCommand = new DelegateCommand(StartNewBatch);
         }
 
         public int ProcessedCount => _data.ProcessedCount;
@@ -26,6 +27,18 @@ namespace Common.BatchProcessing.ViewModels
         public DelegateCommand NewBatchCommand { get; }
 
         public override bool IsRawDevelopApply => AppStorages.AppSettings.IsRawDevelopApplyInLoadImage;
+
+        /// <summary>
+        /// The same data starts again with no images, keeping the settings: the error and finish
+        /// pages keep the data they were made with.
+        /// </summary>
+        private void StartNewBatch()
+        {
+            _data.Files = new List<string>();
+            _data.Errors.Clear();
+            _data.ProcessedCount = 0;
+            NavgateTo?.Invoke(BatchNavigationEnum.Load, _data);
+        }
 
         public override void OnNavigateTo(BatchData data)
         {

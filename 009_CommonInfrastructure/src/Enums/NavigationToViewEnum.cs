@@ -71,6 +71,16 @@ namespace Common.Infrastructure.Enums
         CurrentView,
         ViewImageLuminar,
         GLImageViewer,
-        Home
+        Home,
+
+        /// <summary>
+        /// The editor's modules, in which batch processing is not offered.
+        /// </summary>
+        ImageAdjustmentModule,
+        RawDevelopModule,
+        ExportModule,
+        ColorGradingModule,
+        SlideShowModule,
+        FilmModule
     }
 }

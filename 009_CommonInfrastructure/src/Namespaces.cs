@@ -62,3 +62,10 @@ namespace Common.Infrastructure.Common.Converter
     {
     }
 }
+
+namespace Common.Infrastructure.Events.EditingEvents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

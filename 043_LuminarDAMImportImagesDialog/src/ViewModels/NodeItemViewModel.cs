@@ -1,3 +1,4 @@
+using Luminar.DAM.Core.Factories;
 using Luminar.DAM.Core.Models.Nodes;
 using Common.MVVM;
 using System.Windows;

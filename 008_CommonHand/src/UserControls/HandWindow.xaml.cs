@@ -47,7 +47,7 @@ namespace Common.Hand.UserControls
 
         private void OnClosed(object sender, System.EventArgs e)
         {
-            (hand.DataContext as HandViewModel)?.OnNavigateFrom();
+            (_handView.DataContext as HandViewModel)?.OnNavigateFrom();
             // Teardown order matters: the view model resets first, then the editor module returns,
             // then focus, then fit-to-screen.
             NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.ImageEditor);
@@ -57,7 +57,7 @@ namespace Common.Hand.UserControls
 
         void OnSourceInitialized(object sender, System.EventArgs e)
         {
-            (hand.DataContext as HandViewModel)?.OnFullScreenNavigateTo(_imageDocument);
+            (_handView.DataContext as HandViewModel)?.OnFullScreenNavigateTo(_imageDocument);
         }
 
         private void OnWindowPreviewKeyDown(object sender, KeyEventArgs e)

@@ -81,6 +81,12 @@ namespace Common.Infrastructure.Enums
         ExportModule,
         ColorGradingModule,
         SlideShowModule,
-        FilmModule
+        FilmModule,
+
+        /// <summary>
+        /// The full-screen window over the editor, and the editor it returns to.
+        /// </summary>
+        FullScreenRenderView,
+        ImageEditor
     }
 }

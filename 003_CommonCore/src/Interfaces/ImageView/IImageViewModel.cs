@@ -15,6 +15,8 @@ namespace Common.Core.Interfaces.ImageView
 
         BitmapSource WritableImage { get; set; }
 
+        bool IsMaskVisible { get; set; }
+
         void LoadControlSettings(IControlSettings controlSettings);
 
         void ResetControlSettings();

@@ -104,3 +104,10 @@ namespace Common.Core.Enums
     {
     }
 }
+
+namespace Common.Core.EnumVars
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -13,6 +13,12 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         FitToScreen = Fit,
         Original = Zoom100,
-        ZoomedToScreen = Zoom100
+        ZoomedToScreen = Zoom100,
+
+        /// <summary>
+        /// A mode of its own, with no default scale: a tool that starts in it keeps the scale the
+        /// image has.
+        /// </summary>
+        Drop = 2
     }
 }

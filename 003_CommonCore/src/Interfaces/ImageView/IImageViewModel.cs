@@ -1,4 +1,5 @@
 using System.Windows.Media.Imaging;
+using Common.Core.DataModels;
 
 namespace Common.Core.Interfaces.ImageView
 {
@@ -14,6 +15,11 @@ namespace Common.Core.Interfaces.ImageView
         BitmapSource OriginalImage { get; set; }
 
         BitmapSource WritableImage { get; set; }
+
+        /// <summary>
+        /// The rendered part of the image that a tool shows zoomed; null when no tool shows one.
+        /// </summary>
+        ImageVary PartImageZoom { get; set; }
 
         void LoadControlSettings(IControlSettings controlSettings);
 

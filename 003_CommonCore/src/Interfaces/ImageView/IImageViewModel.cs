@@ -1,4 +1,5 @@
 using System.Windows.Media.Imaging;
+using Common.Core.DataModels;
 
 namespace Common.Core.Interfaces.ImageView
 {
@@ -16,6 +17,11 @@ namespace Common.Core.Interfaces.ImageView
         BitmapSource WritableImage { get; set; }
 
         bool IsMaskVisible { get; set; }
+
+        /// <summary>
+        /// The rendered part of the image that a tool shows zoomed; null when no tool shows one.
+        /// </summary>
+        ImageVary PartImageZoom { get; set; }
 
         void LoadControlSettings(IControlSettings controlSettings);
 

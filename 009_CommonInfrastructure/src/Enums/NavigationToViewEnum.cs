@@ -34,11 +34,8 @@ namespace Common.Infrastructure.Enums
         PlaceCenter,
 
         /// <summary>
-        /// Views as the editor core names them: the same views under their other names, then the
-        /// core's own.
+        /// Views as the editor core names them.
         /// </summary>
-        CloneAndStamp = Clone,
-        FlipAndRotate = SetOrientation,
         Filter,
         Filters,
         Layers,
@@ -87,6 +84,13 @@ namespace Common.Infrastructure.Enums
         /// The full-screen window over the editor, and the editor it returns to.
         /// </summary>
         FullScreenRenderView,
-        ImageEditor
+        ImageEditor,
+
+        /// <summary>
+        /// The same views under the editor core's other names; they come last, so that no later
+        /// member takes their numbers.
+        /// </summary>
+        CloneAndStamp = Clone,
+        FlipAndRotate = SetOrientation
     }
 }

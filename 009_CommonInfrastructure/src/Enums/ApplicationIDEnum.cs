@@ -15,5 +15,7 @@ namespace Common.Infrastructure.Enums
         LuminarAI,
         LuminarFlex,
         AirBrush,
+        Aurora,
+        LightZone,
     }
 }

@@ -91,6 +91,7 @@ namespace Common.Infrastructure.Enums
         /// member takes their numbers.
         /// </summary>
         CloneAndStamp = Clone,
-        FlipAndRotate = SetOrientation
+        FlipAndRotate = SetOrientation,
+        Algorithms = Filters
     }
 }

@@ -19,6 +19,11 @@ namespace Common.Infrastructure.Enums
         /// A mode of its own, with no default scale: a tool that starts in it keeps the scale the
         /// image has.
         /// </summary>
-        Drop = 2
+        Drop = 2,
+
+        /// <summary>
+        /// Fit under the name the orientation tool uses.
+        /// </summary>
+        Fit2Screen = Fit
     }
 }

@@ -5,6 +5,7 @@ using Common.Infrastructure;
 using Common.SetOrientation.ViewModels;
 using Common.UserControls.Controls;
 using Unity;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Common.SetOrientation.Views
 {

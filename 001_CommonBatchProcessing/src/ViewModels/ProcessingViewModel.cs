@@ -136,7 +136,8 @@ namespace Common.BatchProcessing.ViewModels
                     FileName = settings.NamingSettings.GetFilePath(file, GetExtension(export.FileFormat)),
                     OriginalFileName = file,
                     Ext = export.FileFormat == FileFormats.PNG ? ExportFileTypeEnum.PNG
-                        : export.FileFormat == FileFormats.TIFF ? ExportFileTypeEnum.TIFF : ExportFileTypeEnum.JPEG,
+                        : export.FileFormat == FileFormats.TIFF ? ExportFileTypeEnum.TIFF
+                        : export.FileFormat == FileFormats.Gif ? ExportFileTypeEnum.GIF : ExportFileTypeEnum.JPEG,
                     Quality = export.Quality,
                     ColorDepth = (int)export.ColorDepth,
                     Compression = (ExportCompressionTypeEnum)export.CompressionType
@@ -159,6 +160,8 @@ namespace Common.BatchProcessing.ViewModels
                     return ".tif";
                 case FileFormats.JPS:
                     return ".jps";
+                case FileFormats.Gif:
+                    return ".gif";
                 default:
                     return ".jpg";
             }

@@ -5,5 +5,14 @@ namespace Common.Core.Interfaces
     /// </summary>
     public interface IExportInformationProvider
     {
+        string OriginalImagePath { get; }
+
+        string ExportFileName { get; }
+
+        int OriginalImageWidth { get; }
+
+        int OriginalImageHeight { get; }
+
+        IExportManager GetExportManager();
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using Common.Files.Export;
+
 namespace Common.Core.Interfaces
 {
     /// <summary>
@@ -5,5 +8,9 @@ namespace Common.Core.Interfaces
     /// </summary>
     public interface IExportManager
     {
+        /// <summary>
+        /// Writes the image as the parameters say, then calls back.
+        /// </summary>
+        void ExportImage(ExportParameters parameters, Action callback);
     }
 }

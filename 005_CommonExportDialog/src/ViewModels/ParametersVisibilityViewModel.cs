@@ -84,14 +84,14 @@ namespace Common.ExportDialog.ViewModels
       // GIF and unknown formats show none.
       switch (fileFormat)
       {
-        case FileFormats.Jpeg:
-        case FileFormats.Png:
+        case FileFormats.JPEG:
+        case FileFormats.PNG:
           SetValues(true,false, true);
           break;
         case FileFormats.Gif:
           SetValues(false, false, false);
           break;
-        case FileFormats.Tiff:
+        case FileFormats.TIFF:
           SetValues(false, true, true);
           break;
         default:

@@ -246,7 +246,7 @@ namespace Common.ExportDialog.ViewModels
 
       switch (_resizeType)
       {
-        case ResizeTypes.NoResize:
+        case ResizeTypes.ActualSize:
           SetActualSize();
           break;
         case ResizeTypes.LongEdge:

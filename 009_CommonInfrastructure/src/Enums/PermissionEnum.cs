@@ -55,5 +55,12 @@ namespace Common.Infrastructure.Enums
         /// The batch permission under the name the batch dialog uses.
         /// </summary>
         FEATURE_BATCH = BatchProcessing,
+
+        /// <summary>
+        /// The export permissions under the names the export dialog uses.
+        /// </summary>
+        ImageExportColorSpaceChange = ExportNotOnlysRGB,
+        ImageExportResize = ResizeOnExport,
+        ImageExportSharpen = SharpenOnExport,
     }
 }

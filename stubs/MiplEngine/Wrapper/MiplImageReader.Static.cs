@@ -109,6 +109,9 @@ namespace MiplWrapper
                 case ExportFileTypeEnum.PNG:
                     encoder = new PngBitmapEncoder();
                     break;
+                case ExportFileTypeEnum.GIF:
+                    encoder = new GifBitmapEncoder();
+                    break;
                 default:
                     return false;
             }

@@ -8,6 +8,7 @@ namespace Common.Infrastructure.DataModels.Export.Enums
         JPEG,
         PNG,
         TIFF,
-        JPS
+        JPS,
+        Gif
     }
 }

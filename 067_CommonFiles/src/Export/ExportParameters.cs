@@ -1,0 +1,70 @@
+using System.IO;
+using Common.Infrastructure.DataModels.Export.Enums;
+
+namespace Common.Files.Export
+{
+    /// <summary>
+    /// Where and how one image is exported: the file, its format and the size it is written at.
+    /// </summary>
+    public class ExportParameters
+    {
+        public string ExportFileDirectoryPath { get; set; }
+
+        /// <summary> File name without extension. </summary>
+        public string ExportFileName { get; set; }
+
+        public FileFormats FileFormat { get; set; } = FileFormats.JPEG;
+
+        /// <summary> The full path the image is written to; its extension follows the format. </summary>
+        public string ExportFilePath => Path.Combine(ExportFileDirectoryPath ?? string.Empty, (ExportFileName ?? string.Empty) + GetExtension(FileFormat));
+
+        /// <summary> Path of the image the export is made from. </summary>
+        public string FilePathOriginalMiddle { get; set; }
+
+        public double Quality { get; set; } = 90;
+
+        public ColorDepths ColorDepth { get; set; } = ColorDepths.Bits8;
+
+        public ColorSpaces ColorSpace { get; set; }
+
+        public CompressionTypes CompressionType { get; set; }
+
+        public int Resolution { get; set; } = 300;
+
+        public ResizeTypes ResizeType { get; set; }
+
+        public int Width { get; set; }
+
+        public int Height { get; set; }
+
+        public bool IsPluginMode { get; set; }
+
+        /// <summary> Takes the file name without extension from the given path. </summary>
+        public void SetFileName(string path)
+        {
+            ExportFileName = Path.GetFileNameWithoutExtension(path);
+        }
+
+        public ExportParameters Clone()
+        {
+            return (ExportParameters)MemberwiseClone();
+        }
+
+        private static string GetExtension(FileFormats format)
+        {
+            switch (format)
+            {
+                case FileFormats.PNG:
+                    return ".png";
+                case FileFormats.TIFF:
+                    return ".tif";
+                case FileFormats.JPS:
+                    return ".jps";
+                case FileFormats.Gif:
+                    return ".gif";
+                default:
+                    return ".jpg";
+            }
+        }
+    }
+}

@@ -15,5 +15,8 @@ namespace Common.Infrastructure.Enums
         LuminarAI,
         LuminarFlex,
         AirBrush,
+        Aurora,
+        Luminar2018 = Luminar,
+        LuminarAI2019 = LuminarAI,
     }
 }

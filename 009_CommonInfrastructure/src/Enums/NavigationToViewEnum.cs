@@ -91,6 +91,8 @@ namespace Common.Infrastructure.Enums
         /// member takes their numbers.
         /// </summary>
         CloneAndStamp = Clone,
-        FlipAndRotate = SetOrientation
+        FlipAndRotate = SetOrientation,
+        RadialGradient = RadialMask,
+        Workspace = Filters
     }
 }

@@ -13,6 +13,7 @@ using Common.RadialGradient.Models;
 using Common.RadialGradient.Views;
 using Common.ImageView.Models;
 using Prism.Commands;
+using FlipRotate = Common.Infrastructure.Enums.FlipRotate;
 
 namespace Common.RadialGradient.ViewModels
 {

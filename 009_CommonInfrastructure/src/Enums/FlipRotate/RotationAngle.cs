@@ -18,6 +18,8 @@ namespace Common.Infrastructure.Enums.FlipRotate
         Thermal_180 = Rotate180,
         Thermal_270 = Rotate270,
         Deg90 = Rotate90,
-        Deg270 = Rotate270
+        Deg270 = Rotate270,
+        Rotate90CW = Rotate90,
+        Rotate90CCW = Rotate270
     }
 }

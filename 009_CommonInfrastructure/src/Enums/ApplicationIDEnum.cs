@@ -17,5 +17,7 @@ namespace Common.Infrastructure.Enums
         AirBrush,
         Aurora,
         LightZone,
+        Luminar2018 = Luminar,
+        LuminarAI2019 = LuminarAI,
     }
 }

@@ -92,6 +92,8 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         CloneAndStamp = Clone,
         FlipAndRotate = SetOrientation,
-        Algorithms = Filters
+        Algorithms = Filters,
+        RadialGradient = RadialMask,
+        Workspace = Filters
     }
 }

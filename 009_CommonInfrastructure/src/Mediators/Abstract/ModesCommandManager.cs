@@ -61,5 +61,7 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator ResetCropControl { get; protected set; }
 
         public abstract CommandMediator ChangeDodgeBurnBrushMode { get; protected set; }
+
+        public abstract CommandMediator CropAspectRotate { get; protected set; }
     }
 }

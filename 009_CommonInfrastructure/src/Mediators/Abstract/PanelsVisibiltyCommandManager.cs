@@ -35,5 +35,7 @@ namespace Common.Infrastructure.Mediators.Abstract
         /// Takes the brush to paint as its parameter, unlike the parameterless visibility hooks.
         /// </summary>
         public abstract ParametricCommandMediator<SolidColorBrush> ChangeBackground { get; protected set; }
+
+        public abstract CommandMediator SearchDialogVisibilityChange { get; protected set; }
     }
 }

@@ -2,8 +2,6 @@ using System.Resources;
 
 using Common.Core.Containers;
 using Common.Core.Extentions;
-using Common.Core.Mediators;
-using Common.Core.Mediators.Abstract;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.Base;
 using Common.ExportDialog;
@@ -23,7 +21,6 @@ using Common.CredentialsProviders;
 using Common.Infrastructure.ExportDialog;
 using Common.Infrastructure.PictureObjectModel;
 using Common.Notification;
-using StampOverlayManagerType = Luminar.Core.Logics.Overlays.LuminarStampOverlayManager;
 
 
 namespace Luminar.Core.Logics.Modes

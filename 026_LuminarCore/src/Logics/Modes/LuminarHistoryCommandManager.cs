@@ -1,7 +1,5 @@
 using System.Resources;
 
-using Common.Core.Mediators;
-using Common.Core.Mediators.Abstract;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.Base;
 using Common.ExportDialog;
@@ -12,7 +10,6 @@ using Luminar.Core.Models.ChannelMixer;
 using Luminar.Core.Models.History;
 using Common.Notification.Lawyer;
 using Common.PictureObjectModel.Containers;
-using StampOverlayManagerType = Luminar.Core.Logics.Overlays.LuminarStampOverlayManager;
 
 
 namespace Luminar.Core.Logics.Modes

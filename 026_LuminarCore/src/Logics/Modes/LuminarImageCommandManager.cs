@@ -1,8 +1,7 @@
 using System.Resources;
 using Common.Plugin.Containers;
 
-using Common.Core.Mediators;
-using Common.Core.Mediators.Abstract;
+using Common.Infrastructure.Mediators.Base;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.PictureRepresenter.Implementations.OpenCL.Clone;
 using Common.Notification;

@@ -1,8 +1,6 @@
 using System.Resources;
 using Common.Plugin.Containers;
 
-using Common.Core.Mediators;
-using Common.Core.Mediators.Abstract;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.CropComponent.Implementations;
 using Common.NavigationControl.States;

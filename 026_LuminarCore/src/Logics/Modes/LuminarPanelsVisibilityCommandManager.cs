@@ -1,7 +1,5 @@
 using System.Windows.Media;
 
-using Common.Core.Mediators;
-using Common.Core.Mediators.Abstract;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.Base;
 

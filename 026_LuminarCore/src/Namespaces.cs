@@ -20,3 +20,4 @@ namespace Common.Infrastructure.ExportDialog { }
 namespace Common.Infrastructure.PictureObjectModel { }
 namespace Luminar.Core.Models.ChannelMixer { }
 namespace Luminar.Core.Models.Modes { }
+namespace Luminar.Core.Containers { }

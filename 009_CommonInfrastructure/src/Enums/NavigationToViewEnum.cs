@@ -92,6 +92,9 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         CloneAndStamp = Clone,
         FlipAndRotate = SetOrientation,
-        Algorithms = Filters
+        Algorithms = Filters,
+        CloneNStampView = Clone,
+        EraseView = Erase,
+        TransformView = Transform
     }
 }

@@ -1,4 +1,4 @@
-// The command managers import these namespaces and use nothing from them; no file of the program
+// Files of this part import these namespaces and use nothing from them; no file of the program
 // declares anything there.
 namespace Common.Notification.Lawyer { }
 namespace Common.PictureRepresenter.Implementations.OpenCL.Stamp { }
@@ -21,3 +21,5 @@ namespace Common.Infrastructure.PictureObjectModel { }
 namespace Luminar.Core.Models.ChannelMixer { }
 namespace Luminar.Core.Models.Modes { }
 namespace Luminar.Core.Containers { }
+namespace Common.Core.Resources { }
+namespace Common.Core.Storages.Settings { }

@@ -11,6 +11,13 @@ namespace Common.Infrastructure.Enums
         ParseError,
         OpenHistoryStep,
         OpenRawIsDisabled,
-        AddLayerError
+        AddLayerError,
+
+        /// <summary>
+        /// A load that failed for a reason no other member names, and the no-error code under the
+        /// document loaders' names.
+        /// </summary>
+        UNKNOWN_ERROR,
+        NO_ERROR = NoError
     }
 }

@@ -62,5 +62,10 @@ namespace Common.Infrastructure.Enums
         ImageExportColorSpaceChange = ExportNotOnlysRGB,
         ImageExportResize = ResizeOnExport,
         ImageExportSharpen = SharpenOnExport,
+
+        /// <summary>
+        /// Opening raw images handed over by a host plugin.
+        /// </summary>
+        PstlPluginPermission = FilterLensCorrection + 1,
     }
 }

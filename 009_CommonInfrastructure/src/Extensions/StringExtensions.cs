@@ -1,3 +1,5 @@
+using Common.Infrastructure.Enums;
+
 namespace Common.Infrastructure.Extensions
 {
     public static class StringExtensions
@@ -5,6 +7,15 @@ namespace Common.Infrastructure.Extensions
         public static bool IsNullOrEmpty(this string value)
         {
             return string.IsNullOrEmpty(value);
+        }
+
+        /// <summary>
+        /// The tool kind a document or preset names by this identifier; the default kind for a name
+        /// that is none.
+        /// </summary>
+        public static FilterType ToFilterType(this string value)
+        {
+            return System.Enum.TryParse(value, out FilterType filterType) ? filterType : default;
         }
     }
 }

@@ -82,7 +82,7 @@ namespace Luminar.Core.Containers
 		{
 			// The import entries in the open filter depend on the ShowImport permission. The
 			// native document extension is always offered.
-			return ImageFileTypes.GetExtensionFilterForOpenFileDialog(false, ApplicationHelper.IsEnabled(PermissionEnum.ShowImport), DocumentExtension);
+			return ImageFileTypes.GetExtensionFilterForOpenFileDialog(false, ApplicationHelper.Instance.IsEnabled(PermissionEnum.ShowImport), DocumentExtension);
 		}
 
 		public string GetExtensionFilterForSaveFileDialog()
@@ -109,7 +109,7 @@ namespace Luminar.Core.Containers
 		{
 			// Without the custom-workspaces permission, only the built-in clear workspace is
 			// loaded, in place of the user's saved workspaces.
-			if(ApplicationHelper.IsEnabled(PermissionEnum.WorkspacesCustom))
+			if(ApplicationHelper.Instance.IsEnabled(PermissionEnum.WorkspacesCustom))
 			{
 				_workspacesList?.LoadWorkspaces();
 			}

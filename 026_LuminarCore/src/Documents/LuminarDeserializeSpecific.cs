@@ -113,7 +113,7 @@ namespace Luminar.Core.Documents
                     await document.LoadImageFromDocumentAsync(renderManager, cancellationToken, image, imageInfo,
                         fileInfo);
 
-                    result = new LuminarLoadDocumentResult(true, DocumentErrorsEnum.NO_ERROR, error: string.Empty,
+                    result = new LuminarLoadDocumentResult(true, DocumentErrorsEnum.NO_ERROR, errorInfo: string.Empty,
                         document: document);
                 }
             }catch (Exception exc)
@@ -143,7 +143,7 @@ namespace Luminar.Core.Documents
                     await document.LoadImageFromDocumentAsync(renderManager, cancellationToken, image, imageInfo,
                         imageInfo.FileInfo);
 
-                    result = new LuminarLoadDocumentResult(true, DocumentErrorsEnum.NO_ERROR, error: string.Empty,
+                    result = new LuminarLoadDocumentResult(true, DocumentErrorsEnum.NO_ERROR, errorInfo: string.Empty,
                         document: document);
                 }
             }catch (Exception exc)
@@ -171,8 +171,8 @@ namespace Luminar.Core.Documents
             bool isFastRawPreview = false, long loaderId = -1)
         {
             IMiplImage image = null;
-            var isPermissionEnabled = ApplicationHelper.IsEnabled(PermissionEnum.PstlPluginPermission);
-            var imageResult = _imageLoader.OpenImage(path, imageGuid, Size.Empty, cancellationToken,
+            var isPermissionEnabled = ApplicationHelper.Instance.IsEnabled(PermissionEnum.PstlPluginPermission);
+            var imageResult = _imageLoader.OpenImage(path, Size.Empty, cancellationToken,
                 false, false, true, loaderId);
             if (imageResult.LoadResult == MiplReaderErrorCode.IR_OK &&
                 (!imageResult.Image.GetIsRaw() || isPermissionEnabled))

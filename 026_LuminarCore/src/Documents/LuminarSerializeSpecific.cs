@@ -3,6 +3,7 @@ namespace Luminar.Core.Documents
     using System.Collections.Generic;
     using System.Linq;
     using Common.Core.Interfaces;
+    using Common.Core.Storages;
     using PListNet.Nodes;
 
     /// <summary>
@@ -44,6 +45,11 @@ namespace Luminar.Core.Documents
             {
                 node.Add("MPOriginalImagePath", SerializeOriginalImage());
             }
+        }
+
+        public string SerializeFilterIdentifier(Common.Infrastructure.Enums.Filters filterType)
+        {
+            return FilterNamesCollection.ToString(filterType);
         }
 
         private void Init()

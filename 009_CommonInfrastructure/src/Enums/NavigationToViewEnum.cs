@@ -94,6 +94,9 @@ namespace Common.Infrastructure.Enums
         FlipAndRotate = SetOrientation,
         Algorithms = Filters,
         RadialGradient = RadialMask,
-        Workspace = Filters
+        Workspace = Filters,
+        CloneNStampView = Clone,
+        EraseView = Erase,
+        TransformView = Transform
     }
 }

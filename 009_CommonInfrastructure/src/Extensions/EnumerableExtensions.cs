@@ -15,5 +15,13 @@ namespace Common.Infrastructure.Extensions
         {
             return new List<T> { item };
         }
+
+        /// <summary>
+        /// The sequence itself, or an empty one when it is null.
+        /// </summary>
+        public static IEnumerable<T> OrEmptyIfNull<T>(this IEnumerable<T> source)
+        {
+            return source ?? Enumerable.Empty<T>();
+        }
     }
 }

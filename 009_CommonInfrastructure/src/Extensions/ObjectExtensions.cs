@@ -12,5 +12,15 @@ namespace Common.Infrastructure.Extensions
         {
             return value ?? throw new ArgumentNullException(name);
         }
+
+        /// <summary>
+        /// ArgumentNullException naming the argument when the value is null.
+        /// </summary>
+        public static void VerifyNotNull<T>(this T value, string name = null)
+            where T : class
+        {
+            if (value == null)
+                throw new ArgumentNullException(name);
+        }
     }
 }

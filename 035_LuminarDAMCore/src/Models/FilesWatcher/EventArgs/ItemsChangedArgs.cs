@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Luminar.DAM.Core.Models.Nodes;
 
 namespace Luminar.DAM.Core.Models.FilesWatcher.EventArgs

@@ -1,0 +1,59 @@
+using System;
+using DBCoreWinWrapper;
+
+namespace Luminar.DAM.Core.Models
+{
+    /// <summary>
+    /// An image of the catalogue: its database record, current state and file.
+    /// </summary>
+    public interface IDAMImageModel
+    {
+        IDBImageWrapper DBImage { get; }
+
+        string Guid { get; }
+
+        long Id { get; }
+
+        int Width { get; }
+
+        int Height { get; }
+
+        bool IsRaw { get; }
+
+        bool IsVideo { get; }
+
+        TimeSpan VideoDuration { get; set; }
+
+        /// <summary>
+        /// The state the image shows now.
+        /// </summary>
+        IDBImageStateWrapper CurrentState { get; }
+
+        bool IsOriginalState { get; }
+
+        int Rating { get; }
+
+        bool IsRemoved { get; }
+
+        bool IsTrashed { get; }
+
+        /// <summary>
+        /// The file is not where the catalogue has it.
+        /// </summary>
+        bool IsLost { get; }
+
+        bool IsCloudImage { get; }
+
+        string CloudId { get; }
+
+        bool GetIsImageExist();
+
+        bool GetIsImageAccessible();
+
+        bool GetIsPathAccessible();
+
+        string GetFileName();
+
+        string GetImagePath();
+    }
+}

@@ -6,3 +6,12 @@ namespace Luminar.DAM.Core.Factories
     {
     }
 }
+
+// The catalogue's containers wait outside the build; files that import their namespace and use
+// nothing from it yet build meanwhile.
+namespace Luminar.DAM.Core.Containers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -5,6 +5,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Web.Cloud.DataModels;
 using DBCoreWinWrapper;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Interfaces
 {

@@ -31,6 +31,10 @@ namespace Luminar.DAM.Core.Interfaces
 
         bool ShowSystemNotification { get; set; }
 
+        bool IsSurveySkipped { get; set; }
+
+        bool IsSurveyCompleted { get; set; }
+
         bool IsExist();
 
         /// <summary>

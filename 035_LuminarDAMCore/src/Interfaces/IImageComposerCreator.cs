@@ -3,6 +3,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Interfaces.Managers;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Interfaces
 {

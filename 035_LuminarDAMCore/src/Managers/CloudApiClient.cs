@@ -13,6 +13,7 @@ using Common.Infrastructure.Logics.Loggers;
 using Common.Web.Cloud.DataModels;
 using Common.Web.Cloud.Services;
 using DBCoreWinWrapper;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Managers;
 

@@ -9,6 +9,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics.Loggers;
 using DBCoreWinWrapper;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Managers;
 

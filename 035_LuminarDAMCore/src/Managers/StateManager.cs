@@ -14,6 +14,7 @@ using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.EventArgs;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Managers;
 

@@ -85,6 +85,18 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.ShowSystemNotification = value; _stateSettings.Save(); }
         }
 
+        public bool IsSurveySkipped
+        {
+            get => _stateSettings.IsSurveySkipped;
+            set { _stateSettings.IsSurveySkipped = value; _stateSettings.Save(); }
+        }
+
+        public bool IsSurveyCompleted
+        {
+            get => _stateSettings.IsSurveyCompleted;
+            set { _stateSettings.IsSurveyCompleted = value; _stateSettings.Save(); }
+        }
+
         public bool IsExist()
         {
             return _stateSettings.IsExist();

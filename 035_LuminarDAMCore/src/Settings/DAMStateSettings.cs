@@ -44,6 +44,10 @@ namespace Luminar.DAM.Core.Settings
 
         public bool ShowSystemNotification { get => _data.ShowSystemNotification; set => _data.ShowSystemNotification = value; }
 
+        public bool IsSurveySkipped { get => _data.IsSurveySkipped; set => _data.IsSurveySkipped = value; }
+
+        public bool IsSurveyCompleted { get => _data.IsSurveyCompleted; set => _data.IsSurveyCompleted = value; }
+
         public bool IsExist()
         {
             return File.Exists(_filePath);
@@ -92,6 +96,8 @@ namespace Luminar.DAM.Core.Settings
             public DateTime FirstLaunchDate { get; set; }
             public bool ShowWelcomeNotification { get; set; }
             public bool ShowSystemNotification { get; set; }
+            public bool IsSurveySkipped { get; set; }
+            public bool IsSurveyCompleted { get; set; }
         }
     }
 }

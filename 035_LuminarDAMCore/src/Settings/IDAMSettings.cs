@@ -34,6 +34,10 @@ namespace Luminar.DAM.Core.Settings
         /// <summary>
         /// Whether the settings were ever written.
         /// </summary>
+        bool IsSurveySkipped { get; set; }
+
+        bool IsSurveyCompleted { get; set; }
+
         bool IsExist();
     }
 }

@@ -4,6 +4,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Luminar.DAM.Core.Models;
 using System;
 using System.Threading.Tasks;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Interfaces.Managers
 {

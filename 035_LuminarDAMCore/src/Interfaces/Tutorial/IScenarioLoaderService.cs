@@ -1,6 +1,7 @@
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces.Managers;
 using System.Collections.Generic;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Interfaces.Tutorial
 {

@@ -2,6 +2,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces.Managers;
 using System;
 using System.Collections.Generic;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Interfaces.Tutorial
 {

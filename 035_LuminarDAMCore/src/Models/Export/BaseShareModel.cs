@@ -30,6 +30,7 @@ using Common.Web.Helpers;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces;
 using Prism.Events;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Models.Export;
 

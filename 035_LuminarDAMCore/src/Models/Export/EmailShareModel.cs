@@ -11,6 +11,7 @@ using Common.Infrastructure.Logics.Special;
 using Common.Web.Helpers;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 
 namespace Luminar.DAM.Core.Models.Export;

@@ -10,6 +10,7 @@ using MiplWrapper;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Settings;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Models.Search;
 

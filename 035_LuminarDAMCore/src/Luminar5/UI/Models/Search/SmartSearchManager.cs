@@ -25,6 +25,7 @@ using Luminar.DAM.Core.Models.Search;
 using Luminar.DAM.Core.Settings;
 using MiplWrapper;
 using Prism.Events;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar5.UI.Models.Search;
 

@@ -1,0 +1,14 @@
+using System;
+
+namespace Common.Web.Interfaces
+{
+    /// <summary>
+    /// The education page's calls back; it can ask for a fresh account token.
+    /// </summary>
+    public interface IEducationWebClient : IWebClient
+    {
+        event Action RefreshMedusaTokenRequested;
+
+        void HandleRefreshMedusaToken();
+    }
+}

@@ -23,5 +23,13 @@ namespace Common.Infrastructure.Extensions
         {
             return source ?? Enumerable.Empty<T>();
         }
+
+        /// <summary>
+        /// Whether the sequence is there and holds at least one item.
+        /// </summary>
+        public static bool HasItems<T>(this IEnumerable<T> source)
+        {
+            return source != null && source.Any();
+        }
     }
 }

@@ -55,5 +55,10 @@ namespace Luminar.DAM.Core.Models
         string GetFileName();
 
         string GetImagePath();
+
+        /// <summary>
+        /// The view model the image tells of its changes.
+        /// </summary>
+        void SetBehavior(IDAMImageModelBehavior behavior);
     }
 }

@@ -15,5 +15,21 @@ namespace Common.Infrastructure.Extensions
         {
             return new List<T> { item };
         }
+
+        /// <summary>
+        /// The sequence itself, or an empty one when it is null.
+        /// </summary>
+        public static IEnumerable<T> OrEmptyIfNull<T>(this IEnumerable<T> source)
+        {
+            return source ?? Enumerable.Empty<T>();
+        }
+
+        /// <summary>
+        /// Whether the sequence is there and holds at least one item.
+        /// </summary>
+        public static bool HasItems<T>(this IEnumerable<T> source)
+        {
+            return source != null && source.Any();
+        }
     }
 }

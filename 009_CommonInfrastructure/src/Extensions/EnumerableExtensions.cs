@@ -1,10 +1,16 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace Common.Infrastructure.Extensions
 {
     public static class EnumerableExtensions
     {
+        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source)
+        {
+            return new ObservableCollection<T>(source);
+        }
+
         public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> source)
             where T : class
         {

@@ -1,3 +1,4 @@
+using Common.Infrastructure.Interfaces.Instruments;
 using Luminar.DAM.Infrastructure.ViewModels.Instruments;
 using System.Threading.Tasks;
 

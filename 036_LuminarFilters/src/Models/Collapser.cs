@@ -1,4 +1,5 @@
 using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.Interfaces.Instruments;
 using Luminar.DAM.Infrastructure.ViewModels.Instruments;
 using Luminar.Filters.Interfaces;
 using System.Threading.Tasks;

@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace Common.Infrastructure.Interfaces.Instruments
 {
     /// <summary>
@@ -5,5 +7,13 @@ namespace Common.Infrastructure.Interfaces.Instruments
     /// </summary>
     public interface ICollapsible
     {
+        Task CollapseAsync();
+
+        Task ExpandAsync();
+
+        /// <summary>
+        /// Collapses at once, without animation or waiting.
+        /// </summary>
+        void FastCollapse();
     }
 }

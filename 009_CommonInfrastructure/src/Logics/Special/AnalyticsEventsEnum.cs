@@ -31,5 +31,7 @@ namespace Common.Infrastructure.Logics.Special
         TopMenu_AccountMySettings = 20,
         TopMenu_AccountContactEvderia = 21,
         Ga_Common_Deferrednotificationappearsold = 22,
+        FilterSubParameter_Expand = 23,
+        FilterSubParameter_Collapse = 24,
     }
 }

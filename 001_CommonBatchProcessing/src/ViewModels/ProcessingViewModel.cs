@@ -9,6 +9,7 @@ using Common.BatchProcessing.ViewModels.Base;
 using Common.Core.Containers;
 using Common.Core.Interfaces.Filters;
 using Common.Core.MiplModels;
+using Common.Files.Export;
 using Common.Infrastructure.DataModels.Export.Enums;
 using Common.Localizer.Helpers;
 using MiplWrapper;
@@ -133,7 +134,7 @@ namespace Common.BatchProcessing.ViewModels
                 var export = settings.ExportSettings;
                 var parameters = new MiplExportParameters
                 {
-                    FileName = settings.NamingSettings.GetFilePath(file, GetExtension(export.FileFormat)),
+                    FileName = settings.NamingSettings.GetFilePath(file, ExportParameters.GetExtension(export.FileFormat)),
                     OriginalFileName = file,
                     Ext = export.FileFormat == FileFormats.PNG ? ExportFileTypeEnum.PNG
                         : export.FileFormat == FileFormats.TIFF ? ExportFileTypeEnum.TIFF
@@ -147,23 +148,6 @@ namespace Common.BatchProcessing.ViewModels
                 {
                     throw new Exception(string.Format(TranslatorExtension.Translate("The file {0} could not be written."), parameters.FileName));
                 }
-            }
-        }
-
-        private static string GetExtension(FileFormats format)
-        {
-            switch (format)
-            {
-                case FileFormats.PNG:
-                    return ".png";
-                case FileFormats.TIFF:
-                    return ".tif";
-                case FileFormats.JPS:
-                    return ".jps";
-                case FileFormats.Gif:
-                    return ".gif";
-                default:
-                    return ".jpg";
             }
         }
     }

@@ -50,7 +50,10 @@ namespace Common.Files.Export
             return (ExportParameters)MemberwiseClone();
         }
 
-        private static string GetExtension(FileFormats format)
+        /// <summary>
+        /// The file extension of a format, with its dot.
+        /// </summary>
+        public static string GetExtension(FileFormats format)
         {
             switch (format)
             {

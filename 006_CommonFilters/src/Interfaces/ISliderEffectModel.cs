@@ -18,7 +18,6 @@ namespace Common.Filters.Interfaces
         double ValueUI { get; }
         double ValueModel { get; }
         bool IsValueChanged { get; }
-        bool IsEnabled { get; }
         Brush SliderBackground { get; }
         string ValueFormatString { get; }
 

@@ -49,12 +49,6 @@ namespace Luminar.Filters.ViewModels.BaseEffects
             set => SetProperty(ref _isShowed, value);
         }
 
-        public override bool IsEnabled
-        {
-            get => Effect.IsEnabled;
-            set { }
-        }
-
         /// <summary>
         /// The slider is moving: the value is shown but not stored.
         /// </summary>

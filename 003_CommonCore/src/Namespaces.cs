@@ -111,3 +111,17 @@ namespace Common.Core.EnumVars
     {
     }
 }
+
+namespace Common.Core.EventArguments
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Interfaces.ImageView.Common
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

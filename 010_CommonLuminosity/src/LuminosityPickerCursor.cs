@@ -13,6 +13,6 @@ namespace Common.Luminosity
         /// <summary>
         /// Cursor
         /// </summary>
-        public IDisposable Cursor { get; } = Cursors.Cross;
+        public IDisposable Cursor { get; } = System.Windows.Input.Cursors.Cross;
     }
 }

@@ -103,5 +103,11 @@ namespace Common.Core.Interfaces
         System.Drawing.Size GetZoomImageSize();
 
         System.Drawing.Size GetFitToScreenImageSize(System.Drawing.Size imageSize);
+
+        /// <summary>
+        /// The pixel of the image as it is stored, for a pixel of the image as it is shown turned
+        /// and mirrored.
+        /// </summary>
+        Common.ImageProcessing.Primitives.IntPoint GetFlipRotatePixel(System.Drawing.Point pixel);
     }
 }

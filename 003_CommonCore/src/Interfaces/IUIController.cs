@@ -98,5 +98,10 @@ namespace Common.Core.Interfaces
 		void RaiseRenderFinished();
 
 		void LoadNewGroupPreset();
+
+		/// <summary>
+		/// The mask of the current edit changed in the image composer.
+		/// </summary>
+		void RaiseFilterMaskChanged();
 	}
 }

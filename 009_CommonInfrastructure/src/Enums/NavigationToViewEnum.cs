@@ -85,6 +85,9 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         FullScreenRenderView,
         ImageEditor,
+        MaskActions,
+        SmartObjectMaskingSettingsView,
+        ColorSelection,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
@@ -94,6 +97,7 @@ namespace Common.Infrastructure.Enums
         FlipAndRotate = SetOrientation,
         Algorithms = Filters,
         RadialGradient = RadialMask,
-        Workspace = Filters
+        Workspace = Filters,
+        Luminosity = LuminosityMask
     }
 }

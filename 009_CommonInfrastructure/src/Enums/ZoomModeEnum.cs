@@ -24,6 +24,11 @@ namespace Common.Infrastructure.Enums
         /// <summary>
         /// Fit under the name the orientation tool uses.
         /// </summary>
-        Fit2Screen = Fit
+        Fit2Screen = Fit,
+
+        /// <summary>
+        /// Fit under the name the mask tools use.
+        /// </summary>
+        FitWindow = Fit
     }
 }

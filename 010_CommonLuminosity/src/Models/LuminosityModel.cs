@@ -14,6 +14,7 @@ using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Logics;
 
 using Prism.Events;
+using TopToolbarEnabledEvents = Common.Infrastructure.Events.TopToolbarEnabledEvents;
 
 namespace Common.Luminosity.Models
 {

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Common.Core.DataModels;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
+using Common.ImageView.Models;
 using Common.Luminosity.Models;
 using Common.Infrastructure;
 using Common.Infrastructure.Enums;

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Common.Core.Interfaces.ImageView;
 using Common.Infrastructure;
 using Common.Luminosity.ViewModels;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Common.Luminosity.Views
 {

@@ -2,6 +2,7 @@ using Common.Core.DataModels;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.Core.Models.Brush;
+using Common.ImageView.Models;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;

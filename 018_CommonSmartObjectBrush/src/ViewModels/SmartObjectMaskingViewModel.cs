@@ -116,7 +116,7 @@ public partial class SmartObjectMaskingViewModel : ObservableItem, INavigateAwar
     private IControlSettings CreateControlSettings()
     {
         // The tool opens at fit-to-window zoom. Quick compare is allowed and split compare is not.
-        return new Core.DataModels.ControlSettings(_settingsViewModel?.GetCursor())
+        return new Common.ImageView.Models.ControlSettings(_settingsViewModel?.GetCursor())
         {
             ControlType = Common.Infrastructure.Enums.NavigationToViewEnum.SmartObjectMaskingSettingsView,
             IsCanQuickCompare = true,

@@ -1,9 +1,11 @@
 namespace MiplWrapper
 {
     /// <summary>
-    /// What a brush stroke does to the mask or the image. No file of the editor core names a mode.
+    /// What a brush stroke does to the mask or the image.
     /// </summary>
     public enum BrushModeEnum
     {
+        Add,
+        Subtract
     }
 }

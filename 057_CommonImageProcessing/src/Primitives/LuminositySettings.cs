@@ -5,4 +5,8 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public readonly struct LuminositySettings
 {
+    /// <summary>
+    /// False for empty settings (no range calculated), so a failed calculation can be told apart.
+    /// </summary>
+    public bool IsValid { get; init; }
 }

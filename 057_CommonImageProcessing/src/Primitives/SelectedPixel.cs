@@ -5,4 +5,10 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public readonly struct SelectedPixel
 {
+    public PixelRGBFloat Color { get; init; }
+
+    /// <summary>
+    /// False for an empty pick, such as a point off the layer.
+    /// </summary>
+    public bool IsValid { get; init; }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Common.Core.Interfaces.ImageView;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Interfaces.Cursors;
 
 namespace Common.ImageView.Models
 {
@@ -11,11 +12,36 @@ namespace Common.ImageView.Models
     /// </summary>
     public class ControlSettings : IControlSettings
     {
+        public ControlSettings()
+        {
+        }
+
+        /// <summary>
+        /// A tool that shows its own cursor over the image; null for the view's own cursor.
+        /// </summary>
+        public ControlSettings(IDynamicCursor cursor)
+        {
+            Cursor = cursor;
+        }
+
+        public IDynamicCursor Cursor { get; }
+
         public NavigationToViewEnum ControlType { get; set; }
 
         public bool IsCanCompare { get; set; }
 
         public bool IsCanQuickCompare { get; set; }
+
+        /// <summary>
+        /// The split (side by side) compare, which IsCanCompare allows.
+        /// </summary>
+        public bool IsCanSplitCompare
+        {
+            get => IsCanCompare;
+            set => IsCanCompare = value;
+        }
+
+        public bool IsCanZoomOnClick { get; set; }
 
         public ZoomModeEnum? StartZoomMode { get; set; }
 

@@ -4,7 +4,7 @@ namespace Common.Cursors.Helpers
 {
     /// <summary>
     /// The cursors the image views show: an open hand over an image that can be panned, a closed
-    /// hand while it is dragged, and the zoom cursor where a click zooms instead.
+    /// hand while it is dragged, the zoom cursor where a click zooms instead, and the colour picker.
     /// </summary>
     public class CursorHelper
     {
@@ -15,5 +15,10 @@ namespace Common.Cursors.Helpers
         public Cursor HandClosed => System.Windows.Input.Cursors.ScrollAll;
 
         public Cursor Zoom => System.Windows.Input.Cursors.Cross;
+
+        /// <summary>
+        /// The colour picker's cursor.
+        /// </summary>
+        public Cursor Picker => System.Windows.Input.Cursors.Pen;
     }
 }

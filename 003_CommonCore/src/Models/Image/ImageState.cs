@@ -520,6 +520,26 @@ namespace Common.Core.Models.Image
             CheckZoomPosition();
         }
 
+        public Common.ImageProcessing.Primitives.IntPoint GetFlipRotatePixel(System.Drawing.Point pixel)
+        {
+            var size = _imageStateInfo.ImagePixelSize;
+            var info = _imageStateInfo.FlipRotateInfo;
+            if (info == null || size.Width <= 0 || size.Height <= 0)
+            {
+                return new Common.ImageProcessing.Primitives.IntPoint(pixel.X, pixel.Y);
+            }
+
+            // The shown size is the stored one turned by the angle; the point goes back through
+            // the orientation in 0..1 units.
+            var point = FlipRotateHelper.InvertFlipRotateTransformPoint(
+                new Point((pixel.X + 0.5) / size.Width, (pixel.Y + 0.5) / size.Height), info);
+            var isTurned = (int)info.Angle % 2 == 1;
+            var width = isTurned ? size.Height : size.Width;
+            var height = isTurned ? size.Width : size.Height;
+            return new Common.ImageProcessing.Primitives.IntPoint(
+                Math.Min((int)(point.X * width), width - 1), Math.Min((int)(point.Y * height), height - 1));
+        }
+
         #region Raisers
 
         private void RaiseEvents(ImageStateInfo oldImageStateInfo)

@@ -1,0 +1,53 @@
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.ImageProcessing.Layers;
+
+namespace Common.Infrastructure.ImageProcessing.Composer
+{
+    /// <summary>
+    /// The engine's composer of one image as the mask tools use it: strokes into the current mask,
+    /// luminosity and colour selection masks, and object masking at a point.
+    /// </summary>
+    public interface IImageComposer
+    {
+        ILayerModel CurrentLayer { get; }
+
+        /// <summary>
+        /// True between the start and the end of drawing into a mask.
+        /// </summary>
+        bool IsDrawingActive { get; }
+
+        void StartStroke();
+
+        void FinishStroke();
+
+        void SetBrushMode(BrushModesEnum mode);
+
+        void SetShowMask(bool isShowMask);
+
+        /// <summary>
+        /// With justMask set, the settings only go to the mask, not to the preview.
+        /// </summary>
+        void AppendLuminosity(LuminositySettings settings, bool justMask);
+
+        void ResetLuminosity();
+
+        LuminositySettings CalculateLuminosityBrackets(string layerId, IntPoint point);
+
+        SelectedPixel GetColorForPickedPoint(string layerId, IntPoint point);
+
+        void SetColorSelectionColor(PixelRGBFloat color, bool applyToPreview);
+
+        /// <summary>
+        /// The range is a fraction, from 0 to 1.
+        /// </summary>
+        void SetColorSelectionRange(float range, bool applyToPreview);
+
+        void ResetColorSelection();
+
+        void ToggleObjectAtPoint(Offset point);
+
+        void PreviewObjectAtPoint(Offset point);
+
+        void CancelMaskingPreview();
+    }
+}

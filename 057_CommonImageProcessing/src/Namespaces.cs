@@ -1,0 +1,15 @@
+// The mask tools import namespaces of this assembly from which they use nothing.
+// These declarations only give those namespaces a type, with no members.
+namespace Common.ImageProcessing.Common
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.ImageProcessing.Masking
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using Common.Core.Interfaces;
+using Common.Core.Interfaces.Brush;
+using Common.Core.Interfaces.Instruments;
+using Common.Core.Models.Brush;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums.Cursors;
+using Common.Infrastructure.ImageProcessing;
+using Luminar.Core.Interfaces.Tutorial;
+using MiplWrapper;
+using Prism.Events;
+
+namespace Common.Brush.Models
+{
+    /// <summary>
+    /// The mask brush of the current image composer: whether it adds to the mask or subtracts from
+    /// it, and showing the mask. The mode starts as Add.
+    /// </summary>
+    public class BrushModel : BaseBrushModel, IPaintBrushModel
+    {
+        private readonly IImageComposerStorage _imageComposerStorage;
+
+        public BrushModel(
+            IRenderManager renderManager,
+            IEventAggregator eventAggregator,
+            IHintExecutor hintExecutor,
+            ICurrentInstrumentStorage instrumentStorage,
+            IImageComposerStorage imageComposerStorage,
+            IUIController uiController,
+            IBrushManager brushManager,
+            IBrushHistoryManager brushHistoryManager)
+            : base(renderManager)
+        {
+            _imageComposerStorage = imageComposerStorage;
+        }
+
+        public event Action<BrushModeEnum, bool> BrushModeChanged;
+
+        public BrushModeEnum SelectedBrushMode { get; private set; } = BrushModeEnum.Add;
+
+        /// <summary>
+        /// The composer draws with the brush to add and erases to subtract.
+        /// </summary>
+        public void SetBrushMode(BrushModeEnum brushMode)
+        {
+            SelectedBrushMode = brushMode;
+            _imageComposerStorage.CurrentImageComposer?.SetBrushMode(
+                brushMode == BrushModeEnum.Add ? BrushModesEnum.Brush : BrushModesEnum.Erase);
+            BrushModeChanged?.Invoke(brushMode, true);
+        }
+
+        public void ChangeBrushMode()
+        {
+            SetBrushMode(SelectedBrushMode == BrushModeEnum.Add ? BrushModeEnum.Subtract : BrushModeEnum.Add);
+        }
+
+        /// <summary>
+        /// Only while the composer draws into a mask.
+        /// </summary>
+        public bool CanChangeBrushModeAndSoftness()
+        {
+            return _imageComposerStorage.CurrentImageComposer?.IsDrawingActive == true;
+        }
+
+        public void StartReceiveMask()
+        {
+            _imageComposerStorage.CurrentImageComposer?.SetShowMask(true);
+        }
+
+        /// <summary>
+        /// The centre of the cursor adds; its lower left corner subtracts.
+        /// </summary>
+        public HotspotType GetCurrentCursorHotspot()
+        {
+            return SelectedBrushMode == BrushModeEnum.Add ? HotspotType.MiddleCenter : HotspotType.BottomLeft;
+        }
+    }
+}

@@ -5,6 +5,7 @@ using Common.Core;
 using Common.Core.DataModels;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
+using Common.ImageView.Models;
 using Common.Core.Models.Picker;
 using Common.GLImageView.ViewModels;
 using Common.ImageView.UserControls;

@@ -108,6 +108,6 @@ namespace Common.Core.Interfaces
         /// The pixel of the image as it is stored, for a pixel of the image as it is shown turned
         /// and mirrored.
         /// </summary>
-        Common.ImageProcessing.Primitives.IntPoint GetFlipRotatePixel(System.Drawing.Point pixel);
+        Common.ImageProcessing.Primitives.IntPoint GetFlipRotatePixel(Common.ImageProcessing.Primitives.IntPoint pixel);
     }
 }

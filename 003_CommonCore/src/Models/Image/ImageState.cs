@@ -520,13 +520,13 @@ namespace Common.Core.Models.Image
             CheckZoomPosition();
         }
 
-        public Common.ImageProcessing.Primitives.IntPoint GetFlipRotatePixel(System.Drawing.Point pixel)
+        public Common.ImageProcessing.Primitives.IntPoint GetFlipRotatePixel(Common.ImageProcessing.Primitives.IntPoint pixel)
         {
             var size = _imageStateInfo.ImagePixelSize;
             var info = _imageStateInfo.FlipRotateInfo;
             if (info == null || size.Width <= 0 || size.Height <= 0)
             {
-                return new Common.ImageProcessing.Primitives.IntPoint(pixel.X, pixel.Y);
+                return pixel;
             }
 
             // The shown size is the stored one turned by the angle; the point goes back through

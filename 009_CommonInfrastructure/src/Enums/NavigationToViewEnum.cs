@@ -85,6 +85,9 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         FullScreenRenderView,
         ImageEditor,
+        MaskActions,
+        SmartObjectMaskingSettingsView,
+        ColorSelection,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
@@ -97,6 +100,7 @@ namespace Common.Infrastructure.Enums
         Workspace = Filters,
         CloneNStampView = Clone,
         EraseView = Erase,
-        TransformView = Transform
+        TransformView = Transform,
+        Luminosity = LuminosityMask
     }
 }

@@ -85,6 +85,10 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         FullScreenRenderView,
         ImageEditor,
+
+        /// <summary>
+        /// The mask tools' views.
+        /// </summary>
         MaskActions,
         SmartObjectMaskingSettingsView,
         ColorSelection,

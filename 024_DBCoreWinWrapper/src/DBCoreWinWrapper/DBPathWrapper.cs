@@ -5,5 +5,11 @@ namespace DBCoreWinWrapper
     /// </summary>
     public class DBPathWrapper
     {
+        public long Id { get; set; }
+
+        /// <summary>
+        /// The folder's path within its volume.
+        /// </summary>
+        public OSPath Path { get; set; }
     }
 }

@@ -57,6 +57,11 @@ namespace Luminar.DAM.Core.Models
         string GetImagePath();
 
         /// <summary>
+        /// Where the image's file is: its folder and name.
+        /// </summary>
+        ImagePathModel GetPath();
+
+        /// <summary>
         /// The view model the image tells of its changes.
         /// </summary>
         void SetBehavior(IDAMImageModelBehavior behavior);

@@ -1,0 +1,9 @@
+namespace DBCoreWinWrapper
+{
+    /// <summary>
+    /// The EXIF attributes to write for one image into the catalogue.
+    /// </summary>
+    public class SetImageExivDTO
+    {
+    }
+}

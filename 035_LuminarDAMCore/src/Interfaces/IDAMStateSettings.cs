@@ -1,6 +1,9 @@
 using System;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Settings;
+using Luminar.DAM.Infrastructure.DataModels;
+using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Interfaces
 {
@@ -34,6 +37,10 @@ namespace Luminar.DAM.Core.Interfaces
         bool IsSurveySkipped { get; set; }
 
         bool IsSurveyCompleted { get; set; }
+
+        SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; set; }
+
+        SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; }
 
         bool IsExist();
 

@@ -2,6 +2,8 @@ using System;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Infrastructure.DataModels;
+using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Settings
 {
@@ -95,6 +97,22 @@ namespace Luminar.DAM.Core.Settings
         {
             get => _stateSettings.IsSurveyCompleted;
             set { _stateSettings.IsSurveyCompleted = value; _stateSettings.Save(); }
+        }
+
+        public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings => _stateSettings.FolderNodesSortSettings;
+
+        public void SaveNodeSortSettings(SortSettingType type, NodeSortSettingsDataModel sortSettings)
+        {
+            _stateSettings.FolderNodesSortSettings.Original[type] = sortSettings;
+            _stateSettings.Save();
+        }
+
+        public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings => _stateSettings.ImagesSortSettings;
+
+        public void SaveImagesSortSettings(string extendedId, SortSettingsDataModel sortSettings)
+        {
+            _stateSettings.ImagesSortSettings.Original[extendedId] = sortSettings;
+            _stateSettings.Save();
         }
 
         public bool IsExist()

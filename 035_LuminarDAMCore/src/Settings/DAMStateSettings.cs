@@ -5,6 +5,8 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Logics.Loggers;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Infrastructure.DataModels;
+using Luminar.DAM.Infrastructure.Enums;
 using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Settings
@@ -47,6 +49,10 @@ namespace Luminar.DAM.Core.Settings
         public bool IsSurveySkipped { get => _data.IsSurveySkipped; set => _data.IsSurveySkipped = value; }
 
         public bool IsSurveyCompleted { get => _data.IsSurveyCompleted; set => _data.IsSurveyCompleted = value; }
+
+        public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get => _data.FolderNodesSortSettings; set => _data.FolderNodesSortSettings = value; }
+
+        public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get => _data.ImagesSortSettings; set => _data.ImagesSortSettings = value; }
 
         public bool IsExist()
         {
@@ -98,6 +104,8 @@ namespace Luminar.DAM.Core.Settings
             public bool ShowSystemNotification { get; set; }
             public bool IsSurveySkipped { get; set; }
             public bool IsSurveyCompleted { get; set; }
+            public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; set; } = new SerializableDictionary<SortSettingType, NodeSortSettingsDataModel>();
+            public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; } = new SerializableDictionary<string, SortSettingsDataModel>();
         }
     }
 }

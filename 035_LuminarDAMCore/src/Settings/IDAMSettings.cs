@@ -1,6 +1,8 @@
 using System;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Infrastructure.DataModels;
+using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Settings
 {
@@ -37,6 +39,20 @@ namespace Luminar.DAM.Core.Settings
         bool IsSurveySkipped { get; set; }
 
         bool IsSurveyCompleted { get; set; }
+
+        /// <summary>
+        /// How folders and albums are sorted, for each kind of node list.
+        /// </summary>
+        SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; }
+
+        void SaveNodeSortSettings(SortSettingType type, NodeSortSettingsDataModel sortSettings);
+
+        /// <summary>
+        /// How each node's images are sorted, by the node's extended id.
+        /// </summary>
+        SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; }
+
+        void SaveImagesSortSettings(string extendedId, SortSettingsDataModel sortSettings);
 
         bool IsExist();
     }

@@ -11,7 +11,7 @@ namespace Luminar.DAM.Core.Models.Filtering.ImagesFilters
     /// </summary>
     public class LuminarMobileImagesFilter : AccessibleImagesFilter
     {
-        private readonly SortSettingsDataModel _sortSettings = new(SortTypeEnum.ByDate, ListSortDirection.Descending);
+        private readonly SortSettingsDataModel _sortSettings = new(SortTypeEnum.CaptureTime, ListSortDirection.Descending);
         public LuminarMobileImagesFilter(IDAMSettings settings, string extendedId) : base(settings, extendedId)
         {
 

@@ -15,7 +15,7 @@ public class RecentAddedImagesFilter : CatalogNodeImagesSingleFilter
     /// object.
     /// </summary>
     private readonly SortSettingsDataModel _sortSettings =
-        new(SortTypeEnum.DateAdded, ListSortDirection.Ascending);
+        new(SortTypeEnum.ByDateAdded, ListSortDirection.Ascending);
 
     public RecentAddedImagesFilter(IDAMSettings settings, string extendedId) : base(settings, extendedId)
     {

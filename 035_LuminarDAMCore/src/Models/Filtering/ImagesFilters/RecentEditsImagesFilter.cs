@@ -15,7 +15,7 @@ public class RecentEditsImagesFilter : CatalogNodeImagesSingleFilter
     /// object.
     /// </summary>
     private readonly SortSettingsDataModel _sortSettings =
-        new(SortTypeEnum.DateEdited, ListSortDirection.Ascending);
+        new(SortTypeEnum.EditTime, ListSortDirection.Ascending);
 
     public RecentEditsImagesFilter(IDAMSettings settings, string extendedId) : base(settings, extendedId)
     {

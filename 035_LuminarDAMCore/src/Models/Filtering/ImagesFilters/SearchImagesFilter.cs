@@ -13,7 +13,7 @@ public class SearchImagesFilter : AccessibleImagesFilter
 {
     public bool IsSmartSearch { get; set; }
 
-    private SortSettingsDataModel _sortSettings = new(SortTypeEnum.ByBestMatch, ListSortDirection.Ascending);
+    private SortSettingsDataModel _sortSettings = new(SortTypeEnum.BySearchIndex, ListSortDirection.Ascending);
 
     public SearchImagesFilter(IDAMSettings settings, string extendedId) : base(settings, extendedId)
     {

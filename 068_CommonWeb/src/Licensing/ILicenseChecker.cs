@@ -11,5 +11,10 @@ namespace Common.Web.Licensing
         /// Raised with the new user's name; an empty name when no one is signed in.
         /// </summary>
         event Action<string> UserChanged;
+
+        /// <summary>
+        /// The signed-in user's token for the maker's web services.
+        /// </summary>
+        string GetUserToken();
     }
 }

@@ -1,0 +1,26 @@
+// Stand-in for the client of the maker's account web service (Common.Web.Helpers.EvderiaAPIHelper),
+// whose server is not to be had here: it offers no survey, and survey interactions are written to
+// the log instead of being sent.
+using System.Threading.Tasks;
+using Common.Infrastructure.Logics.Loggers;
+using Common.Web.DataModels;
+
+namespace Common.Web.Helpers
+{
+    public class EvderiaAPIHelper
+    {
+        /// <summary>
+        /// The survey the server offers the user; none here.
+        /// </summary>
+        public Task<SurveyBannerData> GetSurveyBannerAsync(string userToken)
+        {
+            return Task.FromResult<SurveyBannerData>(null);
+        }
+
+        public Task SendSurveyInteractionAsync(string surveyId, string interaction, string userToken, int launchNumber)
+        {
+            Log.Info($"Survey {surveyId}: {interaction} (launch {launchNumber})");
+            return Task.CompletedTask;
+        }
+    }
+}

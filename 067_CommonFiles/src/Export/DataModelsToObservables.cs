@@ -44,6 +44,11 @@ namespace Common.Files.Export
             return GetValues<ResizeTypes>(value => names[value]);
         }
 
+        public static ObservableCollection<KeyValuePair<ResolutionUnits, string>> GetResolutionUnits()
+        {
+            return GetValues<ResolutionUnits>(value => value == ResolutionUnits.PixelsPerInch ? "pixels/inch" : "pixels/cm");
+        }
+
         private static ObservableCollection<KeyValuePair<T, string>> GetValues<T>(Func<T, string> name) where T : struct, Enum
         {
             return new ObservableCollection<KeyValuePair<T, string>>(

@@ -31,6 +31,11 @@ namespace Common.Files.Export
 
         public int Resolution { get; set; } = 300;
 
+        public ResolutionUnits ResolutionUnit { get; set; }
+
+        /// <summary> Length in pixels of the edge a long- or short-edge resize fits to. </summary>
+        public int ResizeEdge { get; set; }
+
         public ResizeTypes ResizeType { get; set; }
 
         public int Width { get; set; }

@@ -1,0 +1,12 @@
+namespace Common.Infrastructure.DataModels.Print.Enums
+{
+    /// <summary>
+    /// Where a print goes: a printer, or a PDF or JPEG file.
+    /// </summary>
+    public enum PrintDestinations
+    {
+        Printer,
+        PdfFile,
+        JpegFile
+    }
+}

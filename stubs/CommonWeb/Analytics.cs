@@ -2,6 +2,7 @@
 // is not to be had here: each event is written to the log instead of being sent.
 using Common.Infrastructure.Logics.Loggers;
 using Common.Infrastructure.Logics.Special;
+using System.Threading.Tasks;
 
 namespace Common.Web.Helpers
 {
@@ -15,6 +16,12 @@ namespace Common.Web.Helpers
         public static void Send(AnalyticsEventsEnum analyticsEvent, string label)
         {
             Log.Info($"Analytics: {analyticsEvent} {label}");
+        }
+
+        public static Task SendAsync(AnalyticsEventsEnum analyticsEvent, string label)
+        {
+            Send(analyticsEvent, label);
+            return Task.CompletedTask;
         }
     }
 }

@@ -26,5 +26,7 @@ namespace Common.Infrastructure.ApplicationEnvironment
         public Task InvokeAsync(Action action) => _dispatcher.InvokeAsync(action).Task;
 
         public Task<T> InvokeAsync<T>(Func<T> func) => _dispatcher.InvokeAsync(func).Task;
+
+        public T Invoke<T>(Func<T> func) => _dispatcher.Invoke(func);
     }
 }

@@ -18,5 +18,7 @@ namespace Common.Infrastructure.ApplicationEnvironment
         Task InvokeAsync(Action action);
 
         Task<T> InvokeAsync<T>(Func<T> func);
+
+        T Invoke<T>(Func<T> func);
     }
 }

@@ -37,5 +37,16 @@ namespace Common.Infrastructure.Extensions
         {
             return source != null && source.Any();
         }
+
+        /// <summary>
+        /// Runs the action on each item that is not null; a null sequence runs nothing.
+        /// </summary>
+        public static void ForEachNullSafe<T>(this IEnumerable<T> source, System.Action<T> action)
+        {
+            foreach (var item in source.OrEmptyIfNull().Where(item => item != null))
+            {
+                action(item);
+            }
+        }
     }
 }

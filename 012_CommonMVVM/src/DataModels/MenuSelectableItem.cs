@@ -14,11 +14,30 @@ namespace Common.MVVM.DataModels
     public class MenuSelectableItem : ObservableItem, ICommonMenuItem
     {
         private bool _isChecked;
+        private readonly FrameworkElement _imageControl;
 
         public MenuSelectableItem(string name, ICommand command)
         {
             Name = name;
             Command = command;
+        }
+
+        /// <summary>
+        /// An entry that holds data (its ItemData) and may show the given element as its image.
+        /// </summary>
+        public MenuSelectableItem(object itemData, string name, ICommand command, FrameworkElement image = null)
+            : this(name, command)
+        {
+            ItemData = itemData;
+            _imageControl = image;
+        }
+
+        /// <summary>
+        /// A heading entry that runs nothing, shown with the given element as its image.
+        /// </summary>
+        public MenuSelectableItem(string name, FrameworkElement image)
+            : this(null, name, null, image)
+        {
         }
 
         public bool CanDelete { get; set; }
@@ -29,7 +48,7 @@ namespace Common.MVVM.DataModels
         public bool HasSubItems => Children != null && Children.Any();
         public double ImageHeight { get; set; }
         public BitmapImage Image { get; set; }
-        public FrameworkElement ImageControl => Image == null ? null : new Image { Source = Image, Width = ImageWidth, Height = ImageHeight };
+        public FrameworkElement ImageControl => _imageControl ?? (Image == null ? null : new Image { Source = Image, Width = ImageWidth, Height = ImageHeight });
         public string InputGestureText { get; set; }
         public object ItemData { get; set; }
         public ICommand MouseEnterCommand { get; set; }

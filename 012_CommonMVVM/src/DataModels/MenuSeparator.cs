@@ -5,7 +5,7 @@ namespace Common.MVVM.DataModels
     /// </summary>
     public class MenuSeparator : MenuSelectableItem
     {
-        public MenuSeparator() : base(null, null)
+        public MenuSeparator() : base(null, null, null)
         {
         }
     }

@@ -92,6 +92,28 @@ namespace Luminar.DAM.Infrastructure.Enums
         [Description("All")]
         AllFormats,
         [Description("Reset Filters")]
-        ResetFilters
+        ResetFilters,
+        /// <summary>
+        /// The gallery header's filters, which combine: each is a bit of its own, above the
+        /// sequential members; showing all is no bit at all.
+        /// </summary>
+        DisplayAllFilter = None,
+        FiveStarsFilter = 1 << 6,
+        FourStarsFilter = 1 << 7,
+        ThreeStarsFilter = 1 << 8,
+        TwoStarsFilter = 1 << 9,
+        OneStarFilter = 1 << 10,
+        ZeroStarsFilter = 1 << 11,
+        ColorRedFilter = 1 << 12,
+        ColorYellowFilter = 1 << 13,
+        ColorGreenFilter = 1 << 14,
+        ColorBlueFilter = 1 << 15,
+        ColorPurpleFilter = 1 << 16,
+        ColorNoneFilter = 1 << 17,
+        FlaggedFilter = 1 << 18,
+        RejectedFilter = 1 << 19,
+        UnflaggedFilter = 1 << 20,
+        HasEditorChanges = 1 << 21,
+        HasNoEditorChanges = 1 << 22,
     }
 }

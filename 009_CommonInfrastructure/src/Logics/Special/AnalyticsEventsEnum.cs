@@ -33,5 +33,6 @@ namespace Common.Infrastructure.Logics.Special
         Ga_Common_Deferrednotificationappearsold = 22,
         FilterSubParameter_Expand = 23,
         FilterSubParameter_Collapse = 24,
+        FilterChanged = 25,
     }
 }

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-namespace Sydalin.DAM.Gallery.Behaviors
+namespace Luminar.DAM.Gallery.Behaviors
 {
     internal sealed class SnapshotAdorner : Adorner
     {

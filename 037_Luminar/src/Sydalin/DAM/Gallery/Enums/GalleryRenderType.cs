@@ -1,4 +1,4 @@
-namespace Sydalin.DAM.Gallery.Enums
+namespace Luminar.DAM.Gallery.Enums
 {
     /// <summary>
     /// Describes how a gallery redraw applies changed items.

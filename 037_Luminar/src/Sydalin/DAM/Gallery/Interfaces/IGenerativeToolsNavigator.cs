@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
-using Sydalin.DAM.Core.Models;
+using Luminar.DAM.Core.Models;
 
-namespace Sydalin.DAM.Gallery.Interfaces
+namespace Luminar.DAM.Gallery.Interfaces
 {
     public interface IGenerativeToolsNavigator
     {

@@ -1,7 +1,7 @@
-using Sydalin.DAM.Core.Models;
+using Luminar.DAM.Core.Models;
 using System.Collections.Generic;
 
-namespace Sydalin.DAM.Gallery.Interfaces;
+namespace Luminar.DAM.Gallery.Interfaces;
 
 /// <summary>
 /// Operations for publishing an album as a web page, each opening a window.

@@ -1,17 +1,17 @@
 using System.Collections.Generic;
 
-using Sydalin.DAM.Core.Managers;
+using Luminar.DAM.Core.Managers;
 using Common.Infrastructure.MenuItems;
-using Sydalin.DAM.Core.Enums;
-using Sydalin.DAM.Core.Interfaces;
-using Sydalin.DAM.Core.Models.Nodes;
-using Sydalin.DAM.Gallery.Helpers;
-using Sydalin.DAM.Gallery.Interfaces;
-using Sydalin.DAM.Gallery.VIewModels;
-using Sydalin.DAM.Core.Models;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Models.Nodes;
+using Luminar.DAM.Gallery.Helpers;
+using Luminar.DAM.Gallery.Interfaces;
+using Luminar.DAM.Gallery.VIewModels;
+using Luminar.DAM.Core.Models;
 using Common.Infrastructure.Extensions;
 
-namespace Sydalin.DAM.Gallery.MenuItems
+namespace Luminar.DAM.Gallery.MenuItems
 {
     /// <summary>
     /// Builds the right-click menu for the selected image, choosing items by the kind of the

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sydalin.DAM.Core.DAMEvents;
-using Sydalin.DAM.Core.Documents;
-using Sydalin.DAM.Core.EventArgs;
-using Sydalin.DAM.Core.Managers;
-using Sydalin.DAM.Gallery.Interfaces;
+using Luminar.DAM.Core.DAMEvents;
+using Luminar.DAM.Core.Documents;
+using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Gallery.Interfaces;
 using Common.Core.Cache;
 using Common.Core.Infrastructure.Extensions;
 using Common.Core.Interfaces;
@@ -13,22 +13,22 @@ using Common.Core.Tasks;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Events.Navigation;
-using Sydalin.DAM.Core.Enums;
-using Sydalin.DAM.Core.Interfaces;
-using Sydalin.DAM.Core.Models;
-using Sydalin.DAM.Gallery.Helpers;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Models;
+using Luminar.DAM.Gallery.Helpers;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.MenuItems;
-using Sydalin.DAM.Core.Mediators;
-using Sydalin.DAM.Core.Interfaces.Managers;
-using Sydalin.DAM.Gallery.VIewModels;
-using Sydalin.DAM.Infrastructure.Enums;
-using Sydalin.DAM.Core.Settings;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Interfaces.Managers;
+using Luminar.DAM.Gallery.VIewModels;
+using Luminar.DAM.Infrastructure.Enums;
+using Luminar.DAM.Core.Settings;
 using Prism.Events;
 
-namespace Sydalin.DAM.Gallery.Models
+namespace Luminar.DAM.Gallery.Models
 {
     /// <summary>
     /// Holds one view model per catalog image for the gallery grid and raises ImagesUpdated or

@@ -1,9 +1,9 @@
 using System.Threading;
 using System.Threading.Channels;
-using Sydalin.DAM.Core.EventArgs;
-using Sydalin.DAM.Gallery.Enums;
+using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Gallery.Enums;
 
-namespace Sydalin.DAM.Gallery.Models;
+namespace Luminar.DAM.Gallery.Models;
 
 /// <summary>
 /// One queued gallery change tagged with the generation it was made in. Only the args that match

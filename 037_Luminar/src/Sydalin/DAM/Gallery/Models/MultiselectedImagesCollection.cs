@@ -7,11 +7,11 @@ using Prism.Events;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics;
-using Sydalin.DAM.Core.Managers;
-using Sydalin.DAM.Gallery.VIewModels;
-using Sydalin.DAM.Core.Models;
+using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Gallery.VIewModels;
+using Luminar.DAM.Core.Models;
 
-namespace Sydalin.DAM.Gallery.Models
+namespace Luminar.DAM.Gallery.Models
 {
     /// <summary>
     /// Tracks multi-selected gallery items, their sorted grid indexes and the gallery manager's

@@ -1,4 +1,4 @@
-namespace Sydalin.DAM.Gallery.ViewModels
+namespace Luminar.DAM.Gallery.ViewModels
 {
     using System;
     using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace Sydalin.DAM.Gallery.ViewModels
     using Common.Infrastructure.Mediators;
     using Common.Infrastructure.Logics.Special;
     using Common.Infrastructure.Enums;
-    using Sydalin.DAM.Core.Mediators;
+    using Luminar.DAM.Core.Mediators;
 
     /// <summary>
     /// Keyboard navigation and view switching for the justified gallery rows. Rows are located by

@@ -23,33 +23,33 @@ using Common.Infrastructure.ImageProcessing;
 using Common.MVVM;
 using Common.Settings;
 using Common.Infrastructure.Events;
-using Sydalin.DAM.Core.Collections;
-using Sydalin.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
-using Sydalin.DAM.Core.Managers;
-using Sydalin.DAM.Core.Helpers;
-using Sydalin.DAM.Core.Settings;
+using Luminar.DAM.Core.Collections;
+using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
+using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Core.Helpers;
+using Luminar.DAM.Core.Settings;
 using Common.UI.Interfaces;
 using Common.UI.Interfaces.MenuItems;
-using IStateSettings = Sydalin.DAM.Core.Interfaces.IDAMStateSettings;
-using SydalinContainer = Sydalin.DAM.Core.Containers.SydalinContainer;
-using Sydalin.DAM.Gallery.Models;
-using Sydalin.DAM.Core.Containers;
-using Sydalin.DAM.Core.Enums;
-using Sydalin.DAM.Core.Interfaces;
-using Sydalin.DAM.Core.Interfaces.Gallery;
-using Sydalin.DAM.Core.Interfaces.Managers;
-using Sydalin.DAM.Core.Mediators;
-using Sydalin.DAM.Core.Models;
-using Sydalin.DAM.Core.Models.Nodes;
-using Sydalin.DAM.Gallery.Events;
-using Sydalin.DAM.Gallery.Helpers;
-using Sydalin.DAM.Gallery.Interfaces;
+using IStateSettings = Luminar.DAM.Core.Interfaces.IDAMStateSettings;
+using SydalinContainer = Luminar.DAM.Core.Containers.SydalinContainer;
+using Luminar.DAM.Gallery.Models;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Interfaces.Gallery;
+using Luminar.DAM.Core.Interfaces.Managers;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Models.Nodes;
+using Luminar.DAM.Gallery.Events;
+using Luminar.DAM.Gallery.Helpers;
+using Luminar.DAM.Gallery.Interfaces;
 using Prism.Commands;
 using Prism.Events;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
 
-namespace Sydalin.DAM.Gallery.ViewModels
+namespace Luminar.DAM.Gallery.ViewModels
 {
     public class GalleryViewModel : ObservableItem, INavigateAware
     {

@@ -3,11 +3,11 @@ using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Web.DataModels;
 using Common.Web.Interfaces;
-using Sydalin.DAM.Core.Models.Export;
-using Sydalin.UI.ViewModels;
+using Luminar.DAM.Core.Models.Export;
+using Luminar.UI.ViewModels;
 using Common.Infrastructure.ApplicationEnvironment;
 
-namespace Sydalin.DAM.Gallery.VIewModels
+namespace Luminar.DAM.Gallery.VIewModels
 {
     /// <summary>
     /// Web page for ordering prints; the page receives the chosen photo ids in its URL and can ask

@@ -3,14 +3,14 @@ using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Logics;
 using Common.Localizer.Helpers;
 using Common.MVVM;
-using Sydalin.DAM.Core.DAMEvents;
-using Sydalin.DAM.Core.Enums;
-using Sydalin.DAM.Core.Interfaces;
-using Sydalin.DAM.Core.Settings;
-using Sydalin.UI.Interfaces;
+using Luminar.DAM.Core.DAMEvents;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Settings;
+using Luminar.UI.Interfaces;
 using Prism.Events;
 
-namespace Sydalin.DAM.Gallery.ViewModels;
+namespace Luminar.DAM.Gallery.ViewModels;
 
 public class ViewTypeGalleryMenuItem
 {

@@ -1,4 +1,4 @@
-using Sydalin.DAM.Gallery.VIewModels;
+using Luminar.DAM.Gallery.VIewModels;
 using System.Windows.Controls;
 
 namespace Sydalin.DAM.Gallery.Views

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 
-namespace Sydalin.DAM.Gallery.VirtualCanvas
+namespace Luminar.DAM.Gallery.VirtualCanvas
 {
     /// <summary>
     /// Creates containers only for items whose bounds meet a padded visible area, found through a

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Sydalin.DAM.Gallery.VirtualCanvas
+namespace Luminar.DAM.Gallery.VirtualCanvas
 {
     public class VirtualCanvasGallery : VirtualCanvasBase
     {

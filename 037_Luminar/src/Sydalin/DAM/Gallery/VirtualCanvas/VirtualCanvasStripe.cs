@@ -1,4 +1,4 @@
-namespace Sydalin.DAM.Gallery.VirtualCanvas
+namespace Luminar.DAM.Gallery.VirtualCanvas
 {
     using System.Windows;
 

@@ -1,9 +1,9 @@
 using System.Windows;
 using Common.MVVM.DataModels;
-using Sydalin.DAM.Infrastructure.Enums;
+using Luminar.DAM.Infrastructure.Enums;
 using Prism.Commands;
 
-namespace Sydalin.DAM.Gallery.MenuItems.GalleryHeader
+namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader
 {
     /// <summary>
     /// Selectable menu entry tied to one FilterTypeEnum value, which is also passed to the base as

@@ -11,11 +11,11 @@ using Common.MVVM.DataModels;
 using Common.MVVM.DataModels.Abstract;
 using Common.Web.Helpers;
 using JetBrains.Annotations;
-using Sydalin.DAM.Infrastructure.Enums;
+using Luminar.DAM.Infrastructure.Enums;
 using Prism.Commands;
 using Unity;
 
-namespace Sydalin.DAM.Gallery.MenuItems.GalleryHeader.Filtering
+namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering
 {
     /// <summary>
     /// Filter menu whose header text and check marks reflect a FilterTypeEnum flags value;

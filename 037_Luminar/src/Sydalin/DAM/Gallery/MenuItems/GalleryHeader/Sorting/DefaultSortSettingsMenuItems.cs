@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using Common.Infrastructure.Common;
-using Sydalin.DAM.Infrastructure.Enums;
+using Luminar.DAM.Infrastructure.Enums;
 
-namespace Sydalin.DAM.Gallery.MenuItems.GalleryHeader.Sorting
+namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Sorting
 {
     internal class DefaultSortSettingsMenuItems : SortSettingsMenuItems
     {

@@ -10,11 +10,11 @@ using Common.MVVM.DataModels;
 using Common.MVVM.DataModels.Abstract;
 using Common.Web.Helpers;
 using JetBrains.Annotations;
-using Sydalin.DAM.Infrastructure.DataModels;
-using Sydalin.DAM.Infrastructure.Enums;
+using Luminar.DAM.Infrastructure.DataModels;
+using Luminar.DAM.Infrastructure.Enums;
 using Prism.Commands;
 
-namespace Sydalin.DAM.Gallery.MenuItems.GalleryHeader.Sorting
+namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Sorting
 {
     /// <summary>
     /// Sort menu made of the sort types from GetSortTypes, a separator, then both sort directions;

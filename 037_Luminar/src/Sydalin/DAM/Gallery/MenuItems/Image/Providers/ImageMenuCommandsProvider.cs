@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
-using Sydalin.DAM.Core.Mediators;
-using Sydalin.DAM.Core.Models;
-using Sydalin.DAM.Infrastructure.Enums;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Enums;
 using Prism.Commands;
 using Common.Infrastructure.Interfaces;
 using Common.Core.Interfaces;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.MenuItems;
-using Sydalin.DAM.Core.DataModels;
+using Luminar.DAM.Core.DataModels;
 
-namespace Sydalin.DAM.Gallery.MenuItems.Image.Providers
+namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
 {
     /// <summary>
     /// Exposes the gallery context-menu commands as lazily created Prism commands that forward to

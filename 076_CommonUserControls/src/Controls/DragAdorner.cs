@@ -8,7 +8,7 @@ namespace Common.UserControls.Controls
     /// <summary>
     /// The drag image of a dragged element: a translucent copy of it, drawn in the adorner layer
     /// above a parent element, so it is not clipped by the lists inside that parent. It stands
-    /// where the dragged element stands now, moved down by OffsetTop.
+    /// where the dragged element stands now, moved by OffsetLeft and OffsetTop.
     /// </summary>
     public class DragAdorner : Adorner
     {
@@ -18,6 +18,7 @@ namespace Common.UserControls.Controls
         private readonly AdornerLayer _adornerLayer;
         private readonly Rectangle _dragImage;
         private double _offsetTop;
+        private double _offsetLeft;
         private Point _origin;
 
         private DragAdorner(UIElement parent, UIElement draggedElement, AdornerLayer adornerLayer)
@@ -45,6 +46,19 @@ namespace Common.UserControls.Controls
             set
             {
                 _offsetTop = value;
+                _adornerLayer?.Update(AdornedElement);
+            }
+        }
+
+        /// <summary>
+        /// Horizontal distance of the drag image from the dragged element.
+        /// </summary>
+        public double OffsetLeft
+        {
+            get => _offsetLeft;
+            set
+            {
+                _offsetLeft = value;
                 _adornerLayer?.Update(AdornedElement);
             }
         }
@@ -93,7 +107,7 @@ namespace Common.UserControls.Controls
 
         /// <summary>
         /// Follows the dragged element's current place in the parent, so a list that scrolls
-        /// under the drag carries the image along; OffsetTop is added on top. Once the element
+        /// under the drag carries the image along; OffsetLeft and OffsetTop are added on top. Once the element
         /// has left the parent (a drop that rebuilds the list), its last place is kept.
         /// </summary>
         public override GeneralTransform GetDesiredTransform(GeneralTransform transform)
@@ -105,7 +119,7 @@ namespace Common.UserControls.Controls
 
             var result = new GeneralTransformGroup();
             result.Children.Add(base.GetDesiredTransform(transform));
-            result.Children.Add(new TranslateTransform(_origin.X, _origin.Y + OffsetTop));
+            result.Children.Add(new TranslateTransform(_origin.X + OffsetLeft, _origin.Y + OffsetTop));
 
             return result;
         }

@@ -36,4 +36,8 @@ public enum SortTypeEnum
     
     [Description("Search Index")]
     BySearchIndex,
+
+    Relevance,
+
+    None,
 }

@@ -34,5 +34,6 @@ namespace Common.Infrastructure.Logics.Special
         FilterSubParameter_Expand = 23,
         FilterSubParameter_Collapse = 24,
         FilterChanged = 25,
+        SortChanged = 26,
     }
 }

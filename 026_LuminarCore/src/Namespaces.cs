@@ -23,3 +23,6 @@ namespace Luminar.Core.Models.Modes { }
 namespace Luminar.Core.Containers { }
 namespace Common.Core.Resources { }
 namespace Common.Core.Storages.Settings { }
+namespace Luminar.Core.Resources { }
+namespace Common.Infrastructure.Wrappers { }
+namespace Common.Core.Storages.History { }

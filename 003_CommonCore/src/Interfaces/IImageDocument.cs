@@ -21,17 +21,11 @@ namespace Common.Core.Interfaces
 
         HistoryManager HistoryManager { get; set; }
 
-        BrushManager BrushManager { get; set; }
-
         CloneAndStampManager CloneAndStampManager { get; set; }
 
         EraseManager EraseManager { get; set; }
 
-        PresetsManager PresetsManager { get; set; }
-
-        WorkspacesManager WorkspacesManager { get; set; }
-
-        PresetsStorage PresetsStorage { get; set; }
+        IWorkspacesManager WorkspacesManager { get; set; }
 
         INumberGeneratorService NumberGeneratorService { get; }
 
@@ -42,8 +36,6 @@ namespace Common.Core.Interfaces
         ISerializeSpecific SerializeSpecific { get; set; }
 
         FiltersService FiltersService { get; set; }
-
-        PresetsService PresetsService { get; set; }
 
         ILayersService LayersService { get; set; }
 

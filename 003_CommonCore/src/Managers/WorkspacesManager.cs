@@ -7,7 +7,7 @@ using System.IO;
 
 namespace Common.Core.Managers
 {
-    public class WorkspacesManager
+    public class WorkspacesManager : IWorkspacesManager
     {
         private readonly IEventAggregator _eventAggregator;
         private readonly IUIController _uiController;
@@ -54,7 +54,7 @@ namespace Common.Core.Managers
             _workspacesList.SetDefaultWorkspaceId(workspaceId);
         }
 
-        internal void LoadUserWorkspaces()
+        public void LoadUserWorkspaces()
         {
             _workspacesList?.LoadUserWorkspaces();
         }

@@ -14,7 +14,7 @@ namespace Common.Core.Services
     /// Forwards brush and gradient calls to its manager and records finished strokes and gradients
     /// as undo steps named after the layout that was set up.
     /// </summary>
-    public class BrushService
+    public class BrushService : IBrushService
     {
         private HistoryService _historyService;
         private BrushManager _brushManager;

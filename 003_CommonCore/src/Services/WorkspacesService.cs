@@ -22,14 +22,14 @@ namespace Common.Core.Services
         private readonly IDispatcher _dispatcher;
         private readonly HistoryService _historyService;
         private readonly ILayersManager _layersManager;
-        private readonly WorkspacesManager _workspacesManager;
+        private readonly IWorkspacesManager _workspacesManager;
         private readonly IWorkspacesList _workspacesList;
 
         public WorkspacesService(
             IDispatcher dispatcher,
             HistoryService historyService,
             ILayersManager layersManager,
-            WorkspacesManager workspacesManager,
+            IWorkspacesManager workspacesManager,
             IWorkspacesList workspacesList)
         {
             _dispatcher = dispatcher ?? throw new ArgumentNullException(nameof(dispatcher));

@@ -8,6 +8,7 @@ using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Core.Interfaces.History;
 using Common.Core.Managers;
+using Common.Core.Models.History;
 using Common.Core.Processing;
 using Common.Core.Services;
 using Common.Core.Storages;
@@ -69,7 +70,8 @@ namespace Luminar.Core.Documents
         public IExportManager ExportManager { get; set; }
         public MaskManager MaskManager { get; set; }
         public PickerManager PickerManager { get; set; }
-        public Common.Core.Models.History.IHistoryService HistoryService { get; set; }
+        public HistoryService HistoryService { get; set; }
+        public BrushService BrushService { get; set; }
         public List<ILayer> Layers { get; set; } = new List<ILayer>();
         public ProcessingDocumentData ProcessingDocumentData { get; }
         public string Name { get; set; }

@@ -32,7 +32,6 @@ namespace Luminar.Core.Managers
             IDeserializeSpecific<ILuminarImageDocument> deserializeSpecific,
             IRenderManager renderManager,
             ILayersManager layersManager,
-            IBrushService brushService,
             IUIController uiController)
         {
             // Uses the document's own cancellation token, so cancelling that document stops its
@@ -44,7 +43,6 @@ namespace Luminar.Core.Managers
                 deserializeSpecific,
                 renderManager,
                 layersManager,
-                brushService,
                 uiController,
                 document.CancellationToken);
         }
@@ -55,7 +53,6 @@ namespace Luminar.Core.Managers
             IDeserializeSpecific<ILuminarImageDocument> deserializeSpecific, 
             IRenderManager renderManager, 
             ILayersManager layersManager, 
-            IBrushService brushService, 
             IUIController uiController, 
             string originalImagePath, 
             string originalImageName)
@@ -69,7 +66,6 @@ namespace Luminar.Core.Managers
                 deserializeSpecific,
                 renderManager,
                 layersManager,
-                brushService,
                 uiController,
                 document.CancellationToken,
                 originalImagePath,

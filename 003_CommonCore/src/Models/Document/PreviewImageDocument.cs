@@ -74,7 +74,7 @@ namespace Common.Core.Models.Document
         /// <summary>
         /// Workspaces manager data
         /// </summary>
-        public WorkspacesManager WorkspacesManager { get; set; }
+        public IWorkspacesManager WorkspacesManager { get; set; }
 
         /// <summary>
         /// Presets storage data

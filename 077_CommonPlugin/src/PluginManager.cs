@@ -11,5 +11,15 @@ namespace Common.Plugin
         /// Set when the program was started by a host program to edit one of its images.
         /// </summary>
         public bool IsPluginMode { get; set; }
+
+        /// <summary>
+        /// The name of the host's image that the program edits as a plug-in.
+        /// </summary>
+        public string OriginalImageName { get; set; }
+
+        /// <summary>
+        /// The document that the host keeps as a smart object, opened and saved again in its place.
+        /// </summary>
+        public string SmartObjectDocumentPath { get; set; }
     }
 }

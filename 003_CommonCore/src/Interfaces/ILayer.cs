@@ -14,7 +14,7 @@ namespace Common.Core.Interfaces
     /// <summary>
     /// A layer of a document: its image or adjustments, filters, mask and blending.
     /// </summary>
-    public interface ILayer : ILayout, ICloneable
+    public interface ILayer : ILayout, ICloneable, IDisposable
     {
         Dictionary<string, double> LayerPresetAmounts { get; set; }
 

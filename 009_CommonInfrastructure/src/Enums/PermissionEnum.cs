@@ -67,5 +67,11 @@ namespace Common.Infrastructure.Enums
         /// Opening raw images handed over by a host plugin.
         /// </summary>
         PstlPluginPermission = FilterLensCorrection + 1,
+
+        /// <summary>
+        /// Workspaces of the user's own, and the import entries of the editor's open dialog.
+        /// </summary>
+        WorkspacesCustom,
+        ShowImport,
     }
 }

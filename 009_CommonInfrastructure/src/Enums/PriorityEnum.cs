@@ -20,6 +20,7 @@ namespace Common.Infrastructure.Enums
         Normal = NormalPriority,
         Main = NormalPriority,
         BelowNormal = LowPriority,
+        Low = LowPriority,
         Deferred = LowestPriority
     }
 }

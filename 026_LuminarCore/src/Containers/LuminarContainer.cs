@@ -115,7 +115,7 @@ namespace Luminar.Core.Containers
 			}
 			else
 			{
-				_workspacesList?.Load(Resource.Clear_Workspace, false);
+				_workspacesList?.Load(new System.IO.MemoryStream(Resource.Clear_Workspace), false);
 			}
 		}
 

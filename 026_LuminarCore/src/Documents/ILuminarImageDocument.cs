@@ -9,6 +9,8 @@ namespace Luminar.Core.Documents
 {
     public interface ILuminarImageDocument : IImageDocument
     {
+        string Guid { get; }
+        new ICacheManager CacheManager { get; set; }
         bool IsDocumentCleaned { get; }
         void PrepareDocumentClean();
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -27,6 +28,35 @@ namespace Common.Files.Helpers
         {
             var extension = Path.GetExtension(fileName ?? string.Empty).ToLowerInvariant();
             return IsRawExtension(extension) || ImageExtensions.Contains(extension);
+        }
+
+        /// <summary>
+        /// The filter of an open dialog: the images the program opens (textures are no raw files)
+        /// where they are offered, and the given document extension, each as "name|patterns".
+        /// </summary>
+        public static string GetExtensionFilterForOpenFileDialog(bool isTexture = false, bool withImages = true, string documentExtension = null)
+        {
+            var entries = new List<string>();
+            if (withImages)
+            {
+                var extensions = isTexture ? ImageExtensions : ImageExtensions.Concat(RawExtensions);
+                entries.Add("Images|" + string.Join(";", extensions.Select(x => "*" + x)));
+            }
+
+            if (!string.IsNullOrEmpty(documentExtension))
+            {
+                entries.Add(GetExtensionFilterForSaveDocumentDialog(documentExtension));
+            }
+
+            return string.Join("|", entries);
+        }
+
+        /// <summary>
+        /// The filter of a dialog that saves a document of the given extension.
+        /// </summary>
+        public static string GetExtensionFilterForSaveDocumentDialog(string documentExtension)
+        {
+            return $"*{documentExtension}|*{documentExtension}";
         }
 
         /// <summary>

@@ -35,6 +35,11 @@ namespace Common.Core.Interfaces.Filters
 		void Load(Stream stream, string pathToImageDirectory = null, bool isAddAllFilters = true);
 
 		/// <summary>
+		/// Loads the program's own filters information, from where the program keeps it.
+		/// </summary>
+		void Load();
+
+		/// <summary>
 		/// Получение информации по примеси фильтра по имени
 		/// </summary>
 		/// <param name="filterName">Имя фильтра</param>

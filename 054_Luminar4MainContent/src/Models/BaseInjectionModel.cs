@@ -79,7 +79,7 @@ using Common.SmartObjectBrush.Models;
 using Common.UI;
 using Common.UI.Comparers;
 using Common.UI.Images;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.UI.Videos;
 using Common.Web.Helpers;
 using Common.Web.Helpers.Hardware;

@@ -11,7 +11,7 @@ using Common.Infrastructure.Interfaces.ViewModels;
 using Common.Settings.Application;
 using Common.UI.Controls;
 using Common.UI.Interfaces;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.Core.Interfaces.Tutorial;
 using Luminar.DAM.AppBase.Models;
 using Luminar.DAM.AiAssistant.Templates;

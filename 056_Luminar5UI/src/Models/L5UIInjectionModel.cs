@@ -8,7 +8,7 @@ using Common.Infrastructure.Interfaces.ViewModels;
 using Common.Settings.Application;
 using Common.UI.Controls;
 using Common.UI.Interfaces;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.DAM.AiAssistant.Templates;
 using Luminar.DAM.AiAssistant.ViewModels;
 using Luminar.DAM.AppBase.Models;

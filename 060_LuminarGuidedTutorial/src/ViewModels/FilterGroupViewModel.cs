@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Common.MVVM;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Prism.Commands;
 using Common.Localizer.Helpers;
 

@@ -60,7 +60,7 @@ using Luminar.UI.ViewModels.Gallery;
 using LuminarAI.Controls.Events;
 using LuminarAI.EducationCenter;
 using Prism.Events;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.DAM.Core.Mediators.Arguments;
 using Luminar.DAM.Core.Mediators.Arguments.Results;
 using Luminar.DAM.Core.Settings;

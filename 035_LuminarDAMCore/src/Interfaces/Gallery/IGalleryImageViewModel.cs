@@ -1,5 +1,5 @@
 using Common.Infrastructure.Images;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Prism.Commands;
 using System;
 using System.Collections.ObjectModel;

@@ -14,7 +14,7 @@ using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.Filters.Interfaces;
 using Luminar.Filters.Models.Effects;
 using Luminar.Filters.ViewModels.Base;

@@ -8,7 +8,7 @@ using Common.MVVM;
 using Common.Plugin;
 using Common.UI;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Settings;
 using Luminar.RightPanel.Tabs.Buttons;

@@ -1,5 +1,5 @@
 using System.Windows;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Infrastructure.ViewModels.Locators;

@@ -8,7 +8,7 @@ using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
 using Common.UI.DataModels.Abstract;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;

@@ -18,7 +18,7 @@ using Common.MVVM;
 using Common.Settings;
 using Common.UI.DataModels;
 using Common.UI.DataModels.Abstract;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Cloud.DataModels;
 using Common.Web.Dialogs.Activation;
 using Common.Web.Helpers;

@@ -4,7 +4,7 @@ using Common.ImageProcessing.Primitives;
 using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using System.Collections.ObjectModel;
 
 namespace Luminar.Instruments.ViewModels.Crop2;

@@ -12,7 +12,7 @@ using Common.Core.Logger;
 using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Luminar.DAM.Core.Interfaces.Gallery;
 using Luminar.DAM.Core.Mediators;

@@ -14,7 +14,7 @@ using Common.Localizer.Helpers;
 using Common.Log;
 using Common.MVVM;
 using Common.UI.Extensions;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Luminar.DAM.Core;
 using Luminar.DAM.Core.Enums;

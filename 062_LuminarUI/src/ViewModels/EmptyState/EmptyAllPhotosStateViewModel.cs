@@ -10,7 +10,7 @@ using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Prism.Commands;
 using Prism.Events;

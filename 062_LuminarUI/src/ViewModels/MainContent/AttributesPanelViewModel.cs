@@ -13,7 +13,7 @@ using Common.Infrastructure.Mediators.CommandManagers;
 using Common.MVVM;
 using Common.UI.Converters;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Enums;

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
 using System;
 using Luminar4.Filters.Interfaces;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 
 namespace Luminar4.Filters.ViewModels.Textures
 {
@@ -59,9 +59,9 @@ namespace Luminar4.Filters.ViewModels.Textures
             }
         }
 
-        protected override ObservableCollection<Common.UI.Interfaces.MenuItems.ICommonMenuItem> GetMenuItems()
+        protected override ObservableCollection<Common.Infrastructure.MenuItems.ICommonMenuItem> GetMenuItems()
         {
-            return new ObservableCollection<Common.UI.Interfaces.MenuItems.ICommonMenuItem>();
+            return new ObservableCollection<Common.Infrastructure.MenuItems.ICommonMenuItem>();
         }
 
         protected override void UpdateSelection(string textureName)

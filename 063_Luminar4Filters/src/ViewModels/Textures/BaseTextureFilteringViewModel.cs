@@ -9,7 +9,7 @@ using Common.UI.DataModels;
 using Common.Web.Helpers;
 using Luminar4.Filters.Interfaces;
 using Luminar4.Filters.Models.Textures;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 
 namespace Luminar4.Filters.ViewModels.Textures
 {

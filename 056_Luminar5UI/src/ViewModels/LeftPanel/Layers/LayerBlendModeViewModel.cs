@@ -6,7 +6,7 @@ using Common.ImageProcessing.Primitives;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
 using Common.UI.Extensions;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Luminar.Filters.ViewModels.Base;
 using MiplWrapper;

@@ -13,7 +13,7 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
    using Common.MVVM;
    using Common.MVVM.Commands;
    using Common.UI.DataModels;
-   using Common.UI.Interfaces.MenuItems;
+   using Common.Infrastructure.MenuItems;
    using Common.Web.Helpers;
    using Luminar5.UI.Intefaces;
    using System;

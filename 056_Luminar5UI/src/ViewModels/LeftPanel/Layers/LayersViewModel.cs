@@ -36,7 +36,7 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
    using Common.MVVM.Interfaces;
    using Common.UI.DataModels;
    using Common.UI.ImageCollections.Models;
-   using Common.UI.Interfaces.MenuItems;
+   using Common.Infrastructure.MenuItems;
    using Common.Utility;
    using Common.Utility.Extensions;
    using Common.Web.Helpers;

@@ -10,7 +10,7 @@ using Common.Infrastructure.Models.Instruments;
 using Common.Localizer.Helpers;
 using Common.Settings;
 using Common.Settings.FeaturesDiscoverability;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
 using Luminar.Core.Interfaces.Tutorial;

@@ -13,7 +13,7 @@ using Common.Infrastructure.Tutorials.Instruments.InstrumentsHandbooks.Widgets;
 using Common.Localizer.Helpers;
 using Common.Settings;
 using Common.Settings.FeaturesDiscoverability;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;

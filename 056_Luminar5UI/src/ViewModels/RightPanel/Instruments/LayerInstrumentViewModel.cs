@@ -30,7 +30,7 @@ using Common.Localizer.Helpers;
 using Common.MVVM.ViewModel;
 using Common.Settings;
 using Common.Settings.FeaturesDiscoverability;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Interfaces;
 using Luminar.Filters.Edits;
 using Luminar.Filters.Interfaces;

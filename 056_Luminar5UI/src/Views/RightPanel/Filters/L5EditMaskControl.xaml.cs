@@ -7,7 +7,7 @@ using Common.Core.Events.DocumentEvents;
 using Common.Infrastructure.Enums;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.Styles.UserControls;
 using Prism.Commands;
 using Prism.Events;

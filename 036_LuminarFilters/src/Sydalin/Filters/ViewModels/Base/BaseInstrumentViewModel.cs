@@ -17,7 +17,7 @@ using Sydalin.DAM.Infrastructure.ViewModels.Instruments;
 using Common.Settings;
 using Common.Settings.Freemium;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Settings.FeaturesDiscoverability;
 using Common.MVVM;
 using Common.Web.Interfaces;

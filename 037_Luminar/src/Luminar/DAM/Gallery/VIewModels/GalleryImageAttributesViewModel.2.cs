@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Infrastructure.Extensions;
 using Common.MVVM;
 using Luminar.DAM.Core.Interfaces.Gallery;

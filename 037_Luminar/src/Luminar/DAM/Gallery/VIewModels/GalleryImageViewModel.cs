@@ -19,7 +19,7 @@ using Common.Infrastructure.Managers;
 using Common.Infrastructure.Services;
 using Common.Localizer.Helpers;
 using Common.MVVM;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using DBCoreWinWrapper;
 using Luminar.DAM.Core.Interfaces;

@@ -29,7 +29,7 @@ using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Helpers;
 using Luminar.DAM.Core.Settings;
 using Common.UI.Interfaces;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using IStateSettings = Luminar.DAM.Core.Interfaces.IDAMStateSettings;
 using SydalinContainer = Luminar.DAM.Core.Containers.SydalinContainer;
 using Luminar.DAM.Gallery.Models;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.MVVM;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Licensing;
 using Luminar5.Core.Overlays.Models;
 using Unity;

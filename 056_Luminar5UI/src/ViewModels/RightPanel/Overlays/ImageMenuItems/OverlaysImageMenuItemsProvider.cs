@@ -4,7 +4,7 @@ using Common.Infrastructure.Extensions;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
 using Common.UI.DataModels.Abstract;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar5.Core.Overlays;
 using Luminar5.Core.Overlays.Menu;
 

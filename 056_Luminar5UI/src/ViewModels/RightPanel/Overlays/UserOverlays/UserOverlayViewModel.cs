@@ -3,7 +3,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.ImageProcessing;
 using Common.UI.Colors;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar5.Core.Overlays.Models;
 using Luminar5.UI.ViewModels.RightPanel.Overlays.Base;
 using Prism.Events;

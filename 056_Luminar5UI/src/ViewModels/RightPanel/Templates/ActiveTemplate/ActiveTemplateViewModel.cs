@@ -10,7 +10,7 @@ using Common.Infrastructure.Images;
 using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.PresetsList.Models.Interfaces;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Luminar5.Core.Templates;
 using Luminar5.Core.Templates.ActiveTemplate;

@@ -21,7 +21,7 @@ using Common.Infrastructure.Tasks.Events.EventArgs;
 using Common.Localizer.Helpers;
 using Common.Settings;
 using Common.Settings.Freemium;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;

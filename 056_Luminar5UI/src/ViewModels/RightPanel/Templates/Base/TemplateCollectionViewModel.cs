@@ -13,7 +13,7 @@ using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Luminar.DAM.Library.Interfaces;
 using Luminar5.Core.Templates.Factories;

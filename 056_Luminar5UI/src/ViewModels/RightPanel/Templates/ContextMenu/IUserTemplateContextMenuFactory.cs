@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar5.Core.Templates.Models;
 using Prism.Commands;
 

@@ -2,7 +2,7 @@ using Common.Infrastructure.Interfaces;
 using Common.Localizer.Helpers;
 using Common.UI;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar5.Core.Templates.Models;
 using Luminar5.Core.Templates.ViewModels;
 using Luminar5.UI.Helpers;

@@ -13,7 +13,7 @@ using Common.Infrastructure.Mediators;
 using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Firebase;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;

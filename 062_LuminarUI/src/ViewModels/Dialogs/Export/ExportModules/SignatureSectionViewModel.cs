@@ -8,7 +8,7 @@ using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.UI.DataModels;
 using Common.UI.DataModels.Abstract;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Prism.Commands;
 using System;
 using System.Collections.Generic;

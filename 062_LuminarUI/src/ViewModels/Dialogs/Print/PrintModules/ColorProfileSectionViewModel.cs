@@ -17,7 +17,7 @@ using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Helpers;
 using Luminar.UI.DataModels.Print;
 using Luminar.UI.Dialogs;

@@ -14,7 +14,7 @@ using Common.Infrastructure.DataModels.Print.Enums;
 using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.UI.DataModels;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.UI.DataModels.Print;
 using Luminar.UI.Interfaces;
 using Prism.Commands;

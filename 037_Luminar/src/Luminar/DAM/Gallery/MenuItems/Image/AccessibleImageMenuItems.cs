@@ -5,7 +5,7 @@ using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels.Abstract;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
 using Luminar.DAM.Core.Containers;

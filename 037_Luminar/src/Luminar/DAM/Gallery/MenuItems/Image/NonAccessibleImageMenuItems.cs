@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
 using Common.UI.DataModels.Abstract;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Managers;

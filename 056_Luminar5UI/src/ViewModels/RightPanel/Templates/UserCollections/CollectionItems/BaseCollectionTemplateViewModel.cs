@@ -6,7 +6,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.ImageProcessing;
 using Common.ImageProcessing.Base;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Common.Web.Licensing;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Library.Interfaces;

@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Common.Localizer.Helpers;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using JetBrains.Annotations;
 using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Infrastructure.Factories;

@@ -7,7 +7,7 @@ using Common.Infrastructure.Common.Extensions;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
 using Common.UI.DataModels.Abstract;
-using Common.UI.Interfaces.MenuItems;
+using Common.Infrastructure.MenuItems;
 using Luminar.DAM.Infrastructure.DataModels;
 using Luminar.DAM.Infrastructure.Enums;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
+using Common.Core.Interfaces.History;
 using Common.Core.Models.History;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Logics;
@@ -28,11 +29,13 @@ namespace Common.Core.Services
         private static int MaxFiltersCount => 50;
         private HistoryService _historyService;
         private ILayersManager _layersManager;
+        private readonly IHistoryStepNamesProvider _stepNamesProvider;
 
-        public FiltersService(HistoryService historyService, ILayersManager layersManager)
+        public FiltersService(HistoryService historyService, ILayersManager layersManager, IHistoryStepNamesProvider stepNamesProvider)
         {
             _historyService = historyService ?? throw new ArgumentNullException(nameof(historyService));
             _layersManager = layersManager ?? throw new ArgumentNullException(nameof(layersManager));
+            _stepNamesProvider = stepNamesProvider ?? throw new ArgumentNullException(nameof(stepNamesProvider));
         }
 
         public int DefaultAmount => 1;
@@ -48,7 +51,7 @@ namespace Common.Core.Services
             var filterName = filter.Name;
 
             _layersManager.RemoveFilter(document, filterID, cancellationToken);
-            var historyStepDescription = string.Format(TranslatorExtension.Translate("Filter {0}: Deleted"), filterName);
+            var historyStepDescription = _stepNamesProvider.GetDeleteFilterText(filterName);
             _historyService.AddStep(historyStepDescription, cancellationToken);
         }
 
@@ -61,7 +64,7 @@ namespace Common.Core.Services
             System.Windows.Forms.Application.DoEvents();
 
             _layersManager.RemoveAllFilter(document, layer.ID, cancellationToken);
-            var historyStepDescription = string.Format(TranslatorExtension.Translate("{0}: Deleted all filters"), layer.Name);
+            var historyStepDescription = _stepNamesProvider.DeleteAllFiltersText(layer.Name);
             _historyService.AddStep(historyStepDescription, cancellationToken);
         }
 

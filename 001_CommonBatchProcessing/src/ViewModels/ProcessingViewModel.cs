@@ -8,9 +8,9 @@ using Common.BatchProcessing.Enums;
 using Common.BatchProcessing.ViewModels.Base;
 using Common.Core.Containers;
 using Common.Core.Interfaces.Filters;
+using Common.Core.Managers;
 using Common.Core.MiplModels;
 using Common.Files.Export;
-using Common.Infrastructure.DataModels.Export.Enums;
 using Common.Localizer.Helpers;
 using MiplWrapper;
 using Prism.Commands;
@@ -136,9 +136,7 @@ namespace Common.BatchProcessing.ViewModels
                 {
                     FileName = settings.NamingSettings.GetFilePath(file, ExportParameters.GetExtension(export.FileFormat)),
                     OriginalFileName = file,
-                    Ext = export.FileFormat == FileFormats.PNG ? ExportFileTypeEnum.PNG
-                        : export.FileFormat == FileFormats.TIFF ? ExportFileTypeEnum.TIFF
-                        : export.FileFormat == FileFormats.Gif ? ExportFileTypeEnum.GIF : ExportFileTypeEnum.JPEG,
+                    Ext = ExportManager.GetExportFileType(export.FileFormat),
                     Quality = export.Quality,
                     ColorDepth = (int)export.ColorDepth,
                     Compression = (ExportCompressionTypeEnum)export.CompressionType

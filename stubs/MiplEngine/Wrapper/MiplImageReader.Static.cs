@@ -1,5 +1,6 @@
 // Stand-in for the engine's reader calls that need no reader (part of the image engine, not
-// rebuilt): no thumbnails or metadata; images are written through the WPF encoders.
+// rebuilt): no thumbnails or metadata; images are written through StbImageWriteSharp (PNG, JPEG)
+// and the WPF encoders (TIFF, GIF).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -94,35 +95,63 @@ namespace MiplWrapper
                 return false;
             }
 
-            BitmapEncoder encoder;
             switch (parameters.Ext)
             {
                 case ExportFileTypeEnum.JPG:
                 case ExportFileTypeEnum.JPEG:
-                    var quality = parameters.Quality <= 1 ? parameters.Quality * 100 : parameters.Quality;
-                    encoder = new JpegBitmapEncoder { QualityLevel = Math.Max(1, Math.Min(100, (int)Math.Round(quality))) };
+                case ExportFileTypeEnum.PNG:
+                    WriteWithStb(image.GetImageData(), parameters);
                     break;
                 case ExportFileTypeEnum.TIF:
                 case ExportFileTypeEnum.TIFF:
-                    encoder = new TiffBitmapEncoder();
-                    break;
-                case ExportFileTypeEnum.PNG:
-                    encoder = new PngBitmapEncoder();
-                    break;
                 case ExportFileTypeEnum.GIF:
-                    encoder = new GifBitmapEncoder();
+                    WriteWithWpf(image, parameters);
                     break;
                 default:
                     return false;
             }
 
+            return true;
+        }
+
+        /// <summary>
+        /// PNG and JPEG are written by StbImageWriteSharp, from the pixels turned from BGRA to RGBA.
+        /// </summary>
+        private static void WriteWithStb(MiplImageData image, MiplExportParameters parameters)
+        {
+            var pixels = (byte[])image.Pixels.Clone();
+            for (var index = 0; index < pixels.Length; index += 4)
+            {
+                (pixels[index], pixels[index + 2]) = (pixels[index + 2], pixels[index]);
+            }
+
+            var writer = new StbImageWriteSharp.ImageWriter();
+            using (var stream = File.Create(parameters.FileName))
+            {
+                if (parameters.Ext == ExportFileTypeEnum.PNG)
+                {
+                    writer.WritePng(pixels, image.Width, image.Height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
+                }
+                else
+                {
+                    var quality = parameters.Quality <= 1 ? parameters.Quality * 100 : parameters.Quality;
+                    writer.WriteJpg(pixels, image.Width, image.Height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream,
+                        Math.Max(1, Math.Min(100, (int)Math.Round(quality))));
+                }
+            }
+        }
+
+        /// <summary>
+        /// TIFF and GIF are written through the WPF encoders.
+        /// </summary>
+        private static void WriteWithWpf(IMiplImage image, MiplExportParameters parameters)
+        {
+            BitmapEncoder encoder = parameters.Ext == ExportFileTypeEnum.GIF ? new GifBitmapEncoder() : new TiffBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(image.GetImage()));
             using (var stream = File.Create(parameters.FileName))
             {
                 encoder.Save(stream);
             }
-
-            return true;
         }
     }
 }

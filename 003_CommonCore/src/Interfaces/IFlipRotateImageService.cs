@@ -5,5 +5,14 @@ namespace Common.Core.Interfaces
     /// </summary>
     public interface IFlipRotateImageService
     {
+        void RotateLeft(IImageDocument document);
+
+        void RotateRight(IImageDocument document);
+
+        void FlipHorizontal(IImageDocument document);
+
+        void FlipVertical(IImageDocument document);
+
+        void ResetFlipRotate(IImageDocument document);
     }
 }

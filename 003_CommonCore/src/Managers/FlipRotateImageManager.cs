@@ -50,6 +50,14 @@ namespace Common.Core.Managers
         }
 
         /// <summary>
+        /// Tells the interface the orientation the image has now.
+        /// </summary>
+        public void RaiseFlipRotateChanged()
+        {
+            _uiController?.RaiseFlipRotateChanged(FlipRotateInfo);
+        }
+
+        /// <summary>
         /// The orientation that, applied after the old one, gives the new one.
         /// </summary>
         private static ImageOrientationEnum GetDifference(FlipRotateInfo oldInfo, FlipRotateInfo newInfo)

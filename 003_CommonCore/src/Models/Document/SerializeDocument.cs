@@ -20,7 +20,8 @@ namespace Common.Core.Models.Document
     /// Writes a document into its cache folder as a document file holds it: the root list with the
     /// document's information and history, one history step with the current layers, filters,
     /// masks, crop and orientation, and the images and masks the step needs. The history that is
-    /// written is this one step, which the document opens at.
+    /// written is this one step, which the document opens at. The history service writes its steps
+    /// through it as well.
     /// </summary>
     internal class SerializeDocument
     {
@@ -48,10 +49,8 @@ namespace Common.Core.Models.Document
                 }
 
                 var stepId = Guid.NewGuid().ToString();
-                var state = CreateState();
-                var imageSize = _document.ImageStorage.ImageInfo?.CurrentImageSize ?? System.Drawing.Size.Empty;
-                var (stepNode, cropDescription) = HistoryLayersParser.Serialize(state, imageSize);
-                Save(stepNode, _cacheManager.GetNameHistoryStepFile(stepId), PListFormat.Binary);
+                var (state, stepNode, cropDescription) = CreateHistoryStep();
+                SaveHistoryStep(stepId, stepNode);
                 Save(CreateRoot(stepId, state, cropDescription, saveOriginalImage), _cacheManager.MainFileDocumentPath, PListFormat.Xml);
                 return true;
             }
@@ -63,6 +62,25 @@ namespace Common.Core.Models.Document
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The document's current state as a history step, with its crop description (null without a crop).
+        /// </summary>
+        public (ParsedDocumentState State, DictionaryNode Step, DictionaryNode CropDescription) CreateHistoryStep()
+        {
+            var state = CreateState();
+            var imageSize = _document.ImageStorage.ImageInfo?.CurrentImageSize ?? System.Drawing.Size.Empty;
+            var (step, cropDescription) = HistoryLayersParser.Serialize(state, imageSize);
+            return (state, step, cropDescription);
+        }
+
+        /// <summary>
+        /// Writes a history step to the file the cache keeps for the step's id.
+        /// </summary>
+        public void SaveHistoryStep(string stepId, DictionaryNode step)
+        {
+            Save(step, _cacheManager.GetNameHistoryStepFile(stepId), PListFormat.Binary);
         }
 
         private ParsedDocumentState CreateState()
@@ -280,7 +298,7 @@ namespace Common.Core.Models.Document
             return string.IsNullOrEmpty(key) ? cachedFile : key;
         }
 
-        private static void Save(PNode node, string path, PListFormat format)
+        internal static void Save(PNode node, string path, PListFormat format)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (var stream = File.Create(path))

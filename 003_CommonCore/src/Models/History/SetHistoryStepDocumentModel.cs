@@ -23,17 +23,22 @@ namespace Common.Core.Models.History
 		private readonly ILayoutMaskUpdater _maskUpdater;
 		private readonly IRenderManager _renderManager;
 		private readonly ILayersManager _layersManager;
+		private readonly IBrushService _brushService;
 		private SetHistoryStepModel _setHistoryStepModel;
 		private uint _currentLayerID;
 		private List<uint> _filtersIds;
 
+		/// <summary>
+		/// A restored orientation goes to the brush handed in here, or to the document's own brush.
+		/// </summary>
 		public SetHistoryStepDocumentModel(IUIController uiController, IRenderManager renderManager,
-			ILayersManager layersManager)
+			ILayersManager layersManager, IBrushService brushService = null)
 		{
 			_uiController = uiController ?? throw new ArgumentNullException(nameof(uiController));
 			_renderManager = renderManager ?? throw new ArgumentNullException(nameof(renderManager));
 			_layersManager = layersManager ?? throw new ArgumentNullException(nameof(layersManager));
 			_maskUpdater = new HistoryStepLayoutMaskUpdater();
+			_brushService = brushService;
 		}
 
 		/// <summary>
@@ -140,7 +145,7 @@ namespace Common.Core.Models.History
 
 			document.FlipRotateImageManager.SetFlipRotateInfo(imageOrientation);
 			_renderManager.SetImageOrientation(document.FlipRotateImageManager.FlipRotateInfo);
-			document.BrushService.SetImageOrientation(document.FlipRotateImageManager.FlipRotateInfo);
+			(_brushService ?? document.BrushService).SetImageOrientation(document.FlipRotateImageManager.FlipRotateInfo);
 			_layersManager.SetImageOrientation(document, document.FlipRotateImageManager.FlipRotateInfo, false);
 			document.ImageStorage.UpdateImageSize(document.FlipRotateImageManager.FlipRotateInfo);
 			return true;

@@ -1,0 +1,20 @@
+using Common.Core.Interfaces;
+using Common.Infrastructure.Mediators.Base;
+
+namespace Common.Core.Models.Mediators.Image
+{
+    /// <summary>
+    /// Base for the command that mirrors the current document's image top to bottom. Subclasses supply the
+    /// document; without one the command does nothing.
+    /// </summary>
+    public abstract class FlipVerticalModel : CommandMediator
+    {
+        protected abstract IImageDocument GetCurrentDocument();
+
+        public override void Execute()
+        {
+            var document = GetCurrentDocument();
+            document?.FlipRotateImageService.FlipVertical(document);
+        }
+    }
+}

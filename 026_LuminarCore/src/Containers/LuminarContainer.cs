@@ -241,6 +241,7 @@ namespace Luminar.Core.Containers
 				layersManager, 
 				brushService, 
 				applicationInfo);
+			document.BrushService = new BrushService(document.HistoryService, new BrushManager(document.ProcessingManager, document.ImageStorage));
 
 			document.FlipRotateImageService = new FlipRotateImageService(
 				document.HistoryService, 

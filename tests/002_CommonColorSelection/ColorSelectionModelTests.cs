@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Common.ColorSelection.Models;
+using Common.Core.Interfaces;
 using Common.Core.Interfaces.Brush;
 using Common.Core.Managers;
 using Common.Infrastructure.ImageProcessing;

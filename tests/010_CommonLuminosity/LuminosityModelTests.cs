@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Common.Core.Interfaces;
 using Common.Core.Interfaces.Brush;
 using Common.Core.Managers;
 using Common.ImageProcessing.Primitives;

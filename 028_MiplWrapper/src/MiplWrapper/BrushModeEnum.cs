@@ -6,6 +6,14 @@ namespace MiplWrapper
     public enum BrushModeEnum
     {
         Add,
-        Subtract
+        Subtract,
+        Draw,
+        Erase,
+        Remove,
+        Restore,
+        Darken,
+        Lighten,
+        Defocus,
+        Native
     }
 }

@@ -7,6 +7,8 @@ namespace MiplWrapper
     {
         None,
         SelectedPixels,
-        Empty
+        Empty,
+        WhitePixels,
+        OverlayPixelsOriginal
     }
 }

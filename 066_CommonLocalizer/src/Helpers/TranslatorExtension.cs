@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace Common.Localizer.Helpers
@@ -12,6 +14,14 @@ namespace Common.Localizer.Helpers
         public static string Translate(this string original)
         {
             return Translator.Instance.GetCurrentTranslation().Translate(original);
+        }
+
+        /// <summary>
+        /// Each string in the current interface language, in the same order.
+        /// </summary>
+        public static IEnumerable<string> Translate(this IEnumerable<string> originals)
+        {
+            return originals.Select(Translate);
         }
 
         /// <summary>

@@ -42,6 +42,14 @@ namespace Common.UI.ViewModels.BrushSettings
             }
         }
 
+        /// <summary>
+        /// Brings the panel in line with the tool it now serves: its mask shown or not.
+        /// </summary>
+        public void SetSettings(bool isMaskVisible)
+        {
+            IsMaskVisible = isMaskVisible;
+        }
+
         public virtual void OnNavigateTo()
         {
         }

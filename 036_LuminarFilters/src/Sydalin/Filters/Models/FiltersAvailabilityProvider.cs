@@ -7,7 +7,7 @@ using Common.Infrastructure.Interfaces.Filters;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
 
-namespace Sydalin.Filters.Models
+namespace Luminar.Filters.Models
 {
     /// <summary>
     /// Works out which filters and tool names are unavailable. Until the first licence or install

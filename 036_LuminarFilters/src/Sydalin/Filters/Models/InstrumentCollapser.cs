@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.Interfaces.Instruments;
 
-namespace Sydalin.Filters.Models
+namespace Luminar.Filters.Models
 {
     /// <summary>
     /// Keeps at most one expanded instrument and collapses it before another one takes its place.

@@ -3,21 +3,21 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
-using Sydalin.Filters.Edits;
+using Luminar.Filters.Edits;
 using Common.Filters.Interfaces;
 using Common.Infrastructure.Events.FiltersCommandEvents;
 using Common.Infrastructure.Enums;
-using Sydalin.Filters.Interfaces;
+using Luminar.Filters.Interfaces;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Layers;
 using Common.Infrastructure.Interfaces.Filters;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Web.Interfaces;
 
-using Sydalin.Filters.ViewModels.BaseEffects;
+using Luminar.Filters.ViewModels.BaseEffects;
 using Prism.Events;
 
-namespace Sydalin.Filters.Models.Filters
+namespace Luminar.Filters.Models.Filters
 {
     /// <summary>
     /// Drives the deblur controls. Controls are disabled and an animation runs while renders are

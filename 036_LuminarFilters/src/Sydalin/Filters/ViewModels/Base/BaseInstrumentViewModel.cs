@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using Sydalin.Filters.Interfaces;
-using Sydalin.Filters.Models;
+using Luminar.Filters.Interfaces;
+using Luminar.Filters.Models;
 using Prism.Commands;
 using Common.Brush.ViewModels;
 using Common.Core.Interfaces.Instruments;
@@ -13,7 +13,7 @@ using Common.Infrastructure.Interfaces.Filters;
 using Common.Infrastructure.Interfaces.Instruments;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
-using Sydalin.DAM.Infrastructure.ViewModels.Instruments;
+using Luminar.DAM.Infrastructure.ViewModels.Instruments;
 using Common.Settings;
 using Common.Settings.Freemium;
 using Common.UI.DataModels;
@@ -28,7 +28,7 @@ using Common.Infrastructure.Helpers;
 using static Common.Infrastructure.Logics.Special.AnalyticsEventsEnum;
 using static Common.Localizer.Helpers.TranslatorExtension;
 
-namespace Sydalin.Filters.ViewModels.Base
+namespace Luminar.Filters.ViewModels.Base
 {
     /// <summary>
     /// Base for every tool panel. Combines collapse and expand behaviour with tab switching,

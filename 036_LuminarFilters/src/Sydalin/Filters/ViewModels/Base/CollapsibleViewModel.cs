@@ -6,7 +6,7 @@ using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.Interfaces.Instruments;
 using Common.Infrastructure.Common.Extensions;
 
-namespace Sydalin.Filters.ViewModels.Base
+namespace Luminar.Filters.ViewModels.Base
 {
     /// <summary>
     /// View model which can be collapsed or expanded

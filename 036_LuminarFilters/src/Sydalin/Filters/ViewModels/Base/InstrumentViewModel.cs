@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 
-using Sydalin.Filters.Interfaces;
+using Luminar.Filters.Interfaces;
 using Common.Enums.Analytics;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Converters;
@@ -20,7 +20,7 @@ using static Common.Localizer.Helpers.TranslatorExtension;
 using Common.Core.Interfaces.Instruments;
 using Common.Web.Interfaces;
 
-namespace Sydalin.Filters.ViewModels.Base
+namespace Luminar.Filters.ViewModels.Base
 {
     public abstract class InstrumentViewModel : BaseBrushViewModel
     {

@@ -1,11 +1,11 @@
 using Common.Brush.ViewModels;
 using Common.Infrastructure.Logics.Special;
 using Common.UI.ViewModels.BrushSettings;
-using Sydalin.Filters.ViewModels.Buttons;
+using Luminar.Filters.ViewModels.Buttons;
 using MiplWrapper;
 using Common.Localizer.Helpers;
 
-namespace Sydalin.Filters.ViewModels.BaseEffects
+namespace Luminar.Filters.ViewModels.BaseEffects
 {
     /// <summary>
     /// A panel with three modes for a brush: focus, defocus and restore.

@@ -1,6 +1,6 @@
 using Common.Infrastructure.Enums;
 
-namespace Common.Core.Interfaces.Brush
+namespace Common.Core.Interfaces
 {
     /// <summary>
     /// The document history of mask drawing.

@@ -1,0 +1,27 @@
+using System;
+using Common.Settings.Freemium;
+
+namespace Common.Web.Interfaces
+{
+    /// <summary>
+    /// What a free account may still do: whether the account is a free one, which tools are
+    /// counted and how many uses of each are left, as the account's licence answers.
+    /// </summary>
+    public interface IFreemiumFeatureHelper
+    {
+        bool IsFreemium { get; }
+
+        event Action ToolsAttemptsCountChanged;
+
+        event Action UpdateFreemiumInfoForUser;
+
+        bool IsFreemiumTool(FreemiumTools tool);
+
+        int GetToolRemainingAttemptsCount(FreemiumTools tool);
+
+        /// <summary>
+        /// Whether the open photo is the tutorial's, on which counted tools stay usable.
+        /// </summary>
+        bool CheckIsTutorialPhoto();
+    }
+}

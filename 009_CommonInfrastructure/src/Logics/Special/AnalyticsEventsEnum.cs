@@ -35,5 +35,7 @@ namespace Common.Infrastructure.Logics.Special
         FilterSubParameter_Collapse = 24,
         FilterChanged = 25,
         SortChanged = 26,
+        MoveTextureFlipHorizontalEffect = 27,
+        MoveTextureFlipVerticaltalEffect = 28,
     }
 }

@@ -85,6 +85,72 @@ namespace Common.Settings
             }
         }
 
+        /// <summary>
+        /// How many filters the filters panel keeps in its Recent list.
+        /// </summary>
+        public int RecentFiltersMaxCount => 5;
+
+        /// <summary>
+        /// The filters most recently added from the filters panel, newest first.
+        /// </summary>
+        public IEnumerable<string> GetRecentFilterIdentifiers()
+        {
+            lock (_sync)
+            {
+                return _values.RecentFilterIdentifiers.ToList();
+            }
+        }
+
+        /// <summary>
+        /// Moves the filter to the front of the recent list, which keeps at most
+        /// RecentFiltersMaxCount entries.
+        /// </summary>
+        public void AddRecentFilterIdentifiers(string identifier)
+        {
+            lock (_sync)
+            {
+                _values.RecentFilterIdentifiers.Remove(identifier);
+                _values.RecentFilterIdentifiers.Insert(0, identifier);
+                if (_values.RecentFilterIdentifiers.Count > RecentFiltersMaxCount)
+                {
+                    _values.RecentFilterIdentifiers.RemoveRange(RecentFiltersMaxCount, _values.RecentFilterIdentifiers.Count - RecentFiltersMaxCount);
+                }
+
+                Save();
+            }
+        }
+
+        public IEnumerable<string> GetFavoriteFilterIdentifiers()
+        {
+            lock (_sync)
+            {
+                return _values.FavoriteFilterIdentifiers.ToList();
+            }
+        }
+
+        public void AddFavoriteFilterIdentifiers(string identifier)
+        {
+            lock (_sync)
+            {
+                if (!_values.FavoriteFilterIdentifiers.Contains(identifier))
+                {
+                    _values.FavoriteFilterIdentifiers.Add(identifier);
+                    Save();
+                }
+            }
+        }
+
+        public void DeleteFavoriteFilterIdentifiers(string identifier)
+        {
+            lock (_sync)
+            {
+                if (_values.FavoriteFilterIdentifiers.Remove(identifier))
+                {
+                    Save();
+                }
+            }
+        }
+
         private static Values Load(string filePath)
         {
             try
@@ -120,6 +186,10 @@ namespace Common.Settings
             public List<string> FavoritePresets { get; set; } = new List<string>();
 
             public int LastSelectedGroupPresetId { get; set; }
+
+            public List<string> RecentFilterIdentifiers { get; set; } = new List<string>();
+
+            public List<string> FavoriteFilterIdentifiers { get; set; } = new List<string>();
         }
     }
 }

@@ -119,6 +119,7 @@ namespace Common.Infrastructure.Enums
         /// the core's own filters from id 91 on.
         /// </summary>
         DevelopFilter = DEVELOP,
+        Develop = DEVELOP,
         DodgeAndBurn = DodgeBurn,
         FilterDodgeBurn = DodgeBurn,
         FilterLensCorrection = LensCorrection,

@@ -19,6 +19,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using Unity;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Luminar.FiltersPanel.ViewModels
 {

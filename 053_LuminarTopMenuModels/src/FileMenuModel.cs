@@ -3,6 +3,7 @@ using Common.Core.Interfaces;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.ExportEvents;
 using Common.Infrastructure.Events.Navigation;
+using Common.Infrastructure.Interfaces.Plugin;
 using Common.Infrastructure.Logics;
 using static Common.Infrastructure.Logics.EventContainer;
 using Common.Infrastructure.Mediators;

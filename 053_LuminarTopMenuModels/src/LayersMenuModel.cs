@@ -60,8 +60,8 @@ namespace Luminar.TopMenu.Models
                     Task.Run(() =>
                     {
                         var textureContainer = new TextureLoader();
-                        textureContainer.LoadImage(pathToFile, _document.CancellationToken, isRaw: false,
-                            colorSpaceIsSpecified: true);
+                        textureContainer.LoadImage(pathToFile, _document.CancellationToken, isRawDevelopApply: false,
+                            isAddImageLayer: true);
                         // A failed load leaves Image null and adds no layer.
                         if (textureContainer.Image != null)
                         {

@@ -1,9 +1,13 @@
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces.Plugin;
+using Unity;
+
 namespace Common.Plugin
 {
     /// <summary>
     /// Whether the program runs as a plug-in of another host program; one for the program.
     /// </summary>
-    public class PluginManager
+    public class PluginManager : IPluginManager
     {
         public static PluginManager Instance { get; } = new PluginManager();
 
@@ -21,5 +25,14 @@ namespace Common.Plugin
         /// The document that the host keeps as a smart object, opened and saved again in its place.
         /// </summary>
         public string SmartObjectDocumentPath { get; set; }
+
+        /// <summary>
+        /// The window belongs to the user interface, which registers its dialog creator in the
+        /// program's container.
+        /// </summary>
+        public void ShowInstallWindow()
+        {
+            IOContainer.Instance.Resolve<IPluginDialogCreator>().ShowInstallWindow();
+        }
     }
 }

@@ -94,6 +94,33 @@ namespace Common.Infrastructure.Enums
         ColorSelection,
 
         /// <summary>
+        /// The editor's screens as its menus name them. The menus rely on their order: Edit1
+        /// through Portrait are the editing screens, Edit1 through SaveAndExport those where
+        /// layers may be added; Watermarking lies outside both.
+        /// </summary>
+        Edit1,
+        Edit2,
+        Edit3,
+        Edit4,
+        Enhance,
+        Portrait,
+        Preloader,
+        SaveAndExport,
+        Watermarking,
+        Topaz,
+        Export,
+        CustomPresets,
+        Weclomescreen,
+        Loading,
+
+        /// <summary>
+        /// The layers panel's modules: the adjustments and the red-eye and retouch masks.
+        /// </summary>
+        Correct,
+        RedEyeMask,
+        RetouchMask,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

@@ -73,5 +73,11 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         WorkspacesCustom,
         ShowImport,
+
+        /// <summary>
+        /// The filters, layers and masks commands of the editor's menus, and its save and export.
+        /// </summary>
+        ShowFilters,
+        ShowSaveAndExport,
     }
 }

@@ -39,5 +39,58 @@ namespace Common.Infrastructure.Logics
         {
             return OnlineUrls.UpdateInstaller;
         }
+
+        /// <summary>
+        /// The pages that the editor's Help and account menus open.
+        /// </summary>
+        public string GetUrlMenuHelpUserGuide()
+        {
+            return OnlineUrls.MenuHelpUserGuide;
+        }
+
+        public string GetUrlMenuHelpVideoTutorials()
+        {
+            return OnlineUrls.MenuHelpVideoTutorials;
+        }
+
+        public string GetUrlMenuHelpEvderiaBlog()
+        {
+            return OnlineUrls.MenuHelpEvderiaBlog;
+        }
+
+        public string GetUrlMenuAccountLogIn()
+        {
+            return OnlineUrls.MenuAccountLogIn;
+        }
+
+        public string GetUrlMenuAccountQuickAccess()
+        {
+            return OnlineUrls.MenuAccountQuickAccess;
+        }
+
+        public string GetUrlMenuAccountMySoftware()
+        {
+            return OnlineUrls.MenuAccountMySoftware;
+        }
+
+        public string GetMenuHelpReferEarn()
+        {
+            return OnlineUrls.MenuHelpReferEarn;
+        }
+
+        public string GetUrlMenuAccountPhotoContests()
+        {
+            return OnlineUrls.MenuAccountPhotoContests;
+        }
+
+        public string GetUrlMenuAccountExclusiveVideos()
+        {
+            return OnlineUrls.MenuAccountExclusiveVideos;
+        }
+
+        public string GetUrlMenuAccountContactEvderia()
+        {
+            return OnlineUrls.MenuAccountContactEvderia;
+        }
     }
 }

@@ -19,5 +19,11 @@ namespace Common.Infrastructure.Mediators.Abstract
         /// Signs the user out; the account manager handles it.
         /// </summary>
         public CommandMediator AccountSignOut { get; } = new CommandMediator();
+
+        /// <summary>
+        /// Show the workspaces' and the presets' folders; whoever keeps them handles these.
+        /// </summary>
+        public CommandMediator OpenWorkspacesFolder { get; } = new CommandMediator();
+        public CommandMediator OpenPresetsFolder { get; } = new CommandMediator();
     }
 }

@@ -26,6 +26,15 @@ namespace Common.Infrastructure.Mediators.Base
         }
 
         /// <summary>
+        /// Whether the command is available at all, asked before a value is chosen, as a menu item
+        /// that is ticked or cleared does.
+        /// </summary>
+        public bool CanExecute()
+        {
+            return CanExecute(default);
+        }
+
+        /// <summary>
         /// A parameterless command that always passes the given value, for shortcuts and menu items.
         /// </summary>
         public DelegateCommand ToDelegateCommand(T parameter)

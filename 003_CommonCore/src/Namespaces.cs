@@ -125,3 +125,10 @@ namespace Common.Core.Interfaces.ImageView.Common
     {
     }
 }
+
+namespace Common.Core.Files
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

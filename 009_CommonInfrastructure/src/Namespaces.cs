@@ -69,3 +69,10 @@ namespace Common.Infrastructure.Events.EditingEvents
     {
     }
 }
+
+namespace Common.Infrastructure.Constants
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -19,6 +19,12 @@ namespace Common.Infrastructure.Enums
         ON = Enable,
         Turned = DisableByUser,
         Disabled = DisableByUser,
-        Dependent = DisableInHierarchy
+        Dependent = DisableInHierarchy,
+
+        /// <summary>
+        /// The names the layers panel uses: a normal, shown layer and one the user hid.
+        /// </summary>
+        Normal = Enable,
+        Hide = DisableByUser
     }
 }

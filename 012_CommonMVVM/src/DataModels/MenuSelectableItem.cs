@@ -33,6 +33,16 @@ namespace Common.MVVM.DataModels
         }
 
         /// <summary>
+        /// An entry that holds data and runs a second command while the pointer is over it, as
+        /// the blend modes' preview does.
+        /// </summary>
+        public MenuSelectableItem(object itemData, string name, ICommand command, ICommand mouseEnterCommand)
+            : this(itemData, name, command)
+        {
+            MouseEnterCommand = mouseEnterCommand;
+        }
+
+        /// <summary>
         /// A heading entry that runs nothing, shown with the given element as its image.
         /// </summary>
         public MenuSelectableItem(string name, FrameworkElement image)

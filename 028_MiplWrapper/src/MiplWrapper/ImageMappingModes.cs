@@ -7,6 +7,13 @@ namespace MiplWrapper
     {
         NoMappingMode,
         FillImage,
-        Stretch
+        Stretch,
+
+        /// <summary>
+        /// The same modes as the layers panel's mapping menus name them.
+        /// </summary>
+        Fill = FillImage,
+        ScaleToFit = Stretch,
+        Fit = NoMappingMode
     }
 }

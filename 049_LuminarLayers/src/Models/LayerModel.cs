@@ -11,9 +11,9 @@ namespace Luminar.Layers.Models
 	/// </summary>
 	public class LayerModel
 	{
-		private readonly LuminarImageDocument _document;
+		private readonly ILuminarImageDocument _document;
 
-		public LayerModel(LuminarImageDocument document)
+		public LayerModel(ILuminarImageDocument document)
 			:base()
 		{
 			_document = document;

@@ -378,7 +378,7 @@ namespace Luminar.Layers.ViewModels
         /// <summary>
         /// isLocked defaults to false and is used for rename enablement.
         /// </summary>
-        public LayerViewModel(ILayer layer, LuminarImageDocument document, bool isLocked = false)
+        public LayerViewModel(ILayer layer, ILuminarImageDocument document, bool isLocked = false)
         {
             _layer = layer;
             _isLocked = isLocked;
@@ -393,7 +393,7 @@ namespace Luminar.Layers.ViewModels
 
         #region Private methods
 
-        private void Init(LuminarImageDocument document)
+        private void Init(ILuminarImageDocument document)
         {
             // Handlers are marshalled to the UI thread, so the property changes they raise are
             // safe for bindings. Passing false keeps only a weak reference, so this view model can
@@ -737,7 +737,7 @@ namespace Luminar.Layers.ViewModels
         public void UpdateThumbnail(FlipRotateInfo flipRotateInfo = null)
         {
             // The thumbnail size is scaled to fit within ThumbMaxWidth by ThumbMaxHeight.
-            var thumbSize = _resizer.GetMaxImageSize(_layer.GetImageSize(), ThumbMaxWidth, ThumbMaxHeight);
+            var thumbSize = _resizer.GetMaxPossibleImageSize(_layer.GetImageSize(), ThumbMaxWidth, ThumbMaxHeight);
             
             // The size is updated for every layer type, but only image layers get a preview
             // bitmap.

@@ -232,6 +232,30 @@ namespace Luminar.Layers.ViewModels
                                                                     _layersModel.AddStampedLayer,
                                                                     _layersModel.CanAddStampedLayer));
 
+        /// <summary>
+        /// The mask submenu runs the shared mask commands, which act on the current layer.
+        /// </summary>
+        public DelegateCommand FillMaskCommand => _fillMaskCommand ?? (_fillMaskCommand =
+                                                      new DelegateCommand(_maskCommands.FillMask.Execute, _maskCommands.FillMask.CanExecute));
+
+        public DelegateCommand InvertMaskCommand => _invertMaskCommand ?? (_invertMaskCommand =
+                                                        new DelegateCommand(_maskCommands.InvertMask.Execute, _maskCommands.InvertMask.CanExecute));
+
+        public DelegateCommand ClearMaskCommand => _clearMaskCommand ?? (_clearMaskCommand =
+                                                       new DelegateCommand(_maskCommands.ClearMask.Execute, _maskCommands.ClearMask.CanExecute));
+
+        public DelegateCommand CopyMaskCommand => _copyMaskCommand ?? (_copyMaskCommand =
+                                                      new DelegateCommand(_maskCommands.CopyMask.Execute, _maskCommands.CopyMask.CanExecute));
+
+        public DelegateCommand PasteMaskCommand => _pasteMaskCommand ?? (_pasteMaskCommand =
+                                                       new DelegateCommand(_maskCommands.PasteMask.Execute, _maskCommands.PasteMask.CanExecute));
+
+        public DelegateCommand ShowMaskCommand => _showMaskCommand ?? (_showMaskCommand =
+                                                      new DelegateCommand(ShowMask, _maskCommands.ShowMask.CanExecute));
+
+        public DelegateCommand HideMaskCommand => _hideMaskCommand ?? (_hideMaskCommand =
+                                                      new DelegateCommand(HideMask, _maskCommands.HideMask.CanExecute));
+
         #endregion
 
         #region Personal Properties
@@ -510,9 +534,9 @@ namespace Luminar.Layers.ViewModels
             {
                 new MenuSelectableItem(ImageMappingModes.Fill, TranslatorExtension.Translate("Fill"),
                     SetImageMappingCommand),
-                new MenuSelectableItem(ImageMappingModes.Fit, TranslatorExtension.Translate("Scale to fit"),
+                new MenuSelectableItem(ImageMappingModes.ScaleToFit, TranslatorExtension.Translate("Scale to fit"),
                     SetImageMappingCommand),
-                new MenuSelectableItem(ImageMappingModes.ActualSize, TranslatorExtension.Translate("Fit"),
+                new MenuSelectableItem(ImageMappingModes.Fit, TranslatorExtension.Translate("Fit"),
                     SetImageMappingCommand)
             };
 

@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace Common.Core.Files
+namespace Common.Files.Helpers
 {
     /// <summary>
-    /// Pickers for the files the editor core imports, such as look packs. Each starts with an empty
-    /// directory and file name and asks for files that exist.
+    /// Pickers for the files the editor imports, such as images and look packs. Each starts with an
+    /// empty directory and file name and asks for files that exist.
     /// </summary>
     public static class FileDialogHelper
     {
@@ -16,6 +16,14 @@ namespace Common.Core.Files
         public static OpenFileDialog CreateGroupPresetOpenFileDialog(string packExtension)
         {
             return CreateOpenFileDialog(GetMultiExtensionsFilter(string.Empty, new[] { packExtension }), false);
+        }
+
+        /// <summary>
+        /// A picker for one image, or one texture, of the types the editor opens.
+        /// </summary>
+        public static OpenFileDialog CreateOpenFileDialog(bool isTexture = false)
+        {
+            return CreateOpenFileDialog(ImageFileTypes.GetExtensionFilterForOpenFileDialog(isTexture), false);
         }
 
         public static OpenFileDialog CreateMultiOpenFileDialog(string extensionFilter)

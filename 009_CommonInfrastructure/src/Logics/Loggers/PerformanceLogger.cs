@@ -8,7 +8,8 @@ namespace Common.Infrastructure.Logics.Loggers
 {
     /// <summary>
     /// Times named operations and renders and writes each duration to the performance log; an
-    /// operation that ends without a start, or is cancelled, writes nothing.
+    /// operation that ends without a start, or is cancelled, writes nothing. The operations started
+    /// are the program's, so one logger may end what another started.
     /// </summary>
     internal class PerformanceLogger : IPerformanceLogger
     {
@@ -16,19 +17,19 @@ namespace Common.Infrastructure.Logics.Loggers
         private const string RenderLow = "Render low";
         private static readonly Logger Logger = LogManager.GetLogger("Performance");
 
-        private readonly ConcurrentDictionary<string, (Stopwatch Watch, bool IsUserAction)> _started =
+        private static readonly ConcurrentDictionary<string, (Stopwatch Watch, bool IsUserAction)> Started =
             new ConcurrentDictionary<string, (Stopwatch, bool)>();
 
         internal static void Write(string message) => Logger.Info(message);
 
         public void WriteLogStart(string name, bool isUserAction = false)
         {
-            _started[name] = (Stopwatch.StartNew(), isUserAction);
+            Started[name] = (Stopwatch.StartNew(), isUserAction);
         }
 
         public void WriteLogEnd(string name)
         {
-            if (_started.TryRemove(name, out var started))
+            if (Started.TryRemove(name, out var started))
             {
                 Write($"{name}{(started.IsUserAction ? " (user)" : string.Empty)}: {started.Watch.ElapsedMilliseconds} ms");
             }
@@ -36,7 +37,7 @@ namespace Common.Infrastructure.Logics.Loggers
 
         public void WriteLogCancel(string name)
         {
-            _started.TryRemove(name, out _);
+            Started.TryRemove(name, out _);
         }
 
         public void WriteRenderHighLogStart(string name, bool isUserAction = false) => WriteLogStart(RenderHigh, isUserAction);

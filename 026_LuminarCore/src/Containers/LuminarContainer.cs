@@ -18,7 +18,9 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Loggers;
+using Common.Infrastructure.Mediators;
 using Luminar.Core.Documents;
+using Luminar.Core.Logics;
 using Luminar.Core.Managers;
 using Luminar.Core.Resources;
 using Luminar.Core.Storages;
@@ -103,6 +105,10 @@ namespace Luminar.Core.Containers
 			DocumentManager = IOContainer.Instance.Resolve<IDocumentManager>();
 			DeserializeSpecific = IOContainer.Instance.Resolve<LuminarDeserializeSpecific>();
 			RenderManager = IOContainer.Instance.Resolve<IRenderManager>();
+
+			// The editor's menus, shortcuts and tool bars reach this container's command managers
+			// through the program's container.
+			IOContainer.Instance.RegisterInstance<ICommonCommandMediatorContainer>(new LuminarCommandMediatorContainer(this));
 		}
 
 		private void InitWorkspaces()

@@ -5,5 +5,16 @@ namespace DBCoreWinWrapper
     /// </summary>
     public class DBRefFolderWrapper
     {
+        public long Id { get; set; }
+
+        /// <summary>
+        /// The id of the folder's own path.
+        /// </summary>
+        public long PathId { get; set; }
+
+        /// <summary>
+        /// Its place among the reference folders.
+        /// </summary>
+        public float Order { get; set; }
     }
 }

@@ -5,5 +5,14 @@ namespace DBCoreWinWrapper
     /// </summary>
     public class SetImageExivDTO
     {
+        public SetImageExivDTO(IDBImageWrapper image, DBExivImgAttribWrapper exivAttributes)
+        {
+            Image = image;
+            ExivAttributes = exivAttributes;
+        }
+
+        public IDBImageWrapper Image { get; }
+
+        public DBExivImgAttribWrapper ExivAttributes { get; }
     }
 }

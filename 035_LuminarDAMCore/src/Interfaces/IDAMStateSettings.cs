@@ -22,6 +22,8 @@ namespace Luminar.DAM.Core.Interfaces
 
         NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
 
+        NavigationToViewLeftPanelEnum SelectedLeftPanelView { get; set; }
+
         PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
 
         int LaunchNumber { get; set; }

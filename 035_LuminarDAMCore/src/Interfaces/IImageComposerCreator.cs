@@ -1,4 +1,5 @@
 using System.Threading;
+using Common.Core.Interfaces;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Interfaces.Managers;

@@ -1,3 +1,4 @@
+using System;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Models;
 using Prism.Events;

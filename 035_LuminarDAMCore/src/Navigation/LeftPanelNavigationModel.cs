@@ -1,3 +1,4 @@
+using System;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces.Models;

@@ -51,6 +51,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.SelectedRightPanelView = value; _stateSettings.Save(); }
         }
 
+        public virtual NavigationToViewLeftPanelEnum SelectedLeftPanelView
+        {
+            get => _stateSettings.SelectedLeftPanelView;
+            set { _stateSettings.SelectedLeftPanelView = value; _stateSettings.Save(); }
+        }
+
         public PreferredItemHeightEnum SelectedGalleryItemHeight
         {
             get => _stateSettings.SelectedGalleryItemHeight;

@@ -34,6 +34,8 @@ namespace Luminar.DAM.Core.Settings
 
         public NavigationToViewRightPanelEnum SelectedRightPanelView { get => _data.SelectedRightPanelView; set => _data.SelectedRightPanelView = value; }
 
+        public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get => _data.SelectedLeftPanelView; set => _data.SelectedLeftPanelView = value; }
+
         public PreferredItemHeightEnum SelectedGalleryItemHeight { get => _data.SelectedGalleryItemHeight; set => _data.SelectedGalleryItemHeight = value; }
 
         public int LaunchNumber { get => _data.LaunchNumber; set => _data.LaunchNumber = value; }
@@ -96,6 +98,7 @@ namespace Luminar.DAM.Core.Settings
             public string SelectedDocumentGuid { get; set; }
             public ViewModesEnum SelectedViewMode { get; set; }
             public NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
+            public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get; set; }
             public PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
             public int LaunchNumber { get; set; }
             public bool IsFirstLaunch { get; set; } = true;

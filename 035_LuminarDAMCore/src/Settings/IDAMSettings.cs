@@ -21,6 +21,8 @@ namespace Luminar.DAM.Core.Settings
 
         NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
 
+        NavigationToViewLeftPanelEnum SelectedLeftPanelView { get; set; }
+
         PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
 
         int LaunchNumber { get; set; }

@@ -1,3 +1,4 @@
+using Common.Core.Interfaces;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces.Managers;
 using System;

@@ -36,6 +36,14 @@ namespace Luminar.DAM.Core.Models.Filtering
             _sortSettings = new SortSettingsDataModel(sortSettings.SortType, sortSettings.SortDirection);
         }
 
+        /// <summary>
+        /// Whether the node shows the image; every image by default.
+        /// </summary>
+        protected virtual bool OnFilter(IDAMImageModel model)
+        {
+            return true;
+        }
+
         protected virtual SortSettingsDataModel GetDefaultSortSettingsDataModel()
         {
             return new SortSettingsDataModel(ListSortDirection.Descending);

@@ -1,7 +1,7 @@
-using Sydalin.DAM.Core.Models.Filtering.ImagesFilters;
-using Sydalin.DAM.Core.Settings;
+using Luminar.DAM.Core.Models.Filtering.ImagesFilters;
+using Luminar.DAM.Core.Settings;
 
-namespace Sydalin.DAM.Core.Models.Filtering
+namespace Luminar.DAM.Core.Models.Filtering
 {
     /// <summary>
     /// Trash view filter: hides unreachable images, then applies the usual catalog-node rules.

@@ -1,0 +1,9 @@
+namespace Common.Infrastructure.Images
+{
+    /// <summary>
+    /// A control that shows an image (a preview in the gallery, a template's picture).
+    /// </summary>
+    public interface IImageControl
+    {
+    }
+}

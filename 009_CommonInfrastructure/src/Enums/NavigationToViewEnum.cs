@@ -94,6 +94,11 @@ namespace Common.Infrastructure.Enums
         ColorSelection,
 
         /// <summary>
+        /// The catalogue's export of the images queued for it.
+        /// </summary>
+        ExportImages,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

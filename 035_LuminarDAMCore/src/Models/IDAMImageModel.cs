@@ -70,5 +70,10 @@ namespace Luminar.DAM.Core.Models
         /// The view model the image tells of its changes.
         /// </summary>
         void SetBehavior(IDAMImageModelBehavior behavior);
+
+        /// <summary>
+        /// Tells the image's views that it is no longer selected.
+        /// </summary>
+        void RaiseImageUnselected();
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Common.Enums.Analytics;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces.Managers;

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Common.Infrastructure.Images;
+using Luminar.DAM.Core.Models;
+
+namespace Luminar.DAM.Core.Managers
+{
+    /// <summary>
+    /// The gallery's selection: the image that is current and the images selected with it, kept
+    /// for the program's parts that act on the selection, and the requests to select an image in
+    /// the gallery.
+    /// </summary>
+    public class GalleryManager
+    {
+        private readonly List<IDAMImageModel> _multiselectedModels = new List<IDAMImageModel>();
+
+        public IDAMImageModel CurrentSelectedModel { get; private set; }
+
+        /// <summary>
+        /// Asks the gallery to make the image current.
+        /// </summary>
+        public event Action<IDAMImageModel> SelectGalleryImage;
+
+        public event Action MultiselectionChanged;
+
+        public void SelectImage(IDAMImageModel model, IPreviewImage previewImage = null, bool ignoreDelay = false)
+        {
+            CurrentSelectedModel = model;
+        }
+
+        public List<IDAMImageModel> GetMultiselectedImageModels()
+        {
+            lock (_multiselectedModels)
+            {
+                return _multiselectedModels.ToList();
+            }
+        }
+
+        public void AddImageToMultiselectedCollection(IDAMImageModel model, bool raiseMultiselectionChanged = true)
+        {
+            AddImagesToMultiselectedCollection(new[] { model }, raiseMultiselectionChanged);
+        }
+
+        /// <summary>
+        /// Images already selected are not added twice.
+        /// </summary>
+        public void AddImagesToMultiselectedCollection(IEnumerable<IDAMImageModel> models, bool raiseMultiselectionChanged = true)
+        {
+            lock (_multiselectedModels)
+            {
+                _multiselectedModels.AddRange(models.Where(x => x != null && !_multiselectedModels.Contains(x)).Distinct());
+            }
+            if (raiseMultiselectionChanged)
+            {
+                MultiselectionChanged?.Invoke();
+            }
+        }
+
+        public void RemoveImageFormMultiSelected(IDAMImageModel model)
+        {
+            lock (_multiselectedModels)
+            {
+                _multiselectedModels.Remove(model);
+            }
+            MultiselectionChanged?.Invoke();
+        }
+
+        public void ClearMultiselectedModels()
+        {
+            lock (_multiselectedModels)
+            {
+                _multiselectedModels.Clear();
+            }
+            MultiselectionChanged?.Invoke();
+        }
+    }
+}

@@ -8,6 +8,13 @@ namespace DBCoreWinWrapper
     /// </summary>
     public class DBImageWrapper : IDBImageWrapper
     {
+        /// <summary>
+        /// A record the catalogue does not hold, filled by its setters.
+        /// </summary>
+        public DBImageWrapper() : this(new ImageRow())
+        {
+        }
+
         public DBImageWrapper(ImageRow row)
         {
             Row = row;

@@ -39,6 +39,14 @@ namespace Common.Infrastructure.Extensions
         }
 
         /// <summary>
+        /// Whether the sequence is missing or holds no item.
+        /// </summary>
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
+        {
+            return !source.HasItems();
+        }
+
+        /// <summary>
         /// Runs the action on each item that is not null; a null sequence runs nothing.
         /// </summary>
         public static void ForEachNullSafe<T>(this IEnumerable<T> source, System.Action<T> action)

@@ -5,4 +5,19 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class StateSettings
 {
+    public StateSettings(string directory, string stateFile)
+    {
+        Directory = directory;
+        StateFile = stateFile;
+    }
+
+    /// <summary>
+    /// The folder that holds the state file.
+    /// </summary>
+    public string Directory { get; }
+
+    /// <summary>
+    /// The state file's name in that folder; empty when the image has no state.
+    /// </summary>
+    public string StateFile { get; }
 }

@@ -5,5 +5,36 @@ namespace DBCoreWinWrapper
     /// </summary>
     public class DBExivImgAttribWrapper
     {
+        public float IsoSpeed { get; set; }
+
+        public float ShutterSpeed { get; set; }
+
+        public float Aperture { get; set; }
+
+        public float FocalLength { get; set; }
+
+        public float EV { get; set; }
+
+        public int WhiteBalance { get; set; }
+
+        public int MeteringMode { get; set; }
+
+        public string CameraModel { get; set; }
+
+        public string LensPrettyName { get; set; }
+
+        /// <summary>
+        /// When the image was taken, in Unix seconds; 0 when unknown.
+        /// </summary>
+        public long DateTime { get; set; }
+
+        public float Rating { get; set; }
+
+        public bool IsRaw { get; set; }
+
+        /// <summary>
+        /// Whether the full metadata was read, not only the short set read on import.
+        /// </summary>
+        public bool IsFullFilled { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace DBCoreWinWrapper
 {
     /// <summary>
@@ -5,5 +7,20 @@ namespace DBCoreWinWrapper
     /// </summary>
     public class ImageMetadata
     {
+        public ImageMetadata(FileInfo fileInfo, int width, int height, DBExivImgAttribWrapper attributes)
+        {
+            FileInfo = fileInfo;
+            Width = width;
+            Height = height;
+            Attributes = attributes;
+        }
+
+        public FileInfo FileInfo { get; }
+
+        public int Width { get; }
+
+        public int Height { get; }
+
+        public DBExivImgAttribWrapper Attributes { get; }
     }
 }

@@ -16,5 +16,8 @@ namespace MiplWrapper
         public float MaxShutter { get; set; }
         public string CameraName { get; set; }
         public string CameraModel { get; set; }
+        public float Rating { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
     }
 }

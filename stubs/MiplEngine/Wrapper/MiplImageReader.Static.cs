@@ -70,11 +70,13 @@ namespace MiplWrapper
         }
 
         /// <summary>
-        /// The stand-in engine reads no metadata.
+        /// The stand-in engine reads no camera or shot data, only the image's size; null when the
+        /// file cannot be read as an image.
         /// </summary>
         public static ExifDataWrapper ReadMetadata(string path)
         {
-            return null;
+            var size = GetImageSize(path);
+            return size.IsEmpty ? null : new ExifDataWrapper { Width = size.Width, Height = size.Height };
         }
 
         public static bool WriteImageToFile(IMiplImage image, MiplExportParameters parameters)

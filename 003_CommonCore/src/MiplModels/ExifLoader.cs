@@ -1,0 +1,19 @@
+using Common.Infrastructure.Interfaces;
+using MiplWrapper;
+
+namespace Common.Core.MiplModels
+{
+    /// <summary>
+    /// Reads image metadata through the image engine's reader.
+    /// </summary>
+    public class ExifLoader : IExifLoader
+    {
+        /// <summary>
+        /// The engine reads the whole set at once, so the short set is the same read.
+        /// </summary>
+        public ExifDataWrapper ReadMetadata(string path, bool isFull)
+        {
+            return CommonWrapper.ReadMetadata(path);
+        }
+    }
+}

@@ -201,7 +201,7 @@ namespace Luminar.DAM.Core.GuidedTutorial
             return File.Exists(_fileName);
         }
 
-        public (string Key, string PathId) Key { get; }
+        public (string, string) Key { get; }
 
         /// <summary>
         /// This always returns true, and fileName is the full path rather than the bare name.

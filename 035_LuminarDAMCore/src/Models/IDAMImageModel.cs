@@ -52,11 +52,6 @@ namespace Luminar.DAM.Core.Models
 
         bool GetIsPathAccessible();
 
-        /// <summary>
-        /// Whether the image's file can be reached.
-        /// </summary>
-        bool GetIsAccessible();
-
         string GetFileName();
 
         string GetImagePath();

@@ -103,7 +103,7 @@ namespace Luminar.DAM.Core.Models
         {
             // CaptureTime is in Unix seconds. The file path is passed along as well, and is 0 when
             // no attributes exist.
-            return DateTimeHelper.GetDateTimeFromUnixSeconds(CaptureTime, _pathModel.PathToFile);
+            return DateTimeHelper.GetDateTimeFromUnixSeconds(CaptureTime, _pathModel?.PathToFile);
         }
     }
 }

@@ -1,0 +1,10 @@
+namespace Common.Infrastructure.Interfaces.Plugin
+{
+    /// <summary>
+    /// Whether the program runs as a plug-in of another host program.
+    /// </summary>
+    public interface IPluginHelper
+    {
+        bool IsPluginMode { get; }
+    }
+}

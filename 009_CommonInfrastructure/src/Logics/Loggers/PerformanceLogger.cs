@@ -2,87 +2,68 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using Common.Infrastructure.Interfaces.Loggers;
+using NLog;
 
 namespace Common.Infrastructure.Logics.Loggers
 {
     /// <summary>
-    /// Writes to the log how long each named phase took, from its start to its end or cancel.
+    /// Times named operations and renders and writes each duration to the performance log; an
+    /// operation that ends without a start, or is cancelled, writes nothing. The operations started
+    /// are the program's, so one logger may end what another started.
     /// </summary>
-    public class PerformanceLogger : IPerformanceLogger
+    internal class PerformanceLogger : IPerformanceLogger
     {
-        private const string RenderHigh = "RenderHigh";
-        private const string RenderLow = "RenderLow";
+        private const string RenderHigh = "Render high";
+        private const string RenderLow = "Render low";
+        private static readonly Logger Logger = LogManager.GetLogger("Performance");
 
-        private readonly ConcurrentDictionary<string, (Stopwatch Watch, string Title)> _phases = new ConcurrentDictionary<string, (Stopwatch, string)>();
+        private static readonly ConcurrentDictionary<string, (Stopwatch Watch, bool IsUserAction)> Started =
+            new ConcurrentDictionary<string, (Stopwatch, bool)>();
+
+        internal static void Write(string message) => Logger.Info(message);
 
         public void WriteLogStart(string name, bool isUserAction = false)
         {
-            Start(name, name, isUserAction);
+            Started[name] = (Stopwatch.StartNew(), isUserAction);
         }
 
         public void WriteLogEnd(string name)
         {
-            Stop(name, "done");
+            if (Started.TryRemove(name, out var started))
+            {
+                Write($"{name}{(started.IsUserAction ? " (user)" : string.Empty)}: {started.Watch.ElapsedMilliseconds} ms");
+            }
         }
 
         public void WriteLogCancel(string name)
         {
-            Stop(name, "cancelled");
+            Started.TryRemove(name, out _);
         }
 
-        public void WriteRenderHighLogStart(string name, bool isUserAction = false)
-        {
-            Start(RenderHigh, name, isUserAction);
-        }
+        public void WriteRenderHighLogStart(string name, bool isUserAction = false) => WriteLogStart(RenderHigh, isUserAction);
 
-        public void WriteRenderHighLogEnd()
-        {
-            Stop(RenderHigh, "done");
-        }
+        public void WriteRenderHighLogEnd() => WriteLogEnd(RenderHigh);
 
-        public void WriteRenderLowLogStart(string name, bool isUserAction = false)
-        {
-            Start(RenderLow, name, isUserAction);
-        }
+        public void WriteRenderLowLogStart(string name, bool isUserAction = false) => WriteLogStart(RenderLow, isUserAction);
 
-        public void WriteRenderLowLogEnd()
-        {
-            Stop(RenderLow, "done");
-        }
+        public void WriteRenderLowLogEnd() => WriteLogEnd(RenderLow);
 
         public void WriteEffectLog(string effectName, string resourceName)
         {
-            Log.Info($"Performance: effect {effectName} uses {resourceName}");
+            Write($"Effect {effectName}: {resourceName}");
         }
 
         public IDisposable WithMessage(string name)
         {
             WriteLogStart(name);
-            return new Phase(() => WriteLogEnd(name));
+            return new EndOnDispose(() => WriteLogEnd(name));
         }
 
-        private void Start(string key, string title, bool isUserAction)
-        {
-            _phases[key] = (Stopwatch.StartNew(), title);
-            Log.Info($"Performance: {title} started{(isUserAction ? " by the user" : string.Empty)}");
-        }
-
-        /// <summary>
-        /// An end with no start writes nothing.
-        /// </summary>
-        private void Stop(string key, string how)
-        {
-            if (_phases.TryRemove(key, out var phase))
-            {
-                Log.Info($"Performance: {phase.Title} {how} in {phase.Watch.ElapsedMilliseconds} ms");
-            }
-        }
-
-        private sealed class Phase : IDisposable
+        private sealed class EndOnDispose : IDisposable
         {
             private Action _end;
 
-            public Phase(Action end)
+            public EndOnDispose(Action end)
             {
                 _end = end;
             }

@@ -1,5 +1,6 @@
 using System;
 using DBCoreWinWrapper;
+using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Models
 {
@@ -30,6 +31,14 @@ namespace Luminar.DAM.Core.Models
         IDBImageStateWrapper CurrentState { get; }
 
         bool IsOriginalState { get; }
+
+        ImageAttributesModel ImageAttributesModel { get; }
+
+        long PathId { get; }
+
+        ImageColorType ColorType { get; }
+
+        ImageFlagType ImageFlag { get; }
 
         int Rating { get; }
 
@@ -70,5 +79,13 @@ namespace Luminar.DAM.Core.Models
         /// Tells the image's views that it is no longer selected.
         /// </summary>
         void RaiseImageUnselected();
+
+        void SetRating(int rating);
+
+        void SetColorType(ImageColorType imageColorType);
+
+        void SetImageFlag(ImageFlagType imageFlag);
+
+        void SetTrashed(bool isTrashed);
     }
 }

@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using Common.Core.Interfaces;
+using Common.Infrastructure.Interfaces;
+using DBCoreWinWrapper;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Infrastructure.Enums;
+using Luminar.DAM.Infrastructure.Interfaces;
+
+namespace Luminar.DAM.Core.Models
+{
+    /// <summary>
+    /// An image of the catalogue: its record, its file in its folder, and its user attributes
+    /// (rating, flag, colour label, trash), which are written to the catalogue as they are set.
+    /// </summary>
+    public class DAMImageModel : IDAMImageModel
+    {
+        private readonly IExifLoader _exifLoader;
+        private readonly IDBManager _dbManager;
+        private readonly IOperationManager _operationManager;
+        private readonly IImageModelToDocumentBridge _historyDataBridge;
+        private readonly IDAMPathsProvider _pathsProvider;
+        private readonly ImageModelEventsGroup _events;
+        private readonly ImagePathModel _path;
+        private IDAMImageModelBehavior _behavior;
+
+        public DAMImageModel(IExifLoader exifLoader, IDBImageWrapper dbImage, IDBManager dbManager, IOperationManager operationManager,
+            IImageModelToDocumentBridge historyDataBridge, FolderPathModel folderPathModel, IDAMPathsProvider pathsProvider, ImageModelEventsGroup events)
+        {
+            _exifLoader = exifLoader;
+            DBImage = dbImage;
+            _dbManager = dbManager;
+            _operationManager = operationManager;
+            _historyDataBridge = historyDataBridge;
+            _pathsProvider = pathsProvider;
+            _events = events;
+            _path = new ImagePathModel(folderPathModel, dbImage);
+            ImageAttributesModel = new ImageAttributesModel(dbImage.ExivAttributes, _path);
+        }
+
+        public IDBImageWrapper DBImage { get; }
+
+        public string Guid => DBImage.Guid;
+
+        public long Id => DBImage.Id;
+
+        public long PathId => DBImage.PathId;
+
+        public int Width => DBImage.Width;
+
+        public int Height => DBImage.Height;
+
+        public bool IsRaw => DBImage.ExivAttributes?.IsRaw ?? false;
+
+        /// <summary>
+        /// A video is known by the duration read from its file.
+        /// </summary>
+        public bool IsVideo => VideoDuration > TimeSpan.Zero;
+
+        public TimeSpan VideoDuration { get; set; }
+
+        public IDBImageStateWrapper CurrentState { get; private set; }
+
+        public bool IsOriginalState => CurrentState?.IsOriginal ?? true;
+
+        public ImageAttributesModel ImageAttributesModel { get; }
+
+        public int Rating => DBImage.UserAttributes.Rating;
+
+        public ImageColorType ColorType => (ImageColorType)DBImage.UserAttributes.Color;
+
+        public ImageFlagType ImageFlag => (ImageFlagType)DBImage.UserAttributes.Marker;
+
+        public bool IsRemoved => DBImage.UserAttributes.MarkedToDelete;
+
+        public bool IsTrashed => DBImage.UserAttributes.Trash;
+
+        public bool IsLost => DBImage.UserAttributes.IsLost;
+
+        public bool IsCloudImage => !string.IsNullOrEmpty(CloudId);
+
+        public string CloudId => DBImage.CloudId;
+
+        public bool GetIsImageExist() => File.Exists(GetImagePath());
+
+        public bool GetIsPathAccessible() => _path.IsAccessible;
+
+        public bool GetIsImageAccessible() => GetIsPathAccessible() && GetIsImageExist();
+
+        public string GetFileName() => _path.FileName;
+
+        public string GetImagePath() => _path.PathToFile;
+
+        public ImagePathModel GetPath() => _path;
+
+        public void SetBehavior(IDAMImageModelBehavior behavior)
+        {
+            _behavior = behavior;
+        }
+
+        public void RaiseImageUnselected()
+        {
+            _behavior?.ImageUnselected();
+        }
+
+        public void SetRating(int rating)
+        {
+            DBImage.UserAttributes.Rating = rating;
+            SaveUserAttributes();
+            _behavior?.RatingUpdated(rating);
+        }
+
+        public void SetColorType(ImageColorType imageColorType)
+        {
+            DBImage.UserAttributes.Color = (int)imageColorType;
+            SaveUserAttributes();
+            _behavior?.ColorUpdated(imageColorType);
+        }
+
+        public void SetImageFlag(ImageFlagType imageFlag)
+        {
+            DBImage.UserAttributes.Marker = (int)imageFlag;
+            SaveUserAttributes();
+            _behavior?.FlagUpdated(imageFlag);
+        }
+
+        /// <summary>
+        /// The trash keeps when the image went into it.
+        /// </summary>
+        public void SetTrashed(bool isTrashed)
+        {
+            DBImage.UserAttributes.Trash = isTrashed;
+            DBImage.UserAttributes.TrashedDate = isTrashed ? DateTimeOffset.UtcNow.ToUnixTimeSeconds() : 0;
+            SaveUserAttributes();
+        }
+
+        /// <summary>
+        /// Writes the attributes to the catalogue and tells the program's parts that the image
+        /// changed.
+        /// </summary>
+        private void SaveUserAttributes()
+        {
+            _dbManager.UpdateImagesAttributes(new[] { DBImage.UserAttributes });
+            _behavior?.UserAttributesUpdated();
+            _events?.ImagesChanged.Push(new[] { (IDAMImageModel)this });
+        }
+    }
+}

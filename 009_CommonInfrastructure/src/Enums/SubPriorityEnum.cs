@@ -13,6 +13,11 @@ namespace Common.Infrastructure.Enums
         /// The same levels under the names the editor core's task manager uses.
         /// </summary>
         Middle = NormalPriority,
+
+        /// <summary>
+        /// After the normal work: a preview made again for an image that is not selected.
+        /// </summary>
+        NormalThird = 500,
         Low = LowPriority,
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using Common.Core.Interfaces;
 using Common.Infrastructure.Interfaces;
 using DBCoreWinWrapper;
+using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Infrastructure.Enums;
@@ -102,6 +103,11 @@ namespace Luminar.DAM.Core.Models
         public void RaiseImageUnselected()
         {
             _behavior?.ImageUnselected();
+        }
+
+        public void SetImagePreview(IImagePreviewDataModel args)
+        {
+            _behavior?.PreviewUpdated(args);
         }
 
         public void SetRating(int rating)

@@ -1,5 +1,6 @@
 using System;
 using DBCoreWinWrapper;
+using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Models
@@ -79,6 +80,11 @@ namespace Luminar.DAM.Core.Models
         /// Tells the image's views that it is no longer selected.
         /// </summary>
         void RaiseImageUnselected();
+
+        /// <summary>
+        /// Takes a preview made for the image.
+        /// </summary>
+        void SetImagePreview(IImagePreviewDataModel args);
 
         void SetRating(int rating);
 

@@ -33,8 +33,6 @@ namespace Luminar.DAM.Core
 
         public IDAMCatalogPathsProvider CatalogPathsProvider => _catalogPathsProvider;
 
-        public bool IsOpened => _store != null;
-
         /// <summary>
         /// Whether opening the catalogue created it.
         /// </summary>
@@ -442,15 +440,6 @@ namespace Luminar.DAM.Core
             {
                 long stateId = FindImage(tables, image.Id)?.CurrentStateId ?? 0;
                 return ToWrapper(tables.States.FirstOrDefault(x => x.Id == stateId));
-            });
-        }
-
-        public List<IDBImageStateWrapper> GetImageStates(IDBImageWrapper image)
-        {
-            return Read(tables =>
-            {
-                List<long> ids = FindImage(tables, image.Id)?.StateIds ?? new List<long>();
-                return ids.Select(id => ToWrapper(tables.States.FirstOrDefault(x => x.Id == id))).Where(x => x != null).ToList();
             });
         }
 

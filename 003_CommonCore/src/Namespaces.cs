@@ -125,3 +125,52 @@ namespace Common.Core.Interfaces.ImageView.Common
     {
     }
 }
+
+namespace Common.Core.Editor.AppCommands.Brush
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Application
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.DataExchangeModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Layers.BitmapManipulations
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Interfaces.Tools
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Analytics
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Contracts
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -69,3 +69,101 @@ namespace Common.Infrastructure.Events.EditingEvents
     {
     }
 }
+
+namespace Common.Infrastructure.EventsArgs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.EditedImage
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Logics.Filters
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.RadialGradient.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Controls
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.ImageProcessing.Tools
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.ImageProcessing.Data.ViewSettings
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Logics.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Events.Colors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.TransferModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Luminar
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Logics.Analytics
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Logics
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Effects
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

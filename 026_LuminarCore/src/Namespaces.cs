@@ -26,3 +26,17 @@ namespace Common.Core.Storages.Settings { }
 namespace Luminar.Core.Resources { }
 namespace Common.Infrastructure.Wrappers { }
 namespace Common.Core.Storages.History { }
+
+namespace Luminar.Core.Filters
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.Core.Models.ColorCorrection
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

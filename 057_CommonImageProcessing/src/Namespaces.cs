@@ -13,3 +13,17 @@ namespace Common.ImageProcessing.Masking
     {
     }
 }
+
+namespace Common.ImageProcessing.PipelineServices
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.ImageProcessing.PipelineServices.Abstract
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

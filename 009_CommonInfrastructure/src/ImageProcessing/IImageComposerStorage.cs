@@ -1,3 +1,5 @@
+using System;
+using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.ImageProcessing.Composer;
 
 namespace Common.Infrastructure.ImageProcessing
@@ -8,5 +10,20 @@ namespace Common.Infrastructure.ImageProcessing
     public interface IImageComposerStorage
     {
         IImageComposer CurrentImageComposer { get; }
+
+        /// <summary>
+        /// Raised when a composer has loaded its image, with whether the image is raw.
+        /// </summary>
+        event Action<bool> ComposerInit;
+
+        event Action ComposerReinit;
+
+        event Action LayerReseted;
+
+        event Action CurrentEditChanged;
+
+        event Action<CurrentLayerChangedEventArgs> CurrentLayerChanged;
+
+        event Action PresetApplied;
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Base.Parameters;
 using Common.Infrastructure.Enums;
@@ -16,6 +17,11 @@ namespace Luminar.Filters.Edits
     {
         bool IsRawMode { get; }
 
+        /// <summary>
+        /// Whether the edit worked on is a raw develop edit.
+        /// </summary>
+        bool IsFilterRaw { get; }
+
         event Action EditCreated;
 
         string GetEditId();
@@ -29,6 +35,22 @@ namespace Luminar.Filters.Edits
         Dictionary<string, List<IParameter>> GetModeCurrentEdit(ToolDescription toolDescription);
 
         void SetEffectParameter(ToolDescription toolDescription, string effectName, string paramName, float value, float oldValue, bool isPreview);
+
+        /// <summary>
+        /// Each value is (effect name, parameter name, value).
+        /// </summary>
+        void SetEffectParameters(ToolDescription toolDescription, List<Tuple<string, string, float>> parameters, List<Tuple<string, string, float>> oldParameters, bool isPreview);
+
+        void SetEffectOptionalDataParameter(ToolDescription toolDescription, string effectName, string paramName, object optionalData, object oldOptionalData, bool isPreview);
+
+        void ResetCurrentEdit(ToolDescription toolDescription, bool isNeedClean);
+
+        bool GetCurrentEditHasMask();
+
+        /// <summary>
+        /// Records a change made outside the edit's values as one undoable step.
+        /// </summary>
+        void RecordEditAction(Func<Task> undo, Func<Task> redo);
 
         void CleanCurrentEdit(bool isNeedClean = true);
 

@@ -1,3 +1,7 @@
+using Common.Core.Models.Instruments.Settings;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Interfaces.Filters;
+
 namespace Common.Core.Interfaces.Instruments
 {
     /// <summary>
@@ -5,9 +9,32 @@ namespace Common.Core.Interfaces.Instruments
     /// </summary>
     public interface IInstrumentModel
     {
+        FilterType FilterType { get; }
+
+        /// <summary>
+        /// The id of the edit the tool works on; empty when it has none.
+        /// </summary>
+        string EditId { get; }
+
+        /// <summary>
+        /// The settings of the brush that paints the tool's mask.
+        /// </summary>
+        IInstrumentBrushSettings BrushSettings { get; }
+
         /// <summary>
         /// Readies the tool's edit for drawing its mask.
         /// </summary>
         void PrepareModelForEditMask();
+
+        IDescriptionInfo GetDescriptionInfo(FilterType filterType);
+
+        void NavigateToMask();
+
+        void NavigateToAdjustments(int previousFilterTabIndex, int filterTabIndex);
+
+        /// <summary>
+        /// The tool's edit was changed from outside the tool: its values are read again.
+        /// </summary>
+        void OnEditUpdated();
     }
 }

@@ -12,6 +12,11 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         ILayerModel CurrentLayer { get; }
 
         /// <summary>
+        /// The ISO of the current layer's image; 0 with no current layer.
+        /// </summary>
+        float ISO { get; }
+
+        /// <summary>
         /// True between the start and the end of drawing into a mask.
         /// </summary>
         bool IsDrawingActive { get; }
@@ -49,5 +54,26 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void PreviewObjectAtPoint(Offset point);
 
         void CancelMaskingPreview();
+
+        /// <summary>
+        /// Sets a value of the current edit, against its previous value; a stored value records a
+        /// history step, a preview does not.
+        /// </summary>
+        void SetEffectParameter(string effectName, string paramName, float newValue, float oldValue, bool isPreview);
+
+        /// <summary>
+        /// Writes the image's state; with recordHistory false no history step is made for it.
+        /// </summary>
+        void DumpState(bool recordHistory = true);
+
+        /// <summary>
+        /// Records a step that returns the current edit to the state stored before.
+        /// </summary>
+        void RecordRestoreEdit(string oldEditStateId);
+
+        /// <summary>
+        /// The white balance that makes the picked point neutral.
+        /// </summary>
+        TemperatureTint GetWhiteBalanceForPickedPoint(string layerId, IntPoint point);
     }
 }

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using Common.ImageProcessing.Base.Parameters;
+
 namespace Common.Infrastructure.ImageProcessing.Layers
 {
     /// <summary>
@@ -6,5 +10,32 @@ namespace Common.Infrastructure.ImageProcessing.Layers
     public interface ILayerModel
     {
         string Id { get; }
+
+        bool IsMonochrome { get; }
+
+        /// <summary>
+        /// True while a change of a tool's values is being rendered.
+        /// </summary>
+        bool EffectRenderInProgress { get; }
+
+        /// <summary>
+        /// Raised with the layer's id when a value's render has finished.
+        /// </summary>
+        event Action<string> ParamRenderFinished;
+
+        /// <summary>
+        /// Raised with the layer's id, the edit's id and the values obtained for it.
+        /// </summary>
+        event Action<string, string, Dictionary<string, List<IParameter>>> AutoDevelopObtained;
+
+        /// <summary>
+        /// Stores the state of the current edit and gives its id.
+        /// </summary>
+        string StoreCurrentEdit();
+
+        /// <summary>
+        /// Asks for automatic develop values; they come with AutoDevelopObtained.
+        /// </summary>
+        void ObtainAutoDevelopParameters();
     }
 }

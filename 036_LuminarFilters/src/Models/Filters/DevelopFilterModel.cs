@@ -1,3 +1,4 @@
+using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Filters.Interfaces;
 using Common.Infrastructure.ApplicationEnvironment;

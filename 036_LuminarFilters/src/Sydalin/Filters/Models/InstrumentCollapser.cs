@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.Interfaces.Instruments;
+using Luminar.Filters.ViewModels.Base;
 
 namespace Luminar.Filters.Models
 {
@@ -17,7 +18,7 @@ namespace Luminar.Filters.Models
 
         public bool IsBusy => _isBusy;
 
-        public IInstrumentModel CurrentInstrument => _current?.InstrumentModel;
+        public IInstrumentModel CurrentInstrument => (_current as CollapsibleViewModel)?.InstrumentModel;
 
         public async Task CollapseLastExpandedAsync(ICollapsible currentExpanded)
         {

@@ -1,0 +1,14 @@
+using Common.Infrastructure.Enums;
+
+namespace Common.Infrastructure.Interfaces.Filters
+{
+    /// <summary>
+    /// Gives the description of a tool, or of a group of tools; null where there is none.
+    /// </summary>
+    public interface IDescriptionInfoProvider
+    {
+        IDescriptionInfo GetDescriptionInfo(FilterType filterType);
+
+        IDescriptionInfo GetDescriptionInfo(string filterGroupType);
+    }
+}

@@ -1,0 +1,9 @@
+// Some files import namespaces of this assembly from which they use nothing. These declarations
+// only give those namespaces a type, with no members.
+
+namespace Common.MVVM.ViewModel.Customer
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

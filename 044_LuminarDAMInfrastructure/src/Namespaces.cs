@@ -1,0 +1,16 @@
+// Some files import namespaces of this assembly from which they use nothing. These declarations
+// only give those namespaces a type, with no members.
+
+namespace Luminar.DAM.Infrastructure.Services.ExifTool
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Infrastructure.TransferModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -7,13 +7,6 @@ namespace Luminar.Filters.Consts
     }
 }
 
-namespace Luminar.Filters.Dto.Data
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
 namespace Luminar.Filters.Base
 {
     internal static class NamespaceHolder

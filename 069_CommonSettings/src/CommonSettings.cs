@@ -10,7 +10,7 @@ namespace Common.Settings
     /// Settings shared by the program's parts, kept in a file in the user's application data
     /// folder and read back at the next start.
     /// </summary>
-    public class CommonSettings
+    public class CommonSettings : ICommonSettings
     {
         private static readonly Lazy<CommonSettings> LazyInstance = new Lazy<CommonSettings>(() => new CommonSettings(DefaultFilePath));
 
@@ -59,6 +59,101 @@ namespace Common.Settings
                 {
                     Save();
                 }
+            }
+        }
+
+        /// <summary>
+        /// True until the first automatic develop adjustment is run.
+        /// </summary>
+        public bool IsFirstAutoDevelopUsage
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.IsFirstAutoDevelopUsage;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    if (_values.IsFirstAutoDevelopUsage != value)
+                    {
+                        _values.IsFirstAutoDevelopUsage = value;
+                        Save();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The files go first in the recently used ones, most recent first.
+        /// </summary>
+        public void AddRecentLutFiles(IEnumerable<string> lutFiles)
+        {
+            lock (_sync)
+            {
+                foreach (var lutFile in lutFiles ?? Enumerable.Empty<string>())
+                {
+                    _values.RecentLutFiles.Remove(lutFile);
+                    _values.RecentLutFiles.Insert(0, lutFile);
+                }
+
+                Save();
+            }
+        }
+
+        public void AddFavoriteTool(string tool)
+        {
+            lock (_sync)
+            {
+                if (!_values.FavoriteTools.Contains(tool))
+                {
+                    _values.FavoriteTools.Add(tool);
+                    Save();
+                }
+            }
+        }
+
+        public void DeleteFavoriteTool(string tool)
+        {
+            lock (_sync)
+            {
+                if (_values.FavoriteTools.Remove(tool))
+                {
+                    Save();
+                }
+            }
+        }
+
+        public bool IsExistInFeedbackSet(string name)
+        {
+            lock (_sync)
+            {
+                return name != null && _values.FeedbackShowCounters.ContainsKey(name);
+            }
+        }
+
+        public int GetFeedbackShowCounter(string name)
+        {
+            lock (_sync)
+            {
+                return name != null && _values.FeedbackShowCounters.TryGetValue(name, out var counter) ? counter : 0;
+            }
+        }
+
+        public void IncreaseFeedbackShowCounter(string name)
+        {
+            if (name == null)
+            {
+                return;
+            }
+
+            lock (_sync)
+            {
+                _values.FeedbackShowCounters[name] = GetFeedbackShowCounter(name) + 1;
+                Save();
             }
         }
 
@@ -120,6 +215,14 @@ namespace Common.Settings
             public List<string> FavoritePresets { get; set; } = new List<string>();
 
             public int LastSelectedGroupPresetId { get; set; }
+
+            public bool IsFirstAutoDevelopUsage { get; set; } = true;
+
+            public List<string> RecentLutFiles { get; set; } = new List<string>();
+
+            public List<string> FavoriteTools { get; set; } = new List<string>();
+
+            public Dictionary<string, int> FeedbackShowCounters { get; set; } = new Dictionary<string, int>();
         }
     }
 }

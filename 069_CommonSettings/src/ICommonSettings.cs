@@ -11,5 +11,24 @@ namespace Common.Settings
         /// Adds LUT files to the recently used ones.
         /// </summary>
         void AddRecentLutFiles(IEnumerable<string> lutFiles);
+
+        /// <summary>
+        /// Adds a tool (by its kind's name) to the favourite tools.
+        /// </summary>
+        void AddFavoriteTool(string tool);
+
+        void DeleteFavoriteTool(string tool);
+
+        /// <summary>
+        /// Whether feedback is asked about this tool or effect: it has been used before.
+        /// </summary>
+        bool IsExistInFeedbackSet(string name);
+
+        /// <summary>
+        /// How many times the tool or effect has been used; 0 before its first use.
+        /// </summary>
+        int GetFeedbackShowCounter(string name);
+
+        void IncreaseFeedbackShowCounter(string name);
     }
 }

@@ -18,6 +18,14 @@ namespace Common.Web.Helpers
             Log.Info($"Analytics: {analyticsEvent} {label}");
         }
 
+        /// <summary>
+        /// An event about a tool, with its label.
+        /// </summary>
+        public static void SendToolAnalytics(AnalyticsEventsEnum analyticsEvent, string label)
+        {
+            Send(analyticsEvent, label);
+        }
+
         public static Task SendAsync(AnalyticsEventsEnum analyticsEvent, string label)
         {
             Send(analyticsEvent, label);

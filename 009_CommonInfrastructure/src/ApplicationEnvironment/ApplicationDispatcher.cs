@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 
@@ -26,6 +27,9 @@ namespace Common.Infrastructure.ApplicationEnvironment
         public Task InvokeAsync(Action action) => _dispatcher.InvokeAsync(action).Task;
 
         public Task<T> InvokeAsync<T>(Func<T> func) => _dispatcher.InvokeAsync(func).Task;
+
+        public Task InvokeAsync(Action action, DispatcherPriority priority, CancellationToken cancellationToken) =>
+            _dispatcher.InvokeAsync(action, priority, cancellationToken).Task;
 
         public T Invoke<T>(Func<T> func) => _dispatcher.Invoke(func);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 
@@ -18,6 +19,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
         Task InvokeAsync(Action action);
 
         Task<T> InvokeAsync<T>(Func<T> func);
+
+        Task InvokeAsync(Action action, DispatcherPriority priority, CancellationToken cancellationToken);
 
         T Invoke<T>(Func<T> func);
     }

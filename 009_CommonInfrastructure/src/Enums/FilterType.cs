@@ -5,5 +5,28 @@ namespace Common.Infrastructure.Enums
     /// </summary>
     public enum FilterType
     {
+        Unknown,
+        Composite,
+        LensCorrections,
+        DenoiseAI,
+        DeblurAI,
+        AIMagicLighting,
+        AIFaceDepth,
+        NewNeonLights,
+        ColorTransfer,
+        DepthVolume,
+        AIEnhanceAdjustmentLayer,
+        AIStructureEffect,
+        LandscapeEnhancer,
+        VirtualFlashLight,
+        AIFog,
+        SunLightRaysAdjustmentLayer,
+        AIBokeh,
+        FaceEnhancer,
+        SlimPeople,
+        ColorEnhancerAdjustmentLayer,
+        ProContrast,
+        WaterAIEffect,
+        BlueHourEffect,
     }
 }

@@ -94,6 +94,25 @@ namespace Common.Infrastructure.Enums
         ColorSelection,
 
         /// <summary>
+        /// The tools panel's views and the modules its tools move to.
+        /// </summary>
+        Editor,
+        Develop,
+        Masking,
+        FilterMasking,
+        LocalAdjustmentMasking,
+        MoveTexturePaint,
+        EyedropperToolButton,
+        DeblurAIButton,
+        BottomGallery,
+
+        /// <summary>
+        /// The processing tip shown while a tool's long render runs, and its hiding.
+        /// </summary>
+        NavigateProcessingTip,
+        NavigateHideTip,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

@@ -7,7 +7,7 @@ namespace Common.Infrastructure.Extensions
         /// <summary>
         /// The value itself, or ArgumentNullException naming the argument when it is null.
         /// </summary>
-        public static T OrThrowIfNull<T>(this T value, string name)
+        public static T OrThrowIfNull<T>(this T value, string name = null)
             where T : class
         {
             return value ?? throw new ArgumentNullException(name);

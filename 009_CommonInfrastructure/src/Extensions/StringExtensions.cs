@@ -18,6 +18,14 @@ namespace Common.Infrastructure.Extensions
         }
 
         /// <summary>
+        /// The text itself, or null when it is empty.
+        /// </summary>
+        public static string OrNullIfEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value) ? null : value;
+        }
+
+        /// <summary>
         /// The tool kind a document or preset names by this identifier; the default kind for a name
         /// that is none.
         /// </summary>

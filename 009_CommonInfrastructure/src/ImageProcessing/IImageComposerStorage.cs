@@ -1,4 +1,5 @@
 using System;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.ImageProcessing.Composer;
 
@@ -10,6 +11,16 @@ namespace Common.Infrastructure.ImageProcessing
     public interface IImageComposerStorage
     {
         IImageComposer CurrentImageComposer { get; }
+
+        /// <summary>
+        /// Raised with the composer that is now current (null when none is).
+        /// </summary>
+        event Action<IImageComposer> ComposerChanged;
+
+        /// <summary>
+        /// Raised with the current image's new depth mask.
+        /// </summary>
+        event Action<ICommonImageInfo> DepthMaskChanged;
 
         /// <summary>
         /// Raised when a composer has loaded its image, with whether the image is raw.

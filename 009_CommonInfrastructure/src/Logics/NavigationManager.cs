@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
 using Prism.Events;
@@ -55,6 +56,20 @@ namespace Common.Infrastructure.Logics
             }
 
             _eventAggregator.GetEvent<NavigationToModuleEvent>().Publish(module);
+        }
+
+        public Task NavigateToModuleAsync(NavigationToViewEnum module)
+        {
+            NavigateToModule(module);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Goes back to the module shown before the current one.
+        /// </summary>
+        public Task NavigateToPreviousModuleAsync()
+        {
+            return NavigateToModuleAsync(_previousModule);
         }
     }
 }

@@ -25,6 +25,15 @@ namespace Common.Infrastructure.Logics
         }
 
         /// <summary>
+        /// Opens the page; the flags say whether the address is one of the user's account and
+        /// whether it is a help page. The address is opened as it is given.
+        /// </summary>
+        public static void OpenUrl(string url, bool isAccountUrl, bool isHelpUrl = false)
+        {
+            OpenUrl(url);
+        }
+
+        /// <summary>
         /// The address of the document that describes the newest version.
         /// </summary>
         public string GetUrlUpdateServer()

@@ -4,6 +4,7 @@ using System.Buffers;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace ImageProcessing
@@ -99,6 +100,25 @@ namespace ImageProcessing
         }
 
         public virtual IntSize Size => _size;
+
+        /// <summary>
+        /// The rendered image as a bitmap, made from its 8-bit BGRA pixels on first use and kept;
+        /// null once the image is released.
+        /// </summary>
+        public virtual BitmapSource Bitmap
+        {
+            get
+            {
+                if (_bitmap == null && _pointerToImage != 0 && _size.Width > 0 && _size.Height > 0)
+                {
+                    _bitmap = BitmapSource.Create(_size.Width, _size.Height, 96, 96, PixelFormats.Bgra32, null, _pointerToImage, _rawStride * _size.Height, _rawStride);
+                    _bitmap.Freeze();
+                    GC.KeepAlive(this);
+                }
+
+                return _bitmap;
+            }
+        }
         public virtual int SizeInBytes => _sizeInBytes;
         public virtual int RawStride => _rawStride;
 

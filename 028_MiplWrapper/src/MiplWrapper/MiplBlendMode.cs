@@ -24,6 +24,30 @@ namespace MiplWrapper
 
         public static MiplBlendMode Overlay => new MiplBlendMode(mipl.BlendModeType.Overlay);
 
+        public static MiplBlendMode Darken => new MiplBlendMode(mipl.BlendModeType.Darken);
+
+        public static MiplBlendMode Multiply => new MiplBlendMode(mipl.BlendModeType.Multiply);
+
+        public static MiplBlendMode ColorBurn => new MiplBlendMode(mipl.BlendModeType.ColorBurn);
+
+        public static MiplBlendMode Lighten => new MiplBlendMode(mipl.BlendModeType.Lighten);
+
+        public static MiplBlendMode Screen => new MiplBlendMode(mipl.BlendModeType.Screen);
+
+        public static MiplBlendMode SoftLight => new MiplBlendMode(mipl.BlendModeType.SoftLight);
+
+        public static MiplBlendMode HardLight => new MiplBlendMode(mipl.BlendModeType.HardLight);
+
+        public static MiplBlendMode Difference => new MiplBlendMode(mipl.BlendModeType.Difference);
+
+        public static MiplBlendMode Subtract => new MiplBlendMode(mipl.BlendModeType.Subtract);
+
+        public static MiplBlendMode Hue => new MiplBlendMode(mipl.BlendModeType.Hue);
+
+        public static MiplBlendMode Color => new MiplBlendMode(mipl.BlendModeType.Color);
+
+        public static MiplBlendMode Luminosity => new MiplBlendMode(mipl.BlendModeType.Luminosity);
+
         /// <summary>
         /// The blend mode of this name, as ToString writes it; null for an unknown name.
         /// </summary>

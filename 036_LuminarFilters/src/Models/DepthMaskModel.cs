@@ -2,6 +2,7 @@ using System;
 using System.Windows.Media.Imaging;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ImageProcessing;
+using ImageProcessing;
 
 namespace Luminar.Filters.Models;
 

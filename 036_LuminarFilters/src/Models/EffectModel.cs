@@ -172,8 +172,14 @@ namespace Luminar.Filters.Models
             SetVisualValue(Default);
         }
 
+        /// <summary>
+        /// Whether the effect's control can be used; true until the filter says otherwise.
+        /// </summary>
+        public bool IsEnabled { get; private set; } = true;
+
         public void RaiseIsEnabledChanged(bool isEnabled)
         {
+            IsEnabled = isEnabled;
             IsEnabledChanged?.Invoke(isEnabled);
         }
 

@@ -72,6 +72,11 @@ namespace Luminar.Filters.Models
         public event Action FilterUpdated;
 
         /// <summary>
+        /// Raised before a value of the filter is stored.
+        /// </summary>
+        public event Action BeforeValueChanged;
+
+        /// <summary>
         /// Raised when the items of the panel must exist (the tool is expanding).
         /// </summary>
         public event Action CheckInitItems;
@@ -345,6 +350,7 @@ namespace Luminar.Filters.Models
         /// </summary>
         public void SetEffectParameter(IEffectDTO effect, double value, double oldValue, bool saveToHistory, bool clearCache)
         {
+            BeforeValueChanged?.Invoke();
             SetDtoValue(effect, oldValue);
             var oldMiplValue = ToMiplValue(effect);
             SetDtoValue(effect, value);
@@ -361,6 +367,8 @@ namespace Luminar.Filters.Models
             {
                 return;
             }
+
+            BeforeValueChanged?.Invoke();
 
             var parameters = new List<Tuple<string, string, float>>();
             var oldParameters = new List<Tuple<string, string, float>>();
@@ -394,6 +402,7 @@ namespace Luminar.Filters.Models
         /// </summary>
         public void SetOptionalDataEffect(IEffectDTO effect, object oldOptionalData, bool saveToHistory)
         {
+            BeforeValueChanged?.Invoke();
             _editsManager.SetEffectOptionalDataParameter(GetToolDescription(), effect.EffectName, effect.ParamName, effect.OptionalData, oldOptionalData, false);
             StoreChange(effect);
         }

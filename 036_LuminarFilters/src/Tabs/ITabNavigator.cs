@@ -10,6 +10,11 @@ public interface ITabNavigator<T> where T : ITabContent
 {
     event Action<T> Navigated;
 
+    /// <summary>
+    /// Raised when a content asks to go back to the tab it was reached from.
+    /// </summary>
+    event Action BackNavigated;
+
     void Navigate(T tabContent);
 
     bool CanNavigate();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Input;
 using Common.Infrastructure.ApplicationEnvironment;

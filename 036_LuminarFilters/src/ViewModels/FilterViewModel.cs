@@ -49,6 +49,7 @@ using Common.Core.Layers.BitmapManipulations;
 using Common.Core.Interfaces.Instruments;
 using Luminar.Filters.Helpers;
 using Common.Enums.CatalogType.Logics;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Luminar.Filters.ViewModels
 {   

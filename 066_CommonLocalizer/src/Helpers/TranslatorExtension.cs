@@ -17,6 +17,15 @@ namespace Common.Localizer.Helpers
         }
 
         /// <summary>
+        /// The text in the current interface language, for callers that import this class
+        /// statically and call it by its name (an extension method is not found that way).
+        /// </summary>
+        public static string Translate(object original)
+        {
+            return Translate(original?.ToString());
+        }
+
+        /// <summary>
         /// Each string in the current interface language, in the same order.
         /// </summary>
         public static IEnumerable<string> Translate(this IEnumerable<string> originals)

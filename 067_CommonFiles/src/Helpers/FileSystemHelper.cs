@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -12,6 +13,38 @@ namespace Common.Files.Helpers
         public static void FileSelect(string filePath)
         {
             Process.Start("explorer.exe", "/select,\"" + filePath + "\"");
+        }
+
+        /// <summary>
+        /// Copies the file into the folder (made if missing) and gives the copy's path; a file of
+        /// that name already there is kept and its path given. Empty when the copy fails.
+        /// </summary>
+        public static string CopyFile(string filePath, string destinationDirectory)
+        {
+            try
+            {
+                CreateDirectoryIfNotExists(destinationDirectory);
+                var destination = Path.Combine(destinationDirectory, Path.GetFileName(filePath));
+                if (!File.Exists(destination))
+                {
+                    File.Copy(filePath, destination);
+                }
+
+                return destination;
+            }
+            catch (IOException)
+            {
+                return string.Empty;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return string.Empty;
+            }
+        }
+
+        public static void DeleteFile(string filePath)
+        {
+            File.Delete(filePath);
         }
 
         public static void CreateDirectoryIfNotExists(string path)

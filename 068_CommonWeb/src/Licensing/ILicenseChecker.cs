@@ -13,6 +13,11 @@ namespace Common.Web.Licensing
         event Action<string> UserChanged;
 
         /// <summary>
+        /// Raised with whether the licence is now the lite one.
+        /// </summary>
+        event Action<bool> IsLiteVersionChanged;
+
+        /// <summary>
         /// The signed-in user's token for the maker's web services.
         /// </summary>
         string GetUserToken();

@@ -1,17 +1,36 @@
+using System;
 using System.Windows.Input;
+using Common.Infrastructure.MenuItems;
 using Common.MVVM.DataModels;
+using Prism.Commands;
 
 namespace Common.UI.DataModels
 {
     /// <summary>
     /// A menu entry that runs its command when chosen (the menu entry of Common.MVVM under the name
-    /// the tool panels use).
+    /// the tool panels use); it may carry data and a command run while the pointer is over it.
     /// </summary>
     public class SelectableMenuItem : MenuSelectableItem
     {
         public SelectableMenuItem(string name, ICommand command)
             : base(name, command)
         {
+        }
+
+        public SelectableMenuItem(object itemData, string name, ICommand command, ICommand mouseEnterCommand)
+            : base(itemData, name, command)
+        {
+            MouseEnterCommand = mouseEnterCommand;
+        }
+
+        /// <summary>
+        /// The actions are given the entry itself.
+        /// </summary>
+        public SelectableMenuItem(object itemData, string name, Action<ICommonMenuItem> action, Action<ICommonMenuItem> mouseEnterAction)
+            : base(itemData, name, null)
+        {
+            Command = new DelegateCommand(() => action?.Invoke(this));
+            MouseEnterCommand = new DelegateCommand(() => mouseEnterAction?.Invoke(this));
         }
     }
 }

@@ -1,6 +1,9 @@
+using System;
 using Common.Core.Interfaces;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.Logics;
 
 namespace Common.Core.Models.Picker
 {
@@ -11,6 +14,16 @@ namespace Common.Core.Models.Picker
     {
         private readonly IRenderManager _renderManager;
         private readonly IImageComposerStorage _composerStorage;
+
+        /// <summary>
+        /// Raised with the point of the image picked with the eyedropper.
+        /// </summary>
+        public event Action<IntPoint> ColorPickerValueChanged;
+
+        /// <summary>
+        /// Raised when the eyedropper is asked for (its shortcut).
+        /// </summary>
+        public event Action ShowPickerExecuted;
 
         public PickerModel(IRenderManager renderManager, IImageComposerStorage composerStorage)
         {
@@ -31,6 +44,22 @@ namespace Common.Core.Models.Picker
 
             var pixel = imageState.GetFlipRotatePixel(imageState.GetImagePointInPixel(position));
             return composer.GetColorForPickedPoint(composer.CurrentLayer.Id, pixel);
+        }
+
+        /// <summary>
+        /// Opens the eyedropper, or closes it back to the module shown before.
+        /// </summary>
+        public void ToggleShowPicker()
+        {
+            var navigationManager = NavigationManager.Instance;
+            if (navigationManager.IsCurrentModule(NavigationToViewEnum.EyedropperToolButton))
+            {
+                navigationManager.NavigateToModule(navigationManager.GetPreviousModule());
+            }
+            else
+            {
+                navigationManager.NavigateToModule(NavigationToViewEnum.EyedropperToolButton);
+            }
         }
     }
 }

@@ -15,11 +15,25 @@ namespace Common.Infrastructure.Common.Extensions
         public static ConfiguredTaskAwaitable<T> FreeContext<T>(this Task<T> task) => task.ConfigureAwait(false);
 
         /// <summary>
+        /// Awaits and comes back to the caller's synchronization context.
+        /// </summary>
+        public static ConfiguredTaskAwaitable KeepContext(this Task task) => task.ConfigureAwait(true);
+
+        /// <summary>
         /// Lets the task run on without waiting; its failure is observed and dropped.
         /// </summary>
         public static void DontAwait(this Task task)
         {
             task.ContinueWith(t => _ = t.Exception, TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>
+        /// Lets the task run on without waiting; its failure goes to the handler, or is observed
+        /// and dropped when there is none.
+        /// </summary>
+        public static void DontAwait(this Task task, Action<Exception> onError)
+        {
+            task.ContinueWith(t => onError?.Invoke(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Sets a value of the current edit, against its previous value; a stored value records a
         /// history step, a preview does not.
         /// </summary>
-        void SetEffectParameter(string effectName, string paramName, float newValue, float oldValue, bool isPreview);
+        void SetEffectParameter(string effectName, string paramName, float newValue, float oldValue, bool isPreview = false);
 
         /// <summary>
         /// Writes the image's state; with recordHistory false no history step is made for it.

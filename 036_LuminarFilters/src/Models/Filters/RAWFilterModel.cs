@@ -65,7 +65,7 @@ public class RAWFilterModel : FilterModel
           IFreemiumFeatureHelper freemiumFeatureHelper)
           : base(filter, effectsFactory, editsManager, maskManager, filtersAvailabilityProvider, eventAggregator, descriptionInfoProvider, freemiumFeatureHelper)
     {
-        _filterType = filter.FilterType;
+        _filterType = FilterType;
         _composerStorage = composerStorage;
         _editsManager = editsManager;
         _dispatcher = dispatcher;

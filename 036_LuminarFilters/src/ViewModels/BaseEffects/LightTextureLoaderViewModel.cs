@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows.Threading;
 using Common.Core.DataModels;
 using Common.Core.Storages.Files;
 using Common.Files.Helpers;
@@ -350,7 +351,7 @@ public class LightTextureLoaderViewModel : BaseFilterItem, IResettableFilterItem
 
         // With several files chosen, only the last copied one is loaded; the others are only added
         // to the list.
-        if (openDialog.ShowDialog() == DialogResult.OK)
+        if (openDialog.ShowDialog() == true)
         {
             string newFile = string.Empty;
 

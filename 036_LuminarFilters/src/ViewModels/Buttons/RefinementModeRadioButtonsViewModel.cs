@@ -18,10 +18,10 @@ namespace Luminar.Filters.ViewModels.Buttons
 		/// </summary>
 		public void SetRefinementMode(RefinementMode refinementMode)
 		{
-			// Order of buttons: Subtract, then Add, then Base.
-			FirstButtonChecked = refinementMode == RefinementMode.Subtract;
-			SecondButtonChecked = refinementMode == RefinementMode.Add;
-			ThirdButtonChecked = refinementMode == RefinementMode.Base;
+			// Order of buttons: Transition, then Object, then Background.
+			FirstButtonChecked = refinementMode == RefinementMode.Transition;
+			SecondButtonChecked = refinementMode == RefinementMode.Object;
+			ThirdButtonChecked = refinementMode == RefinementMode.Background;
 		}
 	}
 }

@@ -151,7 +151,7 @@ namespace Luminar.Filters.ViewModels.Base
             // tab, is reported as the effects tab.
             var label = this.CurrentTabIndex == 1 ? AnalyticsEventLabel.AdjustmentsTab : AnalyticsEventLabel.EffectsTab;
 
-            _analyticsSender?.SendAnalyticsEvent(Masking, label.GetDescription());
+            _analyticsSender?.SendAnalyticsEvent(AnalyticsEventsEnum.Masking, label.GetDescription());
         }
     }
 }

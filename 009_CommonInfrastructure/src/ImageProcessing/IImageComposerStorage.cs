@@ -1,3 +1,6 @@
+using System;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.ImageProcessing.Composer;
 
 namespace Common.Infrastructure.ImageProcessing
@@ -8,5 +11,30 @@ namespace Common.Infrastructure.ImageProcessing
     public interface IImageComposerStorage
     {
         IImageComposer CurrentImageComposer { get; }
+
+        /// <summary>
+        /// Raised with the composer that is now current (null when none is).
+        /// </summary>
+        event Action<IImageComposer> ComposerChanged;
+
+        /// <summary>
+        /// Raised with the current image's new depth mask.
+        /// </summary>
+        event Action<ICommonImageInfo> DepthMaskChanged;
+
+        /// <summary>
+        /// Raised when a composer has loaded its image, with whether the image is raw.
+        /// </summary>
+        event Action<bool> ComposerInit;
+
+        event Action ComposerReinit;
+
+        event Action LayerReseted;
+
+        event Action CurrentEditChanged;
+
+        event Action<CurrentLayerChangedEventArgs> CurrentLayerChanged;
+
+        event Action PresetApplied;
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Common.Infrastructure.DataModels.Dialogs;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Enums.Dialogs;

@@ -181,3 +181,38 @@ namespace Common.Core.Contracts
     {
     }
 }
+
+namespace Common.Core.Settings
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Tasks.PriorityQueuedTasks
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.DataModels.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Enums.Organize
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.CacheReport
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -174,3 +174,59 @@ namespace Common.Infrastructure.Interfaces.Effects
     {
     }
 }
+
+namespace Common.Infrastructure.Common.Errors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.MonitoringSession
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Logics
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Logics.Attributes
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.FileSystem
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.FileSystem
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Logging
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.ModelListeners
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

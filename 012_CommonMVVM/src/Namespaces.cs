@@ -7,3 +7,10 @@ namespace Common.MVVM.ViewModel.Customer
     {
     }
 }
+
+namespace Common.MVVM.Threads
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -40,3 +40,10 @@ namespace Luminar.Core.Models.ColorCorrection
     {
     }
 }
+
+namespace Luminar.Core.Preview.Interface
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

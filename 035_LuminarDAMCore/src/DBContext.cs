@@ -20,11 +20,19 @@ namespace Luminar.DAM.Core
         private readonly IDAMCatalogPathsProvider _catalogPathsProvider;
         private readonly IApplicationInfo _applicationInfo;
         private readonly IDBUpdateTracker _dbUpdateTracker;
+        private readonly Luminar.DAM.Core.Managers.CatalogsHistoryManager _catalogsHistoryManager;
         private DBCoreWrapper _store;
         private DBCoreWrapper _previewStore;
 
-        public DBContext(bool isCloud, IDAMCatalogPathsProvider catalogPathsProvider, IApplicationInfo applicationInfo, IDBUpdateTracker dbUpdateTracker)
+        /// <summary>
+        /// A catalogue opened is recorded in the catalogues history given; a cloud catalogue has
+        /// none.
+        /// </summary>
+        public DBContext(bool isCloud, IDAMCatalogPathsProvider catalogPathsProvider, IDAMPathsProvider pathsProvider,
+            Luminar.DAM.Core.Managers.CatalogsHistoryManager catalogsHistoryManager, Common.Infrastructure.Interfaces.Dialogs.IDialogCreator dialogCreator,
+            IApplicationInfo applicationInfo, Lazy<Luminar.DAM.Core.Managers.CatalogOperationsManager> catalogOperationsManager, IDBUpdateTracker dbUpdateTracker)
         {
+            _catalogsHistoryManager = catalogsHistoryManager;
             _isCloud = isCloud;
             _catalogPathsProvider = catalogPathsProvider;
             _applicationInfo = applicationInfo;
@@ -37,6 +45,11 @@ namespace Luminar.DAM.Core
         /// Whether opening the catalogue created it.
         /// </summary>
         public bool IsCatalogCreatedInCurrentSession { get; private set; }
+
+        /// <summary>
+        /// Whether a catalogue is open.
+        /// </summary>
+        public bool IsOpen => _store != null;
 
         private int AppMajorVersion => _applicationInfo?.AppVersion?.Major ?? 0;
 
@@ -77,6 +90,7 @@ namespace Luminar.DAM.Core
             _store = store;
             IsCatalogCreatedInCurrentSession = store.IsCreated;
             _catalogPathsProvider?.SetCatalogFilePath(catalogPath);
+            _catalogsHistoryManager?.AddCatalog(catalogPath);
             return result;
         }
 
@@ -344,6 +358,203 @@ namespace Luminar.DAM.Core
         private static IDBImageWrapper ToWrapper(ImageRow row)
         {
             return new DBImageWrapper(DBCoreWrapper.Copy(row));
+        }
+
+        public List<IDBImageWrapper> GetAllImages()
+        {
+            return Read(tables => tables.Images.Select(ToWrapper).ToList());
+        }
+
+        /// <summary>
+        /// Takes the images out of the catalogue, and out of the albums that hold them.
+        /// </summary>
+        public void RemoveImages(IEnumerable<long> imageIds)
+        {
+            HashSet<long> ids = imageIds.ToHashSet();
+            Write(tables =>
+            {
+                tables.Images.RemoveAll(x => ids.Contains(x.Id));
+                tables.Filters.ForEach(x => x.ImageIds.RemoveAll(ids.Contains));
+            });
+        }
+
+        #endregion
+
+        #region Folders
+
+        /// <summary>
+        /// Adds a folder to the catalogue: its path and the reference that lists it among the
+        /// catalogue's folders, after those it has.
+        /// </summary>
+        public DBPathWrapper AddRefFolder(OSPath path, string volumeRoot)
+        {
+            return Write(tables =>
+            {
+                RefFolderRow refFolder = new RefFolderRow { Id = _store.NewId(), Order = tables.RefFolders.Select(x => x.Order).DefaultIfEmpty(0).Max() + 1 };
+                PathRow pathRow = new PathRow { Id = _store.NewId(), Path = path.WinPath, VolumeRoot = volumeRoot, RefFolderId = refFolder.Id };
+                refFolder.PathId = pathRow.Id;
+                tables.RefFolders.Add(refFolder);
+                tables.Paths.Add(pathRow);
+                return ToWrapper(pathRow);
+            });
+        }
+
+        /// <summary>
+        /// The path of a folder inside a folder of the catalogue, added when the catalogue has it
+        /// not yet.
+        /// </summary>
+        public DBPathWrapper GetOrAddPath(OSPath path, string volumeRoot, long refFolderId)
+        {
+            return Write(tables =>
+            {
+                PathRow row = tables.Paths.FirstOrDefault(x => string.Equals(x.Path, path.WinPath, StringComparison.OrdinalIgnoreCase)
+                                                               && string.Equals(x.VolumeRoot, volumeRoot, StringComparison.OrdinalIgnoreCase));
+                if (row == null)
+                {
+                    row = new PathRow { Id = _store.NewId(), Path = path.WinPath, VolumeRoot = volumeRoot, RefFolderId = refFolderId };
+                    tables.Paths.Add(row);
+                }
+                return ToWrapper(row);
+            });
+        }
+
+        public List<DBRefFolderWrapper> GetRefFolders()
+        {
+            return Read(tables => tables.RefFolders.OrderBy(x => x.Order).Select(x => new DBRefFolderWrapper { Id = x.Id, PathId = x.PathId, Order = x.Order }).ToList());
+        }
+
+        public List<DBPathWrapper> GetPaths()
+        {
+            return Read(tables => tables.Paths.Select(ToWrapper).ToList());
+        }
+
+        /// <summary>
+        /// Keeps the path's new place, as after its folder moved.
+        /// </summary>
+        public void UpdatePath(DBPathWrapper path)
+        {
+            Write(tables =>
+            {
+                PathRow row = tables.Paths.FirstOrDefault(x => x.Id == path.Id);
+                if (row != null)
+                {
+                    row.Path = path.Path?.WinPath;
+                    row.VolumeRoot = path.VolumeRoot;
+                }
+            });
+        }
+
+        /// <summary>
+        /// Takes the folder out of the catalogue, with the folders in it and their images.
+        /// </summary>
+        public void RemoveRefFolder(long refFolderId)
+        {
+            Write(tables =>
+            {
+                HashSet<long> pathIds = tables.Paths.Where(x => x.RefFolderId == refFolderId).Select(x => x.Id).ToHashSet();
+                HashSet<long> imageIds = tables.Images.Where(x => pathIds.Contains(x.PathId)).Select(x => x.Id).ToHashSet();
+                tables.Images.RemoveAll(x => imageIds.Contains(x.Id));
+                tables.Filters.ForEach(x => x.ImageIds.RemoveAll(imageIds.Contains));
+                tables.Paths.RemoveAll(x => pathIds.Contains(x.Id));
+                tables.RefFolders.RemoveAll(x => x.Id == refFolderId);
+            });
+        }
+
+        private static DBPathWrapper ToWrapper(PathRow row)
+        {
+            return new DBPathWrapper { Id = row.Id, Path = new OSPath(row.Path), VolumeRoot = row.VolumeRoot, RefFolderId = row.RefFolderId };
+        }
+
+        #endregion
+
+        #region Albums and smart filters
+
+        /// <summary>
+        /// A new album under the album parentId (0 for the albums' root), after its siblings.
+        /// </summary>
+        public DBFilterWrapper CreateFilter(string name, long parentId)
+        {
+            return Write(tables =>
+            {
+                FilterRow row = new FilterRow
+                {
+                    Id = _store.NewId(),
+                    Name = name,
+                    ParentId = parentId,
+                    Order = tables.Filters.Where(x => !x.IsSmart && x.ParentId == parentId).Select(x => x.Order).DefaultIfEmpty(0).Max() + 1,
+                };
+                tables.Filters.Add(row);
+                return new DBFilterWrapper(DBCoreWrapper.Copy(row));
+            });
+        }
+
+        public List<DBFilterWrapper> GetFilters()
+        {
+            return Read(tables => tables.Filters.Where(x => !x.IsSmart).Select(x => new DBFilterWrapper(DBCoreWrapper.Copy(x))).ToList());
+        }
+
+        public void RenameFilter(long id, string name)
+        {
+            Write(tables => tables.Filters.Where(x => x.Id == id).ToList().ForEach(x => x.Name = name));
+        }
+
+        /// <summary>
+        /// Takes the album out, with the albums in it; their images stay in the catalogue.
+        /// </summary>
+        public void RemoveFilter(long id)
+        {
+            Write(tables =>
+            {
+                HashSet<long> removed = new HashSet<long> { id };
+                while (tables.Filters.Any(x => removed.Contains(x.ParentId) && removed.Add(x.Id)))
+                {
+                }
+                tables.Filters.RemoveAll(x => removed.Contains(x.Id));
+            });
+        }
+
+        public void AddImagesToFilter(long id, IEnumerable<long> imageIds)
+        {
+            Write(tables =>
+            {
+                FilterRow row = tables.Filters.FirstOrDefault(x => x.Id == id);
+                row?.ImageIds.AddRange(imageIds.Where(x => !row.ImageIds.Contains(x)).Distinct());
+            });
+        }
+
+        public void RemoveImagesFromFilter(long id, IEnumerable<long> imageIds)
+        {
+            HashSet<long> ids = imageIds.ToHashSet();
+            Write(tables => tables.Filters.FirstOrDefault(x => x.Id == id)?.ImageIds.RemoveAll(ids.Contains));
+        }
+
+        /// <summary>
+        /// The smart filter kept for the identifier, made with the name given when the catalogue
+        /// has none yet; a new one is shown among the shortcuts.
+        /// </summary>
+        public DBSmartFilterWrapper GetOrCreateSmartFilter(string identifier, string name)
+        {
+            return Write(tables =>
+            {
+                FilterRow row = tables.Filters.FirstOrDefault(x => x.IsSmart && x.Identifier == identifier);
+                if (row == null)
+                {
+                    row = new FilterRow { Id = _store.NewId(), Name = name, IsSmart = true, Identifier = identifier, IsFavorite = true, Order = tables.Filters.Count(x => x.IsSmart) + 1 };
+                    tables.Filters.Add(row);
+                }
+                return new DBSmartFilterWrapper
+                {
+                    Id = row.Id,
+                    Name = row.Name,
+                    Identifier = row.Identifier,
+                    FavoriteAlias = new DBFavoriteAliasWrapper { Id = row.Id, Order = row.Order, IsFavorite = row.IsFavorite },
+                };
+            });
+        }
+
+        public void SetFavorite(DBFavoriteAliasWrapper alias)
+        {
+            Write(tables => tables.Filters.Where(x => x.Id == alias.Id).ToList().ForEach(x => x.IsFavorite = alias.IsFavorite));
         }
 
         #endregion

@@ -1,5 +1,5 @@
-// The import dialog's folder entry imports a namespace of this assembly from which it uses nothing.
-// This declaration only gives that namespace a type, with no members.
+// Some files import namespaces of this assembly from which they use nothing. These declarations
+// only give those namespaces a type, with no members.
 namespace Luminar.DAM.Core.Factories
 {
     internal static class NamespaceHolder
@@ -7,9 +7,78 @@ namespace Luminar.DAM.Core.Factories
     }
 }
 
-// The catalogue's containers wait outside the build; files that import their namespace and use
-// nothing from it yet build meanwhile.
-namespace Luminar.DAM.Core.Containers
+
+namespace Luminar.DAM.Core.App
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Services.Files
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Services.ImageLoading
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Services.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Containers.NodeContainers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Events
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Selectors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Models.Import
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Utils.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Events.ImagesModule
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Extensions.Modules
 {
     internal static class NamespaceHolder
     {

@@ -14,3 +14,17 @@ namespace Luminar.DAM.Infrastructure.TransferModels
     {
     }
 }
+
+namespace Luminar.DAM.Infrastructure.Events
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Infrastructure.Enums.DatabaseErrors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

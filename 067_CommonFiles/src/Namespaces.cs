@@ -7,3 +7,24 @@ namespace Common.Files.Interfaces
     {
     }
 }
+
+namespace Common.Files.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Files.Models.FileSystemWatcherEvents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Files.FileWrapper
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -38,7 +38,7 @@ namespace Tests.LuminarDAMCore
             var appInfo = new Mock<IApplicationInfo>();
             appInfo.Setup(x => x.AppVersion).Returns(new Version(appMajorVersion, 0));
             _catalogPaths.Setup(x => x.GetCacheFolderPath()).Returns(_root);
-            return new DBManager(new DBContext(false, _catalogPaths.Object, appInfo.Object, _tracker));
+            return new DBManager(new DBContext(false, _catalogPaths.Object, null, null, null, appInfo.Object, null, _tracker));
         }
 
         private static AddNewImageArgs Image(string name) => new AddNewImageArgs { FileName = name, Width = 64, Height = 48 };
@@ -74,7 +74,7 @@ namespace Tests.LuminarDAMCore
             await reopened.WaitDBOperationsAsync();
             reopened.CloseDBContext();
 
-            var context = new DBContext(false, _catalogPaths.Object, Mock.Of<IApplicationInfo>(x => x.AppVersion == new Version(1, 0)), _tracker);
+            var context = new DBContext(false, _catalogPaths.Object, null, null, null, Mock.Of<IApplicationInfo>(x => x.AppVersion == new Version(1, 0)), null, _tracker);
             context.Open(CatalogPath, PreviewsPath);
             var read = context.GetImagesByPath(5);
             Assert.Equal(new[] { "a.jpg", "b.jpg" }, read.Select(x => x.FileName));
@@ -93,7 +93,7 @@ namespace Tests.LuminarDAMCore
             image.UserAttributes.Trash = true;
             manager.UpdateImagesAttributes(new[] { image.UserAttributes });
 
-            var context = new DBContext(false, _catalogPaths.Object, Mock.Of<IApplicationInfo>(x => x.AppVersion == new Version(1, 0)), _tracker);
+            var context = new DBContext(false, _catalogPaths.Object, null, null, null, Mock.Of<IApplicationInfo>(x => x.AppVersion == new Version(1, 0)), null, _tracker);
             await manager.WaitDBOperationsAsync();
             context.Open(CatalogPath, PreviewsPath);
             var copies = context.CreateVirtualsCopies(new List<IDBImageWrapper> { image, image });

@@ -20,7 +20,7 @@ namespace Tests.LuminarDAMCore
         [Fact]
         public void Paths_AreKeptWithinTheirVolume_AndFollowAMove()
         {
-            var pathManager = new PathManager();
+            var pathManager = new PathManager(null, null, null);
             var first = Path.Combine(_root, "a");
             var volume = pathManager.GetVolumeModelForPath(first);
             var dbPath = new DBPathWrapper { Id = 7, Path = volume.GetPathWithoutVolume(first) };

@@ -22,7 +22,7 @@ namespace Tests.LuminarDAMCore
         public void Dispose() => Directory.Delete(_root, true);
 
         private DBContext CreateContext() =>
-            new DBContext(false, Mock.Of<IDAMCatalogPathsProvider>(), Mock.Of<IApplicationInfo>(x => x.AppVersion == new Version(1, 0)), new DBUpdateTracker());
+            new DBContext(false, Mock.Of<IDAMCatalogPathsProvider>(), null, null, null, Mock.Of<IApplicationInfo>(x => x.AppVersion == new Version(1, 0)), null, new DBUpdateTracker());
 
         [Fact]
         public async Task RatingFlagLabelAndTrash_AreKeptInTheCatalog_AndReadBack()
@@ -33,7 +33,7 @@ namespace Tests.LuminarDAMCore
             File.WriteAllBytes(Path.Combine(photos, "a.jpg"), new byte[] { 1 });
             var manager = new DBManager(CreateContext());
             await manager.LoadCatalogAsync(catalog, previews);
-            var pathManager = new PathManager();
+            var pathManager = new PathManager(null, null, null);
             var volume = pathManager.GetVolumeModelForPath(photos);
             var dbPath = new DBPathWrapper { Id = 3, Path = volume.GetPathWithoutVolume(photos) };
             var record = manager.AddImagesToFolder(new List<AddNewImageArgs> { new AddNewImageArgs { FileName = "a.jpg", Width = 80, Height = 60 } }, new DBRefFolderWrapper(), dbPath)[0];

@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Common.Infrastructure.Interfaces.Plugin;
+using DBCoreWinWrapper;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Models.Nodes;
+using Luminar.DAM.Core.Storages;
 using Luminar.DAM.ImportImagesDialog.ViewModels;
 using Luminar.DAM.Infrastructure.Enums.Import;
 using Moq;
@@ -12,11 +17,21 @@ namespace Tests.LuminarDAMImportImagesDialog
 {
     public class ImportImagesViewModelTests
     {
-        private readonly NodeManager _nodeManager = new NodeManager();
+        private readonly NodeManager _nodeManager = new NodeManager(null, false, null, null, new DAMStorage(), null, null, null, null, null, null, null, null, null, null, null,
+            null, new NodeNavigator(new DAMStorage(), null, null, Mock.Of<IPluginHelper>(x => x.IsPluginMode), null), null, null, null, null, null, null, null, null, null, null, null);
         private readonly IFolderImporter _importer = new Mock<IFolderImporter>().Object;
 
+        private FolderNodeModel Folder(string name)
+        {
+            var pathManager = new PathManager(null, null, null);
+            var path = Path.Combine(Path.GetTempPath(), name);
+            var volume = pathManager.GetVolumeModelForPath(path);
+            var folderPath = new FolderPathModel(Mock.Of<IDBManager>(), pathManager, new DBPathWrapper { Path = volume.GetPathWithoutVolume(path), VolumeRoot = volume.RootName }, volume);
+            return new FolderNodeModel(folderPath, null, null, _nodeManager, null);
+        }
+
         private NodeItemViewModel Item(string name, int depth) =>
-            new NodeItemViewModel(new FolderNodeModel(name, null, _nodeManager), depth);
+            new NodeItemViewModel(Folder(name), depth);
 
         [Fact]
         public void TreeDialog_PreselectsTheCurrentNode_AndTheDefaults()
@@ -38,7 +53,7 @@ namespace Tests.LuminarDAMImportImagesDialog
         public void Selection_FallsBackToTheFirstFolder_OrNoneForAnEmptyList()
         {
             var items = new List<NodeItemViewModel> { Item("2024", 1), Item("Trips", 2) };
-            _nodeManager.NodeNavigator.SetCurrentNode(new FolderNodeModel("Elsewhere", null, _nodeManager));
+            _nodeManager.NodeNavigator.SetCurrentNode(Folder("Elsewhere"));
 
             Assert.Same(items[0], new ImportImagesViewModel(items, _importer, _nodeManager).SelectedFolder);
             Assert.Null(new ImportImagesViewModel(new List<NodeItemViewModel>(), _importer, _nodeManager).SelectedFolder);

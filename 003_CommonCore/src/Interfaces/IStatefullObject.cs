@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+using System.Threading.Tasks;
 using Common.Infrastructure.Json;
 using Common.Infrastructure.Models.LUTCollection;
 using MiplWrapper;
@@ -18,6 +20,13 @@ namespace Common.Core.Interfaces
 		/// <summary>
 		/// Hides the untyped SetState with new. Which one runs depends on the static type used.
 		/// </summary>
-		new IMemento<T> SetState(IMemento<T> state);
+		new IMemento<T> SetState(IMemento<T> state) => SetStateAsync(state).GetAwaiter().GetResult();
+
+		/// <summary>
+		/// A target sets its state either way; the other way waits for, or wraps, the one it sets.
+		/// </summary>
+		Task<IMemento<T>> SetStateAsync(IMemento<T> state) => Task.FromResult(SetState(state));
+
+		IMemento IStatefullObject.SetState(IMemento state) => SetState((IMemento<T>)state);
 	}
 }

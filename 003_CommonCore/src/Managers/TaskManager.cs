@@ -33,6 +33,11 @@ namespace Common.Core.Managers
         private OperationsPool _operationsPool;        
         private List<ThreadedOperationsProcessor> _threads;
 
+        /// <summary>
+        /// The queues that run on their own workers, with the count of workers each gets.
+        /// </summary>
+        private readonly List<(PriorityQueuedTaskProvider Provider, int ThreadsCount)> _taskProviders = new List<(PriorityQueuedTaskProvider, int)>();
+
         #endregion
 
         #region public properties
@@ -134,6 +139,22 @@ namespace Common.Core.Managers
         }
         #endregion
 
+        /// <summary>
+        /// Gives the queue threadsCount workers of its own; they stop with this manager and start
+        /// again when it restarts.
+        /// </summary>
+        public void RegisterTaskProvider(PriorityQueuedTaskProvider provider, int threadsCount)
+        {
+            lock (_sync)
+            {
+                _taskProviders.Add((provider, threadsCount));
+                if (IsRunning)
+                {
+                    provider.Start(threadsCount);
+                }
+            }
+        }
+
         #region private methods
         
         /// <summary>
@@ -194,6 +215,7 @@ namespace Common.Core.Managers
                 _threads = new List<ThreadedOperationsProcessor>();
 
                 InitThreads();
+                _taskProviders.ForEach(x => x.Provider.Start(x.ThreadsCount));
 
                 IsRunning = true;
             }
@@ -272,6 +294,7 @@ namespace Common.Core.Managers
                     }
 
                     _operationsPool.ClearPool();
+                    _taskProviders.ForEach(x => x.Provider.Stop());
 
                     IsRunning = false;
                 }

@@ -1,6 +1,8 @@
 using Common.Core.Interfaces;
 using Common.Core.Models.State;
 using System;
+using System.Threading.Tasks;
+using Common.Core.Enums;
 
 namespace Common.Core.Operations
 {
@@ -33,7 +35,24 @@ namespace Common.Core.Operations
 			return result;
 		}
 
-		protected abstract IMemento ExecuteOperation(IStatefullObject<TDTO> target, IMemento<TDTO> memento, TManager manager);
+		/// <summary>
+		/// What the operation does to its target.
+		/// </summary>
+		public virtual OperationType OperationType => OperationType.Change;
+
+		/// <summary>
+		/// An operation does its work one way or the other; the other way waits for, or wraps, the
+		/// one it does.
+		/// </summary>
+		protected virtual IMemento ExecuteOperation(IStatefullObject<TDTO> target, IMemento<TDTO> memento, TManager manager)
+		{
+			return ExecuteOperationAsync(target, memento, manager).GetAwaiter().GetResult();
+		}
+
+		protected virtual Task<IMemento> ExecuteOperationAsync(IStatefullObject<TDTO> target, IMemento<TDTO> memento, TManager manager)
+		{
+			return Task.FromResult(ExecuteOperation(target, memento, manager));
+		}
 
 		public IRevertibleOperation<TDTO, TManager> SetTarget(IStatefullObject<TDTO> target)
 		{

@@ -144,6 +144,12 @@ namespace Common.Infrastructure.Enums
         NavigateProcessingTip,
         NavigateHideTip,
 
+        Catalog,
+        VideoTutorials,
+        SharePortfolio,
+        Marketplace,
+        InviteFriends,
+
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.

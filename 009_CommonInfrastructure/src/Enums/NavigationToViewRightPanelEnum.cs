@@ -7,6 +7,9 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         Library,
         Develop,
-        Info
+        Info,
+        None,
+        Catalog,
+        MainView
     }
 }

@@ -17,6 +17,7 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         UrgentQueue = HighestPriority,
         Immediate = HighPriority,
+        High = HighPriority,
         Normal = NormalPriority,
         Main = NormalPriority,
         BelowNormal = LowPriority,

@@ -13,6 +13,8 @@ namespace Common.Infrastructure.Enums
         /// The same levels under the names the editor core's task manager uses.
         /// </summary>
         Middle = NormalPriority,
+        High = HighPriority,
+        Medium = NormalPriority,
 
         /// <summary>
         /// After the normal work: a preview made again for an image that is not selected.

@@ -7,5 +7,6 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         Gallery = 0,
         SingleImage = 1,
+        List,
     }
 }

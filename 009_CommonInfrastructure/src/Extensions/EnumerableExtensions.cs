@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Common.Infrastructure.Common.Collections;
+using Common.Infrastructure.Common.Collections.Interfaces;
 
 namespace Common.Infrastructure.Extensions
 {
@@ -41,6 +43,22 @@ namespace Common.Infrastructure.Extensions
         /// <summary>
         /// Whether the sequence is missing or holds no item.
         /// </summary>
+        /// <summary>
+        /// The items in chunks of the size given, the last one shorter.
+        /// </summary>
+        public static IEnumerable<IEnumerable<T>> ChunkBy<T>(this IEnumerable<T> source, int chunkSize)
+        {
+            return source.Chunk(chunkSize);
+        }
+
+        /// <summary>
+        /// A read-only copy of the items; an empty one for none.
+        /// </summary>
+        public static IExtendedReadOnlyCollection<T> ToExtendedReadOnly<T>(this IEnumerable<T> source)
+        {
+            return new ExtendedReadOnlyCollection<T>(source.OrEmptyIfNull());
+        }
+
         public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
         {
             return !source.HasItems();

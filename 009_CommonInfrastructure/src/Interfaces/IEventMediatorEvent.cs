@@ -9,6 +9,9 @@ namespace Common.Infrastructure.Interfaces
     {
         IEventSubscription Subscribe(Action<T> handler);
 
-        void Push(T value);
+        /// <summary>
+        /// Hands the value to every subscriber; false when there is none.
+        /// </summary>
+        bool Push(T value);
     }
 }

@@ -15,6 +15,14 @@ namespace Common.Infrastructure.Logics
         private static readonly object SyncRoot = new object();
         private static ApplicationHelper _instance;
 
+        /// <summary>
+        /// Ends the program at once, as when it can't go on (no catalogue could be opened).
+        /// </summary>
+        public static void ForceExit()
+        {
+            System.Environment.Exit(0);
+        }
+
         public static ApplicationHelper Instance
         {
             get

@@ -18,13 +18,14 @@ namespace Common.Infrastructure.Mediators
             return new Subscription(() => { lock (_handlers) _handlers.Remove(handler); });
         }
 
-        public void Push(T value)
+        public bool Push(T value)
         {
             Action<T>[] handlers;
             lock (_handlers)
                 handlers = _handlers.ToArray();
             foreach (var handler in handlers)
                 handler(value);
+            return handlers.Length > 0;
         }
 
         private class Subscription : IEventSubscription

@@ -19,7 +19,11 @@ namespace DBCoreWinWrapper
 
         public int MeteringMode { get; set; }
 
+        public string CameraName { get; set; }
+
         public string CameraModel { get; set; }
+
+        public string LensMaker { get; set; }
 
         public string LensPrettyName { get; set; }
 
@@ -36,5 +40,10 @@ namespace DBCoreWinWrapper
         /// Whether the full metadata was read, not only the short set read on import.
         /// </summary>
         public bool IsFullFilled { get; set; }
+
+        /// <summary>
+        /// A video's length in seconds; -1 while it is not known.
+        /// </summary>
+        public float Duration { get; set; } = -1f;
     }
 }

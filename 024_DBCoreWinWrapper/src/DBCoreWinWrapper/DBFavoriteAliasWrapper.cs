@@ -1,10 +1,14 @@
 namespace DBCoreWinWrapper
 {
     /// <summary>
-    /// A catalogue node's shortcut entry (its place and visibility among the shortcuts) kept in the
-    /// catalogue.
+    /// A node's place among the shortcuts: its order and whether it is shown there.
     /// </summary>
     public class DBFavoriteAliasWrapper
     {
+        public long Id { get; set; }
+
+        public float Order { get; set; }
+
+        public bool IsFavorite { get; set; }
     }
 }

@@ -288,7 +288,7 @@ namespace Luminar.DAM.Core.Containers
             
             VideoAttributesManager videoAttributesManager = new VideoAttributesManager(videoFilesHelper, DBManager, imagesManager, exifLoader, _mediatorContainer, BlackListManager, _commonSettings);
             IImageImportingManager imageUpdatingManager = !_isCloud ? new ImageUpdatingManager(DBManager, imagesManager, videoAttributesManager, exifLoader, _mediatorContainer, smartSearchManager, BlackListManager) : new CloudImageUpdatingManager(imagesManager);
-            ImportManager importManager = new ImportManager(DBManager, storage, OperationManager, BlackListManager, imagesManager, BackupManager, PreviewManager, catalogPathsProvider, AdjustmentManager, imageUpdatingManager, exifLoader);
+            ImportManager importManager = new ImportManager(DBManager, storage, IOContainer.Instance.Resolve<Luminar.Core.Storages.LuminarStorage>(), OperationManager, PreviewManager, BlackListManager, imagesManager, BackupManager, _pathsProvider, exifLoader, imageLoader);
             NodeNavigator nodeNavigator = _isCloud ? new CloudNodeNavigator(storage, TaskManager, rightPanelNavigationModel, _pluginHelper, imageUpdatingManager) : new NodeNavigator(storage, TaskManager, rightPanelNavigationModel, _pluginHelper, imageUpdatingManager);
             FileSystemManager fileSystemManager = new FileSystemManager(_ignorePathsProvider, TaskManager);
             NodeManager nodeManager = new NodeManager(_mainContainer, _isCloud, containerEventManager, DBManager, storage, fileSystemManager, pathManager,
@@ -538,7 +538,7 @@ namespace Luminar.DAM.Core.Containers
         {
             // Resolve IPreviewDiskCacheManager from the container to avoid sequence dependency issues
             IPreviewDiskCacheManager previewDiskCacheManager = IOContainer.Instance.Resolve<IPreviewDiskCacheManager>();
-            await previewDiskCacheManager.CleanAllPreviewsIfSecondaryDBIsEmpty(dBManager);
+            await previewDiskCacheManager.CleanAllPreviewsIfSecondaryDBIsEmpty();
         }
 
         private async Task AddTutorialImagesAsync()

@@ -1,8 +1,16 @@
+using Luminar.DAM.Core.Models.Nodes;
+
 namespace Luminar.DAM.Core.DataModels;
 
 /// <summary>
-/// One source of the folder importer's batch overload.
+/// A folder to add to the catalogue: its path, the folder it goes in, and whether the folders in
+/// it come too.
 /// </summary>
 public class AddFolderParameters
 {
+    public string Path { get; set; }
+
+    public FolderNodeModel Parent { get; set; }
+
+    public bool IncludeSubfolders { get; set; } = true;
 }

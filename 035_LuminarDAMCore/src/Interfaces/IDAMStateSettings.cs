@@ -14,6 +14,14 @@ namespace Luminar.DAM.Core.Interfaces
     {
         string CatalogPath { get; set; }
 
+        string LocalCatalogPath { get; set; }
+
+        int PreviewQueueThreadsCount { get; set; }
+
+        bool SmartSearchEnabled { get; set; }
+
+        System.Collections.Generic.List<string> CatalogsHistory { get; set; }
+
         string SelectedNodeId { get; set; }
 
         string SelectedDocumentGuid { get; set; }

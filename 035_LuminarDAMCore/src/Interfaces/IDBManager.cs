@@ -43,6 +43,54 @@ namespace Luminar.DAM.Core.Interfaces
         /// </summary>
         void SetDBMajorVersion(string path);
 
+        /// <summary>
+        /// Whether the catalogue store is open to take the catalogue's changes; logged when not.
+        /// </summary>
+        bool CheckDBReactorExist();
+
+        Task<List<IDBImageWrapper>> GetAllImagesAsync();
+
+        /// <summary>
+        /// Takes the images out of the catalogue, and out of its albums.
+        /// </summary>
+        Task RemoveImagesAsync(IEnumerable<IDAMImageModel> images);
+
+        Task<List<IDBImageWrapper>> CreateVirtualCopiesAsync(List<IDBImageWrapper> images);
+
+        /// <summary>
+        /// Adds a folder at path on the volume given to the catalogue's folders.
+        /// </summary>
+        DBPathWrapper AddRefFolder(OSPath path, string volumeRoot);
+
+        DBPathWrapper GetOrAddPath(OSPath path, string volumeRoot, long refFolderId);
+
+        List<DBRefFolderWrapper> GetRefFolders();
+
+        List<DBPathWrapper> GetPaths();
+
+        void UpdatePath(DBPathWrapper path);
+
+        /// <summary>
+        /// Takes the folder out of the catalogue, with the folders in it and their images.
+        /// </summary>
+        void RemoveRefFolder(long refFolderId);
+
+        DBFilterWrapper CreateCollection(string name, long parentId);
+
+        List<DBFilterWrapper> GetCollections();
+
+        void RenameCollection(long id, string name);
+
+        void RemoveCollection(long id);
+
+        Task AddImagesToCollectionAsync(long id, IEnumerable<long> imageIds);
+
+        void RemoveImagesFromCollection(long id, IEnumerable<long> imageIds);
+
+        DBSmartFilterWrapper GetOrCreateSmartFilter(string identifier, string name);
+
+        void SetFavorite(DBFavoriteAliasWrapper alias);
+
         List<IDBImageWrapper> AddImagesToFolder(List<AddNewImageArgs> images, DBRefFolderWrapper refFolder, DBPathWrapper path);
 
         void ChangeImagesFolderSync(IEnumerable<IDAMImageModel> images, FolderPathModel folderPath);
@@ -66,6 +114,11 @@ namespace Luminar.DAM.Core.Interfaces
         Task<List<DBResourceWrapper>> CreateResourcesAsync(IEnumerable<Resource> resources);
 
         Task SetImagesStatesAsync(IEnumerable<IDAMImageModel> images);
+
+        /// <summary>
+        /// The image's history states become those given, the one at currentIndex its current.
+        /// </summary>
+        Task SetImageStatesAsync(IDAMImageModel image, List<IDBImageStateWrapper> states, int currentIndex);
 
         Task<IDBImageStateWrapper> GetImageStateByCloudIdAsync(string cloudId);
 

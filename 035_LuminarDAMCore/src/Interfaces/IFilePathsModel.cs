@@ -5,16 +5,21 @@ using System.IO;
 namespace Luminar.DAM.Core.Interfaces
 {
     /// <summary>
-    /// The files the catalogue does not take (known by a hash of their paths), and the filter that
-    /// leaves them out of the files offered for import.
+    /// The black list of files the catalogue could not take (not images, or broken ones), and the
+    /// documents of a folder that it can.
     /// </summary>
     public interface IFilePathsModel : IDisposable
     {
+        /// <summary>
+        /// Puts the file, as it is now, on the black list.
+        /// </summary>
         void AddFileToHash(string path);
 
         /// <summary>
-        /// The documents in the folder that are not left out.
+        /// Whether the file, as it is now, is on the black list; one changed since is not.
         /// </summary>
+        bool IsInBlackList(string path);
+
         List<FileInfo> GetFilteredDocumentPaths(string folderPath);
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Models.Nodes;
 
 namespace Luminar.DAM.Core.Interfaces
@@ -7,8 +9,40 @@ namespace Luminar.DAM.Core.Interfaces
     /// </summary>
     public interface INodeNavigator
     {
+        event Action<CatalogNodeModel> CurrentNodeChanged;
+
         CatalogNodeModel CurrentNode { get; }
 
-        void SetCurrentNode(CatalogNodeModel nodeModel);
+        bool IsCurrentNodeTrash { get; }
+
+        bool IsCurrentNodeLostEdits { get; }
+
+        bool IsAllPhotosSelected { get; }
+
+        /// <summary>
+        /// Shows the node; the right panel goes back to its main view unless keepPanelMode is set.
+        /// </summary>
+        void SetCurrentNode(CatalogNodeModel nodeModel, bool keepPanelMode = false);
+
+        void SetAllPhotosAsCurrentNode();
+
+        void SetTutorialAsCurrentNode();
+
+        void SetLuminarMobileAsCurrentNode();
+
+        /// <summary>
+        /// Shows the node kept in the settings, or all photos when it is gone.
+        /// </summary>
+        void SetCurrentNodeFromSettings();
+
+        /// <summary>
+        /// The image of the current node whose file has the name given; null when it has none.
+        /// </summary>
+        IDAMImageModel TryGetSelectedImageModel(string fileName);
+
+        /// <summary>
+        /// Shows the tutorial's images after they came into the catalogue, on its first start.
+        /// </summary>
+        void UpdateNodeAfterTutorialAdded(bool isCatalogCreatedInCurrentSession);
     }
 }

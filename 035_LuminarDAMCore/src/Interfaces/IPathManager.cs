@@ -11,5 +11,10 @@ namespace Luminar.DAM.Core.Interfaces
         /// The volume that holds the path; null when the path names none.
         /// </summary>
         VolumeModel GetVolumeModelForPath(string path);
+
+        /// <summary>
+        /// Starts following the drives and shares that come and go.
+        /// </summary>
+        void Init();
     }
 }

@@ -10,6 +10,7 @@ using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Operations;
+using Luminar.DAM.Core.Operations.Images;
 using Luminar.DAM.Core.Operations.LastSyncAt;
 using Luminar.DAM.Core.Operations.Resources;
 using Luminar.DAM.Core.Operations.States;
@@ -155,6 +156,136 @@ namespace Luminar.DAM.Core.Managers
 
         #region Images
 
+        public bool CheckDBReactorExist()
+        {
+            bool isOpen = Execute(context => context.IsOpen);
+            if (!isOpen)
+            {
+                Common.Infrastructure.Logics.Loggers.Log.Error("No catalog store is open to take the catalog's changes.");
+            }
+            return isOpen;
+        }
+
+        public Task<List<IDBImageWrapper>> GetAllImagesAsync()
+        {
+            return ExecuteAsync(context => context.GetAllImages(), SubPriorityEnum.HighPriority);
+        }
+
+        public Task RemoveImagesAsync(IEnumerable<IDAMImageModel> images)
+        {
+            List<long> ids = images.Select(x => x.Id).ToList();
+            return ExecuteAsync(context =>
+            {
+                context.RemoveImages(ids);
+                return true;
+            });
+        }
+
+        public Task<List<IDBImageWrapper>> CreateVirtualCopiesAsync(List<IDBImageWrapper> images)
+        {
+            return ExecuteAsync(new CreateVirtualCopyOperation(images));
+        }
+
+        public DBPathWrapper AddRefFolder(OSPath path, string volumeRoot)
+        {
+            return Execute(context => context.AddRefFolder(path, volumeRoot));
+        }
+
+        public DBPathWrapper GetOrAddPath(OSPath path, string volumeRoot, long refFolderId)
+        {
+            return Execute(context => context.GetOrAddPath(path, volumeRoot, refFolderId));
+        }
+
+        public List<DBRefFolderWrapper> GetRefFolders()
+        {
+            return Execute(context => context.GetRefFolders());
+        }
+
+        public List<DBPathWrapper> GetPaths()
+        {
+            return Execute(context => context.GetPaths());
+        }
+
+        public void UpdatePath(DBPathWrapper path)
+        {
+            Execute(context =>
+            {
+                context.UpdatePath(path);
+                return true;
+            });
+        }
+
+        public void RemoveRefFolder(long refFolderId)
+        {
+            Execute(context =>
+            {
+                context.RemoveRefFolder(refFolderId);
+                return true;
+            });
+        }
+
+        public DBFilterWrapper CreateCollection(string name, long parentId)
+        {
+            return Execute(context => context.CreateFilter(name, parentId));
+        }
+
+        public List<DBFilterWrapper> GetCollections()
+        {
+            return Execute(context => context.GetFilters());
+        }
+
+        public void RenameCollection(long id, string name)
+        {
+            Execute(context =>
+            {
+                context.RenameFilter(id, name);
+                return true;
+            });
+        }
+
+        public void RemoveCollection(long id)
+        {
+            Execute(context =>
+            {
+                context.RemoveFilter(id);
+                return true;
+            });
+        }
+
+        public Task AddImagesToCollectionAsync(long id, IEnumerable<long> imageIds)
+        {
+            List<long> ids = imageIds.ToList();
+            return ExecuteAsync(context =>
+            {
+                context.AddImagesToFilter(id, ids);
+                return true;
+            });
+        }
+
+        public void RemoveImagesFromCollection(long id, IEnumerable<long> imageIds)
+        {
+            List<long> ids = imageIds.ToList();
+            Execute(context =>
+            {
+                context.RemoveImagesFromFilter(id, ids);
+                return true;
+            });
+        }
+
+        public DBSmartFilterWrapper GetOrCreateSmartFilter(string identifier, string name)
+        {
+            return Execute(context => context.GetOrCreateSmartFilter(identifier, name));
+        }
+
+        public void SetFavorite(DBFavoriteAliasWrapper alias)
+        {
+            Execute(context =>
+            {
+                context.SetFavorite(alias);
+                return true;
+            });
+        }
+
         public List<IDBImageWrapper> AddImagesToFolder(List<AddNewImageArgs> images, DBRefFolderWrapper refFolder, DBPathWrapper path)
         {
             return Execute(context => context.AddImagesToFolder(images, refFolder, path));
@@ -242,6 +373,15 @@ namespace Luminar.DAM.Core.Managers
         public Task SetImagesStatesAsync(IEnumerable<IDAMImageModel> images)
         {
             return ExecuteAsync(new SetBatchImagesStatesOperation(images));
+        }
+
+        public Task SetImageStatesAsync(IDAMImageModel image, List<IDBImageStateWrapper> states, int currentIndex)
+        {
+            return ExecuteAsync(context =>
+            {
+                context.SetImagesStatesWithCurrent(new SetImageStatesDTO(image.DBImage, states, currentIndex).ToSingleItemList());
+                return true;
+            });
         }
 
         public Task<IDBImageStateWrapper> GetImageStateByCloudIdAsync(string cloudId)

@@ -318,8 +318,8 @@ namespace Luminar.DAM.Core.Managers
 					break;
 				}
 				FiltersPreviewCollection filtersPreviewCollection = IOContainer.Instance.Resolve<FiltersPreviewCollection>();
-				IFileSystemApi fileSystemApi = IOContainer.Instance.Resolve<IFileSystemApi>();
-				IDeserializeDocumentResult deserializeDocumentResult = new DocumentManager().DeserializeDocument<LuminarDocumentInfo>(document.FullName, new DAMCacheManager(_pathsProvider, filtersPreviewCollection, fileSystemApi), new LuminarDocumentInfoFactory());
+				System.IO.Abstractions.IFileSystem fileSystemApi = IOContainer.Instance.Resolve<System.IO.Abstractions.IFileSystem>();
+				IDeserializeDocumentResult deserializeDocumentResult = new DocumentManager().DeserializeDocument<LuminarDocumentInfo>(document.FullName, new DAMCacheManager(_pathsProvider, _dbManager.CatalogPathsProvider, filtersPreviewCollection, fileSystemApi, IOContainer.Instance.Resolve<Common.Infrastructure.ImageProcessing.IImageComposerStorage>()), new LuminarDocumentInfoFactory());
 				if (token.IsCancellationRequested)
 				{
 					break;

@@ -22,12 +22,18 @@ namespace Luminar.DAM.Core.Mediators
         /// </summary>
         public IEventMediatorEvent<IDAMImageModel> ImageFirstlyChanged { get; }
 
+        /// <summary>
+        /// The metadata of the images was read from their files anew.
+        /// </summary>
+        public IEventMediatorEvent<IReadOnlyCollection<IDAMImageModel>> ExivDataUpdated { get; }
+
         public ImageModelEventsGroup()
         {
             // Created once in the constructor, so every subscriber shares one event.
             ImagesChanged = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
             NewImagesAdded = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
             ImageFirstlyChanged = new EventMediatorEvent<IDAMImageModel>();
+            ExivDataUpdated = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Common.Core.Interfaces;
 using Common.Infrastructure.Interfaces;
 using DBCoreWinWrapper;
 using Luminar.DAM.Core.DataModels;
+using Luminar.DAM.Core.EventArgs;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Infrastructure.Enums;
@@ -82,6 +84,55 @@ namespace Luminar.DAM.Core.Models
         public bool IsCloudImage => !string.IsNullOrEmpty(CloudId);
 
         public string CloudId => DBImage.CloudId;
+
+        public int TutorialId => DBImage.UserAttributes.TutorialId;
+
+        public long LastEditTimestamp => DBImage.UserAttributes.EditDate;
+
+        public RawJpgType RawJpgType { get; private set; }
+
+        public IRawJpgPairProcessor RawJpgPairProcessor { get; set; }
+
+        public List<IDBImageStateWrapper> States { get; } = new List<IDBImageStateWrapper>();
+
+        public void AddStates(List<IDBImageStateWrapper> imageStates)
+        {
+            States.AddRange(imageStates);
+        }
+
+        public void SetCurrentState(ImageStateArgs imageStateArgs)
+        {
+            CurrentState = imageStateArgs.State;
+            _behavior?.UserAttributesUpdated();
+        }
+
+        public void SetRawJpgType(RawJpgType rawJpgType)
+        {
+            RawJpgType = rawJpgType;
+        }
+
+        public void SetMarkedToDelete(bool value)
+        {
+            DBImage.UserAttributes.MarkedToDelete = value;
+            _dbManager.UpdateImagesAttributes(new[] { DBImage.UserAttributes });
+        }
+
+        public int SmartSearchIndexedVersion => DBImage.UserAttributes.SmartSearchIndexed;
+
+        public void SetSmartSearchIndexed(int indexed)
+        {
+            DBImage.UserAttributes.SmartSearchIndexed = indexed;
+        }
+
+        public void SetIsLost(bool isLost)
+        {
+            DBImage.UserAttributes.IsLost = isLost;
+        }
+
+        public void Rename(string newFileName)
+        {
+            DBImage.FileName = newFileName;
+        }
 
         public bool GetIsImageExist() => File.Exists(GetImagePath());
 

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+
 namespace Luminar.DAM.Core.Models
 {
     public static class DAMImageModelExtensions
@@ -8,6 +11,59 @@ namespace Luminar.DAM.Core.Models
         public static bool GetIsAccessible(this IDAMImageModel model)
         {
             return model.GetIsImageAccessible();
+        }
+
+        public static string GetFileNameWithoutExtension(this IDAMImageModel model)
+        {
+            return Path.GetFileNameWithoutExtension(model.GetFileName());
+        }
+
+        /// <summary>
+        /// The aperture as it is written, "f/2.8"; empty when it is not known.
+        /// </summary>
+        public static string GetApertureAsString(this IDAMImageModel model)
+        {
+            float aperture = model.ImageAttributesModel?.Aperture ?? 0f;
+            return aperture > 0 ? $"f/{aperture:0.##}" : string.Empty;
+        }
+
+        /// <summary>
+        /// The exposure value rounded to one decimal; empty when it is not known.
+        /// </summary>
+        public static string GetExposureValue(this IDAMImageModel model)
+        {
+            float exposure = model.ImageAttributesModel?.ExposureValue ?? float.NaN;
+            return float.IsNaN(exposure) || exposure == -999f ? string.Empty : $"{Math.Round(exposure, 1)}";
+        }
+
+        public static string GetFocalLength(this IDAMImageModel model)
+        {
+            float focalLength = model.ImageAttributesModel?.FocalLength ?? 0f;
+            return focalLength > 0 ? $"{focalLength:0.##}" : string.Empty;
+        }
+
+        public static string GetISO(this IDAMImageModel model)
+        {
+            float iso = model.ImageAttributesModel?.ISO ?? 0f;
+            return iso > 0 ? $"{iso}" : string.Empty;
+        }
+
+        /// <summary>
+        /// The exposure time as it is written, "1/250" below a second; empty when it is not known.
+        /// </summary>
+        public static string GetShutterSpeedAsString(this IDAMImageModel model)
+        {
+            float shutterSpeed = model.ImageAttributesModel?.ShutterSpeed ?? 0f;
+            if (shutterSpeed <= 0)
+            {
+                return string.Empty;
+            }
+            return shutterSpeed < 1 ? $"1/{Math.Round(1 / shutterSpeed)}" : $"{shutterSpeed:0.##}";
+        }
+
+        public static string GetWhiteBalance(this IDAMImageModel model)
+        {
+            return model.ImageAttributesModel?.WhiteBalanceIconType.ToString() ?? string.Empty;
         }
     }
 }

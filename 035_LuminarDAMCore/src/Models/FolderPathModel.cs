@@ -97,6 +97,16 @@ namespace Luminar.DAM.Core.Models
             }
         }
 
+        /// <summary>
+        /// Writes the path to the catalogue.
+        /// </summary>
+        public void Save()
+        {
+            DBPath.VolumeRoot = Volume.RootName;
+            _dbManager.UpdatePath(DBPath);
+            RefreshDirectoryAccessibility();
+        }
+
         private void InvokePathAccessibleChanged(bool isAccessible) => PathAccessibleChanged?.Invoke(isAccessible);
 
         private void SubscribeVolumeEvents(VolumeModel volume)

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using DBCoreWinWrapper;
 using Luminar.DAM.Core.DataModels;
+using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Models
@@ -53,6 +56,56 @@ namespace Luminar.DAM.Core.Models
         bool IsLost { get; }
 
         bool IsCloudImage { get; }
+
+        /// <summary>
+        /// The tutorial the image came with; 0 for the user's own images.
+        /// </summary>
+        int TutorialId { get; }
+
+        /// <summary>
+        /// When the image was last edited, in seconds since 1970; 0 when never.
+        /// </summary>
+        long LastEditTimestamp { get; }
+
+        /// <summary>
+        /// Whether the image is the RAW or the JPG of a pair of one shot, or of no pair.
+        /// </summary>
+        RawJpgType RawJpgType { get; }
+
+        /// <summary>
+        /// The pairing that bound the image to its RAW or JPG twin.
+        /// </summary>
+        IRawJpgPairProcessor RawJpgPairProcessor { get; set; }
+
+        /// <summary>
+        /// The history states of the image's edits.
+        /// </summary>
+        List<IDBImageStateWrapper> States { get; }
+
+        void AddStates(List<IDBImageStateWrapper> imageStates);
+
+        void SetCurrentState(ImageStateArgs imageStateArgs);
+
+        void SetRawJpgType(RawJpgType rawJpgType);
+
+        /// <summary>
+        /// Marks the image to be deleted from the catalogue, or takes the mark away.
+        /// </summary>
+        void SetMarkedToDelete(bool value);
+
+        void SetIsLost(bool isLost);
+
+        /// <summary>
+        /// The version of the smart search the image was indexed by; 0 when it was not.
+        /// </summary>
+        int SmartSearchIndexedVersion { get; }
+
+        void SetSmartSearchIndexed(int indexed);
+
+        /// <summary>
+        /// The image's file has a new name.
+        /// </summary>
+        void Rename(string newFileName);
 
         string CloudId { get; }
 

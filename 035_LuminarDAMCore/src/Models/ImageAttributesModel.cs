@@ -17,7 +17,9 @@ namespace Luminar.DAM.Core.Models
 
         public int WhiteBalance => ExivAttributes?.WhiteBalance ?? default(int);
         public int MeteringMode => ExivAttributes?.MeteringMode ?? default(int);
+        public string CameraName => ExivAttributes?.CameraName;
         public string CameraModel => ExivAttributes?.CameraModel;
+        public string LensMaker => ExivAttributes?.LensMaker;
         public string LensPrettyName => ExivAttributes?.LensPrettyName;
         public float ISO => ExivAttributes?.IsoSpeed ?? default(float);
         public float Aperture => ExivAttributes?.Aperture ?? default(float);
@@ -60,6 +62,14 @@ namespace Luminar.DAM.Core.Models
                 _imageDateTime = CreateImageDateTime();
             }
             return _imageDateTime.Value;
+        }
+
+        /// <summary>
+        /// The date is read again from the metadata, after it was filled anew.
+        /// </summary>
+        public void UpdateImageDateTime()
+        {
+            _imageDateTime = CreateImageDateTime();
         }
 
         public string GetImageDateTime(string pattern)

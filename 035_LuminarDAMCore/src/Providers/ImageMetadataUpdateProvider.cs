@@ -28,10 +28,10 @@ namespace Luminar.DAM.Core.Providers
         /// <summary>
         /// Removing a key that is not present does nothing.
         /// </summary>
-        public void RemoveUpdatedImage(string imageId, int isFullMetadata)
+        public bool RemoveUpdatedImage(string imageId, int isFullMetadata)
         {
             lock (_lock)
-                _imagesToUpdate.Remove($"{imageId}{isFullMetadata}");
+                return _imagesToUpdate.Remove($"{imageId}{isFullMetadata}");
         }
     }
 }

@@ -27,6 +27,36 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.CatalogPath = value; _stateSettings.Save(); }
         }
 
+        public string LocalCatalogPath
+        {
+            get => _stateSettings.LocalCatalogPath;
+            set { _stateSettings.LocalCatalogPath = value; _stateSettings.Save(); }
+        }
+
+        public int PreviewQueueThreadsCount
+        {
+            get => _stateSettings.PreviewQueueThreadsCount;
+            set { _stateSettings.PreviewQueueThreadsCount = value; _stateSettings.Save(); }
+        }
+
+        public System.Collections.Generic.IReadOnlyList<string> CatalogsHistory => _stateSettings.CatalogsHistory;
+
+        public void SaveCatalogsHistory(System.Collections.Generic.IEnumerable<string> catalogsHistory)
+        {
+            _stateSettings.CatalogsHistory = new System.Collections.Generic.List<string>(catalogsHistory);
+            _stateSettings.Save();
+        }
+
+        public bool SmartSearchEnabled
+        {
+            get => _stateSettings.SmartSearchEnabled;
+            set { _stateSettings.SmartSearchEnabled = value; _stateSettings.Save(); }
+        }
+
+        public int MaxResults => 500;
+
+        public float MaxDistance => 0.9f;
+
         public virtual string SelectedNodeId
         {
             get => _stateSettings.SelectedNodeId;

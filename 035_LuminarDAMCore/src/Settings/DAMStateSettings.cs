@@ -26,6 +26,14 @@ namespace Luminar.DAM.Core.Settings
 
         public string CatalogPath { get => _data.CatalogPath; set => _data.CatalogPath = value; }
 
+        public string LocalCatalogPath { get => _data.LocalCatalogPath; set => _data.LocalCatalogPath = value; }
+
+        public int PreviewQueueThreadsCount { get => _data.PreviewQueueThreadsCount; set => _data.PreviewQueueThreadsCount = value; }
+
+        public bool SmartSearchEnabled { get => _data.SmartSearchEnabled; set => _data.SmartSearchEnabled = value; }
+
+        public System.Collections.Generic.List<string> CatalogsHistory { get => _data.CatalogsHistory; set => _data.CatalogsHistory = value; }
+
         public string SelectedNodeId { get => _data.SelectedNodeId; set => _data.SelectedNodeId = value; }
 
         public string SelectedDocumentGuid { get => _data.SelectedDocumentGuid; set => _data.SelectedDocumentGuid = value; }
@@ -94,6 +102,10 @@ namespace Luminar.DAM.Core.Settings
         public class StateData
         {
             public string CatalogPath { get; set; }
+            public string LocalCatalogPath { get; set; }
+            public int PreviewQueueThreadsCount { get; set; }
+            public bool SmartSearchEnabled { get; set; } = true;
+            public System.Collections.Generic.List<string> CatalogsHistory { get; set; } = new System.Collections.Generic.List<string>();
             public string SelectedNodeId { get; set; }
             public string SelectedDocumentGuid { get; set; }
             public ViewModesEnum SelectedViewMode { get; set; }

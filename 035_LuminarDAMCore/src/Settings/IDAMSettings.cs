@@ -13,6 +13,35 @@ namespace Luminar.DAM.Core.Settings
     {
         string LastCatalogPath { get; set; }
 
+        /// <summary>
+        /// The last catalogue of this computer opened (not a cloud one).
+        /// </summary>
+        string LocalCatalogPath { get; set; }
+
+        /// <summary>
+        /// How many threads make previews; 0 or less chooses by the processors.
+        /// </summary>
+        int PreviewQueueThreadsCount { get; set; }
+
+        /// <summary>
+        /// The catalogues opened, the last first.
+        /// </summary>
+        System.Collections.Generic.IReadOnlyList<string> CatalogsHistory { get; }
+
+        void SaveCatalogsHistory(System.Collections.Generic.IEnumerable<string> catalogsHistory);
+
+        /// <summary>
+        /// Whether the catalogue's images are indexed for the smart search.
+        /// </summary>
+        bool SmartSearchEnabled { get; set; }
+
+        /// <summary>
+        /// How many images a smart search finds at most, and how far from the prompt they may be.
+        /// </summary>
+        int MaxResults { get; }
+
+        float MaxDistance { get; }
+
         string SelectedNodeId { get; set; }
 
         string SelectedDocumentGuid { get; set; }

@@ -79,6 +79,14 @@ namespace Luminar.DAM.Core.Storages
             }
         }
 
+        public List<IDAMImageModel> GetAll()
+        {
+            lock (_lock)
+            {
+                return _byGuid.Values.ToList();
+            }
+        }
+
         public void Clear()
         {
             lock (_lock)

@@ -23,6 +23,11 @@ public abstract class DAMPathsProvider : PathsProvider, IDAMPathsProvider
     /// </summary>
     public virtual string DefaultDbExtension => ".luminar";
 
+    /// <summary>
+    /// A backup is a copy of the catalogue, so it keeps the catalogue's extension.
+    /// </summary>
+    public virtual string LuminarBackupExtension => DefaultDbExtension;
+
     protected DAMPathsProvider(string applicationName)
         : base(applicationName)
     {

@@ -20,5 +20,14 @@ public enum NodeSortTypeEnum
     RecentlyUpdated,
     
     [Description("Photo Count")]
-    PhotoCount
+    PhotoCount,
+
+    /// <summary>
+    /// The same orders under the names the node comparer uses.
+    /// </summary>
+    InternalOrder = CustomOrder,
+    ByName = Name,
+    ByDate = CreationDate,
+    ByEditDate = RecentlyUpdated,
+    ByItemCount = PhotoCount
 }

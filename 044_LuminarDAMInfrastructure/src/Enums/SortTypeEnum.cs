@@ -39,5 +39,8 @@ public enum SortTypeEnum
 
     Relevance,
 
+    [Description("Image Quality")]
+    ByImagesQuality,
+
     None,
 }

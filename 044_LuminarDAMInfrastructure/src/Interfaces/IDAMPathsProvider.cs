@@ -9,6 +9,11 @@ public interface IDAMPathsProvider : IPathsProvider
 {
     string DefaultDbExtension { get; }
 
+    /// <summary>
+    /// The extension of a catalogue's backups.
+    /// </summary>
+    string LuminarBackupExtension { get; }
+
     string GetStateSettingsDirectoryPath();
 
     string GetCriticalErrorFilePath();

@@ -42,6 +42,22 @@ namespace Common.Files.Helpers
             }
         }
 
+        /// <summary>
+        /// The path in the form that passes the old limit on a path's length (\\?\ before it).
+        /// </summary>
+        public static string GetLongPath(string path)
+        {
+            return string.IsNullOrEmpty(path) || !OperatingSystem.IsWindows() || path.StartsWith(@"\\?\") ? path : @"\\?\" + Path.GetFullPath(path);
+        }
+
+        public static void DeleteFileIfExists(string filePath)
+        {
+            if (File.Exists(filePath))
+            {
+                File.Delete(filePath);
+            }
+        }
+
         public static void DeleteFile(string filePath)
         {
             File.Delete(filePath);

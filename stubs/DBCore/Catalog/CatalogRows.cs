@@ -57,6 +57,7 @@ namespace DBCoreWinWrapper.Catalog
     {
         public long Id;
         public string Path;
+        public string VolumeRoot;
         public long RefFolderId;
     }
 
@@ -79,6 +80,7 @@ namespace DBCoreWinWrapper.Catalog
         public float Order;
         public bool IsSmart;
         public string Identifier;
+        public bool IsFavorite;
         public List<long> ImageIds = new List<long>();
     }
 

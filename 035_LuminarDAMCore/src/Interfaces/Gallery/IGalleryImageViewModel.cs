@@ -84,7 +84,7 @@ namespace Luminar.DAM.Core.Interfaces.Gallery
 
         void SetIsMultiSelected(bool isMultiSelected);
 
-        void SetSuperSelected(bool isSuperSelected);
+        void SetSuperSelected(bool state);
 
         Task UpdateColorContextAsync();
     }

@@ -66,6 +66,12 @@ namespace Luminar.DAM.Core.Interfaces.Managers
         /// </summary>
         /// <param name="imageModel">The image model.</param>
         void UpdateImageMetadataIfNeeded(IDAMImageModel imageModel);
+
+        /// <summary>
+        /// Reads the short metadata of the image (its size and main shooting data) if it is
+        /// missing.
+        /// </summary>
+        void UpdateShortImageMetadataIfNeeded(IDAMImageModel imageModel);
         
         /// <summary>
         /// Checks whether the image file is supported and removes it from the images collection if it is not.

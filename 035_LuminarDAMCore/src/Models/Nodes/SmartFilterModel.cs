@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Localizer.Helpers;
 using Common.MVVM.Extensions;

@@ -3,9 +3,14 @@
 namespace Common.Web.Cloud.DataModels
 {
     /// <summary>
-    /// An image as the cloud service keeps it.
+    /// An image the cloud keeps: its id, its file's name, and when it was deleted there.
     /// </summary>
     public class CloudImage
     {
+        public string Id { get; set; }
+
+        public string FileName { get; set; }
+
+        public long? DeletedAt { get; set; }
     }
 }

@@ -1,0 +1,22 @@
+using System;
+using System.IO;
+using System.Linq;
+using Luminar.DAM.Core.Models.Nodes;
+
+namespace Luminar.DAM.Core.Helpers
+{
+    /// <summary>
+    /// Finds folders of the catalogue by their path.
+    /// </summary>
+    public static class SearchModelHelper
+    {
+        /// <summary>
+        /// The catalogue's folder at the path; null when it has none.
+        /// </summary>
+        public static FolderNodeModel GetExistingRefFolder(FolderNodeModel rootFolder, string folderPath)
+        {
+            string path = folderPath?.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            return NodeManagerHelper.GetFolders(rootFolder).FirstOrDefault(x => string.Equals(x.Path, path, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}

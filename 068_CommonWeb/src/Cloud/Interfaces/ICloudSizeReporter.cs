@@ -1,0 +1,15 @@
+using System;
+
+namespace Common.Web.Cloud.Interfaces
+{
+    /// <summary>
+    /// Tells how much of the cloud storage the user has and uses, in gigabytes, each time the
+    /// cloud says so.
+    /// </summary>
+    public interface ICloudSizeReporter
+    {
+        event Action<double, double> StorageSizeUpdateReceived;
+
+        void RaiseStorageSizeUpdateReceived(double memoryLimit, double usedMemory);
+    }
+}

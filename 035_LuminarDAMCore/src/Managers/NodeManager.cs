@@ -146,11 +146,7 @@ namespace Luminar.DAM.Core.Managers
             CreateCollections(images);
             foreach (SmartFilterModel smartFilter in GetSmartFilters())
             {
-                UpdateIsImagesInQuery(images, smartFilter);
-            }
-            if (isCloud)
-            {
-                _storage.LuminarMobileNodeModel?.AddImagesToFilter(images);
+                smartFilter.AddImagesToFilter(smartFilter.SelectQuery == null ? images : images.Where(x => smartFilter.SelectQuery.IsMatch(x.DBImage)).ToList());
             }
             AllNodesInitialized?.Invoke();
         }
@@ -464,7 +460,9 @@ namespace Luminar.DAM.Core.Managers
             {
                 return;
             }
-            smartFilter.UpdateQueryImagesAsync(images.Select(x => new QueryImageDataModel(x, smartFilter.SelectQuery.IsMatch(x.DBImage))).ToList());
+            // The query is asked as each image is taken, not now: an update that runs after a later
+            // one then still finds the images as they are.
+            smartFilter.UpdateQueryImagesAsync(images.Select(x => new QueryImageDataModel(x, smartFilter.SelectQuery.IsMatch(x.DBImage))));
         }
 
         public bool IsAnyNonSampleImages()

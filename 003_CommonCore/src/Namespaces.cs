@@ -126,6 +126,13 @@ namespace Common.Core.Interfaces.ImageView.Common
     }
 }
 
+namespace Common.Core.Files
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Core.Editor.AppCommands.Brush
 {
     internal static class NamespaceHolder

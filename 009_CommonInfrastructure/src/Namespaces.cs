@@ -70,6 +70,13 @@ namespace Common.Infrastructure.Events.EditingEvents
     }
 }
 
+namespace Common.Infrastructure.Constants
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Infrastructure.EventsArgs
 {
     internal static class NamespaceHolder

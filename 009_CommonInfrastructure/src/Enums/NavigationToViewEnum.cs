@@ -94,6 +94,38 @@ namespace Common.Infrastructure.Enums
         ColorSelection,
 
         /// <summary>
+        /// The editor's screens as its menus name them. The menus rely on their order: Edit1
+        /// through Portrait are the editing screens, Edit1 through SaveAndExport those where
+        /// layers may be added; Watermarking lies outside both.
+        /// </summary>
+        Edit1,
+        Edit2,
+        Edit3,
+        Edit4,
+        Enhance,
+        Portrait,
+        Preloader,
+        SaveAndExport,
+        Watermarking,
+        Topaz,
+        Export,
+        CustomPresets,
+        Weclomescreen,
+        Loading,
+
+        /// <summary>
+        /// The layers panel's modules: the adjustments and the red-eye and retouch masks.
+        /// </summary>
+        Correct,
+        RedEyeMask,
+        RetouchMask,
+
+        /// <summary>
+        /// The catalogue's export of the images queued for it.
+        /// </summary>
+        ExportImages,
+
+        /// <summary>
         /// The tools panel's views and the modules its tools move to.
         /// </summary>
         Editor,

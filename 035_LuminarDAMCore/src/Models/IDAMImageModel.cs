@@ -1,5 +1,7 @@
 using System;
 using DBCoreWinWrapper;
+using Luminar.DAM.Core.DataModels;
+using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Models
 {
@@ -30,6 +32,14 @@ namespace Luminar.DAM.Core.Models
         IDBImageStateWrapper CurrentState { get; }
 
         bool IsOriginalState { get; }
+
+        ImageAttributesModel ImageAttributesModel { get; }
+
+        long PathId { get; }
+
+        ImageColorType ColorType { get; }
+
+        ImageFlagType ImageFlag { get; }
 
         int Rating { get; }
 
@@ -65,5 +75,23 @@ namespace Luminar.DAM.Core.Models
         /// The view model the image tells of its changes.
         /// </summary>
         void SetBehavior(IDAMImageModelBehavior behavior);
+
+        /// <summary>
+        /// Tells the image's views that it is no longer selected.
+        /// </summary>
+        void RaiseImageUnselected();
+
+        /// <summary>
+        /// Takes a preview made for the image.
+        /// </summary>
+        void SetImagePreview(IImagePreviewDataModel args);
+
+        void SetRating(int rating);
+
+        void SetColorType(ImageColorType imageColorType);
+
+        void SetImageFlag(ImageFlagType imageFlag);
+
+        void SetTrashed(bool isTrashed);
     }
 }

@@ -174,3 +174,52 @@ namespace Common.Infrastructure.Interfaces.Effects
     {
     }
 }
+
+namespace Common.Infrastructure.mMisc
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Filters
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Events.CommonEvents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Logics.NavigationHelpers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Logics.Helpers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Services
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.UI
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

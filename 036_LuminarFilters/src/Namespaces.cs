@@ -132,3 +132,10 @@ namespace Common.Core.Models.Filters
     {
     }
 }
+
+namespace Luminar.Filters.Models.Heals
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

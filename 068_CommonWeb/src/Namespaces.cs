@@ -1,6 +1,6 @@
 // Some files import namespaces of this assembly from which they use nothing. This declaration only
 // gives the namespace a type, with no members.
-namespace Common.Web.Enums
+namespace Common.Web.Exstensions
 {
     internal static class NamespaceHolder
     {

@@ -25,7 +25,7 @@ namespace Common.Core.DTO
         public object OptionalDataInfo { get; set; }
         public OptionalDataTypes OptionalDataType { get; set; }
         public Guid State { get; protected set; }
-        public Effects EffectType { get; set; }
+        public EffectType EffectType { get; set; }
         public TimeSpan ActionDelay { get; set; }
         public Func<IEffectDTO, float> ConverterToMipl { get; set; }
         public Func<double, string> GetHistoryValue { get; set; }

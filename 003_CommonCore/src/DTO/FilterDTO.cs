@@ -66,6 +66,11 @@ namespace Common.Core.DTO
 
         public List<IEffectDTO> Effects { get; set; }
 
+        public IEffectDTO GetEffect(string paramName)
+        {
+            return Effects?.FirstOrDefault(effect => effect.ParamName == paramName);
+        }
+
         public List<IFilterDTO> SubFilters { get; set; }
 
         public bool IsFilterWrapped { get; set; }

@@ -11,5 +11,16 @@ namespace Common.Core.Interfaces
         /// Adds a history step for the mask as the given tool left it.
         /// </summary>
         void AddOperation(MaskingType maskingType);
+
+        /// <summary>
+        /// Starts the local history of a painting tool: its strokes are undone one by one while it
+        /// is open.
+        /// </summary>
+        void StartLocalHistory();
+
+        /// <summary>
+        /// Ends the painting tool's local history.
+        /// </summary>
+        void FinishLocalHistory();
     }
 }

@@ -145,6 +145,17 @@ namespace Common.Infrastructure.Enums
         NavigateHideTip,
 
         /// <summary>
+        /// The tools' placements on the image (the blur's centre or band, the sky's horizon), the
+        /// studio light's spots and the adjustments of a tool with its own mask tab.
+        /// </summary>
+        BlurFilter,
+        BlurCenter,
+        TiltShift,
+        PlaceHorison,
+        StudioLight,
+        AdjustmentView,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>
@@ -156,6 +167,8 @@ namespace Common.Infrastructure.Enums
         CloneNStampView = Clone,
         EraseView = Erase,
         TransformView = Transform,
-        Luminosity = LuminosityMask
+        Luminosity = LuminosityMask,
+        Sunrays = SunRays,
+        FaceDepthFilterTab = StudioLight
     }
 }

@@ -47,6 +47,15 @@ namespace Common.Infrastructure.Extensions
         }
 
         /// <summary>
+        /// The items whose key is none of the given keys.
+        /// </summary>
+        public static IEnumerable<T> Except<T, TKey>(this IEnumerable<T> source, IEnumerable<TKey> keys, System.Func<T, TKey> keySelector)
+        {
+            var excluded = new HashSet<TKey>(keys);
+            return source.Where(item => !excluded.Contains(keySelector(item)));
+        }
+
+        /// <summary>
         /// Runs the action on each item that is not null; a null sequence runs nothing.
         /// </summary>
         public static void ForEachNullSafe<T>(this IEnumerable<T> source, System.Action<T> action)

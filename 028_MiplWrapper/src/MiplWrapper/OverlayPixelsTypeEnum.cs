@@ -9,6 +9,7 @@ namespace MiplWrapper
         SelectedPixels,
         Empty,
         WhitePixels,
-        OverlayPixelsOriginal
+        OverlayPixelsOriginal,
+        Normal = None
     }
 }

@@ -92,7 +92,17 @@ namespace Luminar.Filters.Models
             }
         }
 
+        /// <summary>
+        /// The title of the panel section the effect's control sits in.
+        /// </summary>
+        public string TitleOfExpander { get; private set; }
+
         public string GetParentFilterName() => Filter?.NameOriginal;
+
+        public void SetTitleOfExpander(string titleOfExpander)
+        {
+            TitleOfExpander = titleOfExpander;
+        }
 
         /// <summary>
         /// Shows the value while the control moves; nothing is stored and no history step made.

@@ -19,6 +19,7 @@ using Common.Localizer.Helpers;
 using Common.Web.Interfaces;
 using Luminar.Filters.Edits;
 using Luminar.Filters.Interfaces;
+using Luminar.Filters.Models.Effects;
 using Luminar.Filters.ViewModels;
 using Luminar.Filters.ViewModels.BaseEffects;
 using MiplWrapper;
@@ -154,6 +155,30 @@ namespace Luminar.Filters.Models
         public EffectModel GetEffect(string paramName, string effectName)
         {
             return _effects.FirstOrDefault(x => x.ParamName == paramName && x.EffectName == effectName);
+        }
+
+        public T GetEffect<T>(string paramName) where T : EffectModel
+        {
+            return GetEffect(paramName) as T;
+        }
+
+        /// <summary>
+        /// The effect of the parameter whose value is optional data of type T (a texture path, a
+        /// curve's points, the lights' order), in the panel section of the given title.
+        /// </summary>
+        public OptionalDataModel<T> GetOptionalData<T>(string paramName, string titleOfExpander = null)
+        {
+            var effect = _effects.OfType<OptionalDataModel<T>>().FirstOrDefault(x => x.ParamName == paramName);
+            effect?.SetTitleOfExpander(titleOfExpander);
+            return effect;
+        }
+
+        /// <summary>
+        /// The filter's texture effect; null when it has none.
+        /// </summary>
+        public TextureDataModel GetTexture()
+        {
+            return _effects.OfType<TextureDataModel>().FirstOrDefault();
         }
 
         public IEffectDTO GetEffectDTO(string paramName, string effectName)
@@ -359,12 +384,21 @@ namespace Luminar.Filters.Models
         }
 
         /// <summary>
-        /// Stores several values at once, each against its previous value.
+        /// Stores several values at once, each against its previous value; a preview only shows
+        /// them on the image.
         /// </summary>
-        public void SetEffectParameters(Dictionary<IEffectDTO, double> effects, Dictionary<IEffectDTO, double> oldEffects)
+        public void SetEffectParameters(Dictionary<IEffectDTO, double> effects, Dictionary<IEffectDTO, double> oldEffects, bool isPreview = false)
         {
             if (effects == null || effects.Count == 0)
             {
+                return;
+            }
+
+            if (isPreview)
+            {
+                var previewParameters = effects.Select(pair => Tuple.Create(pair.Key.EffectName, pair.Key.ParamName, ToMiplValue(pair.Key, pair.Value))).ToList();
+                var currentParameters = effects.Keys.Select(effect => Tuple.Create(effect.EffectName, effect.ParamName, ToMiplValue(effect))).ToList();
+                _editsManager.SetEffectParameters(GetToolDescription(), previewParameters, currentParameters, true);
                 return;
             }
 
@@ -505,10 +539,10 @@ namespace Luminar.Filters.Models
 
         #region Mask, compare, blend mode, enabling
 
-        public void ShowHideMask(bool isShow)
+        public void ShowHideMask(bool isActive)
         {
-            Settings.IsMaskVisible = isShow;
-            _maskManager?.SetShowMask(isShow);
+            Settings.IsMaskVisible = isActive;
+            _maskManager?.SetShowMask(isActive);
         }
 
         /// <summary>

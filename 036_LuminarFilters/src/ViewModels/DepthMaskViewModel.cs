@@ -92,6 +92,11 @@ namespace Luminar.Filters.ViewModels
         public event Action DistanceValueChanged;
         public event Action<object> DistancePreviewValueChanged;
 
+        /// <summary>
+        /// Raised once a new depth mask is shown.
+        /// </summary>
+        public event Action DepthMaskGenerated;
+
         #endregion
 
         #region Commands
@@ -136,6 +141,7 @@ namespace Luminar.Filters.ViewModels
         private void OnDepthMaskChanged(BitmapSource image)
         {
             DepthMaskImage = image;
+            DepthMaskGenerated?.Invoke();
         }
 
         #region Command execution

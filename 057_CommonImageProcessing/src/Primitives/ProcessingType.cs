@@ -10,5 +10,8 @@ public enum ProcessingType
     ApplyPreset,
     SetContext,
     SetCurrentEdit,
-    RestoreState
+    RestoreState,
+    CPUEffectUpdateGlobalization,
+    DepthMask,
+    FocusDistance
 }

@@ -6,6 +6,7 @@ using Common.Filters.Interfaces;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces.Filters;
 using Luminar.Filters.Models.Effects;
+using Luminar.Filters.DataModels;
 using Luminar4.Filters.DataModels;
 using Luminar4.Filters.Models.Effects;
 using MiplWrapper;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Common.Core.Interfaces.Brush;
 using Common.UI.ViewModels.BrushSettings;
 using MiplWrapper;
@@ -5,13 +6,15 @@ using MiplWrapper;
 namespace Common.Brush.ViewModels
 {
     /// <summary>
-    /// The settings panel of the mask brush: the brush's mode, and whether the tool's mask tab is
-    /// the one open.
+    /// The settings panel of the mask brush: the brush's mode, the preset chosen for each mode, and
+    /// whether the tool's mask tab is the one open.
     /// </summary>
     public class PaintBrushSettingsViewModel : BaseBrushSettingsViewModel
     {
         private readonly IPaintBrushModel _brushModel;
+        private readonly Dictionary<BrushModeEnum, BrushPresetViewModel> _modePresets = new Dictionary<BrushModeEnum, BrushPresetViewModel>();
         private bool _isMaskTab;
+        private BrushPresetViewModel _selectedOption;
 
         public PaintBrushSettingsViewModel(IPaintBrushModel brushModel)
             : base(brushModel)
@@ -25,9 +28,39 @@ namespace Common.Brush.ViewModels
             set => SetProperty(ref _isMaskTab, value);
         }
 
+        public BrushPresetViewModel SelectedOption
+        {
+            get => _selectedOption;
+            private set => SetProperty(ref _selectedOption, value);
+        }
+
         public void SetBrushMode(BrushModeEnum brushMode)
         {
             _brushModel.SetBrushMode(brushMode);
+        }
+
+        /// <summary>
+        /// Shows the preset kept for the brush mode (the default one the first time).
+        /// </summary>
+        public void UpdateSelectedOption(BrushModeEnum brushMode)
+        {
+            if (!_modePresets.TryGetValue(brushMode, out var preset))
+            {
+                preset = GetDefaultSelectedOption();
+                _modePresets[brushMode] = preset;
+            }
+
+            SelectedOption = preset;
+        }
+
+        public BrushPresetViewModel GetDefaultSelectedOption()
+        {
+            return new BrushPresetViewModel();
+        }
+
+        public void SetSelectedOption(BrushPresetViewModel option)
+        {
+            SelectedOption = option;
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Common.Core.Interfaces.Filters
 		Guid State { get; }
 		List<string> SliderBackgroundList { get; }
 		OptionalDataTypes OptionalDataType { get; }
-		Effects EffectType { get; }
+		EffectType EffectType { get; }
 		bool IsNonLinearForRaw { get; set; }
 		bool DoNotReset { get; }
 		/// <summary>

@@ -14,6 +14,10 @@ namespace Common.Core.Interfaces.Filters
 		BitmapSource ImageMask { get; set; }
 		List<IEffectDTO> Effects { get; }
 		/// <summary>
+		/// The effect of the given parameter; null when the filter has none.
+		/// </summary>
+		IEffectDTO GetEffect(string paramName);
+		/// <summary>
 		/// SubFilters is settable, unlike Effects, so the whole nested list can be replaced.
 		/// </summary>
 		List<IFilterDTO> SubFilters { get; set; }

@@ -33,6 +33,11 @@ namespace Common.Core.Interfaces.Instruments
         void NavigateToAdjustments(int previousFilterTabIndex, int filterTabIndex);
 
         /// <summary>
+        /// The sun rays' centre is being placed on the image.
+        /// </summary>
+        void NavigateToSunRays();
+
+        /// <summary>
         /// The tool's edit was changed from outside the tool: its values are read again.
         /// </summary>
         void OnEditUpdated();

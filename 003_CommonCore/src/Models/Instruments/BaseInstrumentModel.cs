@@ -65,6 +65,10 @@ namespace Common.Core.Models.Instruments
         {
         }
 
+        public virtual void NavigateToSunRays()
+        {
+        }
+
         public virtual void OnEditUpdated()
         {
         }

@@ -1,3 +1,5 @@
+using System;
+using Common.ImageProcessing.Interfaces;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ImageProcessing.Layers;
 
@@ -20,6 +22,17 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// True between the start and the end of drawing into a mask.
         /// </summary>
         bool IsDrawingActive { get; }
+
+        /// <summary>
+        /// What the engine found in the current layer's image (sky, faces, portrait...); null
+        /// until it has looked.
+        /// </summary>
+        ILayerDetection LayerDetection { get; }
+
+        /// <summary>
+        /// Raised when LayerDetection has changed.
+        /// </summary>
+        event Action DetectionChanged;
 
         void StartStroke();
 

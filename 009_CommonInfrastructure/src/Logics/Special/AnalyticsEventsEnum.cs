@@ -56,5 +56,16 @@ namespace Common.Infrastructure.Logics.Special
         LayerAdded = 45,
         LayerTryAdd = 46,
         LayerModified = 47,
+        AtmospherePresetSelected = 48,
+        BlendModeChanged = 49,
+        ChangeSkyClick = 50,
+        GetMoreSkies = 51,
+        GetMoreSkyObjects = 52,
+        Luminar4CustomTextureMenuUsed1 = 53,
+        OverlayLoad = 54,
+        SkinDepthToolCompareShortcut = 55,
+        SkinDepthToolReset = 56,
+        SkyLibraryAdd = 57,
+        SuggestedSkyClick = 58,
     }
 }

@@ -33,7 +33,7 @@ public abstract class BaseEffectViewModel : BaseFilterItem
         IsEnabled = true;
     }
 
-    protected EffectModel Model { get; }
+    public EffectModel Model { get; }
 
     public string Caption => Model.Name;
 

@@ -2,6 +2,7 @@ using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Core.Models.History;
 using Common.Filters.Events;
+using FiltersEvents = Common.Filters.Events.FiltersEvents;
 using Common.Filters.Interfaces;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Filters;

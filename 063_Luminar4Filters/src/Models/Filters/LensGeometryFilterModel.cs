@@ -5,10 +5,14 @@ using Common.Core.Interfaces.Filters;
 using Common.Filters.Interfaces;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.ImageProcessing.Layers;
+using Common.Infrastructure.Interfaces.Filters;
+using Common.Web.Interfaces;
 using Luminar.Filters.Edits;
+using Luminar.Filters.Interfaces;
 using Luminar.Filters.Models;
 using Luminar.Filters.ViewModels.BaseEffects;
 using Luminar.Filters.ViewModels.Sliders;
+using Prism.Events;
 
 namespace Luminar4.Filters.Models.Filters
 {
@@ -18,9 +22,10 @@ namespace Luminar4.Filters.Models.Filters
     /// </summary>
     public class LensGeometryFilterModel : FilterModel
     {
-        public LensGeometryFilterModel(FiltersGroupModel filtersGroup, IFilterDTO filter, IEffectsFactory effectsFactory,
-            IEditsManager editsManager, IMaskManager maskManager)
-            : base(filtersGroup, filter, effectsFactory, editsManager, maskManager)
+        public LensGeometryFilterModel(IFilterDTO filter, IEffectsFactory effectsFactory,
+            IEditsManager editsManager, IMaskManager maskManager, IFiltersAvailabilityProvider filtersAvailabilityProvider,
+            IEventAggregator eventAggregator, IDescriptionInfoProvider descriptionInfoProvider, IFreemiumFeatureHelper freemiumFeatureHelper)
+            : base(filter, effectsFactory, editsManager, maskManager, filtersAvailabilityProvider, eventAggregator, descriptionInfoProvider, freemiumFeatureHelper)
         {
         }
 

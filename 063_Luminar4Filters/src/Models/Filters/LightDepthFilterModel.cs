@@ -53,11 +53,9 @@ namespace Luminar4.Filters.Models.Filters
         {
             _eventAggregator = eventAggregator;
             _processingStatusReporter = processingStatusReporter;
-            // nameof only supplies the string "Amount"; the effect is looked up by that name on
-            // this filter.
-            _amount = GetEffect(nameof(GrainyPhotoFilterModel.Amount));
-            _middle = GetEffect(nameof(Middle));
-            _widthMiddle = GetEffect(nameof(WidthMiddle));
+            _amount = GetEffect("Amount");
+            _middle = GetEffect("Middle");
+            _widthMiddle = GetEffect("WidthMiddle");
             // The warmth effect is looked up by its literal parameter name, so it must match the
             // DTO's effect name exactly.
             _warmth = GetEffect("Temperature2");

@@ -105,7 +105,7 @@ namespace Luminar4.Filters.Models.Filters
         /// </summary>
         private OptionalDataModel<string> GetTextureModel()
         {
-            OptionalDataModel<string>? textureModel = GetOptionalData<string>(nameof(Texture), string.Empty);
+            OptionalDataModel<string>? textureModel = GetOptionalData<string>("Texture", string.Empty);
             if (textureModel == null)
                 throw new Exception("textureModel is null in LutMappingFilterModel");
 

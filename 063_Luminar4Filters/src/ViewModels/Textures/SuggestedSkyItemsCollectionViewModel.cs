@@ -63,7 +63,7 @@ namespace Luminar4.Filters.ViewModels.Textures
                 // Null results and null entries are dropped, so the lookup below works on an empty
                 // or partial set.
                 var purchasedMarketplaceAssets = _assetsLoader.GetPurchasedMarketplaceAssets()
-                    .OrEmptyIfNull().SkipIfNull().ToHashSet();
+                    .OrEmptyIfNull().WhereNotNull().ToHashSet();
 
                 var allItems = textureItemsCollection.AllTextureItems.OfType<SkyTextureViewModel>().ToLookup(
                     x => x.Category);

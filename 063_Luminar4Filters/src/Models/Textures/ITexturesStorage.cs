@@ -1,6 +1,7 @@
 using System.Collections.Generic;
+using Luminar.Filters.Interfaces;
 
-namespace Luminar.Filters.Interfaces
+namespace Luminar4.Filters.Models.Textures
 {
     /// <summary>
     /// Keeps the texture items a texture filter lists.

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using Common.Web.DataModels;
+using Common.Web.Enums;
+
+namespace Common.Web.Interfaces
+{
+    /// <summary>
+    /// Loads the assets of the account (filters, skies, overlays, templates) from the marketplace
+    /// and tells when a kind of asset has been loaded.
+    /// </summary>
+    public interface IAssetsLoader
+    {
+        event Action<AssetWebType, AssetWebPage> AssetLoaded;
+
+        event Action<AssetType> PurchaseAssetLoaded;
+
+        IEnumerable<MarketplaceAssetInfo> GetPurchasedMarketplaceAssets();
+    }
+}

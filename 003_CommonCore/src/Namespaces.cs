@@ -181,3 +181,10 @@ namespace Common.Core.Contracts
     {
     }
 }
+
+namespace Common.Core.ViewModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

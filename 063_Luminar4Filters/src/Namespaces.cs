@@ -35,10 +35,3 @@ namespace Luminar4.Filters.ViewModels.Textures.DocumentInfo
     {
     }
 }
-
-namespace Luminar4.Filters.DataModels
-{
-    internal static class NamespaceHolder
-    {
-    }
-}

@@ -246,6 +246,35 @@ namespace Common.Settings
             }
         }
 
+        public string GetCustomSkyTexture() => GetCustomTexture("Sky");
+
+        public void SetCustomSkyTexture(string filePath) => SetCustomTexture("Sky", filePath);
+
+        public string GetCustomColorTransferTexture() => GetCustomTexture("ColorTransfer");
+
+        public void SetCustomColorTransferTexture(string filePath) => SetCustomTexture("ColorTransfer", filePath);
+
+        public string GetCustomOverlayTexture() => GetCustomTexture("Overlay");
+
+        public void SetCustomOverlayTexture(string filePath) => SetCustomTexture("Overlay", filePath);
+
+        private string GetCustomTexture(string filter)
+        {
+            lock (_sync)
+            {
+                return _values.CustomTextures.TryGetValue(filter, out var filePath) ? filePath : null;
+            }
+        }
+
+        private void SetCustomTexture(string filter, string filePath)
+        {
+            lock (_sync)
+            {
+                _values.CustomTextures[filter] = filePath;
+                Save();
+            }
+        }
+
         private static Values Load(string filePath)
         {
             try
@@ -293,6 +322,8 @@ namespace Common.Settings
             public List<string> FavoriteTools { get; set; } = new List<string>();
 
             public Dictionary<string, int> FeedbackShowCounters { get; set; } = new Dictionary<string, int>();
+
+            public Dictionary<string, string> CustomTextures { get; set; } = new Dictionary<string, string>();
         }
     }
 }

@@ -30,5 +30,20 @@ namespace Common.Settings
         int GetFeedbackShowCounter(string name);
 
         void IncreaseFeedbackShowCounter(string name);
+
+        /// <summary>
+        /// The texture file the user last added to each texture filter; null before the first.
+        /// </summary>
+        string GetCustomSkyTexture();
+
+        void SetCustomSkyTexture(string filePath);
+
+        string GetCustomColorTransferTexture();
+
+        void SetCustomColorTransferTexture(string filePath);
+
+        string GetCustomOverlayTexture();
+
+        void SetCustomOverlayTexture(string filePath);
     }
 }

@@ -21,7 +21,7 @@ namespace Common.Web.Helpers
         /// <summary>
         /// An event about a tool, with its label.
         /// </summary>
-        public static void SendToolAnalytics(AnalyticsEventsEnum analyticsEvent, string label)
+        public static void SendToolAnalytics(AnalyticsEventsEnum analyticsEvent, string label = null)
         {
             Send(analyticsEvent, label);
         }

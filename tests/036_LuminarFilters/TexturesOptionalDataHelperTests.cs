@@ -9,8 +9,14 @@ namespace Tests.LuminarFilters
     {
         private class Texture : ITextureDataModel
         {
+            public event System.Action ValueChanged { add { } remove { } }
+            public string Name => null;
+            public string ParamName => null;
+            public string EffectName => null;
             public string Value { get; set; }
             public string OptionalDataInfo { get; set; }
+            public string GetParentFilterName() => null;
+            public void UpdateTexture(ResourceInfo resourceInfo, bool saveToHistory = true) { }
         }
 
         [Fact]

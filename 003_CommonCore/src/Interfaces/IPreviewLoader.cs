@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Media.Imaging;
+using Common.ImageProcessing.Primitives;
 using MiplWrapper;
 
 namespace Common.Core.Interfaces
@@ -20,5 +21,11 @@ namespace Common.Core.Interfaces
 		/// Returns one bitmap per requested size, keyed by int.
 		/// </summary>
 		Dictionary<int, BitmapSource> GetPreviews(string fileName, IList<Size> sizes);
+
+		/// <summary>
+		/// The file's thumbnail at the size, read by the engine; the result holds no bitmap when the
+		/// file can't be read.
+		/// </summary>
+		IResult<BitmapSource> GetThumbnailNative(string fileName, IntSize size);
 	}
 }

@@ -36,6 +36,15 @@ namespace Common.Core.Models
             return data == null ? null : BitmapFrame.Create(data.GetImage(size));
         }
 
+        public IResult<BitmapSource> GetThumbnailNative(string fileName, Common.ImageProcessing.Primitives.IntSize size)
+        {
+            var requestedSize = new Size(size.Width, size.Height);
+            using (var image = GetThumbnail(fileName, requestedSize, ImageOpenFlagWrapper.NEW_RAW_READ))
+            {
+                return new Result<BitmapSource>().SetResult(image?.GetThumbnail(requestedSize));
+            }
+        }
+
         /// <summary>
         /// A preview for each size, under its index in the list.
         /// </summary>

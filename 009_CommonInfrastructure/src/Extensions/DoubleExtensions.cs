@@ -17,6 +17,11 @@ namespace Common.Infrastructure.Extensions
         /// <summary>
         /// Two missing values are close; a missing value is not close to any number.
         /// </summary>
+        public static bool IsCloseTo(this float value, float other, double tolerance = DefaultTolerance)
+        {
+            return ((double)value).IsCloseTo(other, tolerance);
+        }
+
         public static bool IsCloseTo(this double? value, double? other, double tolerance = DefaultTolerance)
         {
             if (!value.HasValue || !other.HasValue)

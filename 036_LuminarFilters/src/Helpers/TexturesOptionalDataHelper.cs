@@ -14,7 +14,7 @@ public static class TexturesOptionalDataHelper
         return $"{resourceInfo.Category}:{resourceInfo.Name}";
     }
 
-    public static string GetOptionalDataInfo(ITextureItem textureItem)
+    public static string GetOptionalDataInfo(this ITextureItem textureItem)
     {
         return $"{textureItem.Category}:{textureItem.Name}";
     }
@@ -31,7 +31,7 @@ public static class TexturesOptionalDataHelper
         return new ResourceInfo(texturePath, textureName, category);
     }
 
-    public static string GetName(string optionalDataInfo)
+    public static string GetName(this string optionalDataInfo)
     {
         if (!IsValidData(optionalDataInfo))
         {

@@ -8,5 +8,15 @@ namespace Luminar.Filters.Interfaces
         string Name { get; }
 
         string Category { get; }
+
+        /// <summary>
+        /// The texture's file, or what stands for it.
+        /// </summary>
+        string FullName { get; }
+
+        /// <summary>
+        /// Whether the user added the texture.
+        /// </summary>
+        bool IsCustom { get; }
     }
 }

@@ -14,6 +14,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.ImageProcessing.Layers;
 using Common.Infrastructure.Interfaces.Filters;
+using Common.Infrastructure.Interfaces.History;
 using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.Web.Interfaces;
@@ -637,6 +638,20 @@ namespace Luminar.Filters.Models
         protected void RaiseFilterUpdated()
         {
             FilterUpdated?.Invoke();
+        }
+
+        protected void RaiseCheckInitItems()
+        {
+            CheckInitItems?.Invoke();
+        }
+
+        /// <summary>
+        /// The name of the history step that storing the effect's value makes; null: the edit's
+        /// own name.
+        /// </summary>
+        protected virtual IHistoryNameBuilder GetIHistoryStepBuilder(IEffectDTO effect)
+        {
+            return null;
         }
 
         /// <summary>

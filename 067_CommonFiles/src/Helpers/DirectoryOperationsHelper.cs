@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Common.Infrastructure.Logics.Loggers;
 
 namespace Common.Files.Helpers
@@ -20,6 +23,32 @@ namespace Common.Files.Helpers
             {
                 Log.Error($"Cannot create directory {path}", e);
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// A hash of what the folder holds (its files' names, sizes and times of writing), which
+        /// changes when a file is added, removed or changed; null when the folder can't be read.
+        /// </summary>
+        public static string GetDirectoryHash(string path)
+        {
+            try
+            {
+                if (!Directory.Exists(path))
+                {
+                    return null;
+                }
+
+                var listing = new DirectoryInfo(path).EnumerateFiles("*", SearchOption.AllDirectories)
+                    .OrderBy(file => file.FullName, StringComparer.Ordinal)
+                    .Select(file => $"{file.FullName}|{file.Length}|{file.LastWriteTimeUtc.Ticks}");
+                var hash = SHA256.HashData(Encoding.UTF8.GetBytes(string.Join("\n", listing)));
+                return Convert.ToHexString(hash);
+            }
+            catch (Exception e)
+            {
+                Log.Warning($"Cannot read directory {path}", e);
+                return null;
             }
         }
 

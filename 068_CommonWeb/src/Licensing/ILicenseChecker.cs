@@ -21,5 +21,10 @@ namespace Common.Web.Licensing
         /// The signed-in user's token for the maker's web services.
         /// </summary>
         string GetUserToken();
+
+        /// <summary>
+        /// Whether the signed-in user's licence includes the membership's packs.
+        /// </summary>
+        bool IsMembership { get; }
     }
 }

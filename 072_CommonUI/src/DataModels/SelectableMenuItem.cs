@@ -17,6 +17,14 @@ namespace Common.UI.DataModels
         {
         }
 
+        /// <summary>
+        /// The action is given the entry itself.
+        /// </summary>
+        public SelectableMenuItem(string name, Action<ICommonMenuItem> action)
+            : this(null, name, action)
+        {
+        }
+
         public SelectableMenuItem(object itemData, string name, ICommand command, ICommand mouseEnterCommand)
             : base(itemData, name, command)
         {
@@ -26,7 +34,7 @@ namespace Common.UI.DataModels
         /// <summary>
         /// The actions are given the entry itself.
         /// </summary>
-        public SelectableMenuItem(object itemData, string name, Action<ICommonMenuItem> action, Action<ICommonMenuItem> mouseEnterAction)
+        public SelectableMenuItem(object itemData, string name, Action<ICommonMenuItem> action, Action<ICommonMenuItem> mouseEnterAction = null)
             : base(itemData, name, null)
         {
             Command = new DelegateCommand(() => action?.Invoke(this));

@@ -17,6 +17,12 @@ namespace Common.Core.Storages.Files
 
         IEnumerable<ResourceInfo> GetPurchasedResources(string directoryPath);
 
+        /// <summary>
+        /// The resources of the membership's packs in the folder, but for the packs' folders
+        /// excluded.
+        /// </summary>
+        IEnumerable<ResourceInfo> GetXMembershipResources(string directoryPath, IEnumerable<string> excludedDirectories);
+
         string GetCustomResourcesDirectoryPath();
 
         string GetPurchasedResourcesDirectoryPath();

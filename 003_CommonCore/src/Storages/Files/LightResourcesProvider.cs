@@ -47,6 +47,11 @@ namespace Common.Core.Storages.Files
             return GetResourcesInDirectory(directoryPath);
         }
 
+        public IEnumerable<ResourceInfo> GetXMembershipResources(string directoryPath, IEnumerable<string> excludedDirectories)
+        {
+            return Enumerable.Empty<ResourceInfo>();
+        }
+
         public string GetCustomResourcesDirectoryPath()
         {
             return Path.Combine(_pathsProvider.GetAppSettingsFolder(), CustomLightsFolderName);

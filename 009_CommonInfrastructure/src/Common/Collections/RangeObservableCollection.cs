@@ -11,6 +11,15 @@ namespace Common.Infrastructure.Common.Collections
     /// </summary>
     public class RangeObservableCollection<T> : ObservableCollection<T>
     {
+        public RangeObservableCollection()
+        {
+        }
+
+        public RangeObservableCollection(IEnumerable<T> items)
+            : base(items)
+        {
+        }
+
         public void Replace(IEnumerable<T> items)
         {
             Items.Clear();

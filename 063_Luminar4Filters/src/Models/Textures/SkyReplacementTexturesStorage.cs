@@ -10,6 +10,8 @@ namespace Luminar4.Filters.Models.Textures
 	public interface ISkyReplacementTexturesStorage : ITexturesStorage
 	{
 		List<ITextureItem> PromoTextureItems { get; }
+
+		void UpdatePromoItems(IEnumerable<ITextureItem> textureItems);
 	}
 
 	public class SkyReplacementTexturesStorage : ISkyReplacementTexturesStorage

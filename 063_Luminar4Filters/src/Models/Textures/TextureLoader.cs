@@ -51,7 +51,7 @@ namespace Luminar4.Filters.Models.Textures
 
 		public string GetAllSupportExtensions()
 		{
-			return ImageFileTypes.GetAllImagesExtensionsFilter(false);
+			return ImageFileTypes.GetExtensionFilterForOpenFileDialog(true);
 		}
 
 		public string GetTexturesExtensions()

@@ -34,6 +34,7 @@ namespace Luminar4.Filters.Models.Textures
         void SetTexture(ResourceInfo resourceInfo);
         string GetParentFilterName();
         ResourceInfo CreateCustomResourceInfo(string pathToFile);
+        string GetCustomTextureFolderPath();
         Task<bool> CheckIsCustomItemsChangedAsync();
         void ShowCustomItems();
         IEnumerable<ResourceInfo> GetResources();

@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using Unity;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Luminar4.Filters.ViewModels.Textures
 {

@@ -280,7 +280,7 @@ namespace Luminar4.Filters.ViewModels.Textures
             var resources = GetTextureItems(_model.GetResources());
             // CreateAddTextureViewModel returns null when adding is disabled. A single null
             // element may pass through here, but WhereNotNull drops it below.
-            var addTextureViewModel = CreateAddTextureViewModel().AsEnumerable().OrEmptyIfNull();
+            var addTextureViewModel = CreateAddTextureViewModel().ToSingleItemList().OrEmptyIfNull();
 
             var textures = GetTextureItems(_model.GetCustomResources()).OrderByDescending(x => new FileInfo(x.FullName).CreationTime)
             .Concat(purchasedResources)
@@ -424,7 +424,7 @@ namespace Luminar4.Filters.ViewModels.Textures
 
         private void AddOrReplaceTexture(ResourceInfo resourceInfo, bool isEndPosition)
         {
-            AddOrReplaceTextures(resourceInfo.AsEnumerable(), isEndPosition);
+            AddOrReplaceTextures(resourceInfo.ToSingleItemList(), isEndPosition);
         }
 
         private void AddOrReplaceTextures(IEnumerable<ResourceInfo> resourceInfos, bool isEndPosition)

@@ -1,5 +1,6 @@
 using Common.Core.DataModels;
 using Common.Core.Interfaces;
+using Common.Infrastructure.Interfaces;
 using Luminar4.Filters.Models.Textures;
 
 namespace Luminar4.Filters.ViewModels.Textures
@@ -10,7 +11,7 @@ namespace Luminar4.Filters.ViewModels.Textures
     public class OverlayTextureViewModel : BaseImageTextureViewModel
     {
         public OverlayTextureViewModel(ITexturesModel model, ResourceInfo resourceInfo,
-            IPreviewLoader previewLoader) : base(model, resourceInfo, previewLoader)
+            IPreviewLoader previewLoader, IProcessingStatusReporter processingReporter) : base(model, resourceInfo, previewLoader, processingReporter)
         {
         }
     }

@@ -53,6 +53,7 @@ namespace Luminar4.Filters.Models.Filters.Sky
         /// Set only by GetTexturesViewModel, so it is null until the filter items have been built.
         /// </summary>
         private ColorTransferTexturesModel _model;
+        private string _paramName;
 
         #endregion
 
@@ -116,6 +117,7 @@ namespace Luminar4.Filters.Models.Filters.Sky
         /// </summary>
         protected override TexturesViewModel GetTexturesViewModel(ITextureDataModel datamodel)
         {
+            _paramName = datamodel.ParamName;
             var resourceProvider = new ColorTransferResourcesProvider(_pathsProvider);
             var loader = new TextureLoader(_dialogCreator, resourceProvider, _pathValidator);
             _model = new ColorTransferTexturesModel(datamodel, CommonSettings.Instance, resourceProvider, _editsManager,

@@ -1,15 +1,15 @@
 using System.Collections.ObjectModel;
 using Common.Infrastructure.MenuItems;
-using Common.MVVM;
+using Luminar.Filters.ViewModels.Base;
 using Prism.Commands;
 
-namespace Common.Core.ViewModels
+namespace Luminar.Filters.ViewModels.BaseEffects
 {
     /// <summary>
-    /// A button with a title that opens a menu; the menu's items are made when first shown and made
-    /// again when they are reset.
+    /// A filter panel's button with a title that opens a menu; the menu's items are made when first
+    /// shown and made again when they are reset.
     /// </summary>
-    public abstract class DropDownButtonViewModel : ObservableItem
+    public abstract class DropDownButtonViewModel : BaseFilterItem
     {
         private string _title;
         private ObservableCollection<ICommonMenuItem> _menuItems;

@@ -216,3 +216,10 @@ namespace Common.Core.Models.CacheReport
     {
     }
 }
+
+namespace Common.Core.ViewModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -174,3 +174,17 @@ namespace Common.Infrastructure.Interfaces.Effects
     {
     }
 }
+
+namespace Common.Infrastructure.Messages.Base.Events
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Messages.Events.HistoryMessages
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -3,6 +3,10 @@ namespace Common.Infrastructure.Enums
     public enum HistogramEnum
     {
         /// <summary>
+        /// The luminance histogram, shown first.
+        /// </summary>
+        Luma = 0,
+        /// <summary>
         /// Channel values are single bits so they can be combined.
         /// </summary>
         HistogramTypeRed = 1,

@@ -87,6 +87,11 @@ namespace Common.Infrastructure.Enums
         ImageEditor,
 
         /// <summary>
+        /// The editor's view of one image.
+        /// </summary>
+        Loupe,
+
+        /// <summary>
         /// The mask tools' views.
         /// </summary>
         MaskActions,

@@ -7,6 +7,7 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         Library,
         Develop,
-        Info
+        Info,
+        Edit
     }
 }

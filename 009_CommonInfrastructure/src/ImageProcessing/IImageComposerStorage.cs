@@ -18,6 +18,11 @@ namespace Common.Infrastructure.ImageProcessing
         event Action<IImageComposer> ComposerChanged;
 
         /// <summary>
+        /// Raised with the composer that is being let go.
+        /// </summary>
+        event Action<IImageComposer> ComposerCleaning;
+
+        /// <summary>
         /// Raised with the current image's new depth mask.
         /// </summary>
         event Action<ICommonImageInfo> DepthMaskChanged;

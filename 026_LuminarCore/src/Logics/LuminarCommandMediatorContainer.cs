@@ -31,6 +31,13 @@ namespace Luminar.Core.Logics
             _imageCommands = new LuminarImageCommandManager(container);
             _toolsCommands = new LuminarToolsCommandManager(container);
             _maskCommands = new LuminarMaskCommandManager(container);
+
+            // A step chosen in the history tab brings the current document back to that step.
+            HistoryCommands.HistoryStep.ActionExecute = guid =>
+            {
+                var document = container.CurrentImageDocument;
+                document?.HistoryService.ToStepAsync(document, container.DeserializeSpecific, guid, document.CancellationToken);
+            };
         }
 
         /// <summary>

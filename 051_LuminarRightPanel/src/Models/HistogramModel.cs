@@ -49,8 +49,7 @@ namespace Luminar.RightPanel.Models
         public HistogramEnum SwitchHistogramType()
         {
             // Picks the next larger enum value; when none is larger the default 0 comes back and
-            // the cycle wraps to Luma. This relies on 0 not being a selectable type; e.g. after
-            // the highest value, Luma comes next.
+            // the cycle wraps to Luma, which is 0; e.g. after the highest value, Luma comes next.
             HistogramEnum nextHistogram = Enum.GetValues(typeof(HistogramEnum))
                 .Cast<HistogramEnum>()
                 .FirstOrDefault(x => x > _typeHistogram);

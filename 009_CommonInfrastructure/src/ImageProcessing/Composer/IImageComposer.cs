@@ -29,6 +29,10 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void SetShowMask(bool isShowMask);
 
+        void SetShowHotPixels(bool isShow);
+
+        void SetShowColdPixels(bool isShow);
+
         /// <summary>
         /// With justMask set, the settings only go to the mask, not to the preview.
         /// </summary>

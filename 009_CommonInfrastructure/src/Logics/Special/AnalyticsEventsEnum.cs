@@ -56,5 +56,9 @@ namespace Common.Infrastructure.Logics.Special
         LayerAdded = 45,
         LayerTryAdd = 46,
         LayerModified = 47,
+        History,
+        HistogramTypeChanged,
+        ClippingShown,
+        ClippingHidden,
     }
 }

@@ -85,9 +85,13 @@ namespace Luminar.RightPanel.ViewModels.Tabs
         }
 
         /// <summary>
-        /// Instances built only through this constructor have no dispatcher, storage or reporters,
-        /// so OnNavigateTo and the histogram properties need the full constructor.
+        /// Instances built only through these constructors have no dispatcher, storage or
+        /// reporters, so the histogram properties need the full constructor.
         /// </summary>
+        public BaseEditTabViewModel(string typeName, ButtonType type) : this(typeName, type, typeName)
+        {
+        }
+
         public BaseEditTabViewModel(string typeName, ButtonType type, string backTitle)
         {
             // BackTitle keeps the raw key while TypeName holds its translation.
@@ -114,7 +118,7 @@ namespace Luminar.RightPanel.ViewModels.Tabs
 
         public virtual void OnNavigateTo()
         {
-            _toolsFiltersTabStateReporter.RaiseTabNavigated(Type);
+            _toolsFiltersTabStateReporter?.RaiseTabNavigated(Type);
         }
 
         public virtual void OnNavigateFrom()

@@ -1,5 +1,6 @@
 using Common.Core.Enums;
 using Common.Core.Interfaces;
+using Common.Infrastructure.Enums;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Messages.Base.Events;
 using Common.Infrastructure.Messages.Events.HistoryMessages;

@@ -61,6 +61,11 @@ namespace Common.Crop.Models
 
         public Action<FlipRotateInfo> FlipRotateChanged;
 
+        /// <summary>
+        /// Raised on every crop model when the crop control has its image (true) or is left (false).
+        /// </summary>
+        public event Action<bool> CropControlLoaded;
+
         public CropImageModel(IUIController uiController, ILayersManager layersManager)
         {
             _uiController = uiController ?? throw new ArgumentNullException(nameof(uiController));
@@ -93,6 +98,11 @@ namespace Common.Crop.Models
         public void CropModeChanged(CropMode cropMode)
         {
             _eventAggregator.GetEvent<CropModeChangedEvent>().Publish(cropMode);
+        }
+
+        public void CropControlLoadedChanged(bool isLoaded)
+        {
+            _eventAggregator.GetEvent<CropControlLoadedEvent>().Publish(isLoaded);
         }
 
         public void CropAngleChanged(double angle)
@@ -157,6 +167,7 @@ namespace Common.Crop.Models
             _eventAggregator.GetEvent<CropIsGoldenRatioChangingEvent>().Subscribe(OnCropIsGoldenRatioChangingEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropResetEvent>().Subscribe(OnCropResetEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropAngleManipulationEvent>().Subscribe(OnCropAngleManipulationEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<CropControlLoadedEvent>().Subscribe(isLoaded => CropControlLoaded?.Invoke(isLoaded), ThreadOption.UIThread);
         }
 
         void OnCropAngleManipulationEvent(bool isActive)
@@ -275,6 +286,7 @@ namespace Common.Crop.Models
 
             // Null-conditional because NavigateFrom may run when NavigateTo never set a document.
             _document?.LayersService?.RestoreColdHotPixels(_document);
+            CropControlLoadedChanged(false);
         }
     }
 }

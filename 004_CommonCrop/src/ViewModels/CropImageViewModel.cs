@@ -780,6 +780,7 @@ namespace Common.Crop.ViewModels
 			// the cropped branch this reads whatever the view model holds once SetImageData
 			// returns.
 			_initialCropAdjustment = GetActualCropAdjustment();
+			_model.CropControlLoadedChanged(true);
 		}
 
 		private void ResetCrop()

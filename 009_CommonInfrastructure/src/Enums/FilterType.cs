@@ -28,5 +28,6 @@ namespace Common.Infrastructure.Enums
         ProContrast,
         WaterAIEffect,
         BlueHourEffect,
+        Crop,
     }
 }

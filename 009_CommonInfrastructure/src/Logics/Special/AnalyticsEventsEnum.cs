@@ -60,5 +60,6 @@ namespace Common.Infrastructure.Logics.Special
         HistogramTypeChanged,
         ClippingShown,
         ClippingHidden,
+        Instrument_Other_LensCorrectionUprightButton,
     }
 }

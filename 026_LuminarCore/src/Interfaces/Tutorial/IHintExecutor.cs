@@ -1,3 +1,5 @@
+using Common.Infrastructure.Enums;
+
 namespace Luminar.Core.Interfaces.Tutorial
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace Luminar.Core.Interfaces.Tutorial
     /// </summary>
     public interface IHintExecutor
     {
+        /// <summary>
+        /// Told when a tool changes the image.
+        /// </summary>
+        void InstrumentChanged(FilterType filterType);
     }
 }

@@ -3,6 +3,7 @@ using Common.Infrastructure;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Web.Helpers;
 using Luminar.Filters;

@@ -215,6 +215,36 @@ namespace Common.Settings
             }
         }
 
+        /// <summary>
+        /// The custom crop ratios most recently chosen, as "width:height", newest first.
+        /// </summary>
+        public IEnumerable<string> GetRecentCropRatios()
+        {
+            lock (_sync)
+            {
+                return _values.RecentCropRatios.ToList();
+            }
+        }
+
+        /// <summary>
+        /// Moves the ratio to the front of the recent list, which keeps at most five entries, as
+        /// the crop panel shows them.
+        /// </summary>
+        public void AddRecentCropRatio(string ratio)
+        {
+            lock (_sync)
+            {
+                _values.RecentCropRatios.Remove(ratio);
+                _values.RecentCropRatios.Insert(0, ratio);
+                if (_values.RecentCropRatios.Count > 5)
+                {
+                    _values.RecentCropRatios.RemoveRange(5, _values.RecentCropRatios.Count - 5);
+                }
+
+                Save();
+            }
+        }
+
         public IEnumerable<string> GetFavoriteFilterIdentifiers()
         {
             lock (_sync)
@@ -289,6 +319,8 @@ namespace Common.Settings
             public bool IsFirstAutoDevelopUsage { get; set; } = true;
 
             public List<string> RecentLutFiles { get; set; } = new List<string>();
+
+            public List<string> RecentCropRatios { get; set; } = new List<string>();
 
             public List<string> FavoriteTools { get; set; } = new List<string>();
 

@@ -53,6 +53,8 @@ namespace Common.Crop.Models
 
         public Action ResetCrop;
 
+        public Action RotateCrop;
+
         public Func<CropAdjustment> GetActualCropAdjustment;
 
         public Func<CropAdjustment> GetInitialCropAdjustment;
@@ -100,8 +102,19 @@ namespace Common.Crop.Models
             _eventAggregator.GetEvent<CropModeChangedEvent>().Publish(cropMode);
         }
 
+        public void RaiseCropModeChangingEvent(CropMode cropMode)
+        {
+            _eventAggregator.GetEvent<CropModeChangingEvent>().Publish(cropMode);
+        }
+
+        public void RaiseRotateCrop()
+        {
+            _eventAggregator.GetEvent<CropRotateEvent>().Publish();
+        }
+
         public void CropControlLoadedChanged(bool isLoaded)
         {
+            _eventAggregator.GetEvent<CropRotateEvent>().Subscribe(() => RotateCrop?.Invoke(), ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropControlLoadedEvent>().Publish(isLoaded);
         }
 
@@ -167,6 +180,7 @@ namespace Common.Crop.Models
             _eventAggregator.GetEvent<CropIsGoldenRatioChangingEvent>().Subscribe(OnCropIsGoldenRatioChangingEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropResetEvent>().Subscribe(OnCropResetEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropAngleManipulationEvent>().Subscribe(OnCropAngleManipulationEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<CropRotateEvent>().Subscribe(() => RotateCrop?.Invoke(), ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropControlLoadedEvent>().Subscribe(isLoaded => CropControlLoaded?.Invoke(isLoaded), ThreadOption.UIThread);
         }
 

@@ -454,6 +454,7 @@ namespace Common.Crop.ViewModels
 				GetActualCropAdjustment = GetActualCropAdjustment,
 				GetInitialCropAdjustment =() => _initialCropAdjustment,
 				ResetCrop = ResetCrop,
+				RotateCrop = RotateCrop,
 				FlipRotateChanged = FlipRotateChanged,
 				CropAngleManipulationChanged = OnCropAngleManipulationChanged
 			};
@@ -658,6 +659,7 @@ namespace Common.Crop.ViewModels
 					value = CropRatioEnum.Ratio_1_4;
 					break;
 				case CropModeEnum.Custom:
+				case CropModeEnum.Ratio_W_H:
 					value = CropRatioEnum.Custom;
 					break;
 			}
@@ -786,6 +788,16 @@ namespace Common.Crop.ViewModels
 		private void ResetCrop()
 		{
 			CropInstance.ResetImageData();
+		}
+
+		/// <summary>
+		/// The paired ratios stand side by side (3:2 before 2:3), so turning the frame takes the
+		/// other one of the pair; a custom ratio swaps its sides.
+		/// </summary>
+		private void RotateCrop()
+		{
+			var ratio = CropRatio > CropRatioEnum.Square && CropRatio < CropRatioEnum.Custom ? (CropRatioEnum)((int)CropRatio ^ 1) : CropRatio;
+			CropInstance?.SetCropRatio(ratio, CustomRatioHeight, CustomRatioWidth);
 		}
 
 		private Size GetImagePixelSize(BitmapSource image)

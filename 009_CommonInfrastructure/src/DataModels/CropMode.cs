@@ -20,5 +20,10 @@ namespace Common.Infrastructure.DataModels
             CustomModeWidth = customModeWidth;
             CustomModeHeight = customModeHeight;
         }
+
+        public CropMode(CropModeItemDataModel mode, double customModeWidth, double customModeHeight)
+            : this(mode.CropMode, customModeWidth, customModeHeight)
+        {
+        }
     }
 }

@@ -47,6 +47,19 @@ namespace Common.Infrastructure.Enums
         Ratio15_10,
         Ratio4_3,
         Ratio3_2,
-        CustomApect
+        CustomApect,
+
+        /// <summary>
+        /// The crop panel's list: Freeform and 1:1 are the crop control's Unchecked and Square,
+        /// Original keeps the image's ratio, Auto lets the program choose and Ratio_W_H is a
+        /// custom ratio with its width and height.
+        /// </summary>
+        Freeform = Unchecked,
+        Ratio_1_1 = Square,
+        Original = CustomApect + 1,
+        Auto,
+        Ratio_3_5,
+        Ratio_5_3,
+        Ratio_W_H
     }
 }

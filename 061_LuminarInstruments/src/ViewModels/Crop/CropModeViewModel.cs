@@ -272,22 +272,22 @@ namespace Luminar.Instruments.ViewModels.Crop
         {
             CropModeItemDataModel existingCropMode;
 
-            if (cropMode.Mode.CropMode == CropModeEnum.Ratio_W_H)
+            if (cropMode.Mode == CropModeEnum.Ratio_W_H)
             {
                 // Custom ratios are matched by exact double equality of width and height, so 1.5:1
                 // and 3:2 count as different entries.
-                existingCropMode = CropModesList.FirstOrDefault(mode => mode.CropMode == cropMode.Mode.CropMode && mode.Width == cropMode.CustomModeWidth && mode.Height == cropMode.CustomModeHeight);
+                existingCropMode = CropModesList.FirstOrDefault(mode => mode.CropMode == cropMode.Mode && mode.Width == cropMode.CustomModeWidth && mode.Height == cropMode.CustomModeHeight);
             }
             else
             {
-                existingCropMode = CropModesList.FirstOrDefault(mode => mode.CropMode == cropMode.Mode.CropMode);
+                existingCropMode = CropModesList.FirstOrDefault(mode => mode.CropMode == cropMode.Mode);
             }
 
             if (existingCropMode is not null)
             {
                 CropMode = existingCropMode;
             }
-            else if (cropMode.Mode.CropMode == CropModeEnum.Ratio_W_H)
+            else if (cropMode.Mode == CropModeEnum.Ratio_W_H)
             {
                 _dispatcher.Invoke(() => TryAddRecentCustomRatio(cropMode.CustomModeWidth, cropMode.CustomModeHeight));
             }

@@ -36,6 +36,8 @@ namespace Luminar.Filters.Edits
 
         void SetEffectParameter(ToolDescription toolDescription, string effectName, string paramName, float value, float oldValue, bool isPreview);
 
+        void SetEffectParameter(string effectName, string paramName, float value, float oldValue, bool isPreview);
+
         /// <summary>
         /// Each value is (effect name, parameter name, value).
         /// </summary>

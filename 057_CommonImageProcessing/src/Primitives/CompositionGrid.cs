@@ -15,6 +15,8 @@ public enum CompositionGridEnum
 	GoldenTriangle = 4,
 	/// <summary>Center of the canvas.</summary>
 	Center = 5,
+	/// <summary>The name the crop panel's overlay menu gives the center grid.</summary>
+	Centered = Center,
 }
 
 /// <summary>Corner of the canvas a golden-family grid is anchored to.</summary>

@@ -37,5 +37,10 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         /// Asks for automatic develop values; they come with AutoDevelopObtained.
         /// </summary>
         void ObtainAutoDevelopParameters();
+
+        /// <summary>
+        /// The values of the current edit, by effect name.
+        /// </summary>
+        Dictionary<string, List<IParameter>> GetParametersForCurrentEdit();
     }
 }

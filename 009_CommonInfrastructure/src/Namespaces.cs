@@ -279,3 +279,17 @@ namespace Common.Infrastructure.Common.UI
     {
     }
 }
+
+namespace Common.Infrastructure.Messages.Base.Events
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Messages.Events.HistoryMessages
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -53,6 +53,8 @@ namespace Common.Crop.Models
 
         public Action ResetCrop;
 
+        public Action RotateCrop;
+
         public Func<CropAdjustment> GetActualCropAdjustment;
 
         public Func<CropAdjustment> GetInitialCropAdjustment;
@@ -60,6 +62,11 @@ namespace Common.Crop.Models
         public Func<BitmapSource, BitmapSource> GetCropImage;
 
         public Action<FlipRotateInfo> FlipRotateChanged;
+
+        /// <summary>
+        /// Raised on every crop model when the crop control has its image (true) or is left (false).
+        /// </summary>
+        public event Action<bool> CropControlLoaded;
 
         public CropImageModel(IUIController uiController, ILayersManager layersManager)
         {
@@ -93,6 +100,22 @@ namespace Common.Crop.Models
         public void CropModeChanged(CropMode cropMode)
         {
             _eventAggregator.GetEvent<CropModeChangedEvent>().Publish(cropMode);
+        }
+
+        public void RaiseCropModeChangingEvent(CropMode cropMode)
+        {
+            _eventAggregator.GetEvent<CropModeChangingEvent>().Publish(cropMode);
+        }
+
+        public void RaiseRotateCrop()
+        {
+            _eventAggregator.GetEvent<CropRotateEvent>().Publish();
+        }
+
+        public void CropControlLoadedChanged(bool isLoaded)
+        {
+            _eventAggregator.GetEvent<CropRotateEvent>().Subscribe(() => RotateCrop?.Invoke(), ThreadOption.UIThread);
+            _eventAggregator.GetEvent<CropControlLoadedEvent>().Publish(isLoaded);
         }
 
         public void CropAngleChanged(double angle)
@@ -157,6 +180,8 @@ namespace Common.Crop.Models
             _eventAggregator.GetEvent<CropIsGoldenRatioChangingEvent>().Subscribe(OnCropIsGoldenRatioChangingEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropResetEvent>().Subscribe(OnCropResetEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropAngleManipulationEvent>().Subscribe(OnCropAngleManipulationEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<CropRotateEvent>().Subscribe(() => RotateCrop?.Invoke(), ThreadOption.UIThread);
+            _eventAggregator.GetEvent<CropControlLoadedEvent>().Subscribe(isLoaded => CropControlLoaded?.Invoke(isLoaded), ThreadOption.UIThread);
         }
 
         void OnCropAngleManipulationEvent(bool isActive)
@@ -275,6 +300,7 @@ namespace Common.Crop.Models
 
             // Null-conditional because NavigateFrom may run when NavigateTo never set a document.
             _document?.LayersService?.RestoreColdHotPixels(_document);
+            CropControlLoadedChanged(false);
         }
     }
 }

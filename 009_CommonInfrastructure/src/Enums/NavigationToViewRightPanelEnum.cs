@@ -10,6 +10,7 @@ namespace Common.Infrastructure.Enums
         Info,
         None,
         Catalog,
-        MainView
+        MainView,
+        Edit
     }
 }

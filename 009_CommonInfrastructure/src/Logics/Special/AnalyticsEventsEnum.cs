@@ -67,5 +67,10 @@ namespace Common.Infrastructure.Logics.Special
         SkinDepthToolReset = 56,
         SkyLibraryAdd = 57,
         SuggestedSkyClick = 58,
+        History = 59,
+        HistogramTypeChanged = 60,
+        ClippingShown = 61,
+        ClippingHidden = 62,
+        Instrument_Other_LensCorrectionUprightButton = 63,
     }
 }

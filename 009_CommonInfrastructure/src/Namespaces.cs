@@ -174,3 +174,31 @@ namespace Common.Infrastructure.Interfaces.Effects
     {
     }
 }
+
+namespace Common.Infrastructure.Presets
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Presets.Serializing.DataModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Files.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.EventsExtensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

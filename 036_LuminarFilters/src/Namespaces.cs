@@ -132,3 +132,10 @@ namespace Common.Core.Models.Filters
     {
     }
 }
+
+namespace Luminar.Filters.DataModels.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -28,5 +28,9 @@ namespace Common.Infrastructure.Enums
         ProContrast,
         WaterAIEffect,
         BlueHourEffect,
+
+        // Names of the kind that is no tool: an identifier that names none.
+        FTUnknown = Unknown,
+        Error = Unknown,
     }
 }

@@ -51,6 +51,7 @@ using Luminar5.Core.Templates.Deserializing.ResourceImages;
 using Luminar5.Core.Templates.Factories;
 using Luminar5.Core.Templates.Models;
 using Luminar5.Core.Templates.PurchasedTemplates;
+using Luminar5.Core.Templates.Providers;
 using Luminar5.Core.Templates.Serializing;
 using Luminar5.Core.Templates.Storages;
 using Luminar5.Core.Templates.SuggestedItems;

@@ -1,3 +1,4 @@
+using Common.Core.Interfaces;
 using Common.Core.DataModels;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Interfaces.Managers;

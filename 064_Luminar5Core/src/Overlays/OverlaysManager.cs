@@ -1,3 +1,4 @@
+using Common.Core.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

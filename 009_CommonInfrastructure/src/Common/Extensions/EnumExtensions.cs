@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 
 namespace Common.Infrastructure.Common.Extensions
 {
@@ -14,6 +16,25 @@ namespace Common.Infrastructure.Common.Extensions
             var name = value.ToString();
             var field = value.GetType().GetField(name);
             return field?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? name;
+        }
+
+        /// <summary>
+        /// The name the value is written under: its EnumMember attribute's value, or its name.
+        /// </summary>
+        public static string GetMember(this Enum value)
+        {
+            var name = value.ToString();
+            var field = value.GetType().GetField(name);
+            return field?.GetCustomAttribute<EnumMemberAttribute>()?.Value ?? name;
+        }
+
+        /// <summary>
+        /// The member whose description (or name) is the text; the type's default when none is.
+        /// </summary>
+        public static T ParseByDescription<T>(this string description) where T : Enum
+        {
+            return Enum.GetValues(typeof(T)).Cast<T>()
+                .FirstOrDefault(value => value.GetDescription() == description);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Common.Core.Interfaces;
 using System.IO.Abstractions;
 using System.Windows.Media.Imaging;
 using Common.ImageProcessing.Primitives;

@@ -1,3 +1,4 @@
+using Common.Core.Interfaces;
 using System;
 using System.IO;
 using System.IO.Abstractions;

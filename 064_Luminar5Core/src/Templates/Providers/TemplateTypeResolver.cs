@@ -1,6 +1,7 @@
 using System;
 using System.IO.Abstractions;
 using Common.Infrastructure.ApplicationEnvironment;
+using Luminar5.Core.Templates.Factories;
 using Luminar5.Core.Templates.Models;
 
 namespace Luminar5.Core.Templates.Providers

@@ -6,6 +6,7 @@ using Common.Infrastructure.Logics.Loggers;
 using Luminar5.Core.Templates.Deserializing.Configs.DataModels;
 using Luminar5.Core.Templates.PurchasedTemplates.ConfigDeserializing;
 using Newtonsoft.Json;
+using CategoriesConfig = Luminar5.Core.Templates.Deserializing.Configs.DataModels.CategoriesConfig;
 
 namespace Luminar5.Core.Templates.PurchasedTemplates;
 

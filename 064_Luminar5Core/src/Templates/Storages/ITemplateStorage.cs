@@ -5,6 +5,7 @@ using System.IO.Abstractions;
 using System.Threading.Tasks;
 using Common.Core.Interfaces.Filters;
 using Common.Infrastructure.Images;
+using CategoriesConfig = Luminar5.Core.Templates.Deserializing.Configs.DataModels.CategoriesConfig;
 
 namespace Luminar5.Core.Templates.Storages
 {

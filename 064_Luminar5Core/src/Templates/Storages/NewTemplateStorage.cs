@@ -10,6 +10,7 @@ using Luminar5.Core.Templates.Deserializing.Configs.DataModels;
 using Luminar5.Core.Templates.Deserializing.ResourceImages;
 using Luminar5.Core.Templates.Factories;
 using Luminar5.Core.Templates.Models;
+using CategoriesConfig = Luminar5.Core.Templates.Deserializing.Configs.DataModels.CategoriesConfig;
 
 namespace Luminar5.Core.Templates.Storages;
 

@@ -1,0 +1,9 @@
+namespace Common.Core.Presets
+{
+    /// <summary>
+    /// Saves the open image's edits as a preset.
+    /// </summary>
+    public interface IPresetSaver
+    {
+    }
+}

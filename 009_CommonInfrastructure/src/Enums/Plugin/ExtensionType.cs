@@ -1,0 +1,24 @@
+namespace Common.Infrastructure.Enums.Plugin
+{
+    /// <summary>
+    /// An extension of the program: a tool bought apart, or a plug-in host.
+    /// </summary>
+    public enum ExtensionType
+    {
+        None,
+        BuiltIn,
+        Extensions,
+        Filters,
+        ColorEfex,
+        Focus,
+        FocusStacking,
+        Hdr,
+        HdrMerge,
+        Panorama,
+        PanoramaStitching,
+        Upscale,
+        OpticalMetamorphosis,
+        LightroomPlugin,
+        PhotoshopPlugin
+    }
+}

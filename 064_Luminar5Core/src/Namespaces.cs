@@ -1,0 +1,36 @@
+// Some files of the core import namespaces of this assembly from which they use nothing. These
+// declarations only give those namespaces a type, with no members.
+namespace Luminar5.Core.Templates.Photos
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.Core.Templates.Photos.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.Core.Templates.Models.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.Core.Templates.Deserializing.Configs.DataModels.TemplatesConfig
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.Core.Templates.Categories
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

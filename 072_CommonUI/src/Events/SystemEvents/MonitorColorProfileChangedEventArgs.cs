@@ -1,0 +1,8 @@
+using System;
+
+namespace Common.UI.Events.SystemEvents
+{
+    public class MonitorColorProfileChangedEventArgs : EventArgs
+    {
+    }
+}

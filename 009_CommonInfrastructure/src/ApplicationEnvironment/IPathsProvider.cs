@@ -35,5 +35,46 @@ namespace Common.Infrastructure.ApplicationEnvironment
         /// The folder of the preset packs the user installed.
         /// </summary>
         string GetExternalPresetsPath();
+
+        /// <summary>
+        /// The built-in templates: their categories config, their collections and the images of
+        /// their categories.
+        /// </summary>
+        string GetDefaultTemplatesFolderPath();
+
+        string GetTemplatesCollectionsFolderPath();
+
+        string GetDefaultCategoriesConfigFilePath();
+
+        /// <summary>
+        /// The categories config of the bought template collections.
+        /// </summary>
+        string GetCategoriesConfigFilePath();
+
+        string GetUserTemplatesFolderPath();
+
+        /// <summary>
+        /// Templates of the older versions, made by the user.
+        /// </summary>
+        string GetLegacyTemplatesFolderPath();
+
+        string GetPurchasedTemplatesFolderPath();
+
+        string GetXMembershipTemplatesFolderPath();
+
+        string GetTemplatesMarketplaceFolderPath();
+
+        string GetAIAssistantTemplatesFolderPath();
+
+        string GetPurchasedOverlaysFolderPath();
+
+        string GetXMembershipOverlaysFolderPath();
+
+        /// <summary>
+        /// Where the engine's profiles and the tools' descriptions are kept.
+        /// </summary>
+        string GetProfilesFolderPath();
+
+        string GetDescriptionVideosFolderPath();
     }
 }

@@ -10,6 +10,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
     {
         protected const string DataFolderName = "Data";
 
+        private const string CategoriesConfigFileName = "categories.json";
+
         private readonly string _applicationName;
 
         protected PathsProvider(string applicationName)
@@ -59,6 +61,36 @@ namespace Common.Infrastructure.ApplicationEnvironment
         {
             return Path.Combine(GetAppSettingsFolder(), DataFolderName, "Looks", "Extra");
         }
+
+        public string GetDefaultTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Default");
+
+        public string GetTemplatesCollectionsFolderPath() => Path.Combine(GetDefaultTemplatesFolderPath(), "Collections");
+
+        public string GetDefaultCategoriesConfigFilePath() => Path.Combine(GetDefaultTemplatesFolderPath(), CategoriesConfigFileName);
+
+        public string GetCategoriesConfigFilePath() => Path.Combine(GetPurchasedTemplatesFolderPath(), CategoriesConfigFileName);
+
+        public string GetUserTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "User");
+
+        public string GetLegacyTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Legacy");
+
+        public string GetPurchasedTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Purchased");
+
+        public string GetXMembershipTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Membership");
+
+        public string GetTemplatesMarketplaceFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Marketplace");
+
+        public string GetAIAssistantTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Assistant");
+
+        public string GetPurchasedOverlaysFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Overlays", "Purchased");
+
+        public string GetXMembershipOverlaysFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Overlays", "Membership");
+
+        public string GetProfilesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Profiles");
+
+        public string GetDescriptionVideosFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Videos");
+
+        private string GetTemplatesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Templates");
 
         protected string GetPicturesFolderPath()
         {

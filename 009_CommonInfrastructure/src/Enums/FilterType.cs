@@ -28,6 +28,8 @@ namespace Common.Infrastructure.Enums
         ProContrast,
         WaterAIEffect,
         BlueHourEffect,
+        RAW,
+        DenoiseAi,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

@@ -56,5 +56,30 @@ namespace Common.Infrastructure.Extensions
                 action(item);
             }
         }
+
+        /// <summary>
+        /// The greatest item by the comparer (the first of equal ones); false for an empty or null
+        /// sequence.
+        /// </summary>
+        public static bool TryGetMax<T>(this IEnumerable<T> source, IComparer<T> comparer, out T max)
+        {
+            max = default;
+            var found = false;
+            if (source == null)
+            {
+                return false;
+            }
+
+            foreach (var item in source)
+            {
+                if (!found || comparer.Compare(item, max) > 0)
+                {
+                    max = item;
+                    found = true;
+                }
+            }
+
+            return found;
+        }
     }
 }

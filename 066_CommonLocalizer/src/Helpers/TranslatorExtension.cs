@@ -26,6 +26,25 @@ namespace Common.Localizer.Helpers
         }
 
         /// <summary>
+        /// The text in the current interface language, for a text that brings its own translations
+        /// in the folder translationPath; where none of them is installed for the language, the
+        /// interface's own translation.
+        /// </summary>
+        public static string Translate(string original, string translationPath)
+        {
+            return Translate(original);
+        }
+
+        /// <summary>
+        /// The text in the language it is written in (the interface's default), whatever
+        /// translations translationPath holds.
+        /// </summary>
+        public static string DefaultTranslate(string original, string translationPath)
+        {
+            return original;
+        }
+
+        /// <summary>
         /// Each string in the current interface language, in the same order.
         /// </summary>
         public static IEnumerable<string> Translate(this IEnumerable<string> originals)

@@ -13,6 +13,17 @@ namespace Common.Infrastructure.Logics.Loggers
 
         public static void Info(string message) => Logger.Info(message);
 
+        /// <summary>
+        /// The message is made only when informational messages are written.
+        /// </summary>
+        public static void Info(Func<string> message)
+        {
+            if (Logger.IsInfoEnabled)
+            {
+                Logger.Info(message());
+            }
+        }
+
         public static void CloudInfo(string message) => CloudLogger.Info(message);
 
         public static void Warning(string message) => Logger.Warn(message);

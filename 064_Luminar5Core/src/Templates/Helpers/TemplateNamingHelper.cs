@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Common.Infrastructure.Common.Extensions;
 
 namespace Luminar5.Core.Templates.Helpers
 {

@@ -1,0 +1,20 @@
+using System;
+
+namespace Common.Infrastructure.Common.Extensions
+{
+    public static class StringExtensions
+    {
+        public static bool EqualsIgnoreCase(this string value, string other)
+        {
+            return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// True when the string holds something other than white space.
+        /// </summary>
+        public static bool HasText(this string value)
+        {
+            return !string.IsNullOrWhiteSpace(value);
+        }
+    }
+}

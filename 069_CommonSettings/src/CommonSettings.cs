@@ -63,6 +63,54 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// The date a template collection was marked favourite and its place among the
+        /// favourites; null when it is not a favourite.
+        /// </summary>
+        public (DateTime Date, double Order)? GetFavoriteCollection(string guid)
+        {
+            lock (_sync)
+            {
+                return _values.FavoriteCollections.TryGetValue(guid, out var value) ? (value.Date, value.Order) : null;
+            }
+        }
+
+        /// <summary>
+        /// Marks the collection favourite with its date and place, or, with isFavorite false,
+        /// forgets it.
+        /// </summary>
+        public void UpdateFavoriteCollection(string guid, bool isFavorite, DateTime date, double order)
+        {
+            lock (_sync)
+            {
+                if (isFavorite)
+                {
+                    _values.FavoriteCollections[guid] = new FavoriteCollection { Date = date, Order = order };
+                }
+                else
+                {
+                    _values.FavoriteCollections.Remove(guid);
+                }
+
+                Save();
+            }
+        }
+
+        /// <summary>
+        /// A new place among the favourites for a favourite collection; nothing for another one.
+        /// </summary>
+        public void UpdateFavoriteCollectionOrder(string guid, double order)
+        {
+            lock (_sync)
+            {
+                if (_values.FavoriteCollections.TryGetValue(guid, out var value))
+                {
+                    value.Order = order;
+                    Save();
+                }
+            }
+        }
+
+        /// <summary>
         /// True until the first automatic develop adjustment is run.
         /// </summary>
         public bool IsFirstAutoDevelopUsage
@@ -293,6 +341,15 @@ namespace Common.Settings
             public List<string> FavoriteTools { get; set; } = new List<string>();
 
             public Dictionary<string, int> FeedbackShowCounters { get; set; } = new Dictionary<string, int>();
+
+            public Dictionary<string, FavoriteCollection> FavoriteCollections { get; set; } = new Dictionary<string, FavoriteCollection>();
+        }
+
+        private class FavoriteCollection
+        {
+            public DateTime Date { get; set; }
+
+            public double Order { get; set; }
         }
     }
 }

@@ -19,6 +19,14 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event with named values.
+        /// </summary>
+        public static void Send<TValue>(AnalyticsEventsEnum analyticsEvent, System.Collections.Generic.IReadOnlyDictionary<string, TValue> values)
+        {
+            Send(analyticsEvent, string.Join(", ", System.Linq.Enumerable.Select(values ?? new System.Collections.Generic.Dictionary<string, TValue>(), x => $"{x.Key}={x.Value}")));
+        }
+
+        /// <summary>
         /// An event about a tool, with its label.
         /// </summary>
         public static void SendToolAnalytics(AnalyticsEventsEnum analyticsEvent, string label)

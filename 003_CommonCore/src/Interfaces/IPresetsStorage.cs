@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Common.Core.DataModels;
 using Common.Core.Interfaces.Filters;
@@ -35,6 +36,16 @@ namespace Common.Core.Interfaces
 		void LoadPresetsFromStorage();
 
 		void UpdatePresetFavorite(string uuid, bool isFavorite);
+
+		/// <summary>
+		/// The collection's guid (empty when it is no favourite), the date it was marked favourite
+		/// and its place among the favourites.
+		/// </summary>
+		(string, DateTime, double) GetIsFavoriteCollection(string guid);
+
+		void UpdatePresetCollectionFavorite(string guid, bool isFavorite, DateTime addToFavoritesDate, double favoritesOrder);
+
+		void UpdatePresetCollectionFavoriteOrder(string guid, double order);
 
 		IFiltersGroupDTO GetPresetFromFile(string pathToFile, string presetName, int idGroup);
 

@@ -337,6 +337,22 @@ namespace Common.Core.Services
             _storage.UpdatePresetFavorite(uuid, isFavorite);
         }
 
+        public (string, DateTime, double) GetIsFavoriteCollection(string guid)
+        {
+            var favorite = Common.Settings.CommonSettings.Instance.GetFavoriteCollection(guid);
+            return favorite.HasValue ? (guid, favorite.Value.Date, favorite.Value.Order) : (string.Empty, DateTime.MinValue, 0);
+        }
+
+        public void UpdatePresetCollectionFavorite(string guid, bool isFavorite, DateTime addToFavoritesDate, double favoritesOrder)
+        {
+            Common.Settings.CommonSettings.Instance.UpdateFavoriteCollection(guid, isFavorite, addToFavoritesDate, favoritesOrder);
+        }
+
+        public void UpdatePresetCollectionFavoriteOrder(string guid, double order)
+        {
+            Common.Settings.CommonSettings.Instance.UpdateFavoriteCollectionOrder(guid, order);
+        }
+
         /// <summary>
         /// Returns null for unreadable or invalid files because the exception is swallowed. A
         /// preset the parser returns as null throws on the next line and also ends as null.

@@ -30,6 +30,8 @@ namespace Common.Infrastructure.Consts
 
         public string LoadImageSeldazaInLuminar => "http://links.vendor.example/Cr?c_url=3";
 
+        public string FavoritesInfoUrl => "https://www.vendor.example/favorites";
+
         #endregion
 
         #region Implementation of IOnlineUrlsBase

@@ -81,5 +81,34 @@ namespace Common.Infrastructure.Extensions
 
             return found;
         }
+
+        /// <summary>
+        /// Each item with its position in the list, for looking positions up by item; an item that
+        /// stands twice keeps its first position.
+        /// </summary>
+        public static Dictionary<T, int> ToIndexedDictionary<T>(this IEnumerable<T> source)
+        {
+            var result = new Dictionary<T, int>();
+            var index = 0;
+            foreach (var item in source.OrEmptyIfNull())
+            {
+                result.TryAdd(item, index++);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// The results of the asynchronous selector for each item, in the items' order, each
+        /// awaited as it is enumerated.
+        /// </summary>
+        public static async IAsyncEnumerable<TResult> ToAsyncEnumerable<TSource, TResult>(this IEnumerable<TSource> source,
+            System.Func<TSource, System.Threading.Tasks.ValueTask<TResult>> selector)
+        {
+            foreach (var item in source)
+            {
+                yield return await selector(item).ConfigureAwait(false);
+            }
+        }
     }
 }

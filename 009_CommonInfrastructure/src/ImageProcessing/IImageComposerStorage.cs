@@ -27,6 +27,16 @@ namespace Common.Infrastructure.ImageProcessing
         /// </summary>
         event Action<bool> ComposerInit;
 
+        /// <summary>
+        /// Raised when a composer starts to be made for another image.
+        /// </summary>
+        event Action ComposerLoading;
+
+        /// <summary>
+        /// Raised with the composer that is about to be released.
+        /// </summary>
+        event Action<IImageComposer> ComposerCleaning;
+
         event Action ComposerReinit;
 
         event Action LayerReseted;

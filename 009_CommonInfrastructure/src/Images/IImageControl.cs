@@ -5,5 +5,6 @@ namespace Common.Infrastructure.Images
     /// </summary>
     public interface IImageControl
     {
+        System.Windows.Media.ImageSource Source { get; }
     }
 }

@@ -9,6 +9,11 @@ namespace Common.Infrastructure.Interfaces
 
         string Buy { get; }
 
+        /// <summary>
+        /// The page that tells how the favourite tools work.
+        /// </summary>
+        string FavoritesInfoUrl { get; }
+
         string GetLutFiles { get; }
 
         string GetMorePresets { get; }

@@ -10,6 +10,14 @@ namespace Common.Infrastructure.Common.Extensions
         }
 
         /// <summary>
+        /// True when the string is a GUID, with or without braces or hyphens.
+        /// </summary>
+        public static bool IsGuid(this string value)
+        {
+            return Guid.TryParse(value, out _);
+        }
+
+        /// <summary>
         /// True when the string holds something other than white space.
         /// </summary>
         public static bool HasText(this string value)

@@ -14,6 +14,8 @@ namespace Common.Infrastructure.Common.Extensions
 
         public static ConfiguredTaskAwaitable<T> FreeContext<T>(this Task<T> task) => task.ConfigureAwait(false);
 
+        public static ConfiguredValueTaskAwaitable<T> FreeContext<T>(this ValueTask<T> task) => task.ConfigureAwait(false);
+
         /// <summary>
         /// Awaits and comes back to the caller's synchronization context.
         /// </summary>

@@ -12,6 +12,42 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         ILayerModel CurrentLayer { get; }
 
         /// <summary>
+        /// The layer of the image itself, under the others.
+        /// </summary>
+        ILayerModel BaseLayer { get; }
+
+        /// <summary>
+        /// The guid of the image in the catalogue.
+        /// </summary>
+        string ImageGuid { get; }
+
+        /// <summary>
+        /// What the engine found the image shows, with the weight of each class.
+        /// </summary>
+        ImageClassificationResults ImageClassificationResults { get; }
+
+        /// <summary>
+        /// Raised when the engine's classification of the image changes.
+        /// </summary>
+        event System.Action ImageClassificationChanged;
+
+        /// <summary>
+        /// Raised when the crop of the image is applied.
+        /// </summary>
+        event System.Action CropResultReceived;
+
+        /// <summary>
+        /// Asks the engine to classify the layer's image; the result comes with
+        /// ImageClassificationChanged.
+        /// </summary>
+        void GetImageDetection(string layerId);
+
+        /// <summary>
+        /// The crop the image is shown with.
+        /// </summary>
+        ICropAdjustment GetFinalCropDescription();
+
+        /// <summary>
         /// The ISO of the current layer's image; 0 with no current layer.
         /// </summary>
         float ISO { get; }

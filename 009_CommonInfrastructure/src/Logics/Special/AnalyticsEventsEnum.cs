@@ -56,5 +56,6 @@ namespace Common.Infrastructure.Logics.Special
         LayerAdded = 45,
         LayerTryAdd = 46,
         LayerModified = 47,
+        BlendingPreview = 48,
     }
 }

@@ -25,7 +25,8 @@ public interface ITemplatesDeserializer
     ValueTask<INewTemplateModel?> CreatePresetFromDataAsync(string presetData, string saveDirectoryPath);
 
     /// <summary>
-    /// order sets the collection's position; null when the directory holds no collection.
+    /// order sets the collection's position (after the listed ones when not given); null when the
+    /// directory holds no collection.
     /// </summary>
-    ValueTask<INewTemplateCollectionModel?> GetTemplateCollectionAsync(IDirectoryInfo directoryInfo, int order);
+    ValueTask<INewTemplateCollectionModel?> GetTemplateCollectionAsync(IDirectoryInfo directoryInfo, int order = int.MaxValue);
 }

@@ -89,10 +89,26 @@ namespace Luminar5.Core.Templates.Deserializing
             }
         }
 
+        /// <summary>
+        /// The category of the config with the collections it lists that stand in the folder, each
+        /// placed by its position in the list; null when the storage takes no category for it.
+        /// </summary>
+        private async Task<INewTemplateCategoryModel?> GetCategoryAsync(ICategoryConfig categoryConfig, IDirectoryInfo directory, int order)
+        {
+            var collections = await categoryConfig.Collections.OrEmptyIfNull()
+                .Select((name, i) => (Directory: directory.GetChildDir(name), Order: i))
+                .Where(x => x.Directory != null)
+                .ToAsyncEnumerable(x => GetTemplateCollectionAsync(x.Directory, x.Order))
+                .Where(x => x != null)
+                .ToListAsync().FreeContext();
+
+            return await _templateStorage.CreateCategoryAsync(collections, categoryConfig, order).FreeContext();
+        }
+
         public ValueTask<INewTemplateModel> GetUserTemplateAsync(IDirectoryInfo directoryInfo) => GetTemplateAsync(directoryInfo, null);
         public ValueTask<INewTemplateModel> GetLegacyTemplateAsync(IDirectoryInfo directoryInfo) => GetTemplateAsync(directoryInfo, null!);
 
-        public async ValueTask<INewTemplateCollectionModel?> GetTemplateCollectionAsync(IDirectoryInfo directoryInfo, int order)
+        public async ValueTask<INewTemplateCollectionModel?> GetTemplateCollectionAsync(IDirectoryInfo directoryInfo, int order = int.MaxValue)
         {
             var config = await _configDeserializer.GetCollectionConfigAsync(directoryInfo).FreeContext();
 

@@ -210,7 +210,7 @@ internal class NewTemplateStorage : INewTemplateStorage
 		// The collection and its child templates leave the index before the asset removal starts,
 		// so lookups stop finding them even while that removal is still running.
 		_allCollections.TryRemove(collectionModel.Guid, out var _);
-		collectionModel.SetFavorite(newValue: false);
+		collectionModel.SetFavorite(false);
 		foreach (INewTemplateModel child in collectionModel.Children)
 		{
 			_allTemplates.TryRemove(child.Guid, out var _);

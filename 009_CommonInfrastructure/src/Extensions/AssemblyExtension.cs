@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Common.Infrastructure.Extensions
 {
-    public static class AssemblyExtensions
+    public static class AssemblyExtension
     {
         /// <summary>
         /// The bytes of a resource embedded in the assembly whose name ends with the file name;

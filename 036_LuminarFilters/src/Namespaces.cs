@@ -139,3 +139,10 @@ namespace Luminar.Filters.Models.Heals
     {
     }
 }
+
+namespace Luminar.Filters.DataModels.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

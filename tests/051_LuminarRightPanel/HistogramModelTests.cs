@@ -33,7 +33,7 @@ namespace Tests.LuminarRightPanel
         {
             var asked = new List<HistogramEnum>();
             var generator = new Mock<IHistogramGenerator>();
-            generator.Setup(g => g.CreateHistogram(It.IsAny<HistogramEnum>())).Callback<HistogramEnum>(asked.Add).Returns(Mock.Of<IImageControl>());
+            generator.Setup(g => g.CreateHistogram(It.IsAny<HistogramEnum>())).Callback<HistogramEnum>(asked.Add);
             var manager = new Manager { HistogramGenerator = generator.Object };
             var model = new HistogramModel(manager);
             var shown = new List<IImageControl>();

@@ -29,5 +29,11 @@ namespace Common.Infrastructure.Enums
         WaterAIEffect,
         BlueHourEffect,
         Crop,
+        RAW,
+        DenoiseAi,
+
+        // Names of the kind that is no tool: an identifier that names none.
+        FTUnknown = Unknown,
+        Error = Unknown,
     }
 }

@@ -83,5 +83,59 @@ namespace Common.Infrastructure.Extensions
                 action(item);
             }
         }
+
+        /// <summary>
+        /// The greatest item by the comparer (the first of equal ones); false for an empty or null
+        /// sequence.
+        /// </summary>
+        public static bool TryGetMax<T>(this IEnumerable<T> source, IComparer<T> comparer, out T max)
+        {
+            max = default;
+            var found = false;
+            if (source == null)
+            {
+                return false;
+            }
+
+            foreach (var item in source)
+            {
+                if (!found || comparer.Compare(item, max) > 0)
+                {
+                    max = item;
+                    found = true;
+                }
+            }
+
+            return found;
+        }
+
+        /// <summary>
+        /// Each item with its position in the list, for looking positions up by item; an item that
+        /// stands twice keeps its first position.
+        /// </summary>
+        public static Dictionary<T, int> ToIndexedDictionary<T>(this IEnumerable<T> source)
+        {
+            var result = new Dictionary<T, int>();
+            var index = 0;
+            foreach (var item in source.OrEmptyIfNull())
+            {
+                result.TryAdd(item, index++);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// The results of the asynchronous selector for each item, in the items' order, each
+        /// awaited as it is enumerated.
+        /// </summary>
+        public static async IAsyncEnumerable<TResult> ToAsyncEnumerable<TSource, TResult>(this IEnumerable<TSource> source,
+            System.Func<TSource, System.Threading.Tasks.ValueTask<TResult>> selector)
+        {
+            foreach (var item in source)
+            {
+                yield return await selector(item).ConfigureAwait(false);
+            }
+        }
     }
 }

@@ -32,6 +32,11 @@ namespace Common.Infrastructure.ImageProcessing
         /// </summary>
         event Action<bool> ComposerInit;
 
+        /// <summary>
+        /// Raised when a composer starts to be made for another image.
+        /// </summary>
+        event Action ComposerLoading;
+
         event Action ComposerReinit;
 
         event Action LayerReseted;

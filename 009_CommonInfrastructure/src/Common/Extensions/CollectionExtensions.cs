@@ -26,10 +26,5 @@ namespace Common.Infrastructure.Common.Extensions
                 progressReporter?.ReportProgress(1);
             }
         }
-
-        public static bool EqualsIgnoreCase(this string value, string other)
-        {
-            return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
-        }
     }
 }

@@ -72,5 +72,6 @@ namespace Common.Infrastructure.Logics.Special
         ClippingShown = 61,
         ClippingHidden = 62,
         Instrument_Other_LensCorrectionUprightButton = 63,
+        BlendingPreview = 64,
     }
 }

@@ -10,6 +10,7 @@ using Luminar5.Core.Templates.Deserializing.Configs.DataModels;
 using Luminar5.Core.Templates.Deserializing.ResourceImages;
 using Luminar5.Core.Templates.Factories;
 using Luminar5.Core.Templates.Models;
+using CategoriesConfig = Luminar5.Core.Templates.Deserializing.Configs.DataModels.CategoriesConfig;
 
 namespace Luminar5.Core.Templates.Storages;
 
@@ -209,7 +210,7 @@ internal class NewTemplateStorage : INewTemplateStorage
 		// The collection and its child templates leave the index before the asset removal starts,
 		// so lookups stop finding them even while that removal is still running.
 		_allCollections.TryRemove(collectionModel.Guid, out var _);
-		collectionModel.SetFavorite(newValue: false);
+		collectionModel.SetFavorite(false);
 		foreach (INewTemplateModel child in collectionModel.Children)
 		{
 			_allTemplates.TryRemove(child.Guid, out var _);

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using Common.Infrastructure.Enums;
 
 namespace Common.Web.Licensing
 {
@@ -56,5 +58,74 @@ namespace Common.Web.Licensing
         /// Whether the signed-in user's licence includes the membership's packs.
         /// </summary>
         bool IsMembership { get; }
+
+        /// <summary>
+        /// Checks the licence (online where it can) and tells its state; the callback is called when
+        /// an online re-check fails.
+        /// </summary>
+        Task<LicenseTypeEnum> CheckAsync(Action onOnlineReCheckFailed);
+
+        /// <summary>
+        /// Whether a licence cache from an earlier check is there.
+        /// </summary>
+        bool IsCacheInit();
+
+        bool IsLoggedIn { get; }
+
+        bool IsActivated { get; }
+
+        bool IsFreemium { get; }
+
+        bool IsSubscription { get; }
+
+        bool IsExistProSubscription { get; }
+
+        bool IsExistOverdueSubscription { get; }
+
+        bool IsAIYear { get; }
+
+        bool IsPassCJP { get; }
+
+        bool IsNeedUpgrade { get; }
+
+        bool IsReferral { get; }
+
+        /// <summary>
+        /// Whether the signed-in user must change the password first.
+        /// </summary>
+        bool PasswordResetNeeded { get; }
+
+        string GetUserName();
+
+        string GetUserEmail();
+
+        /// <summary>
+        /// The path of the user's avatar image; empty when there is none.
+        /// </summary>
+        string GetUserAvatar();
+
+        /// <summary>
+        /// A line that tells the user's licence.
+        /// </summary>
+        string GetLicenseInfo();
+
+        /// <summary>
+        /// Signs in with the user data that the account page hands back.
+        /// </summary>
+        bool TryLogin(string jsonData);
+
+        Task<bool> TryLoginCNAsync(string email, string activationCode);
+
+        Task<bool> TryLogOutAsync();
+
+        void RaiseUserNameChanged();
+
+        void LockNavigation();
+
+        void UnlockNavigation();
+
+        Task OnFirstTrialAsync();
+
+        Task UpdateUserExtensionsLicenseDataAsync();
     }
 }

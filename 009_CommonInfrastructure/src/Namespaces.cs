@@ -252,6 +252,20 @@ namespace Common.Infrastructure.Events.CommonEvents
     }
 }
 
+namespace Common.Infrastructure.Common.Helpers.Platform
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Logics.Navigation
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Infrastructure.Logics.NavigationHelpers
 {
     internal static class NamespaceHolder

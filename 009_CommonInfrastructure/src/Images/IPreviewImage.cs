@@ -1,9 +1,26 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
+
 namespace Common.Infrastructure.Images
 {
     /// <summary>
     /// The preview of an image.
     /// </summary>
-    public interface IPreviewImage
+    public interface IPreviewImage : IDisposable
     {
+        BitmapFrame Source { get; }
+
+        bool IsDisposed { get; }
+
+        /// <summary>
+        /// The preview encoded as a file's bytes, as the preview caches keep it.
+        /// </summary>
+        byte[] GetBytes();
+
+        /// <summary>
+        /// Brings the preview into the monitor's colours; true when it changed.
+        /// </summary>
+        Task<bool> UpdateColorContextAsync();
     }
 }

@@ -1,5 +1,9 @@
+using System;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
 using Common.Infrastructure.Enums;
+using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Models;
 
@@ -24,5 +28,22 @@ namespace Luminar.DAM.Core.Interfaces
         /// Removes the kept previews of images the catalogue no longer holds.
         /// </summary>
         void CleanDiskCache(IDBManager dbManager);
+
+        /// <summary>
+        /// The largest cached preview of the image up to the size asked for; null when none is
+        /// cached.
+        /// </summary>
+        ImagePreviewDataModel TryGetEqualOrLesserPreviewFromCache(IDAMImageModel model, PreviewSizeEnum previewSize);
+
+        /// <summary>
+        /// Queues the conversion of a preview into the monitor's colours; the converted one is
+        /// handed to the callback.
+        /// </summary>
+        void EnqueueUpdateColorContext(BitmapFrame preview, Action<BitmapFrame> updated);
+
+        /// <summary>
+        /// The image's preview as base64 JPEG text; empty when there is no image or preview.
+        /// </summary>
+        Task<string> GetImageBase64FromPreviewAsync(IDAMImageModel model);
     }
 }

@@ -1,3 +1,4 @@
+using Common.Infrastructure.Interfaces.Plugin;
 using Common.Infrastructure.Logics;
 using Common.Plugin;
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Common.ImageProcessing.Primitives;
 
 namespace Common.Core.Models.Image
 {
@@ -122,6 +124,41 @@ namespace Common.Core.Models.Image
                 // ignored
             }
             return false;
+        }
+
+        /// <summary>
+        /// Decodes an image file's bytes (a cached preview) into a frozen frame; null when they
+        /// are no image.
+        /// </summary>
+        public static BitmapFrame LoadImageFromStream(Stream stream)
+        {
+            try
+            {
+                var frame = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                frame.Freeze();
+                return frame;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Copies an engine image's BGRA pixels into a frozen frame; null for no image.
+        /// </summary>
+        public static BitmapFrame CreateBitmapFrame(ICommonImageInfo image)
+        {
+            if (image == null || image.Size.Width <= 0 || image.Size.Height <= 0)
+            {
+                return null;
+            }
+
+            var source = BitmapSource.Create(image.Size.Width, image.Size.Height, 96, 96, PixelFormats.Bgra32, null,
+                image.GetImageData(), image.SizeInBytes, image.RawStride);
+            var frame = BitmapFrame.Create(source);
+            frame.Freeze();
+            return frame;
         }
     }
 }

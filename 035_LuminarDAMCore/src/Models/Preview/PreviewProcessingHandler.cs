@@ -8,6 +8,7 @@ using Common.Core.Interfaces;
 using Common.Core.Models;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Common.Helpers.Platform;
+using Common.Infrastructure.Images;
 using Common.Infrastructure.Models.FlipRotate;
 using Common.Native.Models;
 

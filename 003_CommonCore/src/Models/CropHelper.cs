@@ -88,6 +88,22 @@ namespace Common.Core.Models
             return true;
         }
 
+        /// <summary>
+        /// Writes a crop as the property-list text TryParse reads: its rectangle and rotation.
+        /// </summary>
+        public static string Serialize(Common.ImageProcessing.Primitives.ICropAdjustment cropAdjustment)
+        {
+            var node = new DictionaryNode
+            {
+                { PlistTagConst.CROP_RECT_WIDTH, new RealNode(cropAdjustment.CropSize.Width) },
+                { PlistTagConst.CROP_RECT_HEIGHT, new RealNode(cropAdjustment.CropSize.Height) },
+                { PlistTagConst.CROP_RECT_X, new RealNode(cropAdjustment.CropLocation.X) },
+                { PlistTagConst.CROP_RECT_Y, new RealNode(cropAdjustment.CropLocation.Y) },
+                { PlistTagConst.ROTATION, new RealNode(cropAdjustment.CropAngle) }
+            };
+            return PListHelper.ConvertNodeToString(node);
+        }
+
         public static bool TryParse(string cropInfo, out ICropAdjustment cropAdjustment)
         {
             if (string.IsNullOrEmpty(cropInfo))

@@ -165,6 +165,19 @@ namespace Common.Infrastructure.Enums
         PlaceHorison,
         StudioLight,
         AdjustmentView,
+        DAM,
+        BeforeAfter,
+        StyleContainer,
+        LensCorrection,
+        LocalAdjustments,
+        Projects,
+        Effects,
+        Print,
+        Web,
+        Backup,
+        Share,
+        Texturize,
+        MyPreset,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

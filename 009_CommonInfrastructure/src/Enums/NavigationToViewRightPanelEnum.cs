@@ -11,6 +11,9 @@ namespace Common.Infrastructure.Enums
         None,
         Catalog,
         MainView,
-        Edit
+        Edit,
+        DefaultView,
+        ToolsView,
+        CrossDeviceEditing
     }
 }

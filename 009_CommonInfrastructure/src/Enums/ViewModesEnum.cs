@@ -8,5 +8,6 @@ namespace Common.Infrastructure.Enums
         Gallery = 0,
         SingleImage = 1,
         List,
+        ImageView,
     }
 }

@@ -17,5 +17,10 @@ namespace Common.Infrastructure.Interfaces
         int DefaultPresetGroupId { get; }
 
         ApplicationIDEnum ApplicationID { get; }
+
+        /// <summary>
+        /// The version of the engine's edit states that this program writes.
+        /// </summary>
+        string MiplStateVersion { get; }
     }
 }

@@ -71,5 +71,19 @@ namespace Common.Infrastructure.Logics
         {
             return NavigateToModuleAsync(_previousModule);
         }
+
+        public bool IsNotCropMode() => !IsCurrentModule(NavigationToViewEnum.Crop);
+
+        /// <summary>
+        /// The mask brush modules: luminosity, red eye and retouch masks.
+        /// </summary>
+        public bool IsBrushMode() => _currentModule == NavigationToViewEnum.LuminosityMask
+                                     || _currentModule == NavigationToViewEnum.RedEyeMask
+                                     || _currentModule == NavigationToViewEnum.RetouchMask;
+
+        /// <summary>
+        /// Leaves a mask brush module for the module shown before it; elsewhere does nothing.
+        /// </summary>
+        public Task ExitBrushModeAsync() => IsBrushMode() ? NavigateToPreviousModuleAsync() : Task.CompletedTask;
     }
 }

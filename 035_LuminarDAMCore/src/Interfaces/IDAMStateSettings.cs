@@ -45,6 +45,9 @@ namespace Luminar.DAM.Core.Interfaces
         bool ShowSystemNotification { get; set; }
 
         bool IsSurveySkipped { get; set; }
+        bool AlwaysApplyWithoutProOnEdit { get; set; }
+        bool AlwaysApplyWithoutProOnExport { get; set; }
+        bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
 
         bool IsSurveyCompleted { get; set; }
 

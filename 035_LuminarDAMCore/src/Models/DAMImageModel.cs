@@ -100,6 +100,15 @@ namespace Luminar.DAM.Core.Models
             States.AddRange(imageStates);
         }
 
+        public System.Threading.Tasks.ValueTask<List<IDBImageStateWrapper>> GetImageStatesAsync() => new(States);
+
+        /// <summary>
+        /// The resource files of the current state, as it was saved.
+        /// </summary>
+        public List<string> StateResources { get; private set; } = new List<string>();
+
+        public void SetStateResources(List<string> resources) => StateResources = resources ?? new List<string>();
+
         public void SetCurrentState(ImageStateArgs imageStateArgs)
         {
             CurrentState = imageStateArgs.State;

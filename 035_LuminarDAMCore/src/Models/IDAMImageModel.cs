@@ -84,6 +84,16 @@ namespace Luminar.DAM.Core.Models
 
         void AddStates(List<IDBImageStateWrapper> imageStates);
 
+        /// <summary>
+        /// The history states of the image's edits, in their order.
+        /// </summary>
+        System.Threading.Tasks.ValueTask<List<IDBImageStateWrapper>> GetImageStatesAsync();
+
+        /// <summary>
+        /// Keeps the resource files (brush masks and the like) of the image's current state.
+        /// </summary>
+        void SetStateResources(List<string> resources);
+
         void SetCurrentState(ImageStateArgs imageStateArgs);
 
         void SetRawJpgType(RawJpgType rawJpgType);

@@ -129,6 +129,24 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsSurveySkipped = value; _stateSettings.Save(); }
         }
 
+        public bool AlwaysApplyWithoutProOnEdit
+        {
+            get => _stateSettings.AlwaysApplyWithoutProOnEdit;
+            set { _stateSettings.AlwaysApplyWithoutProOnEdit = value; _stateSettings.Save(); }
+        }
+
+        public bool AlwaysApplyWithoutProOnExport
+        {
+            get => _stateSettings.AlwaysApplyWithoutProOnExport;
+            set { _stateSettings.AlwaysApplyWithoutProOnExport = value; _stateSettings.Save(); }
+        }
+
+        public bool AlwaysApplyWithoutProFeatureOnExport
+        {
+            get => _stateSettings.AlwaysApplyWithoutProFeatureOnExport;
+            set { _stateSettings.AlwaysApplyWithoutProFeatureOnExport = value; _stateSettings.Save(); }
+        }
+
         public bool IsSurveyCompleted
         {
             get => _stateSettings.IsSurveyCompleted;

@@ -57,6 +57,9 @@ namespace Luminar.DAM.Core.Settings
         public bool ShowSystemNotification { get => _data.ShowSystemNotification; set => _data.ShowSystemNotification = value; }
 
         public bool IsSurveySkipped { get => _data.IsSurveySkipped; set => _data.IsSurveySkipped = value; }
+        public bool AlwaysApplyWithoutProOnEdit { get => _data.AlwaysApplyWithoutProOnEdit; set => _data.AlwaysApplyWithoutProOnEdit = value; }
+        public bool AlwaysApplyWithoutProOnExport { get => _data.AlwaysApplyWithoutProOnExport; set => _data.AlwaysApplyWithoutProOnExport = value; }
+        public bool AlwaysApplyWithoutProFeatureOnExport { get => _data.AlwaysApplyWithoutProFeatureOnExport; set => _data.AlwaysApplyWithoutProFeatureOnExport = value; }
 
         public bool IsSurveyCompleted { get => _data.IsSurveyCompleted; set => _data.IsSurveyCompleted = value; }
 
@@ -118,6 +121,9 @@ namespace Luminar.DAM.Core.Settings
             public bool ShowWelcomeNotification { get; set; }
             public bool ShowSystemNotification { get; set; }
             public bool IsSurveySkipped { get; set; }
+            public bool AlwaysApplyWithoutProOnEdit { get; set; }
+            public bool AlwaysApplyWithoutProOnExport { get; set; }
+            public bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
             public bool IsSurveyCompleted { get; set; }
             public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; set; } = new SerializableDictionary<SortSettingType, NodeSortSettingsDataModel>();
             public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; } = new SerializableDictionary<string, SortSettingsDataModel>();

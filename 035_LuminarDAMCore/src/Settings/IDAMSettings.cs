@@ -69,6 +69,13 @@ namespace Luminar.DAM.Core.Settings
         /// </summary>
         bool IsSurveySkipped { get; set; }
 
+        /// <summary>
+        /// Whether edits and exports with locked paid tools go on without them, unasked.
+        /// </summary>
+        bool AlwaysApplyWithoutProOnEdit { get; set; }
+        bool AlwaysApplyWithoutProOnExport { get; set; }
+        bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
+
         bool IsSurveyCompleted { get; set; }
 
         /// <summary>

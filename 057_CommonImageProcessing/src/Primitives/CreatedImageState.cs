@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Common.ImageProcessing.Primitives;
 
 /// <summary>
@@ -5,4 +7,18 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class CreatedImageState
 {
+    /// <summary>
+    /// The state's file, which the catalogue records as the state's name.
+    /// </summary>
+    public string FilePath { get; set; }
+
+    /// <summary>
+    /// The resource files the state uses, relative to the catalogue's resources folder.
+    /// </summary>
+    public List<string> Resources { get; set; }
+
+    /// <summary>
+    /// The image as the state renders it, for the state's preview.
+    /// </summary>
+    public ICommonImageInfo Image { get; set; }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Common.ImageProcessing.Interfaces;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ImageProcessing.Layers;
@@ -128,5 +129,10 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// The white balance that makes the picked point neutral.
         /// </summary>
         TemperatureTint GetWhiteBalanceForPickedPoint(string layerId, IntPoint point);
+
+        /// <summary>
+        /// Marks the named paid tools as locked in the image's edits.
+        /// </summary>
+        void SetLockedPaidTools(IEnumerable<string> lockedTools);
     }
 }

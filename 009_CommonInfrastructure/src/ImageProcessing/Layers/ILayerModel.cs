@@ -42,5 +42,10 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         /// The values of the current edit, by effect name.
         /// </summary>
         Dictionary<string, List<IParameter>> GetParametersForCurrentEdit();
+
+        /// <summary>
+        /// Tells the layer's edits' listeners that its edits changed.
+        /// </summary>
+        void RaiseEditsChanged();
     }
 }

@@ -41,6 +41,8 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator BrushDone { get; protected set; }
         public abstract CommandMediator RadialDone { get; protected set; }
         public abstract CommandMediator GradientDone { get; protected set; }
+        public abstract CommandMediator InvertLinearMask { get; protected set; }
+        public abstract CommandMediator InvertRadialMask { get; protected set; }
         public abstract CommandMediator DodgeAndBurnDone { get; protected set; }
         public abstract CommandMediator MoveDone { get; protected set; }
 

@@ -47,6 +47,8 @@ namespace Luminar.Core.Logics.Modes
         private CommandMediator _brushDone;
         private CommandMediator _radialDone;
         private CommandMediator _gradientDone;
+        private CommandMediator _invertLinearMask;
+        private CommandMediator _invertRadialMask;
         private CommandMediator _dodgeAndBurnDone;
         private ParametricCommandMediator<double> _cropRotate;
         private CommandMediator _cropAspectRotate;
@@ -177,6 +179,16 @@ namespace Luminar.Core.Logics.Modes
         {
             get => _gradientDone ?? (_gradientDone = new CommandMediator());
             protected set => _gradientDone = value;
+        }
+        public override CommandMediator InvertLinearMask
+        {
+            get => _invertLinearMask ?? (_invertLinearMask = new CommandMediator());
+            protected set => _invertLinearMask = value;
+        }
+        public override CommandMediator InvertRadialMask
+        {
+            get => _invertRadialMask ?? (_invertRadialMask = new CommandMediator());
+            protected set => _invertRadialMask = value;
         }
         public override CommandMediator DodgeAndBurnDone
         {

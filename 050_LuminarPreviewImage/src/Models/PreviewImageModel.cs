@@ -52,7 +52,7 @@ namespace Luminar.PreviewImage.Models
             _eventAggregator = EventContainer.EventInstance.EventAggregator;
 
             _eventAggregator.GetEvent<SelectedImageModelChanged>().
-                Subscribe(OnSelectedImageModelChanged, ThreadOption.UIThread);
+                Subscribe(p => OnSelectedImageModelChanged(p.SelectedModel), ThreadOption.UIThread);
         }
 
         public void RequestPreview()
@@ -102,10 +102,10 @@ namespace Luminar.PreviewImage.Models
         {
             // Previews not in the monitor's colour profile are queued for conversion; the original
             // is still shown until the converted one arrives.
-            if (args.Preview.ColorContexts[0] != Common.Native.Models.MonitorInfo.ColorContext)
+            if (args.Preview.Source.ColorContexts[0] != Common.Native.Models.MonitorInfo.ColorContext)
             {
                 //temp solution
-                _previewManager.EnqueueUpdateColorContext(args.Preview, OnUpdateColorContext);
+                _previewManager.EnqueueUpdateColorContext(args.Preview.Source, OnUpdateColorContext);
             }
 
             // Drops previews for an image that is no longer selected.
@@ -127,10 +127,10 @@ namespace Luminar.PreviewImage.Models
         private void UpdatePreview(ImagePreviewDataModel? previewDataModel)
         {
             _currentArgs = previewDataModel;
-            CurrentPreview = previewDataModel?.Preview;
-            var damCurrentImageSize = previewDataModel?.CurrentImageSize ?? System.Drawing.Size.Empty;
-            // An empty size from the preview falls back to the crop size or the full pixel size of
-            // the selected image.
+            CurrentPreview = previewDataModel?.Preview?.Source;
+            // The preview carries no image size, so the size is the crop size or the full pixel size
+            // of the selected image.
+            var damCurrentImageSize = System.Drawing.Size.Empty;
             var imageSize = damCurrentImageSize == System.Drawing.Size.Empty ? GetImageSize(SelectedModel) : damCurrentImageSize;
 
             // The image state is reset only on a real size change, so a sharper preview of the
@@ -140,7 +140,7 @@ namespace Luminar.PreviewImage.Models
                 _renderManager.ImageState.UpdateImageState(imageSize, new FlipRotateInfo());
             }
 
-            SingleImagePreviewUpdated?.Invoke(previewDataModel?.Preview, imageSize);
+            SingleImagePreviewUpdated?.Invoke(previewDataModel?.Preview?.Source, imageSize);
             _eventAggregator.GetEvent<ZoomEnabled>().Publish(true);
         }
 

@@ -4,9 +4,10 @@ using Common.Core.Interfaces;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Models;
 
-namespace Luminar.DAM.Core.Managers
+namespace Luminar.DAM.Core.Services
 {
     /// <summary>
     /// Asks for the preview of the image shown in the size the view needs; a preview already at

@@ -335,3 +335,17 @@ namespace Common.Infrastructure.EventsExtensions
     {
     }
 }
+
+namespace Common.Infrastructure.Events.Files
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Utilities
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

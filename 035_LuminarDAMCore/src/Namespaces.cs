@@ -84,3 +84,38 @@ namespace Luminar.DAM.Core.Extensions.Modules
     {
     }
 }
+
+namespace Luminar.DAM.Core.Views.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Interfaces.Actions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Interfaces.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Models.Import.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Interfaces.Nodes
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -19,6 +19,14 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event with a count.
+        /// </summary>
+        public static void Send(AnalyticsEventsEnum analyticsEvent, int value)
+        {
+            Send(analyticsEvent, value.ToString());
+        }
+
+        /// <summary>
         /// An event with named values.
         /// </summary>
         public static void Send<TValue>(AnalyticsEventsEnum analyticsEvent, System.Collections.Generic.IReadOnlyDictionary<string, TValue> values)

@@ -45,5 +45,12 @@ namespace Luminar.DAM.Core.Interfaces
         /// The image's preview as base64 JPEG text; empty when there is no image or preview.
         /// </summary>
         Task<string> GetImageBase64FromPreviewAsync(IDAMImageModel model);
+
+        /// <summary>
+        /// The image's preview of that size as base64 JPEG text, of its current state or, asked
+        /// for, of the original; null when there is none.
+        /// </summary>
+        Task<string> GetBase64PreviewAsync(PreviewSizeEnum previewSize, IDAMImageModel model, bool isOriginal = false,
+            CancellationToken cancellationToken = default);
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces;
+using Unity;
 
 namespace Luminar.DAM.Core.Models
 {
@@ -11,6 +14,17 @@ namespace Luminar.DAM.Core.Models
         public static bool GetIsAccessible(this IDAMImageModel model)
         {
             return model.GetIsImageAccessible();
+        }
+
+        /// <summary>
+        /// Whether this version reads the image's current edit state: a state written by a newer
+        /// version of the engine's states is not supported; one with no version is.
+        /// </summary>
+        public static bool GetIsSupportedCloudState(this IDAMImageModel model)
+        {
+            var stateVersion = model.CurrentState?.StateVersion;
+            var supportedVersion = IOContainer.Instance.Resolve<IApplicationInfo>().MiplStateVersion;
+            return !Version.TryParse(stateVersion, out var state) || !Version.TryParse(supportedVersion, out var supported) || state <= supported;
         }
 
         public static string GetFileNameWithoutExtension(this IDAMImageModel model)

@@ -7,5 +7,9 @@ namespace Common.Web.Cloud.DataModels
     /// </summary>
     public class StateResponse
     {
+        /// <summary>
+        /// The saved state's id in the cloud.
+        /// </summary>
+        public string Id { get; set; }
     }
 }

@@ -96,7 +96,7 @@ public class TopToolbarModel
 		_licenseChecker.IsLiteVersionChanged += OnIsLiteVersionChanged;
 	}
 
-	private void OnExportFinished((ExportResultEnum exportResult, bool isCurrentImageExported) context)
+	private void OnExportFinished(ExportResultEnum exportResult)
 	{
 		// The hint executor is optional. Listeners are notified whether or not one is present, and
 		// the export result is not inspected.

@@ -167,6 +167,58 @@ namespace Common.Infrastructure.Enums
         AdjustmentView,
 
         /// <summary>
+        /// The catalogue's screens and those of the current version. The top bar reads two ranges
+        /// of them: LibraryView through ToolView (the library side) and DevelopModule through
+        /// EditView (the develop side).
+        /// </summary>
+        LibraryView,
+        GalleryView,
+        SingleImage,
+        Library,
+        ToolView,
+        DevelopModule,
+        Retouch,
+        LayerResManage,
+        EditView,
+        Account,
+        DAM,
+        Management,
+        BatchProcessing,
+        Results,
+        ViewAllImages,
+        Onboarding,
+        PhotoshopPluginView,
+        QuickLaunchView,
+        MakeSlideshowView,
+        MakeSlideshowPlayer,
+        ShelfView,
+        MoveImagesView,
+        ImportView,
+        AddImagesView,
+        FolderWatcher,
+        OpenExternalFiles,
+        WorkflowView,
+        CropView,
+        ManageView,
+        MaxEditView,
+        MaxEditPluginView,
+        MaxEditRetouchView,
+        MaxEditRetouchPluginView,
+        MaxEditCompareView,
+        MaxEditPresetsCompareView,
+        MaxEditSlider,
+        MaxEditPresetsView,
+        EraserEditView,
+        ErasingEditingView,
+        PortraitEditingView,
+        PortraitRelightEditView,
+        SuspendingNodeLinkView,
+        ExtensionsNodeWidgetView,
+        WaitingView,
+        ObjectEraser,
+        GenerativeSwap,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

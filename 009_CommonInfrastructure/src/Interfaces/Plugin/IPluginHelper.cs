@@ -6,5 +6,7 @@ namespace Common.Infrastructure.Interfaces.Plugin
     public interface IPluginHelper
     {
         bool IsPluginMode { get; }
+
+        bool IsPhotoshopPlugin();
     }
 }

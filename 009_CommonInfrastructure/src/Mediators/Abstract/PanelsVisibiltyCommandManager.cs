@@ -37,5 +37,7 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract ParametricCommandMediator<SolidColorBrush> ChangeBackground { get; protected set; }
 
         public abstract CommandMediator SearchDialogVisibilityChange { get; protected set; }
+
+        public abstract CommandMediator FilmStripVisibilityChange { get; protected set; }
     }
 }

@@ -11,5 +11,10 @@ namespace Luminar.Core.Interfaces.Tutorial
         /// Told when a tool changes the image.
         /// </summary>
         void InstrumentChanged(FilterType filterType);
+
+        /// <summary>
+        /// Told when an export ends.
+        /// </summary>
+        void ExportFinished();
     }
 }

@@ -31,6 +31,7 @@ namespace Luminar.Core.Logics.Modes
         private CommandMediator _editPanelVisibilityChange;
         private CommandMediator _filtersPanelVisibilityChange;
         private CommandMediator _searchDialogVisibilityChange;
+        private CommandMediator _filmStripVisibilityChange;
         private CommandMediator _hslSetHueVisible;
         private CommandMediator _hslSetSaturationVisible;
         private CommandMediator _hslSetLuminanceVisible;
@@ -120,6 +121,12 @@ namespace Luminar.Core.Logics.Modes
         {
             get => _searchDialogVisibilityChange ?? (_searchDialogVisibilityChange = new CommandMediator());
             protected set => _searchDialogVisibilityChange = value;
+        }
+
+        public override CommandMediator FilmStripVisibilityChange
+        {
+            get => _filmStripVisibilityChange ?? (_filmStripVisibilityChange = new CommandMediator());
+            protected set => _filmStripVisibilityChange = value;
         }
         /// <summary>
         /// The hue, saturation and luminance commands are three separate mediators. Showing one

@@ -321,3 +321,10 @@ namespace Common.Infrastructure.EventsExtensions
     {
     }
 }
+
+namespace Common.Infrastructure.DialogService
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

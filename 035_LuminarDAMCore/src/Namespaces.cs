@@ -84,3 +84,10 @@ namespace Luminar.DAM.Core.Extensions.Modules
     {
     }
 }
+
+namespace Luminar.DAM.Core.Documents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

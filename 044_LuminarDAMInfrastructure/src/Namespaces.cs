@@ -28,3 +28,17 @@ namespace Luminar.DAM.Infrastructure.Enums.DatabaseErrors
     {
     }
 }
+
+namespace Luminar.DAM.Infrastructure.FolderWatch
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Infrastructure.Galleries
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

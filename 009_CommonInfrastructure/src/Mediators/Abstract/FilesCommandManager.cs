@@ -21,6 +21,12 @@ namespace Common.Infrastructure.Mediators.Abstract
         public CommandMediator AccountSignOut { get; } = new CommandMediator();
 
         /// <summary>
+        /// Share the image by e-mail and to SmugMug; the share models handle these.
+        /// </summary>
+        public CommandMediator Email { get; } = new CommandMediator();
+        public CommandMediator SmugMug { get; } = new CommandMediator();
+
+        /// <summary>
         /// Show the workspaces' and the presets' folders; whoever keeps them handles these.
         /// </summary>
         public CommandMediator OpenWorkspacesFolder { get; } = new CommandMediator();

@@ -131,42 +131,6 @@ namespace Common.Infrastructure.Enums
         ExportImages,
 
         /// <summary>
-        /// The tools panel's views and the modules its tools move to.
-        /// </summary>
-        Editor,
-        Develop,
-        Masking,
-        FilterMasking,
-        LocalAdjustmentMasking,
-        MoveTexturePaint,
-        EyedropperToolButton,
-        DeblurAIButton,
-        BottomGallery,
-
-        /// <summary>
-        /// The processing tip shown while a tool's long render runs, and its hiding.
-        /// </summary>
-        NavigateProcessingTip,
-        NavigateHideTip,
-
-        Catalog,
-        VideoTutorials,
-        SharePortfolio,
-        Marketplace,
-        InviteFriends,
-
-        /// <summary>
-        /// The tools' placements on the image (the blur's centre or band, the sky's horizon), the
-        /// studio light's spots and the adjustments of a tool with its own mask tab.
-        /// </summary>
-        BlurFilter,
-        BlurCenter,
-        TiltShift,
-        PlaceHorison,
-        StudioLight,
-        AdjustmentView,
-
-        /// <summary>
         /// The catalogue's screens and those of the current version. The top bar reads two ranges
         /// of them: LibraryView through ToolView (the library side) and DevelopModule through
         /// EditView (the develop side).
@@ -181,7 +145,6 @@ namespace Common.Infrastructure.Enums
         LayerResManage,
         EditView,
         Account,
-        DAM,
         Management,
         BatchProcessing,
         Results,
@@ -217,6 +180,42 @@ namespace Common.Infrastructure.Enums
         WaitingView,
         ObjectEraser,
         GenerativeSwap,
+
+        /// <summary>
+        /// The tools panel's views and the modules its tools move to.
+        /// </summary>
+        Editor,
+        Develop,
+        Masking,
+        FilterMasking,
+        LocalAdjustmentMasking,
+        MoveTexturePaint,
+        EyedropperToolButton,
+        DeblurAIButton,
+        BottomGallery,
+
+        /// <summary>
+        /// The processing tip shown while a tool's long render runs, and its hiding.
+        /// </summary>
+        NavigateProcessingTip,
+        NavigateHideTip,
+
+        Catalog,
+        VideoTutorials,
+        SharePortfolio,
+        Marketplace,
+        InviteFriends,
+
+        /// <summary>
+        /// The tools' placements on the image (the blur's centre or band, the sky's horizon), the
+        /// studio light's spots and the adjustments of a tool with its own mask tab.
+        /// </summary>
+        BlurFilter,
+        BlurCenter,
+        TiltShift,
+        PlaceHorison,
+        StudioLight,
+        AdjustmentView,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

@@ -1,3 +1,5 @@
+using Common.Infrastructure.Mediators.CommandManagers;
+
 namespace Luminar.DAM.Core.Mediators
 {
     /// <summary>
@@ -8,5 +10,9 @@ namespace Luminar.DAM.Core.Mediators
         public AttributesCommandManager AttributesCommands { get; } = new AttributesCommandManager();
 
         public CloudCommandManager CloudCommands { get; } = new CloudCommandManager();
+
+        public NodeCommandManager NodeCommands { get; } = new NodeCommandManager();
+
+        public GalleryCommandManager GalleryCommands { get; } = new GalleryCommandManager();
     }
 }

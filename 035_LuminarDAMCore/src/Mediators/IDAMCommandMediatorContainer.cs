@@ -1,3 +1,5 @@
+using Common.Infrastructure.Mediators.CommandManagers;
+
 namespace Luminar.DAM.Core.Mediators
 {
     /// <summary>
@@ -9,5 +11,9 @@ namespace Luminar.DAM.Core.Mediators
         AttributesCommandManager AttributesCommands { get; }
 
         CloudCommandManager CloudCommands { get; }
+
+        NodeCommandManager NodeCommands { get; }
+
+        GalleryCommandManager GalleryCommands { get; }
     }
 }

@@ -5,6 +5,7 @@ using Common.MVVM;
 using Common.Web.DataModels;
 using Luminar.DAM.Core.Interfaces;
 using Prism.Commands;
+using Loggers = Common.Infrastructure.Logics.Loggers;
 
 namespace Luminar.DAM.Gallery.VIewModels;
 

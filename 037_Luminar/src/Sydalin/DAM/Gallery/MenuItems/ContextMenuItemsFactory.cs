@@ -84,10 +84,10 @@ namespace Luminar.DAM.Gallery.MenuItems
                 {
                     switch (smartFilterItem.SmartFilterType)
                     {
-                        case DefaultSmartFiltersEnum.Rubbish:
+                        case DefaultSmartFiltersEnum.Trash:
                             items = _menuProvider.GetTrashMenuItems();
                             break;
-                        case DefaultSmartFiltersEnum.Opened:
+                        case DefaultSmartFiltersEnum.OpenedImages:
                             items = _menuProvider.GetOpenedImagesMenuItems();
                             break;
                         case DefaultSmartFiltersEnum.LostEdits:

@@ -8,6 +8,7 @@ using Common.Infrastructure.Interfaces;
 using Common.Core.Interfaces;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.Abstract;
+using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Infrastructure.MenuItems;
 using Luminar.DAM.Core.DataModels;
 

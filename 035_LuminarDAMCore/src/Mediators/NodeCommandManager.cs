@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Common.Infrastructure.Mediators.Base;
+using Luminar.DAM.Core.Models;
+
+namespace Luminar.DAM.Core.Mediators
+{
+    /// <summary>
+    /// The commands on the catalogue's nodes: albums, the selected image's folder and day, and the
+    /// opened images.
+    /// </summary>
+    public class NodeCommandManager
+    {
+        /// <summary>
+        /// Creates an album of the images given (null: the selected ones).
+        /// </summary>
+        public ParametricCommandMediator<List<IDAMImageModel>> CreateCollection { get; } = new ParametricCommandMediator<List<IDAMImageModel>>();
+        public ParametricCommandMediator<List<IDAMImageModel>> RemoveFromCollection { get; } = new ParametricCommandMediator<List<IDAMImageModel>>();
+        public ParametricCommandMediator<List<IDAMImageModel>> RemoveFromOpenedImages { get; } = new ParametricCommandMediator<List<IDAMImageModel>>();
+
+        public CommandMediator GoToFolder { get; } = new CommandMediator();
+        public CommandMediator GoToDayNode { get; } = new CommandMediator();
+    }
+}

@@ -54,6 +54,8 @@ namespace Luminar.DAM.Core.Interfaces.Managers
 
         Task SetImagesRatingAttribute(List<IDAMImageModel> images, int rating, bool addToHistory);
 
+        Task SetImagesTrashedAttribute(List<IDAMImageModel> images, bool isTrashed, bool addToHistory);
+
         void SetImagesLostAttribute(List<IDAMImageModel> images, bool isLost);
     }
 }

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.Extensions;
+using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.CommandManagers;
+using DBCoreWinWrapper;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Core.Interfaces.Managers;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Models;
+
+namespace Luminar.DAM.Core.Managers
+{
+    /// <summary>
+    /// Copy, paste, sync and reset of the edits (the current history state) between the gallery's
+    /// images, in the current catalogue; handles the gallery commands of the same names. A pasted
+    /// state is a new state of the target image, made current and written to the catalogue.
+    /// </summary>
+    public class AdjustmentManager : IAdjustmentManager
+    {
+        private readonly MainContainer _mainContainer;
+        private readonly GalleryManager _galleryManager;
+
+        private IDBImageStateWrapper _copiedState;
+        private IDAMImageModel _copiedFrom;
+
+        public AdjustmentManager(MainContainer mainContainer, GalleryManager galleryManager)
+        {
+            _mainContainer = mainContainer;
+            _galleryManager = galleryManager;
+
+            GalleryCommandManager commands = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().GalleryCommands;
+            commands.CopyAdjustment.ActionExecute = CopyAdjustmentFromSelectedImage;
+            commands.CopyAdjustment.FunctionCanExecute = () => _galleryManager.CurrentSelectedModel != null;
+            commands.PasteAdjustment.ActionExecute = () => PasteAdjustments(CancellationToken.None);
+            commands.PasteAdjustment.FunctionCanExecute = CanPasteAdjustment;
+            commands.SyncAdjustment.ActionExecute = () => SyncAdjustments(CancellationToken.None);
+            commands.SyncAdjustment.FunctionCanExecute = CanSyncAdjustment;
+            commands.ResetAdjustment.ActionExecute = () => ResetAdjustmentAsync(CancellationToken.None).DontAwait();
+            commands.ResetAdjustment.FunctionCanExecute = CanResetAdjustment;
+        }
+
+        /// <summary>
+        /// The engine's state version of the copied edits.
+        /// </summary>
+        public string MiplStateVersion => _copiedState?.StateVersion;
+
+        public event Action CurrentImageStateUpdated;
+
+        public void CopyAdjustmentFromSelectedImage()
+        {
+            _copiedFrom = _galleryManager.CurrentSelectedModel;
+            _copiedState = _copiedFrom?.CurrentState;
+        }
+
+        public bool CanPasteAdjustment() => _copiedState != null && GetTargets(_copiedFrom).Any();
+
+        public bool CanSyncAdjustment() => _galleryManager.CurrentSelectedModel?.CurrentState != null && GetTargets(_galleryManager.CurrentSelectedModel).Any();
+
+        public bool CanResetAdjustment() => GetTargets(null).Any(x => !x.IsOriginalState);
+
+        /// <summary>
+        /// Gives the copied edits to the selected images other than the one they were copied from.
+        /// </summary>
+        public void PasteAdjustments(CancellationToken token)
+        {
+            if (_copiedState != null)
+            {
+                AddStatesToImagesAsync(GetTargets(_copiedFrom).ToDictionary(x => x, _ => _copiedState), token).Wait(token);
+            }
+        }
+
+        /// <summary>
+        /// Gives the current image's edits to the other selected images.
+        /// </summary>
+        public void SyncAdjustments(CancellationToken token)
+        {
+            IDAMImageModel source = _galleryManager.CurrentSelectedModel;
+            if (source?.CurrentState != null)
+            {
+                AddStatesToImagesAsync(GetTargets(source).ToDictionary(x => x, _ => source.CurrentState), token).Wait(token);
+            }
+        }
+
+        /// <summary>
+        /// Takes the selected images back to their original state, the first of their states.
+        /// </summary>
+        public async Task ResetAdjustmentAsync(CancellationToken token)
+        {
+            List<IDAMImageModel> images = GetTargets(null).Where(x => !x.IsOriginalState).ToList();
+            foreach (IDAMImageModel image in images)
+            {
+                token.ThrowIfCancellationRequested();
+                IDBImageStateWrapper original = image.States.FirstOrDefault(x => x.IsOriginal);
+                image.SetCurrentState(new ImageStateArgs(original, false, true));
+                if (original != null)
+                {
+                    await _mainContainer.Current.DBManager.SetImageStatesAsync(image, image.States, image.States.IndexOf(original)).ConfigureAwait(false);
+                }
+            }
+            await CurrentImageUpdateAsync(images).ConfigureAwait(false);
+        }
+
+        public Task CurrentImageUpdateAsync(IList<IDAMImageModel> images)
+        {
+            if (images.Contains(_galleryManager.CurrentSelectedModel))
+            {
+                CurrentImageStateUpdated?.Invoke();
+            }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Each image gets a copy of its state as a new state, made current.
+        /// </summary>
+        public async Task AddStatesToImagesAsync(Dictionary<IDAMImageModel, IDBImageStateWrapper> imagesStates, CancellationToken cancellationToken)
+        {
+            foreach (KeyValuePair<IDAMImageModel, IDBImageStateWrapper> pair in imagesStates)
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                IDBImageStateWrapper source = pair.Value;
+                IDBImageStateWrapper state = await _mainContainer.Current.DBManager.CreateImageStateAsync(source.Name, source.Data, source.Hash, Guid.NewGuid().ToString(),
+                    false, source.StateVersion, source.CropInfo, source.ImageOrientation, null).ConfigureAwait(false);
+                IDAMImageModel image = pair.Key;
+                image.AddStates(state.ToSingleItemList());
+                image.SetCurrentState(new ImageStateArgs(state, false, true));
+                await _mainContainer.Current.DBManager.SetImageStatesAsync(image, image.States, image.States.Count - 1).ConfigureAwait(false);
+            }
+            await CurrentImageUpdateAsync(imagesStates.Keys.ToList()).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The selected images (the current image when none is selected) but the one given.
+        /// </summary>
+        private List<IDAMImageModel> GetTargets(IDAMImageModel except)
+        {
+            List<IDAMImageModel> images = _galleryManager.GetMultiselectedImageModels();
+            if (images.Count == 0 && _galleryManager.CurrentSelectedModel != null)
+            {
+                images.Add(_galleryManager.CurrentSelectedModel);
+            }
+            return images.Where(x => x != except).ToList();
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+using Common.Files.Helpers;
+using Common.Infrastructure.Mediators;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Enums;
+
+namespace Luminar.DAM.Core.Managers
+{
+    /// <summary>
+    /// Handles the attributes commands of the menus, shortcuts and panels: rating, flag, colour
+    /// label, trash and the file's folder, for the gallery's selected images (the current image
+    /// when none is selected), in the current catalogue.
+    /// </summary>
+    public class AttributesManager
+    {
+        private readonly MainContainer _mainContainer;
+        private readonly GalleryManager _galleryManager;
+
+        public AttributesManager(MainContainer mainContainer, GalleryManager galleryManager)
+        {
+            _mainContainer = mainContainer;
+            _galleryManager = galleryManager;
+
+            AttributesCommandManager commands = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands;
+            commands.SetRating.ActionExecute = rating => _mainContainer.Current?.ImagesManager.SetImagesRatingAttribute(GetImages(), rating, true);
+            commands.SetFlag.ActionExecute = flag => GetImages().ForEach(x => x.SetImageFlag(flag));
+            commands.SetColor.ActionExecute = color => GetImages().ForEach(x => x.SetColorType(color));
+            commands.MoveToTrash.ActionExecute = () => _mainContainer.Current?.ImagesManager.SetImagesTrashedAttribute(GetImages(), true, true);
+            commands.RecoverFromTrash.ActionExecute = () => _mainContainer.Current?.ImagesManager.SetImagesTrashedAttribute(GetImages(), false, true);
+            commands.DeleteFromTrash.ActionExecute = () => _mainContainer.Current?.ImagesManager.RemoveImagesFromCatalogImmediately(GetImages().Where(x => x.IsTrashed).ToList());
+            commands.ShowInExplorer.ActionExecute = ShowInExplorer;
+        }
+
+        private List<IDAMImageModel> GetImages()
+        {
+            List<IDAMImageModel> images = _galleryManager.GetMultiselectedImageModels();
+            if (images.Count == 0 && _galleryManager.CurrentSelectedModel != null)
+            {
+                images.Add(_galleryManager.CurrentSelectedModel);
+            }
+
+            return images;
+        }
+
+        private void ShowInExplorer()
+        {
+            IDAMImageModel image = _galleryManager.CurrentSelectedModel ?? GetImages().FirstOrDefault();
+            if (image != null)
+            {
+                FileSystemHelper.FileSelect(image.GetImagePath());
+            }
+        }
+    }
+}

@@ -342,8 +342,6 @@ namespace Common.Infrastructure.Events.Files
     {
     }
 }
-
-namespace Common.Infrastructure.Utilities
 {
     internal static class NamespaceHolder
     {

@@ -7,7 +7,6 @@ namespace Luminar.DAM.Core.Factories
     }
 }
 
-
 namespace Luminar.DAM.Core.App
 {
     internal static class NamespaceHolder
@@ -112,8 +111,6 @@ namespace Luminar.DAM.Core.Models.Import.Dialogs
     {
     }
 }
-
-namespace Luminar.DAM.Core.Interfaces.Nodes
 {
     internal static class NamespaceHolder
     {

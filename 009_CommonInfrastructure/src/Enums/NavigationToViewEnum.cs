@@ -131,6 +131,57 @@ namespace Common.Infrastructure.Enums
         ExportImages,
 
         /// <summary>
+        /// The catalogue's screens and those of the current version. The top bar reads two ranges
+        /// of them: LibraryView through ToolView (the library side) and DevelopModule through
+        /// EditView (the develop side).
+        /// </summary>
+        LibraryView,
+        GalleryView,
+        SingleImage,
+        Library,
+        ToolView,
+        DevelopModule,
+        Retouch,
+        LayerResManage,
+        EditView,
+        Account,
+        Management,
+        BatchProcessing,
+        Results,
+        ViewAllImages,
+        Onboarding,
+        PhotoshopPluginView,
+        QuickLaunchView,
+        MakeSlideshowView,
+        MakeSlideshowPlayer,
+        ShelfView,
+        MoveImagesView,
+        ImportView,
+        AddImagesView,
+        FolderWatcher,
+        OpenExternalFiles,
+        WorkflowView,
+        CropView,
+        ManageView,
+        MaxEditView,
+        MaxEditPluginView,
+        MaxEditRetouchView,
+        MaxEditRetouchPluginView,
+        MaxEditCompareView,
+        MaxEditPresetsCompareView,
+        MaxEditSlider,
+        MaxEditPresetsView,
+        EraserEditView,
+        ErasingEditingView,
+        PortraitEditingView,
+        PortraitRelightEditView,
+        SuspendingNodeLinkView,
+        ExtensionsNodeWidgetView,
+        WaitingView,
+        ObjectEraser,
+        GenerativeSwap,
+
+        /// <summary>
         /// The tools panel's views and the modules its tools move to.
         /// </summary>
         Editor,

@@ -66,5 +66,10 @@ namespace Common.Core.Interfaces
         void Init();
 
         ICacheManager RemoveTempFiles();
+
+        /// <summary>
+        /// Puts the files (source path, path in the resources) into the resources, where they are not yet.
+        /// </summary>
+        void AddPreloadedResourcesToCache(Dictionary<string, string> fileToPath);
     }
 }

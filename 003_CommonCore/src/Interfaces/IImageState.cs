@@ -88,6 +88,17 @@ namespace Common.Core.Interfaces
 
         Point GetImagePoint(Point mousePosition);
 
+        /// <summary>
+        /// Whether the image pixel lies in the image.
+        /// </summary>
+        bool IsPixelPointInImage(Point pixelPoint);
+
+        /// <summary>
+        /// The point on the images grid that shows the image pixel, moved so that a box of the given
+        /// size placed there stays inside the grid.
+        /// </summary>
+        Point GetGridPointFromPixel(Point pixelPoint, double width, double height);
+
         System.Drawing.Size GetImageSize();
 
         System.Drawing.Rectangle GetLowImageRect();

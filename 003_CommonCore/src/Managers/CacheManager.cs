@@ -324,6 +324,18 @@ namespace Common.Core.Managers
             return this;
         }
 
+        public void AddPreloadedResourcesToCache(Dictionary<string, string> fileToPath)
+        {
+            foreach (var (sourceFile, resourceFile) in fileToPath)
+            {
+                if (File.Exists(sourceFile) && !File.Exists(resourceFile))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(resourceFile));
+                    File.Copy(sourceFile, resourceFile);
+                }
+            }
+        }
+
         protected virtual void InitCacheDocumentDirectories()
         {
             DocumentName = Guid.NewGuid().ToString();

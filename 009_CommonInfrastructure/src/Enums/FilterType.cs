@@ -31,6 +31,10 @@ namespace Common.Infrastructure.Enums
         Crop,
         RAW,
         DenoiseAi,
+        Instrument,
+        natureGrad,
+        CloneStampLegacy,
+        ClonePro,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

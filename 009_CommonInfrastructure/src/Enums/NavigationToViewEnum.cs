@@ -167,6 +167,14 @@ namespace Common.Infrastructure.Enums
         AdjustmentView,
 
         /// <summary>
+        /// The views the tutorial's hints open: the crop, a tool's controls, the gradient overlay, the editor.
+        /// </summary>
+        LocalCropView,
+        InstrumentControlView,
+        GradientOverlayContainerView,
+        ImageEditorView,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

@@ -7,7 +7,7 @@ namespace Common.Infrastructure.Logics
 {
     /// <summary>
     /// Process-wide record of the module the editor shows. Navigating keeps the module left behind
-    /// and announces the new one through NavigationToModuleEvent.
+    /// and announces the new one through NavigationToModuleEvent, then NavigationToModuleFinishedEvent.
     /// </summary>
     public class NavigationManager
     {
@@ -56,6 +56,7 @@ namespace Common.Infrastructure.Logics
             }
 
             _eventAggregator.GetEvent<NavigationToModuleEvent>().Publish(module);
+            _eventAggregator.GetEvent<NavigationToModuleFinishedEvent>().Publish(module);
         }
 
         public Task NavigateToModuleAsync(NavigationToViewEnum module)

@@ -67,6 +67,10 @@ public abstract class DAMPathsProvider : PathsProvider, IDAMPathsProvider
     /// <summary>
     /// Cached after the first call, in the same way as the directory path.
     /// </summary>
+    public string GetDataFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName);
+
+    public string GetAppExeFullPath() => System.Environment.ProcessPath;
+
     public string GetStateSettingsFilePath()
     {
         return _stateSettingsFilePath

@@ -23,6 +23,13 @@ public interface IDAMPathsProvider : IPathsProvider
     string GetBlackListFilePath();
 
     /// <summary>
+    /// The application's data folder, and the full path of the running program.
+    /// </summary>
+    string GetDataFolderPath();
+
+    string GetAppExeFullPath();
+
+    /// <summary>
     /// A null or empty folderPath falls back to the Pictures folder.
     /// </summary>
     string CreateDefaultDBCatalogFilePath(string folderPath);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Common.Infrastructure.ApplicationEnvironment;
 using Luminar.DAM.Core.Interfaces.Tutorial;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar5.EducationCenter.Models;
 

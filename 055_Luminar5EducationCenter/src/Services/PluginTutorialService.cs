@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces.Managers;
+using Common.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces.Tutorial;
+using Luminar.DAM.Infrastructure.Interfaces;
 using Unity;
 
 namespace Luminar5.EducationCenter.Services

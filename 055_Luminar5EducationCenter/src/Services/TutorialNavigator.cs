@@ -6,6 +6,7 @@ using Luminar.DAM.Core.Interfaces.Tutorial;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Interfaces.Instruments;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Logics.Loggers;

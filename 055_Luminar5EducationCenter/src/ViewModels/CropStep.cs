@@ -4,6 +4,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Logics.Special;
 using Common.ImageProcessing.Primitives;
+using ICropAdjustment = Common.Core.Interfaces.ICropAdjustment;
 using Luminar.Core.Interfaces.Tutorial;
 using Luminar.DAM.Core.Interfaces.Tutorial;
 using Prism.Events;

@@ -285,6 +285,24 @@ namespace Common.Core.Models.Image
                 mousePosition);
         }
 
+        public bool IsPixelPointInImage(Point pixelPoint)
+        {
+            var size = _imageStateInfo.ImagePixelSize;
+            return pixelPoint.X >= 0 && pixelPoint.Y >= 0 && pixelPoint.X <= size.Width && pixelPoint.Y <= size.Height;
+        }
+
+        public Point GetGridPointFromPixel(Point pixelPoint, double width, double height)
+        {
+            var point = GetPixelPointFromImagePoint(pixelPoint);
+            var grid = _imageStateInfo.ImagesGridSize;
+            if (grid.IsEmpty)
+            {
+                return point;
+            }
+
+            return new Point(Math.Max(0, Math.Min(point.X, grid.Width - width)), Math.Max(0, Math.Min(point.Y, grid.Height - height)));
+        }
+
         public System.Drawing.Size GetImageSize()
         {
            return _imageStateInfo.ImagePixelSize;

@@ -24,6 +24,13 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         string ImageGuid { get; }
 
         /// <summary>
+        /// Whether the image is one of the tutorial's lesson images, and the lesson it belongs to.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        int TutorialId { get; }
+
+        /// <summary>
         /// What the engine found the image shows, with the weight of each class.
         /// </summary>
         ImageClassificationResults ImageClassificationResults { get; }

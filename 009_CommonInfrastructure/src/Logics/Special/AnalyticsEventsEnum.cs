@@ -73,5 +73,8 @@ namespace Common.Infrastructure.Logics.Special
         ClippingHidden = 62,
         Instrument_Other_LensCorrectionUprightButton = 63,
         BlendingPreview = 64,
+        Gallery_OpenImage = 65,
+        TutorialDialogLink = 66,
+        FeatureSearch = 67,
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Sydalin.DAM.Core.Interfaces.Tutorial;
+using Luminar.DAM.Core.Interfaces.Tutorial;
 
 namespace Tortatix.EducationCenter.Interfaces
 {

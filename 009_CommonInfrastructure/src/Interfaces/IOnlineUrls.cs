@@ -60,6 +60,13 @@ namespace Common.Infrastructure.Interfaces
 
         string Upgrade { get; }
 
+        /// <summary>
+        /// The account menu's pages under the names the account settings use, and the mobile app's page.
+        /// </summary>
+        string MySoftware => MenuAccountMySoftware;
+        string ProfileSettings => MenuAccountMySettings;
+        string GetLuminarOnMobile => "https://luminar.example/mobile";
+
         #endregion
     }
 

@@ -12,6 +12,14 @@ namespace Common.UI.DataModels
     /// </summary>
     public class SelectableMenuItem : MenuSelectableItem
     {
+        /// <summary>
+        /// An entry whose name, image and command are set afterwards.
+        /// </summary>
+        public SelectableMenuItem()
+            : base(string.Empty, (ICommand)null)
+        {
+        }
+
         public SelectableMenuItem(string name, ICommand command)
             : base(name, command)
         {

@@ -76,5 +76,13 @@ namespace Common.Infrastructure.Logics.Special
         Gallery_OpenImage = 65,
         TutorialDialogLink = 66,
         FeatureSearch = 67,
+        UpgradeButtonAccountMenu = 68,
+        ReferralProgramClick = 69,
+        MyPluginsAccountMenu = 70,
+        MergeAccountsAccountMenu = 71,
+        GetLuminarOnMobileAccountMenu = 72,
+        ProfileSettingsAccountMenu = 73,
+        SignOutProfileSettings = 74,
+        SignOutAccountMenu = 75,
     }
 }

@@ -18,7 +18,6 @@ using Common.Web.Firebase;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
-using Luminar.DAM.Infrastructure.Factories;
 using Prism.Commands;
 using Prism.Events;
 

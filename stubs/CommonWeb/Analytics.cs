@@ -27,6 +27,20 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event with several values.
+        /// </summary>
+        public static void Send<TTuple>(AnalyticsEventsEnum analyticsEvent, TTuple values) where TTuple : struct, System.Runtime.CompilerServices.ITuple
+        {
+            var items = new object[values.Length];
+            for (var i = 0; i < items.Length; i++)
+            {
+                items[i] = values[i];
+            }
+
+            Send(analyticsEvent, string.Join(", ", items));
+        }
+
+        /// <summary>
         /// An event about a tool, with its label.
         /// </summary>
         public static void SendToolAnalytics(AnalyticsEventsEnum analyticsEvent, string label = null)

@@ -84,5 +84,8 @@ namespace Common.Infrastructure.Logics.Special
         ProfileSettingsAccountMenu = 73,
         SignOutProfileSettings = 74,
         SignOutAccountMenu = 75,
+        DynamicBannerShow = 76,
+        DynamicBannerClick = 77,
+        DynamicBannerClose = 78,
     }
 }

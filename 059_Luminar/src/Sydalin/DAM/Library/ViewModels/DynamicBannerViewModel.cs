@@ -12,13 +12,12 @@ using Common.Infrastructure.Logics.Special;
 using Common.Localizer;
 using Common.MVVM;
 using Common.Web.DataModels;
-using Common.Web.Dialogs;
 using Common.Web.Enums;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
 using Prism.Commands;
 using Prism.Events;
-using Sydalin.DAM.Core.Settings;
+using Luminar.DAM.Core.Settings;
 
 namespace Sydalin.DAM.Library.ViewModels;
 

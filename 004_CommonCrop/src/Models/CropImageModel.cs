@@ -15,6 +15,9 @@ using System;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
+using Unity;
 using TopToolbarEnabledEvents = Common.Infrastructure.Events.TopToolbarEnabledEvents;
 
 
@@ -68,7 +71,15 @@ namespace Common.Crop.Models
         /// </summary>
         public event Action<bool> CropControlLoaded;
 
-        public CropImageModel(IUIController uiController, ILayersManager layersManager)
+        /// <summary>
+        /// The current image's composer; the container sets it on the crop panels' model.
+        /// </summary>
+        [Dependency]
+        public IImageComposerStorage ImageComposerStorage { get; set; }
+
+        public bool IsImageTutorial => ImageComposerStorage?.CurrentImageComposer?.IsImageTutorial ?? false;
+
+                public CropImageModel(IUIController uiController, ILayersManager layersManager)
         {
             _uiController = uiController ?? throw new ArgumentNullException(nameof(uiController));
             _layersManager = layersManager ?? throw new ArgumentNullException(nameof(layersManager));
@@ -118,7 +129,29 @@ namespace Common.Crop.Models
             _eventAggregator.GetEvent<CropControlLoadedEvent>().Publish(isLoaded);
         }
 
-        public void CropAngleChanged(double angle)
+        /// <summary>
+        /// Asks the engine for the angle that levels the current layer's horizon; the angle it
+        /// gives turns the crop on every crop view, as a change of angle made in the panel does.
+        /// </summary>
+        public void GetAutoHorizonAngle()
+        {
+            var composer = ImageComposerStorage?.CurrentImageComposer;
+            if (composer?.CurrentLayer == null)
+            {
+                return;
+            }
+
+            void OnAngle(float angle)
+            {
+                composer.AutoHorizonAngleChanged -= OnAngle;
+                _eventAggregator.GetEvent<CropAngleChangingEvent>().Publish(angle);
+            }
+
+            composer.AutoHorizonAngleChanged += OnAngle;
+            composer.GetAutoHorizonAngle(composer.CurrentLayer.Id);
+        }
+
+                public void CropAngleChanged(double angle)
         {
             _eventAggregator.GetEvent<CropAngleChangedEvent>().Publish(angle);
         }

@@ -15,6 +15,23 @@ namespace Common.Web.Interfaces
 
         event Action UpdateFreemiumInfoForUser;
 
+        /// <summary>
+        /// Raised with the feature whose remaining uses changed.
+        /// </summary>
+        event Action<FreemiumFeatures> AttemptsCountChanged;
+
+        int GetRemainingAttemptsCount(FreemiumFeatures feature);
+
+        /// <summary>
+        /// Records one use of the feature.
+        /// </summary>
+        void ChangeAttemptsCount(FreemiumFeatures feature);
+
+        /// <summary>
+        /// Offers the upgrade to a paid plan.
+        /// </summary>
+        void ShowUpgrade();
+
         bool IsFreemiumTool(FreemiumTools tool);
 
         int GetToolRemainingAttemptsCount(FreemiumTools tool);

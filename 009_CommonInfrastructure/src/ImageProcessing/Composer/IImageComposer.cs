@@ -14,6 +14,19 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         ILayerModel CurrentLayer { get; }
 
         /// <summary>
+        /// Whether the image is the one a tutorial opened.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        /// <summary>
+        /// Asks the engine for the angle that levels the layer's horizon; the angle comes with
+        /// AutoHorizonAngleChanged.
+        /// </summary>
+        void GetAutoHorizonAngle(string layerId);
+
+        event Action<float> AutoHorizonAngleChanged;
+
+        /// <summary>
         /// The layer of the image itself, under the others.
         /// </summary>
         ILayerModel BaseLayer { get; }

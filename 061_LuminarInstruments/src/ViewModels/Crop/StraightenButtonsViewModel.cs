@@ -1,5 +1,4 @@
 using Common.Crop.Models;
-using Common.Crop.Models.StraightenModels;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics.Special;
 using Common.Web.Helpers;

@@ -88,5 +88,6 @@ namespace Common.Infrastructure.Logics.Special
         DynamicBannerShow = 77,
         DynamicBannerClick = 78,
         DynamicBannerClose = 79,
+        AI_Horizon = 80,
     }
 }

@@ -223,3 +223,17 @@ namespace Common.Core.ViewModels
     {
     }
 }
+
+namespace Common.Core.Models.Layers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Presets.DataModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

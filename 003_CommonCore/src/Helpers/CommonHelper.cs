@@ -10,6 +10,14 @@ namespace Common.Core.Helpers
     public static class CommonHelper
     {
         /// <summary>
+        /// Shows the file selected in its folder.
+        /// </summary>
+        public static void ShowInExplorer(string filePath)
+        {
+            global::Common.Files.Helpers.FileSystemHelper.FileSelect(filePath);
+        }
+
+        /// <summary>
         /// Reads a size written as its width and height, such as "{1920, 1080}"; Size.Empty when the text
         /// holds no two numbers.
         /// </summary>

@@ -37,6 +37,11 @@ namespace Common.Core.Interfaces
 
         string AddImageFileToCache(string pathToFile);
 
+        /// <summary>
+        /// With isForce set, the file is copied into the cache again even when a copy is there.
+        /// </summary>
+        string AddImageFileToCache(string pathToFile, bool isForce);
+
         string AddInitialImageFileToCache(string pathToFile);
 
         string AddBracketToCache(string pathToFile);

@@ -122,7 +122,9 @@ namespace Common.Core.Managers
         /// still exists. The attributes are reset so a read-only source does not leave a read-only
         /// cache file that cleanup cannot delete.
         /// </summary>
-        public string AddImageFileToCache(string pathToFile)
+        public string AddImageFileToCache(string pathToFile) => AddImageFileToCache(pathToFile, false);
+
+        public string AddImageFileToCache(string pathToFile, bool isForce)
         {
             if (string.IsNullOrEmpty(pathToFile) || !File.Exists(pathToFile))
             {
@@ -130,7 +132,7 @@ namespace Common.Core.Managers
             }
 
             var fullPathResource = ResourcesCollection.GetFullPathToResourceByKey(pathToFile);
-            if (!string.IsNullOrEmpty(fullPathResource) && File.Exists(fullPathResource))
+            if (!isForce && !string.IsNullOrEmpty(fullPathResource) && File.Exists(fullPathResource))
             {
                 return fullPathResource;
             }

@@ -17,4 +17,9 @@ public enum ScaleMode
     Bottom,
     BottomLeft,
     BottomRight,
+    // The names the layers' scale buttons and the overlays use.
+    Fit = AspectFit,
+    Fill = AspectFill,
+    Stretch = ScaleToFill,
+    Preserve = Center,
 }

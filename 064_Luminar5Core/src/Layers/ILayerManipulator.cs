@@ -5,10 +5,10 @@ namespace Luminar5.Core.Layers
     /// <summary>
     /// Adds, removes and copies layers, addressing existing ones by their string id.
     /// </summary>
-    public interface ILayerManipulator
+    public interface ILayerManipulator : global::Common.Core.Interfaces.ILayerManipulator
     {
-        void CreateLayer(string filePath, float opacity, IMiplBlendMode blendMode, ScaleMode scaleMode);
-        void RemoveLayer(string layerId);
-        void DublicateLayer(string layerId);
+        new void CreateLayer(string filePath, float opacity, IMiplBlendMode blendMode, ScaleMode scaleMode, global::Common.Core.Interfaces.ICacheManager cacheManager, bool isForce = false);
+        new void RemoveLayer(string layerId, string name);
+        new void DublicateLayer(string layerId, string name);
     }
 }

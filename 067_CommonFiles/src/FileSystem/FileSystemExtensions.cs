@@ -110,5 +110,18 @@ namespace Common.Files.FileSystem
         {
             return file.FileSystem.File.ReadAllTextAsync(file.FullName);
         }
+
+        public static string ReadAllText(this IFileInfo file)
+        {
+            return file.FileSystem.File.ReadAllText(file.FullName);
+        }
+
+        /// <summary>
+        /// Moves the directory into the folder under its name.
+        /// </summary>
+        public static void MoveTo(this IDirectoryInfo directory, IDirectoryInfo destination)
+        {
+            directory.MoveTo(directory.FileSystem.Path.Combine(destination.FullName, directory.Name));
+        }
     }
 }

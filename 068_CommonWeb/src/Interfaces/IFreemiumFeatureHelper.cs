@@ -17,6 +17,11 @@ namespace Common.Web.Interfaces
 
         bool IsFreemiumTool(FreemiumTools tool);
 
+        /// <summary>
+        /// Offers the upgrade from the free version.
+        /// </summary>
+        void ShowUpgrade();
+
         int GetToolRemainingAttemptsCount(FreemiumTools tool);
 
         /// <summary>

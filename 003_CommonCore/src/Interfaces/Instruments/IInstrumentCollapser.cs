@@ -14,7 +14,7 @@ namespace Common.Core.Interfaces.Instruments
 
         bool IsBusy { get; }
 
-        Task CollapseLastExpandedAsync(ICollapsible currentExpanded);
+        Task CollapseLastExpandedAsync(ICollapsible currentExpanded = null);
 
         void FastCollapseLastExpanded();
 

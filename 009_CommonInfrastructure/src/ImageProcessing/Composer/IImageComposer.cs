@@ -128,5 +128,14 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// The white balance that makes the picked point neutral.
         /// </summary>
         TemperatureTint GetWhiteBalanceForPickedPoint(string layerId, IntPoint point);
+
+        /// <summary>
+        /// Adds a layer of the image file over the others.
+        /// </summary>
+        void CreateLayer(string filePath, float opacity, IMiplBlendMode miplBlendMode, ScaleMode scaleMode);
+
+        void RemoveLayer(string layerId, string name);
+
+        void DuplicateLayer(string layerId, string name);
     }
 }

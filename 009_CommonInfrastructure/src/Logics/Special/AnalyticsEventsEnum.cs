@@ -73,5 +73,6 @@ namespace Common.Infrastructure.Logics.Special
         ClippingHidden = 62,
         Instrument_Other_LensCorrectionUprightButton = 63,
         BlendingPreview = 64,
+        Creative_Overlays_AddOverlayButton = 65,
     }
 }

@@ -11,5 +11,10 @@ namespace Luminar.Core.Interfaces.Tutorial
         /// Told when a tool changes the image.
         /// </summary>
         void InstrumentChanged(FilterType filterType);
+
+        /// <summary>
+        /// The user chose a layer (the tutorial's layer step).
+        /// </summary>
+        void UserSelectLayer();
     }
 }

@@ -29,6 +29,7 @@ using Luminar5.Core.Overlays.Models;
 using Luminar5.Core.Overlays.Serialization.DataModels;
 using MiplWrapper;
 using Newtonsoft.Json;
+using CategoryConfig = Luminar5.Core.Overlays.Serialization.DataModels.CategoryConfig;
 
 namespace Luminar5.Core.Overlays.Serialization
 {

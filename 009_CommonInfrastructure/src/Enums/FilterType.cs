@@ -31,6 +31,7 @@ namespace Common.Infrastructure.Enums
         Crop,
         RAW,
         DenoiseAi,
+        CustomLuts,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Luminar.Filters.DataModels.PanelItems;
+
+namespace Luminar.Filters.Interfaces
+{
+    /// <summary>
+    /// Reads the edit panel's buttons from the effects groups layout.
+    /// </summary>
+    public interface IEditPanelLayoutDeserializer
+    {
+        List<IButtonInfo> GetButtonsInfo();
+    }
+}

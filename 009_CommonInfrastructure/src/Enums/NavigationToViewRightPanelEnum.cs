@@ -11,6 +11,7 @@ namespace Common.Infrastructure.Enums
         None,
         Catalog,
         MainView,
-        Edit
+        Edit,
+        PresetEditor
     }
 }

@@ -21,6 +21,8 @@ namespace Common.Infrastructure.Common.Extensions
         /// </summary>
         public static ConfiguredTaskAwaitable KeepContext(this Task task) => task.ConfigureAwait(true);
 
+        public static ConfiguredTaskAwaitable<T> KeepContext<T>(this Task<T> task) => task.ConfigureAwait(true);
+
         /// <summary>
         /// Lets the task run on without waiting; its failure is observed and dropped.
         /// </summary>

@@ -137,5 +137,10 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void RemoveLayer(string layerId, string name);
 
         void DuplicateLayer(string layerId, string name);
+
+        /// <summary>
+        /// Saves the image's edits as a preset; PresetCreated tells when it is written.
+        /// </summary>
+        void CreatePreset(SavePresetSettings settings);
     }
 }

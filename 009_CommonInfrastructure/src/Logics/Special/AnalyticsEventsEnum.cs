@@ -74,5 +74,6 @@ namespace Common.Infrastructure.Logics.Special
         Instrument_Other_LensCorrectionUprightButton = 63,
         BlendingPreview = 64,
         Creative_Overlays_AddOverlayButton = 65,
+        SubscriptionPlugInInstalled = 66,
     }
 }

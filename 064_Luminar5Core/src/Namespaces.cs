@@ -34,3 +34,10 @@ namespace Luminar5.Core.Templates.Categories
     {
     }
 }
+
+namespace LuminarAI.Core.Filters.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -24,6 +24,11 @@ namespace Common.Infrastructure.Extensions
             return new List<T> { item };
         }
 
+        public static T[] ToSingleItemArray<T>(this T item)
+        {
+            return new[] { item };
+        }
+
         /// <summary>
         /// The sequence itself, or an empty one when it is null.
         /// </summary>

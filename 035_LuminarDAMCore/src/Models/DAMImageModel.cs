@@ -54,6 +54,8 @@ namespace Luminar.DAM.Core.Models
 
         public int Height => DBImage.Height;
 
+        public long Size => DBImage.FileSize;
+
         public bool IsRaw => DBImage.ExivAttributes?.IsRaw ?? false;
 
         /// <summary>

@@ -23,6 +23,11 @@ namespace Luminar.DAM.Core.Models
 
         int Height { get; }
 
+        /// <summary>
+        /// The size of the image's file, in bytes.
+        /// </summary>
+        long Size { get; }
+
         bool IsRaw { get; }
 
         bool IsVideo { get; }

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.IO.Abstractions;
+using System.Linq;
+using System.Threading.Tasks;
+using Common.Infrastructure.Images;
+using Common.Infrastructure.Interfaces;
+using Luminar5.Core.Templates.Deserializing;
+using Luminar5.Core.Templates.Deserializing.Configs;
+using Luminar5.Core.Templates.Deserializing.ResourceImages;
+using Luminar5.Core.Templates.Models;
+using Luminar5.Core.Templates.Storages;
+using Moq;
+using Xunit;
+
+namespace Tests.Luminar5Core
+{
+    /// <summary>
+    /// A look imported from its preset text: a template folder is made for it and the template is
+    /// read back from it; a text that is no JSON gives no template.
+    /// </summary>
+    public class TemplatesDeserializerTests : IDisposable
+    {
+        private readonly string _root = Directory.CreateTempSubdirectory("templates-tests").FullName;
+        private readonly Mock<INewTemplateStorage> _storage = new();
+        private readonly TemplatesDeserializer _deserializer;
+
+        public TemplatesDeserializerTests()
+        {
+            var settings = new Mock<IAppSettings>();
+            settings.Setup(x => x.TemplateExtension).Returns(".tpl");
+            settings.Setup(x => x.PresetExtensionWithDot).Returns(".preset");
+            settings.Setup(x => x.DefaultPresetName).Returns("look.preset");
+            _deserializer = new TemplatesDeserializer(new FileSystem(), settings.Object, Mock.Of<ITemplateConfigDeserializer>(),
+                Mock.Of<ITemplateResourceImagesProvider>(), _storage.Object);
+        }
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        [Fact]
+        public async Task APresetTextBecomesATemplateInItsOwnFolder()
+        {
+            var template = Mock.Of<INewTemplateModel>();
+            _storage.Setup(x => x.CreateTemplate("Warm", "1234", It.IsAny<LazyImageControl>(), It.IsAny<IDirectoryInfo>(), int.MaxValue))
+                .Returns(template);
+
+            var created = await _deserializer.CreatePresetFromDataAsync("{\"name\":\"Warm\",\"uuid\":\"1234\"}", _root);
+
+            Assert.Same(template, created);
+            var folder = Assert.Single(Directory.GetDirectories(_root));
+            Assert.EndsWith(".tpl", folder);
+            Assert.True(File.Exists(Path.Combine(folder, "look.preset")));
+        }
+
+        [Fact]
+        public async Task APresetTextThatIsNoJsonGivesNoTemplate()
+        {
+            var created = await _deserializer.CreatePresetFromDataAsync("{ name: ", _root);
+
+            Assert.Null(created);
+            _storage.Verify(x => x.CreateTemplate(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<LazyImageControl>(),
+                It.IsAny<IDirectoryInfo>(), It.IsAny<int>()), Times.Never);
+        }
+    }
+}

@@ -1,37 +1,39 @@
 using System;
 using System.IO;
 using System.IO.Abstractions;
-using System.Linq;
+using Common.Core.DataModels;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Instruments;
+using Common.Core.Managers;
+using Tests.CommonCore;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
-using Common.Infrastructure.Interfaces.Plugin;
+using Common.Infrastructure.Events.TopToolbarEnabledEvents;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
-using Luminar.Core.Interfaces.Tutorial;
-using Luminar.DAM.Core.Containers;
+using Luminar5.Core.Layers;
 using Luminar5.Core.Overlays;
-using Luminar5.Core.Overlays.Dialogs;
 using Luminar5.Core.Overlays.Factories;
 using Luminar5.Core.Overlays.Models;
-using Luminar5.Core.Overlays.Notifiers;
 using Luminar5.Core.Overlays.Serialization;
 using MiplWrapper;
 using Moq;
+using Prism.Events;
 using Xunit;
 
 namespace Tests.Luminar5Core
 {
     /// <summary>
     /// Overlay packs read from their folders (a category's config lists its overlays, each with its
-    /// own config and strings), and an overlay added to the image with the settings it was read with.
+    /// own config and strings), and an overlay added to the image as a layer with its settings. The
+    /// overlay models themselves hold a WPF preview, so the factory that makes them is stood in for.
     /// </summary>
     public class OverlaysTests : IDisposable
     {
         private readonly string _root = Directory.CreateTempSubdirectory("overlays-tests").FullName;
-        private readonly Mock<ILayerManipulator> _layers = new();
-        private readonly OverlaysCreator _factory;
+        private readonly RecordingFactory _factory = new();
         private readonly OverlaysDeserializer _deserializer;
         private readonly IFileSystem _fileSystem = new FileSystem();
 
@@ -42,11 +44,6 @@ namespace Tests.Luminar5Core
             paths.Setup(x => x.GetAppSettingsFolder()).Returns(_root);
             paths.Setup(x => x.GetPurchasedOverlaysFolderPath()).Returns(Path.Combine(_root, "Purchased"));
             paths.Setup(x => x.GetXMembershipOverlaysFolderPath()).Returns(Path.Combine(_root, "Membership"));
-            var notifier = new OverlaysNotifier();
-            var manager = new OverlaysManager(Mock.Of<IInstrumentCollapser>(), _layers.Object);
-            var mainContainer = new MainContainer(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>());
-            _factory = new OverlaysCreator(Mock.Of<IOverlayDialog>(), notifier, notifier, Mock.Of<IOverlaysCacheManager>(),
-                manager, Mock.Of<IExtensionsManager>(), Mock.Of<IHintExecutor>(), Mock.Of<IFreemiumFeatureHelper>(), mainContainer);
             _deserializer = new OverlaysDeserializer(_factory, paths.Object, _fileSystem, Mock.Of<IAssetsLoader>(),
                 Mock.Of<ILicenseChecker>(), Mock.Of<IExtensionsManager>());
         }
@@ -54,69 +51,108 @@ namespace Tests.Luminar5Core
         public void Dispose() => Directory.Delete(_root, true);
 
         [Fact]
-        public void AFreeCategoryIsReadAndItsOverlayIsAddedWithItsSettings()
+        public void AnOverlayIsReadWithTheSettingsOfItsConfigAndItsTranslatedName()
         {
             var free = Path.Combine(_root, "Free");
-            var category = WriteCategory(free, "Grunge", out var overlayDir);
-            WriteOverlay(overlayDir, "{\"opacity\":\"0.75\",\"blend\":\"Multiply\"}", "Scratches");
+            WriteCategory(free, out var overlayDir);
+            var overlay = WriteOverlay(overlayDir, "{\"opacity\":\"0.75\",\"blend\":\"Multiply\"}", "Scratches");
 
-            Assert.True(_deserializer.TryDeserializeOverlays(_fileSystem.DirectoryInfo.New(free), out var categories));
+            Assert.True(_deserializer.TryDeserializeOverlays(_fileSystem.DirectoryInfo.New(free), out _));
 
-            var read = Assert.Single(categories);
-            Assert.Equal(category, read.Guid);
-            Assert.Equal("Grunge", read.LocalizedName);
-            var overlay = Assert.Single(read.Children);
-            Assert.Equal("Scratches", overlay.LocalizedName);
-            Assert.Equal(0.75f, overlay.Opacity);
-            Assert.Equal(MiplBlendMode.Multiply, overlay.BlendMode);
-
-            read.AddOverlayToImage(overlay);
-
-            _layers.Verify(x => x.CreateLayer(Path.Combine(overlayDir, "texture.png"), 0.75f, MiplBlendMode.Multiply,
-                default(ScaleMode), It.IsAny<ICacheManager>(), false));
+            var read = Assert.Single(_factory.Overlays);
+            Assert.Equal((overlay, "Scratches", OverlayType.Free, Path.Combine(overlayDir, "texture.png"), 0.75f, MiplBlendMode.Multiply, default(ScaleMode)), read);
         }
 
         [Fact]
-        public void ABrokenOverlayIsSkippedAndACategoryWithNoneLeftIsDropped()
+        public void AnOverlayWithoutSettingsGetsTheDefaultsAndABrokenCategoryIsSkipped()
         {
             var free = Path.Combine(_root, "Free");
-            WriteCategory(free, "Grunge", out var goodDir);
-            WriteOverlay(goodDir, "{}", null);
-            WriteCategory(free, "Broken", out var brokenDir);
-            File.WriteAllText(Path.Combine(brokenDir, "config.json"), "{ not json");
+            WriteCategory(free, out var goodDir);
+            var overlay = WriteOverlay(goodDir, "{}", null);
+            WriteCategory(free, out var brokenDir);
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(brokenDir)!, "config.json"), "{ not json");
 
-            Assert.True(_deserializer.TryDeserializeOverlays(_fileSystem.DirectoryInfo.New(free), out var categories));
+            Assert.True(_deserializer.TryDeserializeOverlays(_fileSystem.DirectoryInfo.New(free), out _));
 
-            var read = Assert.Single(categories);
-            var overlay = Assert.Single(read.Children);
-            Assert.Equal("texture", overlay.LocalizedName);
-            Assert.Equal(0.5f, overlay.Opacity);
-            Assert.Equal(MiplBlendMode.Normal, overlay.BlendMode);
+            var read = Assert.Single(_factory.Overlays);
+            Assert.Equal((overlay, "texture", 0.5f, (IMiplBlendMode)MiplBlendMode.Normal), (read.Guid, read.Name, read.Opacity, read.BlendMode));
         }
 
-        private static Guid WriteCategory(string root, string name, out string overlayDir)
+        [Fact]
+        public void AnOverlayAddedToTheImageBecomesALayerOfItsCachedCopy()
+        {
+            CoreTestEnvironment.Ensure();
+            var cache = new CacheManager(CoreTestEnvironment.Paths);
+            var texture = Path.Combine(_root, "overlay.png");
+            File.WriteAllBytes(texture, new byte[] { 1 });
+            string layerPath = null;
+            var composer = new Mock<IImageComposer>();
+            var composers = new Mock<IImageComposerStorage>();
+            composers.Setup(x => x.CurrentImageComposer).Returns(composer.Object);
+            var events = new EventAggregator();
+            bool? splitCompare = null;
+            events.GetEvent<SplitCompareEnabled>().Subscribe(x => splitCompare = x, true);
+            var manager = new OverlaysManager(Mock.Of<IInstrumentCollapser>(), new LayerManipulator(composers.Object, events));
+
+            composer.Setup(x => x.CreateLayer(It.IsAny<string>(), 0.75f, MiplBlendMode.Multiply, ScaleMode.AspectFit))
+                .Callback((string path, float _, IMiplBlendMode _, ScaleMode _) => layerPath = path);
+
+            manager.AddOverlayToImage(new ResourceInfo(texture, "Grunge"), 0.75f, MiplBlendMode.Multiply, ScaleMode.Fit, cache);
+            manager.AddOverlayToImage(new ResourceInfo(Path.Combine(_root, "missing.png"), "Grunge"), 0.75f, MiplBlendMode.Multiply, ScaleMode.Fit, cache);
+
+            composer.Verify(x => x.CreateLayer(It.IsAny<string>(), It.IsAny<float>(), It.IsAny<IMiplBlendMode>(), It.IsAny<ScaleMode>()), Times.Once);
+            Assert.NotEqual(texture, layerPath);
+            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(layerPath));
+            Assert.False(splitCompare);
+        }
+
+        /// <summary>
+        /// Records the overlays it is asked for; it makes no model (an overlay model holds a WPF
+        /// preview).
+        /// </summary>
+        private class RecordingFactory : IOverlaysFactory
+        {
+            public System.Collections.Generic.List<(Guid Guid, string Name, OverlayType Type, string Path, float Opacity, IMiplBlendMode BlendMode, ScaleMode ScaleMode)> Overlays { get; } = new();
+
+            public IOverlayModel CreateOverlay(Guid guid, string name, OverlayType overlayType, IFileInfo fileInfo, float opacity,
+                IMiplBlendMode blendMode, ScaleMode scaleMode, IFileInfo previewInfo = null)
+            {
+                Overlays.Add((guid, name, overlayType, fileInfo.FullName, opacity, blendMode, scaleMode));
+                return null;
+            }
+
+            public IOverlayModel CreateUserOverlay(IFileInfo fileInfo) => null;
+
+            public IOverlayCategoryModel CreateOverlayCategory(Guid guid, string name, OverlayType overlayType, string description,
+                System.Collections.Generic.List<OverlayPack> packs) => null;
+
+            public System.Collections.Generic.KeyValuePair<Guid, IOverlayCategoryModel> GetXMembershipCategory() => default;
+
+            public System.Collections.Generic.KeyValuePair<Guid, IOverlayCategoryModel> GetPurchasedCategory() => default;
+        }
+
+        private static void WriteCategory(string root, out string overlayDir)
         {
             var guid = Guid.NewGuid();
             var overlay = Guid.NewGuid();
             var dir = Path.Combine(root, guid.ToString());
             overlayDir = Path.Combine(dir, overlay.ToString());
-            Directory.CreateDirectory(Path.Combine(dir, "localizations"));
             Directory.CreateDirectory(overlayDir);
             File.WriteAllText(Path.Combine(dir, "config.json"), $"{{\"identifier\":\"{guid}\",\"items\":[\"{overlay}\"]}}");
-            File.WriteAllText(Path.Combine(dir, "localizations", "en.strings"), $"\"Name\" = \"{name}\";");
-            return guid;
         }
 
-        private static void WriteOverlay(string dir, string properties, string name)
+        private static Guid WriteOverlay(string dir, string properties, string name)
         {
+            var guid = Guid.NewGuid();
             File.WriteAllText(Path.Combine(dir, "config.json"),
-                $"{{\"identifier\":\"{Guid.NewGuid()}\",\"path\":\"texture.png\",\"properties\":{properties}}}");
+                $"{{\"identifier\":\"{guid}\",\"path\":\"texture.png\",\"properties\":{properties}}}");
             File.WriteAllBytes(Path.Combine(dir, "texture.png"), new byte[] { 1 });
             if (name != null)
             {
                 Directory.CreateDirectory(Path.Combine(dir, "localizations"));
-                File.WriteAllText(Path.Combine(dir, "localizations", "en.strings"), $"Name={name}");
+                File.WriteAllText(Path.Combine(dir, "localizations", "en.strings"), $"\"Name\" = \"{name}\";");
             }
+            return guid;
         }
     }
 }

@@ -8,7 +8,6 @@ using Common.Infrastructure.Interfaces;
 using Luminar5.Core.Templates.Deserializing;
 using Luminar5.Core.Templates.Deserializing.Configs;
 using Luminar5.Core.Templates.Deserializing.ResourceImages;
-using Luminar5.Core.Templates.Models;
 using Luminar5.Core.Templates.Storages;
 using Moq;
 using Xunit;
@@ -40,14 +39,11 @@ namespace Tests.Luminar5Core
         [Fact]
         public async Task APresetTextBecomesATemplateInItsOwnFolder()
         {
-            var template = Mock.Of<INewTemplateModel>();
-            _storage.Setup(x => x.CreateTemplate("Warm", "1234", It.IsAny<LazyImageControl>(), It.IsAny<IDirectoryInfo>(), int.MaxValue))
-                .Returns(template);
+            await _deserializer.CreatePresetFromDataAsync("{\"name\":\"Warm\",\"uuid\":\"1234\"}", _root);
 
-            var created = await _deserializer.CreatePresetFromDataAsync("{\"name\":\"Warm\",\"uuid\":\"1234\"}", _root);
-
-            Assert.Same(template, created);
             var folder = Assert.Single(Directory.GetDirectories(_root));
+            _storage.Verify(x => x.CreateTemplate("Warm", "1234", It.IsAny<LazyImageControl>(),
+                It.Is<IDirectoryInfo>(d => d.FullName == folder), int.MaxValue));
             Assert.EndsWith(".tpl", folder);
             Assert.True(File.Exists(Path.Combine(folder, "look.preset")));
         }

@@ -99,6 +99,7 @@ namespace Common.Infrastructure.Enums
         Orton,
         SoftFocus,
         Polarizing,
+        CustomLuts,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

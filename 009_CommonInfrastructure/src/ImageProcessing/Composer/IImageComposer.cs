@@ -154,5 +154,19 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Marks the named paid tools as locked in the image's edits.
         /// </summary>
         void SetLockedPaidTools(IEnumerable<string> lockedTools);
+
+        /// <summary>
+        /// Adds a layer of the image file over the others.
+        /// </summary>
+        void CreateLayer(string filePath, float opacity, IMiplBlendMode miplBlendMode, ScaleMode scaleMode);
+
+        void RemoveLayer(string layerId, string name);
+
+        void DuplicateLayer(string layerId, string name);
+
+        /// <summary>
+        /// Saves the image's edits as a preset; PresetCreated tells when it is written.
+        /// </summary>
+        void CreatePreset(SavePresetSettings settings);
     }
 }

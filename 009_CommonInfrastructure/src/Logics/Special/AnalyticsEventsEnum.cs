@@ -89,5 +89,7 @@ namespace Common.Infrastructure.Logics.Special
         DynamicBannerClick = 78,
         DynamicBannerClose = 79,
         AI_Horizon = 80,
+        Creative_Overlays_AddOverlayButton = 81,
+        SubscriptionPlugInInstalled = 82,
     }
 }

@@ -1,5 +1,6 @@
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Native.Helpers;
+using Common.UI.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Interop;

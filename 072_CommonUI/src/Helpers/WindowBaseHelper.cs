@@ -18,6 +18,18 @@ namespace Common.UI.Helpers
         /// </summary>
         public event EventHandler<Color> SystemAccentColorChanged;
 
+        public WindowBaseHelper()
+        {
+        }
+
+        /// <summary>
+        /// Receives the messages of this window.
+        /// </summary>
+        public WindowBaseHelper(Window window)
+        {
+            Attach(window);
+        }
+
         /// <summary>
         /// Starts receiving the window's messages once it has a handle.
         /// </summary>

@@ -11,6 +11,7 @@ using Common.Infrastructure.Logics.Loggers;
 using Common.Settings.Application;
 using Common.UI.Helpers;
 using Common.Web.Helpers.Hardware;
+using Luminar.DAM.Helpers;
 using Luminar.DAM.Infrastructure.Common;
 using Sentry;
 using Unity;
@@ -67,6 +68,8 @@ public abstract class ApplicationBase : Application
         _instanceMutex = new Mutex(true, GetMutexName(), out var isFirstInstance);
         if (!isFirstInstance)
         {
+            // The running instance's window helper brings its window to the front.
+            NativeMethods.PostActivateWindowMessage();
             _instanceMutex.Dispose();
             _instanceMutex = null;
             Shutdown();
@@ -104,6 +107,7 @@ public abstract class ApplicationBase : Application
             var migrationResult = await migrator.MigrateInitialCatalogAsync();
 
             var mainWindow = CreateMainWindow();
+            new DAMWindowHelper(mainWindow);
             MainWindow = mainWindow;
             mainWindow.Show();
             isMainWindowShowed = true;

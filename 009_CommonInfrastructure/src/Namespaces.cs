@@ -321,3 +321,17 @@ namespace Common.Infrastructure.EventsExtensions
     {
     }
 }
+
+namespace Common.Infrastructure.Resources
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.ImageProcessing.Processors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

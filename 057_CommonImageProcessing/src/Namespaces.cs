@@ -27,3 +27,10 @@ namespace Common.ImageProcessing.PipelineServices.Abstract
     {
     }
 }
+
+namespace Common.ImageProcessing.Processing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

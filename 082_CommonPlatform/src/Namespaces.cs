@@ -1,0 +1,9 @@
+// Some files import namespaces of this assembly from which they use nothing. These declarations
+// only give those namespaces a type, with no members.
+
+namespace Common.Platform
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -336,7 +336,6 @@ namespace Common.Infrastructure.EventsExtensions
     }
 }
 
-namespace Common.Infrastructure.Events.Files
 {
     internal static class NamespaceHolder
     {

@@ -73,6 +73,7 @@ namespace Common.Infrastructure.Logics.Special
         ClippingHidden = 62,
         Instrument_Other_LensCorrectionUprightButton = 63,
         BlendingPreview = 64,
-        AI_Horizon = 65,
+        CloudImageImport = 65,
+        AI_Horizon = 66,
     }
 }

@@ -31,6 +31,10 @@ namespace Common.Infrastructure.Enums
         Crop,
         RAW,
         DenoiseAi,
+        Instrument,
+        natureGrad,
+        CloneStampLegacy,
+        ClonePro,
 
         // The kinds the right panel's filter groups list.
         AmbianceAdvanced,
@@ -95,6 +99,7 @@ namespace Common.Infrastructure.Enums
         Orton,
         SoftFocus,
         Polarizing,
+        CustomLuts,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

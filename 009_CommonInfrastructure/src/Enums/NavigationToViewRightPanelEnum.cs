@@ -14,6 +14,7 @@ namespace Common.Infrastructure.Enums
         Edit,
         DefaultView,
         ToolsView,
-        CrossDeviceEditing
+        CrossDeviceEditing,
+        PresetEditor
     }
 }

@@ -38,6 +38,13 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         string ImageGuid { get; }
 
         /// <summary>
+        /// Whether the image is one of the tutorial's lesson images, and the lesson it belongs to.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        int TutorialId { get; }
+
+        /// <summary>
         /// What the engine found the image shows, with the weight of each class.
         /// </summary>
         ImageClassificationResults ImageClassificationResults { get; }
@@ -147,5 +154,19 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Marks the named paid tools as locked in the image's edits.
         /// </summary>
         void SetLockedPaidTools(IEnumerable<string> lockedTools);
+
+        /// <summary>
+        /// Adds a layer of the image file over the others.
+        /// </summary>
+        void CreateLayer(string filePath, float opacity, IMiplBlendMode miplBlendMode, ScaleMode scaleMode);
+
+        void RemoveLayer(string layerId, string name);
+
+        void DuplicateLayer(string layerId, string name);
+
+        /// <summary>
+        /// Saves the image's edits as a preset; PresetCreated tells when it is written.
+        /// </summary>
+        void CreatePreset(SavePresetSettings settings);
     }
 }

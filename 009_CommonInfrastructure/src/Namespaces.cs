@@ -336,20 +336,6 @@ namespace Common.Infrastructure.EventsExtensions
     }
 }
 
-namespace Common.Infrastructure.Resources
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace Common.Infrastructure.ImageProcessing.Processors
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
 namespace Common.Infrastructure.Events.Files
 {
     internal static class NamespaceHolder
@@ -358,6 +344,27 @@ namespace Common.Infrastructure.Events.Files
 }
 
 namespace Common.Infrastructure.Utilities
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.DialogService
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Resources
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.ImageProcessing.Processors
 {
     internal static class NamespaceHolder
     {

@@ -7,7 +7,6 @@ namespace Luminar.DAM.Core.Factories
     }
 }
 
-
 namespace Luminar.DAM.Core.App
 {
     internal static class NamespaceHolder
@@ -79,6 +78,39 @@ namespace Luminar.DAM.Core.Events.ImagesModule
 }
 
 namespace Luminar.DAM.Core.Extensions.Modules
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Views.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Interfaces.Actions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Interfaces.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Models.Import.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
 {
     internal static class NamespaceHolder
     {

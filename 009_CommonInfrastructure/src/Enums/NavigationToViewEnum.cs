@@ -131,6 +131,57 @@ namespace Common.Infrastructure.Enums
         ExportImages,
 
         /// <summary>
+        /// The catalogue's screens and those of the current version. The top bar reads two ranges
+        /// of them: LibraryView through ToolView (the library side) and DevelopModule through
+        /// EditView (the develop side).
+        /// </summary>
+        LibraryView,
+        GalleryView,
+        SingleImage,
+        Library,
+        ToolView,
+        DevelopModule,
+        Retouch,
+        LayerResManage,
+        EditView,
+        Account,
+        Management,
+        BatchProcessing,
+        Results,
+        ViewAllImages,
+        Onboarding,
+        PhotoshopPluginView,
+        QuickLaunchView,
+        MakeSlideshowView,
+        MakeSlideshowPlayer,
+        ShelfView,
+        MoveImagesView,
+        ImportView,
+        AddImagesView,
+        FolderWatcher,
+        OpenExternalFiles,
+        WorkflowView,
+        CropView,
+        ManageView,
+        MaxEditView,
+        MaxEditPluginView,
+        MaxEditRetouchView,
+        MaxEditRetouchPluginView,
+        MaxEditCompareView,
+        MaxEditPresetsCompareView,
+        MaxEditSlider,
+        MaxEditPresetsView,
+        EraserEditView,
+        ErasingEditingView,
+        PortraitEditingView,
+        PortraitRelightEditView,
+        SuspendingNodeLinkView,
+        ExtensionsNodeWidgetView,
+        WaitingView,
+        ObjectEraser,
+        GenerativeSwap,
+
+        /// <summary>
         /// The tools panel's views and the modules its tools move to.
         /// </summary>
         Editor,
@@ -165,6 +216,27 @@ namespace Common.Infrastructure.Enums
         PlaceHorison,
         StudioLight,
         AdjustmentView,
+        DAM,
+        BeforeAfter,
+        StyleContainer,
+        LensCorrection,
+        LocalAdjustments,
+        Projects,
+        Effects,
+        Print,
+        Web,
+        Backup,
+        Share,
+        Texturize,
+        MyPreset,
+
+        /// <summary>
+        /// The views the tutorial's hints open: the crop, a tool's controls, the gradient overlay, the editor.
+        /// </summary>
+        LocalCropView,
+        InstrumentControlView,
+        GradientOverlayContainerView,
+        ImageEditorView,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

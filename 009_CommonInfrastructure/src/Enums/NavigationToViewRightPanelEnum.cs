@@ -12,6 +12,9 @@ namespace Common.Infrastructure.Enums
         Catalog,
         MainView,
         Edit,
+        DefaultView,
+        ToolsView,
+        CrossDeviceEditing,
         PresetEditor
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Media.Imaging;
+using Common.Infrastructure.Images;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.Enums;
@@ -39,7 +39,7 @@ namespace Luminar.DAM.Core.Interfaces
         /// Queues the conversion of a preview into the monitor's colours; the converted one is
         /// handed to the callback.
         /// </summary>
-        void EnqueueUpdateColorContext(BitmapFrame preview, Action<BitmapFrame> updated);
+        void EnqueueUpdateColorContext(IPreviewImage preview, Action<IPreviewImage> updated);
 
         /// <summary>
         /// The image's preview as base64 JPEG text; empty when there is no image or preview.

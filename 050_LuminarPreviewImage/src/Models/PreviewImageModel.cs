@@ -105,7 +105,7 @@ namespace Luminar.PreviewImage.Models
             if (args.Preview.Source.ColorContexts[0] != Common.Native.Models.MonitorInfo.ColorContext)
             {
                 //temp solution
-                _previewManager.EnqueueUpdateColorContext(args.Preview.Source, OnUpdateColorContext);
+                _previewManager.EnqueueUpdateColorContext(args.Preview, p => OnUpdateColorContext(p.Source));
             }
 
             // Drops previews for an image that is no longer selected.

@@ -336,14 +336,11 @@ namespace Common.Infrastructure.EventsExtensions
     }
 }
 
-namespace Common.Infrastructure.Events.Files
 {
     internal static class NamespaceHolder
     {
     }
 }
-
-namespace Common.Infrastructure.Utilities
 {
     internal static class NamespaceHolder
     {

@@ -15,6 +15,19 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         ILayerModel CurrentLayer { get; }
 
         /// <summary>
+        /// Whether the image is the one a tutorial opened.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        /// <summary>
+        /// Asks the engine for the angle that levels the layer's horizon; the angle comes with
+        /// AutoHorizonAngleChanged.
+        /// </summary>
+        void GetAutoHorizonAngle(string layerId);
+
+        event Action<float> AutoHorizonAngleChanged;
+
+        /// <summary>
         /// The layer of the image itself, under the others.
         /// </summary>
         ILayerModel BaseLayer { get; }
@@ -23,6 +36,13 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// The guid of the image in the catalogue.
         /// </summary>
         string ImageGuid { get; }
+
+        /// <summary>
+        /// Whether the image is one of the tutorial's lesson images, and the lesson it belongs to.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        int TutorialId { get; }
 
         /// <summary>
         /// What the engine found the image shows, with the weight of each class.
@@ -134,5 +154,19 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Marks the named paid tools as locked in the image's edits.
         /// </summary>
         void SetLockedPaidTools(IEnumerable<string> lockedTools);
+
+        /// <summary>
+        /// Adds a layer of the image file over the others.
+        /// </summary>
+        void CreateLayer(string filePath, float opacity, IMiplBlendMode miplBlendMode, ScaleMode scaleMode);
+
+        void RemoveLayer(string layerId, string name);
+
+        void DuplicateLayer(string layerId, string name);
+
+        /// <summary>
+        /// Saves the image's edits as a preset; PresetCreated tells when it is written.
+        /// </summary>
+        void CreatePreset(SavePresetSettings settings);
     }
 }

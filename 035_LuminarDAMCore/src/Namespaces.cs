@@ -111,6 +111,15 @@ namespace Luminar.DAM.Core.Models.Import.Dialogs
     {
     }
 }
+
+namespace Luminar.DAM.Core.Interfaces.Nodes
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Documents
 {
     internal static class NamespaceHolder
     {

@@ -15,11 +15,6 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         ILayerModel CurrentLayer { get; }
 
         /// <summary>
-        /// Whether the image is the one a tutorial opened.
-        /// </summary>
-        bool IsImageTutorial { get; }
-
-        /// <summary>
         /// Asks the engine for the angle that levels the layer's horizon; the angle comes with
         /// AutoHorizonAngleChanged.
         /// </summary>

@@ -23,6 +23,7 @@ using Common.Web.Interfaces;
 using Common.Web.Licensing;
 using Luminar.DAM.AiAssistant.DataModels;
 using Luminar.DAM.AiAssistant.Models;
+using Luminar.DAM.AiAssistant.ViewModels;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.DAMEvents;
 using Luminar.DAM.Core.DataModels;

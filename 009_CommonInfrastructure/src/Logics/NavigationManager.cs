@@ -7,7 +7,7 @@ namespace Common.Infrastructure.Logics
 {
     /// <summary>
     /// Process-wide record of the module the editor shows. Navigating keeps the module left behind
-    /// and announces the new one through NavigationToModuleEvent.
+    /// and announces the new one through NavigationToModuleEvent, then NavigationToModuleFinishedEvent.
     /// </summary>
     public class NavigationManager
     {
@@ -56,6 +56,7 @@ namespace Common.Infrastructure.Logics
             }
 
             _eventAggregator.GetEvent<NavigationToModuleEvent>().Publish(module);
+            _eventAggregator.GetEvent<NavigationToModuleFinishedEvent>().Publish(module);
         }
 
         public Task NavigateToModuleAsync(NavigationToViewEnum module)
@@ -71,5 +72,19 @@ namespace Common.Infrastructure.Logics
         {
             return NavigateToModuleAsync(_previousModule);
         }
+
+        public bool IsNotCropMode() => !IsCurrentModule(NavigationToViewEnum.Crop);
+
+        /// <summary>
+        /// The mask brush modules: luminosity, red eye and retouch masks.
+        /// </summary>
+        public bool IsBrushMode() => _currentModule == NavigationToViewEnum.LuminosityMask
+                                     || _currentModule == NavigationToViewEnum.RedEyeMask
+                                     || _currentModule == NavigationToViewEnum.RetouchMask;
+
+        /// <summary>
+        /// Leaves a mask brush module for the module shown before it; elsewhere does nothing.
+        /// </summary>
+        public Task ExitBrushModeAsync() => IsBrushMode() ? NavigateToPreviousModuleAsync() : Task.CompletedTask;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Common.ImageProcessing.Interfaces;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ImageProcessing.Layers;
@@ -14,6 +15,19 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         ILayerModel CurrentLayer { get; }
 
         /// <summary>
+        /// Whether the image is the one a tutorial opened.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        /// <summary>
+        /// Asks the engine for the angle that levels the layer's horizon; the angle comes with
+        /// AutoHorizonAngleChanged.
+        /// </summary>
+        void GetAutoHorizonAngle(string layerId);
+
+        event Action<float> AutoHorizonAngleChanged;
+
+        /// <summary>
         /// The layer of the image itself, under the others.
         /// </summary>
         ILayerModel BaseLayer { get; }
@@ -22,6 +36,13 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// The guid of the image in the catalogue.
         /// </summary>
         string ImageGuid { get; }
+
+        /// <summary>
+        /// Whether the image is one of the tutorial's lesson images, and the lesson it belongs to.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        int TutorialId { get; }
 
         /// <summary>
         /// What the engine found the image shows, with the weight of each class.
@@ -128,5 +149,24 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// The white balance that makes the picked point neutral.
         /// </summary>
         TemperatureTint GetWhiteBalanceForPickedPoint(string layerId, IntPoint point);
+
+        /// <summary>
+        /// Marks the named paid tools as locked in the image's edits.
+        /// </summary>
+        void SetLockedPaidTools(IEnumerable<string> lockedTools);
+
+        /// <summary>
+        /// Adds a layer of the image file over the others.
+        /// </summary>
+        void CreateLayer(string filePath, float opacity, IMiplBlendMode miplBlendMode, ScaleMode scaleMode);
+
+        void RemoveLayer(string layerId, string name);
+
+        void DuplicateLayer(string layerId, string name);
+
+        /// <summary>
+        /// Saves the image's edits as a preset; PresetCreated tells when it is written.
+        /// </summary>
+        void CreatePreset(SavePresetSettings settings);
     }
 }

@@ -336,11 +336,14 @@ namespace Common.Infrastructure.EventsExtensions
     }
 }
 
+namespace Common.Infrastructure.Resources
 {
     internal static class NamespaceHolder
     {
     }
 }
+
+namespace Common.Infrastructure.ImageProcessing.Processors
 {
     internal static class NamespaceHolder
     {

@@ -57,6 +57,7 @@ namespace Tests.CommonCore
             public bool IsChineseVersion => false;
             public int DefaultPresetGroupId => 1;
             public ApplicationIDEnum ApplicationID => ApplicationIDEnum.Unknown;
+            public string MiplStateVersion => "1";
         }
     }
 }

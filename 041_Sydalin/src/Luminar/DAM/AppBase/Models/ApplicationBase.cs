@@ -32,6 +32,8 @@ public abstract class ApplicationBase : Application
     private Mutex _instanceMutex;
     private IDisposable _sentry;
     private DAMPathsProvider _pathsProvider;
+    // Kept here: the window holds its message hook only weakly.
+    private DAMWindowHelper _activationHelper;
 
     protected Version AppVersion => GetType().Assembly.GetName().Version;
 
@@ -107,7 +109,7 @@ public abstract class ApplicationBase : Application
             var migrationResult = await migrator.MigrateInitialCatalogAsync();
 
             var mainWindow = CreateMainWindow();
-            new DAMWindowHelper(mainWindow);
+            _activationHelper = new DAMWindowHelper(mainWindow);
             MainWindow = mainWindow;
             mainWindow.Show();
             isMainWindowShowed = true;

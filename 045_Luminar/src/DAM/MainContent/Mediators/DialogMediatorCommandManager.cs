@@ -4,6 +4,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.MVVM.Extensions;
+using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models.Import;
@@ -96,7 +97,7 @@ namespace Luminar.DAM.MainContent.Mediators
 		{
 			var currentMode = NavigationManager.Instance.GetCurrentModule();
 			bool res = false;
-			if (currentMode == NavigationToViewEnum.SingleImageView ||currentMode == NavigationToViewEnum.PickerView || currentMode == NavigationToViewEnum.Crop)
+			if (currentMode == NavigationToViewEnum.SingleImageView ||currentMode == NavigationToViewEnum.Picker || currentMode == NavigationToViewEnum.Crop)
 			{
 				res = false;
 			}

@@ -67,6 +67,12 @@ namespace Common.Infrastructure.Interfaces
         string ProfileSettings => MenuAccountMySettings;
         string GetLuminarOnMobile => "https://luminar.example/mobile";
 
+        /// <summary>
+        /// Where the guided tutorials' photos are downloaded from (the asset id is appended): the
+        /// tutorials' server is not here, so this machine serves them.
+        /// </summary>
+        string GuidedTutorialResourcesCdnUrl => "http://localhost:8080/guided-tutorials/";
+
         #endregion
     }
 

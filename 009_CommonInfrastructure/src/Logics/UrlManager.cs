@@ -101,5 +101,13 @@ namespace Common.Infrastructure.Logics
         {
             return OnlineUrls.MenuAccountContactEvderia;
         }
+
+        /// <summary>
+        /// The page where the user contacts the support team.
+        /// </summary>
+        public string GetSupportURL()
+        {
+            return OnlineUrls.MenuHelpContactEvderia;
+        }
     }
 }

@@ -8,6 +8,9 @@ namespace Luminar.DAM.Core.Enums
         NotStarted = 0,
         Started = 1,
         Completed = 2,
-        Skipped = 3
+        Skipped = 3,
+        ChecklistCompleted = 4,
+        InProgress = Started,
+        Abandoned = Skipped
     }
 }

@@ -55,6 +55,8 @@ namespace Luminar.DAM.Core.Interfaces
 
         SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; }
 
+        GuidedTutorialStatesDataModel GuidedTutorialStates { get; set; }
+
         bool IsExist();
 
         /// <summary>

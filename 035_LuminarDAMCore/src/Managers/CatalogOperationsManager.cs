@@ -34,6 +34,16 @@ namespace Luminar.DAM.Core.Managers
             return dialog.ShowDialog() == true ? pathsProvider.CreateDefaultDBCatalogFilePath(dialog.FolderName) : string.Empty;
         }
 
+        /// <summary>
+        /// The path of a new catalogue in a folder of the given name, in the place chosen in a
+        /// save dialog that starts in initialDirectory; empty when the dialog was cancelled.
+        /// </summary>
+        public static string CreateCatalogPathUsingFolderDialog(string folderName, string initialDirectory)
+        {
+            Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog { FileName = folderName, InitialDirectory = initialDirectory };
+            return dialog.ShowDialog() == true ? Path.Combine(dialog.FileName, Path.GetFileName(dialog.FileName)) : string.Empty;
+        }
+
         public string CreateCatalogPathUsingDefaultFolderDialog()
         {
             return CreateCatalogPathUsingFolderDialog(_pathsProvider);

@@ -30,7 +30,7 @@ namespace Common.Localizer.Helpers
         /// in the folder translationPath; where none of them is installed for the language, the
         /// interface's own translation.
         /// </summary>
-        public static string Translate(string original, string translationPath)
+        public static string Translate(this string original, string translationPath)
         {
             return Translate(original);
         }

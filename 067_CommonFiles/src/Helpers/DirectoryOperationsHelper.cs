@@ -9,6 +9,42 @@ namespace Common.Files.Helpers
 {
     public static class DirectoryOperationsHelper
     {
+        public static bool DirectoryExists(string path)
+        {
+            return Directory.Exists(path);
+        }
+
+        /// <summary>
+        /// The path itself when no folder is there, else the first free one with a number put
+        /// after it ("My-4" gives "My-4 (1)", "My-4 (2)", ...).
+        /// </summary>
+        public static string NextAvailableDirectoryPath(string path)
+        {
+            var result = path;
+            for (var number = 1; Directory.Exists(result); number++)
+            {
+                result = $"{path} ({number})";
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// The folder's own subfolders; none when the folder can't be read.
+        /// </summary>
+        public static string[] GetSubdirectories(string path)
+        {
+            try
+            {
+                return Directory.GetDirectories(path);
+            }
+            catch (Exception e)
+            {
+                Log.Warning($"Cannot read directory {path}", e);
+                return Array.Empty<string>();
+            }
+        }
+
         /// <summary>
         /// Creates the folder if it is missing; false, with the error logged, when it can't be made.
         /// </summary>

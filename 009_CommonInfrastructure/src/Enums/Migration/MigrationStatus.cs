@@ -1,7 +1,8 @@
 namespace Common.Infrastructure.Enums.Migration
 {
     /// <summary>
-    /// How a migration from the previous version ended.
+    /// How a migration from the previous version ended. The dialogs and the start name some of
+    /// these values in their own words: those names stand for the same values.
     /// </summary>
     public enum MigrationStatus
     {
@@ -9,5 +10,13 @@ namespace Common.Infrastructure.Enums.Migration
         Success,
         Failed,
         Cancelled,
+        NewCatalogCreated,
+        DialogOk = Success,
+        MigrationWasSuccess = Success,
+        DialogCanceled = Cancelled,
+        Canceled = Cancelled,
+        OperationCanceled = Cancelled,
+        OpenedNewCatalog = NewCatalogCreated,
+        Skipped = NotRequired,
     }
 }

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Windows.Input;
 using Common.Core.Helpers;
+using Common.Files.Helpers;
 using Common.Infrastructure.DataModels.Migration;
 using Common.Infrastructure.Enums.Migration;
 using Luminar.DAM.Core.Managers;

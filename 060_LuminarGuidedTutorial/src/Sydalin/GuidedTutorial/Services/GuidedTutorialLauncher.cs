@@ -1,10 +1,10 @@
-using Sydalin.Core.Interfaces.Tutorial;
-using Sydalin.DAM.Core.Managers;
-using Sydalin.DAM.Core.Models;
-using Sydalin.GuidedTutorial.Models;
-using Sydalin.GuidedTutorial.ViewModels;
-using Sydalin.GuidedTutorial.Views;
-using Sydalin.UI;
+using Luminar.Core.Interfaces.Tutorial;
+using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Core.Models;
+using Luminar.GuidedTutorial.Models;
+using Luminar.GuidedTutorial.ViewModels;
+using Luminar.GuidedTutorial.Views;
+using Luminar.UI;
 using Common.MVVM.Extensions;
 using Common.Core.Interfaces.Filters;
 using Common.Infrastructure.ApplicationEnvironment;
@@ -22,7 +22,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace Sydalin.GuidedTutorial.Services;
+namespace Luminar.GuidedTutorial.Services;
 
 /// <inheritdoc cref="IGuidedTutorialLauncher"/>
 public class GuidedTutorialLauncher : IGuidedTutorialLauncher

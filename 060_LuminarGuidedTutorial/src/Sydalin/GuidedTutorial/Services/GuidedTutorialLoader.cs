@@ -1,4 +1,4 @@
-using Sydalin.GuidedTutorial.Models;
+using Luminar.GuidedTutorial.Models;
 using Common.Files.Helpers;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Localizer.Helpers;
@@ -9,7 +9,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Sydalin.GuidedTutorial.Services;
+namespace Luminar.GuidedTutorial.Services;
 
 /// <inheritdoc cref="IGuidedTutorialLoader"/>
 public sealed class GuidedTutorialLoader : IGuidedTutorialLoader

@@ -1,4 +1,4 @@
-using Sydalin.GuidedTutorial.Models;
+using Luminar.GuidedTutorial.Models;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces;
 using System;
@@ -7,7 +7,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Sydalin.GuidedTutorial.Services;
+namespace Luminar.GuidedTutorial.Services;
 
 /// <inheritdoc cref="IGuidedTutorialResourceDownloader"/>
 public class GuidedTutorialResourceDownloader : IGuidedTutorialResourceDownloader

@@ -1,6 +1,6 @@
-using Sydalin.DAM.Core.Enums;
+using Luminar.DAM.Core.Enums;
 
-namespace Sydalin.GuidedTutorial.Services
+namespace Luminar.GuidedTutorial.Services
 {
     /// <summary>
     /// Progress of each guided walkthrough, keyed by its identifier string.

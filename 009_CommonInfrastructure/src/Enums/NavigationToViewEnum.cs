@@ -239,6 +239,19 @@ namespace Common.Infrastructure.Enums
         ImageEditorView,
 
         /// <summary>
+        /// The previous version's catalogue and tool screens, in which its side panels are hidden.
+        /// </summary>
+        ImageBrowser,
+        FiltersAppliedImageList,
+        UserCatalog,
+        RecentCatalog,
+        PanoramaStitching,
+        RemoveOutliner,
+        MaskAI,
+        FaceAI,
+        AggregatedSmartFilters,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

@@ -1,0 +1,8 @@
+// Some files import namespaces from which they use nothing. These declarations only give those
+// namespaces a type, with no members.
+namespace Luminar.Base.UIRoles
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -265,6 +265,8 @@ namespace Common.Infrastructure.Enums
         TransformView = Transform,
         Luminosity = LuminosityMask,
         Sunrays = SunRays,
-        FaceDepthFilterTab = StudioLight
+        FaceDepthFilterTab = StudioLight,
+        SingleImageView = SingleImage,
+        PickerView = Picker
     }
 }

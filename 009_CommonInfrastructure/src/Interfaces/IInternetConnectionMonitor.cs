@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 
 namespace Common.Infrastructure.Interfaces
 {
@@ -10,6 +11,11 @@ namespace Common.Infrastructure.Interfaces
         bool IsConnected { get; }
 
         event Action<bool> ConnectionStatusChanged;
+
+        /// <summary>
+        /// Checks the connection again, updates IsConnected and gives it.
+        /// </summary>
+        Task<bool> UpdateIsInternetConnectionAvailableAsync();
 
         /// <summary>
         /// Starts watching, against the servers of the program's Chinese version when asked.

@@ -55,7 +55,7 @@ namespace Luminar.DAM.Core.Interfaces
 
         SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; }
 
-        GuidedTutorialStatesDataModel GuidedTutorialStates { get; set; }
+        SerializableDictionary<string, TutorialStateEnum> GuidedTutorialStates { get; set; }
 
         bool IsExist();
 

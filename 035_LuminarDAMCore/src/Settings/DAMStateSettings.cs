@@ -67,7 +67,7 @@ namespace Luminar.DAM.Core.Settings
 
         public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get => _data.ImagesSortSettings; set => _data.ImagesSortSettings = value; }
 
-        public GuidedTutorialStatesDataModel GuidedTutorialStates { get => _data.GuidedTutorialStates; set => _data.GuidedTutorialStates = value; }
+        public SerializableDictionary<string, TutorialStateEnum> GuidedTutorialStates { get => _data.GuidedTutorialStates; set => _data.GuidedTutorialStates = value; }
 
         public bool IsExist()
         {
@@ -129,7 +129,7 @@ namespace Luminar.DAM.Core.Settings
             public bool IsSurveyCompleted { get; set; }
             public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; set; } = new SerializableDictionary<SortSettingType, NodeSortSettingsDataModel>();
             public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; } = new SerializableDictionary<string, SortSettingsDataModel>();
-            public GuidedTutorialStatesDataModel GuidedTutorialStates { get; set; } = new GuidedTutorialStatesDataModel();
+            public SerializableDictionary<string, TutorialStateEnum> GuidedTutorialStates { get; set; } = new SerializableDictionary<string, TutorialStateEnum>();
         }
     }
 }

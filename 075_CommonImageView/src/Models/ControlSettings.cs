@@ -52,5 +52,10 @@ namespace Common.ImageView.Models
         public Action StopDraw { get; set; }
 
         public Action<Point> Moving { get; set; }
+
+        /// <summary>
+        /// What a double click on the image does.
+        /// </summary>
+        public Action DoubleClickAction { get; set; }
     }
 }

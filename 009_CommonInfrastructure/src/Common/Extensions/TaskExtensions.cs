@@ -16,6 +16,8 @@ namespace Common.Infrastructure.Common.Extensions
 
         public static ConfiguredValueTaskAwaitable<T> FreeContext<T>(this ValueTask<T> task) => task.ConfigureAwait(false);
 
+        public static ConfiguredValueTaskAwaitable FreeContext(this ValueTask task) => task.ConfigureAwait(false);
+
         /// <summary>
         /// Awaits and comes back to the caller's synchronization context.
         /// </summary>

@@ -91,5 +91,20 @@ namespace Common.Infrastructure.Logics.Special
         AI_Horizon = 80,
         Creative_Overlays_AddOverlayButton = 81,
         SubscriptionPlugInInstalled = 82,
+
+        /// <summary>
+        /// The guided tutorials: a card opened, the chapters and steps gone through, the end and
+        /// the rating.
+        /// </summary>
+        ScreenView = 83,
+        GuidedTutorialChapterBegan = 84,
+        GuidedTutorialChapterEnded = 85,
+        GuidedTutorialStepCompleted = 86,
+        GuidedTutorialSliderUpdate = 87,
+        GuidedTutorialCompleted = 88,
+        GuidedTutorialEnd = 89,
+        GuidedTutorialClosed = 90,
+        Rating = 91,
+        SkipRating = 92,
     }
 }

@@ -23,6 +23,11 @@ namespace Luminar.DAM.Core.Models
 
         int Height { get; }
 
+        /// <summary>
+        /// The size of the image's file, in bytes.
+        /// </summary>
+        long Size { get; }
+
         bool IsRaw { get; }
 
         bool IsVideo { get; }
@@ -83,6 +88,16 @@ namespace Luminar.DAM.Core.Models
         List<IDBImageStateWrapper> States { get; }
 
         void AddStates(List<IDBImageStateWrapper> imageStates);
+
+        /// <summary>
+        /// The history states of the image's edits, in their order.
+        /// </summary>
+        System.Threading.Tasks.ValueTask<List<IDBImageStateWrapper>> GetImageStatesAsync();
+
+        /// <summary>
+        /// Keeps the resource files (brush masks and the like) of the image's current state.
+        /// </summary>
+        void SetStateResources(List<string> resources);
 
         void SetCurrentState(ImageStateArgs imageStateArgs);
 

@@ -27,6 +27,11 @@ namespace Common.Web.Interfaces
         /// </summary>
         void ChangeAttemptsCount(FreemiumFeatures feature);
 
+        /// <summary>
+        /// Offers the upgrade to a paid plan.
+        /// </summary>
+        void ShowUpgrade();
+
         bool IsFreemiumTool(FreemiumTools tool);
 
         int GetToolRemainingAttemptsCount(FreemiumTools tool);

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Extensions;
+using Common.Infrastructure.Interfaces.Plugin;
+using Common.Infrastructure.Mediators;
+using Common.Web.Licensing;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Interfaces.Managers;
+using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Enums;
+using Moq;
+using Tests.LuminarDAMCore;
+using Unity;
+using Xunit;
+
+namespace Tests.LuminarGallery
+{
+    /// <summary>
+    /// The gallery's image commands over a catalogue made in the test, handled as the program
+    /// joins them: the menu's commands, the command managers, and the attributes and adjustment
+    /// managers over the current catalogue.
+    /// </summary>
+    public class GalleryCommandsTests : IDisposable
+    {
+        private readonly string _root = Directory.CreateTempSubdirectory("gallery-").FullName;
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        private sealed class Main : MainContainer
+        {
+            public Main() : base(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>())
+            {
+            }
+
+            public void Open(CatalogueFixture catalogue)
+            {
+                var container = new Catalogue(this, catalogue.Images);
+                typeof(LuminarContainer).GetProperty(nameof(LuminarContainer.DBManager)).SetValue(container, catalogue.DB);
+                Current = container;
+            }
+        }
+
+        private sealed class Catalogue : LuminarContainer
+        {
+            public Catalogue(MainContainer main, IImagesManager images)
+                : base(main, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null)
+            {
+                ImagesManager = images;
+            }
+        }
+
+        private static async Task<(CatalogueFixture, IDAMImageModel[], Main, GalleryManager, IDAMCommandMediatorContainer)> OpenAsync(string root)
+        {
+            var catalogue = await CatalogueFixture.OpenAsync(root);
+            var folder = catalogue.MakeFolder("Trip", "a.png", "b.png", "c.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+            var images = new[] { "a.png", "b.png", "c.png" }.Select(x => catalogue.Image(Path.Combine(folder, x))).ToArray();
+            var commands = new DAMCommandMediatorContainer();
+            IOContainer.Instance.RegisterInstance<IDAMCommandMediatorContainer>(commands)
+                .RegisterInstance(Mock.Of<ICommonCommandMediatorContainer>());
+            var main = new Main();
+            main.Open(catalogue);
+            return (catalogue, images, main, new GalleryManager(), commands);
+        }
+
+        [Fact]
+        public async Task RatingFlagAndLabelCommands_ActOnTheSelectedImages_AndAreKeptInTheCatalogue()
+        {
+            var (catalogue, images, main, gallery, commands) = await OpenAsync(_root);
+            _ = new AttributesManager(main, gallery);
+            gallery.AddImagesToMultiselectedCollection(images);
+
+            commands.AttributesCommands.SetRating.Execute(4);
+            gallery.ClearMultiselectedModels();
+            gallery.SelectImage(images[0]);
+            commands.AttributesCommands.SetFlag.Execute(ImageFlagType.Flagged);
+            commands.AttributesCommands.SetColor.Execute(ImageColorType.Green);
+
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Shortcut(DefaultSmartFiltersEnum.Picked).HasImages());
+            Assert.Equal(new[] { images[0] }, catalogue.Shortcut(DefaultSmartFiltersEnum.Picked).Images);
+            var paths = images.Select(x => x.GetImagePath()).ToArray();
+            await catalogue.CloseAsync();
+
+            var reopened = await CatalogueFixture.OpenAsync(_root);
+            var read = paths.Select(reopened.Image).ToArray();
+            Assert.All(read, x => Assert.Equal(4, x.Rating));
+            Assert.Equal((ImageFlagType.Flagged, ImageColorType.Green), (read[0].ImageFlag, read[0].ColorType));
+            Assert.Equal((ImageFlagType.Unmarked, ImageColorType.Uncolored), (read[1].ImageFlag, read[1].ColorType));
+            reopened.Dispose();
+        }
+
+        [Fact]
+        public async Task CopiedEdits_ArePastedOntoTwoImages_AndKeptInTheCatalogue()
+        {
+            var (catalogue, images, main, gallery, commands) = await OpenAsync(_root);
+            var adjustments = new AdjustmentManager(main, gallery);
+            var edited = await catalogue.DB.CreateImageStateAsync("edits.state", "{exposure:1}", "h1", Guid.NewGuid().ToString(), false, "7", "", 1, null);
+            images[0].AddStates(edited.ToSingleItemList());
+            images[0].SetCurrentState(new ImageStateArgs(edited, false, true));
+
+            Assert.False(commands.GalleryCommands.PasteAdjustment.CanExecute());
+            gallery.SelectImage(images[0]);
+            commands.GalleryCommands.CopyAdjustment.Execute();
+            gallery.AddImagesToMultiselectedCollection(images);
+            Assert.True(commands.GalleryCommands.PasteAdjustment.CanExecute());
+            commands.GalleryCommands.PasteAdjustment.Execute();
+
+            Assert.Same(edited, images[0].CurrentState);
+            foreach (var image in images.Skip(1))
+            {
+                Assert.Equal(("edits.state", "{exposure:1}", false), (image.CurrentState.Name, image.CurrentState.Data, image.CurrentState.IsOriginal));
+                Assert.NotEqual(edited.Guid, image.CurrentState.Guid);
+                Assert.Equal(image.CurrentState.Guid, (await catalogue.DB.GetCurrentImageStateAsync(image)).Guid);
+            }
+            Assert.Equal("7", adjustments.MiplStateVersion);
+            await catalogue.CloseAsync();
+        }
+    }
+}

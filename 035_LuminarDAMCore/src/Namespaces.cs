@@ -7,7 +7,6 @@ namespace Luminar.DAM.Core.Factories
     }
 }
 
-
 namespace Luminar.DAM.Core.App
 {
     internal static class NamespaceHolder
@@ -85,7 +84,33 @@ namespace Luminar.DAM.Core.Extensions.Modules
     }
 }
 
-namespace Luminar.DAM.Core.Documents
+namespace Luminar.DAM.Core.Views.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Interfaces.Actions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Interfaces.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Models.Import.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
 {
     internal static class NamespaceHolder
     {

@@ -19,11 +19,33 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event with a count.
+        /// </summary>
+        public static void Send(AnalyticsEventsEnum analyticsEvent, int value)
+        {
+            Send(analyticsEvent, value.ToString());
+        }
+
+        /// <summary>
         /// An event with named values.
         /// </summary>
         public static void Send<TValue>(AnalyticsEventsEnum analyticsEvent, System.Collections.Generic.IReadOnlyDictionary<string, TValue> values)
         {
             Send(analyticsEvent, string.Join(", ", System.Linq.Enumerable.Select(values ?? new System.Collections.Generic.Dictionary<string, TValue>(), x => $"{x.Key}={x.Value}")));
+        }
+
+        /// <summary>
+        /// An event with several values.
+        /// </summary>
+        public static void Send<TTuple>(AnalyticsEventsEnum analyticsEvent, TTuple values) where TTuple : struct, System.Runtime.CompilerServices.ITuple
+        {
+            var items = new object[values.Length];
+            for (var i = 0; i < items.Length; i++)
+            {
+                items[i] = values[i];
+            }
+
+            Send(analyticsEvent, string.Join(", ", items));
         }
 
         /// <summary>

@@ -37,6 +37,11 @@ namespace Common.Core.Interfaces
 
         string AddImageFileToCache(string pathToFile);
 
+        /// <summary>
+        /// With isForce set, the file is copied into the cache again even when a copy is there.
+        /// </summary>
+        string AddImageFileToCache(string pathToFile, bool isForce);
+
         string AddInitialImageFileToCache(string pathToFile);
 
         string AddBracketToCache(string pathToFile);
@@ -66,5 +71,10 @@ namespace Common.Core.Interfaces
         void Init();
 
         ICacheManager RemoveTempFiles();
+
+        /// <summary>
+        /// Puts the files (source path, path in the resources) into the resources, where they are not yet.
+        /// </summary>
+        void AddPreloadedResourcesToCache(Dictionary<string, string> fileToPath);
     }
 }

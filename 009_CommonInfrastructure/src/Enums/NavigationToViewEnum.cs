@@ -216,6 +216,27 @@ namespace Common.Infrastructure.Enums
         PlaceHorison,
         StudioLight,
         AdjustmentView,
+        DAM,
+        BeforeAfter,
+        StyleContainer,
+        LensCorrection,
+        LocalAdjustments,
+        Projects,
+        Effects,
+        Print,
+        Web,
+        Backup,
+        Share,
+        Texturize,
+        MyPreset,
+
+        /// <summary>
+        /// The views the tutorial's hints open: the crop, a tool's controls, the gradient overlay, the editor.
+        /// </summary>
+        LocalCropView,
+        InstrumentControlView,
+        GradientOverlayContainerView,
+        ImageEditorView,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

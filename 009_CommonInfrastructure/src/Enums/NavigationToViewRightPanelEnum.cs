@@ -11,6 +11,10 @@ namespace Common.Infrastructure.Enums
         None,
         Catalog,
         MainView,
-        Edit
+        Edit,
+        DefaultView,
+        ToolsView,
+        CrossDeviceEditing,
+        PresetEditor
     }
 }

@@ -336,11 +336,35 @@ namespace Common.Infrastructure.EventsExtensions
     }
 }
 
+namespace Common.Infrastructure.Events.Files
 {
     internal static class NamespaceHolder
     {
     }
 }
+
+namespace Common.Infrastructure.DialogService
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Resources
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.ImageProcessing.Processors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Utilities
 {
     internal static class NamespaceHolder
     {

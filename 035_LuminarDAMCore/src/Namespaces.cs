@@ -111,6 +111,8 @@ namespace Luminar.DAM.Core.Models.Import.Dialogs
     {
     }
 }
+
+namespace Luminar.DAM.Core.Interfaces.Nodes
 {
     internal static class NamespaceHolder
     {

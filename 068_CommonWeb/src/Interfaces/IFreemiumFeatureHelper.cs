@@ -34,11 +34,6 @@ namespace Common.Web.Interfaces
 
         bool IsFreemiumTool(FreemiumTools tool);
 
-        /// <summary>
-        /// Offers the upgrade from the free version.
-        /// </summary>
-        void ShowUpgrade();
-
         int GetToolRemainingAttemptsCount(FreemiumTools tool);
 
         /// <summary>

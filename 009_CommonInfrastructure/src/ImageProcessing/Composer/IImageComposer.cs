@@ -38,10 +38,8 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         string ImageGuid { get; }
 
         /// <summary>
-        /// Whether the image is one of the tutorial's lesson images, and the lesson it belongs to.
+        /// The lesson the tutorial's image belongs to.
         /// </summary>
-        bool IsImageTutorial { get; }
-
         int TutorialId { get; }
 
         /// <summary>

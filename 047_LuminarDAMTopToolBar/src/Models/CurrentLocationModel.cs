@@ -96,7 +96,7 @@ namespace Luminar.DAM.TopToolBar.Models
 
             // Handlers run on the UI thread. Mode flags are read once here and then only on
             // navigation.
-            _eventAggregator.GetEvent<SelectedImageModelChanged>().Subscribe(OnSelectedImageModelChanged, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<SelectedImageModelChanged>().Subscribe(x => OnSelectedImageModelChanged(x?.SelectedModel), ThreadOption.UIThread);
             _eventAggregator.GetEvent<SelectedNodeModelChanged>().Subscribe(OnSelectedFolderModelChanged, ThreadOption.UIThread);
             _eventAggregator.GetEvent<NavigationToModuleEvent>().Subscribe(OnNavigatedToModule, ThreadOption.UIThread);
         }

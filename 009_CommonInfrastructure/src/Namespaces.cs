@@ -343,6 +343,13 @@ namespace Common.Infrastructure.Events.Files
     }
 }
 
+namespace Common.Infrastructure.Utilities
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Infrastructure.DialogService
 {
     internal static class NamespaceHolder
@@ -358,13 +365,6 @@ namespace Common.Infrastructure.Resources
 }
 
 namespace Common.Infrastructure.ImageProcessing.Processors
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace Common.Infrastructure.Utilities
 {
     internal static class NamespaceHolder
     {

@@ -118,3 +118,10 @@ namespace Luminar.DAM.Core.Interfaces.Nodes
     {
     }
 }
+
+namespace Luminar.DAM.Core.Documents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

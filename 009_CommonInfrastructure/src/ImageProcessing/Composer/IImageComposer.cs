@@ -33,8 +33,10 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         string ImageGuid { get; }
 
         /// <summary>
-        /// The lesson the tutorial's image belongs to.
+        /// Whether the image is one of the tutorial's lesson images, and the lesson it belongs to.
         /// </summary>
+        bool IsImageTutorial { get; }
+
         int TutorialId { get; }
 
         /// <summary>

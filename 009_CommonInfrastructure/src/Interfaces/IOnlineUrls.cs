@@ -65,7 +65,7 @@ namespace Common.Infrastructure.Interfaces
         /// </summary>
         string MySoftware => MenuAccountMySoftware;
         string ProfileSettings => MenuAccountMySettings;
-        string GetLuminarOnMobile => "https://luminar.example/mobile";
+        string GetLuminarOnMobile => "http://links.vendor.example/mobile";
 
         #endregion
     }

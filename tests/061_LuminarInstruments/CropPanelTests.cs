@@ -6,9 +6,11 @@ using Common.Core.Managers.Layers;
 using Common.Crop.Models;
 using Common.Infrastructure.DataModels;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.CropEvents;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.ImageProcessing.Layers;
+using Common.Infrastructure.Logics;
 using Common.Settings.Freemium;
 using Common.Web.Interfaces;
 using Luminar.Core.Interfaces.Tutorial;
@@ -30,6 +32,20 @@ namespace Tests.LuminarInstruments
     [Collection("IOContainer")]
     public class CropPanelTests
     {
+        /// <summary>
+        /// The crop models take the crop events on the UI thread; here there is none, so they take them on
+        /// the publisher's thread rather than on the context another test made the shared aggregator on.
+        /// </summary>
+        public CropPanelTests()
+        {
+            var aggregator = EventContainer.EventInstance.EventAggregator;
+            aggregator.GetEvent<CropControlLoadedEvent>().SynchronizationContext = null;
+            aggregator.GetEvent<CropModeChangingEvent>().SynchronizationContext = null;
+            aggregator.GetEvent<CropModeChangedEvent>().SynchronizationContext = null;
+            aggregator.GetEvent<CropAngleChangingEvent>().SynchronizationContext = null;
+            aggregator.GetEvent<CropRotateEvent>().SynchronizationContext = null;
+        }
+
         private static CropImageModel NewModel() => new CropImageModel(new UIController(), new LayersManager(null, null, null, null));
 
         [Fact]

@@ -11,5 +11,10 @@ namespace Common.Web.Helpers
         {
             Log.Info($"Analytics: export queue remove {source} {queueSize} {imageGuid}");
         }
+
+        public static void SendPostAction(ExportPostActionEnum action)
+        {
+            Log.Info($"Analytics: export post action {action}");
+        }
     }
 }

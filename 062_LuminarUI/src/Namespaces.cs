@@ -1,0 +1,29 @@
+// Some files import namespaces of this assembly from which they use nothing. These declarations
+// only give those namespaces a type, with no members.
+namespace Luminar.UI.Controls
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Views.Screens
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Presenter
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.ViewModels.Onboarding.Scenarios
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -50,6 +50,10 @@ namespace Common.Infrastructure.Consts
 
         public string MenuHelpContactEvderia => "http://links.vendor.example/Dk?c_url=5";
 
+        public string TermsOfUse => "https://www.vendor.example/terms-of-use";
+
+        public string PrivacyPolicy => "https://www.vendor.example/privacy-policy";
+
         #endregion
     }
 }

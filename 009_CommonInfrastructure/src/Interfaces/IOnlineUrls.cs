@@ -106,6 +106,9 @@ namespace Common.Infrastructure.Interfaces
 
         string MenuHelpReferEarn { get; }
         string MenuHelpContactEvderia { get; }
+
+        string TermsOfUse { get; }
+        string PrivacyPolicy { get; }
     }
 
 

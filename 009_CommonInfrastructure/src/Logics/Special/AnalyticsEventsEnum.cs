@@ -91,5 +91,9 @@ namespace Common.Infrastructure.Logics.Special
         AI_Horizon = 80,
         Creative_Overlays_AddOverlayButton = 81,
         SubscriptionPlugInInstalled = 82,
+        Luminar_HDR_AutoAlign = 83,
+        Luminar_HDR_GhostReduction = 84,
+        Luminar_HDR_ChromaticAberr = 85,
+        Luminar_HDR_Amount = 86,
     }
 }

@@ -370,3 +370,10 @@ namespace Common.Infrastructure.ImageProcessing.Processors
     {
     }
 }
+
+namespace Common.Infrastructure.Logics.EventsAggregator
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -370,10 +370,3 @@ namespace Common.Infrastructure.ImageProcessing.Processors
     {
     }
 }
-
-namespace Common.Infrastructure.Logics.EventsAggregator
-{
-    internal static class NamespaceHolder
-    {
-    }
-}

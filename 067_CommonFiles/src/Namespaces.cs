@@ -28,10 +28,3 @@ namespace Common.Files.FileWrapper
     {
     }
 }
-
-namespace Common.Files.Constants
-{
-    internal static class NamespaceHolder
-    {
-    }
-}

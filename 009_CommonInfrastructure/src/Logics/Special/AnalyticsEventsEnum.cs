@@ -91,9 +91,9 @@ namespace Common.Infrastructure.Logics.Special
         AI_Horizon = 80,
         Creative_Overlays_AddOverlayButton = 81,
         SubscriptionPlugInInstalled = 82,
-        Luminar_HDR_AutoAlign = 83,
-        Luminar_HDR_GhostReduction = 84,
-        Luminar_HDR_ChromaticAberr = 85,
-        Luminar_HDR_Amount = 86,
+        Luminar_HDR_AutoAlign = 93,
+        Luminar_HDR_GhostReduction = 94,
+        Luminar_HDR_ChromaticAberr = 95,
+        Luminar_HDR_Amount = 96,
     }
 }

@@ -112,6 +112,9 @@ namespace Common.Infrastructure.Interfaces
 
         string MenuHelpReferEarn { get; }
         string MenuHelpContactEvderia { get; }
+
+        string TermsOfUse { get; }
+        string PrivacyPolicy { get; }
     }
 
 

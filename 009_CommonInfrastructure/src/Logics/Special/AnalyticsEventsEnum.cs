@@ -106,5 +106,9 @@ namespace Common.Infrastructure.Logics.Special
         GuidedTutorialClosed = 90,
         Rating = 91,
         SkipRating = 92,
+        Luminar_HDR_AutoAlign = 93,
+        Luminar_HDR_GhostReduction = 94,
+        Luminar_HDR_ChromaticAberr = 95,
+        Luminar_HDR_Amount = 96,
     }
 }

@@ -13,5 +13,15 @@ namespace Common.Core.Models.History
         /// the step.
         /// </summary>
         void AddActionToTransaction(Func<Task> undo, Func<Task> redo);
+
+        /// <summary>
+        /// Raised when a step is recorded, with what the step was recorded for (an image's guid, or other data).
+        /// </summary>
+        event Action<object> StepRecorded;
+
+        /// <summary>
+        /// Raised when the image moves to another history step.
+        /// </summary>
+        event Action ImageHistoryStepChanged;
     }
 }

@@ -110,5 +110,11 @@ namespace Common.Infrastructure.Logics.Special
         Luminar_HDR_GhostReduction = 94,
         Luminar_HDR_ChromaticAberr = 95,
         Luminar_HDR_Amount = 96,
+        AiAssistantOpened = 97,
+        AiAssistantClosed = 98,
+        AiAssistantMessageSent = 99,
+        AiAssistantMessageRated = 100,
+        AIAssistantInstrumentOpened = 101,
+        EditPhotoTemplate = 102,
     }
 }

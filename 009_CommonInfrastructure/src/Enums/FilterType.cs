@@ -100,6 +100,16 @@ namespace Common.Infrastructure.Enums
         SoftFocus,
         Polarizing,
         CustomLuts,
+        RawDevelopPS,
+        RawDevelopStandardPS,
+        RawDevelopLandscapePS,
+        RawDevelopNotIntegratedPS,
+        RDC,
+        RDCStandard,
+        RDCL,
+        RawDevelopReference,
+        Distractions,
+        PortraitEnhancer,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

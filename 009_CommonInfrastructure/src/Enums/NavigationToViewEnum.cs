@@ -250,6 +250,9 @@ namespace Common.Infrastructure.Enums
         MaskAI,
         FaceAI,
         AggregatedSmartFilters,
+        Scan,
+        SendToLightroom,
+        DevelopPhoto,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

@@ -39,6 +39,11 @@ namespace Common.Infrastructure.ImageProcessing
 
         event Action ComposerReinit;
 
+        /// <summary>
+        /// Raised when a preset starts and finishes being applied, with the guid of the image it is applied to.
+        /// </summary>
+        event Action<ProcessingStatusEnum, string> PresetApplyingStatusChanged;
+
         event Action LayerReseted;
 
         event Action CurrentEditChanged;

@@ -14,6 +14,11 @@ namespace Common.Infrastructure.Images
         bool IsDisposed { get; }
 
         /// <summary>
+        /// The preview as an image control, for the views that show it.
+        /// </summary>
+        IImageControl UniformImage { get; }
+
+        /// <summary>
         /// The preview encoded as a file's bytes, as the preview caches keep it.
         /// </summary>
         byte[] GetBytes();

@@ -20,7 +20,7 @@ namespace Common.Infrastructure.Interfaces
         /// <summary>
         /// Starts watching, against the servers of the program's Chinese version when asked.
         /// </summary>
-        void Start(bool isChineseVersion);
+        void Start(bool isChineseVersion = false);
 
         void Stop();
     }

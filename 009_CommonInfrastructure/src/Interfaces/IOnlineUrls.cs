@@ -73,6 +73,11 @@ namespace Common.Infrastructure.Interfaces
         /// </summary>
         string GuidedTutorialResourcesCdnUrl => "http://localhost:8080/guided-tutorials/";
 
+        /// <summary>
+        /// The page that tells about the AI assistant.
+        /// </summary>
+        string AiAssistantInfoUrl => "https://www.vendor.example/ai-assistant";
+
         #endregion
     }
 

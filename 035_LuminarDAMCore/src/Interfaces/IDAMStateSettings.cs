@@ -51,6 +51,16 @@ namespace Luminar.DAM.Core.Interfaces
 
         bool IsSurveyCompleted { get; set; }
 
+        /// <summary>
+        /// The AI assistant's chat: where it stands, its size, and whether its popup and button were seen.
+        /// </summary>
+        double AiAssistantPositionLeft { get; set; }
+        double AiAssistantPositionTop { get; set; }
+        double AiAssistantWidth { get; set; }
+        double AiAssistantHeight { get; set; }
+        bool IsAssistantPopupSeen { get; set; }
+        bool IsAiAssistantButtonSeen { get; set; }
+
         SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; set; }
 
         SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; }

@@ -44,7 +44,14 @@ namespace Luminar.DAM.Core.Interfaces
         /// <summary>
         /// The image's preview as base64 JPEG text; empty when there is no image or preview.
         /// </summary>
-        Task<string> GetImageBase64FromPreviewAsync(IDAMImageModel model);
+        Task<string> GetImageBase64FromPreviewAsync(IDAMImageModel model, CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// The image's preview of that size, from the cache or made anew (with its thumbnail when
+        /// asked, the image's size updated from it when asked); null when there is none.
+        /// </summary>
+        Task<IImagePreviewDataModel> GetPreviewAsync(IDAMImageModel model, PreviewSizeEnum previewSize, CancellationToken cancellationToken,
+            bool isThumbnailRequired = true, bool updateImageSize = true);
 
         /// <summary>
         /// The image's preview of that size as base64 JPEG text, of its current state or, asked

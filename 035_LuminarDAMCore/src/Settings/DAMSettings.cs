@@ -123,6 +123,42 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.ShowSystemNotification = value; _stateSettings.Save(); }
         }
 
+        public double AiAssistantPositionLeft
+        {
+            get => _stateSettings.AiAssistantPositionLeft;
+            set { _stateSettings.AiAssistantPositionLeft = value; _stateSettings.Save(); }
+        }
+
+        public double AiAssistantPositionTop
+        {
+            get => _stateSettings.AiAssistantPositionTop;
+            set { _stateSettings.AiAssistantPositionTop = value; _stateSettings.Save(); }
+        }
+
+        public double AiAssistantWidth
+        {
+            get => _stateSettings.AiAssistantWidth;
+            set { _stateSettings.AiAssistantWidth = value; _stateSettings.Save(); }
+        }
+
+        public double AiAssistantHeight
+        {
+            get => _stateSettings.AiAssistantHeight;
+            set { _stateSettings.AiAssistantHeight = value; _stateSettings.Save(); }
+        }
+
+        public bool IsAssistantPopupSeen
+        {
+            get => _stateSettings.IsAssistantPopupSeen;
+            set { _stateSettings.IsAssistantPopupSeen = value; _stateSettings.Save(); }
+        }
+
+        public bool IsAiAssistantButtonSeen
+        {
+            get => _stateSettings.IsAiAssistantButtonSeen;
+            set { _stateSettings.IsAiAssistantButtonSeen = value; _stateSettings.Save(); }
+        }
+
         public bool IsSurveySkipped
         {
             get => _stateSettings.IsSurveySkipped;

@@ -60,6 +60,12 @@ namespace Luminar.DAM.Core.Settings
         public bool AlwaysApplyWithoutProOnEdit { get => _data.AlwaysApplyWithoutProOnEdit; set => _data.AlwaysApplyWithoutProOnEdit = value; }
         public bool AlwaysApplyWithoutProOnExport { get => _data.AlwaysApplyWithoutProOnExport; set => _data.AlwaysApplyWithoutProOnExport = value; }
         public bool AlwaysApplyWithoutProFeatureOnExport { get => _data.AlwaysApplyWithoutProFeatureOnExport; set => _data.AlwaysApplyWithoutProFeatureOnExport = value; }
+        public double AiAssistantPositionLeft { get => _data.AiAssistantPositionLeft; set => _data.AiAssistantPositionLeft = value; }
+        public double AiAssistantPositionTop { get => _data.AiAssistantPositionTop; set => _data.AiAssistantPositionTop = value; }
+        public double AiAssistantWidth { get => _data.AiAssistantWidth; set => _data.AiAssistantWidth = value; }
+        public double AiAssistantHeight { get => _data.AiAssistantHeight; set => _data.AiAssistantHeight = value; }
+        public bool IsAssistantPopupSeen { get => _data.IsAssistantPopupSeen; set => _data.IsAssistantPopupSeen = value; }
+        public bool IsAiAssistantButtonSeen { get => _data.IsAiAssistantButtonSeen; set => _data.IsAiAssistantButtonSeen = value; }
 
         public bool IsSurveyCompleted { get => _data.IsSurveyCompleted; set => _data.IsSurveyCompleted = value; }
 
@@ -127,6 +133,12 @@ namespace Luminar.DAM.Core.Settings
             public bool AlwaysApplyWithoutProOnExport { get; set; }
             public bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
             public bool IsSurveyCompleted { get; set; }
+            public double AiAssistantPositionLeft { get; set; }
+            public double AiAssistantPositionTop { get; set; }
+            public double AiAssistantWidth { get; set; } = 400;
+            public double AiAssistantHeight { get; set; } = 600;
+            public bool IsAssistantPopupSeen { get; set; }
+            public bool IsAiAssistantButtonSeen { get; set; }
             public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; set; } = new SerializableDictionary<SortSettingType, NodeSortSettingsDataModel>();
             public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; } = new SerializableDictionary<string, SortSettingsDataModel>();
             public SerializableDictionary<string, TutorialStateEnum> GuidedTutorialStates { get; set; } = new SerializableDictionary<string, TutorialStateEnum>();

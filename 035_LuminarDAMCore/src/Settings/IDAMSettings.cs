@@ -79,6 +79,16 @@ namespace Luminar.DAM.Core.Settings
         bool IsSurveyCompleted { get; set; }
 
         /// <summary>
+        /// The AI assistant's chat: where it stands, its size, and whether its popup and button were seen.
+        /// </summary>
+        double AiAssistantPositionLeft { get; set; }
+        double AiAssistantPositionTop { get; set; }
+        double AiAssistantWidth { get; set; }
+        double AiAssistantHeight { get; set; }
+        bool IsAssistantPopupSeen { get; set; }
+        bool IsAiAssistantButtonSeen { get; set; }
+
+        /// <summary>
         /// How folders and albums are sorted, for each kind of node list.
         /// </summary>
         SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; }

@@ -11,5 +11,6 @@ public enum ProcessingStatusEnum
     Started = Start,
     Active = Start,
     Stoped = Finish,
-    Completed = Finish
+    Completed = Finish,
+    Finished = Finish
 }

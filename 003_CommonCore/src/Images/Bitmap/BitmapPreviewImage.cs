@@ -22,6 +22,8 @@ namespace Common.Core.Images.Bitmap
 
         public bool IsDisposed { get; private set; }
 
+        public IImageControl UniformImage => Source == null || IsDisposed ? null : new BitmapImageControl(Source);
+
         public BitmapPreviewImage(BitmapFrame source, ITaskManager taskManager, IDispatcher dispatcher)
         {
             Source = source;

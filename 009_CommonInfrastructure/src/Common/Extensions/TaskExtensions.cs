@@ -43,6 +43,21 @@ namespace Common.Infrastructure.Common.Extensions
         }
 
         /// <summary>
+        /// Awaits the task from a caller that cannot await, on the caller's context; its failure is logged.
+        /// </summary>
+        public static async void Await(this Task task)
+        {
+            try
+            {
+                await task;
+            }
+            catch (Exception exception)
+            {
+                Log.Error(exception);
+            }
+        }
+
+        /// <summary>
         /// Lets the task run on without waiting; its failure is logged.
         /// </summary>
         public static void DontAwaitLogError(this Task task)

@@ -1,3 +1,6 @@
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Logics.Special;
+
 namespace Common.Infrastructure.Interfaces.ViewModels
 {
     /// <summary>
@@ -5,5 +8,14 @@ namespace Common.Infrastructure.Interfaces.ViewModels
     /// </summary>
     public interface IDevelopViewModel
     {
+        /// <summary>
+        /// Opens the filter's panel; the analytics event, when given, is sent for it.
+        /// </summary>
+        void ExpandFilter(FilterType filterType, AnalyticsEventsEnum? analyticsEvent);
+
+        /// <summary>
+        /// Opens the tool's panel, in its mask mode when asked, or the view that navigation names.
+        /// </summary>
+        void ExpandInstrument(FilterType filterType, AnalyticsEventsEnum? analyticsEvent, bool navigateToMaskMode, NavigationToViewEnum navigation);
     }
 }

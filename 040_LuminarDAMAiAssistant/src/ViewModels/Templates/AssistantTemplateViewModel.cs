@@ -158,7 +158,7 @@ public class AssistantTemplateViewModel : ObservableItem
     /// </summary>
     public void LoadPreviews()
     {
-        if (_presetSettings.HasValue && !SetPresetPreview(_presetSettings.Value))
+        if (_presetSettings != null && !SetPresetPreview(_presetSettings))
         {
             _presetSettings = null;
             LoadPreviews();

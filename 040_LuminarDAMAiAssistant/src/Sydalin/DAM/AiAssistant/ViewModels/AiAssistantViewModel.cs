@@ -1,6 +1,7 @@
 using Common.Enums.Analytics;
 using Common.Infrastructure;
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.DataModels.Dialogs;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Enums.Dialogs;
@@ -22,6 +23,7 @@ using Common.Web.Cloud.DataModels;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
 using Luminar.DAM.AiAssistant.DataModels;
+using Luminar.DAM.AiAssistant.Enums;
 using Luminar.DAM.AiAssistant.Models;
 using Luminar.DAM.AiAssistant.ViewModels;
 using Luminar.DAM.Core.Containers;
@@ -677,7 +679,7 @@ namespace Sydalin.DAM.AiAssistant.ViewModels
             {
                 // A history that ends with a user message means a question is still unanswered.
                 // The spinner is shown again only while the network is up.
-                IsWaitingResponse = lastMessage.Owner == Owner.User && _connectionMonitor.IsConnected;
+                IsWaitingResponse = lastMessage.Owner == ChatMessageOwnerEnum.User && _connectionMonitor.IsConnected;
 
                 // The rating buttons come back only when the last message is an assistant answer
                 // that supports feedback.

@@ -16,6 +16,7 @@ namespace Common.Infrastructure.Enums
         ToolsView,
         CrossDeviceEditing,
         PresetEditor,
-        Insights
+        Insights,
+        InstrumentList
     }
 }

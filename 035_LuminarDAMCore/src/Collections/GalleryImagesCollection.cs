@@ -67,6 +67,7 @@ namespace Luminar.DAM.Core.Collections
 			_multiselectedImages.CollectionChanged += OnMultiselectedImagesChanged;
 			_galleryEvents = eventMediatorContainer?.GetEvents<GalleryEventsGroup>();
 			galleryManager.SelectGalleryImage += OnSelectGalleryImage;
+			galleryManager.SelectGalleryTutorialImage += OnSelectGalleryTutorialImage;
 			// Max starts at the calendar minimum and min at the calendar maximum, so the first
 			// inserted date sets both bounds.
 			InitDateIntervals();
@@ -240,6 +241,16 @@ namespace Luminar.DAM.Core.Collections
 			// The == operator on interface types compares references, so only the same model
 			// instance matches.
 			var viewModel = this.FirstOrDefault(x => x.Model.DamModel == model);
+
+			if (viewModel != null)
+			{
+				SetCurrentItem(viewModel);
+			}
+		}
+
+		private void OnSelectGalleryTutorialImage(int tutorialId)
+		{
+			var viewModel = this.FirstOrDefault(x => x.Model.DamModel?.TutorialId == tutorialId);
 
 			if (viewModel != null)
 			{

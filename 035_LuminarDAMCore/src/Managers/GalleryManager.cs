@@ -24,6 +24,16 @@ namespace Luminar.DAM.Core.Managers
 
         public event Action MultiselectionChanged;
 
+        /// <summary>
+        /// Asks the gallery to make the tutorial image of that id current.
+        /// </summary>
+        public event Action<int> SelectGalleryTutorialImage;
+
+        public void SelectTutorialImageById(int tutorialId)
+        {
+            SelectGalleryTutorialImage?.Invoke(tutorialId);
+        }
+
         public void SelectImage(IDAMImageModel model, IPreviewImage previewImage = null, bool ignoreDelay = false)
         {
             CurrentSelectedModel = model;

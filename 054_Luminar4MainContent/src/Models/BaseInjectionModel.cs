@@ -421,6 +421,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<IFeaturesDiscoverabilityHelper, FeaturesDiscoverabilityHelper>()
             .RegisterSingleton<ILegacyFiltersHelper, LegacyFiltersHelper>()
             .RegisterSingleton<IFreemiumFeatureHelper, FreemiumFeatureHelper>()
+            .RegisterSingleton<IAnalyticsHelper, AnalyticsHelper>()
             .RegisterSingleton<ICloudApi, CloudApiClient>()
             .RegisterSingleton<IPortfolioApi, PortfolioApiClient>()
             .RegisterSingleton<IWebPagesManager, WebPagesManager>()

@@ -125,3 +125,10 @@ namespace Luminar.DAM.Core.Documents
     {
     }
 }
+
+namespace Luminar.DAM.Core.Logics
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -15,6 +17,7 @@ using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.DataModels;
 using Luminar.DAM.Infrastructure.Enums;
 using Moq;
 using Tests.LuminarDAMCore;
@@ -61,6 +64,10 @@ namespace Tests.LuminarGallery
         {
             var catalogue = await CatalogueFixture.OpenAsync(root);
             var folder = catalogue.MakeFolder("Trip", "a.png", "b.png", "c.png");
+            // Taken on these days (PNG files carry no capture time: the file's time stands in).
+            File.SetLastWriteTime(Path.Combine(folder, "a.png"), new DateTime(2020, 5, 1));
+            File.SetLastWriteTime(Path.Combine(folder, "b.png"), new DateTime(2022, 5, 1));
+            File.SetLastWriteTime(Path.Combine(folder, "c.png"), new DateTime(2021, 5, 1));
             await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
             var images = new[] { "a.png", "b.png", "c.png" }.Select(x => catalogue.Image(Path.Combine(folder, x))).ToArray();
             var commands = new DAMCommandMediatorContainer();
@@ -95,6 +102,34 @@ namespace Tests.LuminarGallery
             Assert.Equal((ImageFlagType.Flagged, ImageColorType.Green), (read[0].ImageFlag, read[0].ColorType));
             Assert.Equal((ImageFlagType.Unmarked, ImageColorType.Uncolored), (read[1].ImageFlag, read[1].ColorType));
             reopened.Dispose();
+        }
+
+        [Fact]
+        public async Task RatedImages_AreFilteredByRating_AndSortedByNameAndDate_InTheGallery()
+        {
+            var (catalogue, images, main, gallery, commands) = await OpenAsync(_root);
+            _ = new AttributesManager(main, gallery);
+            gallery.AddImagesToMultiselectedCollection(new[] { images[0], images[2] });
+            commands.AttributesCommands.SetRating.Execute(4);
+            gallery.ClearMultiselectedModels();
+            gallery.SelectImage(images[1]);
+            commands.AttributesCommands.SetRating.Execute(2);
+
+            var node = catalogue.Folder(Path.GetDirectoryName(images[0].GetImagePath()));
+            node.Select();
+            GalleryImagesUpdatedArgs shown = null;
+            catalogue.Events.GalleryImagesUpdated += x => shown = x;
+            string[] Names() => shown.ChildImages.Select(x => x.GetFileName()).ToArray();
+
+            node.SetFilterSettings(new KeyValuePair<FilterTypeEnum, string>(FilterTypeEnum.Stars4, null), true);
+            node.SetSortSettings(new SortSettingsDataModel(SortTypeEnum.FileName, ListSortDirection.Descending));
+            Assert.Equal(new[] { "c.png", "a.png" }, Names());
+
+            node.SetFilterSettings(new KeyValuePair<FilterTypeEnum, string>(FilterTypeEnum.Stars4, null), false);
+            Assert.Equal(new[] { "c.png", "b.png", "a.png" }, Names());
+            node.SetSortSettings(new SortSettingsDataModel(SortTypeEnum.CaptureTime, ListSortDirection.Ascending));
+            Assert.Equal(new[] { "a.png", "c.png", "b.png" }, Names());
+            await catalogue.CloseAsync();
         }
 
         [Fact]

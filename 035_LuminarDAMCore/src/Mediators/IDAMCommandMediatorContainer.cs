@@ -1,3 +1,4 @@
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 
 namespace Luminar.DAM.Core.Mediators
@@ -15,5 +16,16 @@ namespace Luminar.DAM.Core.Mediators
         NodeCommandManager NodeCommands { get; }
 
         GalleryCommandManager GalleryCommands { get; }
+
+        DAMFilesCommandManager DamFilesCommands { get; }
+
+        DAMHistoryCommandManager DamHistoryCommands { get; }
+
+        /// <summary>
+        /// The image view's and the presets list's commands, which the program has once.
+        /// </summary>
+        ContentCommandManager ContentCommands { get; }
+
+        PresetsCommandManager PresetsCommands { get; }
     }
 }

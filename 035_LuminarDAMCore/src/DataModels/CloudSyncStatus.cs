@@ -31,6 +31,11 @@ public enum CloudSyncStatus
     Synced,
 
     /// <summary>
+    /// The name the cloud import gives the synchronized state.
+    /// </summary>
+    IsSynchronized = Synced,
+
+    /// <summary>
     /// An error occurred while attempting to synchronize the entity with the cloud.
     /// </summary>
     SyncError

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Models.Nodes;
 
@@ -29,6 +30,11 @@ namespace Luminar.DAM.Core.Interfaces
         void SetTutorialAsCurrentNode();
 
         void SetLuminarMobileAsCurrentNode();
+
+        /// <summary>
+        /// Puts images that came from the cloud into the mobile photos' node.
+        /// </summary>
+        void AddModelsToLuminarMobileNode(List<IDAMImageModel> imageModels);
 
         /// <summary>
         /// Shows the node kept in the settings, or all photos when it is gone.

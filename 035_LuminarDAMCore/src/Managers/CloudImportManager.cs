@@ -17,6 +17,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using IMediaModel = Luminar.DAM.Core.Interfaces.IMediaModel;
 using Resource = DBCoreWinWrapper.Resource;
+using CloudStateEnum = Luminar.DAM.Core.DataModels.CloudSyncStatus;
 
 
 namespace Luminar.DAM.Core.Managers

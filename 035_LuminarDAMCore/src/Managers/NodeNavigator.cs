@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Common.Core.Interfaces;
@@ -90,6 +91,11 @@ namespace Luminar.DAM.Core.Managers
         public void SetLuminarMobileAsCurrentNode()
         {
             SetCurrentNode(_nodeManager?.GetSmartFilterModel(DefaultSmartFiltersEnum.LuminarMobile));
+        }
+
+        public void AddModelsToLuminarMobileNode(List<IDAMImageModel> imageModels)
+        {
+            _nodeManager?.GetSmartFilterModel(DefaultSmartFiltersEnum.LuminarMobile)?.AddImagesToFilter(imageModels);
         }
 
         public virtual void SetCurrentNodeFromSettings()

@@ -117,6 +117,17 @@ namespace Luminar.DAM.Core.Models
             _behavior?.UserAttributesUpdated();
         }
 
+        public void SetCurrentStateWithoutRaise(ImageStateArgs imageStateArgs, long modificationDate)
+        {
+            CurrentState = imageStateArgs.State;
+            SetLastEditTimestamp(modificationDate);
+        }
+
+        public void SetLastEditTimestamp(long timestampUtc)
+        {
+            DBImage.UserAttributes.EditDate = timestampUtc;
+        }
+
         public void SetRawJpgType(RawJpgType rawJpgType)
         {
             RawJpgType = rawJpgType;

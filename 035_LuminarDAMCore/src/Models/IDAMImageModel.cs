@@ -101,6 +101,14 @@ namespace Luminar.DAM.Core.Models
 
         void SetCurrentState(ImageStateArgs imageStateArgs);
 
+        /// <summary>
+        /// Sets the state and the time of the last edit without telling the image's listeners; the
+        /// caller writes the images' states afterwards.
+        /// </summary>
+        void SetCurrentStateWithoutRaise(ImageStateArgs imageStateArgs, long modificationDate);
+
+        void SetLastEditTimestamp(long timestampUtc);
+
         void SetRawJpgType(RawJpgType rawJpgType);
 
         /// <summary>

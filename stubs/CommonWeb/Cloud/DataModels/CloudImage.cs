@@ -12,5 +12,17 @@ namespace Common.Web.Cloud.DataModels
         public string FileName { get; set; }
 
         public long? DeletedAt { get; set; }
+
+        /// <summary>
+        /// The image's guid in the catalogue, its current edit state's cloud id, and when it was
+        /// imported and last changed (Unix seconds).
+        /// </summary>
+        public string ExtId { get; set; }
+
+        public string StateId { get; set; }
+
+        public long ImportDate { get; set; }
+
+        public long? ModificationDate { get; set; }
     }
 }

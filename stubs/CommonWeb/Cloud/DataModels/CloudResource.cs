@@ -7,5 +7,12 @@ namespace Common.Web.Cloud.DataModels
     /// </summary>
     public class CloudResource
     {
+        public string Id { get; set; }
+
+        public string FileName { get; set; }
+
+        public long UpdatedAt { get; set; }
+
+        public long? DeletedAt { get; set; }
     }
 }

@@ -114,6 +114,7 @@ namespace Tests.LuminarGallery
             gallery.ClearMultiselectedModels();
             gallery.SelectImage(images[1]);
             commands.AttributesCommands.SetRating.Execute(2);
+            await CatalogueFixture.WaitUntilAsync(() => images.Select(x => x.Rating).SequenceEqual(new[] { 4, 2, 4 }));
 
             var node = catalogue.Folder(Path.GetDirectoryName(images[0].GetImagePath()));
             node.Select();

@@ -39,6 +39,11 @@ namespace Common.Core.DataModels
         /// </summary>
         public IReadOnlyList<string> Tags { get; set; } = new List<string>();
 
+        /// <summary>
+        /// The resource's file is there.
+        /// </summary>
+        public bool IsValid => !string.IsNullOrEmpty(FilePath) && File.Exists(FilePath);
+
         public ResourceInfo(string filePath, string name, string category)
         {
             FilePath = filePath;

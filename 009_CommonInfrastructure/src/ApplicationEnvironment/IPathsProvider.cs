@@ -76,5 +76,10 @@ namespace Common.Infrastructure.ApplicationEnvironment
         string GetProfilesFolderPath();
 
         string GetDescriptionVideosFolderPath();
+
+        /// <summary>
+        /// The signature images installed with the program.
+        /// </summary>
+        string GetDefaultSignaturesFolderPath();
     }
 }

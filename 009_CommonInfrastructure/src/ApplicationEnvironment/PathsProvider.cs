@@ -90,6 +90,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         public string GetDescriptionVideosFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Videos");
 
+        public string GetDefaultSignaturesFolderPath() => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ResourcesDirectoryName, "Signatures");
+
         private string GetTemplatesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Templates");
 
         protected string GetPicturesFolderPath()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Common.Infrastructure.DataModels.Export.Enums;
 
 namespace Common.Files.Export
@@ -47,6 +48,19 @@ namespace Common.Files.Export
         public static ObservableCollection<KeyValuePair<ResolutionUnits, string>> GetResolutionUnits()
         {
             return GetValues<ResolutionUnits>(value => value == ResolutionUnits.PixelsPerInch ? "pixels/inch" : "pixels/cm");
+        }
+
+        public static ObservableCollection<KeyValuePair<SignatureColors, string>> GetSignatureColors()
+        {
+            return GetValues<SignatureColors>(value => value.ToString());
+        }
+
+        /// <summary>
+        /// The English name of a blend mode, its words apart ("Color Dodge").
+        /// </summary>
+        public static string GetSignatureBlendModeName(SignatureBlendModes blendMode)
+        {
+            return Regex.Replace(blendMode.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
         }
 
         private static ObservableCollection<KeyValuePair<T, string>> GetValues<T>(Func<T, string> name) where T : struct, Enum

@@ -44,6 +44,9 @@ namespace Common.Files.Export
 
         public bool IsPluginMode { get; set; }
 
+        /// <summary> The signature drawn on the exported image. </summary>
+        public SignatureSettings Signature { get; set; }
+
         /// <summary> Takes the file name without extension from the given path. </summary>
         public void SetFileName(string path)
         {

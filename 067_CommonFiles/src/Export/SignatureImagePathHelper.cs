@@ -1,0 +1,23 @@
+using System.IO;
+
+namespace Common.Files.Export
+{
+    /// <summary>
+    /// Resolves the path of a signature image.
+    /// </summary>
+    public static class SignatureImagePathHelper
+    {
+        /// <summary>
+        /// A relative path is taken as relative to the default signatures folder; an empty one stays empty.
+        /// </summary>
+        public static string ToAbsolute(string imagePath, string defaultFolderPath)
+        {
+            if (string.IsNullOrEmpty(imagePath) || Path.IsPathRooted(imagePath) || string.IsNullOrEmpty(defaultFolderPath))
+            {
+                return imagePath;
+            }
+
+            return Path.Combine(defaultFolderPath, imagePath);
+        }
+    }
+}

@@ -237,3 +237,10 @@ namespace Common.Core.Presets.DataModels
     {
     }
 }
+
+namespace Common.Core.Services.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -370,3 +370,10 @@ namespace Common.Infrastructure.ImageProcessing.Processors
     {
     }
 }
+
+namespace Common.Infrastructure.Abstract
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -7,3 +7,17 @@ namespace Common.UI.Commands
     {
     }
 }
+
+namespace Common.UI.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.UI.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

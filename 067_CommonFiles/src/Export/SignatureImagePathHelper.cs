@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace Common.Files.Export
@@ -18,6 +19,20 @@ namespace Common.Files.Export
             }
 
             return Path.Combine(defaultFolderPath, imagePath);
+        }
+
+        /// <summary>
+        /// Whether the image lies in the folder (or one of its subfolders).
+        /// </summary>
+        public static bool IsInFolder(string imagePath, string folderPath)
+        {
+            if (string.IsNullOrEmpty(imagePath) || string.IsNullOrEmpty(folderPath))
+            {
+                return false;
+            }
+
+            var folder = Path.TrimEndingDirectorySeparator(Path.GetFullPath(folderPath)) + Path.DirectorySeparatorChar;
+            return Path.GetFullPath(imagePath).StartsWith(folder, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -52,6 +52,14 @@ namespace Common.Files.Helpers
         }
 
         /// <summary>
+        /// The filter of an open dialog for images of the given extensions (".png" ...).
+        /// </summary>
+        public static string GetExtensionsFilter(IEnumerable<string> extensions)
+        {
+            return "Images|" + string.Join(";", (extensions ?? Enumerable.Empty<string>()).Select(x => "*" + x));
+        }
+
+        /// <summary>
         /// The filter of a dialog that saves a document of the given extension.
         /// </summary>
         public static string GetExtensionFilterForSaveDocumentDialog(string documentExtension)

@@ -33,10 +33,10 @@ namespace Common.UI.DataModels
         {
         }
 
-        public SelectableMenuItem(object itemData, string name, ICommand command, ICommand mouseEnterCommand)
+        public SelectableMenuItem(object itemData, string name, ICommand command = null, ICommand previewCommand = null)
             : base(itemData, name, command)
         {
-            MouseEnterCommand = mouseEnterCommand;
+            MouseEnterCommand = previewCommand;
         }
 
         /// <summary>

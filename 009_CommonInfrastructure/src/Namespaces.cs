@@ -377,3 +377,10 @@ namespace Common.Infrastructure.Abstract
     {
     }
 }
+
+namespace Common.Infrastructure.DataModels.Export.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

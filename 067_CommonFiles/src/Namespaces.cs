@@ -28,3 +28,10 @@ namespace Common.Files.FileWrapper
     {
     }
 }
+
+namespace Common.Files.Analytics
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

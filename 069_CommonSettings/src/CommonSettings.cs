@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using Common.Files.Export;
 
 namespace Common.Settings
 {
@@ -324,6 +325,50 @@ namespace Common.Settings
             }
         }
 
+        /// <summary>
+        /// The export dialog's last choices.
+        /// </summary>
+        public ExportParameters ExportParameters
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.ExportParameters;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.ExportParameters = value ?? new ExportParameters();
+                    Save();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The print dialog's signature.
+        /// </summary>
+        public SignatureSettings SignatureSettings
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.SignatureSettings;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.SignatureSettings = value;
+                    Save();
+                }
+            }
+        }
+
         public string GetCustomSkyTexture() => GetCustomTexture("Sky");
 
         public void SetCustomSkyTexture(string filePath) => SetCustomTexture("Sky", filePath);
@@ -404,6 +449,10 @@ namespace Common.Settings
             public Dictionary<string, int> FeedbackShowCounters { get; set; } = new Dictionary<string, int>();
 
             public Dictionary<string, string> CustomTextures { get; set; } = new Dictionary<string, string>();
+
+            public ExportParameters ExportParameters { get; set; } = new ExportParameters();
+
+            public SignatureSettings SignatureSettings { get; set; }
 
             public Dictionary<string, FavoriteCollection> FavoriteCollections { get; set; } = new Dictionary<string, FavoriteCollection>();
         }

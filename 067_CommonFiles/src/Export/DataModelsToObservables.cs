@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.DataModels.Export.Enums;
 
 namespace Common.Files.Export
@@ -16,6 +17,11 @@ namespace Common.Files.Export
         public static ObservableCollection<KeyValuePair<FileFormats, string>> GetFileFormats()
         {
             return GetValues<FileFormats>(value => value.ToString());
+        }
+
+        public static ObservableCollection<KeyValuePair<SharpenTypes, string>> GetSharpenTypes()
+        {
+            return GetValues<SharpenTypes>(value => value.ToString());
         }
 
         public static ObservableCollection<KeyValuePair<ColorSpaces, string>> GetColorSpaces()
@@ -66,7 +72,7 @@ namespace Common.Files.Export
         private static ObservableCollection<KeyValuePair<T, string>> GetValues<T>(Func<T, string> name) where T : struct, Enum
         {
             return new ObservableCollection<KeyValuePair<T, string>>(
-                Enum.GetValues<T>().Select(value => new KeyValuePair<T, string>(value, name(value))));
+                Enum.GetValues<T>().Distinct().Select(value => new KeyValuePair<T, string>(value, name(value))));
         }
     }
 }

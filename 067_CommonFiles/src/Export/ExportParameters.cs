@@ -1,4 +1,5 @@
 using System.IO;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.DataModels.Export.Enums;
 
 namespace Common.Files.Export
@@ -27,6 +28,10 @@ namespace Common.Files.Export
 
         public ColorSpaces ColorSpace { get; set; }
 
+        public SharpenTypes SharpenType { get; set; }
+
+        public bool IsSaveTransparency { get; set; }
+
         public CompressionTypes CompressionType { get; set; }
 
         public int Resolution { get; set; } = 300;
@@ -53,6 +58,17 @@ namespace Common.Files.Export
             ExportFileName = Path.GetFileNameWithoutExtension(path);
         }
 
+        /// <summary>
+        /// The saved parameters (or the defaults where none are saved) for an image of the given size.
+        /// </summary>
+        public static ExportParameters GetDefaultParameters(ExportParameters savedParameters, IntSize size)
+        {
+            var parameters = savedParameters?.Clone() ?? new ExportParameters();
+            parameters.Width = size.Width;
+            parameters.Height = size.Height;
+            return parameters;
+        }
+
         public ExportParameters Clone()
         {
             return (ExportParameters)MemberwiseClone();
@@ -73,6 +89,14 @@ namespace Common.Files.Export
                     return ".jps";
                 case FileFormats.Gif:
                     return ".gif";
+                case FileFormats.Jpeg2000:
+                    return ".jp2";
+                case FileFormats.Psd:
+                    return ".psd";
+                case FileFormats.Pdf:
+                    return ".pdf";
+                case FileFormats.Dng:
+                    return ".dng";
                 default:
                     return ".jpg";
             }

@@ -1,7 +1,8 @@
 namespace Common.Infrastructure.DataModels.Export.Enums
 {
     /// <summary>
-    /// The file formats an image is exported in.
+    /// The file formats an image is exported in. The export dialog names the first three
+    /// otherwise.
     /// </summary>
     public enum FileFormats
     {
@@ -9,6 +10,13 @@ namespace Common.Infrastructure.DataModels.Export.Enums
         PNG,
         TIFF,
         JPS,
-        Gif
+        Gif,
+        Jpeg2000,
+        Psd,
+        Pdf,
+        Dng,
+        Jpeg = JPEG,
+        Png = PNG,
+        Tiff = TIFF
     }
 }

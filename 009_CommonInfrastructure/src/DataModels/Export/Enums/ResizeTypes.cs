@@ -8,6 +8,7 @@ namespace Common.Infrastructure.DataModels.Export.Enums
         ActualSize,
         LongEdge,
         ShortEdge,
-        Dimensions
+        Dimensions,
+        Original = ActualSize
     }
 }

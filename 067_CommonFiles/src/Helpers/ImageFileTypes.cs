@@ -60,6 +60,23 @@ namespace Common.Files.Helpers
         }
 
         /// <summary>
+        /// The filter of an open dialog for the files of one extension.
+        /// </summary>
+        public static string GetExtensionFilterForOpenFileDialog(string fileExtension)
+        {
+            return GetExtensionFilterForOpenFileDialog(false, false, fileExtension);
+        }
+
+        /// <summary>
+        /// The patterns of the images the program opens, each followed by ';' ("*.jpg;*.png;").
+        /// </summary>
+        public static string GetAllExtensions(bool isTexture = false)
+        {
+            var extensions = isTexture ? ImageExtensions : ImageExtensions.Concat(RawExtensions);
+            return string.Concat(extensions.Select(x => "*" + x + ";"));
+        }
+
+        /// <summary>
         /// The filter of a dialog that saves a document of the given extension.
         /// </summary>
         public static string GetExtensionFilterForSaveDocumentDialog(string documentExtension)

@@ -370,3 +370,17 @@ namespace Common.Infrastructure.ImageProcessing.Processors
     {
     }
 }
+
+namespace Common.Infrastructure.Abstract
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.DataModels.Export.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

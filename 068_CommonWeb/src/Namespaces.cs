@@ -6,3 +6,10 @@ namespace Common.Web.Exstensions
     {
     }
 }
+
+namespace Common.Web.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -13,6 +13,13 @@ namespace DBCoreWinWrapper
 
         public float FocalLength { get; set; }
 
+        /// <summary>
+        /// The lens's shortest and longest focal lengths (equal for a prime lens); 0 when unknown.
+        /// </summary>
+        public float MinFocalLength { get; set; }
+
+        public float MaxFocalLength { get; set; }
+
         public float EV { get; set; }
 
         public int WhiteBalance { get; set; }

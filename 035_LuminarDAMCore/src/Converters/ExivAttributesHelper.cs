@@ -40,6 +40,8 @@ namespace Luminar.DAM.Core.Converters
             attributes.ShutterSpeed = metadata.ShutterSpeed;
             attributes.Aperture = metadata.FNumber;
             attributes.FocalLength = metadata.FocalLength;
+            attributes.MinFocalLength = metadata.MinFocalLength;
+            attributes.MaxFocalLength = metadata.MaxFocalLength;
             attributes.CameraModel = metadata.CameraModel;
             attributes.Rating = metadata.Rating;
             attributes.IsFullFilled = true;
@@ -55,6 +57,8 @@ namespace Luminar.DAM.Core.Converters
             attributes.ShutterSpeed = newAttributes.ShutterSpeed;
             attributes.Aperture = newAttributes.Aperture;
             attributes.FocalLength = newAttributes.FocalLength;
+            attributes.MinFocalLength = newAttributes.MinFocalLength;
+            attributes.MaxFocalLength = newAttributes.MaxFocalLength;
             attributes.EV = newAttributes.EV;
             attributes.WhiteBalance = newAttributes.WhiteBalance;
             attributes.MeteringMode = newAttributes.MeteringMode;

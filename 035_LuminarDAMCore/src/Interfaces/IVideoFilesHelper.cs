@@ -1,5 +1,6 @@
 using System;
-using System.Drawing;
+using System.Threading.Tasks;
+using Common.ImageProcessing.Primitives;
 
 namespace Luminar.DAM.Core.Interfaces
 {
@@ -8,8 +9,14 @@ namespace Luminar.DAM.Core.Interfaces
     /// </summary>
     public interface IVideoFilesHelper
     {
-        Size GetVideoSize(string videoPath);
+        IntSize GetVideoSize(string videoPath);
 
         TimeSpan GetVideoDuration(string videoPath);
+
+        int GetRotateAngle(string videoFilePath);
+
+        void HandleVideoPlaybackError(string videoFilePath);
+
+        Task<bool> HandleMissingVideoCodecAsync(string videoFilePath);
     }
 }

@@ -25,6 +25,8 @@ namespace Luminar.DAM.Core.Models
         public float Aperture => ExivAttributes?.Aperture ?? default(float);
         public float ExposureValue => ExivAttributes?.EV ?? default(float);
         public float FocalLength => ExivAttributes?.FocalLength ?? default(float);
+        public float MinFocalLength => ExivAttributes?.MinFocalLength ?? default(float);
+        public float MaxFocalLength => ExivAttributes?.MaxFocalLength ?? default(float);
         /// <summary>
         /// This is stored rather than computed, so it must be refreshed after every metadata
         /// update.

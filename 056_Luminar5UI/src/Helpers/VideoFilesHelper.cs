@@ -5,6 +5,7 @@ using Common.Infrastructure.Images;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Localizer.Helpers;
+using Luminar.DAM.Core.Interfaces;
 using Luminar.UI.Views.Dialogs;
 using MediaInfoLib;
 using System;

@@ -6,6 +6,16 @@ namespace Common.Infrastructure.Interfaces.Plugin
     public interface IPluginManager
     {
         /// <summary>
+        /// Whether the program was started by a host program to edit one of its images.
+        /// </summary>
+        bool IsPluginMode { get; }
+
+        /// <summary>
+        /// The name of the host's image that the program edits as a plug-in.
+        /// </summary>
+        string OriginalImageName { get; }
+
+        /// <summary>
         /// Opens the window that installs the plug-ins into the host programs.
         /// </summary>
         void ShowInstallWindow();

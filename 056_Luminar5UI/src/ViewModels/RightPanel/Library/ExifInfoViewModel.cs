@@ -3,6 +3,7 @@ using Common.Infrastructure.Helpers;
 using Common.Infrastructure.Interfaces.Plugin;
 using Common.MVVM;
 using Luminar.DAM.Core.Enums;
+using Luminar.Core.Helpers;
 using Luminar.DAM.Core.Helpers;
 using Luminar.DAM.Core.Models;
 using Luminar5.UI.Models.RightPanel;
@@ -106,7 +107,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
             FileDate = imageModel?.ImageAttributesModel.GetImageDateTime("dd MMM yyyy, HH:mm:ss");
             // A null image gives "0 x 0px".
             FileDimensions = $"{imageModel?.Width ?? 0} x {imageModel?.Height ?? 0}px";
-            FileSize = FileSizeHelper.ToString(imageModel?.Size);
+            FileSize = FileSizeHelper.ToString(imageModel?.Size ?? 0);
 
             // Trim is called without a null check, so a null CameraName or CameraModel string
             // would throw.

@@ -1,3 +1,6 @@
+using Common.Infrastructure.Common.Extensions;
+using Common.Localizer.Helpers;
+using Common.MVVM;
 using Luminar5.UI.Enums;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Common.UI.Controls
+{
+    /// <summary>
+    /// The expander that wraps a tool's controls in the right panel (the upscale and photo
+    /// restoration tools); it opens and closes its content as an expander does.
+    /// </summary>
+    public class AnimatedExpander : Expander
+    {
+    }
+}

@@ -237,3 +237,10 @@ namespace Common.Core.Presets.DataModels
     {
     }
 }
+
+namespace Common.Core.Interfaces.Masking
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

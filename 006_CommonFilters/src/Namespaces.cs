@@ -7,3 +7,10 @@ namespace Common.Filters.ViewModels
     {
     }
 }
+
+namespace Common.Filters.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -370,3 +370,45 @@ namespace Common.Infrastructure.ImageProcessing.Processors
     {
     }
 }
+
+namespace Common.Infrastructure.Models.Instruments
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Tutorials.Instruments.InstrumentsHandbooks
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Tutorials.Instruments.InstrumentsHandbooks.Widgets
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Presets
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Events.Instruments
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Pipeline
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -1,12 +1,21 @@
 namespace Common.Infrastructure.Enums
 {
     /// <summary>
-    /// The mask tool a brush history step was made with.
+    /// The mask tool a brush history step was made with, and the masking panel's tabs.
     /// </summary>
     public enum MaskingType
     {
         Luminosity,
         ColorSelection,
-        SmartObject
+        SmartObject,
+        Paint,
+        Radial,
+        LinearGradient,
+        AiMask,
+        AiSmartSelection,
+        All,
+        BackgroundRemoval,
+        PortraitBackground,
+        SkyReplacement
     }
 }

@@ -259,6 +259,8 @@ namespace Common.Infrastructure.Enums
         FlipAndRotate = SetOrientation,
         Algorithms = Filters,
         RadialGradient = RadialMask,
+        RadialSettingsView = RadialMask,
+        PaintMask = Brush,
         Workspace = Filters,
         CloneNStampView = Clone,
         EraseView = Erase,

@@ -1,4 +1,5 @@
 using System;
+using Common.Infrastructure.Enums;
 using MiplWrapper;
 
 namespace Common.Core.Models.Instruments.Settings
@@ -14,6 +15,11 @@ namespace Common.Core.Models.Instruments.Settings
         BrushModeEnum SelectedBrushMode { get; }
 
         bool IsMaskVisible { get; set; }
+
+        /// <summary>
+        /// The kind of mask that the masking panel's open tab makes.
+        /// </summary>
+        MaskingType MaskingButtonType { get; set; }
 
         void SetBrushMode(BrushModeEnum brushMode);
     }

@@ -1,4 +1,5 @@
 using System;
+using Common.Infrastructure.Enums;
 using MiplWrapper;
 
 namespace Common.Core.Models.Instruments.Settings
@@ -16,6 +17,8 @@ namespace Common.Core.Models.Instruments.Settings
         public BrushModeEnum SelectedBrushMode { get; private set; } = BrushModeEnum.Draw;
 
         public bool IsMaskVisible { get; set; }
+
+        public MaskingType MaskingButtonType { get; set; }
 
         public void SetBrushMode(BrushModeEnum brushMode)
         {

@@ -1,4 +1,5 @@
 using Common.Core.Interfaces.Instruments;
+using Common.Core.Models.Instruments.Settings;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;

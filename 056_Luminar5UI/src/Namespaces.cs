@@ -1,0 +1,9 @@
+// Some files import namespaces of this assembly from which they use nothing. These declarations
+// only give those namespaces a type, with no members.
+
+namespace Luminar5.UI.Services.Overlays
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common.Core.Interfaces.Instruments;
+using Common.Core.Models.Instruments.Settings;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
+using Common.Infrastructure.Interfaces.Managers;
+using Luminar5.UI.ViewModels.RightPanel.Masking;
+using Luminar5.UI.ViewModels.RightPanel.Masking.Tabs;
+using Moq;
+using Xunit;
+
+namespace Tests.Luminar5UI
+{
+    /// <summary>
+    /// The masking panel's tabs: a tab opened hands its kind of mask to the current tool's brush,
+    /// switches the editor to its mask module and shows the mask where the brush shows it.
+    /// </summary>
+    public class MaskingTabsTests
+    {
+        private readonly Mock<INavigationManager> _navigation = new();
+        private readonly Mock<IImageComposer> _composer = new();
+        private readonly InstrumentBrushSettings _brush = new();
+        private readonly IImageComposerStorage _composers;
+        private readonly ICurrentInstrumentStorage _tools;
+
+        public MaskingTabsTests()
+        {
+            _navigation.Setup(n => n.NavigateToModuleAsync(It.IsAny<NavigationToViewEnum>())).Returns(Task.CompletedTask);
+            _navigation.Setup(n => n.ExitBrushModeAsync()).Returns(Task.CompletedTask);
+            _composers = Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == _composer.Object);
+            _tools = Mock.Of<ICurrentInstrumentStorage>(s => s.CurrentInstrument == Mock.Of<IInstrumentModel>(i => i.BrushSettings == _brush));
+        }
+
+        [Fact]
+        public void TheBrushTab_PaintsThePaintMask_InThePaintMaskModule_AndShowsAShownMask()
+        {
+            _brush.IsMaskVisible = true;
+            var tab = new BrushTabViewModel(null, _navigation.Object, _composers, _tools);
+
+            tab.OnNavigateTo();
+
+            Assert.Equal(MaskingType.Paint, _brush.MaskingButtonType);
+            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.PaintMask));
+            _composer.Verify(c => c.SetShowMask(true), Times.Once);
+
+            tab.Unload();
+            _navigation.Verify(n => n.ExitBrushModeAsync(), Times.Once);
+        }
+
+        /// <summary>
+        /// A hidden mask stays hidden, and with no tool open a tab changes nothing.
+        /// </summary>
+        [Fact]
+        public void AHiddenMaskStaysHidden_AndWithNoToolNothingIsSet()
+        {
+            var radial = new RadialGradientTabViewModel(null, _navigation.Object, _composers, _tools);
+            radial.OnNavigateTo();
+
+            Assert.Equal(MaskingType.Radial, _brush.MaskingButtonType);
+            Assert.Equal(nameof(MaskingType.Radial), radial.TypeName);
+            _composer.Verify(c => c.SetShowMask(It.IsAny<bool>()), Times.Never);
+
+            var noTool = new BrushTabViewModel(null, _navigation.Object, _composers, Mock.Of<ICurrentInstrumentStorage>());
+            noTool.OnNavigateTo();
+            Assert.Equal(MaskingType.Radial, _brush.MaskingButtonType);
+            _composer.Verify(c => c.SetShowMask(It.IsAny<bool>()), Times.Never);
+        }
+
+        [Fact]
+        public void TheMaskNavigator_PassesTheChosenModeAndTabToThePanel()
+        {
+            var navigator = new MaskNavigator();
+            var modes = new List<NavigationToViewEnum>();
+            var tabs = new List<NavigationToViewEnum>();
+            navigator.NavigateToMaskMode += modes.Add;
+            navigator.NavigateMaskTab += tabs.Add;
+
+            navigator.SelectMaskMode(NavigationToViewEnum.PaintMask);
+            navigator.SelectMaskTab(NavigationToViewEnum.Masking);
+
+            Assert.Equal(new[] { NavigationToViewEnum.PaintMask }, modes);
+            Assert.Equal(new[] { NavigationToViewEnum.Masking }, tabs);
+        }
+    }
+}

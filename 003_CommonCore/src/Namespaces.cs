@@ -244,3 +244,10 @@ namespace Common.Core.Services.Interfaces
     {
     }
 }
+
+namespace Common.Core.Interfaces.Masking
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

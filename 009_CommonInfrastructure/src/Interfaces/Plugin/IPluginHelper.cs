@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using Common.Infrastructure.Enums.Plugin;
+
 namespace Common.Infrastructure.Interfaces.Plugin
 {
     /// <summary>
@@ -8,5 +11,15 @@ namespace Common.Infrastructure.Interfaces.Plugin
         bool IsPluginMode { get; }
 
         bool IsPhotoshopPlugin();
+
+        /// <summary>
+        /// The extension the program was started as; None for a normal start.
+        /// </summary>
+        ExtensionType ExtensionType { get; }
+
+        /// <summary>
+        /// The images the host handed in.
+        /// </summary>
+        List<string> ImagePathsList { get; }
     }
 }

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using Common.Files.Helpers;
+using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.Interfaces.Dialogs;
+using Common.Infrastructure.Mediators;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Models;
+
+namespace Luminar.DAM.Core.Mediators.CommandManagers
+{
+    /// <summary>
+    /// Handles the catalogue's undo and redo (its operation history) and its file commands: images
+    /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened.
+    /// </summary>
+    public class DAMMediatorCommandManager
+    {
+        private readonly MainContainer _container;
+        private readonly OpenImagesModel _openImagesModel;
+        private readonly IDialogCreator _dialogCreator;
+
+        public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator)
+        {
+            _container = container;
+            _openImagesModel = openImagesModel;
+            _dialogCreator = dialogCreator;
+
+            IDAMCommandMediatorContainer mediator = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>();
+            mediator.DamHistoryCommands.Undo.ActionExecute = () => _container.Current.OperationManager.Undo();
+            mediator.DamHistoryCommands.Undo.FunctionCanExecute = () => _container.Current?.OperationManager?.CanUndo() == true;
+            mediator.DamHistoryCommands.Redo.ActionExecute = () => _container.Current.OperationManager.Redo();
+            mediator.DamHistoryCommands.Redo.FunctionCanExecute = () => _container.Current?.OperationManager?.CanRedo() == true;
+            mediator.DamFilesCommands.OpenImages.ActionExecute = OpenImagesExecute;
+            mediator.DamFilesCommands.OpenDraggedImages.ActionExecute = OpenImages;
+            mediator.DamFilesCommands.OpenCatalogFromHistory.ActionExecute = path => _container.Current.CatalogOperationsManager.OpenCatalogAsync(path).DontAwait();
+        }
+
+        private void OpenImagesExecute()
+        {
+            IOpenDialog dialog = _dialogCreator.CreateMultiOpenFileDialog(ImageFileTypes.GetExtensionFilterForOpenFileDialog());
+            if (dialog.ShowDialog() == true)
+            {
+                OpenImages(new List<string>(dialog.FileNames));
+            }
+        }
+
+        private void OpenImages(List<string> paths)
+        {
+            _openImagesModel.OpenImagesAsync(paths).DontAwait();
+        }
+    }
+}

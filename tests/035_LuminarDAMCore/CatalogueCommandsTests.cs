@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces.Dialogs;
+using Common.Infrastructure.Interfaces.Managers;
+using Common.Infrastructure.Interfaces.Plugin;
+using Common.Infrastructure.Mediators;
+using Common.Web.Licensing;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Mediators.CommandManagers;
+using Luminar.DAM.Core.Models;
+using Moq;
+using Unity;
+using Xunit;
+
+namespace Tests.LuminarDAMCore
+{
+    /// <summary>
+    /// The catalogue's undo and redo and the opening of image files, through the command manager
+    /// that handles them, over a catalogue made in the test.
+    /// </summary>
+    public class CatalogueCommandsTests : IDisposable
+    {
+        private readonly string _root = Directory.CreateTempSubdirectory("catalogue-commands-").FullName;
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        private sealed class Main : MainContainer
+        {
+            public Main(CatalogueFixture catalogue) : base(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>())
+            {
+                var container = new Catalogue(this, catalogue);
+                foreach (var (name, value) in new (string, object)[] { (nameof(LuminarContainer.OperationManager), catalogue.Operations),
+                             (nameof(LuminarContainer.ImportManager), catalogue.Import), (nameof(LuminarContainer.DBManager), catalogue.DB) })
+                {
+                    typeof(LuminarContainer).GetProperty(name).SetValue(container, value);
+                }
+                Current = container;
+            }
+        }
+
+        private sealed class Catalogue : LuminarContainer
+        {
+            public Catalogue(MainContainer main, CatalogueFixture catalogue)
+                : base(main, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null)
+            {
+                ImagesManager = catalogue.Images;
+                NodeManager = catalogue.Nodes;
+            }
+        }
+
+        private async Task<(CatalogueFixture, GalleryManager, IDAMCommandMediatorContainer)> OpenAsync()
+        {
+            var catalogue = await CatalogueFixture.OpenAsync(_root);
+            var commands = new DAMCommandMediatorContainer();
+            IOContainer.Instance.RegisterInstance<IDAMCommandMediatorContainer>(commands);
+            var main = new Main(catalogue);
+            var gallery = new GalleryManager();
+            _ = new DAMMediatorCommandManager(main, new OpenImagesModel(main, gallery, Mock.Of<INavigationManager>(), Mock.Of<IDialogCreator>()), Mock.Of<IDialogCreator>());
+            return (catalogue, gallery, commands);
+        }
+
+        [Fact]
+        public async Task UndoAndRedo_TakeARatingBackAndForth_AndAreOffWithNoHistory()
+        {
+            var (catalogue, _, commands) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Trip", "a.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+            var image = catalogue.Image(Path.Combine(folder, "a.png"));
+            var history = commands.DamHistoryCommands;
+            Assert.False(history.Undo.CanExecute());
+
+            await catalogue.Images.SetImagesRatingAttribute(new List<IDAMImageModel> { image }, 5, true);
+            await CatalogueFixture.WaitUntilAsync(() => image.Rating == 5);
+            Assert.True(history.Undo.CanExecute());
+            Assert.False(history.Redo.CanExecute());
+
+            history.Undo.Execute();
+            await CatalogueFixture.WaitUntilAsync(() => image.Rating == 0);
+            Assert.False(history.Undo.CanExecute());
+            history.Redo.Execute();
+            await CatalogueFixture.WaitUntilAsync(() => image.Rating == 5);
+            await catalogue.CloseAsync();
+
+            var reopened = await CatalogueFixture.OpenAsync(_root);
+            Assert.Equal(5, reopened.Image(Path.Combine(folder, "a.png")).Rating);
+            reopened.Dispose();
+        }
+
+        [Fact]
+        public async Task DraggedImageFiles_AreOpenedIntoTheCatalogue_WithTheirFolder_AndTheFirstIsSelected()
+        {
+            var (catalogue, gallery, commands) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Loose", "a.png", "b.png", "c.png");
+            var opened = new[] { Path.Combine(folder, "a.png"), Path.Combine(folder, "b.png"), Path.Combine(folder, "missing.png") };
+
+            commands.DamFilesCommands.OpenDraggedImages.Execute(opened.ToList());
+
+            await CatalogueFixture.WaitUntilAsync(() => gallery.CurrentSelectedModel != null);
+            Assert.Equal(opened[0], gallery.CurrentSelectedModel.GetImagePath());
+            Assert.Equal(new[] { "a.png", "b.png" }, catalogue.Folder(folder).Images.Select(x => Path.GetFileName(x.GetImagePath())).OrderBy(x => x));
+            var model = new OpenImagesModel(new Main(catalogue), gallery, Mock.Of<INavigationManager>(), Mock.Of<IDialogCreator>());
+            Assert.Empty(await model.OpenImagesAsync(new[] { Path.Combine(_root, "none.png") }));
+            await catalogue.CloseAsync();
+        }
+    }
+}

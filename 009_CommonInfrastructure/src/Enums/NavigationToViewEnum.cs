@@ -272,6 +272,13 @@ namespace Common.Infrastructure.Enums
         Sunrays = SunRays,
         FaceDepthFilterTab = StudioLight,
         SingleImageView = SingleImage,
-        PickerView = Picker
+        PickerView = Picker,
+        MaskingView = Masking,
+        DnBView = DodgeBurn,
+        // The clone and stamp view: its brush takes the shortcuts' CnS commands.
+        ColorAndSkinView = Clone,
+        // The erase view: its brush takes the shortcuts' Erase commands.
+        RetouchView = Erase,
+        ToolSpaceView = ToolView
     }
 }

@@ -12,5 +12,6 @@ public enum ImageFlagType
     [Description("Favorite")]
     Flagged,
     [Description("Rejected")]
-    Rejected
+    Rejected,
+    None = Unmarked
 }

@@ -4,7 +4,8 @@ namespace Common.Infrastructure.Mediators.CommandManagers
 {
     /// <summary>
     /// The gallery's command hooks: the edits copied from the selected image, pasted or synced onto
-    /// the selected images, and reset.
+    /// the selected images, and reset; switching between the grid and the single image, moving the selection to the
+    /// image before, after, above or below, and selecting all or none.
     /// </summary>
     public class GalleryCommandManager
     {
@@ -12,5 +13,12 @@ namespace Common.Infrastructure.Mediators.CommandManagers
         public CommandMediator PasteAdjustment { get; } = new CommandMediator();
         public CommandMediator SyncAdjustment { get; } = new CommandMediator();
         public CommandMediator ResetAdjustment { get; } = new CommandMediator();
+        public CommandMediator SwitchView { get; } = new CommandMediator();
+        public CommandMediator NavigateToPreviousImage { get; } = new CommandMediator();
+        public CommandMediator NavigateToNextImage { get; } = new CommandMediator();
+        public CommandMediator NavigateToUpperImage { get; } = new CommandMediator();
+        public CommandMediator NavigateToLowerImage { get; } = new CommandMediator();
+        public CommandMediator SelectAll { get; } = new CommandMediator();
+        public CommandMediator DeselectAll { get; } = new CommandMediator();
     }
 }

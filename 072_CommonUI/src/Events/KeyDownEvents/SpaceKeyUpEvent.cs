@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Common.UI.Events.KeyDownEvents
+{
+    /// <summary>
+    /// The space bar was released.
+    /// </summary>
+    public class SpaceKeyUpEvent : PubSubEvent
+    {
+    }
+}

@@ -100,6 +100,7 @@ namespace Common.Infrastructure.Enums
         SoftFocus,
         Polarizing,
         CustomLuts,
+        DevelopRaw,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

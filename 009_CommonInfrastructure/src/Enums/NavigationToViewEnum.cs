@@ -267,6 +267,7 @@ namespace Common.Infrastructure.Enums
         Sunrays = SunRays,
         FaceDepthFilterTab = StudioLight,
         SingleImageView = SingleImage,
-        PickerView = Picker
+        PickerView = Picker,
+        Edit = Editor
     }
 }

@@ -82,8 +82,8 @@ namespace Luminar.GuidedTutorial.Services
 
             // Persistent subscriptions keep the session alive through the aggregator until
             // MarkExited unsubscribes both handlers.
-            _eventAggregator.GetEvent<GuidedTutorialExited>().Subscribe(OnExternalExit, ThreadOption.UIThread, persistent: true);
-            _eventAggregator.GetEvent<GuidedTutorialRestart>().Subscribe(OnRestart, ThreadOption.UIThread, persistent: true);
+            _eventAggregator.GetEvent<GuidedTutorialExited>().Subscribe(OnExternalExit, ThreadOption.UIThread, keepSubscriberReferenceAlive: true);
+            _eventAggregator.GetEvent<GuidedTutorialRestart>().Subscribe(OnRestart, ThreadOption.UIThread, keepSubscriberReferenceAlive: true);
         }
         #endregion
 

@@ -24,5 +24,10 @@ namespace Common.Infrastructure.Interfaces.Filters
         /// Raised when the list of unavailable filters changes.
         /// </summary>
         event Action NotSupportedFiltersUpdated;
+
+        /// <summary>
+        /// Limits the edit tools to those a guided tutorial plays; null lifts the limit.
+        /// </summary>
+        void SetTutorialTools(IReadOnlyCollection<string> toolIds);
     }
 }

@@ -67,6 +67,8 @@ namespace Luminar.Filters.Models
 
         public event Action NotSupportedFiltersUpdated;
 
+        private IReadOnlyCollection<string> _tutorialToolIds;
+
         public FiltersAvailabilityProvider(IExtensionsManager extensionsManager, ILicenseChecker licenseChecker)
         {
             _extensionsManager = extensionsManager;
@@ -84,6 +86,12 @@ namespace Luminar.Filters.Models
 
             licenseChecker.IsLiteVersionChanged += OnIsLiteVersionChanged;
             extensionsManager.FiltersInstalled += OnFiltersInstalled;
+        }
+
+        public void SetTutorialTools(IReadOnlyCollection<string> toolIds)
+        {
+            _tutorialToolIds = toolIds;
+            NotSupportedFiltersUpdated?.Invoke();
         }
 
         private void OnIsLiteVersionChanged(bool isLiteVersion)

@@ -62,10 +62,12 @@ namespace Tests.LuminarGuidedTutorial
             return steps;
         }
 
+        private GuidedTutorialModel _model;
+
         private GuidedTutorialSession Start()
         {
             // Chapters are listed out of order: the session plays them by Index.
-            var model = new GuidedTutorialModel
+            var model = _model = new GuidedTutorialModel
             {
                 TutorialId = Id,
                 OriginalName = "Portrait",
@@ -88,6 +90,7 @@ namespace Tests.LuminarGuidedTutorial
         {
             Start();
             Assert.Equal(TutorialStateEnum.InProgress, _state.GetState(Id));
+            Assert.False(new GuidedTutorialCardViewModel(_model, _state, null).IsCompleted);
             Assert.Equal(new[] { true }, _active);
             Assert.Equal("Chapter 1 of 2", ((GuidedTutorialChapterViewModel)_popup).ChapterCounterDisplay);
 
@@ -110,6 +113,7 @@ namespace Tests.LuminarGuidedTutorial
             Assert.IsType<GuidedTutorialFeedbackViewModel>(_popup);
             Assert.Null(_step);
             Assert.Equal(TutorialStateEnum.Completed, _state.GetState(Id));
+            Assert.True(new GuidedTutorialCardViewModel(_model, _state, null).IsCompleted);
             Assert.Equal(1, _completed);
             _feedback.Verify(x => x.EnableBeforeAfterCompare(), Times.Once);
         }

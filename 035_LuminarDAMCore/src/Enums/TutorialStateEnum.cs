@@ -9,8 +9,8 @@ namespace Luminar.DAM.Core.Enums
         Started = 1,
         Completed = 2,
         Skipped = 3,
-        ChecklistCompleted = 4,
         InProgress = Started,
+        ChecklistCompleted = Completed,
         Abandoned = Skipped
     }
 }

@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Infrastructure.ApplicationEnvironment;

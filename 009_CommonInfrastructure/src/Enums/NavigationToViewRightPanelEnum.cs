@@ -15,6 +15,8 @@ namespace Common.Infrastructure.Enums
         DefaultView,
         ToolsView,
         CrossDeviceEditing,
-        PresetEditor
+        PresetEditor,
+        Insights,
+        InstrumentList
     }
 }

@@ -237,3 +237,17 @@ namespace Common.Core.Presets.DataModels
     {
     }
 }
+
+namespace Common.Core.Services.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Interfaces.Masking
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -41,3 +41,17 @@ namespace LuminarAI.Core.Filters.Interfaces
     {
     }
 }
+
+namespace Luminar5.Core.Resources.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.Core.Overlays.Providers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -7,3 +7,10 @@ namespace Common.UI.Commands
     {
     }
 }
+
+namespace Common.UI.DocumentsSorters
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

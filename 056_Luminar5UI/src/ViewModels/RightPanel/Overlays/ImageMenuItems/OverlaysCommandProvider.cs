@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Common.Core.Interfaces.Filters;
 using Common.Infrastructure.Extensions;
 using Luminar4.Filters.Models.Filters;

@@ -1,3 +1,4 @@
+using System;
 using Luminar.Filters.Tabs;
 using Luminar5.UI.ViewModels.RightPanel.Overlays.Base;
 using Luminar5.UI.ViewModels.RightPanel.Overlays.Container;

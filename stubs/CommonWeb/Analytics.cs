@@ -19,6 +19,14 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event of a category, with its label.
+        /// </summary>
+        public static void Send(AnalyticsEventsEnum analyticsEvent, Common.Enums.Analytics.AnalyticsEventCategory category, string label = null)
+        {
+            Log.Info($"Analytics: {analyticsEvent} [{category}] {label}");
+        }
+
+        /// <summary>
         /// An event with a count.
         /// </summary>
         public static void Send(AnalyticsEventsEnum analyticsEvent, int value)

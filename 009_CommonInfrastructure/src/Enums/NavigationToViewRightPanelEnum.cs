@@ -15,6 +15,7 @@ namespace Common.Infrastructure.Enums
         DefaultView,
         ToolsView,
         CrossDeviceEditing,
-        PresetEditor
+        PresetEditor,
+        used_in_overlays_layers
     }
 }

@@ -13,6 +13,11 @@ namespace Common.Infrastructure.Extensions
             return new ObservableCollection<T>(source);
         }
 
+        public static SortedObservableCollection<T> ToSortedObservableCollection<T>(this IEnumerable<T> source, IComparer<T> comparer)
+        {
+            return new SortedObservableCollection<T>(source, comparer);
+        }
+
         public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> source)
             where T : class
         {

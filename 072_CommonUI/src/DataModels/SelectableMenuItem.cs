@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using System.Windows.Media;
 using Common.Infrastructure.MenuItems;
 using Common.MVVM.DataModels;
 using Prism.Commands;
@@ -48,5 +49,10 @@ namespace Common.UI.DataModels
             Command = new DelegateCommand(() => action?.Invoke(this));
             MouseEnterCommand = new DelegateCommand(() => mouseEnterAction?.Invoke(this));
         }
+
+        /// <summary>
+        /// The colour of the entry's caption (a warning entry such as Remove has its own).
+        /// </summary>
+        public Color? ForegroundColor { get; set; }
     }
 }

@@ -110,5 +110,6 @@ namespace Common.Infrastructure.Logics.Special
         Luminar_HDR_GhostReduction = 94,
         Luminar_HDR_ChromaticAberr = 95,
         Luminar_HDR_Amount = 96,
+        OverlaysCategory = 107,
     }
 }

@@ -1,5 +1,7 @@
 using Common.Core.Interfaces.Filters;
 using Luminar.Filters.Interfaces;
+using Luminar.Filters.Models;
+using Luminar.Filters.ViewModels;
 using Luminar4.Filters.Models.Filters;
 
 namespace Luminar5.Core.Filters.Factories;
@@ -10,4 +12,6 @@ namespace Luminar5.Core.Filters.Factories;
 public interface IOverlayFilterFactory : IFiltersFactory
 {
     OverlayFilterModel CreateOverlayFilterModel(IFilterDTO filter);
+
+    FilterViewModel CreateViewModel(FilterModel filterModel);
 }

@@ -1,3 +1,4 @@
+using System;
 using Common.Infrastructure.ImageProcessing;
 using Common.UI.DocumentsSorters;
 using Luminar5.Core.Overlays.Loaders;

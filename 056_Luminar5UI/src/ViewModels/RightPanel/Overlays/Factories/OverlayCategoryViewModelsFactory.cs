@@ -1,3 +1,4 @@
+using System;
 using Common.Infrastructure.ImageProcessing;
 using Luminar5.Core.Overlays.Loaders;
 using Luminar5.Core.Overlays.Models;

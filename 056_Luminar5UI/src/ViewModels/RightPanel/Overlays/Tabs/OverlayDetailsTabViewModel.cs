@@ -52,7 +52,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.Tabs
             base.OnNavigateTo();
             // The filter is built in the background; Filter stays null, and Caption reads "Details
             // for ", until expansion completes.
-            GlobalTaskExtensions.DontAwaitLogError(StartMoveTextureAsync());
+            StartMoveTextureAsync().DontAwaitLogError();
         }
 
         /// <inheritdoc />
@@ -72,7 +72,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.Tabs
             var filter = _overlayFilterFactory.CreateViewModel(_filterModel);
             // The continuation resumes on the captured context so that setting Filter raises its
             // change where the view listens.
-            await GlobalTaskExtensions.KeepContext(filter.ExpandAsync());
+            await filter.ExpandAsync().KeepContext();
             Filter = filter;
         }
 

@@ -32,7 +32,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.UserOverlays
         {
             // The add button is placed first so it always appears before the user's overlays in
             // the list.
-            return _addNewOverlayViewModel.AsEnumerable().Concat(base.CreateChildren());
+            return _addNewOverlayViewModel.ToSingleItemArray<IDisposable>().Concat(base.CreateChildren());
         }
     }
 }

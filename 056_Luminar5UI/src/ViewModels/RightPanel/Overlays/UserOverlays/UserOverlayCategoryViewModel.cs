@@ -37,7 +37,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.UserOverlays
         {
             // Prepends the add button to the base children so it heads the category preview, ahead
             // of the overlays.
-            return _addNewOverlayViewModel.AsEnumerable().Concat(base.CreateChildren());
+            return _addNewOverlayViewModel.ToSingleItemArray<IDisposable>().Concat(base.CreateChildren());
         }
     }
 }

@@ -16,6 +16,8 @@ namespace Common.Infrastructure.Enums
         ToolsView,
         CrossDeviceEditing,
         PresetEditor,
+        Insights,
+        InstrumentList,
         used_in_overlays_layers
     }
 }

@@ -8,6 +8,20 @@ namespace Common.UI.Commands
     }
 }
 
+namespace Common.UI.Dialogs
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.UI.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.UI.DocumentsSorters
 {
     internal static class NamespaceHolder

@@ -116,5 +116,6 @@ namespace Common.Infrastructure.Logics.Special
         AiAssistantMessageRated = 100,
         AIAssistantInstrumentOpened = 101,
         EditPhotoTemplate = 102,
+        OverlaysCategory = 107,
     }
 }

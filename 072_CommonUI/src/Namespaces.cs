@@ -21,3 +21,10 @@ namespace Common.UI.Extensions
     {
     }
 }
+
+namespace Common.UI.DocumentsSorters
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -110,6 +110,7 @@ namespace Common.Infrastructure.Enums
         RawDevelopReference,
         Distractions,
         PortraitEnhancer,
+        DevelopRaw,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

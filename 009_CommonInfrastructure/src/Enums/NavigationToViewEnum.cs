@@ -273,6 +273,7 @@ namespace Common.Infrastructure.Enums
         FaceDepthFilterTab = StudioLight,
         SingleImageView = SingleImage,
         PickerView = Picker,
+        Edit = Editor,
         MaskingView = Masking,
         DnBView = DodgeBurn,
         // The clone and stamp view: its brush takes the shortcuts' CnS commands.

@@ -10,7 +10,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
 {
     /// <summary>
     /// Handles the catalogue's undo and redo (its operation history) and its file commands: images
-    /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened.
+    /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
+    /// and the gallery's selection commands on the current catalogue's gallery.
     /// </summary>
     public class DAMMediatorCommandManager
     {
@@ -32,6 +33,10 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.DamFilesCommands.OpenImages.ActionExecute = OpenImagesExecute;
             mediator.DamFilesCommands.OpenDraggedImages.ActionExecute = OpenImages;
             mediator.DamFilesCommands.OpenCatalogFromHistory.ActionExecute = path => _container.Current.CatalogOperationsManager.OpenCatalogAsync(path).DontAwait();
+            mediator.GalleryCommands.SelectAll.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectAll();
+            mediator.GalleryCommands.DeselectAll.ActionExecute = () => _container.Current?.GalleryImagesCollection?.DeselectAll();
+            mediator.GalleryCommands.NavigateToPreviousImage.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectPrevious();
+            mediator.GalleryCommands.NavigateToNextImage.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectNext();
         }
 
         private void OpenImagesExecute()

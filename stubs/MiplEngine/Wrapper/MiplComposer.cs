@@ -1,0 +1,340 @@
+// Stand-in for the engine wrapper's composer (part of the image engine's wrapper, not rebuilt): it
+// opens the image through the stand-in engine, keeps what is set (layers and their order, edits,
+// stored states, masks, crop, context, colour profile, locked tools) and gives it back. It renders
+// nothing, finds no objects and loads no ML framework.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Common.ImageProcessing.Base;
+using Common.ImageProcessing.Base.Edits;
+using Common.ImageProcessing.Base.Parameters;
+using Common.ImageProcessing.Primitives;
+using ImageProcessing;
+
+namespace MiplWrapper
+{
+    /// <summary>
+    /// An image document of the engine: its layers, edits, masks and settings.
+    /// </summary>
+    public sealed class MiplComposer : BaseComposer
+    {
+        private readonly MiplApi _api = new MiplApi();
+        private readonly string _miplImageId = Guid.NewGuid().ToString();
+        private readonly Dictionary<string, List<MiplLayer>> _states = new();
+        private readonly Dictionary<string, MiplLayer> _removedLayers = new();
+        private readonly Dictionary<string, object> _stored = new();
+        private List<MiplLayer> _layers = new();
+        private List<string> _layersToMerge;
+        private ICropAdjustment _crop;
+        private PresetSettings _preset;
+        private string _mode;
+
+        public MiplComposer(bool isExportComposer)
+        {
+            _api.SetProcessingMode(isExportComposer);
+        }
+
+        public string ImagePath { get; private set; }
+        public string ColorProfile { get; private set; }
+        public string ImageGuid { get; private set; }
+        public ImageContext Context { get; private set; }
+        public IReadOnlyCollection<string> LockedTools { get; private set; } = Array.Empty<string>();
+        public IReadOnlyList<ILayer> Layers => _layers;
+        public BrushModesEnum BrushMode { get; private set; }
+        public bool IsMaskShown { get; private set; }
+        public bool ShowHotPixels { get; private set; }
+        public bool ShowColdPixels { get; private set; }
+        public bool IsTransparentBackground { get; private set; }
+
+        /// <summary>
+        /// Reads the size of an image through the engine; a file it can't read throws.
+        /// </summary>
+        internal static unsafe IntSize ReadImageSize(string imagePath)
+        {
+            mipl.Image* image;
+            mipl.ImageReaderErrorCode code = mipl.Engine.ReadImage(imagePath, 0, &image);
+            if (code == mipl.ImageReaderErrorCode.IR_FILE_NOT_EXIST)
+                throw new FileNotFoundException("The image does not exist.", imagePath);
+            if (code != mipl.ImageReaderErrorCode.IR_OK)
+                throw new InvalidDataException($"The image can't be read: {code}.");
+            var size = new IntSize(image->Width, image->Height);
+            mipl.Engine.DestroyImage(image);
+            return size;
+        }
+
+        public override string GetMiplImageId() => _miplImageId;
+
+        public override ILayer CreateLayer(string imagePath, float opacity, IMiplBlendMode blendMode, ScaleMode scaleMode)
+        {
+            var layer = new MiplLayer(this, imagePath, imagePath == null ? default : ReadImageSize(imagePath), opacity, blendMode, scaleMode);
+            _layers.Add(layer);
+            return layer;
+        }
+
+        /// <summary>
+        /// Opens the image as the document's first layer. The engine keeps no state files, so the
+        /// state settings are not read.
+        /// </summary>
+        public override void Load(string imagePath, StateSettings stateSettings)
+        {
+            IntSize size = ReadImageSize(imagePath);
+            ImagePath = imagePath;
+            _layers = new List<MiplLayer> { new MiplLayer(this, imagePath, size, 1, null, ScaleMode.Center) };
+            RaiseStateChanged(new CreatedImageState { FilePath = imagePath, Resources = new List<string>() });
+        }
+
+        private MiplLayer Find(string layerId) => _layers.FirstOrDefault(layer => layer.Id == layerId);
+
+        public override ImgMetadata GetMetadata(string layerId) => default;
+
+        public override bool MergeLayers(List<string> layerIds)
+        {
+            _layersToMerge = layerIds?.Where(id => Find(id) != null).ToList();
+            return _layersToMerge?.Count > 1;
+        }
+
+        /// <summary>
+        /// The layers to merge become the lowest of them, which keeps its edits.
+        /// </summary>
+        public override string FinalizeMergeLayers()
+        {
+            if (!(_layersToMerge?.Count > 1)) return null;
+            MiplLayer kept = _layers.First(layer => _layersToMerge.Contains(layer.Id));
+            _layers.RemoveAll(layer => layer != kept && _layersToMerge.Contains(layer.Id));
+            _layersToMerge = null;
+            RaiseMergeLayerFinished();
+            return kept.Id;
+        }
+
+        public override void BeginEditLayerProperties(string layerId) => _mode = "LayerProperties";
+        public override void FinishEditLayerProperties(string layerId) => _mode = null;
+        public override void UpdatePostCropVignette(string layerId) { }
+
+        public override void RemoveLayer(string layerId)
+        {
+            MiplLayer layer = Find(layerId);
+            if (layer == null) return;
+            _removedLayers[layerId] = layer;
+            _layers.Remove(layer);
+        }
+
+        public override string DuplicateLayer(string layerId)
+        {
+            MiplLayer layer = Find(layerId);
+            if (layer == null) return null;
+            MiplLayer copy = layer.Copy(false);
+            _layers.Insert(_layers.IndexOf(layer) + 1, copy);
+            return copy.Id;
+        }
+
+        public override void RemoveInactiveEdits(string layerId) => Find(layerId)?.RemoveInactiveEdits();
+
+        public override void ResetLayer(string layerId)
+        {
+            Find(layerId)?.ResetEditCollection();
+            Find(layerId)?.ResetLayerProperties();
+        }
+
+        public override void ResurrectLayer(string layerId, int position)
+        {
+            if (!_removedLayers.Remove(layerId, out MiplLayer layer)) return;
+            _layers.Insert(Math.Clamp(position, 0, _layers.Count), layer);
+        }
+
+        public override string StoreState()
+        {
+            string id = Guid.NewGuid().ToString();
+            _states[id] = _layers.Select(layer => layer.Copy(true)).ToList();
+            return id;
+        }
+
+        public override bool RestoreState(string stateId)
+        {
+            if (stateId == null || !_states.TryGetValue(stateId, out var layers)) return false;
+            _layers = layers.Select(layer => layer.Copy(true)).ToList();
+            RaiseStateRestored((int)ProcessingStatusEnum.Finish);
+            return true;
+        }
+
+        public override void ResetState()
+        {
+            _layers.RemoveRange(Math.Min(1, _layers.Count), Math.Max(0, _layers.Count - 1));
+            _layers.ForEach(layer => { layer.ResetEditCollection(); layer.ResetLayerProperties(); });
+            _crop = null;
+            _preset = null;
+            RaiseStateReseted();
+        }
+
+        public override void FinishCurrentEdit(string layerId) { }
+        public override void GetImageDetection(string layerId) => RaiseImageDetectionChanged(default);
+
+        public override void ApplyWhitePreset(PresetSettings settings, IEnumerable<string> lockedTools)
+        {
+            RaisePresetApplyingStatusChanged((int)ProcessingStatusEnum.Start);
+            _preset = settings;
+            RaisePresetApplyingStatusChanged((int)ProcessingStatusEnum.Finish);
+        }
+
+        /// <summary>
+        /// The engine writes presets in its own format, which the stand-in has not: the preset is
+        /// named and placed but no file is written.
+        /// </summary>
+        public override void CreatePreset(SavePresetSettings settings) =>
+            RaisePresetCreated(new PresetInfo(settings.Name, Guid.NewGuid().ToString(), settings.FolderPath, 1));
+
+        public override PresetInfo GetPresetInfo() =>
+            _preset == null ? default : new PresetInfo(Path.GetFileNameWithoutExtension(_preset.Path), null, _preset.DirectoryName, _preset.Amount);
+
+        public override bool HasOnlyPresetChanges() => _preset != null && _layers.All(layer => layer.GetEdits().Count == 0);
+        public override IReadOnlyCollection<ExtendedLayerInfo> GetLayersInfo() => _layers.Select(_ => new ExtendedLayerInfo()).ToList();
+
+        public override void MoveLayers(int sourceIdx, int destinationId)
+        {
+            _api.MoveLayers((ulong)sourceIdx, (ulong)destinationId);
+            MiplLayer layer = _layers[sourceIdx];
+            _layers.RemoveAt(sourceIdx);
+            _layers.Insert(destinationId, layer);
+        }
+
+        public override void DumpState() => _api.DumpState();
+        public override void CancelRender() => _api.CancelRender();
+        public override void CancelBackgroundRemove() => _api.CancelBackgroundRemove();
+        public override void CancelTiledRender(string layerId) { }
+        public override void ForceShutDown() => _api.ForceShutDown();
+        public override void PreProcessTool(ToolDescription toolDescription, string layerId, string editId) { }
+        public override void CancelProcessTool(ToolDescription toolDescription, string layerId, string editId) { }
+
+        public override void ExportCurrentImageToDNG(string path, int rating, CancellationTokenSource tokenSource = null) =>
+            RaiseExportStatusChanged(false, "The engine writes no DNG.");
+
+        public override void SetContext(ImageContext imageContext)
+        {
+            Context = imageContext;
+            RaiseSetContextStatusChanged((int)ProcessingStatusEnum.Finish);
+        }
+
+        public override void SetColorProfile(string profile) => ColorProfile = profile;
+
+        public override void BeginDrawingForLayer(string layerId) => _mode = "Drawing";
+        public override void BeginDrawingForEffectMask(string editId, string layerId, int effectMaskID) => _mode = "Drawing";
+        public override void BeginDrawingForEdit(string editId, string layerId) => _mode = "Drawing";
+
+        public override void FinishDrawing()
+        {
+            _mode = null;
+            RaiseDrawingFinished();
+        }
+
+        public override void StartStroke() { }
+        public override void Stroke(Offset point, RoundBrushSettings brushSetting) => RaiseBrushRendered();
+
+        public override string FinishStroke()
+        {
+            RaiseStrokeFinished();
+            return StoreMask();
+        }
+
+        public override void SetBrushMode(BrushModesEnum mode) => BrushMode = mode;
+
+        private string Store(object value)
+        {
+            string id = Guid.NewGuid().ToString();
+            _stored[id] = value;
+            return id;
+        }
+
+        public override void RestoreMask(string maskId) { }
+        public override string StoreMask() => Store("mask");
+        public override string ClearMask() => Store("mask");
+        public override string FillMask() => Store("mask");
+        public override string InvertMask() => Store("mask");
+        public override void SetShowMask(bool isShowMask) => IsMaskShown = isShowMask;
+        public override void SetMaskFeatherExpandDensity(float feather, float expand, float density) { }
+        public override MaskSettings GetMaskSettingForLayer(string layerId) => default;
+        public override MaskSettings GetMaskSettingForEdit(string layerId, string editId) => default;
+        public override void CopyMask() => _api.CopyMask();
+        public override void PasteMask() => _api.PasteMask();
+
+        public override void AppendRadialGradient(Offset point, float rotation, float innerRadius, float outerRadius, float aspectRatio, bool invert, bool applyToPreview) { }
+        public override void AppendGradient(float blend, Offset point, float rotation, bool applyToPreview, bool subtract) { }
+        public override void AppendLuminosity(LuminositySettings settings, bool applyToPreview) => _api.AddLuminosity(settings, applyToPreview);
+        public override void ResetLuminosityMask() => _api.ResetLuminosityMask();
+        public override void InitLuminosityMasking() => RaiseLuminosityMaskingInitialized(true);
+        public override void InitColorSelection() => RaiseColorSelectionMaskingInitialized(true);
+        public override void SetColorSelectionColor(PixelRGBFloat color, bool applyToPreview) { }
+        public override void SetColorSelectionRange(float range, bool applyToPreview) => _api.SetColorSelectionRange(range, applyToPreview);
+        public override SelectedPixel GetColorForPickedPoint(string layerId, IntPoint point) => default;
+        public override void ResetColorSelection() => _api.ResetColorSelection();
+        public override void BeginCompareBlindMode() => _api.BeginCompareBlindMode();
+        public override void FinishCompareBlindMode() => _api.FinishCompareBlindMode();
+        public override void BeginCloneAndStampModeOnLayer(string layerId) => _mode = "CloneAndStamp";
+        public override void SetClonePoint(Offset clonePoint) { }
+        public override void SetStampPoint(Offset stampPoint) { }
+        public override void Preview(Offset point, RoundBrushSettings brushSettings) { }
+        public override void CancelPreview() => _api.CancelPreview();
+        public override void FinishCloneAndStampMode() { _mode = null; _api.FinishCloneAndStampMode(); }
+        public override string StoreCloneAndStamp() => Store("clone");
+        public override void RestoreCloneAndStamp(string cloneId) { }
+        public override string StoreErase() => Store("erase");
+        public override void RestoreErase(string eraseId) { }
+
+        // The engine loads no ML framework: no object is found.
+        public override void ObtainAiMaskingObjects() => RaiseAiMaskingObtained(Array.Empty<AIMaskingObject>());
+        public override void HasAiObject(AIMaskingObject maskingObject) => RaiseHasAiObject(false);
+        public override void AddObjectMask(AIMaskingObject maskingObject) => _api.AddObjectMask(maskingObject);
+        public override void TakeAwayObjectMask(AIMaskingObject maskingObject) => _api.TakeAwayObjectMask(maskingObject);
+        public override void StartDetectSAMPreview() => RaiseSAMPreviewsDetected(false);
+        public override void FinishSAMPreviewMode() => _api.FinishSAMPreviewMode();
+        public override void ToggleObjectAtPoint(Offset point) { }
+        public override void PreviewObjectAtPoint(Offset point) { }
+        public override void CancelMaskingPreview() => _api.CancelMaskingPreview();
+        public override void RemoveBackgroundForObject(AIMaskingObject maskingObject) => RaiseBackgroundRemoved();
+        public override void SetRefinementMode(RefinementMode mode) => _api.SetRefinementMode(mode);
+        public override void SetTransparentBackground(bool isTransparent) => IsTransparentBackground = isTransparent;
+        public override void StartBackgroundRemovalPreview() => RaiseBackgroundRemovalObtained(Array.Empty<AIMaskingObject>());
+        public override void RemoveBackgroundForMask() => RaiseMaskBackgroundRemoved();
+        public override TemperatureTint GetWhiteBalanceForPickedPoint(string layerId, IntPoint point) => default;
+        public override LuminositySettings CalculateLuminosityBrackets(string layerId, IntPoint point) => default;
+
+        public override void GenerateDataForPartialImage(string layerId, IntSize size, IntPoint imageCenter) { }
+
+        public override void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource tokenSource = null) =>
+            RaiseExportStatusChanged(false, "The engine renders nothing.");
+
+        public override Dictionary<string, List<IParameter>> GetToolParameters(string layerId, ToolDescription toolDescription)
+        {
+            var result = new Dictionary<string, List<IParameter>>();
+            foreach (IEdit edit in Find(layerId)?.GetEdits().Where(e => e.Name == toolDescription.ToolName) ?? Enumerable.Empty<IEdit>())
+                foreach (var pair in Find(layerId).GetEditParameters(edit.Id))
+                    result[pair.Key] = pair.Value;
+            return result;
+        }
+
+        public override void GenerateDataWithoutCrop(IntSize size) { }
+        public override void SetCropDescription(ICropAdjustment cropAdjustment) => _crop = cropAdjustment?.Copy();
+        public override ICropAdjustment GetCropDescription() => _crop?.Copy() ?? new CropAdjustment { CropSize = _layers.FirstOrDefault()?.Size ?? default };
+        public override void GetAutoHorizonAngle(string layerId) => RaiseAutoHorizonAngleChanged(0);
+
+        public override void GetAutoCropRect(string layerId, float aspectX, float aspectY, IntSize originalSize) =>
+            RaiseAutoCropRectChanged(new IntRect(0, 0, originalSize.Width, originalSize.Height));
+
+        public override void DisableHighResolution() => _api.DisableHighResolution();
+        public override void EnableHighResolution() => _api.EnableHighResolution();
+        public override void SetShowHotPixels(bool isShow) => ShowHotPixels = isShow;
+        public override void SetShowColdPixels(bool isShow) => ShowColdPixels = isShow;
+
+        public override bool SetLockedPaidTools(IEnumerable<string> lockedTools)
+        {
+            LockedTools = lockedTools?.ToList() ?? new List<string>();
+            return true;
+        }
+
+        public override void StartSetup() => _api.StartSetup();
+        public override void FinishSetup() => _api.FinishSetup();
+        public override void ShutDown() => _api.ShutDown();
+        public override void SetImageGUID(string guid) => ImageGuid = guid;
+        protected override void DisposeNative() => _api.Dispose();
+    }
+}

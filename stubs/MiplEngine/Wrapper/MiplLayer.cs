@@ -1,0 +1,252 @@
+// Stand-in for the engine wrapper's layer and edits (part of the image engine's wrapper, not rebuilt):
+// it keeps what is set on a layer (opacity, blend mode, transform, its edits and their effect
+// parameters) and gives it back; nothing is rendered.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Common.ImageProcessing.Base;
+using Common.ImageProcessing.Base.Edits;
+using Common.ImageProcessing.Base.Parameters;
+using Common.ImageProcessing.Primitives;
+
+namespace MiplWrapper
+{
+    /// <summary>
+    /// An effect parameter as the engine gives it back.
+    /// </summary>
+    public sealed class MiplEditParameter(string name, float value, object optionalData) : IParameter
+    {
+        public string GetName() => name;
+        public float GetValue() => value;
+        public object GetOptionalData() => optionalData;
+        public float GetDefaultValue() => 0;
+    }
+
+    /// <summary>
+    /// An edit of a layer: one tool's effects and the parameters set on them.
+    /// </summary>
+    public sealed class MiplEdit : IEdit
+    {
+        internal readonly Dictionary<string, Dictionary<string, MiplEditParameter>> Effects = new();
+
+        public MiplEdit(string name, IEnumerable<string> effectIds)
+        {
+            Name = name;
+            foreach (string effectId in effectIds ?? Enumerable.Empty<string>())
+                Effects[effectId] = new Dictionary<string, MiplEditParameter>();
+        }
+
+        public string Id { get; private init; } = Guid.NewGuid().ToString();
+        public string Name { get; }
+        public bool IsCurrent { get; internal set; }
+        public bool HasMask { get; internal set; }
+        public bool IsReseted => Effects.Values.All(parameters => parameters.Values.All(p => p.GetValue() == p.GetDefaultValue()));
+        public bool IsLocked { get; internal set; }
+        public bool IsEnabled { get; internal set; } = true;
+        public IReadOnlyCollection<PrettyName> PrettyNames => Effects.Keys.Select(effect => new PrettyName(effect, Name)).ToList();
+
+        internal Dictionary<string, List<IParameter>> GetParameters() =>
+            Effects.ToDictionary(pair => pair.Key, pair => pair.Value.Values.Cast<IParameter>().ToList());
+
+        internal MiplEdit Copy(bool keepId)
+        {
+            var copy = new MiplEdit(Name, Effects.Keys) { Id = keepId ? Id : Guid.NewGuid().ToString(), HasMask = HasMask, IsLocked = IsLocked, IsEnabled = IsEnabled };
+            foreach (var effect in Effects)
+                copy.Effects[effect.Key] = new Dictionary<string, MiplEditParameter>(effect.Value);
+            return copy;
+        }
+    }
+
+    /// <summary>
+    /// A layer of a composer's document.
+    /// </summary>
+    public sealed class MiplLayer : BaseLayer
+    {
+        private readonly MiplComposer _composer;
+        private readonly Dictionary<string, List<MiplEdit>> _storedEdits = new();
+        private readonly Dictionary<string, MiplEdit> _removedEdits = new();
+        private readonly Dictionary<string, MiplLayer> _storedProperties = new();
+        private List<MiplEdit> _edits = new();
+        private MiplEdit _current;
+        private string _id = Guid.NewGuid().ToString();
+
+        internal MiplLayer(MiplComposer composer, string imagePath, IntSize size, float opacity, IMiplBlendMode blendMode, ScaleMode scaleMode)
+        {
+            _composer = composer;
+            ImagePath = imagePath;
+            Size = size;
+            Opacity = opacity;
+            BlendMode = blendMode;
+            ScaleMode = scaleMode;
+        }
+
+        internal string ImagePath { get; }
+        internal IntSize Size { get; }
+        internal float Opacity { get; private set; }
+        internal IMiplBlendMode BlendMode { get; private set; }
+        internal ScaleMode ScaleMode { get; private set; }
+        internal MatrixData Transform { get; private set; }
+        internal bool IsEnabled { get; private set; } = true;
+        internal bool FlippedHorizontally { get; private set; }
+        internal bool FlippedVertically { get; private set; }
+        internal bool InEraseMode { get; private set; }
+
+        public override string Id => _id;
+        public override bool IsMonochrome => false;
+
+        internal MiplLayer Copy(bool keepId)
+        {
+            var copy = (MiplLayer)MemberwiseClone();
+            copy._id = keepId ? _id : Guid.NewGuid().ToString();
+            copy._edits = _edits.Select(edit => edit.Copy(keepId)).ToList();
+            copy._current = copy._edits.FirstOrDefault(edit => edit.IsCurrent);
+            return copy;
+        }
+
+        public override IEdit CreateEdit(ToolDescription toolDescription)
+        {
+            var edit = new MiplEdit(toolDescription.ToolName, toolDescription.EffectIds);
+            _edits.Add(edit);
+            SetCurrent(edit);
+            RaiseAddEditStatusChanged((int)ProcessingStatusEnum.Finish, toolDescription.ToolName);
+            return edit;
+        }
+
+        private void SetCurrent(MiplEdit edit)
+        {
+            _edits.ForEach(e => e.IsCurrent = e == edit);
+            _current = edit;
+        }
+
+        public override void Disable() => IsEnabled = false;
+        public override void Enable() => IsEnabled = true;
+        public override void DisableCurrentEdit() { if (_current != null) _current.IsEnabled = false; }
+        public override void EnableCurrentEdit() { if (_current != null) _current.IsEnabled = true; }
+        public override void Dispose() { }
+        public override void FlipHorizontally() => FlippedHorizontally = !FlippedHorizontally;
+        public override void FlipVertically() => FlippedVertically = !FlippedVertically;
+        public override IMiplBlendMode GetBlendMode() => BlendMode;
+        public override IEdit GetCurrentEdit() => _current;
+        public override bool GetCurrentEditHasMask() => _current?.HasMask ?? false;
+        public override MatrixData GetDefaultTransform() => new MatrixData();
+        public override bool GetCurrentEditHasDefaultParameters() => _current?.IsReseted ?? true;
+        public override bool GetEditHasDefaultParameters(string editId) => _edits.FirstOrDefault(e => e.Id == editId)?.IsReseted ?? true;
+        public override Dictionary<string, List<IParameter>> GetEditParameters(string editId) =>
+            _edits.FirstOrDefault(e => e.Id == editId)?.GetParameters() ?? new Dictionary<string, List<IParameter>>();
+        public override IReadOnlyCollection<IEdit> GetEdits() => _edits.ToList();
+        public override float GetOpacity() => Opacity;
+        public override ScaleMode GetOriginalScaleMode() => ScaleMode;
+        public override Dictionary<string, List<IParameter>> GetParametersForCurrentEdit() =>
+            _current?.GetParameters() ?? new Dictionary<string, List<IParameter>>();
+        public override IntSize GetSize() => Size;
+        public override MatrixData GetTransform() => Transform ?? GetDefaultTransform();
+        public override bool HasDefaultProperties() => Opacity == 1 && Transform == null && !FlippedHorizontally && !FlippedVertically;
+        public override void Remove() => _composer.RemoveLayer(Id);
+
+        public override void RemoveCurrentEdit()
+        {
+            if (_current == null) return;
+            _removedEdits[_current.Id] = _current;
+            _edits.Remove(_current);
+            _current = null;
+        }
+
+        public override void ResetCurrentEdit() { foreach (var parameters in _current?.Effects.Values ?? Enumerable.Empty<Dictionary<string, MiplEditParameter>>()) parameters.Clear(); }
+
+        public override string StoreCurrentEdit()
+        {
+            if (_current == null) return null;
+            string id = Guid.NewGuid().ToString();
+            _removedEdits[id] = _current.Copy(true);
+            return id;
+        }
+
+        public override void ResetEditCollection() { _edits = new List<MiplEdit>(); _current = null; }
+
+        public override void RestoreEditCollection(string editCollectionId)
+        {
+            if (editCollectionId == null || !_storedEdits.TryGetValue(editCollectionId, out var edits)) return;
+            _edits = edits.Select(edit => edit.Copy(true)).ToList();
+            _current = _edits.FirstOrDefault(edit => edit.IsCurrent);
+        }
+
+        public override string StoreEditCollection()
+        {
+            string id = Guid.NewGuid().ToString();
+            _storedEdits[id] = _edits.Select(edit => edit.Copy(true)).ToList();
+            return id;
+        }
+
+        public override Task<bool> RestoreCurrentEditAsync(string editId)
+        {
+            if (editId == null || !_removedEdits.TryGetValue(editId, out MiplEdit stored)) return Task.FromResult(false);
+            MiplEdit edit = stored.Copy(true);
+            int index = _edits.FindIndex(e => e.Id == edit.Id);
+            if (index >= 0) _edits[index] = edit; else _edits.Add(edit);
+            SetCurrent(edit);
+            RaiseCurrentEditStatusChanged((int)ProcessingStatusEnum.Finish);
+            return Task.FromResult(true);
+        }
+
+        public override void ResurrectAndApplyEdit(string editId)
+        {
+            if (editId == null || !_removedEdits.TryGetValue(editId, out MiplEdit edit) || _edits.Contains(edit)) return;
+            _edits.Add(edit);
+            SetCurrent(edit);
+        }
+
+        public override void RemoveInactiveEdits() => _edits.RemoveAll(edit => !edit.IsEnabled);
+        public override void ResetLayerProperties() { Opacity = 1; Transform = null; FlippedHorizontally = FlippedVertically = false; }
+
+        public override string StoreLayerProperties()
+        {
+            string id = Guid.NewGuid().ToString();
+            _storedProperties[id] = (MiplLayer)MemberwiseClone();
+            return id;
+        }
+
+        public override void RestoreLayerProperties(string storedLayerPropertiesId)
+        {
+            if (storedLayerPropertiesId == null || !_storedProperties.TryGetValue(storedLayerPropertiesId, out MiplLayer stored)) return;
+            Opacity = stored.Opacity; BlendMode = stored.BlendMode; ScaleMode = stored.ScaleMode; Transform = stored.Transform;
+            FlippedHorizontally = stored.FlippedHorizontally; FlippedVertically = stored.FlippedVertically;
+        }
+
+        public override void SetAutoScale(ScaleMode scaleMode) => ScaleMode = scaleMode;
+        public override void SetBlendMode(IMiplBlendMode miplBlendMode) => BlendMode = miplBlendMode;
+
+        public override void SetCurrentEdit(string editId)
+        {
+            SetCurrent(_edits.FirstOrDefault(e => e.Id == editId));
+            RaiseCurrentEditStatusChanged((int)ProcessingStatusEnum.Finish);
+        }
+
+        public override void SetCurrentEditEffectParameter(string effectName, string paramName, float value, object optionalData)
+        {
+            if (_current == null) return;
+            if (!_current.Effects.TryGetValue(effectName, out var parameters))
+                _current.Effects[effectName] = parameters = new Dictionary<string, MiplEditParameter>();
+            parameters[paramName] = new MiplEditParameter(paramName, value, optionalData);
+            RaiseToolProcessingStatusChanged((int)ProcessingStatusEnum.Finish, _current.Name);
+        }
+
+        public override void SetCurrentEditEffectParameters(List<Tuple<string, string, float>> parameters)
+        {
+            foreach (var (effect, name, value) in parameters)
+                SetCurrentEditEffectParameter(effect, name, value, null);
+        }
+
+        public override void SetOpacity(float opacity) => Opacity = opacity;
+        public override void SetTransform(MatrixData matrixData) => Transform = matrixData;
+
+        public override void BeginEraseModeOnLayer() => InEraseMode = true;
+        // The engine loads no ML framework: wires, dust and masked areas are not erased.
+        public override void EraseWires() => RaiseEraseWiresRequested(ImageInpaintStatuses.Canceled);
+        public override void EraseDust() => RaiseEraseDustRequested(ImageInpaintStatuses.Canceled);
+        public override void EraseMasked() => RaiseEraseMaskedRequested(ImageInpaintStatuses.Canceled);
+        public override void RestoreMasked() { }
+        public override void FinishEraseMode() => InEraseMode = false;
+        public override void ObtainAutoDevelopParameters() => RaiseAutoDevelopObtained(new Dictionary<string, List<IParameter>>());
+    }
+}

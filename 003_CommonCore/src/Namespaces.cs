@@ -237,3 +237,10 @@ namespace Common.Core.Presets.DataModels
     {
     }
 }
+
+namespace Common.Core.Services.ImageProcessing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -370,3 +370,10 @@ namespace Common.Infrastructure.ImageProcessing.Processors
     {
     }
 }
+
+namespace Common.Infrastructure.Tools
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

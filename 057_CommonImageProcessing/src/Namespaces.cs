@@ -34,3 +34,17 @@ namespace Common.ImageProcessing.Processing
     {
     }
 }
+
+namespace Common.ImageProcessing.Common.LayerDetection
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.ImageProcessing.Parameters.PropertyDescriptor
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

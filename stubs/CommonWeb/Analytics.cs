@@ -8,6 +8,16 @@ namespace Common.Web.Helpers
 {
     public static class Analytics
     {
+        /// <summary>
+        /// A technical report (performance logs, the start's data); it is written to the log, which
+        /// counts as sent.
+        /// </summary>
+        public static Task<bool> SendTechnicalAsync(Common.Infrastructure.Enums.Analytics.TechnicalAnalyticsName name, object data)
+        {
+            Log.Info($"Analytics: {name} {data}");
+            return Task.FromResult(true);
+        }
+
         public static void Send(AnalyticsEventsEnum analyticsEvent)
         {
             Log.Info("Analytics: " + analyticsEvent);

@@ -29,6 +29,23 @@ namespace Common.Core.Interfaces
 		event Action ImageUpdated;
 
 		/// <summary>
+		/// Raised with the document's identifier and file when an image starts loading.
+		/// </summary>
+		event Action<string, string> StartLoadingImage;
+
+		void SetStartLoadingImage(string imageGuid, string imageFilePath);
+
+		/// <summary>
+		/// Tells that the engine started a render of the image.
+		/// </summary>
+		void RenderStarted();
+
+		/// <summary>
+		/// Whether the image is drawn by the GL view.
+		/// </summary>
+		void SetRenderGLView(bool isGLView);
+
+		/// <summary>
 		/// These are settable properties, not events. Assigning one replaces the previous delegate.
 		/// Each returns a nullable long, as the RenderImage methods below do.
 		/// </summary>

@@ -51,6 +51,15 @@ namespace Common.Core.Managers
         public event Action<ImageStateInfo> ImageStateInfoChanged;
         public event Action ImageUpdating;
         public event Action ImageUpdated;
+        public event Action<string, string> StartLoadingImage;
+
+        public bool IsRenderGLView { get; private set; }
+
+        public void SetStartLoadingImage(string imageGuid, string imageFilePath) => StartLoadingImage?.Invoke(imageGuid, imageFilePath);
+
+        public void RenderStarted() => ImageUpdating?.Invoke();
+
+        public void SetRenderGLView(bool isGLView) => IsRenderGLView = isGLView;
 
         public RenderManager(IUIController uiController)
         {

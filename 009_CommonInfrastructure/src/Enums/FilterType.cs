@@ -104,5 +104,6 @@ namespace Common.Infrastructure.Enums
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,
         Error = Unknown,
+        None = Unknown,
     }
 }

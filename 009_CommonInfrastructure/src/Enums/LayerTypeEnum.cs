@@ -14,6 +14,7 @@ namespace Common.Infrastructure.Enums
         ImageLayer = Image,
         AdjustmentLayer = Adjustment,
         BackgroundImage = Image,
-        BackgroundLayer = Image
+        BackgroundLayer = Image,
+        File = Image
     }
 }

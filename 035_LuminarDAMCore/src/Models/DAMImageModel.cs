@@ -89,6 +89,8 @@ namespace Luminar.DAM.Core.Models
 
         public int TutorialId => DBImage.UserAttributes.TutorialId;
 
+        public bool IsImageTutorial => TutorialId != 0;
+
         public long LastEditTimestamp => DBImage.UserAttributes.EditDate;
 
         public RawJpgType RawJpgType { get; private set; }
@@ -110,6 +112,20 @@ namespace Luminar.DAM.Core.Models
         public List<string> StateResources { get; private set; } = new List<string>();
 
         public void SetStateResources(List<string> resources) => StateResources = resources ?? new List<string>();
+
+        /// <summary>
+        /// The state joins the image's saved states, which are written with the current one.
+        /// </summary>
+        public void SaveImageState(IDBImageStateWrapper savingState)
+        {
+            if (savingState == null || States.Contains(savingState))
+            {
+                return;
+            }
+
+            States.Add(savingState);
+            _dbManager.SetImageStatesAsync(this, States, States.IndexOf(CurrentState));
+        }
 
         public void SetCurrentState(ImageStateArgs imageStateArgs)
         {

@@ -68,6 +68,21 @@ namespace Luminar.DAM.Core.Models
         int TutorialId { get; }
 
         /// <summary>
+        /// Whether the image is one of a tutorial's.
+        /// </summary>
+        bool IsImageTutorial { get; }
+
+        /// <summary>
+        /// The resource files of the current state, as it was saved.
+        /// </summary>
+        List<string> StateResources { get; }
+
+        /// <summary>
+        /// Keeps a state of the image among its saved states.
+        /// </summary>
+        void SaveImageState(IDBImageStateWrapper savingState);
+
+        /// <summary>
         /// When the image was last edited, in seconds since 1970; 0 when never.
         /// </summary>
         long LastEditTimestamp { get; }

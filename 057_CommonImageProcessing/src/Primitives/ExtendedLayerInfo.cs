@@ -1,3 +1,5 @@
+using Common.ImageProcessing.Base;
+
 namespace Common.ImageProcessing.Primitives;
 
 /// <summary>
@@ -5,4 +7,13 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class ExtendedLayerInfo
 {
+    public ILayer Layer { get; init; }
+
+    public string ImagePath { get; init; }
+
+    public bool IsEnable { get; init; }
+
+    public bool HasMask { get; init; }
+
+    public bool IsBaseLayer { get; init; }
 }

@@ -5,4 +5,19 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public readonly struct ImageContext
 {
+    public ImageContext(IntSize size, IntRect roi)
+    {
+        Size = size;
+        ROI = roi;
+    }
+
+    /// <summary>
+    /// The size the visible region is rendered at.
+    /// </summary>
+    public IntSize Size { get; }
+
+    /// <summary>
+    /// The visible region of the image.
+    /// </summary>
+    public IntRect ROI { get; }
 }

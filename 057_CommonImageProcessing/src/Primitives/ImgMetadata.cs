@@ -5,4 +5,5 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public readonly struct ImgMetadata
 {
+    public float ISO { get; init; }
 }

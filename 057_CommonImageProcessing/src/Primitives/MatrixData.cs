@@ -5,4 +5,15 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class MatrixData
 {
+    public double M11 { get; set; } = 1;
+
+    public double M12 { get; set; }
+
+    public double M21 { get; set; }
+
+    public double M22 { get; set; } = 1;
+
+    public double OffsetX { get; set; }
+
+    public double OffsetY { get; set; }
 }

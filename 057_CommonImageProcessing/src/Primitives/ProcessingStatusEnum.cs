@@ -11,5 +11,7 @@ public enum ProcessingStatusEnum
     Started = Start,
     Active = Start,
     Stoped = Finish,
-    Completed = Finish
+    Completed = Finish,
+    ProcessingStarted = Start,
+    Processing = Start
 }

@@ -13,5 +13,12 @@ public enum ProcessingType
     RestoreState,
     CPUEffectUpdateGlobalization,
     DepthMask,
-    FocusDistance
+    FocusDistance,
+    // A tool's own processing, which no layer status names.
+    Tool,
+    // The names the image composer and the layers use.
+    Edit = AddEdit,
+    ImageRendering = RestoreState,
+    SettingPreset = ApplyPreset,
+    UpdatingRegion = SetContext
 }

@@ -6,5 +6,9 @@ namespace Common.ImageProcessing.Primitives;
 public enum WrapRenderResultStatusEnum
 {
     OK = 0,
-    RENDER_ERROR = 1
+    RENDER_ERROR = 1,
+    // The names the composers and their callers use.
+    NoError = OK,
+    Success = OK,
+    StatusOK = OK
 }

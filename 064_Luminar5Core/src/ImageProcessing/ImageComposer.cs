@@ -48,10 +48,14 @@ using DBCoreWinWrapper;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 using Luminar5.Core.Layers;
 
 using Prism.Events;
+
+using ICropAdjustment = Common.ImageProcessing.Primitives.ICropAdjustment;
+using ILayer = Common.ImageProcessing.Base.ILayer;
 
 namespace Luminar5.Core.ImageProcessing
 {

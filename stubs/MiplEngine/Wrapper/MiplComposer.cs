@@ -1,5 +1,5 @@
 // Stand-in for the engine wrapper's composer (part of the image engine's wrapper, not rebuilt): it
-// opens the image through the stand-in engine, keeps what is set (layers and their order, edits,
+// opens the image through the stand-in engine, keeps in memory what is set (layers and their order, edits,
 // stored states, masks, crop, context, colour profile, locked tools) and gives it back. It renders
 // nothing, finds no objects and loads no ML framework.
 using System;
@@ -82,7 +82,6 @@ namespace MiplWrapper
             IntSize size = ReadImageSize(imagePath);
             ImagePath = imagePath;
             _layers = new List<MiplLayer> { new MiplLayer(this, imagePath, size, 1, null, ScaleMode.Center) };
-            RaiseStateChanged(new CreatedImageState { FilePath = imagePath, Resources = new List<string>() });
         }
 
         private MiplLayer Find(string layerId) => _layers.FirstOrDefault(layer => layer.Id == layerId);
@@ -188,7 +187,8 @@ namespace MiplWrapper
             _preset == null ? default : new PresetInfo(Path.GetFileNameWithoutExtension(_preset.Path), null, _preset.DirectoryName, _preset.Amount);
 
         public override bool HasOnlyPresetChanges() => _preset != null && _layers.All(layer => layer.GetEdits().Count == 0);
-        public override IReadOnlyCollection<ExtendedLayerInfo> GetLayersInfo() => _layers.Select(_ => new ExtendedLayerInfo()).ToList();
+        public override IReadOnlyCollection<ExtendedLayerInfo> GetLayersInfo() => _layers.Select((layer, index) =>
+            new ExtendedLayerInfo { Layer = layer, ImagePath = layer.ImagePath, IsEnable = layer.IsEnabled, IsBaseLayer = index == 0 }).ToList();
 
         public override void MoveLayers(int sourceIdx, int destinationId)
         {
@@ -198,7 +198,14 @@ namespace MiplWrapper
             _layers.Insert(destinationId, layer);
         }
 
-        public override void DumpState() => _api.DumpState();
+        /// <summary>
+        /// The engine writes no state file: the state it gives back names none.
+        /// </summary>
+        public override void DumpState()
+        {
+            _api.DumpState();
+            RaiseStateChanged(new CreatedImageState { Resources = new List<string>() });
+        }
         public override void CancelRender() => _api.CancelRender();
         public override void CancelBackgroundRemove() => _api.CancelBackgroundRemove();
         public override void CancelTiledRender(string layerId) { }

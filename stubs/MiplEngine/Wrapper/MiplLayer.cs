@@ -69,6 +69,8 @@ namespace MiplWrapper
         private readonly Dictionary<string, MiplLayer> _storedProperties = new();
         private List<MiplEdit> _edits = new();
         private MiplEdit _current;
+        // The current edit while no tool's edit is: an edit of no tool.
+        private readonly MiplEdit _noEdit = new MiplEdit(string.Empty, null);
         private string _id = Guid.NewGuid().ToString();
 
         internal MiplLayer(MiplComposer composer, string imagePath, IntSize size, float opacity, IMiplBlendMode blendMode, ScaleMode scaleMode)
@@ -127,7 +129,7 @@ namespace MiplWrapper
         public override void FlipHorizontally() => FlippedHorizontally = !FlippedHorizontally;
         public override void FlipVertically() => FlippedVertically = !FlippedVertically;
         public override IMiplBlendMode GetBlendMode() => BlendMode;
-        public override IEdit GetCurrentEdit() => _current;
+        public override IEdit GetCurrentEdit() => _current ?? _noEdit;
         public override bool GetCurrentEditHasMask() => _current?.HasMask ?? false;
         public override MatrixData GetDefaultTransform() => new MatrixData();
         public override bool GetCurrentEditHasDefaultParameters() => _current?.IsReseted ?? true;

@@ -13,5 +13,25 @@ namespace Common.Core.Models.History
         /// the step.
         /// </summary>
         void AddActionToTransaction(Func<Task> undo, Func<Task> redo);
+
+        /// <summary>
+        /// Whether the edit being changed was created within the step being recorded.
+        /// </summary>
+        bool IsEditCreated { get; }
+
+        /// <summary>
+        /// Runs the action and records it as a step that undo reverts.
+        /// </summary>
+        void RecordAction(Func<Task> redo, Func<Task> undo);
+
+        /// <summary>
+        /// Records a step whose action has already run; uuid names the preset the step applied.
+        /// </summary>
+        void RecordActionWithoutExecute(Func<Task> redo, Func<Task> undo, string uuid = null);
+
+        /// <summary>
+        /// Starts a step to which later actions are added, until the next step is recorded.
+        /// </summary>
+        void StartTransaction(Func<Task> undo, Func<Task> redo);
     }
 }

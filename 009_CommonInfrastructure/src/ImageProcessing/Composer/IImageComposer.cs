@@ -131,9 +131,17 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void SetEffectParameter(string effectName, string paramName, float newValue, float oldValue, bool isPreview = false);
 
         /// <summary>
-        /// Writes the image's state; with recordHistory false no history step is made for it.
+        /// Asks the engine to write the image's state, to be saved when isNeedSave; gives the
+        /// dump's number, or 0 while dumps are stopped.
         /// </summary>
-        void DumpState(bool recordHistory = true);
+        IReadOnlyCollection<ILayerModel> GetLayers();
+
+        /// <summary>
+        /// Moves a layer from one place in the order to another, as a history step.
+        /// </summary>
+        void MoveLayers(int sourceIdx, int destinationId);
+
+        int DumpState(bool isNeedSave = false);
 
         /// <summary>
         /// Records a step that returns the current edit to the state stored before.

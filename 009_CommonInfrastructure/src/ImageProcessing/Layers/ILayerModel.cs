@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Base.Parameters;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.ImageProcessing.Layers.Edits;
 
 namespace Common.Infrastructure.ImageProcessing.Layers
 {
@@ -47,5 +51,51 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         /// Tells the layer's edits' listeners that its edits changed.
         /// </summary>
         void RaiseEditsChanged();
+
+        bool IsBaseLayer { get; }
+
+        bool IsRawMode { get; }
+
+        IntSize GetSize();
+
+        void Enable();
+
+        void Disable();
+
+        bool HasDefaultProperties();
+
+        IEditModel[] GetEdits();
+
+        IEditModel CreateEdit(ToolDescription toolDescription);
+
+        IEditModel GetCurrentEdit();
+
+        void SetCurrentEdit(IEditModel edit);
+
+        void RemoveCurrentEdit();
+
+        void ResetCurrentEdit(bool raiseEvents);
+
+        Task<bool> RestoreCurrentEditAsync(string editId);
+
+        void ResurrectAndApplyEdit(string editId);
+
+        void SetEffectParameter(string effectName, string paramName, float newValue, object optionalData);
+
+        void SetEffectParameters(List<Tuple<string, string, float>> parameters);
+
+        /// <summary>
+        /// Whether the layer's edits were discarded: its current edit is of no tool while edits
+        /// remain, so a new edit starts a new collection.
+        /// </summary>
+        bool IsDiscardedEdits();
+
+        string StoreEditCollection();
+
+        void ResetEditCollection();
+
+        void RestoreEditCollection(string editCollectionId);
+
+        void ResetEdits();
     }
 }

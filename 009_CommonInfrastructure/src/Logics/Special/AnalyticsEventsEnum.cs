@@ -110,5 +110,9 @@ namespace Common.Infrastructure.Logics.Special
         Luminar_HDR_GhostReduction = 94,
         Luminar_HDR_ChromaticAberr = 95,
         Luminar_HDR_Amount = 96,
+        LayerAdd = 103,
+        LayerRemoved = 104,
+        LayerEnabled = 105,
+        LayerDisabled = 106,
     }
 }

@@ -1,0 +1,9 @@
+using Common.ImageProcessing.Base.Edits;
+using Prism.Events;
+
+namespace Common.Infrastructure.Events.UndoRedoEvents
+{
+    public class ResetAdjustmentsUndoRedoExecute : PubSubEvent<PresetInfo>
+    {
+    }
+}

@@ -51,7 +51,7 @@ namespace MiplWrapper
 
         internal MiplEdit Copy(bool keepId)
         {
-            var copy = new MiplEdit(Name, Effects.Keys) { Id = keepId ? Id : Guid.NewGuid().ToString(), HasMask = HasMask, IsLocked = IsLocked, IsEnabled = IsEnabled };
+            var copy = new MiplEdit(Name, Effects.Keys) { Id = keepId ? Id : Guid.NewGuid().ToString(), IsCurrent = IsCurrent, HasMask = HasMask, IsLocked = IsLocked, IsEnabled = IsEnabled };
             foreach (var effect in Effects)
                 copy.Effects[effect.Key] = new Dictionary<string, MiplEditParameter>(effect.Value);
             return copy;

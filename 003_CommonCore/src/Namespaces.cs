@@ -244,3 +244,17 @@ namespace Common.Core.Services.ImageProcessing
     {
     }
 }
+
+namespace Common.Core.Services.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Interfaces.Masking
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

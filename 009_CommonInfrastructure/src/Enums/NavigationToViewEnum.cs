@@ -250,6 +250,9 @@ namespace Common.Infrastructure.Enums
         MaskAI,
         FaceAI,
         AggregatedSmartFilters,
+        Scan,
+        SendToLightroom,
+        DevelopPhoto,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
@@ -259,6 +262,8 @@ namespace Common.Infrastructure.Enums
         FlipAndRotate = SetOrientation,
         Algorithms = Filters,
         RadialGradient = RadialMask,
+        RadialSettingsView = RadialMask,
+        PaintMask = Brush,
         Workspace = Filters,
         CloneNStampView = Clone,
         EraseView = Erase,

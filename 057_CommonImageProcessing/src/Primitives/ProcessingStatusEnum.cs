@@ -13,5 +13,6 @@ public enum ProcessingStatusEnum
     Stoped = Finish,
     Completed = Finish,
     ProcessingStarted = Start,
-    Processing = Start
+    Processing = Start,
+    Finished = Finish
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.DataModels.Export.Enums;
 
 namespace Common.Files.Export
@@ -15,6 +17,11 @@ namespace Common.Files.Export
         public static ObservableCollection<KeyValuePair<FileFormats, string>> GetFileFormats()
         {
             return GetValues<FileFormats>(value => value.ToString());
+        }
+
+        public static ObservableCollection<KeyValuePair<SharpenTypes, string>> GetSharpenTypes()
+        {
+            return GetValues<SharpenTypes>(value => value.ToString());
         }
 
         public static ObservableCollection<KeyValuePair<ColorSpaces, string>> GetColorSpaces()
@@ -49,10 +56,23 @@ namespace Common.Files.Export
             return GetValues<ResolutionUnits>(value => value == ResolutionUnits.PixelsPerInch ? "pixels/inch" : "pixels/cm");
         }
 
+        public static ObservableCollection<KeyValuePair<SignatureColors, string>> GetSignatureColors()
+        {
+            return GetValues<SignatureColors>(value => value.ToString());
+        }
+
+        /// <summary>
+        /// The English name of a blend mode, its words apart ("Color Dodge").
+        /// </summary>
+        public static string GetSignatureBlendModeName(SignatureBlendModes blendMode)
+        {
+            return Regex.Replace(blendMode.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
+        }
+
         private static ObservableCollection<KeyValuePair<T, string>> GetValues<T>(Func<T, string> name) where T : struct, Enum
         {
             return new ObservableCollection<KeyValuePair<T, string>>(
-                Enum.GetValues<T>().Select(value => new KeyValuePair<T, string>(value, name(value))));
+                Enum.GetValues<T>().Distinct().Select(value => new KeyValuePair<T, string>(value, name(value))));
         }
     }
 }

@@ -33,5 +33,15 @@ namespace Common.Core.Models.History
         /// Starts a step to which later actions are added, until the next step is recorded.
         /// </summary>
         void StartTransaction(Func<Task> undo, Func<Task> redo);
+
+        /// <summary>
+        /// Raised when a step is recorded, with what the step was recorded for (an image's guid, or other data).
+        /// </summary>
+        event Action<object> StepRecorded;
+
+        /// <summary>
+        /// Raised when the image moves to another history step.
+        /// </summary>
+        event Action ImageHistoryStepChanged;
     }
 }

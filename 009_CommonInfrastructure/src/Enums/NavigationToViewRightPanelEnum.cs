@@ -17,6 +17,7 @@ namespace Common.Infrastructure.Enums
         CrossDeviceEditing,
         PresetEditor,
         Insights,
-        InstrumentList
+        InstrumentList,
+        used_in_overlays_layers
     }
 }

@@ -120,5 +120,6 @@ namespace Common.Infrastructure.Logics.Special
         LayerRemoved = 104,
         LayerEnabled = 105,
         LayerDisabled = 106,
+        OverlaysCategory = 107,
     }
 }

@@ -15,6 +15,26 @@ namespace Common.Core.Models.History
         void AddActionToTransaction(Func<Task> undo, Func<Task> redo);
 
         /// <summary>
+        /// Whether the edit being changed was created within the step being recorded.
+        /// </summary>
+        bool IsEditCreated { get; }
+
+        /// <summary>
+        /// Runs the action and records it as a step that undo reverts.
+        /// </summary>
+        void RecordAction(Func<Task> redo, Func<Task> undo);
+
+        /// <summary>
+        /// Records a step whose action has already run; uuid names the preset the step applied.
+        /// </summary>
+        void RecordActionWithoutExecute(Func<Task> redo, Func<Task> undo, string uuid = null);
+
+        /// <summary>
+        /// Starts a step to which later actions are added, until the next step is recorded.
+        /// </summary>
+        void StartTransaction(Func<Task> undo, Func<Task> redo);
+
+        /// <summary>
         /// Raised when a step is recorded, with what the step was recorded for (an image's guid, or other data).
         /// </summary>
         event Action<object> StepRecorded;

@@ -116,6 +116,10 @@ namespace Common.Infrastructure.Logics.Special
         AiAssistantMessageRated = 100,
         AIAssistantInstrumentOpened = 101,
         EditPhotoTemplate = 102,
+        LayerAdd = 103,
+        LayerRemoved = 104,
+        LayerEnabled = 105,
+        LayerDisabled = 106,
         OverlaysCategory = 107,
     }
 }

@@ -12,5 +12,7 @@ public enum ProcessingStatusEnum
     Active = Start,
     Stoped = Finish,
     Completed = Finish,
+    ProcessingStarted = Start,
+    Processing = Start,
     Finished = Finish
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Common.Core.Enums;
 
 namespace Luminar.DAM.Core.Interfaces
 {
@@ -21,5 +22,16 @@ namespace Luminar.DAM.Core.Interfaces
         bool IsInBlackList(string path);
 
         List<FileInfo> GetFilteredDocumentPaths(string folderPath);
+
+        /// <summary>
+        /// The image files among the paths given that the catalogue can take; NotSupported when
+        /// one of the files is not such an image.
+        /// </summary>
+        (List<FileInfo>, ImportErrorType) GetFilteredImagePaths(IEnumerable<string> paths);
+
+        /// <summary>
+        /// The files a host program handed in that exist and are not on the black list.
+        /// </summary>
+        List<string> GetFilteredImagePathsForPlugin(IEnumerable<string> paths);
     }
 }

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Common.Core.Enums;
+using Common.Files.Helpers;
+using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics.Loggers;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Infrastructure.Interfaces;
@@ -74,6 +77,18 @@ namespace Luminar.DAM.Core.Models
             return new DirectoryInfo(folderPath).EnumerateFiles("*" + Luminar.Core.Containers.LuminarContainer.DocumentExtension)
                 .Where(x => !IsInBlackList(x.FullName))
                 .ToList();
+        }
+
+        public (List<FileInfo>, ImportErrorType) GetFilteredImagePaths(IEnumerable<string> paths)
+        {
+            List<FileInfo> files = paths.OrEmptyIfNull().Where(File.Exists).Select(x => new FileInfo(x)).ToList();
+            List<FileInfo> images = files.Where(x => ImageFileTypes.CheckFileName(x.Name) && !IsInBlackList(x.FullName)).ToList();
+            return (images, images.Count == files.Count ? ImportErrorType.NoError : ImportErrorType.NotSupported);
+        }
+
+        public List<string> GetFilteredImagePathsForPlugin(IEnumerable<string> paths)
+        {
+            return paths.OrEmptyIfNull().Where(x => File.Exists(x) && !IsInBlackList(x)).ToList();
         }
 
         public void Dispose()

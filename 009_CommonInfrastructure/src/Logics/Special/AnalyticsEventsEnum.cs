@@ -121,5 +121,8 @@ namespace Common.Infrastructure.Logics.Special
         LayerEnabled = 105,
         LayerDisabled = 106,
         OverlaysCategory = 107,
+        ImagesImported = 108,
+        AppV1UpdateShownSettings = 109,
+        LUM_164 = 110,
     }
 }

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.DataModels;

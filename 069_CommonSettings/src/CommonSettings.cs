@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Common.Files.Export;
+using Common.Files.Print;
 
 namespace Common.Settings
 {
@@ -369,6 +370,28 @@ namespace Common.Settings
             }
         }
 
+        /// <summary>
+        /// The print dialog's last choices.
+        /// </summary>
+        public PrintParameters PrintParameters
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.PrintParameters;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.PrintParameters = value;
+                    Save();
+                }
+            }
+        }
+
         public string GetCustomSkyTexture() => GetCustomTexture("Sky");
 
         public void SetCustomSkyTexture(string filePath) => SetCustomTexture("Sky", filePath);
@@ -453,6 +476,8 @@ namespace Common.Settings
             public ExportParameters ExportParameters { get; set; } = new ExportParameters();
 
             public SignatureSettings SignatureSettings { get; set; }
+
+            public PrintParameters PrintParameters { get; set; }
 
             public Dictionary<string, FavoriteCollection> FavoriteCollections { get; set; } = new Dictionary<string, FavoriteCollection>();
         }

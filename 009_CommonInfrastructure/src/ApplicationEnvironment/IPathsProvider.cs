@@ -81,5 +81,15 @@ namespace Common.Infrastructure.ApplicationEnvironment
         /// The signature images installed with the program.
         /// </summary>
         string GetDefaultSignaturesFolderPath();
+
+        /// <summary>
+        /// The ICC profiles the user imported for printing.
+        /// </summary>
+        string GetCustomIccProfilesFolderPath();
+
+        /// <summary>
+        /// The recommended ICC profiles downloaded from the profile catalogue.
+        /// </summary>
+        string GetRecommendedIccProfilesFolderPath();
     }
 }

@@ -92,6 +92,10 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         public string GetDefaultSignaturesFolderPath() => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ResourcesDirectoryName, "Signatures");
 
+        public string GetCustomIccProfilesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "IccProfiles", "Custom");
+
+        public string GetRecommendedIccProfilesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "IccProfiles", "Recommended");
+
         private string GetTemplatesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Templates");
 
         protected string GetPicturesFolderPath()

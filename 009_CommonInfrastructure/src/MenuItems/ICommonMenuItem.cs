@@ -40,5 +40,9 @@ namespace Common.Infrastructure.MenuItems
         ICommand MouseEnterCommand { get; set; }
         string Name { get; set; }
         double ImageWidth { get; set; }
+        /// <summary>
+        /// The group a list shows the entry under; entries of no group have none.
+        /// </summary>
+        string GroupName => null;
     }
 }

@@ -64,6 +64,7 @@ namespace Common.MVVM.DataModels
         public ICommand MouseEnterCommand { get; set; }
         public string Name { get; set; }
         public double ImageWidth { get; set; }
+        public string GroupName { get; protected set; }
 
         public bool IsChecked
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Input;
 using Common.MVVM.DataModels;
 using Prism.Commands;
 
@@ -13,6 +14,12 @@ namespace Common.UI.DataModels
         public NotSelectableMenuItem(string name, Action action)
             : base(name, new DelegateCommand(() => action?.Invoke()))
         {
+        }
+
+        public NotSelectableMenuItem(object group, string name, ICommand command)
+            : base(name, command)
+        {
+            GroupName = group?.ToString();
         }
     }
 }

@@ -13,5 +13,11 @@ namespace Common.UI.DataModels.Abstract
             : base(name, (ICommand)null)
         {
         }
+
+        protected CommonMenuItem(object group, string name)
+            : this(name)
+        {
+            GroupName = group?.ToString();
+        }
     }
 }

@@ -7,6 +7,10 @@ namespace Common.Infrastructure.DataModels.Print.Enums
     {
         Printer,
         PdfFile,
-        JpegFile
+        JpegFile,
+        // The names the print dialog's files use.
+        File_Pdf = PdfFile,
+        FilePdf = PdfFile,
+        File_Jpeg = JpegFile
     }
 }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
+using System.Windows.Threading;
 using Common.Files.Print;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
@@ -686,7 +687,7 @@ public class ColorProfileSectionViewModel : ObservableItem
 
     private static string? TryPickProfilePath()
     {
-        var dialog = FileDialogHelper.CreateLoadDialog("ICC Profiles".Translate() + $"|{ProfileFilter}");
+        var dialog = new Dialog(FileDialogHelper.CreateLoadDialog("ICC Profiles".Translate() + $"|{ProfileFilter}"));
         return dialog.ShowDialog() == true ? dialog.FileName : null;
     }
 

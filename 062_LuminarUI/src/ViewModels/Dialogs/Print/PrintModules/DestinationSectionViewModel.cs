@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Threading;
 using Common.Files.Print;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.Extensions;

@@ -97,6 +97,8 @@ namespace Common.Files.Export
                     return ".pdf";
                 case FileFormats.Dng:
                     return ".dng";
+                case FileFormats.HEIC:
+                    return ".heic";
                 default:
                     return ".jpg";
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Common.Core.Interfaces;
 using Common.Infrastructure.DataModels.Export.Enums;
+using Common.ExportDialog.DataModels;
 using Common.Files.Export;
 using Common.MVVM;
 using Luminar.UI.DataModels;

@@ -15,6 +15,8 @@ namespace Common.Infrastructure.DataModels.Export.Enums
         Psd,
         Pdf,
         Dng,
+        HEIC,
+        DNG = Dng,
         Jpeg = JPEG,
         Png = PNG,
         Tiff = TIFF

@@ -9,6 +9,9 @@ namespace Common.Infrastructure.DataModels.Export.Enums
         LongEdge,
         ShortEdge,
         Dimensions,
-        Original = ActualSize
+        Original = ActualSize,
+        Actual = ActualSize,
+        Long = LongEdge,
+        Short = ShortEdge
     }
 }

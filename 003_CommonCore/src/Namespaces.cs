@@ -238,6 +238,13 @@ namespace Common.Core.Presets.DataModels
     }
 }
 
+namespace Common.Core.Services.ImageProcessing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Core.Services.Interfaces
 {
     internal static class NamespaceHolder

@@ -371,6 +371,13 @@ namespace Common.Infrastructure.ImageProcessing.Processors
     }
 }
 
+namespace Common.Infrastructure.Tools
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Infrastructure.Abstract
 {
     internal static class NamespaceHolder

@@ -8,6 +8,16 @@ namespace Common.Web.Helpers
 {
     public static class Analytics
     {
+        /// <summary>
+        /// A technical report (performance logs, the start's data); it is written to the log, which
+        /// counts as sent.
+        /// </summary>
+        public static Task<bool> SendTechnicalAsync(Common.Infrastructure.Enums.Analytics.TechnicalAnalyticsName name, object data)
+        {
+            Log.Info($"Analytics: {name} {data}");
+            return Task.FromResult(true);
+        }
+
         public static void Send(AnalyticsEventsEnum analyticsEvent)
         {
             Log.Info("Analytics: " + analyticsEvent);
@@ -16,6 +26,14 @@ namespace Common.Web.Helpers
         public static void Send(AnalyticsEventsEnum analyticsEvent, string label)
         {
             Log.Info($"Analytics: {analyticsEvent} {label}");
+        }
+
+        /// <summary>
+        /// An event of a category, with its label.
+        /// </summary>
+        public static void Send(AnalyticsEventsEnum analyticsEvent, Common.Enums.Analytics.AnalyticsEventCategory category, string label = null)
+        {
+            Log.Info($"Analytics: {analyticsEvent} [{category}] {label}");
         }
 
         /// <summary>

@@ -110,9 +110,11 @@ namespace Common.Infrastructure.Enums
         RawDevelopReference,
         Distractions,
         PortraitEnhancer,
+        DevelopRaw,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,
         Error = Unknown,
+        None = Unknown,
     }
 }

@@ -272,6 +272,7 @@ namespace Common.Infrastructure.Enums
         Sunrays = SunRays,
         FaceDepthFilterTab = StudioLight,
         SingleImageView = SingleImage,
-        PickerView = Picker
+        PickerView = Picker,
+        Edit = Editor
     }
 }

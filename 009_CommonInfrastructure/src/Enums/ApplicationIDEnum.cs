@@ -19,5 +19,7 @@ namespace Common.Infrastructure.Enums
         LightZone,
         Luminar2018 = Luminar,
         LuminarAI2019 = LuminarAI,
+        Luminar5 = LuminarNeo,
+        ID_Luminar = Luminar,
     }
 }

@@ -1,6 +1,7 @@
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Logics.Special;
+using MiplWrapper;
 
 namespace Luminar5.Core.Models;
 
@@ -29,4 +30,6 @@ public class L5ApplicationInfo : BaseApplicationInfo
     public override BundleIdEnum BundleId => IsWindowsStore ? BundleIdEnum.LuminarNeoWindowsUWP : BundleIdEnum.LuminarNeoWindows;
 
     public override int DefaultPresetGroupId => 0;
+
+    public override string MiplStateVersion => MiplInit.GetStateVersionString();
 }

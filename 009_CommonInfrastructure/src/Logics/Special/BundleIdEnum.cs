@@ -12,6 +12,10 @@ namespace Common.Infrastructure.Logics.Special
         Aurora = 111,
         Luminar = 113,
         LuminarFlex = 119,
-        Luminar3cn = 121
+        Luminar3cn = 121,
+        LuminarNeoWindows = 122,
+        LuminarNeoWindowsUWP = 123,
+        Luminar4 = Luminar,
+        App_Bundle = Luminar
     }
 }

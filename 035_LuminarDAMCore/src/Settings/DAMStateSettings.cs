@@ -16,12 +16,21 @@ namespace Luminar.DAM.Core.Settings
     /// </summary>
     public class DAMStateSettings : IDAMStateSettings
     {
-        private readonly string _filePath;
+        protected readonly string _stateSettingsPath;
+        protected readonly string _stateSettingsDirectory;
         private StateData _data = new StateData();
+
+        /// <summary>
+        /// For the serializer of a product's state record.
+        /// </summary>
+        protected DAMStateSettings()
+        {
+        }
 
         public DAMStateSettings(IDAMPathsProvider pathsProvider)
         {
-            _filePath = pathsProvider.GetStateSettingsFilePath();
+            _stateSettingsPath = pathsProvider.GetStateSettingsFilePath();
+            _stateSettingsDirectory = Path.GetDirectoryName(_stateSettingsPath);
         }
 
         public string CatalogPath { get => _data.CatalogPath; set => _data.CatalogPath = value; }
@@ -69,6 +78,8 @@ namespace Luminar.DAM.Core.Settings
 
         public bool IsSurveyCompleted { get => _data.IsSurveyCompleted; set => _data.IsSurveyCompleted = value; }
 
+        public bool IsHistogramVisible { get => _data.IsHistogramVisible; set => _data.IsHistogramVisible = value; }
+
         public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get => _data.FolderNodesSortSettings; set => _data.FolderNodesSortSettings = value; }
 
         public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get => _data.ImagesSortSettings; set => _data.ImagesSortSettings = value; }
@@ -77,10 +88,10 @@ namespace Luminar.DAM.Core.Settings
 
         public bool IsExist()
         {
-            return File.Exists(_filePath);
+            return File.Exists(_stateSettingsPath);
         }
 
-        public bool Load()
+        public virtual bool Load()
         {
             if (!IsExist())
             {
@@ -89,27 +100,38 @@ namespace Luminar.DAM.Core.Settings
 
             try
             {
-                using var stream = File.OpenRead(_filePath);
+                using var stream = File.OpenRead(_stateSettingsPath);
                 _data = (StateData)new XmlSerializer(typeof(StateData)).Deserialize(stream);
                 return true;
             }
             catch (Exception ex)
             {
-                Log.Warning($"Cannot read state settings {_filePath}", ex);
+                Log.Warning($"Cannot read state settings {_stateSettingsPath}", ex);
                 return false;
             }
         }
 
-        public void Save()
+        public virtual void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
-            using var stream = File.Create(_filePath);
+            Directory.CreateDirectory(_stateSettingsDirectory);
+            using var stream = File.Create(_stateSettingsPath);
             new XmlSerializer(typeof(StateData)).Serialize(stream, _data);
         }
 
         /// <summary>
         /// What the file holds.
         /// </summary>
+        /// <summary>
+        /// Takes the values of a record that a product's own serializer read.
+        /// </summary>
+        protected void Load(DAMStateSettings record)
+        {
+            if (record != null)
+            {
+                _data = record._data;
+            }
+        }
+
         public class StateData
         {
             public string CatalogPath { get; set; }
@@ -133,6 +155,7 @@ namespace Luminar.DAM.Core.Settings
             public bool AlwaysApplyWithoutProOnExport { get; set; }
             public bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
             public bool IsSurveyCompleted { get; set; }
+            public bool IsHistogramVisible { get; set; }
             public double AiAssistantPositionLeft { get; set; }
             public double AiAssistantPositionTop { get; set; }
             public double AiAssistantWidth { get; set; } = 400;

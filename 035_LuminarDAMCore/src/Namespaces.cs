@@ -132,3 +132,17 @@ namespace Luminar.DAM.Core.Logics
     {
     }
 }
+
+namespace Luminar.DAM.Core.Models.Extensions.MVVMContainers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Models.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

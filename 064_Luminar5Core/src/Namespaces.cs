@@ -1,5 +1,26 @@
 // Some files of the core import namespaces of this assembly from which they use nothing. These
 // declarations only give those namespaces a type, with no members.
+namespace LuminarAI.Core.Models
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.Core.Filters.PixelMath
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.Messages.TutorialMessages
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Luminar5.Core.Templates.Photos
 {
     internal static class NamespaceHolder

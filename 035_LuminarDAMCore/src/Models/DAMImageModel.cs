@@ -182,6 +182,10 @@ namespace Luminar.DAM.Core.Models
 
         public string GetImagePath() => _path.PathToFile;
 
+        public string GetFileExtension() => Path.GetExtension(GetImagePath());
+
+        public DateTime CaptureTime => ImageAttributesModel.GetImageDateTime();
+
         public ImagePathModel GetPath() => _path;
 
         public void SetBehavior(IDAMImageModelBehavior behavior)

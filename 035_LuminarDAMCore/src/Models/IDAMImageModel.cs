@@ -157,6 +157,10 @@ namespace Luminar.DAM.Core.Models
 
         string GetImagePath();
 
+        string GetFileExtension();
+
+        DateTime CaptureTime { get; }
+
         /// <summary>
         /// Where the image's file is: its folder and name.
         /// </summary>

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using Luminar.DAM.Core.Extensions.Interfaces;
 
 namespace Luminar.DAM.Core.Models.Extensions

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Luminar.DAM.Core.Extensions.Interfaces;
 using Luminar.DAM.Core.Models;
 

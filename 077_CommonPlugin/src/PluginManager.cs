@@ -30,6 +30,16 @@ namespace Common.Plugin
         /// The window belongs to the user interface, which registers its dialog creator in the
         /// program's container.
         /// </summary>
+        /// <summary>
+        /// The file the host program takes back in as its image when the program closes.
+        /// </summary>
+        public string ImportedImagePath { get; private set; }
+
+        public void ImportImage(string imagePath)
+        {
+            ImportedImagePath = imagePath;
+        }
+
         public void ShowInstallWindow()
         {
             IOContainer.Instance.Resolve<IPluginDialogCreator>().ShowInstallWindow();

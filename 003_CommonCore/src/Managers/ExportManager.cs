@@ -85,7 +85,7 @@ namespace Common.Core.Managers
             }
         }
 
-        private static MiplExportParameters GetMiplExportParameters(ExportParameters parameters)
+        internal static MiplExportParameters GetMiplExportParameters(ExportParameters parameters)
         {
             return new MiplExportParameters
             {
@@ -97,7 +97,8 @@ namespace Common.Core.Managers
                 Resolution = parameters.Resolution,
                 ResolutionUnits = parameters.ResolutionUnit == ResolutionUnits.PixelsPerCentimeter ? ResolutionUnitsEnum.DPC : ResolutionUnitsEnum.DPI,
                 Compression = (ExportCompressionTypeEnum)parameters.CompressionType,
-                IsPluginMode = parameters.IsPluginMode
+                IsPluginMode = parameters.IsPluginMode,
+                IsSaveTransparency = parameters.IsSaveTransparency
             };
         }
     }

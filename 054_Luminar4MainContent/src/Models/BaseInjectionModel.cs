@@ -139,7 +139,9 @@ using Luminar.Filters.Models;
 using Luminar.RightPanel.Filters;
 using Luminar.UI.Dialogs;
 using Luminar.UI.Dialogs.PopupMessages;
+using Luminar.UI.Interfaces;
 using Luminar.UI.Managers;
+using Luminar.UI.Services;
 using Luminar.UI.Managers.Batch;
 using Luminar.UI.Models;
 using Luminar.UI.MVC.Registrators;
@@ -429,6 +431,9 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<PortfolioSyncService>()
             .RegisterSingleton<PortfolioManager>()
             .RegisterSingleton<ExportImageService>()
+            .RegisterSingleton<IImageWriterWrapper, ImageWriterWrapper>()
+            .RegisterSingleton<IWatermarkService, WatermarkService>()
+            .RegisterSingleton<IExportService, ExportService>()
             ;
     }
 

@@ -430,6 +430,15 @@ namespace Common.ImageProcessing.Base
         /// The object that allows cancelling the export.
         /// </param>
         public abstract void ExportCurrentImageToDNG(string path, int rating, CancellationTokenSource tokenSource = null);
+        public abstract void AddImageWatermark(string imagePath, WatermarkSettings settings);
+        public abstract void AddTextWatermark(string text, WatermarkFontSettings fontSettings, WatermarkSettings settings);
+        public abstract void SetWatermarkSettings(WatermarkSettings settings);
+        public event Action WatermarkApplied;
+
+        protected void RaiseWatermarkApplied()
+        {
+            WatermarkApplied?.Invoke();
+        }
 
         #endregion
 

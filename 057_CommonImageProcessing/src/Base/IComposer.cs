@@ -375,6 +375,18 @@ public interface IComposer : IDisposable
     void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource? tokenSource = null);
 
     /// <summary>
+    /// Draws the image file (or, below, the text) over the rendered image; an empty path removes
+    /// the watermark. WatermarkApplied tells when it is rendered.
+    /// </summary>
+    void AddImageWatermark(string imagePath, WatermarkSettings settings);
+
+    void AddTextWatermark(string text, WatermarkFontSettings fontSettings, WatermarkSettings settings);
+
+    void SetWatermarkSettings(WatermarkSettings settings);
+
+    event Action? WatermarkApplied;
+
+    /// <summary>
     /// Keys are strings, each mapping to the list of parameters under it.
     /// </summary>
     Dictionary<string, List<IParameter>> GetToolParameters(string layerId, ToolDescription toolDescription);

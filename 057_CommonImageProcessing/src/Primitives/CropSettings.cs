@@ -45,7 +45,8 @@ public enum WatermarkPosition
 	MiddleRight,
 	BottomLeft,
 	BottomCenter,
-	BottomRight
+	BottomRight,
+	Center = MiddleCenter
 }
 
 /// <summary>How logo blends with image</summary>
@@ -69,4 +70,9 @@ public enum WatermarkBlendMode
 	Hue,
 	Color,
 	Luminosity,
+	ColorDodge,
+	Saturation,
+	Exclusion,
+	/// <summary>The plain drawing over the image, as Normal.</summary>
+	SourceOver = Normal,
 }

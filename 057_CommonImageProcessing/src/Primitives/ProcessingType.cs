@@ -16,6 +16,8 @@ public enum ProcessingType
     FocusDistance,
     // A tool's own processing, which no layer status names.
     Tool,
+    // Rendering an image for export, or its watermark.
+    Export,
     // The names the image composer and the layers use.
     Edit = AddEdit,
     ImageRendering = RestoreState,

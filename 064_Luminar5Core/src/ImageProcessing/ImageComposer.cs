@@ -1704,6 +1704,35 @@ namespace Luminar5.Core.ImageProcessing
             _composer.GenerateDataForExport(size, saveTransparency, collectPerformanceLog, tokenSource);
         }
 
+        /// <summary>
+        /// The engine's composer takes no sharpening: the image is rendered as the export size asks.
+        /// </summary>
+        public void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource tokenSource, SharpenTypes sharpenType)
+        {
+            _composer.GenerateDataForExport(size, saveTransparency, collectPerformanceLog, tokenSource);
+        }
+
+        public event Action WatermarkApplied
+        {
+            add => _composer.WatermarkApplied += value;
+            remove => _composer.WatermarkApplied -= value;
+        }
+
+        public void AddImageWatermark(string imagePath, WatermarkSettings settings)
+        {
+            _composer.AddImageWatermark(imagePath, settings);
+        }
+
+        public void AddTextWatermark(string text, WatermarkFontSettings fontSettings, WatermarkSettings settings)
+        {
+            _composer.AddTextWatermark(text, fontSettings, settings);
+        }
+
+        public void SetWatermarkSettings(WatermarkSettings settings)
+        {
+            _composer.SetWatermarkSettings(settings);
+        }
+
         public Dictionary<string, List<IParameter>> GetToolParameters(string layerId, ToolDescription toolDescription)
         {
             return _composer.GetToolParameters(layerId, toolDescription);

@@ -16,8 +16,33 @@ namespace Common.Files.Export
 
         public FileFormats FileFormat { get; set; } = FileFormats.JPEG;
 
-        /// <summary> The full path the image is written to; its extension follows the format. </summary>
-        public string ExportFilePath => Path.Combine(ExportFileDirectoryPath ?? string.Empty, (ExportFileName ?? string.Empty) + GetExtension(FileFormat));
+        /// <summary>
+        /// The full path the image is written to; its extension follows the format unless a path
+        /// with its own extension was set.
+        /// </summary>
+        public string ExportFilePath
+        {
+            get => Path.Combine(ExportFileDirectoryPath ?? string.Empty, (ExportFileName ?? string.Empty) + (_exportFileExtension ?? GetExtension(FileFormat)));
+            set
+            {
+                ExportFileDirectoryPath = Path.GetDirectoryName(value);
+                ExportFileName = Path.GetFileNameWithoutExtension(value);
+                _exportFileExtension = string.IsNullOrEmpty(Path.GetExtension(value)) ? null : Path.GetExtension(value);
+            }
+        }
+
+        private string _exportFileExtension;
+
+        /// <summary> The image's rating, written into the file. </summary>
+        public int Rating { get; set; }
+
+        public Common.Infrastructure.Models.FlipRotate.FlipRotateInfo FlipRotateInfo { get; set; }
+
+        /// <summary> Whether the render keeps the transparency: only when it is asked and the format holds it. </summary>
+        public bool GetIsTransparencyForRenderExport()
+        {
+            return IsSaveTransparency && (FileFormat == FileFormats.PNG || FileFormat == FileFormats.TIFF || FileFormat == FileFormats.Psd);
+        }
 
         /// <summary> Path of the image the export is made from. </summary>
         public string FilePathOriginalMiddle { get; set; }

@@ -216,6 +216,31 @@ namespace MiplWrapper
         public override void ExportCurrentImageToDNG(string path, int rating, CancellationTokenSource tokenSource = null) =>
             RaiseExportStatusChanged(false, "The engine writes no DNG.");
 
+        /// <summary>
+        /// The watermark is kept (an empty path removes it), not drawn.
+        /// </summary>
+        public override void AddImageWatermark(string imagePath, WatermarkSettings settings)
+        {
+            WatermarkImagePath = string.IsNullOrEmpty(imagePath) ? null : imagePath;
+            WatermarkText = null;
+            WatermarkSettings = settings;
+            RaiseWatermarkApplied();
+        }
+
+        public override void AddTextWatermark(string text, WatermarkFontSettings fontSettings, WatermarkSettings settings)
+        {
+            WatermarkImagePath = null;
+            WatermarkText = text;
+            WatermarkSettings = settings;
+            RaiseWatermarkApplied();
+        }
+
+        public override void SetWatermarkSettings(WatermarkSettings settings) => WatermarkSettings = settings;
+
+        public string WatermarkImagePath { get; private set; }
+        public string WatermarkText { get; private set; }
+        public WatermarkSettings WatermarkSettings { get; private set; }
+
         public override void SetContext(ImageContext imageContext)
         {
             Context = imageContext;

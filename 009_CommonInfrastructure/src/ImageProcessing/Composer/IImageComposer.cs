@@ -10,7 +10,7 @@ namespace Common.Infrastructure.ImageProcessing.Composer
     /// The engine's composer of one image as the mask tools use it: strokes into the current mask,
     /// luminosity and colour selection masks, and object masking at a point.
     /// </summary>
-    public interface IImageComposer
+    public interface IImageComposer : IDisposable
     {
         ILayerModel CurrentLayer { get; }
 
@@ -171,5 +171,40 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Saves the image's edits as a preset; PresetCreated tells when it is written.
         /// </summary>
         void CreatePreset(SavePresetSettings settings);
+
+        /// <summary>
+        /// Draws the image file over the exported and shown image; an empty path removes the
+        /// watermark. WatermarkApplied tells when it is rendered.
+        /// </summary>
+        void AddImageWatermark(string imagePath, WatermarkSettings settings);
+
+        void AddTextWatermark(string text, WatermarkFontSettings fontSettings, WatermarkSettings settings);
+
+        /// <summary>
+        /// Moves, sizes and blends the watermark already added.
+        /// </summary>
+        void SetWatermarkSettings(WatermarkSettings settings);
+
+        event System.Action WatermarkApplied;
+
+        void RaiseUpdateComposer();
+
+        /// <summary>
+        /// Renders the image at the size for export; the image comes with ExportRequested.
+        /// </summary>
+        void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, System.Threading.CancellationTokenSource tokenSource, SharpenTypes sharpenType);
+
+        event Action<IExportImageInfo> ExportRequested;
+
+        /// <summary>
+        /// Whether a DNG export succeeded, with the engine's performance log.
+        /// </summary>
+        event Action<bool, string> ExportStatusRequested;
+
+        void ExportCurrentImageToDNG(string path, int rating, System.Threading.CancellationTokenSource tokenSource = null);
+
+        void ShutDown();
+
+        void CleanComposer();
     }
 }

@@ -19,5 +19,10 @@ namespace Common.Infrastructure.Interfaces.Plugin
         /// Opens the window that installs the plug-ins into the host programs.
         /// </summary>
         void ShowInstallWindow();
+
+        /// <summary>
+        /// Hands an exported file back to the host program, which takes it in as its image.
+        /// </summary>
+        void ImportImage(string imagePath);
     }
 }

@@ -37,6 +37,13 @@ namespace Luminar.Core.Models.Files
 
         public FlipRotateInfo FlipRotateInfo => _document.ImageStorage?.FlipRotateInfo;
 
+        /// <summary>
+        /// A document is in no catalogue: it has no guid and no rating.
+        /// </summary>
+        public string OriginalImageGuid => null;
+
+        public int Rating => 0;
+
         public bool IsConstructed => true;
 
         public IImageDocument Document => _document;

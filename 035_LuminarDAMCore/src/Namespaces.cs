@@ -1,5 +1,12 @@
 // Some files import namespaces of this assembly from which they use nothing. These declarations
 // only give those namespaces a type, with no members.
+namespace Luminar.DAM.Core.Extensions.Exceptions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Luminar.DAM.Core.Factories
 {
     internal static class NamespaceHolder

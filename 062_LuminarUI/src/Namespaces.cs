@@ -1,5 +1,26 @@
 // Some files import namespaces of this assembly from which they use nothing. These declarations
 // only give those namespaces a type, with no members.
+namespace Luminar.UI.Models.Navigation
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.SharedModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.PanoramaServices
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Luminar.UI.Windows
 {
     internal static class NamespaceHolder

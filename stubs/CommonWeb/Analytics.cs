@@ -53,6 +53,14 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event about images, with their ids.
+        /// </summary>
+        public static void Send<TId>(AnalyticsEventsEnum analyticsEvent, System.Collections.Generic.List<TId> imageIds)
+        {
+            Send(analyticsEvent, string.Join(", ", imageIds ?? new System.Collections.Generic.List<TId>()));
+        }
+
+        /// <summary>
         /// An event with several values.
         /// </summary>
         public static void Send<TTuple>(AnalyticsEventsEnum analyticsEvent, TTuple values) where TTuple : struct, System.Runtime.CompilerServices.ITuple

@@ -124,5 +124,6 @@ namespace Common.Infrastructure.Logics.Special
         ImagesImported = 108,
         AppV1UpdateShownSettings = 109,
         LUM_164 = 110,
+        LA_HDR_Merge_Cancel_RemoveAll = 140,
     }
 }

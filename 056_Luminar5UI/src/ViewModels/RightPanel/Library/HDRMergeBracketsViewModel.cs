@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Navigation;
+using Common.Core.MiplModels;
 using Common.Infrastructure.Common.Collections;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;

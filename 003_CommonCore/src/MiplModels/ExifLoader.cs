@@ -15,5 +15,13 @@ namespace Common.Core.MiplModels
         {
             return CommonWrapper.ReadMetadata(path);
         }
+
+        /// <summary>
+        /// The exposure data that groups shots into brackets.
+        /// </summary>
+        public BatchExifData ReadBatchExif(string path)
+        {
+            return MiplImageReader.ReadBatchExif(path);
+        }
     }
 }

@@ -12,5 +12,7 @@ namespace Common.Infrastructure.Interfaces
         /// read.
         /// </summary>
         ExifDataWrapper ReadMetadata(string path, bool isFull);
+
+        BatchExifData ReadBatchExif(string path);
     }
 }

@@ -1,5 +1,6 @@
 using Common.Core.Interfaces;
 using Common.Infrastructure.Extensions;
+using Common.Infrastructure.Interfaces;
 using Common.ImageProcessing.Primitives;
 using Luminar.DAM.Core.Extensions.Interfaces;
 using Luminar.DAM.Core.Models;

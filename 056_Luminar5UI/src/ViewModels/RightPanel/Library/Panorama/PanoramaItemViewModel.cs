@@ -1,3 +1,8 @@
+using System;
+using System.Windows;
+using Luminar.DAM.Core.Extensions.Interfaces;
+using MiplWrapper;
+
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces.Plugin;
 using Unity;
@@ -25,6 +28,16 @@ namespace Common.Plugin
         /// The document that the host keeps as a smart object, opened and saved again in its place.
         /// </summary>
         public string SmartObjectDocumentPath { get; set; }
+
+        public string OriginalImagePath { get; private set; }
+
+        /// <summary>
+        /// The host hands its image to the program as a start argument: the first one that names a file.
+        /// </summary>
+        public void Initialize(IReadOnlyCollection<string> arguments)
+        {
+            OriginalImagePath = arguments?.FirstOrDefault(File.Exists);
+        }
 
         /// <summary>
         /// The window belongs to the user interface, which registers its dialog creator in the

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Common.Infrastructure.Interfaces.Plugin
 {
     /// <summary>
@@ -14,6 +16,16 @@ namespace Common.Infrastructure.Interfaces.Plugin
         /// The name of the host's image that the program edits as a plug-in.
         /// </summary>
         string OriginalImageName { get; }
+
+        /// <summary>
+        /// The path of the host's image, read from the start's arguments by Initialize.
+        /// </summary>
+        string OriginalImagePath { get; }
+
+        /// <summary>
+        /// Reads the host's image from the arguments the program was started with.
+        /// </summary>
+        void Initialize(IReadOnlyCollection<string> arguments);
 
         /// <summary>
         /// Opens the window that installs the plug-ins into the host programs.

@@ -14,6 +14,10 @@ using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Mediators.CommandManagers;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Models.MainContent;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Interfaces;
+using Common.Settings.Application;
 using Moq;
 using Unity;
 using Xunit;
@@ -36,7 +40,8 @@ namespace Tests.LuminarDAMCore
             {
                 var container = new Catalogue(this, catalogue);
                 foreach (var (name, value) in new (string, object)[] { (nameof(LuminarContainer.OperationManager), catalogue.Operations),
-                             (nameof(LuminarContainer.ImportManager), catalogue.Import), (nameof(LuminarContainer.DBManager), catalogue.DB) })
+                             (nameof(LuminarContainer.ImportManager), catalogue.Import), (nameof(LuminarContainer.DBManager), catalogue.DB),
+                             (nameof(LuminarContainer.BlackListManager), catalogue.BlackList) })
                 {
                     typeof(LuminarContainer).GetProperty(name).SetValue(container, value);
                 }
@@ -106,6 +111,45 @@ namespace Tests.LuminarDAMCore
             Assert.Equal(new[] { "a.png", "b.png" }, catalogue.Folder(folder).Images.Select(x => Path.GetFileName(x.GetImagePath())).OrderBy(x => x));
             var model = new OpenImagesModel(new Main(catalogue), gallery, Mock.Of<INavigationManager>(), Mock.Of<IDialogCreator>());
             Assert.Empty(await model.OpenImagesAsync(new[] { Path.Combine(_root, "none.png") }));
+            await catalogue.CloseAsync();
+        }
+
+        private sealed class StartModel : BaseMainContentModel
+        {
+            public StartModel(MainContainer main, CatalogueFixture catalogue, IArgumentsProvider arguments)
+                : base(main, catalogue.Paths, Mock.Of<IPluginManager>(), Mock.Of<IPluginHelper>(), arguments, null, Mock.Of<IAppSettings>(), null, null)
+            {
+            }
+
+            protected override Task LoadLuminarContainerAsync(string containerPath) => Task.CompletedTask;
+
+            protected override Task LoadTemplateCollectionAsync(string templateCollectionPath) => Task.CompletedTask;
+
+            protected override Task LoadAssetsCollectionAsync(string assetsCollectionPath) => Task.CompletedTask;
+        }
+
+        [Fact]
+        public async Task ImagesNamedAtTheStart_AreOpened_AndANonImageShowsTheUnsupportedError()
+        {
+            var (catalogue, gallery, _) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Start", "a.png", "b.png");
+            var text = Path.Combine(folder, "notes.txt");
+            File.WriteAllText(text, "not an image");
+            var main = new Main(catalogue);
+            var navigation = new Mock<INavigationManager>();
+            var messages = new Mock<IMessageBox>();
+            var dialogs = Mock.Of<IDialogCreator>(x => x.MessageBox == messages.Object);
+            var arguments = Mock.Of<IArgumentsProvider>(x => x.AppUrlId == "app://");
+            var model = new StartModel(main, catalogue, arguments) { OpenImagesModel = new OpenImagesModel(main, gallery, navigation.Object, dialogs) };
+
+            await model.CheckAppArgsAsync(new[] { Path.Combine(folder, "a.png"), Path.Combine(folder, "b.png") });
+            Assert.Equal(Path.Combine(folder, "a.png"), gallery.CurrentSelectedModel.GetImagePath());
+            Assert.Equal(2, catalogue.Folder(folder).Images.Count());
+            navigation.Verify(x => x.NavigateToModuleAsync(NavigationToViewEnum.Preset), Times.Once);
+
+            await model.CheckAppArgsAsync(new[] { text });
+            messages.Verify(x => x.ShowError(It.IsAny<string>(), It.IsAny<string>()), Times.Once);
+            Assert.Equal(2, catalogue.Folder(folder).Images.Count());
             await catalogue.CloseAsync();
         }
     }

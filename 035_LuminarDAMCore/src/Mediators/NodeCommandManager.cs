@@ -17,6 +17,11 @@ namespace Luminar.DAM.Core.Mediators
         public ParametricCommandMediator<List<IDAMImageModel>> RemoveFromCollection { get; } = new ParametricCommandMediator<List<IDAMImageModel>>();
         public ParametricCommandMediator<List<IDAMImageModel>> RemoveFromOpenedImages { get; } = new ParametricCommandMediator<List<IDAMImageModel>>();
 
+        /// <summary>
+        /// Opens the import dialog for the folder given (null: for the catalogue's folders).
+        /// </summary>
+        public FolderCommandMediator ImportImages { get; } = new FolderCommandMediator();
+
         public CommandMediator GoToFolder { get; } = new CommandMediator();
         public CommandMediator GoToDayNode { get; } = new CommandMediator();
     }

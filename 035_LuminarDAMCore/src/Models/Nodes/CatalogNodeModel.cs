@@ -72,6 +72,10 @@ namespace Luminar.DAM.Core.Models.Nodes
 
         public event Action<CatalogNodeModel> ChildAdded;
 
+        public event Action<FolderNodeModel> FolderAdded;
+
+        public event Action<CatalogNodeModel> ChildRemoved;
+
         #endregion
 
         #region Properties
@@ -495,13 +499,22 @@ namespace Luminar.DAM.Core.Models.Nodes
             }
             child.Parent = this;
             ChildAdded?.Invoke(child);
+            if (child is FolderNodeModel folder)
+            {
+                FolderAdded?.Invoke(folder);
+            }
         }
 
         public void RemoveChild(CatalogNodeModel child)
         {
+            bool isRemoved;
             lock (_children)
             {
-                _children.Remove(child);
+                isRemoved = _children.Remove(child);
+            }
+            if (isRemoved)
+            {
+                ChildRemoved?.Invoke(child);
             }
         }
 

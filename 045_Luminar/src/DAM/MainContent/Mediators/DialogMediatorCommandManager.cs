@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.MVVM.Extensions;

@@ -110,9 +110,10 @@ namespace Tests.LuminarDAMCore
         /// <summary>
         /// Opens the catalogue in root (making it when there is none) and builds its tree.
         /// </summary>
-        public static async Task<CatalogueFixture> OpenAsync(string root)
+        public static async Task<CatalogueFixture> OpenAsync(string root, Action<CatalogueFixture> beforeTree = null)
         {
             var fixture = new CatalogueFixture(root);
+            beforeTree?.Invoke(fixture);
             var result = await fixture.DB.LoadCatalogAsync(fixture.CatalogPath, PreviewNameGenerator.GetPreviewDbFilePath(fixture.CatalogPath));
             if (result.IsCatalogOpened)
             {

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
@@ -34,6 +37,35 @@ namespace Common.Infrastructure.Common
             }
 
             dialog.PrintVisual(visual, "Image");
+        }
+
+        /// <summary>
+        /// Prints the images on the printer the user picks, one a page, each fitted to it.
+        /// </summary>
+        public static void Print(IEnumerable<BitmapSource> images)
+        {
+            var pages = images?.Where(x => x != null).ToList();
+            if (pages == null || pages.Count == 0)
+            {
+                return;
+            }
+
+            var dialog = new PrintDialog();
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+
+            var document = new FixedDocument();
+            foreach (var image in pages)
+            {
+                var page = new FixedPage { Width = dialog.PrintableAreaWidth, Height = dialog.PrintableAreaHeight };
+                var scale = Math.Min(page.Width / image.Width, page.Height / image.Height);
+                page.Children.Add(new Image { Source = image, Width = image.Width * scale, Height = image.Height * scale });
+                document.Pages.Add(new PageContent { Child = page });
+            }
+
+            dialog.PrintDocument(document.DocumentPaginator, "Images");
         }
     }
 }

@@ -40,6 +40,10 @@ namespace Common.Core.Interfaces
 		/// </summary>
 		void RenderStarted();
 
+		void RenderFinished();
+
+		void InitRender(Common.ImageProcessing.Primitives.IntSize fullImageSize);
+
 		/// <summary>
 		/// Whether the image is drawn by the GL view.
 		/// </summary>

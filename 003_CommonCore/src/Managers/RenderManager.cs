@@ -59,6 +59,10 @@ namespace Common.Core.Managers
 
         public void RenderStarted() => ImageUpdating?.Invoke();
 
+        public void RenderFinished() => ImageUpdated?.Invoke();
+
+        public void InitRender(Common.ImageProcessing.Primitives.IntSize fullImageSize) => _imageState.InitImageState(fullImageSize);
+
         public void SetRenderGLView(bool isGLView) => IsRenderGLView = isGLView;
 
         public RenderManager(IUIController uiController)

@@ -18,6 +18,7 @@ namespace Common.Infrastructure.Enums
         PresetEditor,
         Insights,
         InstrumentList,
-        used_in_overlays_layers
+        used_in_overlays_layers,
+        EditPanel = Edit
     }
 }

@@ -5,5 +5,13 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public readonly record struct IntRect(int X, int Y, int Width, int Height)
 {
+    public IntRect(int x, int y, IntSize size) : this(x, y, size.Width, size.Height) { }
+
+    public static IntRect Empty => default;
+
+    public IntSize Size => new IntSize(Width, Height);
+
+    public static implicit operator IntRect(System.Drawing.Rectangle rect) => new IntRect(rect.X, rect.Y, rect.Width, rect.Height);
+
     public static implicit operator System.Drawing.Rectangle(IntRect rect) => new System.Drawing.Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
 }

@@ -26,6 +26,7 @@ using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar5.Core.Models;
 using Prism.Events;
 using System.Threading.Tasks;

@@ -22,5 +22,16 @@ namespace Common.Native.Models
         /// unknown.
         /// </summary>
         public static string MiplColorProfile { get; set; }
+
+        public static string ColorProfile
+        {
+            get => MiplColorProfile;
+            set => MiplColorProfile = value;
+        }
+
+        /// <summary>
+        /// The profile the engine takes while the monitor's is unknown: Windows' sRGB profile.
+        /// </summary>
+        public const string DefaultColorProfile = "sRGB Color Space Profile.icm";
     }
 }

@@ -43,5 +43,7 @@ namespace Common.Core.Models.History
         /// Raised when the image moves to another history step.
         /// </summary>
         event Action ImageHistoryStepChanged;
+
+        void Clear();
     }
 }

@@ -15,5 +15,14 @@ namespace Common.Infrastructure.Common.CrashLogging
             Log.Error(crashType.ToString(), exception);
             SentrySdk.CaptureException(exception, scope => scope.SetTag(nameof(CrashType), crashType.ToString()));
         }
+
+        /// <summary>
+        /// Marks the reports sent from now on as coming from a program whose engine library was
+        /// changed.
+        /// </summary>
+        public static void SetLibUpdated()
+        {
+            SentrySdk.ConfigureScope(scope => scope.SetTag("LibUpdated", bool.TrueString));
+        }
     }
 }

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Interfaces;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.ImageProcessing.Layers;
 
 namespace Common.Infrastructure.ImageProcessing.Composer
@@ -10,7 +13,7 @@ namespace Common.Infrastructure.ImageProcessing.Composer
     /// The engine's composer of one image as the mask tools use it: strokes into the current mask,
     /// luminosity and colour selection masks, and object masking at a point.
     /// </summary>
-    public interface IImageComposer
+    public interface IImageComposer : IDisposable
     {
         ILayerModel CurrentLayer { get; }
 
@@ -171,5 +174,60 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Saves the image's edits as a preset; PresetCreated tells when it is written.
         /// </summary>
         void CreatePreset(SavePresetSettings settings);
+    
+
+        string MiplImageId { get; }
+
+        bool IsComposerInProgress { get; }
+
+        IPresetPreviewGenerator PresetPreviewGenerator { get; set; }
+
+        event Action<RenderImageArgs> ImageDataChanged;
+
+        event Action<RenderImageArgs> LowImageDataChanged;
+
+        event Action<IImageHistogram> HistogramChanged;
+
+        event Action<ICommonImageInfo> DepthMaskChanged;
+
+        event Action LayerReseted;
+
+        event Action CurrentEditChanged;
+
+        event Action<CurrentLayerChangedEventArgs> CurrentLayerChanged;
+
+        event Action<string> LayerEnabled;
+
+        event Action<string> LayerDisabled;
+
+        event Action<PresetInfo> PresetCreated;
+
+        event Action PresetApplied;
+
+        event Action<ProcessingStatusEnum, string> PresetApplyingStatusChanged;
+
+        event Action<string> EditRemoved;
+
+        event Action<string> EditResurrect;
+
+        event Action CropChanged;
+
+        void CleanComposer();
+
+        void UpdatSavedImageState();
+
+        void CancelRender();
+
+        void ShutDown();
+
+        void ForceShutDown();
+
+        Task SaveLastStateAsync();
+
+        void RaiseUpdateComposer();
+
+        bool IsRenderVisibleRect(IntRect renderRect);
+
+        void ReinitRender();
     }
 }

@@ -433,3 +433,10 @@ namespace Common.Infrastructure.Pipeline
     {
     }
 }
+
+namespace Common.Infrastructure.ImageProcessing.Composer.Base
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

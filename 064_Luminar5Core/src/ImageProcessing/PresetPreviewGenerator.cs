@@ -10,6 +10,7 @@ using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.ImageProcessing.Composer.Base;
 using Common.Native.Models;
+using ICropAdjustment = Common.ImageProcessing.Primitives.ICropAdjustment;
 
 namespace Luminar5.Core.ImageProcessing
 {

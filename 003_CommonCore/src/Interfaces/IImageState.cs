@@ -44,6 +44,8 @@ namespace Common.Core.Interfaces
 
         void InitImageState(System.Drawing.Size fullImageSize);
 
+        void SetGoodStartingRoi(Common.ImageProcessing.Primitives.IntRect roi);
+
         void LoadMode(Size parentGridSize, bool isUseDpiScale);
 
         void UpdateImageState(System.Drawing.Size fullImageSize, FlipRotateInfo flipRotateInfo);

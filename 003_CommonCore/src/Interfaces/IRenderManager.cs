@@ -10,7 +10,7 @@ using System.Windows.Media.Imaging;
 
 namespace Common.Core.Interfaces
 {
-	public interface IRenderManager : IDisposable
+	public interface IRenderManager : ICommonRenderManager, IDisposable
 	{
 		event Action<ImageVary> ImageOriginalChanged;
 		event Action<ImageVary> ImageCurrentChanged;
@@ -24,7 +24,7 @@ namespace Common.Core.Interfaces
 		event Action<ZoomModeEnum> ZoomModeChanged;
 		event Action<bool> IsCompareVisibleChanged;
 		event Action<Size> ImagesGridSizeChanged;
-		event Action<ImageStateInfo> ImageStateInfoChanged;
+		new event Action<ImageStateInfo> ImageStateInfoChanged;
 		event Action ImageUpdating;
 		event Action ImageUpdated;
 
@@ -64,7 +64,7 @@ namespace Common.Core.Interfaces
 		Func<ImageVary, long, long?> RenderImageCurrentPartZoomChanged { get; set; }
 
 		IImageStorage ImageStorage { get; }
-		IImageState ImageState { get; }
+		new IImageState ImageState { get; }
 		MoveManager MoveManager { get; }
 		IFlipRotateImageService FlipRotateImageService { get; }
 

@@ -5,4 +5,7 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class RenderDataResult
 {
+    public ICommonImageInfo Image { get; init; }
+
+    public WrapRenderResultStatusEnum Status { get; init; }
 }

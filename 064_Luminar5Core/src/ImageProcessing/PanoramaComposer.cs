@@ -13,6 +13,7 @@ using Common.UI.Events;
 using Common.UI.Events.SystemEvents;
 using Luminar.DAM.Core.Models;
 using Prism.Events;
+using ICropAdjustment = Common.ImageProcessing.Primitives.ICropAdjustment;
 
 namespace Luminar5.Core.ImageProcessing
 {
@@ -206,7 +207,7 @@ namespace Luminar5.Core.ImageProcessing
         /// </summary>
         public bool IsRenderVisibleRect(IntRect renderRect)
         {
-            return ((ICommonRenderManager) _renderManager).ImageState.GetVisibleImageRect() == renderRect;
+            return (IntRect)((ICommonRenderManager) _renderManager).ImageState.GetVisibleImageRect() == renderRect;
         }
 
         /// <summary>

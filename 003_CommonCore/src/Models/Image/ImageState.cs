@@ -86,6 +86,22 @@ namespace Common.Core.Models.Image
             RaiseEvents(oldImageStateInfo);
         }
 
+        /// <summary>
+        /// Shows the given part of the image (in its pixels) as large as the view holds it.
+        /// </summary>
+        public void SetGoodStartingRoi(Common.ImageProcessing.Primitives.IntRect roi)
+        {
+            var grid = _imageStateInfo.ParentGridSize;
+            if (roi.Width <= 0 || roi.Height <= 0 || grid.IsEmpty)
+            {
+                return;
+            }
+            var oldImageStateInfo = ImageStateInfo;
+            ScaleChange(Math.Min(grid.Width / roi.Width, grid.Height / roi.Height));
+            PositionChange(new Point(roi.X * _imageStateInfo.Scale, roi.Y * _imageStateInfo.Scale));
+            RaiseEvents(oldImageStateInfo);
+        }
+
         public void LoadMode(Size parentGridSize, bool isUseDpiScale)
         {
             _imageStateInfo.SetIsUseDpiScale(isUseDpiScale);

@@ -13,6 +13,11 @@ namespace Common.Infrastructure.Events.EventArgs
         {
         }
 
+        public RenderImageArgs(string imageGuid, RenderDataResult result)
+            : this(imageGuid, result.Image, null, result.Status)
+        {
+        }
+
         public RenderImageArgs(string imageGuid, ICommonImageInfo miplImage, ICommonImageInfo compareImage, WrapRenderResultStatusEnum status)
         {
             ImageGuid = imageGuid;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Media.Imaging;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Images;
 using MiplWrapper;
 
 namespace Common.Core.Interfaces
@@ -14,6 +15,12 @@ namespace Common.Core.Interfaces
 		IMiplImage GetThumbnail(string fileName, Size requestedSize, ImageOpenFlagWrapper flag);
 
 		BitmapFrame GetPreview(string fileName, Size requestedSize);
+
+		/// <summary>
+		/// The file's preview fitted into the size; a smaller image keeps its own size unless
+		/// allowUpscale. Null when the file can't be read.
+		/// </summary>
+		IPreviewImage GetPreview(string fileName, IntSize size, bool allowUpscale);
 
 		BitmapFrame GetPreviewFromImageData(MiplImageData data, Size size);
 

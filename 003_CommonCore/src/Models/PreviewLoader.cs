@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Media.Imaging;
+using Common.Core.Images.Bitmap;
 using Common.Core.Interfaces;
+using Common.Infrastructure.Images;
 using MiplWrapper;
 
 namespace Common.Core.Models
@@ -28,6 +30,22 @@ namespace Common.Core.Models
             using (var image = GetThumbnail(fileName, requestedSize, ImageOpenFlagWrapper.NEW_RAW_READ))
             {
                 return image == null ? null : BitmapFrame.Create(image.GetThumbnail(requestedSize));
+            }
+        }
+
+        public IPreviewImage GetPreview(string fileName, Common.ImageProcessing.Primitives.IntSize size, bool allowUpscale)
+        {
+            var requestedSize = new Size(size.Width, size.Height);
+            using (var image = GetThumbnail(fileName, requestedSize, ImageOpenFlagWrapper.NEW_RAW_READ))
+            {
+                var data = image?.GetImageData();
+                if (data == null)
+                {
+                    return null;
+                }
+
+                var keepsSize = !allowUpscale && data.Width <= size.Width && data.Height <= size.Height;
+                return new BitmapPreviewImage(BitmapFrame.Create(data.GetImage(keepsSize ? Size.Empty : requestedSize)), null, null);
             }
         }
 

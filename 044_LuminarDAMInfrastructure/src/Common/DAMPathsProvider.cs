@@ -71,6 +71,8 @@ public abstract class DAMPathsProvider : PathsProvider, IDAMPathsProvider
 
     public string GetAppExeFullPath() => System.Environment.ProcessPath;
 
+    public string GetTextureCacheFolderPath() => Path.Combine(GetCacheFolderPath(), "Textures");
+
     public string GetStateSettingsFilePath()
     {
         return _stateSettingsFilePath

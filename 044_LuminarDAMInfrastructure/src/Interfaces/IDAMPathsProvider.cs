@@ -23,6 +23,11 @@ public interface IDAMPathsProvider : IPathsProvider
     string GetBlackListFilePath();
 
     /// <summary>
+    /// The folder of the texture previews' cache.
+    /// </summary>
+    string GetTextureCacheFolderPath();
+
+    /// <summary>
     /// The application's data folder, and the full path of the running program.
     /// </summary>
     string GetDataFolderPath();

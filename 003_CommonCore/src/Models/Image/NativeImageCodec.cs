@@ -160,5 +160,49 @@ namespace Common.Core.Models.Image
             frame.Freeze();
             return frame;
         }
+
+        /// <summary>
+        /// Reads an image file as it is (no extension change), fully loaded and frozen; null when it
+        /// cannot be read.
+        /// </summary>
+        public static BitmapSource LoadBitmapImageFromFile(string path)
+        {
+            try
+            {
+                var image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.UriSource = new Uri(path);
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Writes the image to the path as JPEG of the given quality, making its folder if needed.
+        /// </summary>
+        public static bool WriteJpeg(BitmapSource image, string path, int JpegQuality)
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                var encoder = new JpegBitmapEncoder { QualityLevel = JpegQuality };
+                encoder.Frames.Add(BitmapFrame.Create(image));
+                using (var stream = new FileStream(path, FileMode.Create))
+                {
+                    encoder.Save(stream);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }

@@ -7,3 +7,10 @@ namespace Luminar5.UI.Services.Overlays
     {
     }
 }
+
+namespace Common.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

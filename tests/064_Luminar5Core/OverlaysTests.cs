@@ -13,6 +13,7 @@ using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
+using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar5.Core.Layers;
 using Luminar5.Core.Overlays;
 using Luminar5.Core.Overlays.Factories;
@@ -27,8 +28,9 @@ namespace Tests.Luminar5Core
 {
     /// <summary>
     /// Overlay packs read from their folders (a category's config lists its overlays, each with its
-    /// own config and strings), and an overlay added to the image as a layer with its settings. The
-    /// overlay models themselves hold a WPF preview, so the factory that makes them is stood in for.
+    /// own config and strings), an overlay added to the image as a layer with its settings, and a
+    /// removed overlay's cached preview deleted. The overlay models themselves hold a WPF preview, so
+    /// the factory that makes them is stood in for.
     /// </summary>
     public class OverlaysTests : IDisposable
     {
@@ -104,6 +106,21 @@ namespace Tests.Luminar5Core
             Assert.NotEqual(texture, layerPath);
             Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(layerPath));
             Assert.False(splitCompare);
+        }
+
+        [Fact]
+        public void ARemovedOverlaysCachedPreviewIsDeleted()
+        {
+            var cache = Directory.CreateDirectory(Path.Combine(_root, "cache")).FullName;
+            File.WriteAllBytes(Path.Combine(cache, "Grunge_a.png"), new byte[] { 1 });
+            File.WriteAllBytes(Path.Combine(cache, "Other_a.png"), new byte[] { 1 });
+            var paths = new Mock<IDAMPathsProvider>();
+            paths.Setup(x => x.GetTextureCacheFolderPath()).Returns(cache);
+
+            new OverlaysCacheManager(paths.Object, null).RemoveTexureFromCache(Path.Combine(_root, "Grunge", "a.png"));
+
+            Assert.False(File.Exists(Path.Combine(cache, "Grunge_a.png")));
+            Assert.True(File.Exists(Path.Combine(cache, "Other_a.png")));
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ using Prism.Events;
 
 namespace Common.LoadImage.Models
 {
-    public class TextureLoader
+    public class TextureLoader : ITextureLoader
     {
         public IMiplImage Image { get; set; }
         protected readonly IEventAggregator _eventAggregator;

@@ -6,3 +6,17 @@ namespace Luminar.Base.UIRoles
     {
     }
 }
+
+namespace Luminar4.MainContent.Loggers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.EducationCenter
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

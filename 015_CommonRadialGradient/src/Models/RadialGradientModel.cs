@@ -17,7 +17,7 @@ namespace Common.RadialGradient.Models
     /// commands of the toolbar and the image size, part image and layout changes while navigated
     /// to a document.
     /// </summary>
-    public class RadialGradientModel
+    public class RadialGradientModel : IRadialModel
     {
         private readonly IRenderManager _renderManager;
         private readonly ILayersManager _layersManager;

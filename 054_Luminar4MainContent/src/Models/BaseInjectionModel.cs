@@ -6,6 +6,7 @@ using Common.Brush.Models;
 using Common.ColorSelection.Models;
 using Common.Core;
 using Common.Core.Civet;
+using Common.Core.Containers;
 using Common.Core.Containers.Models;
 using Common.Core.Controllers;
 using Common.Core.DataModels;
@@ -145,7 +146,7 @@ using Luminar.UI.Models;
 using Luminar.UI.MVC.Registrators;
 using Luminar.UI.Plugin;
 using Luminar4.Core;
-using Luminar4.Core.DTO;
+using Common.Core.DTO;
 using Luminar4.Core.Filters;
 using Luminar4.Core.Presets;
 using Luminar4.Filters.Factories;
@@ -304,7 +305,7 @@ public abstract class BaseInjectionModel : IInjectionModel
 
             .RegisterType<ITextureLoader, TextureLoader>()
             .RegisterType<IPreviewLoader, PreviewLoader>()
-            .RegisterType<IImageLoader, ImageLoader>()
+            .RegisterType<IImageLoader, Common.Core.Models.Image.ImageLoader>()
 
             .RegisterType<IPointComparer, PointComparer>()
 
@@ -327,7 +328,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<IInstallerSettings, InstallerSettings>()
             .RegisterSingleton<IRestoreFromBackupDialog, RestoreFromBackupDialog>()
 
-            .RegisterType<IHardwareConfiguration, Common.Settings.HardwareConfiguration>()
+            .RegisterType<IHardwareConfiguration, Common.Web.Helpers.Hardware.HardwareConfiguration>()
             .RegisterSingleton<IPluginDialogCreator, PluginDialogCreator>()
             .RegisterSingleton<IPluginManager, PluginManager>()
 

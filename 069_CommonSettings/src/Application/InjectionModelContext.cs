@@ -1,4 +1,6 @@
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces.Plugin;
+using Common.Settings.Trace;
 using Common.UI.Helpers;
 using Prism.Events;
 
@@ -22,5 +24,11 @@ namespace Common.Settings.Application
         public bool IsProfilePerformance { get; init; }
 
         public bool IsCustDev { get; init; }
+
+        public IArgumentsProvider ArgsProvider { get; init; }
+
+        public IDebugSettingsProvider DebugSettings { get; init; }
+
+        public IPluginHelper PluginHelper { get; init; }
     }
 }

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
+using Common.Infrastructure.Interfaces;
 
 namespace Common.UI.Helpers
 {
@@ -9,7 +11,7 @@ namespace Common.UI.Helpers
     /// Receives the Windows messages of the main window; tells when the system accent colour
     /// changes.
     /// </summary>
-    public class WindowBaseHelper
+    public class WindowBaseHelper : IWindowHelper
     {
         private const int WmDwmColorizationColorChanged = 0x0320;
 
@@ -17,6 +19,12 @@ namespace Common.UI.Helpers
         /// Raised with the new accent colour.
         /// </summary>
         public event EventHandler<Color> SystemAccentColorChanged;
+
+        /// <summary>
+        /// Raised with the arguments of a later launch. The later launch of this build only asks the
+        /// window to come forward (DAMWindowHelper), with no arguments.
+        /// </summary>
+        public event Action<IReadOnlyCollection<string>> ArgumentsReceived;
 
         public WindowBaseHelper()
         {

@@ -7,7 +7,7 @@ namespace Common.Web.Helpers.Hardware
     /// <summary>
     /// Reads the machine's configuration for the start-up analytics.
     /// </summary>
-    public class HardwareHelper
+    public class HardwareHelper : IHardwareHelper
     {
         public IHardwareConfiguration GetHardwareConfiguration()
         {

@@ -1,0 +1,9 @@
+namespace Common.Core.Document
+{
+    /// <summary>
+    /// The writing side of the document state that IDocumentStateReporter reports.
+    /// </summary>
+    public interface IDocumentStateWriter
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Core.MSStore
+{
+    /// <summary>
+    /// The Microsoft Store's purchase information, as the program registers it.
+    /// </summary>
+    public interface IMSStoreHelper
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Core.Managers
+{
+    /// <summary>
+    /// The crop tool's undo and redo list.
+    /// </summary>
+    public class CropHistoryManager : ActionHistoryManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Core.Managers
+{
+    /// <summary>
+    /// The erase tool's undo and redo list.
+    /// </summary>
+    public class EraseHistoryManager : ActionHistoryManager
+    {
+    }
+}

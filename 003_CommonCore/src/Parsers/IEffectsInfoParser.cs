@@ -1,0 +1,9 @@
+namespace Common.Core.Parsers
+{
+    /// <summary>
+    /// Reads the description of the engine's effects.
+    /// </summary>
+    public interface IEffectsInfoParser
+    {
+    }
+}

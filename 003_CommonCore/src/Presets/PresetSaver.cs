@@ -1,0 +1,9 @@
+namespace Common.Core.Presets
+{
+    /// <summary>
+    /// Saves the user's presets.
+    /// </summary>
+    public class PresetSaver : IPresetSaver
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MiplWrapper
+{
+    /// <summary>
+    /// Reads an image file's EXIF data through the engine; MiplExifReader implements it.
+    /// </summary>
+    public interface IMiplExifReader
+    {
+    }
+}

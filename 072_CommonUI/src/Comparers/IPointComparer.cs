@@ -1,0 +1,9 @@
+namespace Common.UI.Comparers
+{
+    /// <summary>
+    /// Compares points on the screen.
+    /// </summary>
+    public interface IPointComparer
+    {
+    }
+}

@@ -37,6 +37,11 @@ namespace Common.Infrastructure.ApplicationEnvironment
         string GetExternalPresetsPath();
 
         /// <summary>
+        /// The folder of the installed guided tutorials, one folder a tutorial.
+        /// </summary>
+        string GetUserGuidedTutorialsFolderPath();
+
+        /// <summary>
         /// The built-in templates: their categories config, their collections and the images of
         /// their categories.
         /// </summary>

@@ -62,6 +62,11 @@ namespace Common.Infrastructure.ApplicationEnvironment
             return Path.Combine(GetAppSettingsFolder(), DataFolderName, "Looks", "Extra");
         }
 
+        public string GetUserGuidedTutorialsFolderPath()
+        {
+            return Path.Combine(GetAppSettingsFolder(), DataFolderName, "GuidedTutorials");
+        }
+
         public string GetDefaultTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Default");
 
         public string GetTemplatesCollectionsFolderPath() => Path.Combine(GetDefaultTemplatesFolderPath(), "Collections");

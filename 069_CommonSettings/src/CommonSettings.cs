@@ -327,6 +327,36 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// How the last image was given out: saved to disk or shared; None before the first.
+        /// </summary>
+        public Common.Infrastructure.Enums.ExportType ExportType
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.ExportType;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.ExportType = value;
+                    Save();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps the export's choices for the next export.
+        /// </summary>
+        public void SaveExportParameters(ExportParameters parameters)
+        {
+            ExportParameters = parameters;
+        }
+
+        /// <summary>
         /// The export dialog's last choices.
         /// </summary>
         public ExportParameters ExportParameters
@@ -474,6 +504,8 @@ namespace Common.Settings
             public Dictionary<string, string> CustomTextures { get; set; } = new Dictionary<string, string>();
 
             public ExportParameters ExportParameters { get; set; } = new ExportParameters();
+
+            public Common.Infrastructure.Enums.ExportType ExportType { get; set; }
 
             public SignatureSettings SignatureSettings { get; set; }
 

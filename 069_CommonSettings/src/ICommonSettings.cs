@@ -8,6 +8,11 @@ namespace Common.Settings
     public interface ICommonSettings
     {
         /// <summary>
+        /// How the last image was given out: saved to disk or shared; None before the first.
+        /// </summary>
+        Common.Infrastructure.Enums.ExportType ExportType { get; }
+
+        /// <summary>
         /// Adds LUT files to the recently used ones.
         /// </summary>
         void AddRecentLutFiles(IEnumerable<string> lutFiles);

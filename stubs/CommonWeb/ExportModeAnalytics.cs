@@ -52,5 +52,39 @@ namespace Common.Web.Helpers
         {
             Log.Info("Analytics: export watermark import");
         }
+
+        /// <summary>
+        /// The watermark label of an export: none, or the signature's type.
+        /// </summary>
+        public static string GetWatermarkValue(Common.Infrastructure.DataModels.Export.Enums.FileFormats format, bool isEnabled, SignatureTypes type)
+        {
+            return isEnabled && format != Common.Infrastructure.DataModels.Export.Enums.FileFormats.Dng ? type.ToString() : "None";
+        }
+
+        public static void SendStarted(int count, Common.Infrastructure.DataModels.Export.Enums.FileFormats format, string watermark)
+        {
+            Log.Info($"Analytics: export started {count} {format} {watermark}");
+        }
+
+        public static void SendSuccess(string imageGuid, Common.Infrastructure.DataModels.Export.Enums.FileFormats format, ResizeTypes resize,
+            Common.ImageProcessing.Primitives.SharpenTypes sharpen, ColorSpaces colorSpace)
+        {
+            Log.Info($"Analytics: export success {imageGuid} {format} {resize} {sharpen} {colorSpace}");
+        }
+
+        public static void SendFailed(string imageGuid, ExportFailReasonEnum reason, Common.Infrastructure.DataModels.Export.Enums.FileFormats format)
+        {
+            Log.Info($"Analytics: export failed {imageGuid} {reason} {format}");
+        }
+
+        public static void SendCancelExporting(int count, int savedCount)
+        {
+            Log.Info($"Analytics: export cancelled {savedCount}/{count}");
+        }
+
+        public static void SendComplete(int count, int failedCount, int durationSec, Common.Infrastructure.DataModels.Export.Enums.FileFormats format)
+        {
+            Log.Info($"Analytics: export complete {count} failed {failedCount} {durationSec}s {format}");
+        }
     }
 }

@@ -44,6 +44,13 @@ namespace Luminar.UI.Dialogs
 			return new Dialog(FileDialogHelper.CreateSaveFileDialog(filter, initialFileName, initialDirectory));
 		}
 
+		public IDialog CreateSaveFileDialog(string filter, string initialFileName, string initialDirectory, bool overwritePrompt)
+		{
+			var dialog = FileDialogHelper.CreateSaveFileDialog(filter, initialFileName, initialDirectory);
+			dialog.OverwritePrompt = overwritePrompt;
+			return new Dialog(dialog);
+		}
+
 		public IDialog CreateLoadDialog(string filter)
 		{
 			return new Dialog(FileDialogHelper.CreateLoadDialog(filter));

@@ -20,6 +20,12 @@ namespace Common.Infrastructure.Interfaces.Dialogs
 
         IDialog CreateSaveFileDialog(string filter, string initialFileName, string initialDirectory);
 
+        /// <summary>
+        /// Without the overwrite prompt the dialog lets an existing file be chosen silently; the
+        /// caller asks about it.
+        /// </summary>
+        IDialog CreateSaveFileDialog(string filter, string initialFileName, string initialDirectory, bool overwritePrompt);
+
         IDialog CreateLoadDialog(string filter);
 
         IOpenDialog CreateOpenFileDialogWithAdditionalExtensions();

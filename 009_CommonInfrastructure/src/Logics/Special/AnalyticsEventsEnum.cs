@@ -124,5 +124,7 @@ namespace Common.Infrastructure.Logics.Special
         ImagesImported = 108,
         AppV1UpdateShownSettings = 109,
         LUM_164 = 110,
+        ImagesExportStarted = 111,
+        ImageExportFinished = 112,
     }
 }

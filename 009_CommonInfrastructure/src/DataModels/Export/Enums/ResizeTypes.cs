@@ -12,6 +12,9 @@ namespace Common.Infrastructure.DataModels.Export.Enums
         Original = ActualSize,
         Actual = ActualSize,
         Long = LongEdge,
-        Short = ShortEdge
+        Short = ShortEdge,
+        EdgeLength = ShortEdge,
+        LongSide = LongEdge,
+        ExactDimensions = Dimensions
     }
 }

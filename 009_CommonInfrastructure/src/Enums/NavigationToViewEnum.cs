@@ -280,6 +280,11 @@ namespace Common.Infrastructure.Enums
         ColorAndSkinView = Clone,
         // The erase view: its brush takes the shortcuts' Erase commands.
         RetouchView = Erase,
-        ToolSpaceView = ToolView
+        ToolSpaceView = ToolView,
+
+        /// <summary>
+        /// The catalogue's image list, as the empty states name it.
+        /// </summary>
+        ImageListDAM = Gallery,
     }
 }

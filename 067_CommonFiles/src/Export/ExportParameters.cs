@@ -94,6 +94,21 @@ namespace Common.Files.Export
             return parameters;
         }
 
+        /// <summary>
+        /// The parameters an export of the given kind starts from: the saved ones, or the best
+        /// JPEG for a JPEG100 export.
+        /// </summary>
+        public static ExportParameters GetParameters(ExportParametersType type, ExportParameters savedParameters, IntSize size)
+        {
+            var parameters = GetDefaultParameters(savedParameters, size);
+            if (type == ExportParametersType.JPEG100)
+            {
+                parameters.FileFormat = FileFormats.JPEG;
+                parameters.Quality = 100;
+            }
+            return parameters;
+        }
+
         public ExportParameters Clone()
         {
             return (ExportParameters)MemberwiseClone();

@@ -253,6 +253,7 @@ namespace Common.Infrastructure.Enums
         Scan,
         SendToLightroom,
         DevelopPhoto,
+        AiAdjustmentsView,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

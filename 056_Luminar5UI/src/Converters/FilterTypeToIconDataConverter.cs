@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Data;
 using System.Windows.Media;
 using Common.Infrastructure.Enums;

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
@@ -13,7 +14,7 @@ public class UIElemetNameConverter : IValueConverter
     {
         // The parent named by the parameter is searched from the main window once and then reused.
         // A miss is retried on the next call.
-        _parent ??= UIHelper.FindChild(Application.Current.MainWindow, parameter as string);
+        _parent ??= UIHelper.FindChild(Application.Current.MainWindow, parameter as string) as UIElement;
 
         var name = value as string;
 

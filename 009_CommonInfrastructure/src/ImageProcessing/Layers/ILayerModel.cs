@@ -97,5 +97,11 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void RestoreEditCollection(string editCollectionId);
 
         void ResetEdits();
+
+        void FlipHorizontally();
+
+        void FlipVertically();
+
+        void SetBlendMode(IMiplBlendMode miplBlendMode);
     }
 }

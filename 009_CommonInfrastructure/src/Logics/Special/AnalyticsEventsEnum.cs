@@ -124,5 +124,16 @@ namespace Common.Infrastructure.Logics.Special
         ImagesImported = 108,
         AppV1UpdateShownSettings = 109,
         LUM_164 = 110,
+        OnboardingOpen = 111,
+        OnboardingNext = 112,
+        OnboardingPrev = 113,
+        OnboardingFinish = 114,
+        OnboardingClose = 115,
+        ActionInvokedSpecial = 116,
+        ActionInvokedEdit = 117,
+        ActionInvokedLayer = 118,
+        OverlaysShopButtonLeftPanelClick = 119,
+        OverlaysShopShown = 120,
+        EffectRemoved = 121,
     }
 }

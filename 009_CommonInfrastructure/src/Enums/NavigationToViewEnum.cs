@@ -254,6 +254,7 @@ namespace Common.Infrastructure.Enums
         SendToLightroom,
         DevelopPhoto,
         AiAdjustmentsView,
+        ResetAll,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

@@ -126,5 +126,16 @@ namespace Common.Infrastructure.Logics.Special
         LUM_164 = 110,
         ImagesExportStarted = 111,
         ImageExportFinished = 112,
+        OnboardingOpen = 113,
+        OnboardingNext = 114,
+        OnboardingPrev = 115,
+        OnboardingFinish = 116,
+        OnboardingClose = 117,
+        ActionInvokedSpecial = 118,
+        ActionInvokedEdit = 119,
+        ActionInvokedLayer = 120,
+        OverlaysShopButtonLeftPanelClick = 121,
+        OverlaysShopShown = 122,
+        EffectRemoved = 123,
     }
 }

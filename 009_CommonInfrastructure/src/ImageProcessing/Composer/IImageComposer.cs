@@ -245,8 +245,6 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         event System.Action WatermarkApplied;
 
-        void RaiseUpdateComposer();
-
         /// <summary>
         /// Renders the image at the size for export; the image comes with ExportRequested.
         /// </summary>
@@ -261,8 +259,5 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void ExportCurrentImageToDNG(string path, int rating, System.Threading.CancellationTokenSource tokenSource = null);
 
-        void ShutDown();
-
-        void CleanComposer();
     }
 }

@@ -14,3 +14,10 @@ namespace Luminar5.UI.Services.Overlays
     {
     }
 }
+
+namespace Common.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

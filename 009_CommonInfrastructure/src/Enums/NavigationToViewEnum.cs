@@ -253,6 +253,8 @@ namespace Common.Infrastructure.Enums
         Scan,
         SendToLightroom,
         DevelopPhoto,
+        AiAdjustmentsView,
+        ResetAll,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
@@ -280,6 +282,11 @@ namespace Common.Infrastructure.Enums
         ColorAndSkinView = Clone,
         // The erase view: its brush takes the shortcuts' Erase commands.
         RetouchView = Erase,
-        ToolSpaceView = ToolView
+        ToolSpaceView = ToolView,
+
+        /// <summary>
+        /// The catalogue's image list, as the empty states name it.
+        /// </summary>
+        ImageListDAM = Gallery,
     }
 }

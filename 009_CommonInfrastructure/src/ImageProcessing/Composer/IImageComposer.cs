@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Interfaces;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.ImageProcessing.Layers;
 
 namespace Common.Infrastructure.ImageProcessing.Composer
@@ -171,6 +174,61 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Saves the image's edits as a preset; PresetCreated tells when it is written.
         /// </summary>
         void CreatePreset(SavePresetSettings settings);
+    
+
+        string MiplImageId { get; }
+
+        bool IsComposerInProgress { get; }
+
+        IPresetPreviewGenerator PresetPreviewGenerator { get; set; }
+
+        event Action<RenderImageArgs> ImageDataChanged;
+
+        event Action<RenderImageArgs> LowImageDataChanged;
+
+        event Action<IImageHistogram> HistogramChanged;
+
+        event Action<ICommonImageInfo> DepthMaskChanged;
+
+        event Action LayerReseted;
+
+        event Action CurrentEditChanged;
+
+        event Action<CurrentLayerChangedEventArgs> CurrentLayerChanged;
+
+        event Action<string> LayerEnabled;
+
+        event Action<string> LayerDisabled;
+
+        event Action<PresetInfo> PresetCreated;
+
+        event Action PresetApplied;
+
+        event Action<ProcessingStatusEnum, string> PresetApplyingStatusChanged;
+
+        event Action<string> EditRemoved;
+
+        event Action<string> EditResurrect;
+
+        event Action CropChanged;
+
+        void CleanComposer();
+
+        void UpdatSavedImageState();
+
+        void CancelRender();
+
+        void ShutDown();
+
+        void ForceShutDown();
+
+        Task SaveLastStateAsync();
+
+        void RaiseUpdateComposer();
+
+        bool IsRenderVisibleRect(IntRect renderRect);
+
+        void ReinitRender();
 
         /// <summary>
         /// Draws the image file over the exported and shown image; an empty path removes the
@@ -187,8 +245,6 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         event System.Action WatermarkApplied;
 
-        void RaiseUpdateComposer();
-
         /// <summary>
         /// Renders the image at the size for export; the image comes with ExportRequested.
         /// </summary>
@@ -203,8 +259,5 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void ExportCurrentImageToDNG(string path, int rating, System.Threading.CancellationTokenSource tokenSource = null);
 
-        void ShutDown();
-
-        void CleanComposer();
     }
 }

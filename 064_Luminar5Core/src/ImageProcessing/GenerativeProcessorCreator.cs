@@ -278,7 +278,7 @@ namespace Luminar5.Core.ImageProcessing
 		//----------------------------------------------------------------------------------------
 		private ImageContext CreateImageContext(IImageState imageState, IDAMImageModel? imageModel)
 		{
-			var rect = imageState.GetVisibleImageRect();
+			IntRect rect = imageState.GetVisibleImageRect();
 
 			// An empty visible rect with a known image falls back to the whole image, e.g.
 			// 6000x4000 gives rect (0, 0, 6000, 4000).

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Common.ImageProcessing.Base;
 using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Interfaces;
 using Common.ImageProcessing.Primitives;
@@ -13,7 +14,7 @@ namespace Common.Infrastructure.ImageProcessing.Composer
     /// The engine's composer of one image as the mask tools use it: strokes into the current mask,
     /// luminosity and colour selection masks, and object masking at a point.
     /// </summary>
-    public interface IImageComposer : IDisposable
+    public interface IImageComposer : IBaseImageComposer, IDisposable
     {
         ILayerModel CurrentLayer { get; }
 

@@ -230,5 +230,35 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         bool IsRenderVisibleRect(IntRect renderRect);
 
         void ReinitRender();
+
+        /// <summary>
+        /// Draws the image file over the exported and shown image; an empty path removes the
+        /// watermark. WatermarkApplied tells when it is rendered.
+        /// </summary>
+        void AddImageWatermark(string imagePath, WatermarkSettings settings);
+
+        void AddTextWatermark(string text, WatermarkFontSettings fontSettings, WatermarkSettings settings);
+
+        /// <summary>
+        /// Moves, sizes and blends the watermark already added.
+        /// </summary>
+        void SetWatermarkSettings(WatermarkSettings settings);
+
+        event System.Action WatermarkApplied;
+
+        /// <summary>
+        /// Renders the image at the size for export; the image comes with ExportRequested.
+        /// </summary>
+        void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, System.Threading.CancellationTokenSource tokenSource, SharpenTypes sharpenType);
+
+        event Action<IExportImageInfo> ExportRequested;
+
+        /// <summary>
+        /// Whether a DNG export succeeded, with the engine's performance log.
+        /// </summary>
+        event Action<bool, string> ExportStatusRequested;
+
+        void ExportCurrentImageToDNG(string path, int rating, System.Threading.CancellationTokenSource tokenSource = null);
+
     }
 }

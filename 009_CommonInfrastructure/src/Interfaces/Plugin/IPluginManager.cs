@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Common.Infrastructure.Interfaces.Plugin
 {
     /// <summary>
@@ -16,8 +18,23 @@ namespace Common.Infrastructure.Interfaces.Plugin
         string OriginalImageName { get; }
 
         /// <summary>
+        /// The path of the host's image, read from the start's arguments by Initialize.
+        /// </summary>
+        string OriginalImagePath { get; }
+
+        /// <summary>
+        /// Reads the host's image from the arguments the program was started with.
+        /// </summary>
+        void Initialize(IReadOnlyCollection<string> arguments);
+
+        /// <summary>
         /// Opens the window that installs the plug-ins into the host programs.
         /// </summary>
         void ShowInstallWindow();
+
+        /// <summary>
+        /// Hands an exported file back to the host program, which takes it in as its image.
+        /// </summary>
+        void ImportImage(string imagePath);
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Consts;
 using Common.Infrastructure.Interfaces;
 using Luminar.DAM.Core.Enums;
@@ -46,6 +47,27 @@ namespace Tests.LuminarGuidedTutorial
             Assert.Equal(TutorialStateEnum.Completed, service.GetState("portrait-basics"));
             Assert.Equal(TutorialStateEnum.NotStarted, service.GetState("other"));
             Assert.Equal(TutorialStateEnum.NotStarted, service.GetState(null));
+        }
+
+        [Fact]
+        public async Task Launcher_FindsATutorialByItsId_RescanningForOneInstalledLater()
+        {
+            void Install(string folder, string id)
+            {
+                Directory.CreateDirectory(Path.Combine(_root, folder));
+                File.WriteAllText(Path.Combine(_root, folder, "tutorial.json"), "{\"tutorial_id\": \"" + id + "\"}");
+            }
+
+            var paths = new Mock<IPathsProvider>();
+            paths.Setup(x => x.GetUserGuidedTutorialsFolderPath()).Returns(_root);
+            var launcher = new GuidedTutorialLauncher(paths.Object, null, new GuidedTutorialLoader(), null, null, null,
+                null, null, null, null, null, null, null);
+            Install("intro", "Get_Started");
+
+            Assert.Equal(Path.Combine(_root, "intro"), (await launcher.ResolveAsync("get_started")).DirectoryPath);
+            Install("portrait", "portrait-basics");
+            Assert.Equal("portrait-basics", (await launcher.ResolveAsync("portrait-basics")).TutorialId);
+            Assert.False(await launcher.OpenAsync("missing"));
         }
 
         /// <summary>

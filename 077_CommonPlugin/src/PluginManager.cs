@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces.Plugin;
 using Unity;
@@ -26,10 +29,30 @@ namespace Common.Plugin
         /// </summary>
         public string SmartObjectDocumentPath { get; set; }
 
+        public string OriginalImagePath { get; private set; }
+
+        /// <summary>
+        /// The host hands its image to the program as a start argument: the first one that names a file.
+        /// </summary>
+        public void Initialize(IReadOnlyCollection<string> arguments)
+        {
+            OriginalImagePath = arguments?.FirstOrDefault(File.Exists);
+        }
+
         /// <summary>
         /// The window belongs to the user interface, which registers its dialog creator in the
         /// program's container.
         /// </summary>
+        /// <summary>
+        /// The file the host program takes back in as its image when the program closes.
+        /// </summary>
+        public string ImportedImagePath { get; private set; }
+
+        public void ImportImage(string imagePath)
+        {
+            ImportedImagePath = imagePath;
+        }
+
         public void ShowInstallWindow()
         {
             IOContainer.Instance.Resolve<IPluginDialogCreator>().ShowInstallWindow();

@@ -6,7 +6,6 @@ using Common.Brush.Models;
 using Common.ColorSelection.Models;
 using Common.Core;
 using Common.Core.Civet;
-using Common.Core.Containers;
 using Common.Core.Containers.Models;
 using Common.Core.Controllers;
 using Common.Core.DataModels;

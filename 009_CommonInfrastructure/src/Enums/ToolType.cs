@@ -10,5 +10,7 @@ namespace Common.Infrastructure.Enums
         Features,
         AllLocked,
         None = Default,
+        Extension = Extensions,
+        Feature = Features,
     }
 }

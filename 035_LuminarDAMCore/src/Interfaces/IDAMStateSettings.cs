@@ -48,6 +48,11 @@ namespace Luminar.DAM.Core.Interfaces
         bool AlwaysApplyWithoutProOnEdit { get; set; }
         bool AlwaysApplyWithoutProOnExport { get; set; }
         bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
+        bool AlwaysApplyWithoutProOnPreset { get; set; }
+        bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
+        bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }
+        bool AlwaysApplyWithoutProFeatureOnPreset { get; set; }
+        bool AlwaysApplyWithoutProFeatureOnSyncAdjustment { get; set; }
 
         bool IsSurveyCompleted { get; set; }
 

@@ -183,6 +183,36 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.AlwaysApplyWithoutProFeatureOnExport = value; _stateSettings.Save(); }
         }
 
+        public bool AlwaysApplyWithoutProOnPreset
+        {
+            get => _stateSettings.AlwaysApplyWithoutProOnPreset;
+            set { _stateSettings.AlwaysApplyWithoutProOnPreset = value; _stateSettings.Save(); }
+        }
+
+        public bool AlwaysApplyWithoutProOnSyncAdjustment
+        {
+            get => _stateSettings.AlwaysApplyWithoutProOnSyncAdjustment;
+            set { _stateSettings.AlwaysApplyWithoutProOnSyncAdjustment = value; _stateSettings.Save(); }
+        }
+
+        public bool AlwaysApplyWithoutProFeatureOnEdit
+        {
+            get => _stateSettings.AlwaysApplyWithoutProFeatureOnEdit;
+            set { _stateSettings.AlwaysApplyWithoutProFeatureOnEdit = value; _stateSettings.Save(); }
+        }
+
+        public bool AlwaysApplyWithoutProFeatureOnPreset
+        {
+            get => _stateSettings.AlwaysApplyWithoutProFeatureOnPreset;
+            set { _stateSettings.AlwaysApplyWithoutProFeatureOnPreset = value; _stateSettings.Save(); }
+        }
+
+        public bool AlwaysApplyWithoutProFeatureOnSyncAdjustment
+        {
+            get => _stateSettings.AlwaysApplyWithoutProFeatureOnSyncAdjustment;
+            set { _stateSettings.AlwaysApplyWithoutProFeatureOnSyncAdjustment = value; _stateSettings.Save(); }
+        }
+
         public bool IsSurveyCompleted
         {
             get => _stateSettings.IsSurveyCompleted;

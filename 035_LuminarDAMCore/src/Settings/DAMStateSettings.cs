@@ -69,6 +69,11 @@ namespace Luminar.DAM.Core.Settings
         public bool AlwaysApplyWithoutProOnEdit { get => _data.AlwaysApplyWithoutProOnEdit; set => _data.AlwaysApplyWithoutProOnEdit = value; }
         public bool AlwaysApplyWithoutProOnExport { get => _data.AlwaysApplyWithoutProOnExport; set => _data.AlwaysApplyWithoutProOnExport = value; }
         public bool AlwaysApplyWithoutProFeatureOnExport { get => _data.AlwaysApplyWithoutProFeatureOnExport; set => _data.AlwaysApplyWithoutProFeatureOnExport = value; }
+        public bool AlwaysApplyWithoutProOnPreset { get => _data.AlwaysApplyWithoutProOnPreset; set => _data.AlwaysApplyWithoutProOnPreset = value; }
+        public bool AlwaysApplyWithoutProOnSyncAdjustment { get => _data.AlwaysApplyWithoutProOnSyncAdjustment; set => _data.AlwaysApplyWithoutProOnSyncAdjustment = value; }
+        public bool AlwaysApplyWithoutProFeatureOnEdit { get => _data.AlwaysApplyWithoutProFeatureOnEdit; set => _data.AlwaysApplyWithoutProFeatureOnEdit = value; }
+        public bool AlwaysApplyWithoutProFeatureOnPreset { get => _data.AlwaysApplyWithoutProFeatureOnPreset; set => _data.AlwaysApplyWithoutProFeatureOnPreset = value; }
+        public bool AlwaysApplyWithoutProFeatureOnSyncAdjustment { get => _data.AlwaysApplyWithoutProFeatureOnSyncAdjustment; set => _data.AlwaysApplyWithoutProFeatureOnSyncAdjustment = value; }
         public double AiAssistantPositionLeft { get => _data.AiAssistantPositionLeft; set => _data.AiAssistantPositionLeft = value; }
         public double AiAssistantPositionTop { get => _data.AiAssistantPositionTop; set => _data.AiAssistantPositionTop = value; }
         public double AiAssistantWidth { get => _data.AiAssistantWidth; set => _data.AiAssistantWidth = value; }
@@ -154,6 +159,11 @@ namespace Luminar.DAM.Core.Settings
             public bool AlwaysApplyWithoutProOnEdit { get; set; }
             public bool AlwaysApplyWithoutProOnExport { get; set; }
             public bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
+            public bool AlwaysApplyWithoutProOnPreset { get; set; }
+            public bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
+            public bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }
+            public bool AlwaysApplyWithoutProFeatureOnPreset { get; set; }
+            public bool AlwaysApplyWithoutProFeatureOnSyncAdjustment { get; set; }
             public bool IsSurveyCompleted { get; set; }
             public bool IsHistogramVisible { get; set; }
             public double AiAssistantPositionLeft { get; set; }

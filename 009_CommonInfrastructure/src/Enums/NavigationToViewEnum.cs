@@ -253,6 +253,8 @@ namespace Common.Infrastructure.Enums
         Scan,
         SendToLightroom,
         DevelopPhoto,
+        AiAdjustmentsView,
+        ResetAll,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

@@ -1,4 +1,5 @@
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Common;
 using Common.Infrastructure.Common.Errors;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.DataModels;

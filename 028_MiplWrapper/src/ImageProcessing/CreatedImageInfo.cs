@@ -119,6 +119,21 @@ namespace ImageProcessing
                 return _bitmap;
             }
         }
+        /// <summary>
+        /// The bitmap turned from sRGB into the colour profile of the file given; the bitmap as it is
+        /// when no such file is there.
+        /// </summary>
+        public BitmapSource GetBitmapWithColorProfile(string colorProfilePath)
+        {
+            BitmapSource bitmap = Bitmap;
+            if (bitmap == null || !System.IO.File.Exists(colorProfilePath))
+            {
+                return bitmap;
+            }
+            var profile = new ColorContext(new Uri(System.IO.Path.GetFullPath(colorProfilePath)));
+            return new ColorConvertedBitmap(bitmap, new ColorContext(bitmap.Format), profile, bitmap.Format);
+        }
+
         public virtual int SizeInBytes => _sizeInBytes;
         public virtual int RawStride => _rawStride;
 

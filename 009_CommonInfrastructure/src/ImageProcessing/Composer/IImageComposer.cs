@@ -248,6 +248,8 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// <summary>
         /// Renders the image at the size for export; the image comes with ExportRequested.
         /// </summary>
+        void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, System.Threading.CancellationTokenSource tokenSource = null);
+
         void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, System.Threading.CancellationTokenSource tokenSource, SharpenTypes sharpenType);
 
         event Action<IExportImageInfo> ExportRequested;

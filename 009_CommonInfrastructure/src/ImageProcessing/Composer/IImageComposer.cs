@@ -140,6 +140,10 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// </summary>
         IReadOnlyCollection<ILayerModel> GetLayers();
 
+        void SetCurrentLayer(ILayerModel layer);
+
+        void SetCurrentEdit(Layers.Edits.IEditModel currentEdit);
+
         /// <summary>
         /// Moves a layer from one place in the order to another, as a history step.
         /// </summary>

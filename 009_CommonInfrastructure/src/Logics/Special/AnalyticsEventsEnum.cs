@@ -137,5 +137,6 @@ namespace Common.Infrastructure.Logics.Special
         OverlaysShopButtonLeftPanelClick = 121,
         OverlaysShopShown = 122,
         EffectRemoved = 123,
+        LA_HDR_Merge_Cancel_RemoveAll = 140,
     }
 }

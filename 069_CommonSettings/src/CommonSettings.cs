@@ -113,6 +113,28 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// True once the first trial continuation has been reported (once per installation).
+        /// </summary>
+        public bool OnContinueTrialShowed
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.OnContinueTrialShowed;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.OnContinueTrialShowed = value;
+                    Save();
+                }
+            }
+        }
+
+        /// <summary>
         /// True until the first automatic develop adjustment is run.
         /// </summary>
         public bool IsFirstAutoDevelopUsage
@@ -492,6 +514,8 @@ namespace Common.Settings
             public List<string> FavoriteFilterIdentifiers { get; set; } = new List<string>();
 
             public bool IsFirstAutoDevelopUsage { get; set; } = true;
+
+            public bool OnContinueTrialShowed { get; set; }
 
             public List<string> RecentLutFiles { get; set; } = new List<string>();
 

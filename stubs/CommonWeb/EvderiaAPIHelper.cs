@@ -1,5 +1,5 @@
 // Stand-in for the client of the maker's account web service (Common.Web.Helpers.EvderiaAPIHelper),
-// whose server is not to be had here: it offers no survey, and survey interactions are written to
+// whose server is not to be had here: it knows no user, offers no survey, and survey interactions are written to
 // the log instead of being sent.
 using System.Threading.Tasks;
 using Common.Infrastructure.Logics.Loggers;
@@ -15,6 +15,14 @@ namespace Common.Web.Helpers
         public Task<SurveyBannerData> GetSurveyBannerAsync(string userToken)
         {
             return Task.FromResult<SurveyBannerData>(null);
+        }
+
+        /// <summary>
+        /// The signed-in user's record for a sign-in token; the server knows no user here, so none.
+        /// </summary>
+        public Task<string> GetUserJson(string token)
+        {
+            return Task.FromResult<string>(null);
         }
 
         public Task SendSurveyInteractionAsync(string surveyId, string interaction, string userToken, int launchNumber)

@@ -13,6 +13,7 @@ using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Localizer.Helpers;
 using Common.Settings;

@@ -12,5 +12,15 @@ namespace Common.Web.Interfaces
         /// cannot be had.
         /// </summary>
         Task<string> GetEmployeesListAsync();
+
+        /// <summary>
+        /// Whether the maker's web services can be reached.
+        /// </summary>
+        bool IsInternetAvailable();
+
+        /// <summary>
+        /// Whether any network connection is up.
+        /// </summary>
+        bool IsNetworkAvailable();
     }
 }

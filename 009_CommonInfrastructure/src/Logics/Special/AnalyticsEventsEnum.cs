@@ -137,6 +137,7 @@ namespace Common.Infrastructure.Logics.Special
         OverlaysShopButtonLeftPanelClick = 121,
         OverlaysShopShown = 122,
         EffectRemoved = 123,
+        OfflineStart = 124,
         LA_HDR_Merge_Cancel_RemoveAll = 140,
     }
 }

@@ -1,0 +1,34 @@
+using System.Threading.Tasks;
+
+namespace Luminar.DAM.Core.Interfaces.Managers
+{
+    /// <summary>
+    /// Sign-in, sign-out, trial continuation and offline exit for the account views.
+    /// </summary>
+    public interface IAccountManager
+    {
+        bool LoginWithInitialUserData();
+
+        Task<bool> LoginCNAsync(string email, string activationCode);
+
+        bool Login(string jsonData);
+
+        void InitUserData(string json);
+
+        Task SignOut();
+
+        void ContinueTrial(bool canUnlockNavigation);
+
+        void FinishPasswordChange();
+
+        Task CloseAppIfOfflineAsync(string message);
+
+        Task<bool> WaitForExternalLogin();
+
+        void CancelExternalLoginWaiting();
+
+        string GetSocToken();
+
+        bool LoginByToken(string token, bool showLicenses);
+    }
+}

@@ -8,6 +8,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Enums.Dialogs;
 using Common.Infrastructure.Events.UIEvents;
 using Common.Infrastructure.Extensions;
+using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Logics;

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace Luminar.DAM.Core.Interfaces.Managers
+namespace Common.Infrastructure.Interfaces
 {
     /// <summary>
     /// Sign-in, sign-out, trial continuation and offline exit for the account views.

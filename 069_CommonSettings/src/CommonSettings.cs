@@ -434,6 +434,23 @@ namespace Common.Settings
 
         public void SetCustomOverlayTexture(string filePath) => SetCustomTexture("Overlay", filePath);
 
+        public IEnumerable<(Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings)> GetPresetsSortSettings()
+        {
+            lock (_sync)
+            {
+                return _values.PresetsSortSettings.Select(x => (x.Key, x.Value)).ToList();
+            }
+        }
+
+        public void SavePresetsSortSettings(Common.Infrastructure.Enums.PresetCollectionType collectionType, PresetsSortSettings sortSettings)
+        {
+            lock (_sync)
+            {
+                _values.PresetsSortSettings[collectionType] = sortSettings;
+                Save();
+            }
+        }
+
         private string GetCustomTexture(string filter)
         {
             lock (_sync)
@@ -512,6 +529,8 @@ namespace Common.Settings
             public PrintParameters PrintParameters { get; set; }
 
             public Dictionary<string, FavoriteCollection> FavoriteCollections { get; set; } = new Dictionary<string, FavoriteCollection>();
+
+            public Dictionary<Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings> PresetsSortSettings { get; set; } = new Dictionary<Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings>();
         }
 
         private class FavoriteCollection

@@ -50,5 +50,12 @@ namespace Common.Settings
         string GetCustomOverlayTexture();
 
         void SetCustomOverlayTexture(string filePath);
+
+        /// <summary>
+        /// The sort settings saved for each presets collection; a collection never sorted has none.
+        /// </summary>
+        IEnumerable<(Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings)> GetPresetsSortSettings();
+
+        void SavePresetsSortSettings(Common.Infrastructure.Enums.PresetCollectionType collectionType, PresetsSortSettings sortSettings);
     }
 }

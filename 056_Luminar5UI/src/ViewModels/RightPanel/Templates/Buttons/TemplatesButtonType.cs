@@ -1,10 +1,11 @@
 namespace Luminar5.UI.ViewModels.RightPanel.Templates.Buttons
 {
     /// <summary>
-    /// Key type for template tab content; only Presets exists.
+    /// Key type for template tab content; the presets and the user collections.
     /// </summary>
     public enum TemplatesButtonType
     {
-        Presets
+        Presets,
+        UserCollection
     }
 }

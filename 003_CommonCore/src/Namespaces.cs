@@ -258,3 +258,10 @@ namespace Common.Core.Interfaces.Masking
     {
     }
 }
+
+namespace Common.Core.Models.Catalog
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

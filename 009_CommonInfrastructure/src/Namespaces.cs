@@ -454,3 +454,24 @@ namespace Common.Infrastructure.ImageProcessing.Composer.Base
     {
     }
 }
+
+namespace Common.Infrastructure.ValueObjects.Id
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Exceptions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Services
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -133,12 +133,6 @@ namespace Luminar.DAM.Core.Documents
     }
 }
 
-namespace Luminar.DAM.Core.Logics
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
 
 namespace Luminar.DAM.Core.Models.Extensions.MVVMContainers
 {

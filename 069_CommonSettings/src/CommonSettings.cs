@@ -64,6 +64,38 @@ namespace Common.Settings
             }
         }
 
+        public void TryAddFavoritePresets(IEnumerable<string> uuids) => TryAdd(_values.FavoritePresets, uuids);
+
+        public void TryAddUserPresets(IEnumerable<string> uuids) => TryAdd(_values.UserPresets, uuids);
+
+        /// <summary>
+        /// Each collection not yet a favourite becomes one, dated now and placed after the others.
+        /// </summary>
+        public void TryAddFavoritePresetCollections(IEnumerable<string> guids)
+        {
+            lock (_sync)
+            {
+                foreach (var guid in guids ?? Enumerable.Empty<string>())
+                {
+                    if (!_values.FavoriteCollections.ContainsKey(guid))
+                    {
+                        _values.FavoriteCollections[guid] = new FavoriteCollection { Date = DateTime.Now, Order = _values.FavoriteCollections.Count };
+                    }
+                }
+
+                Save();
+            }
+        }
+
+        private void TryAdd(List<string> list, IEnumerable<string> values)
+        {
+            lock (_sync)
+            {
+                list.AddRange((values ?? Enumerable.Empty<string>()).Where(value => !list.Contains(value)).Distinct().ToList());
+                Save();
+            }
+        }
+
         /// <summary>
         /// The date a template collection was marked favourite and its place among the
         /// favourites; null when it is not a favourite.
@@ -523,6 +555,8 @@ namespace Common.Settings
         private class Values
         {
             public List<string> FavoritePresets { get; set; } = new List<string>();
+
+            public List<string> UserPresets { get; set; } = new List<string>();
 
             public int LastSelectedGroupPresetId { get; set; }
 

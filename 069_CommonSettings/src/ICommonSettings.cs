@@ -57,5 +57,15 @@ namespace Common.Settings
         IEnumerable<(Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings)> GetPresetsSortSettings();
 
         void SavePresetsSortSettings(Common.Infrastructure.Enums.PresetCollectionType collectionType, PresetsSortSettings sortSettings);
+
+        /// <summary>
+        /// The migration's additions: favourite presets, favourite collections and user presets
+        /// carried over from an older settings file; those already known are kept as they are.
+        /// </summary>
+        void TryAddFavoritePresets(IEnumerable<string> uuids);
+
+        void TryAddFavoritePresetCollections(IEnumerable<string> guids);
+
+        void TryAddUserPresets(IEnumerable<string> uuids);
     }
 }

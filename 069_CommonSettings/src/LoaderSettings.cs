@@ -23,11 +23,25 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// The settings in a given file, such as an older version's.
+        /// </summary>
+        internal LoaderSettings(string filePath)
+        {
+            _filePath = filePath;
+        }
+
+        /// <summary>
         /// The preset group last shown; the application's default group until the file names one.
         /// </summary>
         public int PresetGroupId { get; private set; }
 
         public List<string> RecentLutFiles { get; private set; } = new List<string>();
+
+        public List<string> FavoritePresets { get; private set; } = new List<string>();
+
+        public List<string> FavoritePresetCollections { get; private set; } = new List<string>();
+
+        public List<string> UserPresets { get; private set; } = new List<string>();
 
         /// <summary>
         /// Reads the file; false when it is missing or can't be read.
@@ -45,6 +59,9 @@ namespace Common.Settings
                 var data = (LoaderData)new XmlSerializer(typeof(LoaderData)).Deserialize(stream);
                 RecentLutFiles = data.RecentLutFiles ?? new List<string>();
                 PresetGroupId = data.PresetGroupId ?? PresetGroupId;
+                FavoritePresets = data.FavoritePresets ?? new List<string>();
+                FavoritePresetCollections = data.FavoritePresetCollections ?? new List<string>();
+                UserPresets = data.UserPresets ?? new List<string>();
                 return true;
             }
             catch (Exception ex)
@@ -62,6 +79,9 @@ namespace Common.Settings
         {
             public int? PresetGroupId { get; set; }
             public List<string> RecentLutFiles { get; set; }
+            public List<string> FavoritePresets { get; set; }
+            public List<string> FavoritePresetCollections { get; set; }
+            public List<string> UserPresets { get; set; }
         }
     }
 }

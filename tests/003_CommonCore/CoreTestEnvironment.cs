@@ -54,6 +54,7 @@ namespace Tests.CommonCore
         {
             public string AppName => "Tests";
             public Version AppVersion => new Version(1, 2, 3, 4);
+            public string AppVersionShort => "1.2.3";
             public bool IsChineseVersion => false;
             public int DefaultPresetGroupId => 1;
             public ApplicationIDEnum ApplicationID => ApplicationIDEnum.Unknown;

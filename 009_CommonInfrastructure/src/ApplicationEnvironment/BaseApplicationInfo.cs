@@ -45,6 +45,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         public Version AppVersion => Assembly.GetEntryAssembly()?.GetName().Version ?? new Version(1, 0);
 
+        public string AppVersionShort => $"{AppVersion.Major}.{AppVersion.Minor}.{Math.Max(AppVersion.Build, 0)}";
+
         /// <summary>
         /// The version of the image engine's edit-state format; the products that know their engine
         /// give it.

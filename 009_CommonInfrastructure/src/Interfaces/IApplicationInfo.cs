@@ -12,6 +12,11 @@ namespace Common.Infrastructure.Interfaces
 
         Version AppVersion { get; }
 
+        /// <summary>
+        /// The version as major.minor.build.
+        /// </summary>
+        string AppVersionShort { get; }
+
         bool IsChineseVersion { get; }
 
         int DefaultPresetGroupId { get; }

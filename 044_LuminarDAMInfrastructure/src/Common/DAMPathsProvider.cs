@@ -42,6 +42,8 @@ public abstract class DAMPathsProvider : PathsProvider, IDAMPathsProvider
     /// The result is cached on first call, so later changes to the app data folder are not seen.
     /// The folder name is still read on every call.
     /// </summary>
+    public string GetContentFolderName() => "Contents";
+
     public string GetStateSettingsDirectoryPath()
     {
         var applicationDataFolderName = GetApplicationDataFolderName();

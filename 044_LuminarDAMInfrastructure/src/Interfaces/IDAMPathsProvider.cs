@@ -16,6 +16,11 @@ public interface IDAMPathsProvider : IPathsProvider
 
     string GetStateSettingsDirectoryPath();
 
+    /// <summary>
+    /// The name of the contents folder inside a preset's bundle folder.
+    /// </summary>
+    string GetContentFolderName();
+
     string GetCriticalErrorFilePath();
 
     string GetStateSettingsFilePath();

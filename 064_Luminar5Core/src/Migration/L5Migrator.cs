@@ -1,4 +1,5 @@
 using Common.Core.Extensions;
+using static Common.Core.Containers.AppStorages;
 using Common.Infrastructure;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.Collections;
@@ -305,7 +306,7 @@ namespace Luminar5.Core.Migration
 
         private bool IsPresetExtension(string extension)
         {
-            return _appSettings.ProcessingSettings.SupportedPresetFileExtensions.Contains(extension);
+            return AppSettings.ProcessingSettings.SupportedPresetFileExtensions.Contains(extension);
         }
 
         private bool TryValidatePreset(JObject json)
@@ -361,7 +362,7 @@ namespace Luminar5.Core.Migration
             // Matches by the exact extension string, so the comparison follows the list's own
             // comparer, and a file with no extension never matches.
             var filesWithAllowedExtensions = presetsDirectory.EnumerateFiles("*", searchOption)
-                .Where(file => _appSettings.ProcessingSettings.SupportedPresetFileExtensions.Contains(Path.GetExtension(file.FullName)));
+                .Where(file => AppSettings.ProcessingSettings.SupportedPresetFileExtensions.Contains(Path.GetExtension(file.FullName)));
 
             return filesWithAllowedExtensions.ToList();
         }

@@ -22,7 +22,7 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator LibraryPanelVisibilityChange { get; protected set; }
         public abstract CommandMediator FiltersPanelVisibilityChange { get; protected set; }
         public abstract CommandMediator LayersPanelVisibilityChange { get; protected set; }
-        public abstract CommandMediator HistoharmPanelVisibilityChange { get; protected set; }
+        public abstract CommandMediator HistogramPanelVisibilityChange { get; protected set; }
         public abstract CommandMediator ImageInfoVisibilityChange { get; protected set; }
         /// <summary>
         /// The three HSL hooks choose which channel is shown, one hook per channel.

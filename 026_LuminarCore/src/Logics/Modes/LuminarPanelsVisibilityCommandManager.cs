@@ -83,7 +83,7 @@ namespace Luminar.Core.Logics.Modes
         /// The backing field is _histogramPanelVisibility. Renaming the property changes the
         /// overridden base member, so the base class must change with it.
         /// </summary>
-        public override CommandMediator HistoharmPanelVisibilityChange
+        public override CommandMediator HistogramPanelVisibilityChange
         {
             get => _histogramPanelVisibility ?? (_histogramPanelVisibility = new CommandMediator());
             protected set => _histogramPanelVisibility = value;

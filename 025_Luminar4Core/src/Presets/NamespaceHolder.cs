@@ -1,8 +1,0 @@
-// BaseInjectionModel (054) imports this namespace and uses nothing of it. This declaration only gives
-// the namespace a type, with no members.
-namespace Luminar4.Core.Presets
-{
-    internal static class NamespaceHolder
-    {
-    }
-}

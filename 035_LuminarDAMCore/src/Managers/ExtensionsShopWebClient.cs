@@ -1,0 +1,18 @@
+using System;
+using Common.Web.Interfaces;
+
+namespace Luminar.DAM.Core.Managers;
+
+/// <summary>
+/// The extensions shop page's calls back; its ask for the installed products is passed on to
+/// subscribers.
+/// </summary>
+public class ExtensionsShopWebClient : BaseWebClient, IExtensionsShowWebClient
+{
+    public event Action InstalledProductsRequested;
+
+    public void HandleInstalledProductsRequested()
+    {
+        InstalledProductsRequested?.Invoke();
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Common.Web.Interfaces
+{
+    /// <summary>
+    /// The extensions shop page's calls back: it asks which products are installed.
+    /// </summary>
+    public interface IExtensionsShowWebClient : IWebClient
+    {
+        event Action InstalledProductsRequested;
+
+        void HandleInstalledProductsRequested();
+    }
+}

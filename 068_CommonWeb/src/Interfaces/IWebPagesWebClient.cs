@@ -1,0 +1,9 @@
+namespace Common.Web.Interfaces
+{
+    /// <summary>
+    /// The web pages (portfolio) site's calls back.
+    /// </summary>
+    public interface IWebPagesWebClient : IWebClient
+    {
+    }
+}

@@ -475,3 +475,10 @@ namespace Common.Infrastructure.Interfaces.Services
     {
     }
 }
+
+namespace Common.Infrastructure.Mediators.Content
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

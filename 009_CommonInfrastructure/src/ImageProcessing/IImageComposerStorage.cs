@@ -1,4 +1,5 @@
 using System;
+using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.ImageProcessing.Composer;
@@ -38,6 +39,11 @@ namespace Common.Infrastructure.ImageProcessing
         event Action ComposerLoading;
 
         event Action ComposerReinit;
+
+        /// <summary>
+        /// The current composer saved its edits as a preset.
+        /// </summary>
+        event Action<PresetInfo> PresetCreated;
 
         /// <summary>
         /// Raised when a preset starts and finishes being applied, with the guid of the image it is applied to.

@@ -207,6 +207,11 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         event Action<PresetInfo> PresetCreated;
 
+        /// <summary>
+        /// Whether the image has any edit.
+        /// </summary>
+        bool IsAnyChangesExist();
+
         event Action PresetApplied;
 
         event Action<ProcessingStatusEnum, string> PresetApplyingStatusChanged;

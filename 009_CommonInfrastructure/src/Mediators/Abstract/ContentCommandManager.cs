@@ -9,6 +9,7 @@ namespace Common.Infrastructure.Mediators.Abstract
     {
         public abstract CommandMediator Compare { get; protected set; }
         public abstract CommandMediator QuickCompare { get; protected set; }
+        public abstract CommandMediator SplitCompare { get; protected set; }
         public abstract CommandMediator ZoomIn { get; protected set; }
         public abstract CommandMediator ZoomOut { get; protected set; }
         public abstract CommandMediator FullScreen { get; protected set; }

@@ -11,6 +11,7 @@ namespace Luminar.Core.Logics.Modes
     {
         private CommandMediator _compare;
         private CommandMediator _quickCompare;
+        private CommandMediator _splitCompare;
         private CommandMediator _zoomIn;
         private CommandMediator _zoomOut;
         private CommandMediator _fullScreen;
@@ -30,6 +31,12 @@ namespace Luminar.Core.Logics.Modes
         {
             get => _quickCompare ?? (_quickCompare = new CommandMediator());
             protected set => _quickCompare = value;
+        }
+
+        public override CommandMediator SplitCompare
+        {
+            get => _splitCompare ?? (_splitCompare = new CommandMediator());
+            protected set => _splitCompare = value;
         }
 
         public override CommandMediator ZoomIn

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using Common.Core.Interfaces;
 using Common.Infrastructure.Logics;
 using Common.Localizer.Helpers;
 using MiplWrapper;
@@ -13,7 +14,7 @@ namespace Common.Core.MiplModels
     /// Thin layer over MiplImageReader that turns reader error codes into translated exceptions and
     /// enforces the 50x50 minimum.
     /// </summary>
-    public class CommonWrapper
+    public class CommonWrapper : IImageReaderWrapper
     {
         readonly Size MinimalSupportedImageSize = new Size(50, 50);
 

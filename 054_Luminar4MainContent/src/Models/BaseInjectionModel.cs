@@ -158,6 +158,8 @@ using Luminar5.Core.Tutorial;
 using Luminar5.EducationCenter.Services;
 using Luminar5.EducationCenter.ViewModels;
 using LuminarAI.EducationCenter;
+using Luminar.GuidedTutorial.Services;
+using Microsoft.Extensions.DependencyInjection;
 using MiplWrapper;
 using SharpGL.WPF;
 using Unity;
@@ -168,6 +170,8 @@ using Application = Common.Core.Document.Application;
 using IArgumentsProvider = Common.Settings.Application.IArgumentsProvider;
 using IDispatcher = Common.Infrastructure.ApplicationEnvironment.IDispatcher;
 using IEventAggregator = Prism.Events.IEventAggregator;
+using FilesBlackListManager = Luminar.DAM.Core.Models.FilePathsModel;
+using ImageReaderWrapper = Common.Core.MiplModels.CommonWrapper;
 
 namespace Luminar4.MainContent.Models;
 
@@ -405,6 +409,12 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<ElementStepFactory>()
             .RegisterSingleton<IScenarioLoaderService, ScenarioLoader>()
             .RegisterSingleton<ITutorialNavigator, TutorialNavigator>()
+            .RegisterFactory<System.Net.Http.IHttpClientFactory>(_ => new ServiceCollection().AddHttpClient().BuildServiceProvider()
+                .GetRequiredService<System.Net.Http.IHttpClientFactory>(), FactoryLifetime.Singleton)
+            .RegisterSingleton<IGuidedTutorialLoader, GuidedTutorialLoader>()
+            .RegisterSingleton<IGuidedTutorialStateService, GuidedTutorialStateService>()
+            .RegisterSingleton<IGuidedTutorialResourceDownloader, GuidedTutorialResourceDownloader>()
+            .RegisterSingleton<IGuidedTutorialLauncher, GuidedTutorialLauncher>()
             .RegisterSingleton<IMaskManager, MaskManager>()
             .RegisterSingleton<IBrushManager, BaseBrushManager>()
             .RegisterSingleton<IBrushHistoryManager, BrushHistoryManager>()

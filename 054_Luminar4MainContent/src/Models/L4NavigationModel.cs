@@ -155,7 +155,7 @@ namespace Luminar4.MainContent.Models
         /// </summary>
         public void Close()
         {
-            _imageReader.CancelAllLoads();
+            _imageReader.CancellAllLoads();
             // The document is cleaned and the hash list saved before the container is disposed,
             // because both go through the container.
             _container.PrepareCleanDocument(_container.CurrentImageDocument);
@@ -239,7 +239,7 @@ namespace Luminar4.MainContent.Models
             // while the container is disposed.
             ProgressInfo payload = new BlockingProgressInfo("Finishing Catalog Operations...".Translate());
             showProgress.Publish(payload);
-            _imageReader.CancelAllLoads();
+            _imageReader.CancellAllLoads();
             _container.PrepareCleanDocument(_container.CurrentImageDocument);
             _container.BlackListManager.SaveHash();
             _container.Dispose();

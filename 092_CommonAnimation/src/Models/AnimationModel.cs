@@ -1,0 +1,10 @@
+namespace Common.Animation.Models
+{
+    /// <summary>
+    /// The animations the program plays, one for the whole run (the injection model registers it
+    /// as a single instance; no caller uses a member yet).
+    /// </summary>
+    public class AnimationModel
+    {
+    }
+}

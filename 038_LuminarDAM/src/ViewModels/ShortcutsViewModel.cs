@@ -21,6 +21,13 @@ using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Logics;
 using Luminar.DAM.Core;
 using System.Windows.Controls;
+using Common.Core.Interfaces.Instruments;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.Interfaces.Managers;
+using Common.Infrastructure.Interfaces.Models;
+using Common.Infrastructure.Interfaces.Plugin;
+using Common.Infrastructure.Interfaces.ViewModels;
 
 namespace Luminar.DAM.ViewModels
 {
@@ -29,7 +36,7 @@ namespace Luminar.DAM.ViewModels
     /// keys. Every command except CloseApp is null until InitShortcuts runs, and becomes null again
     /// whenever BlockShortcuts runs.
     /// </summary>
-    public class ShortcutsViewModel : ObservableItem
+    public class ShortcutsViewModel : ObservableItem, IShortcutsViewModel
     {
         private readonly PanelsVisibiltyCommandManager _panelsVisibilityCommandManager;
         private readonly ImageCommandManager _commonImageCommands;
@@ -51,6 +58,11 @@ namespace Luminar.DAM.ViewModels
         /// before touching any command, because the commands are null while it is false.
         /// </summary>
         private bool _isInitialized = false;
+
+        /// <summary>
+        /// The layout's key bindings that InitShortcuts put on the main window.
+        /// </summary>
+        private InputBindingCollection _localizableKeyBindings;
 
         #region Properties
 
@@ -103,6 +115,12 @@ namespace Luminar.DAM.ViewModels
         public DelegateCommand DecreaseBrushSoftnessCommand { get; private set; }
         public DelegateCommand IncreaseBrushSoftnessCommand { get; private set; }
         public DelegateCommand InvertMaskCommand { get; private set; }
+
+        /// <summary>
+        /// Step the current value (the brush size) up or down; each layout binds its own keys.
+        /// </summary>
+        public DelegateCommand IncreaseCommand { get; private set; }
+        public DelegateCommand DecreaseCommand { get; private set; }
 
         public DelegateCommand<KeyEventArgs> LastKeyDownChangedCommand { get; private set; }
         public DelegateCommand<KeyEventArgs> LastKeyUpChangedCommand { get; private set; }
@@ -163,6 +181,22 @@ namespace Luminar.DAM.ViewModels
             _panelsVisibilityCommandManager = commonCommandManager.PanelsVisibilityCommands;
 
             CloseApp        = _fileCommands.Close.ToDelegateCommand();
+        }
+
+        /// <summary>
+        /// The form the shortcuts factory creates for each keyboard layout. The commands are reached
+        /// through the command mediators as above.
+        /// </summary>
+        public ShortcutsViewModel(
+            IEventAggregator eventAggregator,
+            IDispatcher dispatcher,
+            IImageComposerStorage composerStorage,
+            IInstrumentCollapser collapser,
+            IRightPanelNavigationModel rightPanelNavigationModel,
+            INavigationManager navigationManager,
+            IPluginHelper pluginHelper,
+            IToolsFiltersTabStateNotifier toolsFiltersTabStateNotifier) : this()
+        {
         }
 
         /// <summary>
@@ -233,6 +267,8 @@ namespace Luminar.DAM.ViewModels
             // the current module rather than on a single manager command.
             DecreaseBrushSizeCommand    = new DelegateCommand(DecreaseBrushSizeExecute, DecreaseBrushSizeCanExecute);
             IncreaseBrushSizeCommand    = new DelegateCommand(IncreaseBrushSizeExecute, IncreaseBrushSizeCanExecute);
+            DecreaseCommand             = DecreaseBrushSizeCommand;
+            IncreaseCommand             = IncreaseBrushSizeCommand;
 
             DecreaseBrushSoftnessCommand    = new DelegateCommand(DecreaseBrushSoftnessExecute);
             IncreaseBrushSoftnessCommand    = new DelegateCommand(IncreaseBrushSoftnessExecute);
@@ -254,6 +290,7 @@ namespace Luminar.DAM.ViewModels
             LastKeyDownChangedCommand                   = new DelegateCommand<KeyEventArgs>(LastKeyDownChangedCommandExecute);
             LastKeyUpChangedCommand                     = new DelegateCommand<KeyEventArgs>(LastKeyUpChangedCommandExecute);
 
+            SetLocalizableKeyBindings(GetLocalizableKeyBindings());
 
             // Set before RaiseCommandChanged so that any handler reacting to the notifications
             // already sees the shortcuts as active.
@@ -292,8 +329,42 @@ namespace Luminar.DAM.ViewModels
                 }
             }
 
+            SetLocalizableKeyBindings(null);
             _isInitialized = false;
             RaiseCommandChanged();
+        }
+
+        /// <summary>
+        /// The keys that differ between keyboard layouts; these are the US layout's brackets.
+        /// </summary>
+        protected virtual InputBindingCollection GetLocalizableKeyBindings()
+        {
+            return new InputBindingCollection
+            {
+                new KeyBinding { Command = IncreaseCommand, Key = Key.OemCloseBrackets },
+                new KeyBinding { Command = DecreaseCommand, Key = Key.OemOpenBrackets },
+                new KeyBinding { Command = RotateRightCommand, Key = Key.OemCloseBrackets, Modifiers = ModifierKeys.Control },
+                new KeyBinding { Command = RotateLeftCommand, Key = Key.OemOpenBrackets, Modifiers = ModifierKeys.Control },
+                new KeyBinding { Command = DecreaseBrushSoftnessCommand, Key = Key.OemOpenBrackets, Modifiers = ModifierKeys.Shift },
+                new KeyBinding { Command = IncreaseBrushSoftnessCommand, Key = Key.OemCloseBrackets, Modifiers = ModifierKeys.Shift }
+            };
+        }
+
+        /// <summary>
+        /// Replaces the layout's key bindings on the main window (none when null).
+        /// </summary>
+        private void SetLocalizableKeyBindings(InputBindingCollection keyBindings)
+        {
+            var mainWindow = Application.Current?.MainWindow;
+            if (mainWindow == null)
+                return;
+
+            foreach (InputBinding binding in _localizableKeyBindings ?? new InputBindingCollection())
+                mainWindow.InputBindings.Remove(binding);
+
+            _localizableKeyBindings = keyBindings;
+            if (keyBindings != null)
+                mainWindow.InputBindings.AddRange(keyBindings);
         }
 
         private void OnShowProgress(ProgressInfo obj)
@@ -474,11 +545,6 @@ namespace Luminar.DAM.ViewModels
 
             switch (e.Key)
             {
-                case Key.Oem5:
-                QuickCompare(e);
-                e.Handled = IsHandled;
-                break;
-
                 case Key.Space:
                 SetSpacePressed(false, e);
                 e.Handled = IsHandled;
@@ -487,6 +553,10 @@ namespace Luminar.DAM.ViewModels
                 case Key.System:
                 SystemKeyUp(e);
                 e.Handled = IsHandled;
+                break;
+
+                default:
+                QuickCompareKeyUpExecute(e);
                 break;
             }
         }
@@ -584,7 +654,19 @@ namespace Luminar.DAM.ViewModels
             }
         }
 
-        private void QuickCompare(KeyEventArgs e)
+        /// <summary>
+        /// The quick compare key's release; backslash (Oem5) on this layout.
+        /// </summary>
+        protected virtual void QuickCompareKeyUpExecute(KeyEventArgs e)
+        {
+            if (e.Key == Key.Oem5)
+            {
+                QuickCompare(e);
+                e.Handled = true;
+            }
+        }
+
+        protected void QuickCompare(KeyEventArgs e)
         {
             if (!_isInitialized || e.IsRepeat)
                 return;

@@ -258,3 +258,10 @@ namespace Common.Core.Interfaces.Masking
     {
     }
 }
+
+namespace Common.Core.Interfaces.Errors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -454,3 +454,10 @@ namespace Common.Infrastructure.ImageProcessing.Composer.Base
     {
     }
 }
+
+namespace Common.Infrastructure.Messaging
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

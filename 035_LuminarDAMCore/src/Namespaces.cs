@@ -153,3 +153,10 @@ namespace Luminar.DAM.Core.Models.Interfaces
     {
     }
 }
+
+namespace Luminar.DAM.Core.Messages.Analytics
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -84,6 +84,11 @@ namespace Common.Core.Interfaces
 		HistogramImages GetHistogramImages();
 
 		void ClearRender();
+
+		/// <summary>
+		/// Tells the views to show no image.
+		/// </summary>
+		void RaiseClearView();
 		/// <summary>
 		/// Each render call returns a nullable long, so callers must handle no value.
 		/// </summary>

@@ -152,6 +152,11 @@ namespace Common.Core.Managers
                 _histogramImages = null;
             }
 
+            RaiseClearView();
+        }
+
+        public void RaiseClearView()
+        {
             ImageOriginalChanged?.Invoke(null);
             ImageCurrentChanged?.Invoke(null);
             ImageOriginalZoomChanged?.Invoke(null);

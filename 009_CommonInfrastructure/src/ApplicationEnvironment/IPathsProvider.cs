@@ -96,5 +96,10 @@ namespace Common.Infrastructure.ApplicationEnvironment
         /// The recommended ICC profiles downloaded from the profile catalogue.
         /// </summary>
         string GetRecommendedIccProfilesFolderPath();
+
+        /// <summary>
+        /// Where the generative tools save their results.
+        /// </summary>
+        string GetGenerativePath();
     }
 }

@@ -101,6 +101,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         public string GetRecommendedIccProfilesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "IccProfiles", "Recommended");
 
+        public string GetGenerativePath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Generative");
+
         private string GetTemplatesFolderPath() => Path.Combine(GetAppSettingsFolder(), DataFolderName, "Templates");
 
         protected string GetPicturesFolderPath()

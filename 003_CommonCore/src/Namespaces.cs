@@ -265,3 +265,10 @@ namespace Common.Core.Models.Catalog
     {
     }
 }
+
+namespace Common.Core.Interfaces.Errors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -475,3 +475,10 @@ namespace Common.Infrastructure.Interfaces.Services
     {
     }
 }
+
+namespace Common.Infrastructure.Messaging
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -135,6 +135,20 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// Whether the layer properties are shown once the background removal extension is installed.
+        /// </summary>
+        public bool NeedShowAiBgRemoval
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.NeedShowAiBgRemoval;
+                }
+            }
+        }
+
+        /// <summary>
         /// True until the first automatic develop adjustment is run.
         /// </summary>
         public bool IsFirstAutoDevelopUsage
@@ -531,6 +545,8 @@ namespace Common.Settings
             public List<string> FavoriteFilterIdentifiers { get; set; } = new List<string>();
 
             public bool IsFirstAutoDevelopUsage { get; set; } = true;
+
+            public bool NeedShowAiBgRemoval { get; set; } = true;
 
             public bool OnContinueTrialShowed { get; set; }
 

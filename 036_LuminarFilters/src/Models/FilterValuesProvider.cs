@@ -6,7 +6,7 @@ namespace Luminar.Filters.Models
     /// <summary>
     /// Gives the apply analytics the tools' values the saver holds.
     /// </summary>
-    public class FilterValuesProvider
+    public class FilterValuesProvider : IAnalyticsDataProvider<(string, Dictionary<string, string>)?>
     {
         private readonly FilterValuesSaver _filterValuesSaver;
 

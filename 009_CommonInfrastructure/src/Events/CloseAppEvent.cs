@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Common.Infrastructure.Events
+{
+    /// <summary>
+    /// Tells that the program is closing.
+    /// </summary>
+    public class CloseAppEvent : PubSubEvent
+    {
+    }
+}

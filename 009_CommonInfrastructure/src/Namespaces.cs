@@ -1,5 +1,26 @@
 // Some files of the editor core import namespaces of this assembly from which they use nothing.
 // These declarations only give those namespaces a type, with no members.
+namespace Common.Infrastructure.Events.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Settings
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Theme
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Infrastructure.Interfaces.Dialogs.Messages
 {
     internal static class NamespaceHolder

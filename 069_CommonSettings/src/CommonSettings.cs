@@ -213,6 +213,37 @@ namespace Common.Settings
             }
         }
 
+        public IReadOnlySet<string> GetCollapsedFilterGroups()
+        {
+            lock (_sync)
+            {
+                return new HashSet<string>(_values.CollapsedFilterGroups);
+            }
+        }
+
+        public void AddCollapsedFilterGroup(string groupName)
+        {
+            lock (_sync)
+            {
+                if (!_values.CollapsedFilterGroups.Contains(groupName))
+                {
+                    _values.CollapsedFilterGroups.Add(groupName);
+                    Save();
+                }
+            }
+        }
+
+        public void DeleteCollapsedFilterGroup(string groupName)
+        {
+            lock (_sync)
+            {
+                if (_values.CollapsedFilterGroups.Remove(groupName))
+                {
+                    Save();
+                }
+            }
+        }
+
         public bool IsExistInFeedbackSet(string name)
         {
             lock (_sync)
@@ -555,6 +586,8 @@ namespace Common.Settings
             public List<string> RecentCropRatios { get; set; } = new List<string>();
 
             public List<string> FavoriteTools { get; set; } = new List<string>();
+
+            public List<string> CollapsedFilterGroups { get; set; } = new List<string>();
 
             public Dictionary<string, int> FeedbackShowCounters { get; set; } = new Dictionary<string, int>();
 

@@ -25,6 +25,15 @@ namespace Common.Settings
         void DeleteFavoriteTool(string tool);
 
         /// <summary>
+        /// The tool groups the user left collapsed, by name.
+        /// </summary>
+        IReadOnlySet<string> GetCollapsedFilterGroups();
+
+        void AddCollapsedFilterGroup(string groupName);
+
+        void DeleteCollapsedFilterGroup(string groupName);
+
+        /// <summary>
         /// Whether feedback is asked about this tool or effect: it has been used before.
         /// </summary>
         bool IsExistInFeedbackSet(string name);

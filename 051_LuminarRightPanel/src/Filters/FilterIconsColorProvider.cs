@@ -1,3 +1,4 @@
+using Common.Core.DataModels;
 using Common.Core.Interfaces.Filters;
 using Common.Infrastructure.Enums;
 using System.Windows.Media;
@@ -45,6 +46,14 @@ namespace Luminar.RightPanel.Filters
                     return DefaultColor;
             }
         }
+
+        /// <summary>
+        /// A group of one filter takes the upper colour as it is.
+        /// </summary>
+        public string GetIconColor(IconColor iconColor) =>
+            iconColor.TotalCount == 1
+                ? iconColor.UpperColor
+                : GetGradientStop(iconColor.UpperColor, iconColor.LowerColor, iconColor.TotalCount, iconColor.Index);
 
         /// <summary>
         /// Blends each RGB channel on its own and returns "#RRGGBB" with no alpha.

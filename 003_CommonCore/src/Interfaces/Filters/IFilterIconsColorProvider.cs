@@ -1,3 +1,4 @@
+using Common.Core.DataModels;
 using Common.Infrastructure.Enums;
 
 namespace Common.Core.Interfaces.Filters
@@ -8,5 +9,7 @@ namespace Common.Core.Interfaces.Filters
     public interface IFilterIconsColorProvider
     {
         string GetIconColor(FilterGroupType filterGroupType, int totalCount, int index);
+
+        string GetIconColor(IconColor iconColor);
     }
 }

@@ -9,15 +9,18 @@ namespace Common.Infrastructure.Common.Collections
     /// An observable collection whose content can be replaced at once, with one reset notice
     /// instead of one per item.
     /// </summary>
-    public class RangeObservableCollection<T> : ObservableCollection<T>
+    public class RangeObservableCollection<T> : SortedObservableCollection<T>
     {
         public RangeObservableCollection()
         {
         }
 
         public RangeObservableCollection(IEnumerable<T> items)
-            : base(items)
         {
+            foreach (var item in items)
+            {
+                Items.Add(item);
+            }
         }
 
         public void Replace(IEnumerable<T> items)

@@ -11,6 +11,13 @@ namespace Common.Infrastructure.Common.Collections
     {
         private readonly IComparer<T> _comparer;
 
+        /// <summary>
+        /// With no comparer, each item goes where it is inserted.
+        /// </summary>
+        protected SortedObservableCollection()
+        {
+        }
+
         public SortedObservableCollection(IComparer<T> comparer)
         {
             _comparer = comparer ?? Comparer<T>.Default;
@@ -27,6 +34,12 @@ namespace Common.Infrastructure.Common.Collections
 
         protected override void InsertItem(int index, T item)
         {
+            if (_comparer == null)
+            {
+                base.InsertItem(index, item);
+                return;
+            }
+
             var position = 0;
             while (position < Count && _comparer.Compare(this[position], item) <= 0)
             {

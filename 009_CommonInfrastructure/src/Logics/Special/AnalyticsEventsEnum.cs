@@ -139,5 +139,6 @@ namespace Common.Infrastructure.Logics.Special
         EffectRemoved = 123,
         OfflineStart = 124,
         LA_HDR_Merge_Cancel_RemoveAll = 140,
+        RightPanelButtonToolsSelected = 150,
     }
 }

@@ -19,6 +19,8 @@ public interface IInstrument : INotifyPropertyChanged, ICollapsible
 
     bool IsAccessible { get; }
 
+    bool IsCollapsed { get; }
+
     FilterType FilterType { get; }
 
     string IconColor { get; set; }

@@ -46,7 +46,8 @@ namespace Luminar.RightPanel.ViewModels.Tabs
             toolsFiltersTabStateReporter,
             histogramManager,
             rightPanelStateReporter,
-            eventAggregator)
+            eventAggregator,
+            ButtonType.Tools)
         {
             _commonSettings = commonSettings;
 

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using Common.Core.Interfaces.Filters;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Common.Collections;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Layers;
+using Common.Infrastructure.Interfaces.Filters;
+using Common.MVVM;
+using Common.Web.Licensing;
+using Luminar.Filters.DataModels.PanelItems;
+using Luminar.Filters.Interfaces;
+
+namespace Luminar.Filters.ViewModels
+{
+    /// <summary>
+    /// One group of tools in the tools panel: its filter views, made once by the derived group from
+    /// its layout and shown without the filters this machine does not support, and the group's
+    /// name, colours and paid mark handed to each of them.
+    /// </summary>
+    public abstract class BaseFiltersGroupViewModel : ObservableItem
+    {
+        private readonly IFiltersAvailabilityProvider _filtersAvailabilityProvider;
+        private bool _isExpanded = true;
+        private bool _isCreated;
+
+        public virtual SortedObservableCollection<IFilterView> Filters { get; } = new RangeObservableCollection<IFilterView>();
+
+        public string TypeName { get; }
+
+        public bool IsReordable { get; }
+
+        public bool IsExpanded
+        {
+            get => _isExpanded;
+            set => SetProperty(ref _isExpanded, value);
+        }
+
+        protected IImageComposerStorage ImageComposerStorage { get; }
+        protected IFiltersDTOFactory FiltersDTOFactory { get; }
+        protected IFiltersFactory FiltersFactory { get; }
+        protected IDispatcher Dispatcher { get; }
+        protected ILicenseChecker LicenseChecker { get; }
+        protected IDescriptionInfoProvider DescriptionInfoProvider { get; }
+
+        protected BaseFiltersGroupViewModel(IImageComposerStorage imageComposerStorage, IFiltersDTOFactory filtersDTOFactory,
+            IFiltersFactory filtersFactory, IFiltersAvailabilityProvider filtersAvailabilityProvider, IDispatcher dispatcher,
+            ILicenseChecker licenseChecker, IDescriptionInfoProvider descriptionInfoProvider, string typeName, bool isReordable)
+        {
+            ImageComposerStorage = imageComposerStorage;
+            FiltersDTOFactory = filtersDTOFactory;
+            FiltersFactory = filtersFactory;
+            _filtersAvailabilityProvider = filtersAvailabilityProvider;
+            Dispatcher = dispatcher;
+            LicenseChecker = licenseChecker;
+            DescriptionInfoProvider = descriptionInfoProvider;
+            TypeName = typeName;
+            IsReordable = isReordable;
+        }
+
+        /// <summary>
+        /// The views are made on the first layer; each layer then gives every tool the group's marks.
+        /// </summary>
+        public virtual void SetCurrentLayer(LayerInfo layerInfo)
+        {
+            if (!_isCreated)
+            {
+                _isCreated = true;
+                IReadOnlyList<FilterType> notSupported = _filtersAvailabilityProvider?.NotSupportedFilters;
+                foreach (IFilterView view in CreateViews().Where(v => notSupported == null || !notSupported.Contains(v.Data.FilterType)))
+                {
+                    Filters.Add(view);
+                }
+            }
+
+            bool isPaidTool = CheckIsPaidTool();
+            for (int i = 0; i < Filters.Count; i++)
+            {
+                Filters[i].Data.GroupIdentifier = TypeName;
+                Filters[i].Data.IsPaidTool = isPaidTool;
+                Filters[i].Data.IconColor = GetIconColor(i);
+            }
+        }
+
+        protected abstract IItemInfo RemoveGroupItem(FilterType filterType, bool isNeedRemove = true);
+
+        protected abstract void AddGroupItem(IItemInfo item, int index);
+
+        protected abstract List<IFilterView> CreateViews();
+
+        protected abstract string GetIconColor(int index);
+
+        protected abstract bool CheckIsPaidTool();
+    }
+}

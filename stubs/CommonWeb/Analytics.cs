@@ -29,6 +29,14 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event with its action and label.
+        /// </summary>
+        public static void Send(AnalyticsEventsEnum analyticsEvent, string action, string label)
+        {
+            Log.Info($"Analytics: {analyticsEvent} {action} {label}");
+        }
+
+        /// <summary>
         /// An event of a category, with its label.
         /// </summary>
         public static void Send(AnalyticsEventsEnum analyticsEvent, Common.Enums.Analytics.AnalyticsEventCategory category, string label = null)

@@ -25,6 +25,14 @@ namespace Common.Web.Helpers
             return Task.FromResult<string>(null);
         }
 
+        /// <summary>
+        /// The address of the server's feedback page for the user; the server is not here, so none.
+        /// </summary>
+        public string GetFeedbackViewUrl(string userToken)
+        {
+            return null;
+        }
+
         public Task SendSurveyInteractionAsync(string surveyId, string interaction, string userToken, int launchNumber)
         {
             Log.Info($"Survey {surveyId}: {interaction} (launch {launchNumber})");

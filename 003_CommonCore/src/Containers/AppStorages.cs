@@ -18,6 +18,11 @@ namespace Common.Core.Containers
             public static bool IsRawDevelopApplyInLoadImage { get; set; }
 
             /// <summary>
+            /// The program's icon, which its dialogs show.
+            /// </summary>
+            public static System.Uri AppIconUri { get; set; }
+
+            /// <summary>
             /// The extension of a look file, such as ".lmp", or "lmp" without the dot.
             /// </summary>
             public static string GetPresetExtension(bool withDot)

@@ -14,7 +14,7 @@ namespace Common.GLImageView.ViewModels
     /// Turns mouse and touch input into brush model calls. A non-null zoom element means a stroke
     /// is in progress; a non-null move element means the pointer is over the image without drawing.
     /// </summary>
-    public class BrushViewModel : ObservableItem, IBrushViewModel
+    public class BrushViewModel : ObservableItem, IBrushViewModel, IBrushStateReporter
     {
         #region Fields
 
@@ -30,6 +30,9 @@ namespace Common.GLImageView.ViewModels
 
         public Action StartMoveImage;
         public Action StopMoveImage;
+
+        public event Action MouseEnter;
+        public event Action MouseLeave;
 
         #endregion
 
@@ -177,11 +180,13 @@ namespace Common.GLImageView.ViewModels
             var mainGrid = args.Source as System.Windows.Controls.Control;
             if (mainGrid == null) { return; }
             _moveElement = GetZoomElement(mainGrid);
+            MouseEnter?.Invoke();
         }
 
         public void Leave(Point currentImagePosition, MouseEventArgs args)
         {
             _moveElement = null;
+            MouseLeave?.Invoke();
         }
 
         /// <summary>

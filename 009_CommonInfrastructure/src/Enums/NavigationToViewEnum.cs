@@ -255,6 +255,8 @@ namespace Common.Infrastructure.Enums
         DevelopPhoto,
         AiAdjustmentsView,
         ResetAll,
+        // The mobile module: the images shared with the phone.
+        LuminarMobile,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

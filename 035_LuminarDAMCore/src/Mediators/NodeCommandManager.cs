@@ -22,6 +22,16 @@ namespace Luminar.DAM.Core.Mediators
         /// </summary>
         public FolderCommandMediator ImportImages { get; } = new FolderCommandMediator();
 
+        /// <summary>
+        /// Adds a folder that the user chooses to the catalogue (the folder given: where to put it).
+        /// </summary>
+        public FolderCommandMediator AddRefFolder { get; } = new FolderCommandMediator();
+
+        /// <summary>
+        /// Adds the folder at the path given to the catalogue.
+        /// </summary>
+        public ParametricCommandMediator<string> AddRefFolderByPath { get; } = new ParametricCommandMediator<string>();
+
         public CommandMediator GoToFolder { get; } = new CommandMediator();
         public CommandMediator GoToDayNode { get; } = new CommandMediator();
     }

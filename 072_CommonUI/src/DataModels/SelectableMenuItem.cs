@@ -54,5 +54,10 @@ namespace Common.UI.DataModels
         /// The colour of the entry's caption (a warning entry such as Remove has its own).
         /// </summary>
         public Color? ForegroundColor { get; set; }
+
+        /// <summary>
+        /// The name by which UI tests find the entry.
+        /// </summary>
+        public string AutomationID { get; set; }
     }
 }

@@ -69,3 +69,10 @@ namespace Luminar.UI.ViewModels.Onboarding.Scenarios
     {
     }
 }
+
+namespace Common.Infrastructure.Logics.EventsAggregator
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -111,6 +111,8 @@ namespace Common.Infrastructure.Enums
         Distractions,
         PortraitEnhancer,
         DevelopRaw,
+        PostCropVignette,
+        AutoAdjust,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

@@ -14,14 +14,36 @@ namespace Common.MVVM.DataModels
     public class MenuSelectableGroup<T> : IEnumerable<ICommonMenuItem>
     {
         private readonly List<ICommonMenuItem> _items;
+        private readonly List<DelegateCommand> _commands = new List<DelegateCommand>();
         private T _selectedItem;
+        private bool _canExecuteGroup = true;
 
         public event Action<T> SelectionChanged;
 
         public MenuSelectableGroup(IEnumerable<T> values, Func<T, string> getName)
         {
-            _items = values.Select(value => (ICommonMenuItem)new MenuSelectableItem(value, getName(value), new DelegateCommand(() => OnSelected(value))))
+            _items = values.Select(value => (ICommonMenuItem)new MenuSelectableItem(value, getName(value), CreateCommand(value)))
                            .ToList();
+        }
+
+        /// <summary>
+        /// Whether the entries can be chosen; the entries are disabled while it is false.
+        /// </summary>
+        public bool CanExecuteGroup
+        {
+            get => _canExecuteGroup;
+            set
+            {
+                _canExecuteGroup = value;
+                _commands.ForEach(command => command.RaiseCanExecuteChanged());
+            }
+        }
+
+        private DelegateCommand CreateCommand(T value)
+        {
+            var command = new DelegateCommand(() => OnSelected(value), () => CanExecuteGroup);
+            _commands.Add(command);
+            return command;
         }
 
         public T SelectedItem

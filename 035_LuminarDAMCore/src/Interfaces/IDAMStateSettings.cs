@@ -26,6 +26,8 @@ namespace Luminar.DAM.Core.Interfaces
 
         string SelectedDocumentGuid { get; set; }
 
+        string VersionOnboardingCompleted { get; set; }
+
         ViewModesEnum SelectedViewMode { get; set; }
 
         NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }

@@ -69,6 +69,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.SelectedDocumentGuid = value; _stateSettings.Save(); }
         }
 
+        public string VersionOnboardingCompleted
+        {
+            get => _stateSettings.VersionOnboardingCompleted;
+            set { _stateSettings.VersionOnboardingCompleted = value; _stateSettings.Save(); }
+        }
+
         public virtual ViewModesEnum SelectedViewMode
         {
             get => _stateSettings.SelectedViewMode;

@@ -47,6 +47,8 @@ namespace Luminar.DAM.Core.Settings
 
         public string SelectedDocumentGuid { get => _data.SelectedDocumentGuid; set => _data.SelectedDocumentGuid = value; }
 
+        public string VersionOnboardingCompleted { get => _data.VersionOnboardingCompleted; set => _data.VersionOnboardingCompleted = value; }
+
         public ViewModesEnum SelectedViewMode { get => _data.SelectedViewMode; set => _data.SelectedViewMode = value; }
 
         public NavigationToViewRightPanelEnum SelectedRightPanelView { get => _data.SelectedRightPanelView; set => _data.SelectedRightPanelView = value; }
@@ -146,6 +148,7 @@ namespace Luminar.DAM.Core.Settings
             public System.Collections.Generic.List<string> CatalogsHistory { get; set; } = new System.Collections.Generic.List<string>();
             public string SelectedNodeId { get; set; }
             public string SelectedDocumentGuid { get; set; }
+            public string VersionOnboardingCompleted { get; set; }
             public ViewModesEnum SelectedViewMode { get; set; }
             public NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
             public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get; set; }

@@ -46,6 +46,11 @@ namespace Luminar.DAM.Core.Settings
 
         string SelectedDocumentGuid { get; set; }
 
+        /// <summary>
+        /// The version (major.minor) whose new-version onboarding the user has finished.
+        /// </summary>
+        string VersionOnboardingCompleted { get; set; }
+
         ViewModesEnum SelectedViewMode { get; set; }
 
         NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }

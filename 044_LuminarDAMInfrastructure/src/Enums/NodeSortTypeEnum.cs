@@ -21,6 +21,8 @@ public enum NodeSortTypeEnum
     
     [Description("Photo Count")]
     PhotoCount,
+    [Description("Date Added")]
+    DateAdded,
 
     /// <summary>
     /// The same orders under the names the node comparer uses.
@@ -29,5 +31,7 @@ public enum NodeSortTypeEnum
     ByName = Name,
     ByDate = CreationDate,
     ByEditDate = RecentlyUpdated,
-    ByItemCount = PhotoCount
+    ByItemCount = PhotoCount,
+    // The user's own order, in which no direction applies.
+    Manual = CustomOrder
 }

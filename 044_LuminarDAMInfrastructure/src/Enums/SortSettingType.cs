@@ -14,4 +14,7 @@ public enum SortSettingType
 
     [Description("Album")]
     Album,
+
+    [Description("Smart Album")]
+    SmartAlbumSortSettings,
 }

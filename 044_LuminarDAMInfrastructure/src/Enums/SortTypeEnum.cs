@@ -43,4 +43,10 @@ public enum SortTypeEnum
     ByImagesQuality,
 
     None,
+    [Description("Duration")]
+    VideoDuration,
+    [Description("Frame Rate")]
+    VideoFrameRate,
+    // No sort, as the photo sort menu names it.
+    Unknown = None,
 }

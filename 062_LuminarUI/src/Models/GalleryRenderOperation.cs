@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Gallery.Enums;
 using Luminar.UI.Enums;
 
 namespace Luminar.UI.Models;

@@ -122,6 +122,8 @@ namespace Common.Infrastructure.Logics.Special
         RatingDialog_AverageRate_Success = 163,
         RatingDialog_Close_Success = 164,
         ImportStart = 165,
+        TwinUX_Clicked = 166,
+        BrowserChangeSortType = 167,
         LayerAdd = 103,
         LayerRemoved = 104,
         LayerEnabled = 105,

@@ -7,6 +7,8 @@ using Common.Infrastructure.Common.Extensions;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
 using Common.UI.DataModels.Abstract;
+using Common.MVVM.DataModels;
+using Common.MVVM.DataModels.Abstract;
 
 using Luminar.DAM.Infrastructure.DataModels;
 using Luminar.DAM.Infrastructure.Enums;

@@ -10,6 +10,8 @@ using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.UI.DataModels;
 using Common.UI.DataModels.Abstract;
+using Common.MVVM.DataModels;
+using Common.MVVM.DataModels.Abstract;
 
 using Luminar.DAM.Infrastructure.DataModels;
 using Luminar.DAM.Infrastructure.Enums;

@@ -3,7 +3,7 @@ namespace Luminar.DAM.Gallery.Enums
     /// <summary>
     /// Describes how a gallery redraw applies changed items.
     /// </summary>
-    internal enum GalleryRenderType
+    public enum GalleryRenderType
     {
         Replace,
         Add,

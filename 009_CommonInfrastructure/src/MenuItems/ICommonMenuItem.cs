@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
@@ -9,7 +10,7 @@ namespace Common.Infrastructure.MenuItems
     /// <summary>
     /// Menu entry that may hold nested children, forming a tree.
     /// </summary>
-    public interface ICommonMenuItem
+    public interface ICommonMenuItem : IDisposable
     {
         bool CanDelete { get; set; }
         /// <summary>

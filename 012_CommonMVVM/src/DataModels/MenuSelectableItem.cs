@@ -85,5 +85,13 @@ namespace Common.MVVM.DataModels
         {
             IsChecked = false;
         }
+
+        /// <summary>
+        /// Releases the nested entries with the entry.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            Children?.ForEach(x => x.Dispose());
+        }
     }
 }

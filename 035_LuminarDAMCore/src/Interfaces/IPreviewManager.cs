@@ -36,6 +36,11 @@ namespace Luminar.DAM.Core.Interfaces
         ImagePreviewDataModel TryGetEqualOrLesserPreviewFromCache(IDAMImageModel model, PreviewSizeEnum previewSize);
 
         /// <summary>
+        /// The preview of the selected image as it was before any edit, at the size asked for.
+        /// </summary>
+        Task<IImagePreviewDataModel> GetOriginalPreviewAsync(PreviewSizeEnum previewSize, CancellationToken cancellationToken);
+
+        /// <summary>
         /// Queues the conversion of a preview into the monitor's colours; the converted one is
         /// handed to the callback.
         /// </summary>

@@ -37,6 +37,11 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         string ImageGuid { get; }
 
         /// <summary>
+        /// Takes the applied look off the image, back to the state cached before it was applied.
+        /// </summary>
+        void ResetPreset();
+
+        /// <summary>
         /// Whether the image is one of the tutorial's lesson images, and the lesson it belongs to.
         /// </summary>
         bool IsImageTutorial { get; }

@@ -42,7 +42,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
         {
             var analyticsEvent = AnalyticsEventsEnum.ManualAdjustmentsTemplatesTemplateApplied;
 
-            if (Model.TemplateType == TemplateType.PurchasedTemplate)
+            if (Model.TemplateType == TemplateType.Purchased)
             {
                 analyticsEvent = AnalyticsEventsEnum.ManualAdjustmentsTemplatesPurchasedTemplateApplied;
             }

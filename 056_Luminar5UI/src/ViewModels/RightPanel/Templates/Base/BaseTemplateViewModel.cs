@@ -202,7 +202,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.Base
         /// Membership looks stay locked until the licence reports a membership; raised again when
         /// the model signals a template update.
         /// </summary>
-        public bool IsLocked => Model.TemplateType == TemplateType.Membership && (!_licenseChecker.IsMembership);
+        public bool IsLocked => Model.TemplateType == TemplateType.XMembership && (!_licenseChecker.IsMembership);
 
         protected BaseTemplateViewModel(
             INewTemplateModel model, 

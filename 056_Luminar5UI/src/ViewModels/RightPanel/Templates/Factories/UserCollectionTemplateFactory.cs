@@ -49,7 +49,7 @@ public class UserCollectionTemplateFactory(IDispatcher dispatcher, IUserTemplate
                 _templateDialog, _templatesCreator, _templateAnalyticsHelper, _composerStorage, _presetHandler,
                 _licenseChecker, _freemiumFeatureHelper, _previewImageFactory, _previewManager),
 
-            TemplateType.New => new XMembershipTemplateViewModel(templateModel, _dispatcher, _contextMenuFactory,
+            TemplateType.XMembership => new XMembershipTemplateViewModel(templateModel, _dispatcher, _contextMenuFactory,
                 _templateDialog, _templatesCreator, _templateAnalyticsHelper, _composerStorage, _presetHandler,
                 _licenseChecker, _freemiumFeatureHelper, _previewImageFactory, _previewManager),
 

@@ -17,6 +17,7 @@ using Common.Web.Helpers;
 using Prism.Commands;
 using Prism.Events;
 using Luminar5.Core.Templates.Factories;
+using Luminar5.Core.Templates.PurchasedTemplates;
 using Luminar5.Core.Templates.Models;
 using Luminar5.Core.Templates.Models.UserTemplates;
 using Luminar5.Core.Templates.UserTemplates;

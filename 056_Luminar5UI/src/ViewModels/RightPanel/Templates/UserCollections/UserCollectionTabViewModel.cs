@@ -8,6 +8,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.MVVM.Commands;
+using Common.Core.Models.Presets.Models.SizeModels;
 using Common.PresetsList.Models;
 using Luminar5.Core.Templates;
 using Luminar5.Core.Templates.Factories;

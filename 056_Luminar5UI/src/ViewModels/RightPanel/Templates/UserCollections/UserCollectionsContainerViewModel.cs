@@ -14,6 +14,7 @@ using Common.Web.Helpers;
 using Luminar5.Core.Special;
 using Luminar5.Core.Templates;
 using Luminar5.Core.Templates.Factories;
+using Luminar5.Core.Templates.PurchasedTemplates;
 using Luminar5.Core.Templates.Models.UserTemplates;
 using Luminar5.Core.Templates.UserTemplates;
 using Luminar5.UI.ViewModels.RightPanel.Templates.Base;

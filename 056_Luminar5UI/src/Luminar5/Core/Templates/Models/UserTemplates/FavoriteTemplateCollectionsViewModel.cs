@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Common.Infrastructure.Common.Collections;
 using Luminar5.Core.Templates.Factories;
 using Luminar5.Core.Templates.Models;

@@ -167,6 +167,20 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// Whether the layer properties are shown once the background removal extension is installed.
+        /// </summary>
+        public bool NeedShowAiBgRemoval
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.NeedShowAiBgRemoval;
+                }
+            }
+        }
+
+        /// <summary>
         /// True until the first automatic develop adjustment is run.
         /// </summary>
         public bool IsFirstAutoDevelopUsage
@@ -225,6 +239,37 @@ namespace Common.Settings
             lock (_sync)
             {
                 if (_values.FavoriteTools.Remove(tool))
+                {
+                    Save();
+                }
+            }
+        }
+
+        public IReadOnlySet<string> GetCollapsedFilterGroups()
+        {
+            lock (_sync)
+            {
+                return new HashSet<string>(_values.CollapsedFilterGroups);
+            }
+        }
+
+        public void AddCollapsedFilterGroup(string groupName)
+        {
+            lock (_sync)
+            {
+                if (!_values.CollapsedFilterGroups.Contains(groupName))
+                {
+                    _values.CollapsedFilterGroups.Add(groupName);
+                    Save();
+                }
+            }
+        }
+
+        public void DeleteCollapsedFilterGroup(string groupName)
+        {
+            lock (_sync)
+            {
+                if (_values.CollapsedFilterGroups.Remove(groupName))
                 {
                     Save();
                 }
@@ -566,6 +611,8 @@ namespace Common.Settings
 
             public bool IsFirstAutoDevelopUsage { get; set; } = true;
 
+            public bool NeedShowAiBgRemoval { get; set; } = true;
+
             public bool OnContinueTrialShowed { get; set; }
 
             public List<string> RecentLutFiles { get; set; } = new List<string>();
@@ -573,6 +620,8 @@ namespace Common.Settings
             public List<string> RecentCropRatios { get; set; } = new List<string>();
 
             public List<string> FavoriteTools { get; set; } = new List<string>();
+
+            public List<string> CollapsedFilterGroups { get; set; } = new List<string>();
 
             public Dictionary<string, int> FeedbackShowCounters { get; set; } = new Dictionary<string, int>();
 

@@ -259,6 +259,13 @@ namespace Common.Core.Interfaces.Masking
     }
 }
 
+namespace Common.Core.Models.Catalog
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Core.Interfaces.Errors
 {
     internal static class NamespaceHolder

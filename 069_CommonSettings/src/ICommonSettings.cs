@@ -25,6 +25,15 @@ namespace Common.Settings
         void DeleteFavoriteTool(string tool);
 
         /// <summary>
+        /// The tool groups the user left collapsed, by name.
+        /// </summary>
+        IReadOnlySet<string> GetCollapsedFilterGroups();
+
+        void AddCollapsedFilterGroup(string groupName);
+
+        void DeleteCollapsedFilterGroup(string groupName);
+
+        /// <summary>
         /// Whether feedback is asked about this tool or effect: it has been used before.
         /// </summary>
         bool IsExistInFeedbackSet(string name);
@@ -57,5 +66,15 @@ namespace Common.Settings
         IEnumerable<(Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings)> GetPresetsSortSettings();
 
         void SavePresetsSortSettings(Common.Infrastructure.Enums.PresetCollectionType collectionType, PresetsSortSettings sortSettings);
+
+        /// <summary>
+        /// The migration's additions: favourite presets, favourite collections and user presets
+        /// carried over from an older settings file; those already known are kept as they are.
+        /// </summary>
+        void TryAddFavoritePresets(IEnumerable<string> uuids);
+
+        void TryAddFavoritePresetCollections(IEnumerable<string> guids);
+
+        void TryAddUserPresets(IEnumerable<string> uuids);
     }
 }

@@ -258,3 +258,17 @@ namespace Common.Core.Interfaces.Masking
     {
     }
 }
+
+namespace Common.Core.Models.Catalog
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Interfaces.Errors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -133,12 +133,6 @@ namespace Luminar.DAM.Core.Documents
     }
 }
 
-namespace Luminar.DAM.Core.Logics
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
 
 namespace Luminar.DAM.Core.Models.Extensions.MVVMContainers
 {
@@ -148,6 +142,13 @@ namespace Luminar.DAM.Core.Models.Extensions.MVVMContainers
 }
 
 namespace Luminar.DAM.Core.Models.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Messages.Analytics
 {
     internal static class NamespaceHolder
     {

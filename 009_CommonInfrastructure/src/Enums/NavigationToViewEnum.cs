@@ -257,6 +257,14 @@ namespace Common.Infrastructure.Enums
         ResetAll,
         // The mobile module: the images shared with the phone.
         LuminarMobile,
+        // The modules in which the editor's zoom menu does not zoom.
+        LUT,
+        ApplySettings,
+        Composition,
+        History,
+        HighPass,
+        Crop_Leave_Confirmation,
+        NoVideoPlaybackCapabilitiesView,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

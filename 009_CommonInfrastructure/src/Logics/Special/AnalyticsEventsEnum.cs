@@ -57,6 +57,11 @@ namespace Common.Infrastructure.Logics.Special
         LayerTryAdd = 46,
         LayerModified = 47,
         AtmospherePresetSelected = 48,
+        TemplateActions_Rename_Clicked = 300,
+        ManualAdjustmentsTemplatesTemplateApplied = 301,
+        ManualAdjustmentsTemplatesPurchasedTemplateApplied = 302,
+        RightPanelsTemplatesAddToMyFavorites = 303,
+        RightPanelsTemplatesRemoveFromMyFavorites = 304,
         BlendModeChanged = 49,
         ChangeSkyClick = 50,
         GetMoreSkies = 51,
@@ -150,5 +155,6 @@ namespace Common.Infrastructure.Logics.Special
         EffectRemoved = 123,
         OfflineStart = 124,
         LA_HDR_Merge_Cancel_RemoveAll = 140,
+        RightPanelButtonToolsSelected = 150,
     }
 }

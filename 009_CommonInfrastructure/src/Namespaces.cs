@@ -454,3 +454,60 @@ namespace Common.Infrastructure.ImageProcessing.Composer.Base
     {
     }
 }
+
+namespace Common.Infrastructure.Common.Messaging
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.OperatingSystem
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Services
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Enums.Common
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Plugins
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Services.AIService
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Services.ImageProcessing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+// Imported under an alias by 056's HDR merge tool, which uses nothing of it.
+namespace Common.Infrastructure.Common.Enums
+{
+    public enum MessageType
+    {
+    }
+}

@@ -153,3 +153,60 @@ namespace Luminar.DAM.Core.Models.Interfaces
     {
     }
 }
+
+namespace Luminar.DAM.Core.Albums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Strings
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Events.Modules
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Extensions.Items
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Extensions.ExtensionItems
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Extensions.Managers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Managers.Utilities
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+// Imported under an alias by 056's HDR merge processing, which uses nothing of it.
+namespace Luminar.DAM.Core.Extensions.Managers
+{
+    public class AutoAlignmentManager
+    {
+    }
+}

@@ -42,3 +42,17 @@ namespace Luminar.DAM.Infrastructure.Galleries
     {
     }
 }
+
+namespace Luminar.DAM.Infrastructure.Trial
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Infrastructure.Trial.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

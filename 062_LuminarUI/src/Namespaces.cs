@@ -69,3 +69,45 @@ namespace Luminar.UI.ViewModels.Onboarding.Scenarios
     {
     }
 }
+
+namespace Luminar.UI.AdornerPanel
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Controls.DiscoverabilityTip
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Events
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Models.Menu
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.RightPanel
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.RightPanel.ViewModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

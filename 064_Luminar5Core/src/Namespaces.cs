@@ -76,3 +76,10 @@ namespace Luminar5.Core.Overlays.Providers
     {
     }
 }
+
+namespace LuminarAI.Messages.ToolsMessages
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -12,7 +12,7 @@ using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.Settings;
 using Common.Settings.FeaturesDiscoverability;
-using Common.Infrastructure.Logger;
+using Common.Infrastructure.Logics.Loggers;
 using Common.Styles.Control;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;

@@ -38,7 +38,7 @@ using System.Timers;
 using Luminar5.UI.Models.Panorama;
 using Luminar5.UI.Views.RightPanel.Library;
 using Luminar.DAM.Core.Enums;
-using Luminar.DAM.Core.Exception;
+using Luminar.DAM.Core.Exceptions;
 using Luminar.DAM.Core.Extensions.Interfaces;
 using Luminar.DAM.Core.Extensions.Modules;
 using Luminar.DAM.Core.Strings;

@@ -473,6 +473,29 @@ namespace Common.Settings
             }
         }
 
+        public IReadOnlySet<string> GetCollapsedExtensions()
+        {
+            lock (_sync)
+            {
+                return new HashSet<string>(_values.CollapsedExtensions);
+            }
+        }
+
+        public void AddCollapsedExtension(string extensionName) => ChangeCollapsedExtensions(set => set.Add(extensionName));
+
+        public void DeleteCollapsedExtension(string extensionName) => ChangeCollapsedExtensions(set => set.Remove(extensionName));
+
+        private void ChangeCollapsedExtensions(Func<HashSet<string>, bool> change)
+        {
+            lock (_sync)
+            {
+                if (change(_values.CollapsedExtensions))
+                {
+                    Save();
+                }
+            }
+        }
+
         private string GetCustomTexture(string filter)
         {
             lock (_sync)
@@ -555,6 +578,7 @@ namespace Common.Settings
             public Dictionary<string, FavoriteCollection> FavoriteCollections { get; set; } = new Dictionary<string, FavoriteCollection>();
 
             public Dictionary<Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings> PresetsSortSettings { get; set; } = new Dictionary<Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings>();
+            public HashSet<string> CollapsedExtensions { get; set; } = new HashSet<string>();
         }
 
         private class FavoriteCollection

@@ -57,5 +57,14 @@ namespace Common.Settings
         IEnumerable<(Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings)> GetPresetsSortSettings();
 
         void SavePresetsSortSettings(Common.Infrastructure.Enums.PresetCollectionType collectionType, PresetsSortSettings sortSettings);
+
+        /// <summary>
+        /// The names of the extension panels the user left collapsed.
+        /// </summary>
+        IReadOnlySet<string> GetCollapsedExtensions();
+
+        void AddCollapsedExtension(string extensionName);
+
+        void DeleteCollapsedExtension(string extensionName);
     }
 }

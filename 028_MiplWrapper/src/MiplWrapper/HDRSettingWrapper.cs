@@ -10,6 +10,8 @@ namespace MiplWrapper
         public bool ChromaticAberrations { get; set; }
         public bool Deghost { get; set; }
         public int DeghostAmount { get; set; }
+        public int DeghostReferenceImageIndex { get; set; }
+        public bool LensCorrection { get; set; }
         public bool Denoise { get; set; }
         public bool SingleImageHDR { get; set; }
     }

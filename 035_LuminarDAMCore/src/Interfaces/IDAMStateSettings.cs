@@ -49,6 +49,8 @@ namespace Luminar.DAM.Core.Interfaces
         bool AlwaysApplyWithoutProOnExport { get; set; }
         bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
         bool AlwaysApplyWithoutProOnPreset { get; set; }
+        bool IsHdrMergeAnimationNeeded { get; set; }
+        bool IsFocusStackingAnimationNeeded { get; set; }
         bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
         bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }
         bool AlwaysApplyWithoutProFeatureOnPreset { get; set; }

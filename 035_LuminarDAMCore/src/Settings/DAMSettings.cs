@@ -189,6 +189,18 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.AlwaysApplyWithoutProOnPreset = value; _stateSettings.Save(); }
         }
 
+        public bool IsHdrMergeAnimationNeeded
+        {
+            get => _stateSettings.IsHdrMergeAnimationNeeded;
+            set { _stateSettings.IsHdrMergeAnimationNeeded = value; _stateSettings.Save(); }
+        }
+
+        public bool IsFocusStackingAnimationNeeded
+        {
+            get => _stateSettings.IsFocusStackingAnimationNeeded;
+            set { _stateSettings.IsFocusStackingAnimationNeeded = value; _stateSettings.Save(); }
+        }
+
         public bool AlwaysApplyWithoutProOnSyncAdjustment
         {
             get => _stateSettings.AlwaysApplyWithoutProOnSyncAdjustment;

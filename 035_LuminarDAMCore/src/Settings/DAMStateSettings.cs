@@ -70,6 +70,8 @@ namespace Luminar.DAM.Core.Settings
         public bool AlwaysApplyWithoutProOnExport { get => _data.AlwaysApplyWithoutProOnExport; set => _data.AlwaysApplyWithoutProOnExport = value; }
         public bool AlwaysApplyWithoutProFeatureOnExport { get => _data.AlwaysApplyWithoutProFeatureOnExport; set => _data.AlwaysApplyWithoutProFeatureOnExport = value; }
         public bool AlwaysApplyWithoutProOnPreset { get => _data.AlwaysApplyWithoutProOnPreset; set => _data.AlwaysApplyWithoutProOnPreset = value; }
+        public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
+        public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
         public bool AlwaysApplyWithoutProOnSyncAdjustment { get => _data.AlwaysApplyWithoutProOnSyncAdjustment; set => _data.AlwaysApplyWithoutProOnSyncAdjustment = value; }
         public bool AlwaysApplyWithoutProFeatureOnEdit { get => _data.AlwaysApplyWithoutProFeatureOnEdit; set => _data.AlwaysApplyWithoutProFeatureOnEdit = value; }
         public bool AlwaysApplyWithoutProFeatureOnPreset { get => _data.AlwaysApplyWithoutProFeatureOnPreset; set => _data.AlwaysApplyWithoutProFeatureOnPreset = value; }
@@ -166,6 +168,8 @@ namespace Luminar.DAM.Core.Settings
             public bool AlwaysApplyWithoutProFeatureOnSyncAdjustment { get; set; }
             public bool IsSurveyCompleted { get; set; }
             public bool IsHistogramVisible { get; set; }
+            public bool IsHdrMergeAnimationNeeded { get; set; } = true;
+            public bool IsFocusStackingAnimationNeeded { get; set; } = true;
             public double AiAssistantPositionLeft { get; set; }
             public double AiAssistantPositionTop { get; set; }
             public double AiAssistantWidth { get; set; } = 400;

@@ -76,6 +76,12 @@ namespace Luminar.DAM.Core.Settings
         bool AlwaysApplyWithoutProOnExport { get; set; }
         bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
         bool AlwaysApplyWithoutProOnPreset { get; set; }
+
+        /// <summary>
+        /// Whether the HDR merge and focus stacking panels still play their one-time animation.
+        /// </summary>
+        bool IsHdrMergeAnimationNeeded { get; set; }
+        bool IsFocusStackingAnimationNeeded { get; set; }
         bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
         bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }
         bool AlwaysApplyWithoutProFeatureOnPreset { get; set; }

@@ -1,4 +1,5 @@
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Enums.Plugin;
 
 namespace Common.Infrastructure.Interfaces.Filters
 {
@@ -8,6 +9,8 @@ namespace Common.Infrastructure.Interfaces.Filters
     public interface IDescriptionInfoProvider
     {
         IDescriptionInfo GetDescriptionInfo(FilterType filterType);
+
+        IDescriptionInfo GetDescriptionInfo(ExtensionType extensionType);
 
         IDescriptionInfo GetDescriptionInfo(string filterGroupType);
     }

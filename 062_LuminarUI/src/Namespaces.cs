@@ -70,6 +70,13 @@ namespace Luminar.UI.ViewModels.Onboarding.Scenarios
     }
 }
 
+namespace Common.Infrastructure.Logics.EventsAggregator
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Luminar.UI.AdornerPanel
 {
     internal static class NamespaceHolder

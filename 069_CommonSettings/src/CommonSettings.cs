@@ -64,6 +64,38 @@ namespace Common.Settings
             }
         }
 
+        public void TryAddFavoritePresets(IEnumerable<string> uuids) => TryAdd(_values.FavoritePresets, uuids);
+
+        public void TryAddUserPresets(IEnumerable<string> uuids) => TryAdd(_values.UserPresets, uuids);
+
+        /// <summary>
+        /// Each collection not yet a favourite becomes one, dated now and placed after the others.
+        /// </summary>
+        public void TryAddFavoritePresetCollections(IEnumerable<string> guids)
+        {
+            lock (_sync)
+            {
+                foreach (var guid in guids ?? Enumerable.Empty<string>())
+                {
+                    if (!_values.FavoriteCollections.ContainsKey(guid))
+                    {
+                        _values.FavoriteCollections[guid] = new FavoriteCollection { Date = DateTime.Now, Order = _values.FavoriteCollections.Count };
+                    }
+                }
+
+                Save();
+            }
+        }
+
+        private void TryAdd(List<string> list, IEnumerable<string> values)
+        {
+            lock (_sync)
+            {
+                list.AddRange((values ?? Enumerable.Empty<string>()).Where(value => !list.Contains(value)).Distinct().ToList());
+                Save();
+            }
+        }
+
         /// <summary>
         /// The date a template collection was marked favourite and its place among the
         /// favourites; null when it is not a favourite.
@@ -135,6 +167,20 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// Whether the layer properties are shown once the background removal extension is installed.
+        /// </summary>
+        public bool NeedShowAiBgRemoval
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.NeedShowAiBgRemoval;
+                }
+            }
+        }
+
+        /// <summary>
         /// True until the first automatic develop adjustment is run.
         /// </summary>
         public bool IsFirstAutoDevelopUsage
@@ -193,6 +239,37 @@ namespace Common.Settings
             lock (_sync)
             {
                 if (_values.FavoriteTools.Remove(tool))
+                {
+                    Save();
+                }
+            }
+        }
+
+        public IReadOnlySet<string> GetCollapsedFilterGroups()
+        {
+            lock (_sync)
+            {
+                return new HashSet<string>(_values.CollapsedFilterGroups);
+            }
+        }
+
+        public void AddCollapsedFilterGroup(string groupName)
+        {
+            lock (_sync)
+            {
+                if (!_values.CollapsedFilterGroups.Contains(groupName))
+                {
+                    _values.CollapsedFilterGroups.Add(groupName);
+                    Save();
+                }
+            }
+        }
+
+        public void DeleteCollapsedFilterGroup(string groupName)
+        {
+            lock (_sync)
+            {
+                if (_values.CollapsedFilterGroups.Remove(groupName))
                 {
                     Save();
                 }
@@ -547,6 +624,8 @@ namespace Common.Settings
         {
             public List<string> FavoritePresets { get; set; } = new List<string>();
 
+            public List<string> UserPresets { get; set; } = new List<string>();
+
             public int LastSelectedGroupPresetId { get; set; }
 
             public List<string> RecentFilterIdentifiers { get; set; } = new List<string>();
@@ -555,6 +634,8 @@ namespace Common.Settings
 
             public bool IsFirstAutoDevelopUsage { get; set; } = true;
 
+            public bool NeedShowAiBgRemoval { get; set; } = true;
+
             public bool OnContinueTrialShowed { get; set; }
 
             public List<string> RecentLutFiles { get; set; } = new List<string>();
@@ -562,6 +643,8 @@ namespace Common.Settings
             public List<string> RecentCropRatios { get; set; } = new List<string>();
 
             public List<string> FavoriteTools { get; set; } = new List<string>();
+
+            public List<string> CollapsedFilterGroups { get; set; } = new List<string>();
 
             public Dictionary<string, int> FeedbackShowCounters { get; set; } = new Dictionary<string, int>();
 

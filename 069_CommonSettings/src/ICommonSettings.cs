@@ -76,5 +76,14 @@ namespace Common.Settings
         void TryAddFavoritePresetCollections(IEnumerable<string> guids);
 
         void TryAddUserPresets(IEnumerable<string> uuids);
+
+        /// <summary>
+        /// The names of the extension panels the user left collapsed.
+        /// </summary>
+        IReadOnlySet<string> GetCollapsedExtensions();
+
+        void AddCollapsedExtension(string extensionName);
+
+        void DeleteCollapsedExtension(string extensionName);
     }
 }

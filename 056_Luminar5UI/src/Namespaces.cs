@@ -21,3 +21,80 @@ namespace Common.Extensions
     {
     }
 }
+
+namespace Common.Core.EditFactories
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.FiltersModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.Layers.Parameters
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.Layers.Smart
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.Masks
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Web.Events
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Industry
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.UI.ViewModels.RightPanel.Masking.Common
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.Layers.Smart.AI
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.Masks.MaskTools
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Models.Masks.MaskTools.Brush
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -10,6 +10,7 @@ using Common.Infrastructure.Interfaces.Managers;
 using Luminar5.UI.ViewModels.RightPanel.Masking;
 using Luminar5.UI.ViewModels.RightPanel.Masking.Tabs;
 using Moq;
+using Prism.Events;
 using Xunit;
 
 namespace Tests.Luminar5UI
@@ -67,6 +68,37 @@ namespace Tests.Luminar5UI
             noTool.OnNavigateTo();
             Assert.Equal(MaskingType.Radial, _brush.MaskingButtonType);
             _composer.Verify(c => c.SetShowMask(It.IsAny<bool>()), Times.Never);
+        }
+
+        /// <summary>
+        /// The smart selection tab starts the engine's object preview, shows the brush settings once
+        /// the object mask is ready (only while the tool that opened it is still open), starts over
+        /// when the mask is cleared, and ends the preview and hides the mask when left.
+        /// </summary>
+        [Fact]
+        public void TheSmartSelectionTab_WaitsForTheObjectMask_StartsOverOnACleared_AndEndsThePreview()
+        {
+            var events = new EventAggregator();
+            var tab = new AiSmartSelectionTabViewModel(null, _composers, _navigation.Object, events, _tools);
+
+            tab.OnNavigateTo();
+            _composer.Verify(c => c.StartDetectSAMPreview(), Times.Once);
+            Assert.True(tab.IsInProgress);
+
+            _composer.Raise(c => c.SmartObjectMaskInitialized += null, true);
+            Assert.False(tab.IsInProgress);
+            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.ShowSmartObjectBrushMaskingSettings), Times.Once);
+
+            events.GetEvent<Luminar.UI.Events.MaskCleared>().Publish();
+            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.ShowAiSmartSelectionMaskingSettings), Times.Once);
+            _composer.Verify(c => c.StartDetectSAMPreview(), Times.Exactly(2));
+
+            _navigation.Setup(n => n.IsCurrentModule(NavigationToViewEnum.Masking)).Returns(true);
+            tab.OnNavigateFrom();
+            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.FilterWithMask), Times.Once);
+            _composer.Verify(c => c.FinishSAMPreviewMode(), Times.Once);
+            _composer.Verify(c => c.SetShowMask(false), Times.AtLeastOnce);
+            Assert.True(tab.IsInProgress);
         }
 
         [Fact]

@@ -22,5 +22,10 @@ namespace Common.Core.Interfaces
         /// Ends the painting tool's local history.
         /// </summary>
         void FinishLocalHistory();
+
+        /// <summary>
+        /// Raised when an undo or redo has moved the image to another history step.
+        /// </summary>
+        event System.Action ImageHistoryStepChanged;
     }
 }

@@ -111,6 +111,7 @@ namespace Common.Infrastructure.Enums
         Distractions,
         PortraitEnhancer,
         DevelopRaw,
+        BackgroundRemoval,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

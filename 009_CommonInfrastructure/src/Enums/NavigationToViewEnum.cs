@@ -257,6 +257,17 @@ namespace Common.Infrastructure.Enums
         ResetAll,
 
         /// <summary>
+        /// The masking tabs' views: a tool with its mask, the masking and luminosity settings, the
+        /// colour selection mask and the smart selection's settings.
+        /// </summary>
+        FilterWithMask,
+        MaskingViewSettings,
+        LuminosityViewSettings,
+        ColorSelectionMask,
+        ShowSmartObjectBrushMaskingSettings,
+        ShowAiSmartSelectionMaskingSettings,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

@@ -30,7 +30,7 @@ namespace Common.Luminosity.Models
         /// </summary>
         /// <param name="settings">Settings</param>
         /// <param name="preview">Preview mode only</param>
-        void ApplyMask(LuminositySettings settings, bool preview);
+        void ApplyMask(LuminositySettings settings, bool preview = false);
 
         /// <summary>
         /// Reset mask

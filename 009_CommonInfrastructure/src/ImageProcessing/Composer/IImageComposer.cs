@@ -96,7 +96,7 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void SetBrushMode(BrushModesEnum mode);
 
-        void SetShowMask(bool isShowMask);
+        void SetShowMask(bool showMask);
 
         void SetShowHotPixels(bool isShow);
 
@@ -127,6 +127,53 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void PreviewObjectAtPoint(Offset point);
 
         void CancelMaskingPreview();
+
+        /// <summary>
+        /// Builds the luminosity and colour selection masks; each tells with its event whether it could.
+        /// </summary>
+        void InitLuminosityMasking();
+
+        event Action<bool> LuminosityMaskInitialized;
+
+        void InitColorSelection();
+
+        event Action<bool> ColorSelctionMaskInitialized;
+
+        /// <summary>
+        /// Object selection at a point: the preview mode starts and finishes around it.
+        /// </summary>
+        void StartDetectSAMPreview();
+
+        void FinishSAMPreviewMode();
+
+        event Action<bool> SmartObjectMaskInitialized;
+
+        /// <summary>
+        /// Asks the engine for the objects it finds; they come with AiMaskingObtained.
+        /// </summary>
+        void ObtainAiMasking();
+
+        event Action<IReadOnlyCollection<AIMaskingObject>> AiMaskingObtained;
+
+        void HasAiObject(AIMaskingObject maskingObject);
+
+        event Action<bool> HasAiObjectObtained;
+
+        void StartBackgroundRemovalPreview();
+
+        event Action<IReadOnlyCollection<AIMaskingObject>> BackgroundRemovalObtained;
+
+        void RemoveBackgroundForObject(AIMaskingObject maskingObject);
+
+        void RemoveBackgroundForMask();
+
+        event Action BackgroundRemoved;
+
+        event Action MaskBackgroundRemoved;
+
+        void SetRefinementMode(RefinementMode mode);
+
+        void SetTransparentBackground(bool isTransparent);
 
         /// <summary>
         /// Sets a value of the current edit, against its previous value; a stored value records a

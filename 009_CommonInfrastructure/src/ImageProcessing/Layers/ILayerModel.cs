@@ -18,6 +18,13 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         bool IsMonochrome { get; }
 
         /// <summary>
+        /// Whether the layer has a mask of its own, and whether its current edit has one.
+        /// </summary>
+        bool HasMask { get; }
+
+        bool GetCurrentEditHasMask();
+
+        /// <summary>
         /// True while a change of a tool's values is being rendered.
         /// </summary>
         bool EffectRenderInProgress { get; }

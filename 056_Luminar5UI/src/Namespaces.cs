@@ -98,3 +98,10 @@ namespace Common.Core.Models.Masks.MaskTools.Brush
     {
     }
 }
+
+namespace Common.Infrastructure.Interactions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -266,6 +266,7 @@ namespace Common.Infrastructure.Enums
         ColorSelectionMask,
         ShowSmartObjectBrushMaskingSettings,
         ShowAiSmartSelectionMaskingSettings,
+        RemoveBackground,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

@@ -1,6 +1,7 @@
 using Common.Core.Models.Instruments.Settings;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces.Filters;
+using Common.Infrastructure.Logics.Special;
 
 namespace Common.Core.Interfaces.Instruments
 {
@@ -10,6 +11,8 @@ namespace Common.Core.Interfaces.Instruments
     public interface IInstrumentModel
     {
         FilterType FilterType { get; }
+
+        void SendAnalyticsEvent(AnalyticsEventsEnum analyticsEvent, object additionalData = null);
 
         /// <summary>
         /// The id of the edit the tool works on; empty when it has none.

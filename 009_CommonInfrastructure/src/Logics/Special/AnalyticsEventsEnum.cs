@@ -139,5 +139,8 @@ namespace Common.Infrastructure.Logics.Special
         EffectRemoved = 123,
         OfflineStart = 124,
         LA_HDR_Merge_Cancel_RemoveAll = 140,
+        BackgroundRemovalApply = 180,
+        PortraitBackgroundRemovalTransparencyChanged = 181,
+        PortraitBackgroundRemovalRefinementChanged = 182,
     }
 }

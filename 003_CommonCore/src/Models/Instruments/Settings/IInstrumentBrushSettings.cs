@@ -1,4 +1,5 @@
 using System;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
 using MiplWrapper;
 
@@ -22,5 +23,12 @@ namespace Common.Core.Models.Instruments.Settings
         MaskingType MaskingButtonType { get; set; }
 
         void SetBrushMode(BrushModeEnum brushMode);
+
+        /// <summary>
+        /// How the background removal's brush refines its mask; None while it does not.
+        /// </summary>
+        RefinementMode RefinementMode { get; }
+
+        void SetRefinementMode(RefinementMode refinementMode);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
 using MiplWrapper;
 
@@ -27,6 +28,13 @@ namespace Common.Core.Models.Instruments.Settings
                 SelectedBrushMode = brushMode;
                 BrushModeChanged?.Invoke(brushMode);
             }
+        }
+
+        public RefinementMode RefinementMode { get; private set; }
+
+        public void SetRefinementMode(RefinementMode refinementMode)
+        {
+            RefinementMode = refinementMode;
         }
     }
 }

@@ -64,7 +64,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
         /// Brush softness saved when refinements open, because refinement forces it to 0. It is
         /// restored on collapse and on unload.
         /// </summary>
-        private int _previousSoftness;
+        private double _previousSoftness;
 
         private readonly IPerformanceLogger _logger;
 

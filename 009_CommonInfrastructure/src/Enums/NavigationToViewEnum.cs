@@ -255,6 +255,8 @@ namespace Common.Infrastructure.Enums
         DevelopPhoto,
         AiAdjustmentsView,
         ResetAll,
+        // The mobile module: the images shared with the phone.
+        LuminarMobile,
 
         /// <summary>
         /// The masking tabs' views: a tool with its mask, the masking and luminosity settings, the

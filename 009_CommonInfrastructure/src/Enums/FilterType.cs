@@ -113,6 +113,7 @@ namespace Common.Infrastructure.Enums
         DevelopRaw,
         PostCropVignette,
         AutoAdjust,
+        BackgroundRemoval,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

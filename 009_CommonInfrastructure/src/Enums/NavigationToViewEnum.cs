@@ -267,6 +267,18 @@ namespace Common.Infrastructure.Enums
         NoVideoPlaybackCapabilitiesView,
 
         /// <summary>
+        /// The masking tabs' views: a tool with its mask, the masking and luminosity settings, the
+        /// colour selection mask and the smart selection's settings.
+        /// </summary>
+        FilterWithMask,
+        MaskingViewSettings,
+        LuminosityViewSettings,
+        ColorSelectionMask,
+        ShowSmartObjectBrushMaskingSettings,
+        ShowAiSmartSelectionMaskingSettings,
+        RemoveBackground,
+
+        /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
         /// member takes their numbers.
         /// </summary>

@@ -170,5 +170,8 @@ namespace Common.Infrastructure.Logics.Special
         ExtensionsGhostReduction = 211,
         ExtensionsAberrationReduction = 212,
         ExtensionsGhostReductionChanged = 213,
+        BackgroundRemovalApply = 180,
+        PortraitBackgroundRemovalTransparencyChanged = 181,
+        PortraitBackgroundRemovalRefinementChanged = 182,
     }
 }

@@ -120,13 +120,13 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
 
         private void OnMouseEnter()
         {
-            if (NavigationManager.Instance.IsCurrentModule(Common.Infrastructure.Enums.NavigationToViewEnum.Presets))
+            if (NavigationManager.Instance.IsCurrentModule(Common.Infrastructure.Enums.NavigationToViewEnum.Preset))
                 _renderManager.ShowPreview();
         }
 
         private void OnMouseLeave()
         {
-            if (NavigationManager.Instance.IsCurrentModule(Common.Infrastructure.Enums.NavigationToViewEnum.Presets))
+            if (NavigationManager.Instance.IsCurrentModule(Common.Infrastructure.Enums.NavigationToViewEnum.Preset))
                 _renderManager.HidePreview();
         }
 

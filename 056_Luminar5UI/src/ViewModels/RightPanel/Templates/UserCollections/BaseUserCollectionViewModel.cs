@@ -211,7 +211,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 
         private void OnMouseEnter()
         {
-            if (NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.APPLY_PRESET))
+            if (NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Preset))
             {
                 _renderManager.ShowPreview();
             }
@@ -219,7 +219,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 
         private void OnMouseLeave()
         {
-            if (NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.APPLY_PRESET))
+            if (NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Preset))
             {
                 _renderManager.HidePreview();
             }

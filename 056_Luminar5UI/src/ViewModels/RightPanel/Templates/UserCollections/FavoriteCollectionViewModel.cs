@@ -215,7 +215,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
             Children.Reorder(draggedElement, targetTemplate, shouldInsertBefore);
             // Dropping writes 1-based favourite orders and switches the sort to Custom Order, so
             // the manual arrangement is shown and kept.
-            UpdatePresetsOrder(isFavoritePreset: true);
+            UpdatePresetsOrder(isFavorite: true);
             SelectCustomOrderSortPreset();
         }
 
@@ -446,7 +446,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
             // Replaces Children with a sorted copy. Any handler bound to the old instance is not
             // carried over, so the view must rebind through the PropertyChanged raised below.
             Children = new RangeObservableCollection<BaseTemplateViewModel>(ordered);
-            UpdatePresetsOrder(isFavoritePreset: true);
+            UpdatePresetsOrder(isFavorite: true);
             RaisePropertyChanged(nameof(Children));
         }
     }

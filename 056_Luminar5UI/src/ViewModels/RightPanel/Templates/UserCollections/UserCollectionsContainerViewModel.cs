@@ -193,7 +193,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 			var desc = TranslatorExtension.Translate(
 				"All the Presets you love gathered in one place. Click the Heart icon next to a Preset or a Collection to mark it as Favorite.");
 			var title = TranslatorExtension.Translate("Your most loved Presets");
-			return new UserTemplateCollectionModel(_imageFactory, UserTemplateCollectionType.Favorites, desc, title);
+			return new UserTemplateCollectionModel(_imageFactory, UserTemplateCollectionType.Favorite, desc, title);
 		}
 
 		/// <summary>

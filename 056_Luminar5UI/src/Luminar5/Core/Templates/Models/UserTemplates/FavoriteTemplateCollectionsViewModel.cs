@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Common.Infrastructure.Common.Collections;
 using Luminar5.Core.Templates.Factories;
 using Luminar5.Core.Templates.Models;

@@ -121,6 +121,14 @@ namespace Common.Infrastructure.Logics.Special
         AiAssistantMessageRated = 100,
         AIAssistantInstrumentOpened = 101,
         EditPhotoTemplate = 102,
+        UI_ZipModuleSettingsOpen = 160,
+        RatingDialog_ExcellentRate_Success = 161,
+        RatingDialog_PoorRate_Success = 162,
+        RatingDialog_AverageRate_Success = 163,
+        RatingDialog_Close_Success = 164,
+        ImportStart = 165,
+        TwinUX_Clicked = 166,
+        BrowserChangeSortType = 167,
         LayerAdd = 103,
         LayerRemoved = 104,
         LayerEnabled = 105,
@@ -144,5 +152,6 @@ namespace Common.Infrastructure.Logics.Special
         EffectRemoved = 123,
         OfflineStart = 124,
         LA_HDR_Merge_Cancel_RemoveAll = 140,
+        RightPanelButtonToolsSelected = 150,
     }
 }

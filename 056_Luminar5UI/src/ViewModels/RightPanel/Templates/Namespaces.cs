@@ -15,13 +15,6 @@ namespace Common.Core.Interfaces.Tutorial.ToolTips
     }
 }
 
-namespace Common.Infrastructure.Exceptions
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
 namespace Common.Infrastructure.Interfaces.ImageProcessing
 {
     internal static class NamespaceHolder

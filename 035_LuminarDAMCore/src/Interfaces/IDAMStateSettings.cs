@@ -28,6 +28,8 @@ namespace Luminar.DAM.Core.Interfaces
 
         string VersionOnboardingCompleted { get; set; }
 
+        bool IsHistogramVisible { get; set; }
+
         ViewModesEnum SelectedViewMode { get; set; }
 
         NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }

@@ -75,6 +75,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.VersionOnboardingCompleted = value; _stateSettings.Save(); }
         }
 
+        public bool IsHistogramVisible
+        {
+            get => _stateSettings.IsHistogramVisible;
+            set { _stateSettings.IsHistogramVisible = value; _stateSettings.Save(); }
+        }
+
         public virtual ViewModesEnum SelectedViewMode
         {
             get => _stateSettings.SelectedViewMode;

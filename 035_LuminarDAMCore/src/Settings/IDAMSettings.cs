@@ -51,6 +51,8 @@ namespace Luminar.DAM.Core.Settings
         /// </summary>
         string VersionOnboardingCompleted { get; set; }
 
+        bool IsHistogramVisible { get; set; }
+
         ViewModesEnum SelectedViewMode { get; set; }
 
         NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }

@@ -87,8 +87,8 @@ namespace Luminar5.Core.Managers
             // A null selection yields false here, so the toggle is disabled when no image is
             // selected.
             var currentImageIsNotVideo = _mainContainer.SelectedModel?.IsVideo == false;
-            return _currentModule != NavigationToViewEnum.slideshowPreview
-                && _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.visibility) &&
+            return _currentModule != NavigationToViewEnum.MakeSlideshowPlayer
+                && _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.Edit) &&
                 currentImageIsNotVideo;
         }
 

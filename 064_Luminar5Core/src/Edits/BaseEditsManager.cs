@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Core.DTO;
+using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Enums.Analytics;
 using Common.Filters.Interfaces;
@@ -19,6 +20,7 @@ using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Logics.Special;
 using Common.Web.Helpers;
 using Luminar.Filters.Edits;
+using Luminar5.Core.ImageProcessing;
 using Path = System.IO.Path;
 
 namespace Luminar5.Core.Edits
@@ -44,7 +46,7 @@ namespace Luminar5.Core.Edits
 		/// False when there is no composer as well as when the current layer is not in raw mode.
 		/// </summary>
 		public          bool            IsRawMode   => _composerStorage.CurrentImageComposer is { IsCurrentLayerInRawMode: true };
-		public ICacheManager CurrentCacheManager => _composerStorage.CurrentImageComposer?.CacheManager;
+		public ICacheManager CurrentCacheManager => (_composerStorage.CurrentImageComposer as ImageComposer)?.CacheManager;
 		public virtual  bool IsEditLocked        => false;
 
 		public abstract string GetEditId();

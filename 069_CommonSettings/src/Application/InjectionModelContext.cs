@@ -1,4 +1,5 @@
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Enums.Plugin;
 using Common.Infrastructure.Interfaces.Plugin;
 using Common.Settings.Trace;
 using Common.UI.Helpers;
@@ -20,6 +21,11 @@ namespace Common.Settings.Application
         public WindowBaseHelper WindowHelper { get; init; }
 
         public bool IsPlugin { get; init; }
+
+        /// <summary>
+        /// The host that started the program as its plug-in, read with IsPlugin.
+        /// </summary>
+        public PluginEnum CurrentPlugin { get; init; }
 
         public bool IsProfilePerformance { get; init; }
 

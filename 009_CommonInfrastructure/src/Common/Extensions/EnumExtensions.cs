@@ -36,5 +36,25 @@ namespace Common.Infrastructure.Common.Extensions
             return Enum.GetValues(typeof(T)).Cast<T>()
                 .FirstOrDefault(value => value.GetDescription() == description);
         }
+
+        /// <summary>
+        /// The member declared after the value; the value itself when it is the last.
+        /// </summary>
+        public static T GetNext<T>(this T value) where T : struct, Enum
+        {
+            var values = (T[])Enum.GetValues(typeof(T));
+            var index = Array.IndexOf(values, value);
+            return index + 1 < values.Length ? values[index + 1] : value;
+        }
+
+        /// <summary>
+        /// The member declared before the value; the value itself when it is the first.
+        /// </summary>
+        public static T GetPrevious<T>(this T value) where T : struct, Enum
+        {
+            var values = (T[])Enum.GetValues(typeof(T));
+            var index = Array.IndexOf(values, value);
+            return index > 0 ? values[index - 1] : value;
+        }
     }
 }

@@ -132,6 +132,7 @@ namespace Common.Infrastructure.Logics.Special
         Develop_ZoomOut = 168,
         Develop_ZoomIn = 169,
         Develop_Zoom = 170,
+        ThumbnailSize = 171,
         LayerAdd = 103,
         LayerRemoved = 104,
         LayerEnabled = 105,

@@ -8,7 +8,7 @@ using Luminar.DAM.Core.DAMEvents;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Settings;
-using Luminar.UI.CommonSettings;
+using Common.Settings;
 using Luminar.UI.Interfaces;
 using Prism.Events;
 using System;
@@ -121,6 +121,11 @@ namespace Luminar.UI.ViewModels.BottomPanel
 		{
 			return ZoomMenuItemSelected != GetNext() &&
 				ZoomCommandCanExecute();
+		}
+
+		// The gallery's zoom menu offers no view types.
+		public void ViewTypeChangedCommandExecute()
+		{
 		}
 
 		private void OnSearchDialogVisibilityChanged(bool isVisible)

@@ -1,4 +1,5 @@
 using System;
+using Common.Infrastructure.Events.EventArgs;
 
 namespace Common.Core.Interfaces
 {
@@ -11,5 +12,10 @@ namespace Common.Core.Interfaces
         event Action RenderInitialized;
 
         bool IsBusy { get; }
+
+        /// <summary>
+        /// The image's preview, shown until its render is ready (args without an image: none).
+        /// </summary>
+        void SetPreview(RenderImageArgs renderArgs);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Common.Core.Interfaces;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Events.EventArgs;
 
 namespace Common.Core.Managers
 {
@@ -13,6 +14,11 @@ namespace Common.Core.Managers
 
         public bool IsBusy { get; private set; }
 
+        /// <summary>
+        /// The preview shown now, kept for the view.
+        /// </summary>
+        public RenderImageArgs Preview { get; private set; }
+
         public GenerativeRenderManager(IUIController uiController) : base(uiController)
         {
             ImageUpdating += () => IsBusy = true;
@@ -24,5 +30,7 @@ namespace Common.Core.Managers
             base.InitRender(fullImageSize);
             RenderInitialized?.Invoke();
         }
+
+        public void SetPreview(RenderImageArgs renderArgs) => Preview = renderArgs;
     }
 }

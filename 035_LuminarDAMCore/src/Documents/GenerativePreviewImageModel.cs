@@ -94,7 +94,7 @@ public class GenerativePreviewImageModel
             LoadModel();
         }
 
-        var renderArgs = new RenderImageArgs(_imageModel.Guid, null);
+        var renderArgs = new RenderImageArgs(_imageModel.Guid, (Common.ImageProcessing.Primitives.ICommonImageInfo)null);
 
         if (previewImage != null)
         {

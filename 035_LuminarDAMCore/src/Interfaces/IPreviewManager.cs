@@ -36,6 +36,17 @@ namespace Luminar.DAM.Core.Interfaces
         ImagePreviewDataModel TryGetEqualOrLesserPreviewFromCache(IDAMImageModel model, PreviewSizeEnum previewSize);
 
         /// <summary>
+        /// The image's preview of that size, or of the largest smaller size, from the memory cache;
+        /// null when none is cached there.
+        /// </summary>
+        Task<IImagePreviewDataModel> GetEqualOrLesserPreviewFromMemoryCacheAsync(IDAMImageModel model, PreviewSizeEnum requestedSize);
+
+        /// <summary>
+        /// As GetEqualOrLesserPreviewFromMemoryCacheAsync, from the disk cache.
+        /// </summary>
+        Task<IImagePreviewDataModel> GetEqualOrLesserPreviewFromDiskCacheAsync(IDAMImageModel model, PreviewSizeEnum requestedSize);
+
+        /// <summary>
         /// The preview of the selected image as it was before any edit, at the size asked for.
         /// </summary>
         Task<IImagePreviewDataModel> GetOriginalPreviewAsync(PreviewSizeEnum previewSize, CancellationToken cancellationToken);

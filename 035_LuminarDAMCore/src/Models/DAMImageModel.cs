@@ -182,6 +182,8 @@ namespace Luminar.DAM.Core.Models
 
         public string GetImagePath() => _path.PathToFile;
 
+        public Common.ImageProcessing.Primitives.IntSize GetCurrentImageSize() => new Common.ImageProcessing.Primitives.IntSize(Width, Height);
+
         public string GetFileExtension() => Path.GetExtension(GetImagePath());
 
         public DateTime CaptureTime => ImageAttributesModel.GetImageDateTime();

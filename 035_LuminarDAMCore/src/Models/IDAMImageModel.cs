@@ -157,6 +157,11 @@ namespace Luminar.DAM.Core.Models
 
         string GetImagePath();
 
+        /// <summary>
+        /// The image's size as it is now, in pixels.
+        /// </summary>
+        Common.ImageProcessing.Primitives.IntSize GetCurrentImageSize();
+
         string GetFileExtension();
 
         DateTime CaptureTime { get; }

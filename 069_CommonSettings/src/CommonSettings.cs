@@ -181,6 +181,31 @@ namespace Common.Settings
         }
 
         /// <summary>
+        /// The program version that last sent the start-up technical analytics.
+        /// </summary>
+        public string LastTechnicalAnalytics
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.LastTechnicalAnalytics;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    if (_values.LastTechnicalAnalytics != value)
+                    {
+                        _values.LastTechnicalAnalytics = value;
+                        Save();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// True until the first automatic develop adjustment is run.
         /// </summary>
         public bool IsFirstAutoDevelopUsage
@@ -635,6 +660,7 @@ namespace Common.Settings
             public bool IsFirstAutoDevelopUsage { get; set; } = true;
 
             public bool NeedShowAiBgRemoval { get; set; } = true;
+            public string LastTechnicalAnalytics { get; set; }
 
             public bool OnContinueTrialShowed { get; set; }
 

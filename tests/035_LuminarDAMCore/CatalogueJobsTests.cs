@@ -45,6 +45,22 @@ namespace Tests.LuminarDAMCore
         }
 
         [Fact]
+        public async Task TheStartUpCounts_CountTheCataloguesImagesAndFolders()
+        {
+            var catalogue = await CatalogueFixture.OpenAsync(_root);
+            var trips = catalogue.MakeFolder("Trips", "a.png", "b.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(trips, catalogue.Nodes.RootFolder);
+            await catalogue.Importer.AddSilentNewFolderAsync(catalogue.MakeFolder("Family", "c.png"), catalogue.Nodes.RootFolder);
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Shortcut(DefaultSmartFiltersEnum.AllPhotos).GetImagesCount() == 3);
+
+            await catalogue.Images.RemoveImagesFromCatalogImmediately(catalogue.Image(Path.Combine(trips, "a.png")).ToSingleItemList());
+
+            Assert.Equal(2, catalogue.Images.GetTotalImagesCount());
+            Assert.Equal(2, catalogue.Images.GetTotalRefFoldersCount());
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
         public async Task FilesThatAreNoImages_StayOut_AndAreBlackListed()
         {
             var catalogue = await CatalogueFixture.OpenAsync(_root);

@@ -12,5 +12,10 @@ namespace Common.Infrastructure.Interfaces
         int ProcessorCount { get; }
 
         long TotalMemoryBytes { get; }
+
+        /// <summary>
+        /// Whether the given configuration differs from this one.
+        /// </summary>
+        bool CheckIfConfigurationChanged(IHardwareConfiguration configuration);
     }
 }

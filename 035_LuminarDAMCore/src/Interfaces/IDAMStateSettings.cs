@@ -46,6 +46,15 @@ namespace Luminar.DAM.Core.Interfaces
 
         bool ShowSystemNotification { get; set; }
 
+        bool UseDynamicBackground { get; set; }
+
+        bool IsNeverCheckDrivers { get; set; }
+
+        /// <summary>
+        /// Each framework as name, version and category, tab-separated.
+        /// </summary>
+        System.Collections.Generic.List<string> FrameworkVersions { get; set; }
+
         bool IsSurveySkipped { get; set; }
         bool AlwaysApplyWithoutProOnEdit { get; set; }
         bool AlwaysApplyWithoutProOnExport { get; set; }

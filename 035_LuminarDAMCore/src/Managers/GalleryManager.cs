@@ -29,6 +29,16 @@ namespace Luminar.DAM.Core.Managers
         /// </summary>
         public event Action<int> SelectGalleryTutorialImage;
 
+        /// <summary>
+        /// The catalogue is open and the main window ready: the gallery may load its images.
+        /// </summary>
+        public event Action ReadyForImagesLoading;
+
+        public void RaiseReadyForImagesLoading()
+        {
+            ReadyForImagesLoading?.Invoke();
+        }
+
         public void SelectTutorialImageById(int tutorialId)
         {
             SelectGalleryTutorialImage?.Invoke(tutorialId);

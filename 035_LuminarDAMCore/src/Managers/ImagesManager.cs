@@ -90,6 +90,45 @@ namespace Luminar.DAM.Core.Managers
             return _storage.ImageCache.GetAll().Count(x => !x.IsRemoved);
         }
 
+        /// <summary>
+        /// The saved states of those images.
+        /// </summary>
+        public async Task<int> GetTotalStatesCountAsync()
+        {
+            int count = 0;
+            foreach (var image in _storage.ImageCache.GetAll().Where(x => !x.IsRemoved))
+            {
+                count += (await image.GetImageStatesAsync()).Count;
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// The resource files that the saved states of those images use.
+        /// </summary>
+        public async Task<int> GetTotalResourcesCountAsync()
+        {
+            int count = 0;
+            foreach (var image in _storage.ImageCache.GetAll().Where(x => !x.IsRemoved))
+            {
+                foreach (var state in await image.GetImageStatesAsync())
+                {
+                    count += (await _dbManager.GetResourcesByHistoryStateIDAsync(state.Id)).Count;
+                }
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// The folders added to the catalogue.
+        /// </summary>
+        public int GetTotalRefFoldersCount()
+        {
+            return _dbManager.GetRefFolders().Count;
+        }
+
         #region Models
 
         /// <summary>

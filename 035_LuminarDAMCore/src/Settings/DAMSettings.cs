@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Interfaces;
@@ -127,6 +129,33 @@ namespace Luminar.DAM.Core.Settings
         {
             get => _stateSettings.ShowSystemNotification;
             set { _stateSettings.ShowSystemNotification = value; _stateSettings.Save(); }
+        }
+
+        public bool UseDynamicBackground
+        {
+            get => _stateSettings.UseDynamicBackground;
+            set { _stateSettings.UseDynamicBackground = value; _stateSettings.Save(); }
+        }
+
+        public bool IsNeverCheckDrivers
+        {
+            get => _stateSettings.IsNeverCheckDrivers;
+            set { _stateSettings.IsNeverCheckDrivers = value; _stateSettings.Save(); }
+        }
+
+        public System.Collections.Generic.List<FrameworkVersion> FrameworkVersions
+        {
+            get => (_stateSettings.FrameworkVersions ?? new System.Collections.Generic.List<string>())
+                .Select(x => x.Split('\t'))
+                .Where(x => x.Length == 3 && Enum.TryParse<FrameworkCategory>(x[2], out _))
+                .Select(x => new FrameworkVersion(x[0], x[1], Enum.Parse<FrameworkCategory>(x[2])))
+                .ToList();
+            set { _stateSettings.FrameworkVersions = value.Select(x => $"{x.Name}\t{x.Version}\t{x.Category}").ToList(); _stateSettings.Save(); }
+        }
+
+        public void Load()
+        {
+            _stateSettings.Load();
         }
 
         public double AiAssistantPositionLeft

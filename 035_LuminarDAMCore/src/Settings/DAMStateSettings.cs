@@ -66,6 +66,9 @@ namespace Luminar.DAM.Core.Settings
         public bool ShowWelcomeNotification { get => _data.ShowWelcomeNotification; set => _data.ShowWelcomeNotification = value; }
 
         public bool ShowSystemNotification { get => _data.ShowSystemNotification; set => _data.ShowSystemNotification = value; }
+        public bool UseDynamicBackground { get => _data.UseDynamicBackground; set => _data.UseDynamicBackground = value; }
+        public bool IsNeverCheckDrivers { get => _data.IsNeverCheckDrivers; set => _data.IsNeverCheckDrivers = value; }
+        public System.Collections.Generic.List<string> FrameworkVersions { get => _data.FrameworkVersions; set => _data.FrameworkVersions = value; }
 
         public bool IsSurveySkipped { get => _data.IsSurveySkipped; set => _data.IsSurveySkipped = value; }
         public bool AlwaysApplyWithoutProOnEdit { get => _data.AlwaysApplyWithoutProOnEdit; set => _data.AlwaysApplyWithoutProOnEdit = value; }
@@ -160,6 +163,9 @@ namespace Luminar.DAM.Core.Settings
             public DateTime FirstLaunchDate { get; set; }
             public bool ShowWelcomeNotification { get; set; }
             public bool ShowSystemNotification { get; set; }
+            public bool UseDynamicBackground { get; set; }
+            public bool IsNeverCheckDrivers { get; set; }
+            public System.Collections.Generic.List<string> FrameworkVersions { get; set; } = new System.Collections.Generic.List<string>();
             public bool IsSurveySkipped { get; set; }
             public bool AlwaysApplyWithoutProOnEdit { get; set; }
             public bool AlwaysApplyWithoutProOnExport { get; set; }

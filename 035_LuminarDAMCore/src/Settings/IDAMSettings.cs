@@ -69,6 +69,23 @@ namespace Luminar.DAM.Core.Settings
 
         bool ShowSystemNotification { get; set; }
 
+        bool UseDynamicBackground { get; set; }
+
+        /// <summary>
+        /// The user chose not to be told again that the display drivers need updating.
+        /// </summary>
+        bool IsNeverCheckDrivers { get; set; }
+
+        /// <summary>
+        /// The frameworks that the last start-up analytics reported.
+        /// </summary>
+        System.Collections.Generic.List<Common.ImageProcessing.Primitives.FrameworkVersion> FrameworkVersions { get; set; }
+
+        /// <summary>
+        /// Reads the settings file again.
+        /// </summary>
+        void Load();
+
         /// <summary>
         /// Whether the settings were ever written.
         /// </summary>

@@ -170,6 +170,8 @@ namespace Common.Infrastructure.Logics.Special
         ExtensionsGhostReduction = 211,
         ExtensionsAberrationReduction = 212,
         ExtensionsGhostReductionChanged = 213,
+        DAM_TotalPhotosCount = 214,
+        ImportProcessCompletionUnavailable = 215,
         BackgroundRemovalApply = 180,
         PortraitBackgroundRemovalTransparencyChanged = 181,
         PortraitBackgroundRemovalRefinementChanged = 182,

@@ -22,6 +22,14 @@ namespace Luminar.DAM.Core.Interfaces.Managers
 
         bool HasImages();
 
+        int GetTotalImagesCount();
+
+        Task<int> GetTotalStatesCountAsync();
+
+        Task<int> GetTotalResourcesCountAsync();
+
+        int GetTotalRefFoldersCount();
+
         /// <summary>
         /// The models of the images the catalogue holds in the folder path.
         /// </summary>

@@ -11,5 +11,11 @@ namespace Common.Web.Helpers.Hardware
         public int ProcessorCount { get; init; }
 
         public long TotalMemoryBytes { get; init; }
+
+        public bool CheckIfConfigurationChanged(IHardwareConfiguration configuration)
+        {
+            return configuration == null || OperatingSystem != configuration.OperatingSystem || ProcessorArchitecture != configuration.ProcessorArchitecture
+                || ProcessorCount != configuration.ProcessorCount || TotalMemoryBytes != configuration.TotalMemoryBytes;
+        }
     }
 }

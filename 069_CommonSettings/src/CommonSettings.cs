@@ -276,6 +276,30 @@ namespace Common.Settings
             }
         }
 
+        public VisibilitySettings VisibilitySettings
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.VisibilitySettings;
+                }
+            }
+        }
+
+        public void SetHistoryHintVisibility(bool isVisible) => ChangeVisibilitySettings(v => v.HistoryHintVisibility = isVisible);
+
+        public void SetProExtensionsHintVisibility(bool isVisible) => ChangeVisibilitySettings(v => v.ProExtensionsHintVisible = isVisible);
+
+        private void ChangeVisibilitySettings(Action<VisibilitySettings> change)
+        {
+            lock (_sync)
+            {
+                change(_values.VisibilitySettings);
+                Save();
+            }
+        }
+
         public bool IsExistInFeedbackSet(string name)
         {
             lock (_sync)
@@ -662,6 +686,8 @@ namespace Common.Settings
 
             public Dictionary<Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings> PresetsSortSettings { get; set; } = new Dictionary<Common.Infrastructure.Enums.PresetCollectionType, PresetsSortSettings>();
             public HashSet<string> CollapsedExtensions { get; set; } = new HashSet<string>();
+
+            public VisibilitySettings VisibilitySettings { get; set; } = new VisibilitySettings();
         }
 
         private class FavoriteCollection

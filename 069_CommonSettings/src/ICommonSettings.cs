@@ -34,6 +34,15 @@ namespace Common.Settings
         void DeleteCollapsedFilterGroup(string groupName);
 
         /// <summary>
+        /// Whether the edits tab's hints are shown; each stays hidden once the user closes it.
+        /// </summary>
+        VisibilitySettings VisibilitySettings { get; }
+
+        void SetHistoryHintVisibility(bool isVisible);
+
+        void SetProExtensionsHintVisibility(bool isVisible);
+
+        /// <summary>
         /// Whether feedback is asked about this tool or effect: it has been used before.
         /// </summary>
         bool IsExistInFeedbackSet(string name);

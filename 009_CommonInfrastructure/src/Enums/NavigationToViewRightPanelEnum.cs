@@ -19,6 +19,7 @@ namespace Common.Infrastructure.Enums
         Insights,
         InstrumentList,
         used_in_overlays_layers,
+        TabEdits,
         EditPanel = Edit
     }
 }

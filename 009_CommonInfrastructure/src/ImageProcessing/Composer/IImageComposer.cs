@@ -219,6 +219,18 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void SetLockedPaidTools(IEnumerable<string> lockedTools);
 
         /// <summary>
+        /// Resets the layer's edits.
+        /// </summary>
+        void ResetLayer(ILayerModel layer);
+
+        void FinishCurrentEdit(string layerId);
+
+        /// <summary>
+        /// Whether the current layer's edits were discarded and the image is not in its original state.
+        /// </summary>
+        bool IsCurrentLayerDiscardedEdits();
+
+        /// <summary>
         /// Adds a layer of the image file over the others.
         /// </summary>
         void CreateLayer(string filePath, float opacity, IMiplBlendMode miplBlendMode, ScaleMode scaleMode);

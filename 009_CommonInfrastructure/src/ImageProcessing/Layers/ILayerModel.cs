@@ -40,6 +40,24 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         event Action<string, string, Dictionary<string, List<IParameter>>> AutoDevelopObtained;
 
         /// <summary>
+        /// Raised with the layer's edits when they change; the others when an edit is removed,
+        /// reset or brought back, or the edit collection changes.
+        /// </summary>
+        event Action<IEnumerable<IEditModel>> EditsChanged;
+
+        event Action EditCollectionChanged;
+
+        event Action EditRemoved;
+
+        event Action EditReseted;
+
+        event Action EditResurrect;
+
+        LayerInfo LayerInfo { get; }
+
+        bool GetEditHasDefaultParameters(string editId);
+
+        /// <summary>
         /// Stores the state of the current edit and gives its id.
         /// </summary>
         string StoreCurrentEdit();

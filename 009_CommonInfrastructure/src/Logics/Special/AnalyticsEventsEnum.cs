@@ -156,6 +156,8 @@ namespace Common.Infrastructure.Logics.Special
         OfflineStart = 124,
         LA_HDR_Merge_Cancel_RemoveAll = 140,
         RightPanelButtonToolsSelected = 150,
+        RightPanelButtonEditsSelected = 151,
+        RemovingAllEditsClick = 152,
         HdrMerge_ImagesAdded_FromLibrary = 200,
         HdrMerge_RemoveAllClicked = 201,
         HdrMerge_SettingsClicked = 202,

@@ -21,6 +21,13 @@ public interface IInstrument : INotifyPropertyChanged, ICollapsible
 
     bool IsCollapsed { get; }
 
+    /// <summary>
+    /// True while the tool's panel is expanding; AnimationFinished is raised when it ends.
+    /// </summary>
+    bool IsExpandInProgress { get; }
+
+    event Action AnimationFinished;
+
     FilterType FilterType { get; }
 
     string IconColor { get; set; }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows.Threading;
 using Common.Core.Interfaces.History;
 using Common.Core.Interfaces.Instruments;
 using Common.Core.Models.History;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
@@ -18,7 +19,15 @@ namespace Luminar.DAM.Core.Interfaces
         /// </summary>
         Task CleanAllPreviewsIfSecondaryDBIsEmpty();
         void CleanOldPreviews();
+        /// <summary>
+        /// Removes the previews of every image but those given.
+        /// </summary>
+        void CleanPreviewsOfRemovedImages(ICollection<string> imageGuids);
         Stream GetPreviewFromDiskCache(string path, string previewId);
+        /// <summary>
+        /// The preview file's bytes; null when there is none.
+        /// </summary>
+        Task<byte[]> GetPreviewFromDiskCacheAsync(string path, string previewId);
         /// <summary>
         /// Refreshes the stored date of a preview, which old-preview cleanup relies on.
         /// </summary>

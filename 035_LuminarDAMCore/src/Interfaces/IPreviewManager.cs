@@ -47,6 +47,16 @@ namespace Luminar.DAM.Core.Interfaces
         Task<IImagePreviewDataModel> GetEqualOrLesserPreviewFromDiskCacheAsync(IDAMImageModel model, PreviewSizeEnum requestedSize);
 
         /// <summary>
+        /// Whether the image's preview of that size and its current state is in the memory cache.
+        /// </summary>
+        bool IsPreviewInMemoryCache(IDAMImageModel model, PreviewSizeEnum previewSize);
+
+        /// <summary>
+        /// As IsPreviewInMemoryCache, in the disk cache.
+        /// </summary>
+        bool IsPreviewInDiskCache(IDAMImageModel model, PreviewSizeEnum previewSize);
+
+        /// <summary>
         /// The preview of the selected image as it was before any edit, at the size asked for.
         /// </summary>
         Task<IImagePreviewDataModel> GetOriginalPreviewAsync(PreviewSizeEnum previewSize, CancellationToken cancellationToken);

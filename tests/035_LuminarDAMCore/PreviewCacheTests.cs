@@ -37,7 +37,7 @@ namespace Tests.LuminarDAMCore
             catalogue.CatalogPaths.TryGetCurrentCatalogFolderPath(out var folder);
             var previewId = PreviewNameGenerator.GetCachePreviewId(image.Guid, size.GetPixelSize(), image.CurrentState?.Hash);
             using var stream = new MemoryStream(PreviewBytes);
-            diskCache.AddImage(stream, PreviewNameGenerator.GetPreviewFilePathById(folder, previewId), previewId, image.Guid, size, PriorityEnum.Low);
+            diskCache.AddImage(imageStream: stream, path: PreviewNameGenerator.GetPreviewFilePathById(folder, previewId), previewId: previewId, imageGuid: image.Guid, previewSize: size, priority: PriorityEnum.Low);
             return PreviewNameGenerator.GetPreviewFilePathById(folder, previewId);
         }
 

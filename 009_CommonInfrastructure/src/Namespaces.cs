@@ -322,6 +322,20 @@ namespace Common.Infrastructure.Services
     }
 }
 
+namespace Common.Infrastructure.Common.Interfaces
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Loggers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Common.Infrastructure.Common.UI
 {
     internal static class NamespaceHolder

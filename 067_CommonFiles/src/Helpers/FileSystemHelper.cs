@@ -63,6 +63,26 @@ namespace Common.Files.Helpers
             File.Delete(filePath);
         }
 
+        /// <summary>
+        /// Whether a file can be written in the folder: a file is written there and deleted. A
+        /// failure gives false, or is thrown when asked.
+        /// </summary>
+        public static bool IsDirectoryWritable(string directoryPath, bool throwOnError)
+        {
+            try
+            {
+                var probePath = Path.Combine(directoryPath, Path.GetRandomFileName());
+                using (File.Create(probePath, 1, FileOptions.DeleteOnClose))
+                {
+                }
+                return true;
+            }
+            catch (Exception) when (!throwOnError)
+            {
+                return false;
+            }
+        }
+
         public static void CreateDirectoryIfNotExists(string path)
         {
             if (!Directory.Exists(path))

@@ -178,5 +178,7 @@ namespace Common.Infrastructure.Logics.Special
         BackgroundRemovalApply = 180,
         PortraitBackgroundRemovalTransparencyChanged = 181,
         PortraitBackgroundRemovalRefinementChanged = 182,
+        EmailInitializationAttempt = 350,
+        EmailInitializationSuccessful = 351,
     }
 }

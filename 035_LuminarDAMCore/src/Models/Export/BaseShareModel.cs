@@ -185,7 +185,7 @@ public abstract class BaseShareModel
     protected void RaiseExportFinished(bool canShowActivation = true)
     {
         Analytics.Send(ShareSuccessEvent);
-        _eventAggregator.GetEvent<ExportFinished>().Publish(new(ExportResultEnum.Success, canShowActivation));
+        _eventAggregator.GetEvent<ExportFinished>().Publish(new ExportResult(ExportResultEnum.Success, canShowActivation));
     }
 
     private void ShowProgress(string message)

@@ -17,6 +17,7 @@ namespace Common.Infrastructure.DataModels.Export.Enums
         Dng,
         HEIC,
         DNG = Dng,
+        Jpg = JPEG,
         Jpeg = JPEG,
         Png = PNG,
         Tiff = TIFF

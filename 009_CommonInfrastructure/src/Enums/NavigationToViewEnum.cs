@@ -277,6 +277,8 @@ namespace Common.Infrastructure.Enums
         ShowSmartObjectBrushMaskingSettings,
         ShowAiSmartSelectionMaskingSettings,
         RemoveBackground,
+        // The print order module: the photos uploaded for printing, ordered on the print lab's page.
+        OrderPrint,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

@@ -26,6 +26,8 @@ using Common.Infrastructure.Logics.Loggers;
 using Common.Infrastructure.Logics.Special;
 using Common.Settings;
 using Common.Sharing.DataModels;
+using Common.Web.Cloud.DataModels;
+using Common.Web.Cloud.Services;
 using Common.Web.Helpers;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces;
@@ -85,7 +87,8 @@ public abstract class BaseShareModel
     /// <param name="provider">Провайдер DAM.</param>
     /// <param name="showProgress">Говорит нужно ли показывать прогресс. По умолчанию <see cref="bool"/> = true. </param>
     protected Task ExportImageAsync(string exportFilePath, IDAMImageModel model, IExportInformationProvider provider,
-        IDAMCatalogPathsProvider catalogPathsProvider, ICacheManager cacheManager, bool showProgress = true, bool useDefaultSettings = false)
+        IDAMCatalogPathsProvider catalogPathsProvider, ICacheManager cacheManager, bool showProgress = true, bool useDefaultSettings = false,
+        bool isEdited = true)
     {
         if (showProgress)
         {
@@ -104,7 +107,7 @@ public abstract class BaseShareModel
 
             // Uses the open composer only when it already holds this image; otherwise builds a
             // separate one for the gallery image.
-            if (_currentComposer?.ImageGuid != model?.Guid)
+            if (!isEdited || _currentComposer?.ImageGuid != model?.Guid)
             {
                  _currentComposer = _composerCreator.CreateComposerForGalleryImage(model, catalogPathsProvider, cacheManager);
             }
@@ -156,10 +159,27 @@ public abstract class BaseShareModel
         exportParams.FileFormat = FileFormats.Jpg;
         exportParams.ExportFilePath = _exportFilePath;
         exportParams.FilePathOriginalMiddle = _currentExportProvider.OriginalImagePath;
+        ConfigureExportParameters(exportParams);
 
         SaveImageJpg(imageInfo, exportParams);
     }
     
+    /// <summary>
+    /// Lets a share set its own export settings over those above.
+    /// </summary>
+    protected virtual void ConfigureExportParameters(ExportParameters parameters)
+    {
+    }
+
+    /// <summary>
+    /// Uploads the exported file to the address the print lab gave for it.
+    /// </summary>
+    protected static Task UploadFileAsync(PrintingUploadUrlResponse uploadResult, Stream stream, PrintingUploadService uploadService,
+        CancellationToken token)
+    {
+        return uploadService.UploadToPresignedUrlAsync(uploadResult.UploadUri, stream, token);
+    }
+
     /// <summary>
     /// Returns null for an empty name or when the temp folder is not writable. The name keeps its
     /// stem and takes a .jpg extension, and any older file there is deleted first.
@@ -190,8 +210,13 @@ public abstract class BaseShareModel
 
     private void ShowProgress(string message)
     {
+        ShowProgress(new BlockingProgressInfo(message));
+    }
+
+    protected void ShowProgress(BlockingProgressInfo progressInfo)
+    {
         _eventAggregator.GetEvent<ShowProgress>()
-            .Publish(new BlockingProgressInfo(message));
+            .Publish(progressInfo);
         // An empty synchronous dispatcher call blocks until the UI thread has processed earlier
         // queued work, so the progress display is shown before the export starts.
         Application.Current?.Dispatcher.Invoke(() => { });

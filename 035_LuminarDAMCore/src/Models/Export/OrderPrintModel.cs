@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Infrastructure.DataModels.Dialogs;
 using Common.Infrastructure.Enums;

@@ -13,6 +13,7 @@ using Common.Infrastructure.Extensions;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics.Loggers;
+using Common.Infrastructure.Logics.Special;
 using Common.Files.Helpers;
 using Common.Localizer.Helpers;
 using Common.Web.Cloud.DataModels;
@@ -21,6 +22,7 @@ using Common.Core.Interfaces;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Exceptions;
 using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Infrastructure.Interfaces;
 
 namespace Luminar.DAM.Core.Models.Export;
 
@@ -31,8 +33,10 @@ public class PrintingShareModel : BaseShareModel
 	private const string JpegExtension = ".jpg";
 	private const int MaxConcurrentUploads = 5;
 
-	private readonly IPathsProvider _pathsProvider;
+	private readonly IDAMPathsProvider _pathsProvider;
 	private readonly PrintingUploadService _uploadService;
+
+	protected override AnalyticsEventsEnum ShareSuccessEvent => AnalyticsEventsEnum.ImageExportFinished;
 
 	public PrintingShareModel(
 		MainContainer mainContainer,
@@ -41,7 +45,7 @@ public class PrintingShareModel : BaseShareModel
 		IImageComposerCreator composerCreator,
 		IImageComposerStorage composerStorage,
 		IToolsLocker toolsLocker,
-		IPathsProvider pathsProvider,
+		IDAMPathsProvider pathsProvider,
 		PrintingUploadService uploadService
 		)
 		: base(mainContainer, applicationInfo, imageWriter, composerCreator, composerStorage, toolsLocker)
@@ -197,7 +201,7 @@ public class PrintingShareModel : BaseShareModel
 
 		try
 		{
-			await ExportImageAsync(filePath, image, exportProvider, container.CatalogPathsProvider, container.CacheManager, isEdited: false, isHighPriority: true);
+			await ExportImageAsync(filePath, image, exportProvider, container.CatalogPathsProvider, container.CacheManager, isEdited: false);
 		}
 		catch (Exception e)
 		{

@@ -144,8 +144,12 @@ namespace Luminar.DAM.Core.Managers
                     ImportedImages.Add(image);
                 ReportProgress(image != null);
             }
-            catch (Exception ex) when (!token.IsCancellationRequested)
+            catch (Exception ex)
             {
+                // A stopped run counts its images neither imported nor failed.
+                if (token.IsCancellationRequested)
+                    return;
+
                 Log.Error($"Cloud image {cloudImage?.CloudId} was not downloaded: {ex.Message}");
                 ReportProgress(false);
             }

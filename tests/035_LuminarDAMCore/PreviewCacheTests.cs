@@ -46,8 +46,8 @@ namespace Tests.LuminarDAMCore
         {
             var (catalogue, image) = await OpenWithImageAsync(_root);
             var memoryCache = new PreviewMemoryCache();
-            var manager = new PreviewManager(memoryCache, new DAMPreviewDiskCacheManager(catalogue.CatalogPaths), null, null, catalogue.CatalogPaths, null);
-            WritePreview(catalogue, image, PreviewSizeEnum.Small, new DAMPreviewDiskCacheManager(catalogue.CatalogPaths));
+            var manager = new PreviewManager(memoryCache, new DAMPreviewDiskCacheManager(() => catalogue.CatalogPaths), null, null, () => catalogue.CatalogPaths, null);
+            WritePreview(catalogue, image, PreviewSizeEnum.Small, new DAMPreviewDiskCacheManager(() => catalogue.CatalogPaths));
 
             Assert.True(manager.IsPreviewInDiskCache(image, PreviewSizeEnum.Small));
             Assert.False(manager.IsPreviewInMemoryCache(image, PreviewSizeEnum.Small));
@@ -60,7 +60,7 @@ namespace Tests.LuminarDAMCore
         public async Task AMissingPreview_GivesNone()
         {
             var (catalogue, image) = await OpenWithImageAsync(_root);
-            var manager = new PreviewManager(new PreviewMemoryCache(), new DAMPreviewDiskCacheManager(catalogue.CatalogPaths), null, null, catalogue.CatalogPaths, null);
+            var manager = new PreviewManager(new PreviewMemoryCache(), new DAMPreviewDiskCacheManager(() => catalogue.CatalogPaths), null, null, () => catalogue.CatalogPaths, null);
             File.Delete(image.GetImagePath());
 
             Assert.Null(await manager.GetEqualOrLesserPreviewFromMemoryCacheAsync(image, PreviewSizeEnum.Large));
@@ -74,7 +74,7 @@ namespace Tests.LuminarDAMCore
         public async Task PreviewsOfRemovedImages_AndOfACatalogueWithoutPreviewRecords_AreCleaned()
         {
             var (catalogue, image) = await OpenWithImageAsync(_root);
-            var diskCache = new DAMPreviewDiskCacheManager(catalogue.CatalogPaths);
+            var diskCache = new DAMPreviewDiskCacheManager(() => catalogue.CatalogPaths);
             var kept = WritePreview(catalogue, image, PreviewSizeEnum.Small, diskCache);
 
             await diskCache.CleanAllPreviewsIfSecondaryDBIsEmpty();
@@ -86,7 +86,7 @@ namespace Tests.LuminarDAMCore
 
             kept = WritePreview(catalogue, image, PreviewSizeEnum.Small, diskCache);
             File.Delete(PreviewNameGenerator.GetPreviewDbFilePath(catalogue.CatalogPath));
-            await new DAMPreviewDiskCacheManager(catalogue.CatalogPaths).CleanAllPreviewsIfSecondaryDBIsEmpty();
+            await new DAMPreviewDiskCacheManager(() => catalogue.CatalogPaths).CleanAllPreviewsIfSecondaryDBIsEmpty();
             Assert.False(File.Exists(kept));
             catalogue.Dispose();
         }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using Common.Infrastructure.Enums;
+using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Helpers;
 using Luminar.DAM.Core.Interfaces;
@@ -25,14 +26,29 @@ namespace Luminar.DAM.Core.Managers
         /// </summary>
         private static readonly TimeSpan MaxPreviewAge = TimeSpan.FromDays(30);
 
-        private readonly IDAMCatalogPathsProvider _catalogPathsProvider;
+        private readonly Func<IDAMCatalogPathsProvider> _catalogPaths;
         private readonly object _lock = new object();
         private string _recordsPath;
         private Dictionary<string, DateTime> _records = new Dictionary<string, DateTime>();
 
-        public DAMPreviewDiskCacheManager(IDAMCatalogPathsProvider catalogPathsProvider)
+        /// <summary>
+        /// The previews of the catalogue open now.
+        /// </summary>
+        public DAMPreviewDiskCacheManager(MainContainer mainContainer) : this(() => mainContainer.Current?.CatalogPathsProvider)
         {
-            _catalogPathsProvider = catalogPathsProvider;
+        }
+
+        internal DAMPreviewDiskCacheManager(Func<IDAMCatalogPathsProvider> catalogPaths)
+        {
+            _catalogPaths = catalogPaths;
+        }
+
+        private IDAMCatalogPathsProvider CatalogPaths => _catalogPaths();
+
+        private bool TryGetCatalogFolder(out string catalogFolder)
+        {
+            catalogFolder = null;
+            return CatalogPaths?.TryGetCurrentCatalogFolderPath(out catalogFolder) == true;
         }
 
         public void AddImage(Stream imageStream, string path, string previewId, string imageGuid, PreviewSizeEnum previewSize, PriorityEnum priority)
@@ -70,7 +86,7 @@ namespace Luminar.DAM.Core.Managers
             {
                 lock (_lock)
                 {
-                    if (GetRecords().Count == 0 && _catalogPathsProvider.TryGetCurrentCatalogFolderPath(out var catalogFolder))
+                    if (GetRecords().Count == 0 && TryGetCatalogFolder(out var catalogFolder))
                     {
                         var folder = PreviewNameGenerator.GetPreviewsFolderPath(catalogFolder);
                         if (Directory.Exists(folder))
@@ -134,7 +150,7 @@ namespace Luminar.DAM.Core.Managers
             lock (_lock)
             {
                 var removed = GetRecords().Where(isRemoved).Select(x => x.Key).ToList();
-                if (removed.Count == 0 || !_catalogPathsProvider.TryGetCurrentCatalogFolderPath(out var catalogFolder))
+                if (removed.Count == 0 || !TryGetCatalogFolder(out var catalogFolder))
                     return;
 
                 foreach (var previewId in removed)
@@ -152,7 +168,7 @@ namespace Luminar.DAM.Core.Managers
         /// </summary>
         private Dictionary<string, DateTime> GetRecords()
         {
-            var catalogFilePath = _catalogPathsProvider.CurrentCatalogFilePath;
+            var catalogFilePath = CatalogPaths?.CurrentCatalogFilePath;
             var recordsPath = string.IsNullOrEmpty(catalogFilePath) ? null : PreviewNameGenerator.GetPreviewDbFilePath(catalogFilePath);
             if (recordsPath != _recordsPath)
             {

@@ -37,17 +37,26 @@ namespace Luminar.DAM.Core.Managers
         private readonly IPreviewDiskCacheManager _diskCache;
         private readonly IPreviewLoader _previewLoader;
         private readonly IPreviewImageFactory _previewImageFactory;
-        private readonly IDAMCatalogPathsProvider _catalogPathsProvider;
+        private readonly Func<IDAMCatalogPathsProvider> _catalogPaths;
         private readonly MainContainer _mainContainer;
 
+        /// <summary>
+        /// The previews of the catalogue open now.
+        /// </summary>
         public PreviewManager(IPreviewMemoryCache memoryCache, IPreviewDiskCacheManager diskCache, IPreviewLoader previewLoader,
-            IPreviewImageFactory previewImageFactory, IDAMCatalogPathsProvider catalogPathsProvider, MainContainer mainContainer)
+            IPreviewImageFactory previewImageFactory, MainContainer mainContainer)
+            : this(memoryCache, diskCache, previewLoader, previewImageFactory, () => mainContainer.Current?.CatalogPathsProvider, mainContainer)
+        {
+        }
+
+        internal PreviewManager(IPreviewMemoryCache memoryCache, IPreviewDiskCacheManager diskCache, IPreviewLoader previewLoader,
+            IPreviewImageFactory previewImageFactory, Func<IDAMCatalogPathsProvider> catalogPaths, MainContainer mainContainer)
         {
             _memoryCache = memoryCache.OrThrowIfNull(nameof(memoryCache));
             _diskCache = diskCache.OrThrowIfNull(nameof(diskCache));
             _previewLoader = previewLoader;
             _previewImageFactory = previewImageFactory;
-            _catalogPathsProvider = catalogPathsProvider.OrThrowIfNull(nameof(catalogPathsProvider));
+            _catalogPaths = catalogPaths;
             _mainContainer = mainContainer;
         }
 
@@ -250,7 +259,8 @@ namespace Luminar.DAM.Core.Managers
 
         private bool TryGetPreviewFilePath(string previewId, out string path)
         {
-            path = _catalogPathsProvider.TryGetCurrentCatalogFolderPath(out var catalogFolder)
+            string catalogFolder = null;
+            path = _catalogPaths()?.TryGetCurrentCatalogFolderPath(out catalogFolder) == true
                 ? PreviewNameGenerator.GetPreviewFilePathById(catalogFolder, previewId)
                 : null;
             return path != null;

@@ -57,5 +57,12 @@ namespace Common.Plugin
         {
             IOContainer.Instance.Resolve<IPluginDialogCreator>().ShowInstallWindow();
         }
+
+        /// <summary>
+        /// This build installs no plug-in into a host program, so there is none to bring up to date.
+        /// </summary>
+        public void CheckPluginsUpdate()
+        {
+        }
     }
 }

@@ -33,6 +33,11 @@ namespace Common.Infrastructure.Interfaces.Plugin
         void ShowInstallWindow();
 
         /// <summary>
+        /// Brings the plug-ins already installed in the host programs up to this version.
+        /// </summary>
+        void CheckPluginsUpdate();
+
+        /// <summary>
         /// Hands an exported file back to the host program, which takes it in as its image.
         /// </summary>
         void ImportImage(string imagePath);

@@ -1,0 +1,10 @@
+namespace Luminar.UI.Views.Dialogs
+{
+    public partial class ConnectToDeviceView
+    {
+        public ConnectToDeviceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

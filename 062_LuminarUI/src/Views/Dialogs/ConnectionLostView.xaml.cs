@@ -1,0 +1,10 @@
+namespace Luminar.UI.Views.Dialogs
+{
+    public partial class ConnectionLostView
+    {
+        public ConnectionLostView()
+        {
+            InitializeComponent();
+        }
+    }
+}

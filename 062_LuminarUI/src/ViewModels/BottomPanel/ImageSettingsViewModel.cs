@@ -15,6 +15,7 @@ using Common.Infrastructure.Interfaces.ViewModels;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Localizer.Helpers;
 using Common.MVVM;
@@ -44,7 +45,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
         private readonly GalleryCommandManager _galleryCommands;
         private readonly AttributesCommandManager _attributesCommands;
         private readonly IRenderManager _renderManager;
-        private readonly PanelsVisibilityCommandManager _panelsVisibilityCommands;
+        private readonly PanelsVisibiltyCommandManager _panelsVisibilityCommands;
         private bool _isSplitCompare;
         private bool _isQuickCompare;
         private bool _isBlockedByLicense;

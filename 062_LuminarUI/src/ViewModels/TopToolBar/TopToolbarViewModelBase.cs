@@ -97,7 +97,7 @@ namespace Luminar.UI.ViewModels.TopToolBar
 
         private TopToolbarModel _topToolbarModel;
 
-        protected PanelsVisibilityCommandManager _panelsVisibilityCommands;
+        protected PanelsVisibiltyCommandManager _panelsVisibilityCommands;
 
         protected TopToolbarEnabledModel _topToolbarEnableModel;
 

@@ -66,6 +66,11 @@ namespace Common.Core.Interfaces
 
         void SetIsCompareVisible(bool isVisible);
 
+        /// <summary>
+        /// Tells that the user changed the view himself (a zoom picked in the menu).
+        /// </summary>
+        void RaiseUserMadeAction();
+
         void ZoomScaleStepChange(bool isIncrease);
 
         void ZoomScaleChange(double scale);

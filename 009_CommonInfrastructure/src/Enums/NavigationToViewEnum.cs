@@ -265,6 +265,10 @@ namespace Common.Infrastructure.Enums
         HighPass,
         Crop_Leave_Confirmation,
         NoVideoPlaybackCapabilitiesView,
+        // The licence messages module and the plug-in's grid and advanced modes.
+        Messages,
+        PluginGridMode,
+        PluginAdvancedMode,
 
         /// <summary>
         /// The masking tabs' views: a tool with its mask, the masking and luminosity settings, the

@@ -18,6 +18,7 @@ namespace Luminar.DAM.Core.Mediators
         public CommandMediator RecoverFromTrash { get; } = new CommandMediator();
         public CommandMediator DeleteFromLostEdits { get; } = new CommandMediator();
         public CommandMediator ShowInExplorer { get; } = new CommandMediator();
+        public CommandMediator CreateVirtualCopyCommand { get; } = new CommandMediator();
         public CommandMediator LocateImageWithNewFolder { get; } = new CommandMediator();
     }
 }

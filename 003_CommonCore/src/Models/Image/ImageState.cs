@@ -48,6 +48,7 @@ namespace Common.Core.Models.Image
         public event Action<Size> ImagesGridSizeChanged;
         public event Action ImageUpdating;
         public event Action ImageUpdated;
+        public event Action UserMadeAction;
 
         public event Action<double> FitToScreenScaleChanged;
 
@@ -193,6 +194,11 @@ namespace Common.Core.Models.Image
             // Reruns the full layout with the unchanged parent size so that the new DPI factor
             // propagates to the grid and position.
             ParentGridSizeChanged(_imageStateInfo.ParentGridSize);
+        }
+
+        public void RaiseUserMadeAction()
+        {
+            UserMadeAction?.Invoke();
         }
 
         public void SetIsCompareVisible(bool isVisible)

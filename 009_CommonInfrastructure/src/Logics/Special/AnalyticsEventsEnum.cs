@@ -133,6 +133,8 @@ namespace Common.Infrastructure.Logics.Special
         Develop_ZoomIn = 169,
         Develop_Zoom = 170,
         ThumbnailSize = 171,
+        ResetAdjustment = 172,
+        QuickPreview = 173,
         LayerAdd = 103,
         LayerRemoved = 104,
         LayerEnabled = 105,

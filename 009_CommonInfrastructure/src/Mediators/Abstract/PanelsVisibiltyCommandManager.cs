@@ -39,5 +39,7 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator SearchDialogVisibilityChange { get; protected set; }
 
         public abstract CommandMediator FilmStripVisibilityChange { get; protected set; }
+
+        public abstract CommandMediator ShowUserPresets { get; protected set; }
     }
 }

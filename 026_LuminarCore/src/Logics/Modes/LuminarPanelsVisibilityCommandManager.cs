@@ -32,6 +32,7 @@ namespace Luminar.Core.Logics.Modes
         private CommandMediator _filtersPanelVisibilityChange;
         private CommandMediator _searchDialogVisibilityChange;
         private CommandMediator _filmStripVisibilityChange;
+        private CommandMediator _showUserPresets;
         private CommandMediator _hslSetHueVisible;
         private CommandMediator _hslSetSaturationVisible;
         private CommandMediator _hslSetLuminanceVisible;
@@ -157,5 +158,10 @@ namespace Luminar.Core.Logics.Modes
             protected set => _changeBackground = value;
         }
 
+        public override CommandMediator ShowUserPresets
+        {
+            get => _showUserPresets ?? (_showUserPresets = new CommandMediator());
+            protected set => _showUserPresets = value;
+        }
     }
 }

@@ -88,6 +88,8 @@ namespace Luminar.UI.ViewModels.BottomPanel
 
         public DelegateCommand SplitCompareCommand => _splitCompareCommand ?? (_splitCompareCommand = new DelegateCommand(SplitCompareCommandExecute, SplitCompareCommandCanExecute));
         
+        public DelegateCommand ShowHideFilmStripCommand => _showHideFilmStripCommand ?? (_showHideFilmStripCommand = new DelegateCommand(ShowHideFilmStripCommandExecute));
+
         public DelegateCommand ZoomCommand => _zoomCommand ?? (_zoomCommand = new DelegateCommand(ZoomCommandExecute, ZoomCommandCanExecute));
         public DelegateCommand ZoomInCommand => _zoomInCommand ?? (_zoomInCommand = new DelegateCommand(ZoomInCommandExecute, ZoomInCommandCanExecute));
         public DelegateCommand ZoomOutCommand => _zoomOutCommand ?? (_zoomOutCommand = new DelegateCommand(ZoomOutCommandExecute, ZoomOutCommandCanExecute));

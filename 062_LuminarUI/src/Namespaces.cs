@@ -118,3 +118,17 @@ namespace Luminar.UI.RightPanel.ViewModels
     {
     }
 }
+
+namespace Common.Files.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.Common.Hand
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

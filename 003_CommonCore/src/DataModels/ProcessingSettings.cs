@@ -42,9 +42,21 @@ namespace Common.Core.DataModels
             SupportedPresetPackExtentsions.AddRange(additionalPresetPackExtentsions);
         }
 
+        /// <summary>
+        /// The program's form: the histogram's and the image view's backgrounds as WPF colours.
+        /// </summary>
+        public ProcessingSettings(System.Windows.Media.Color histogramBackground, string presetFileExtension,
+            string presetGroupFileExtension, System.Windows.Media.Color viewBackground) : this(
+            Color.FromArgb(histogramBackground.A, histogramBackground.R, histogramBackground.G, histogramBackground.B),
+            presetFileExtension, presetGroupFileExtension)
+        {
+            ViewBackground = Color.FromArgb(viewBackground.A, viewBackground.R, viewBackground.G, viewBackground.B);
+        }
+
         public List<string> SupportedPresetFileExtensions { get; }
         public List<string> SupportedPresetPackExtentsions { get; }
         public Color HistogramBackground { get; }
+        public Color ViewBackground { get; }
         public string PresetFileExtension { get; }
         public string PresetGroupFileExtension { get; }
     }

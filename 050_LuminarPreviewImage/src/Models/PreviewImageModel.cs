@@ -25,7 +25,7 @@ namespace Luminar.PreviewImage.Models
     /// Tracks the selected image and supplies its preview, showing a cached one at once and
     /// replacing it as larger previews arrive.
     /// </summary>
-    internal class PreviewImageModel
+    public class PreviewImageModel : IPreviewImageModel
     {
         private readonly IRenderManager _renderManager;
         private readonly IEventAggregator _eventAggregator;
@@ -84,6 +84,17 @@ namespace Luminar.PreviewImage.Models
             // GetSizeView must be assigned before LoadModel runs, or this call throws.
             var sizeView = GetSizeView!();
             _renderManager.ImageState.UpdateImageState(imageSize, sizeView, true, new FlipRotateInfo());
+        }
+
+        public void OnSelectedImageModelChanged(SelectedImageChangedParameters imageChangedParameters)
+        {
+            OnSelectedImageModelChanged(imageChangedParameters.SelectedModel);
+        }
+
+        public System.Threading.Tasks.Task RequestPreviewAsync(Luminar.DAM.Core.Containers.LuminarContainer luminarContainer)
+        {
+            RequestPreview();
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void OnSelectedImageModelChanged(IDAMImageModel damImageModel)

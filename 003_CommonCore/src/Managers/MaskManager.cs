@@ -9,19 +9,41 @@ using Common.Infrastructure.Models.FlipRotate;
 using Common.Core.Processing.RenderSettings;
 using Prism.Events;
 using Common.Core.Models.Image;
+using Common.Infrastructure.ImageProcessing;
 
 namespace Common.Core.Managers
 {
     /// <summary>
     /// Менеджер маски
     /// </summary>
-    public class MaskManager
+    public class MaskManager : IMaskManager
     {
         private readonly IEventAggregator _eventAggregator;
         private readonly IProcessingManager _processingManager;
         private readonly IImageStorage _imageStorage;
 
         private MaskSettingsHelper _maskSettingsHelper;
+
+        private readonly IImageComposerStorage _composerStorage;
+
+        /// <summary>
+        /// The current editor's form: the mask actions go to the open image's current edit.
+        /// </summary>
+        public MaskManager(IImageComposerStorage composerStorage)
+        {
+            _composerStorage = composerStorage;
+        }
+
+        public void ClearMask() => _composerStorage.CurrentImageComposer?.ClearMask();
+
+        public void InvertMask() => _composerStorage.CurrentImageComposer?.InvertMask();
+
+        public void FillMask() => _composerStorage.CurrentImageComposer?.FillMask();
+
+        public void SetShowMask(bool isShow) => _composerStorage.CurrentImageComposer?.SetShowMask(isShow);
+
+        public bool CanExecuteMaskActions() =>
+            _composerStorage.CurrentImageComposer?.CurrentLayer?.GetCurrentEditHasMask() == true;
 
         /// <summary>
         /// Создание класса MaskManager

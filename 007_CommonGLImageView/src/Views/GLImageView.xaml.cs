@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Common.Core.Commands;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.ViewModels;
 using SharpGL.WPF;
 using System.Windows.Controls.Primitives;
@@ -10,7 +11,7 @@ using Core = Common.Core;
 
 namespace Common.GLImageView.Views
 {
-    public partial class GLImageView : UserControl
+    public partial class GLImageView : UserControl, IImageView
     {
         public GLImageView(IRenderManager renderManager)
             : base()
@@ -20,6 +21,13 @@ namespace Common.GLImageView.Views
             // after InitializeComponent has created the named children.
             GlImageControl.SetRenderManager(renderManager);
         }
+
+        public GLImageView(IRenderManager renderManager, GLImageViewModel viewModel) : this(renderManager)
+        {
+            DataContext = viewModel;
+        }
+
+        public IImageViewModel ViewModel => DataContext as IImageViewModel;
 
         /// <summary>
         /// Width of the image viewbox, written from the part image size so bindings can size

@@ -103,6 +103,12 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void SetShowMask(bool showMask);
 
+        string ClearMask();
+
+        string FillMask();
+
+        string InvertMask();
+
         void SetShowHotPixels(bool isShow);
 
         void SetShowColdPixels(bool isShow);

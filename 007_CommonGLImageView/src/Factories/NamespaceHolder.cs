@@ -1,8 +1,0 @@
-// BaseInjectionModel (054) imports this namespace and uses nothing of it. This declaration only gives
-// the namespace a type, with no members.
-namespace Common.GLImageView.Factories
-{
-    internal static class NamespaceHolder
-    {
-    }
-}

@@ -1,6 +1,7 @@
 // Stand-in for the engine wrapper's composer factory (part of the image engine's wrapper, not
-// rebuilt): it makes the stand-in composers over the stand-in engine. The engine builds no
-// panoramas, renders no previews and loads no ML framework, so it gives no generative processor.
+// rebuilt): it makes the stand-in composers over the stand-in engine. Its panoramas of photos set
+// the photos side by side (MiplPanorama); it builds none of a video or of HDR brackets, renders no
+// previews and loads no ML framework, so it gives no generative processor.
 using System;
 using System.Collections.Generic;
 using Common.ImageProcessing.Base;
@@ -40,7 +41,7 @@ namespace MiplWrapper
         }
 
         public IPanorama CreatePanorama(IEnumerable<string> filePaths, PanoramaSettings settings, string colorProfile) =>
-            throw new NotSupportedException("The image engine builds no panoramas.");
+            new MiplPanorama(filePaths);
 
         public IPanorama CreatePanoramaFromVideo(string videoPath, int startFrame, int stopFrame, IEnumerable<int> indices, IEnumerable<IntRect> rois) =>
             throw new NotSupportedException("The image engine builds no panoramas.");

@@ -167,6 +167,26 @@ namespace Luminar.DAM.Core.Extensions.Modules
 			return GetLostFileError(images);
 		}
 
+		/// <summary>
+		/// Empty when the host program's files can be used; else the message that says why not.
+		/// </summary>
+		public virtual string GetPathsErrorInPlugin(List<string> paths, int? maxCount)
+		{
+			if (paths == null || paths.Count == 0)
+			{
+				return TranslatorExtension.Translate("No files to open.");
+			}
+
+			if (maxCount.HasValue && paths.Count > maxCount.Value)
+			{
+				return string.Format(TranslatorExtension.Translate("No more than {0} images can be used at a time."), maxCount.Value);
+			}
+
+			var lost = paths.FirstOrDefault(path => !File.Exists(path));
+			return lost == null ? string.Empty
+				: string.Format(TranslatorExtension.Translate("The file {0} is missing or was moved."), Path.GetFileName(lost));
+		}
+
 		public void ShowError(string error)
 		{
 			_dialogCreator.MessageBox.ShowError(TranslatorExtension.Translate("Error"), error);

@@ -117,6 +117,11 @@ namespace Luminar5.UI.Models.Modes.GenErase
         {
         }
 
+        /// <summary>
+        /// The older form of the navigation call: the document handed in changes nothing.
+        /// </summary>
+        void INavigateAware.OnNavigateTo(IImageDocument document) => OnNavigateTo();
+
         public void OnNavigateFrom()
         {
             _historyManager.FinishLocalHistory();

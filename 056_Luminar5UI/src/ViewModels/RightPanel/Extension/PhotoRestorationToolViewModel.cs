@@ -20,6 +20,7 @@ using Luminar.DAM.Core.Settings;
 using Prism.Events;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Events.UIEvents;
+using Luminar5.UI.ViewModels.RightPanel.Library;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Extension
 {

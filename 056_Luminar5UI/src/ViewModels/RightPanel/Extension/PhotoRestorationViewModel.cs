@@ -31,6 +31,7 @@ using Luminar.DAM.Core.Enums;
 using Common.Web.Constants;
 using Luminar.DAM.Core.Settings;
 using Common.Infrastructure.Logics;
+using Luminar5.UI.ViewModels.RightPanel.Library;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Extension
 {

@@ -9,6 +9,7 @@ using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Settings;
 using Luminar.DAM.Library.ViewModels;
 using Prism.Events;
+using Sydalin.DAM.Library.ViewModels;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Library
 {

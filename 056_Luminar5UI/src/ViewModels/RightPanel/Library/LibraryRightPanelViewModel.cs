@@ -40,6 +40,9 @@ using Luminar5.UI.ViewModels.RightPanel.Library.Generative.ToolsViewModel;
 using Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 using Prism.Commands;
 using Prism.Events;
+using Common.Infrastructure.Mediators.Abstract;
+using Luminar5.UI.ViewModels.RightPanel.Extension;
+using Luminar5.UI.ViewModels.RightPanel.ToolViewModels;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Library
 {

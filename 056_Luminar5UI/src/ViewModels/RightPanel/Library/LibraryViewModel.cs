@@ -48,6 +48,7 @@ using Luminar5.UI.Views.LeftPanel;
 using Prism.Commands;
 using Prism.Events;
 using Unity;
+using Sydalin.DAM.Library.ViewModels;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Library
 {

@@ -20,6 +20,7 @@ using Luminar.DAM.Core.Services.ExceptionHandlers;
 using Luminar.DAM.Core.Services.ExceptionHandlers.Exceptions.SmartSearch;
 using Luminar.DAM.Core.Settings;
 using Prism.Commands;
+using Luminar.DAM.Core.Mediators;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Library;
 

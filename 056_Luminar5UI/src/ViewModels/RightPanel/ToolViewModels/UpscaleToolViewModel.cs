@@ -22,6 +22,7 @@ using Common.Infrastructure.Extensions.Media;
 using Luminar.DAM.Core.Extensions.Events;
 using Luminar.DAM.Core.Services;
 using Luminar5.UI.ViewModels.RightPanel.ToolViewModels.Extensions;
+using Luminar5.UI.ViewModels.RightPanel.Library;
 
 namespace Luminar5.UI.ViewModels.RightPanel.ToolViewModels;
 

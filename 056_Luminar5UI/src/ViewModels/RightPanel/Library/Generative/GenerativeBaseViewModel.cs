@@ -188,6 +188,11 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
             previewRequestModel.RequestPreview(imageModel);
         }
 
+        /// <summary>
+        /// The older form of the navigation call: the document handed in changes nothing.
+        /// </summary>
+        void INavigateAware.OnNavigateTo(IImageDocument document) => OnNavigateTo();
+
         public virtual void OnNavigateFrom()
         {
             // Cleared here as well, in case the export never reported completion before leaving

@@ -31,6 +31,7 @@ using Luminar.UI.Models.Launch;
 using Luminar.UI.ToolBehaviors;
 using Luminar.UI.Utils;
 using Luminar5.UI.Models;
+using Luminar5.UI.Models.Modes.Panorama;
 using MiplWrapper;
 using Prism.Commands;
 using System;

@@ -1,4 +1,16 @@
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Events.EventArgs;
+using Common.Infrastructure.Interfaces;
+using Common.Infrastructure.Interfaces.Dialogs;
+using Common.Infrastructure.Interfaces.Plugin;
+using Luminar.DAM.Core.Extensions.Modules;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.UI.Interfaces;
+using Luminar5.UI.Models;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
+using System.Windows.Navigation;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 

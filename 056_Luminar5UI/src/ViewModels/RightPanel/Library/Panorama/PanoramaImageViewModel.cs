@@ -1,5 +1,14 @@
 using MiplWrapper;
 using Size = System.Windows.Size;
+using Common.Core.DataModels;
+using Common.Core.Interfaces;
+using Common.Core.Interfaces.ImageView;
+using Common.GLImageView.Models;
+using Common.ImageProcessing.Primitives;
+using Common.MVVM;
+using Luminar.DAM.Core.Interfaces;
+using Prism.Events;
+using System.Windows.Input;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 

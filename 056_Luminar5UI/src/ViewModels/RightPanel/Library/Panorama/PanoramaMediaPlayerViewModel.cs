@@ -1,3 +1,6 @@
+using Common.MVVM;
+using System;
+using System.Windows;
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 
 /// <summary>

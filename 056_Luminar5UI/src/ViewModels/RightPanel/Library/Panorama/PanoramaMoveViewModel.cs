@@ -1,3 +1,9 @@
+using Common.Core.Interfaces;
+using Common.GLImageView.Models;
+using Common.Infrastructure.Enums;
+using Common.MVVM;
+using System.Windows;
+using System.Windows.Input;
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 
 /// <summary>

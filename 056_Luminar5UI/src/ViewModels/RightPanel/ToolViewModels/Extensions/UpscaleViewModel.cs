@@ -31,6 +31,7 @@ using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Services;
 using Luminar.DAM.Core.Utils;
 using Common.Settings.Freemium;
+using Luminar5.UI.ViewModels.RightPanel.Library;
 
 namespace Luminar5.UI.ViewModels.RightPanel.ToolViewModels.Extensions;
 

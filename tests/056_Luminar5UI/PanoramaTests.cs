@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Interfaces.Plugin;
+using Luminar.DAM.Core.Extensions.Modules;
+using Luminar.DAM.Core.Models;
+using MiplWrapper;
+using Moq;
+using Tests.LuminarDAMCore;
+using Xunit;
+
+namespace Tests.Luminar5UI
+{
+    /// <summary>
+    /// The panorama's checks of the photos it is given, and a panorama of two photos stitched by the
+    /// engine and handed on by the panorama model.
+    /// </summary>
+    public class PanoramaTests : System.IDisposable
+    {
+        private readonly string _root = Directory.CreateTempSubdirectory("panorama-").FullName;
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        private static PanoramaModel CreateModel(bool isPluginMode) =>
+            new PanoramaModel(null, null, null, null, null, null, null, null, null, null, null, null,
+                              Mock.Of<IPluginHelper>(x => x.IsPluginMode == isPluginMode));
+
+        private string Photo(string name, int width, int height)
+        {
+            var path = Path.Combine(_root, name);
+            CatalogueFixture.WritePng(path, width, height);
+            return path;
+        }
+
+        [Fact]
+        public void TooFewPhotos_AreRefusedWithTheirMessage()
+        {
+            var model = CreateModel(false);
+            var photo = Mock.Of<IDAMImageModel>(x => x.GetIsImageExist() == true);
+            var video = Mock.Of<IDAMImageModel>(x => x.GetIsImageExist() == true && x.IsVideo == true);
+            var paths = new List<string> { Photo("left.png", 64, 64), Photo("right.png", 64, 64) };
+
+            Assert.Equal("Select at least 2 images to create a panorama.", model.GetPathesError(new List<IDAMImageModel> { photo }, 100));
+            Assert.Equal(string.Empty, model.GetPathesError(new List<IDAMImageModel> { video }, 100));
+            Assert.Equal(string.Empty, model.GetPathesError(new List<IDAMImageModel> { photo, photo }, 100));
+            Assert.Equal("Select at least 2 images to create a panorama.", model.GetPathsErrorInPlugin(paths.Take(1).ToList(), 100));
+            Assert.Equal(string.Empty, model.GetPathsErrorInPlugin(paths, 100));
+            Assert.Equal("No more than 1 images can be used at a time.", model.GetPathsErrorInPlugin(paths, 1));
+            File.Delete(paths[1]);
+            Assert.Equal("The file right.png is missing or was moved.", model.GetPathsErrorInPlugin(paths, 100));
+        }
+
+        [Fact]
+        public void TwoPhotos_AreStitchedSideBySide_AndHandedToThePlugin()
+        {
+            using var panorama = new MiplComposerFactory().CreatePanorama(new[] { Photo("left.png", 64, 64), Photo("right.png", 96, 32) }, null, null);
+            IExportImageInfo stitched = null;
+            panorama.ExportRequested += image => stitched = image;
+            panorama.GeneratePanorama(null, null, null);
+            var model = CreateModel(true);
+            IExportImageInfo handedOn = null;
+            model.PanoramaResult += image => handedOn = image;
+
+            model.Make(stitched);
+
+            Assert.Same(stitched, handedOn);
+            Assert.Equal(WrapRenderResultStatusEnum.Success, handedOn.GetRenderResultStatus());
+            // The lower photo's height: the left one is scaled to 32 by 32 beside the right one.
+            Assert.Equal(new IntSize(128, 32), handedOn.GetExportedImage().Size);
+            Assert.False(model.IsResultExists);
+        }
+    }
+}

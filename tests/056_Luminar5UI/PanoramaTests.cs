@@ -57,7 +57,7 @@ namespace Tests.Luminar5UI
             using var panorama = new MiplComposerFactory().CreatePanorama(new[] { Photo("left.png", 64, 64), Photo("right.png", 96, 32) }, null, null);
             IExportImageInfo stitched = null;
             panorama.ExportRequested += image => stitched = image;
-            panorama.GeneratePanorama(null, null, null);
+            panorama.GeneratePanorama(null, default, null);
             var model = CreateModel(true);
             IExportImageInfo handedOn = null;
             model.PanoramaResult += image => handedOn = image;

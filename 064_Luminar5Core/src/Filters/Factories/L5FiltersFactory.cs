@@ -12,7 +12,7 @@ using Common.Filters.Interfaces;
 using Common.HorizonControl.ViewModels;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
-using Common.Infrastructure.Enums.Filters;
+using Filters = Common.Infrastructure.Enums.Filters;
 using Common.Infrastructure.Exceptions;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;

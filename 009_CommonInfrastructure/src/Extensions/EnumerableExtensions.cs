@@ -29,6 +29,24 @@ namespace Common.Infrastructure.Extensions
             return new List<T> { item };
         }
 
+        /// <summary>
+        /// The items with the separator between each two of them.
+        /// </summary>
+        public static IEnumerable<T> Intersperse<T>(this IEnumerable<T> source, T separator)
+        {
+            var first = true;
+            foreach (var item in source)
+            {
+                if (!first)
+                {
+                    yield return separator;
+                }
+
+                first = false;
+                yield return item;
+            }
+        }
+
         public static T[] ToSingleItemArray<T>(this T item)
         {
             return new[] { item };

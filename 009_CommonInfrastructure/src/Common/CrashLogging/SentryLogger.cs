@@ -17,6 +17,20 @@ namespace Common.Infrastructure.Common.CrashLogging
         }
 
         /// <summary>
+        /// The same, with its kind as a tag and the caller's own settings of the report (its level,
+        /// more tags).
+        /// </summary>
+        public static void CaptureException(Exception exception, ErrorType errorType, Action<Scope> configureScope)
+        {
+            Log.Error(errorType.ToString(), exception);
+            SentrySdk.CaptureException(exception, scope =>
+            {
+                scope.SetTag(nameof(ErrorType), errorType.ToString());
+                configureScope?.Invoke(scope);
+            });
+        }
+
+        /// <summary>
         /// Marks the reports sent from now on as coming from a program whose engine library was
         /// changed.
         /// </summary>

@@ -220,7 +220,7 @@ namespace Luminar5.Core.Filters.Factories
         /// </summary>
         public IFilterView CreateView(IFilterDTO filter, bool isCopy = false)
         {
-            switch (filter.FilterType)
+            switch (ToFilterType(filter))
             {
                 // These two tools do not go through CreateFilterModel. Each one gets its own
                 // ToolsTabEditsManager instead of the shared _editsManager.
@@ -228,7 +228,7 @@ namespace Luminar5.Core.Filters.Factories
                 case FilterType.ParagonCloneStamp:
                 {
                     var editsManager = new ToolsTabEditsManager(_filtersDTOFactory, ImageComposerStorage);
-                    var vm = _filterViewFactory.CreateEraseCloneToolViewModel(filter.FilterType, _collapser, editsManager);
+                    var vm = _filterViewFactory.CreateEraseCloneToolViewModel(ToFilterType(filter), _collapser, editsManager);
                     _instrumentsStorage.TryAdd(vm);
                     return _filterViewFactory.GetFilterView(vm, isCopy);
                 }
@@ -326,7 +326,7 @@ namespace Luminar5.Core.Filters.Factories
         /// </summary>
         public virtual IFilterView GetOrCreateView(IFilterDTO filter, bool isCopy = false)
         {
-            var filterType = filter.FilterType;
+            var filterType = ToFilterType(filter);
             return _viewsCache.GetOrAdd(filterType, () => CreateView(filter, isCopy), isCopy);
         }
 
@@ -376,7 +376,7 @@ namespace Luminar5.Core.Filters.Factories
         /// </summary>
         private FilterModel CreateFilterModel(IFilterDTO filter, IEditsManager editsManager)
         {
-            switch (filter.FilterType)
+            switch (ToFilterType(filter))
             {
                 case FilterType.AIStyles:
                     return new AIEnhanceFilterModel(filter, _effectsFactory, _dispatcher, editsManager, _maskManager,
@@ -587,6 +587,14 @@ namespace Luminar5.Core.Filters.Factories
             var filterModel = CreateFilterModel(filter, editsManager);
             SetItemsFactory(filterModel);
             return CreateViewModel(filterModel, layerInfo);
+        }
+
+        /// <summary>
+        /// A filter's kind from the name of its document filter, as the filter model reads it.
+        /// </summary>
+        protected static FilterType ToFilterType(IFilterDTO filter)
+        {
+            return filter.FilterType.ToString().ToFilterType();
         }
 
         private void SetItemsFactory(FilterModel filterModel)

@@ -315,23 +315,23 @@ namespace Luminar5.Core.Filters.Factories
         private IEnumerable<IFilterItem> CreateItems(LayoutItem element, string titleOfExpander) =>
             element switch
             {
-                Separator _ => FilterItemsFactoryBase.Separator.AsEnumerable(),
-                Label label => CreateItems(label).AsEnumerable(),
+                Separator _ => FilterItemsFactoryBase.Separator.ToSingleItemArray(),
+                Label label => CreateItems(label).ToSingleItemArray(),
                 Effect effect => CreateItems(effect, titleOfExpander).WhereNotNull(),
-                Tabs tabs => CreateItems(tabs, titleOfExpander).AsEnumerable(),
-                LightTabs tabs => CreateItems(tabs, titleOfExpander).AsEnumerable(),
-                Curves curves => CreateItems(curves, titleOfExpander).AsEnumerable(),
-                WhiteBalance whiteBalance => CreateItems(whiteBalance, _pickerModel).AsEnumerable(),
-                PresetsComboBox comboBox => CreateItems(comboBox).AsEnumerable(),
-                CameraProfile cameraProfile => CreateItems(cameraProfile, titleOfExpander).AsEnumerable(),
-                PopUpTabs tabs => CreateItems(tabs, titleOfExpander).AsEnumerable(),
-                LayerBlendMode _ => CreateItems().AsEnumerable(),
-                MarginLayoutItem margin => CreateItems(margin).AsEnumerable(),
+                Tabs tabs => CreateItems(tabs, titleOfExpander).ToSingleItemArray(),
+                LightTabs tabs => CreateItems(tabs, titleOfExpander).ToSingleItemArray(),
+                Curves curves => CreateItems(curves, titleOfExpander).ToSingleItemArray(),
+                WhiteBalance whiteBalance => CreateItems(whiteBalance, _pickerModel).ToSingleItemArray(),
+                PresetsComboBox comboBox => CreateItems(comboBox).ToSingleItemArray(),
+                CameraProfile cameraProfile => CreateItems(cameraProfile, titleOfExpander).ToSingleItemArray(),
+                PopUpTabs tabs => CreateItems(tabs, titleOfExpander).ToSingleItemArray(),
+                LayerBlendMode _ => CreateItems().ToSingleItemArray(),
+                MarginLayoutItem margin => CreateItems(margin).ToSingleItemArray(),
                 
-                ItemsEnablingSwitch itemsSwitch => CreateItems(itemsSwitch, titleOfExpander).AsEnumerable(),
-                DepthMask depthMask => CreateItems(depthMask).AsEnumerable(),
-                FocusDistance distance => CreateItems(distance).AsEnumerable(),
-                VisualSwitcher switcher => CreateItems(switcher).AsEnumerable(),
+                ItemsEnablingSwitch itemsSwitch => CreateItems(itemsSwitch, titleOfExpander).ToSingleItemArray(),
+                DepthMask depthMask => CreateItems(depthMask).ToSingleItemArray(),
+                FocusDistance distance => CreateItems(distance).ToSingleItemArray(),
+                VisualSwitcher switcher => CreateItems(switcher).ToSingleItemArray(),
                 
                 _ => Enumerable.Empty<BaseFilterItem>()
             };

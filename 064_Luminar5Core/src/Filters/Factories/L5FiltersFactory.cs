@@ -64,7 +64,7 @@ namespace Luminar5.Core.Filters.Factories
         private EffectsLayoutInfo _effectsLayout;
         private readonly ICommonSettings _commonSettings;
 
-        internal L5FiltersFactory(
+        public L5FiltersFactory(
             IEffectsFactory effectsFactory,
             IFilterViewFactory filterViewFactory,
             IDispatcher dispatcher,
@@ -171,7 +171,7 @@ namespace Luminar5.Core.Filters.Factories
         /// </summary>
         public override IFilterView GetOrCreateView(IFilterDTO filter, bool isCopy = false)
         {
-            if (CanCreateFilterView(filter.FilterType))
+            if (CanCreateFilterView(ToFilterType(filter)))
             {
                 return base.GetOrCreateView(filter, isCopy);
             }

@@ -37,9 +37,9 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
-        /// An event of a category, with its label.
+        /// An event of a category, with its label (a text, a count...).
         /// </summary>
-        public static void Send(AnalyticsEventsEnum analyticsEvent, Common.Enums.Analytics.AnalyticsEventCategory category, string label = null)
+        public static void Send(AnalyticsEventsEnum analyticsEvent, Common.Enums.Analytics.AnalyticsEventCategory category, object label = null)
         {
             Log.Info($"Analytics: {analyticsEvent} [{category}] {label}");
         }

@@ -98,6 +98,19 @@ namespace Common.Core.DTO
             }
         }
 
+        /// <summary>
+        /// The engine's value (or default) as the model's, through ConverterToModel when it is set.
+        /// </summary>
+        public void SetMiplValueToModel(float value)
+        {
+            Value = ConverterToModel?.Invoke(value, this) ?? value;
+        }
+
+        public void SetDefaultValueToModel(float value)
+        {
+            Default = ConverterToModel?.Invoke(value, this) ?? value;
+        }
+
         public void SetStateFromHistory(Guid guid)
         {
             State = guid;

@@ -71,6 +71,13 @@ namespace Common.Core.DTO
             return Effects?.FirstOrDefault(effect => effect.ParamName == paramName);
         }
 
+        public List<IEffectDTO> GetFullListEffects()
+        {
+            var effects = new List<IEffectDTO>(Effects ?? new List<IEffectDTO>());
+            SubFilters?.ForEach(filter => effects.AddRange(filter.GetFullListEffects()));
+            return effects;
+        }
+
         public List<IFilterDTO> SubFilters { get; set; }
 
         public bool IsFilterWrapped { get; set; }

@@ -46,6 +46,25 @@ namespace Common.Core.Interfaces
 
         string AddBracketToCache(string pathToFile);
 
+        /// <summary>
+        /// Puts a file that an effect uses (a texture, an image) into the resources, keyed by its
+        /// source path; gives the cached file's path.
+        /// </summary>
+        string AddFileToCache(string pathToFile);
+
+        /// <summary>
+        /// The source path of a cached file, by its cache name; empty when it was not added by its path.
+        /// </summary>
+        string GetOriginalNameToResourceByCacheName(string cacheName);
+
+        /// <summary>
+        /// The source file's name of a cached file; the sky texture's source path, by which the sky
+        /// textures are found.
+        /// </summary>
+        string GetNameByKey(string key);
+
+        string GetSkyTextureNameByKey(string key);
+
         string AddMiplImageToCache(IMiplImage image);
 
         void AddToTemporaryCollection(string cachedFileName);

@@ -173,6 +173,34 @@ namespace Common.Core.Managers
             return Path.GetFileName(filePath);
         }
 
+        /// <summary>
+        /// A value that is no file (curve points, say) is given back as it is.
+        /// </summary>
+        public string AddFileToCache(string pathToFile)
+        {
+            if (!File.Exists(pathToFile))
+            {
+                return pathToFile;
+            }
+            var resourceName = AddBracketToCache(pathToFile);
+            return string.IsNullOrEmpty(resourceName) ? null : ResourcesCollection.GetFullPath(resourceName);
+        }
+
+        public string GetOriginalNameToResourceByCacheName(string cacheName)
+        {
+            return ResourcesCollection.GetKeyByResourceName(cacheName);
+        }
+
+        public string GetNameByKey(string key)
+        {
+            return Path.GetFileName(GetOriginalNameToResourceByCacheName(key));
+        }
+
+        public string GetSkyTextureNameByKey(string key)
+        {
+            return GetOriginalNameToResourceByCacheName(key);
+        }
+
         public string AddMiplImageToCache(IMiplImage image)
         {
             var compressedData = image.GetCompressedData();

@@ -14,6 +14,7 @@ namespace Common.Infrastructure.Enums
         toggleButton,
         autoDevelopButtonModel,
         iconToggleButton,
-        textureDataModel
+        textureDataModel,
+        OptionalData
     }
 }

@@ -57,5 +57,12 @@ namespace Common.Infrastructure.ImageProcessing
         event Action<CurrentLayerChangedEventArgs> CurrentLayerChanged;
 
         event Action PresetApplied;
+
+        /// <summary>
+        /// Raised with the id of an edit the current composer removed or brought back.
+        /// </summary>
+        event Action<string> EditRemoved;
+
+        event Action<string> EditResurrect;
     }
 }

@@ -14,6 +14,10 @@ namespace Common.Core.Interfaces.Filters
 		BitmapSource ImageMask { get; set; }
 		List<IEffectDTO> Effects { get; }
 		/// <summary>
+		/// The effects with those of the sub-filters, nested ones included.
+		/// </summary>
+		List<IEffectDTO> GetFullListEffects();
+		/// <summary>
 		/// The effect of the given parameter; null when the filter has none.
 		/// </summary>
 		IEffectDTO GetEffect(string paramName);

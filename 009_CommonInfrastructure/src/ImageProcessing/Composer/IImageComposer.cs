@@ -187,6 +187,50 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void SetEffectParameter(string effectName, string paramName, float newValue, float oldValue, bool isPreview = false);
 
         /// <summary>
+        /// The same with the effect's optional data (a file, curve points...) against its previous data.
+        /// </summary>
+        void SetEffectParameter(string effectName, string paramName, float newValue, float oldValue, object newOptionalData, object oldOptionalData, bool isPreview);
+
+        void SetEffectParameters(List<Tuple<string, string, float>> parameters, List<Tuple<string, string, float>> oldParameters, bool isPreview);
+
+        bool IsCurrentLayerInRawMode { get; }
+
+        /// <summary>
+        /// The current layer's edits: a new one for the tool, the current one removed or reset,
+        /// the inactive ones dropped.
+        /// </summary>
+        Layers.Edits.IEditModel CreateEdit(ToolDescription toolDescription);
+
+        void RemoveCurrentEdit();
+
+        void ResetCurrentEdit(string layerId);
+
+        void RemoveInactiveEdits();
+
+        /// <summary>
+        /// Tells the engine that a tool starts or stops working on the layer's edit.
+        /// </summary>
+        void PreProcessTool(ToolDescription toolDescription, string layerId, string editId);
+
+        void CancelProcessTool(ToolDescription toolDescription, string layerId, string editId);
+
+        /// <summary>
+        /// While stopped, DumpState writes no state.
+        /// </summary>
+        void StartDumpStates();
+
+        void StopDumpStates();
+
+        void DisableHighResolution();
+
+        void EnableHighResolution();
+
+        /// <summary>
+        /// Records a history step of the current edit with its undo and redo.
+        /// </summary>
+        void RecordEditAction(Func<Task> undo, Func<Task> redo);
+
+        /// <summary>
         /// Asks the engine to write the image's state, to be saved when isNeedSave; gives the
         /// dump's number, or 0 while dumps are stopped.
         /// </summary>

@@ -57,6 +57,28 @@ namespace Common.Infrastructure.ImageProcessing.Layers
 
         bool GetEditHasDefaultParameters(string editId);
 
+        bool GetCurrentEditHasDefaultParameters();
+
+        /// <summary>
+        /// The values of the edit, by effect name.
+        /// </summary>
+        Dictionary<string, List<IParameter>> GetEditParameters(string editId);
+
+        void EnableCurrentEdit();
+
+        void DisableCurrentEdit();
+
+        /// <summary>
+        /// Erases what the mask covers, the wires or the dust; RestoreMasked brings the masked part back.
+        /// </summary>
+        void EraseMasked();
+
+        void EraseWires();
+
+        void EraseDust();
+
+        void RestoreMasked();
+
         /// <summary>
         /// Stores the state of the current edit and gives its id.
         /// </summary>

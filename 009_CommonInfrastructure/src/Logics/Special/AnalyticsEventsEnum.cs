@@ -175,6 +175,7 @@ namespace Common.Infrastructure.Logics.Special
         ExtensionsGhostReductionChanged = 213,
         DAM_TotalPhotosCount = 214,
         ImportProcessCompletionUnavailable = 215,
+        LayerMaskRestore = 220,
         BackgroundRemovalApply = 180,
         PortraitBackgroundRemovalTransparencyChanged = 181,
         PortraitBackgroundRemovalRefinementChanged = 182,

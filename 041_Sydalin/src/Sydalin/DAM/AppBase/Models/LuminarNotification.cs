@@ -9,13 +9,13 @@ using System;
 
 namespace Luminar.DAM.AppBase.Models
 {
-    public class SydalinNotification
+    public class LuminarNotification
     {
         private readonly INotificationManager _notificationManager;
         private readonly IDAMSettings _settings;
         private readonly RequestScheduler _requestScheduler;
 
-        public SydalinNotification(IPushNotificationApiHelper apiHelper, IDAMSettings settings)
+        public LuminarNotification(IPushNotificationApiHelper apiHelper, IDAMSettings settings)
         {
             _settings = settings;
             _notificationManager = new ToastNotificationManager(new NotificationFactory());

@@ -8,6 +8,7 @@ using Common.Infrastructure.Interfaces.ViewModels;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Web.Helpers;
 using Common.Web.Interfaces;
@@ -41,7 +42,7 @@ namespace Luminar5.UI.Models.Tutorial
         /// nothing.
         /// </summary>
         private IDevelopViewModel _developViewModel;
-        private PanelsVisibilityCommandManager _panelsVisibilityCommands;
+        private PanelsVisibiltyCommandManager _panelsVisibilityCommands;
         private readonly Luminar.DAM.Core.Mediators.IDAMCommandMediatorContainer _mediatorContainer;
 
         #endregion

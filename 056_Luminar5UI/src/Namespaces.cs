@@ -105,3 +105,24 @@ namespace Common.Infrastructure.Interactions
     {
     }
 }
+
+namespace Luminar.UI.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Shortcuts
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.UI.MainOptimizations
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -153,7 +153,7 @@ public class MainWindowViewModel : MainWindowViewModelBase
 
         if (container.Current != null)
         {
-            await container.Current.InitCatalogAsync(isRepair: false, isAfterUpdate: false);
+            await container.Current.InitCatalogAsync();
 
             var totalCount = container.Current.ImagesManager.GetTotalImagesCount();
             Analytics.Send(AnalyticsEventsEnum.DAM_TotalPhotosCount, totalCount);

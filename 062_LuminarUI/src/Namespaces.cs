@@ -126,9 +126,8 @@ namespace Common.Files.Enums
     }
 }
 
+// Declared with no type, so that the namespace stays inside this part: a type here would put a
+// Luminar5.Common namespace before 056's Common.* imports.
 namespace Luminar5.Common.Hand
 {
-    internal static class NamespaceHolder
-    {
-    }
 }

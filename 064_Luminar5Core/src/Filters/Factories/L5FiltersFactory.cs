@@ -12,7 +12,7 @@ using Common.Filters.Interfaces;
 using Common.HorizonControl.ViewModels;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
-using Common.Infrastructure.Enums.Filters;
+using Filters = Common.Infrastructure.Enums.Filters;
 using Common.Infrastructure.Exceptions;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
@@ -64,7 +64,7 @@ namespace Luminar5.Core.Filters.Factories
         private EffectsLayoutInfo _effectsLayout;
         private readonly ICommonSettings _commonSettings;
 
-        internal L5FiltersFactory(
+        public L5FiltersFactory(
             IEffectsFactory effectsFactory,
             IFilterViewFactory filterViewFactory,
             IDispatcher dispatcher,
@@ -171,7 +171,7 @@ namespace Luminar5.Core.Filters.Factories
         /// </summary>
         public override IFilterView GetOrCreateView(IFilterDTO filter, bool isCopy = false)
         {
-            if (CanCreateFilterView(filter.FilterType))
+            if (CanCreateFilterView(ToFilterType(filter)))
             {
                 return base.GetOrCreateView(filter, isCopy);
             }

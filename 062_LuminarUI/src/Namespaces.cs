@@ -125,10 +125,3 @@ namespace Common.Files.Enums
     {
     }
 }
-
-namespace Luminar5.Common.Hand
-{
-    internal static class NamespaceHolder
-    {
-    }
-}

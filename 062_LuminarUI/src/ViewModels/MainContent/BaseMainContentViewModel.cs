@@ -51,7 +51,7 @@ using Luminar.UI.ViewModels.LuminarMobile;
 using Luminar.UI.ViewModels.Plugin.Extensions;
 using Luminar.UI.ViewModels.VersionOnboarding;
 using Luminar.UI.Views;
-using Luminar5.Common.Hand;
+using Common.Hand;
 using Luminar5.EducationCenter.ViewModels;
 using Prism.Commands;
 using Prism.Events;

@@ -125,3 +125,136 @@ namespace Common.Files.Enums
     {
     }
 }
+
+namespace Common.Files.FileOperations
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Common.Commands
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.DataModels.Image
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Enums.Commands
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Enums.Managers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Enums.Transformations
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Events.DevelopModeEvents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Events.SystemEvents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Event.UIEvents
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Localization
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Tutorial
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.UI.Localization
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace DAMCore.ImporterExporterCore
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.DataModels.Import
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Search.Mediators
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.Core.Generative
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.Core.Generative.Commands
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.Core.Generative.ViewModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Tutorial.Extensions
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

@@ -37,6 +37,7 @@ using Common.Infrastructure.Localization;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Infrastructure.Models;
 using Common.Infrastructure.Services;

@@ -177,8 +177,11 @@ namespace Common.Infrastructure.Logics.Special
         ExtensionsGhostReductionChanged = 213,
         DAM_TotalPhotosCount = 214,
         ImportProcessCompletionUnavailable = 215,
+        LayerMaskRestore = 220,
         BackgroundRemovalApply = 180,
         PortraitBackgroundRemovalTransparencyChanged = 181,
         PortraitBackgroundRemovalRefinementChanged = 182,
+        EmailInitializationAttempt = 350,
+        EmailInitializationSuccessful = 351,
     }
 }

@@ -415,6 +415,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<IGuidedTutorialStateService, GuidedTutorialStateService>()
             .RegisterSingleton<IGuidedTutorialResourceDownloader, GuidedTutorialResourceDownloader>()
             .RegisterSingleton<IGuidedTutorialLauncher, GuidedTutorialLauncher>()
+            .RegisterSingleton<IQuestionnaireAnswersService, QuestionnaireAnswersService>()
             .RegisterSingleton<IMaskManager, MaskManager>()
             .RegisterSingleton<IBrushManager, BaseBrushManager>()
             .RegisterSingleton<IBrushHistoryManager, BrushHistoryManager>()

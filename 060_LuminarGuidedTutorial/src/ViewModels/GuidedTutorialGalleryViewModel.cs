@@ -252,6 +252,8 @@ public class GuidedTutorialGalleryViewModel : ObservableItem, INavigateAware
     /// On first visit only the load is started. Later visits refresh completion state, re-sort, and
     /// load previews, fetching only missing ones when the zoom scale has not changed.
     /// </summary>
+    void INavigateAware.OnNavigateTo(IImageDocument document) => OnNavigateTo();
+
     public void OnNavigateTo()
     {
         _isNavigatedTo = true;

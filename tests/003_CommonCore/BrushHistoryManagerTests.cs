@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using Common.Core.Events.HistoryEvents;
+using Common.Core.Interfaces;
+using Common.Core.Managers;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
+using Common.Infrastructure.ImageProcessing.Layers;
+using Moq;
+using Prism.Events;
+using Xunit;
+
+namespace Tests.CommonCore
+{
+    /// <summary>
+    /// The mask tools' history steps: each step restores the edit as the step before stored it, a
+    /// painting tool's strokes go to the local history, and an undo or redo starts anew.
+    /// </summary>
+    public class BrushHistoryManagerTests
+    {
+        private readonly EventAggregator _aggregator = new EventAggregator();
+        private readonly Mock<IImageComposer> _composer = new Mock<IImageComposer>();
+        private readonly Mock<ILocalOperationManager> _localHistory = new Mock<ILocalOperationManager>();
+        private readonly List<string> _restored = new List<string>();
+        private BrushHistoryManager _manager;
+
+        public BrushHistoryManagerTests()
+        {
+            var stored = 0;
+            var layer = new Mock<ILayerModel>();
+            layer.Setup(l => l.StoreCurrentEdit()).Returns(() => "state" + ++stored);
+            _composer.Setup(c => c.CurrentLayer).Returns(layer.Object);
+            _composer.Setup(c => c.RecordRestoreEdit(It.IsAny<string>())).Callback<string>(_restored.Add);
+            var storage = Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == _composer.Object);
+            _manager = new BrushHistoryManager(storage, _localHistory.Object, _aggregator);
+        }
+
+        [Fact]
+        public void EachMaskStepRestoresTheEditTheStepBeforeStored()
+        {
+            _manager.StartLocalHistory();
+            _manager.AddOperation(MaskingType.Paint);
+            _manager.AddOperation(MaskingType.Luminosity);
+            _manager.FinishLocalHistory();
+
+            Assert.Equal(new[] { "state1", "state2" }, _restored);
+            _localHistory.Verify(h => h.StartLocalHistory(null), Times.Once);
+            _localHistory.Verify(h => h.FinishLocalHistory(), Times.Once);
+        }
+
+        [Fact]
+        public void AnUndoOrRedoIsToldOnAndTheNextStepStartsAnew()
+        {
+            var changed = 0;
+            _manager.ImageHistoryStepChanged += () => changed++;
+            _manager.AddOperation(MaskingType.SmartObject);
+
+            _aggregator.GetEvent<StepChanging>().Publish(true);
+            Assert.Equal(0, changed);
+            _aggregator.GetEvent<StepChanging>().Publish(false);
+            _manager.AddOperation(MaskingType.SmartObject);
+
+            Assert.Equal(1, changed);
+            Assert.Equal(new string[] { null, null }, _restored);
+        }
+
+        [Fact]
+        public void NothingIsRecordedWithoutAnOpenImage()
+        {
+            var manager = new BrushHistoryManager(Mock.Of<IImageComposerStorage>(), _localHistory.Object, _aggregator);
+
+            manager.AddOperation(MaskingType.ColorSelection);
+
+            Assert.Empty(_restored);
+        }
+    }
+}

@@ -346,7 +346,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<EvderiaAPIHelper>()
             .RegisterSingleton<IImageSizeCoefficientCalculator, ImageSizeCoefficientCalculator>()
             .RegisterSingleton<CropImageModel>()
-            .RegisterSingleton<ICommonSettings, CommonSettings>()
+            .RegisterFactory<ICommonSettings>(_ => CommonSettings.Instance, FactoryLifetime.Singleton)
             .RegisterSingleton<IFileSystem, FileSystem>()
             .RegisterSingleton<IArchiver, ZipArchiver>()
             .RegisterSingleton<INavigationManager, NavigationManager>()

@@ -135,6 +135,7 @@ using Luminar.DAM.Infrastructure;
 using Luminar.DAM.Infrastructure.Common;
 using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.DAM.TopMenu.ViewModels;
+using Luminar.PreviewImage.Models;
 using Luminar.Filters.Models;
 using Luminar.RightPanel.Filters;
 using Luminar.UI.Dialogs;

@@ -265,6 +265,10 @@ namespace Common.Infrastructure.Enums
         HighPass,
         Crop_Leave_Confirmation,
         NoVideoPlaybackCapabilitiesView,
+        // The licence messages module and the plug-in's grid and advanced modes.
+        Messages,
+        PluginGridMode,
+        PluginAdvancedMode,
 
         /// <summary>
         /// The masking tabs' views: a tool with its mask, the masking and luminosity settings, the
@@ -277,6 +281,8 @@ namespace Common.Infrastructure.Enums
         ShowSmartObjectBrushMaskingSettings,
         ShowAiSmartSelectionMaskingSettings,
         RemoveBackground,
+        // The print order module: the photos uploaded for printing, ordered on the print lab's page.
+        OrderPrint,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

@@ -133,6 +133,8 @@ namespace Common.Infrastructure.Logics.Special
         Develop_ZoomIn = 169,
         Develop_Zoom = 170,
         ThumbnailSize = 171,
+        ResetAdjustment = 172,
+        QuickPreview = 173,
         LayerAdd = 103,
         LayerRemoved = 104,
         LayerEnabled = 105,
@@ -175,8 +177,11 @@ namespace Common.Infrastructure.Logics.Special
         ExtensionsGhostReductionChanged = 213,
         DAM_TotalPhotosCount = 214,
         ImportProcessCompletionUnavailable = 215,
+        LayerMaskRestore = 220,
         BackgroundRemovalApply = 180,
         PortraitBackgroundRemovalTransparencyChanged = 181,
         PortraitBackgroundRemovalRefinementChanged = 182,
+        EmailInitializationAttempt = 350,
+        EmailInitializationSuccessful = 351,
     }
 }

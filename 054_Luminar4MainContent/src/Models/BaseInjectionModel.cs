@@ -135,6 +135,7 @@ using Luminar.DAM.Infrastructure;
 using Luminar.DAM.Infrastructure.Common;
 using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.DAM.TopMenu.ViewModels;
+using Luminar.PreviewImage.Models;
 using Luminar.Filters.Models;
 using Luminar.RightPanel.Filters;
 using Luminar.UI.Dialogs;
@@ -346,7 +347,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<EvderiaAPIHelper>()
             .RegisterSingleton<IImageSizeCoefficientCalculator, ImageSizeCoefficientCalculator>()
             .RegisterSingleton<CropImageModel>()
-            .RegisterSingleton<ICommonSettings, CommonSettings>()
+            .RegisterFactory<ICommonSettings>(_ => CommonSettings.Instance, FactoryLifetime.Singleton)
             .RegisterSingleton<IFileSystem, FileSystem>()
             .RegisterSingleton<IArchiver, ZipArchiver>()
             .RegisterSingleton<INavigationManager, NavigationManager>()
@@ -415,6 +416,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<IGuidedTutorialStateService, GuidedTutorialStateService>()
             .RegisterSingleton<IGuidedTutorialResourceDownloader, GuidedTutorialResourceDownloader>()
             .RegisterSingleton<IGuidedTutorialLauncher, GuidedTutorialLauncher>()
+            .RegisterSingleton<IQuestionnaireAnswersService, QuestionnaireAnswersService>()
             .RegisterSingleton<IMaskManager, MaskManager>()
             .RegisterSingleton<IBrushManager, BaseBrushManager>()
             .RegisterSingleton<IBrushHistoryManager, BrushHistoryManager>()

@@ -118,3 +118,16 @@ namespace Luminar.UI.RightPanel.ViewModels
     {
     }
 }
+
+namespace Common.Files.Enums
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+// Declared with no type, so that the namespace stays inside this part: a type here would put a
+// Luminar5.Common namespace before 056's Common.* imports.
+namespace Luminar5.Common.Hand
+{
+}

@@ -15,6 +15,7 @@ using Common.Infrastructure.Interfaces.ViewModels;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Localizer.Helpers;
 using Common.MVVM;
@@ -44,7 +45,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
         private readonly GalleryCommandManager _galleryCommands;
         private readonly AttributesCommandManager _attributesCommands;
         private readonly IRenderManager _renderManager;
-        private readonly PanelsVisibilityCommandManager _panelsVisibilityCommands;
+        private readonly PanelsVisibiltyCommandManager _panelsVisibilityCommands;
         private bool _isSplitCompare;
         private bool _isQuickCompare;
         private bool _isBlockedByLicense;
@@ -87,6 +88,8 @@ namespace Luminar.UI.ViewModels.BottomPanel
 
         public DelegateCommand SplitCompareCommand => _splitCompareCommand ?? (_splitCompareCommand = new DelegateCommand(SplitCompareCommandExecute, SplitCompareCommandCanExecute));
         
+        public DelegateCommand ShowHideFilmStripCommand => _showHideFilmStripCommand ?? (_showHideFilmStripCommand = new DelegateCommand(ShowHideFilmStripCommandExecute));
+
         public DelegateCommand ZoomCommand => _zoomCommand ?? (_zoomCommand = new DelegateCommand(ZoomCommandExecute, ZoomCommandCanExecute));
         public DelegateCommand ZoomInCommand => _zoomInCommand ?? (_zoomInCommand = new DelegateCommand(ZoomInCommandExecute, ZoomInCommandCanExecute));
         public DelegateCommand ZoomOutCommand => _zoomOutCommand ?? (_zoomOutCommand = new DelegateCommand(ZoomOutCommandExecute, ZoomOutCommandCanExecute));

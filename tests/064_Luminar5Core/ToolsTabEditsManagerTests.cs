@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using Common.Core.DTO;
+using Common.Core.Interfaces.Filters;
+using Common.ImageProcessing.Base.Edits;
+using Common.ImageProcessing.Factories;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
+using Common.Infrastructure.Interfaces;
+using Luminar5.Core.Edits;
+using Luminar5.Core.Extensions;
+using Luminar5.Core.Layers;
+using Moq;
+using Tests.LuminarDAMCore;
+using Unity;
+using Xunit;
+
+namespace Tests.Luminar5Core
+{
+    /// <summary>
+    /// The tools tab's edits manager over an image's layer (the stand-in engine's, wrapped as the
+    /// image composer wraps it; the composer itself subscribes to WPF events when it is made, so its
+    /// calls on the layer are given as it makes them): a tool's first stored value makes the edit,
+    /// the tool reads its values back, and a reset discards it; a preview makes none, and an edit
+    /// the history removes is dropped and comes back with its resurrection.
+    /// </summary>
+    public class ToolsTabEditsManagerTests : IDisposable
+    {
+        private static readonly ToolDescription Light = new(new[] { "Exposure" }, "Light");
+        private readonly string _root = Directory.CreateTempSubdirectory("edits-tests").FullName;
+        private readonly Mock<IImageComposerStorage> _storage = new();
+        private readonly Mock<IImageComposer> _composer = new();
+        private readonly LayerModel _layer;
+        private readonly ToolsTabEditsManager _manager;
+
+        public ToolsTabEditsManagerTests()
+        {
+            var image = Path.Combine(_root, "photo.png");
+            CatalogueFixture.WritePng(image, 5, 4);
+            var engine = new UnityContainer().RegisterMipl().Resolve<IComposerFactory>()
+                .CreateComposer(image, _root, new StateSettings(_root, ""), "", Array.Empty<string>(), false, "guid");
+            _layer = new LayerModel(Assert.Single(engine.GetLayersInfo()), Mock.Of<IProcessingStatusReporter>());
+
+            _composer.SetupGet(x => x.CurrentLayer).Returns(_layer);
+            _composer.Setup(x => x.CreateEdit(It.IsAny<ToolDescription>())).Returns<ToolDescription>(tool => _layer.CreateEdit(tool));
+            _composer.Setup(x => x.SetEffectParameter(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<float>(), It.IsAny<float>(), It.IsAny<bool>()))
+                .Callback<string, string, float, float, bool>((effect, param, value, _, _) => _layer.SetEffectParameter(effect, param, value, null));
+            _composer.Setup(x => x.ResetCurrentEdit(_layer.Id)).Callback(() => _layer.ResetCurrentEdit(false));
+            _storage.SetupGet(x => x.CurrentImageComposer).Returns(_composer.Object);
+
+            var filters = new Mock<IFiltersDTOFactory>();
+            filters.Setup(x => x.CreateFilter(FilterType.Light)).Returns(() => new FilterDTO(Filters.BrightnessContrast, "Light", 1)
+            {
+                Effects = { new EffectDTO { EffectName = "Exposure", ParamName = "Amount", Value = 0 } }
+            });
+            _manager = new ToolsTabEditsManager(filters.Object, _storage.Object);
+        }
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        [Fact]
+        public void AToolsFirstValueMakesTheEditWhoseValuesTheToolReadsBack_AndAResetDiscardsIt()
+        {
+            var created = 0;
+            _manager.EditCreated += () => created++;
+
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, false);
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.7f, 0.5f, false);
+
+            Assert.Equal(1, created);
+            var edit = Assert.Single(_layer.GetEdits());
+            Assert.Equal(edit.Id, _manager.GetEditId());
+            Assert.Equal(FilterType.Light, edit.FilterType);
+            Assert.Equal(0.7, _manager.GetDtoFromCurrentEdit(FilterType.Light).GetEffect("Amount").Value, 3);
+
+            _manager.ResetCurrentEdit(Light, true);
+
+            Assert.Null(_manager.GetEditId());
+            Assert.Empty(_layer.GetEditParameters(edit.Id).SelectMany(x => x.Value));
+            _composer.Verify(x => x.DumpState(false));
+        }
+
+        [Fact]
+        public void APreviewMakesNoEdit_AndAnEditTheHistoryRemovesIsDroppedUntilItIsResurrected()
+        {
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, true);
+            Assert.Null(_manager.GetEditId());
+            Assert.Empty(_layer.GetEdits());
+
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, false);
+            var editId = _manager.GetEditId();
+            Assert.NotNull(editId);
+
+            _storage.Raise(x => x.EditResurrect += null, editId);
+            _storage.Raise(x => x.EditRemoved += null, "another edit");
+            Assert.Equal(editId, _manager.GetEditId());
+
+            _storage.Raise(x => x.EditRemoved += null, editId);
+            Assert.Null(_manager.GetEditId());
+
+            _storage.Raise(x => x.EditResurrect += null, editId);
+            Assert.Equal(_layer.GetCurrentEdit().Id, _manager.GetEditId());
+        }
+    }
+}

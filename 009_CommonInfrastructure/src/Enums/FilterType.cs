@@ -114,6 +114,13 @@ namespace Common.Infrastructure.Enums
         PostCropVignette,
         AutoAdjust,
         BackgroundRemoval,
+        GenErase,
+        GenSwap,
+        GenXpand,
+        // The names the generative tools' analytics give them.
+        GenerativeErase = GenErase,
+        GenerativeSwap = GenSwap,
+        GenerativeBackground = GenXpand,
 
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,

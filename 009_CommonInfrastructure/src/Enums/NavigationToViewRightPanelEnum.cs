@@ -20,6 +20,8 @@ namespace Common.Infrastructure.Enums
         InstrumentList,
         used_in_overlays_layers,
         TabEdits,
+        Correct,
+        Template,
         EditPanel = Edit
     }
 }

@@ -64,6 +64,8 @@ namespace Luminar.DAM.Core.Interfaces
         bool AlwaysApplyWithoutProOnPreset { get; set; }
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
+        bool IsUpscaleAnimationNeeded { get; set; }
+        bool IsPanoramaAnimationNeeded { get; set; }
         bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
         bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }
         bool AlwaysApplyWithoutProFeatureOnPreset { get; set; }

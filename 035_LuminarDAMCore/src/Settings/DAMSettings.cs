@@ -242,6 +242,18 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsFocusStackingAnimationNeeded = value; _stateSettings.Save(); }
         }
 
+        public bool IsUpscaleAnimationNeeded
+        {
+            get => _stateSettings.IsUpscaleAnimationNeeded;
+            set { _stateSettings.IsUpscaleAnimationNeeded = value; _stateSettings.Save(); }
+        }
+
+        public bool IsPanoramaAnimationNeeded
+        {
+            get => _stateSettings.IsPanoramaAnimationNeeded;
+            set { _stateSettings.IsPanoramaAnimationNeeded = value; _stateSettings.Save(); }
+        }
+
         public bool AlwaysApplyWithoutProOnSyncAdjustment
         {
             get => _stateSettings.AlwaysApplyWithoutProOnSyncAdjustment;

@@ -77,6 +77,8 @@ namespace Luminar.DAM.Core.Settings
         public bool AlwaysApplyWithoutProOnPreset { get => _data.AlwaysApplyWithoutProOnPreset; set => _data.AlwaysApplyWithoutProOnPreset = value; }
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
         public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
+        public bool IsUpscaleAnimationNeeded { get => _data.IsUpscaleAnimationNeeded; set => _data.IsUpscaleAnimationNeeded = value; }
+        public bool IsPanoramaAnimationNeeded { get => _data.IsPanoramaAnimationNeeded; set => _data.IsPanoramaAnimationNeeded = value; }
         public bool AlwaysApplyWithoutProOnSyncAdjustment { get => _data.AlwaysApplyWithoutProOnSyncAdjustment; set => _data.AlwaysApplyWithoutProOnSyncAdjustment = value; }
         public bool AlwaysApplyWithoutProFeatureOnEdit { get => _data.AlwaysApplyWithoutProFeatureOnEdit; set => _data.AlwaysApplyWithoutProFeatureOnEdit = value; }
         public bool AlwaysApplyWithoutProFeatureOnPreset { get => _data.AlwaysApplyWithoutProFeatureOnPreset; set => _data.AlwaysApplyWithoutProFeatureOnPreset = value; }
@@ -179,6 +181,8 @@ namespace Luminar.DAM.Core.Settings
             public bool IsHistogramVisible { get; set; }
             public bool IsHdrMergeAnimationNeeded { get; set; } = true;
             public bool IsFocusStackingAnimationNeeded { get; set; } = true;
+            public bool IsUpscaleAnimationNeeded { get; set; } = true;
+            public bool IsPanoramaAnimationNeeded { get; set; } = true;
             public double AiAssistantPositionLeft { get; set; }
             public double AiAssistantPositionTop { get; set; }
             public double AiAssistantWidth { get; set; } = 400;

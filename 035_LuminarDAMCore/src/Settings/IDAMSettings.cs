@@ -106,6 +106,8 @@ namespace Luminar.DAM.Core.Settings
         /// </summary>
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
+        bool IsUpscaleAnimationNeeded { get; set; }
+        bool IsPanoramaAnimationNeeded { get; set; }
         bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
         bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }
         bool AlwaysApplyWithoutProFeatureOnPreset { get; set; }

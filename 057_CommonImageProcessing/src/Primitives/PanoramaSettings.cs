@@ -5,4 +5,20 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class PanoramaSettings
 {
+    public PanoramaSettings()
+    {
+    }
+
+    public PanoramaSettings(bool distortionCorrection, bool devignette, bool chromaticAberrationReduction)
+    {
+        DistortionCorrection = distortionCorrection;
+        Devignette = devignette;
+        ChromaticAberrationReduction = chromaticAberrationReduction;
+    }
+
+    public bool DistortionCorrection { get; }
+
+    public bool Devignette { get; }
+
+    public bool ChromaticAberrationReduction { get; }
 }

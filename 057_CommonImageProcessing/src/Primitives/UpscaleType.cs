@@ -10,5 +10,7 @@ public enum UpscaleType
     [Description("Universal")]
     Gan,
     [Description("Experimental")]
-    Universal
+    Universal,
+    // The name the upscale tool gives its default model.
+    Natural = Gan
 }

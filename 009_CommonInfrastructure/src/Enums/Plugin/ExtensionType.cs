@@ -19,6 +19,8 @@ namespace Common.Infrastructure.Enums.Plugin
         Upscale,
         OpticalMetamorphosis,
         LightroomPlugin,
-        PhotoshopPlugin
+        PhotoshopPlugin,
+        // The name the upscale tool gives its kind.
+        upscale = Upscale
     }
 }

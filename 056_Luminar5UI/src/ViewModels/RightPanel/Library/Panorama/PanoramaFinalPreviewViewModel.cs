@@ -1,9 +1,12 @@
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Plugin;
+using Common.Localizer.Helpers;
+using ImageProcessing;
 using Luminar.DAM.Core.Extensions.Modules;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.UI.Interfaces;

@@ -1,3 +1,4 @@
+using Common.GLImageView.Cursors;
 using Common.Infrastructure.Interfaces.Cursors;
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 

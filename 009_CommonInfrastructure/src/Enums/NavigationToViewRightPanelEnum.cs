@@ -22,6 +22,8 @@ namespace Common.Infrastructure.Enums
         TabEdits,
         Correct,
         Template,
+        MessagesPanel,
+        DevelopPanel = Develop,
         EditPanel = Edit
     }
 }

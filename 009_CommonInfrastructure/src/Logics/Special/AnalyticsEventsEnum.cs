@@ -133,6 +133,8 @@ namespace Common.Infrastructure.Logics.Special
         Develop_ZoomIn = 169,
         Develop_Zoom = 170,
         ThumbnailSize = 171,
+        ResetAdjustment = 172,
+        QuickPreview = 173,
         LayerAdd = 103,
         LayerRemoved = 104,
         LayerEnabled = 105,
@@ -175,6 +177,7 @@ namespace Common.Infrastructure.Logics.Special
         ExtensionsGhostReductionChanged = 213,
         DAM_TotalPhotosCount = 214,
         ImportProcessCompletionUnavailable = 215,
+        LayerMaskRestore = 220,
         BackgroundRemovalApply = 180,
         PortraitBackgroundRemovalTransparencyChanged = 181,
         PortraitBackgroundRemovalRefinementChanged = 182,
@@ -194,5 +197,7 @@ namespace Common.Infrastructure.Logics.Special
         PanoramaAmountChanged = 413,
         PanoramaAutoAlignmentToggled = 414,
         PanoramaCancel = 415,
+        EmailInitializationAttempt = 350,
+        EmailInitializationSuccessful = 351,
     }
 }

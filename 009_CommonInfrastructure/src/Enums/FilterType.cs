@@ -114,6 +114,13 @@ namespace Common.Infrastructure.Enums
         PostCropVignette,
         AutoAdjust,
         BackgroundRemoval,
+        GenErase,
+        GenSwap,
+        GenXpand,
+        // The names the generative tools' analytics give them.
+        GenerativeErase = GenErase,
+        GenerativeSwap = GenSwap,
+        GenerativeBackground = GenXpand,
 
         // The kinds the filters factory builds panels for (064).
         FeatheringBrush,

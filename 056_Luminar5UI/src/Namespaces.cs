@@ -126,3 +126,87 @@ namespace Luminar5.UI.MainOptimizations
     {
     }
 }
+
+namespace Common.Core.Common.Errors
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Pictures
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Infrastructure.Interfaces.Tracking
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Core.Mediators.Navigation
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Gallery.Services.Picture
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.DAM.Infrastructure.ViewModels.BrowserQuick
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar.UI.Notifications.ViewModels
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.Core.Models.SpecialOffers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace LuminarAI.UI.ViewModels.FileMenu
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar4.Filters.Types
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.UI.Licensing
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Luminar5.UI.Native
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

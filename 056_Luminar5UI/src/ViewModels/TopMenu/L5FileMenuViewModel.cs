@@ -20,6 +20,7 @@ using LuminarAI.UI.ViewModels.FileMenu;
 using Luminar4.Filters.Types;
 using Luminar5.UI.Licensing;
 using Luminar5.UI.Native;
+using Luminar5.Core.Templates.PurchasedTemplates;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

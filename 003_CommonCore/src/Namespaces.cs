@@ -272,3 +272,24 @@ namespace Common.Core.Interfaces.Errors
     {
     }
 }
+
+namespace Common.Core.Models.Document.Transform
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Scripts.Profile
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Common.Core.Scripting
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

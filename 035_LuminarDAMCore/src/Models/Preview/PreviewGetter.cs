@@ -17,9 +17,11 @@ using Common.Core.Models.Document.Transform;
 using Common.Core.Models.History;
 using Common.Core.Scripts.Profile;
 using Common.Core.Scripting;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
+using Common.Infrastructure.Images;
 using Common.Infrastructure.Interfaces.Image;
 using Common.Native.Models;
 
@@ -112,6 +114,31 @@ namespace Luminar.DAM.Core.Models.Preview
             }
 
             return hasPreview;
+        }
+
+        /// <summary>
+        /// The original is read from the file at the preview's size; the current edit state goes
+        /// through the caches, else its history is replayed on the preview.
+        /// </summary>
+        public System.Windows.Media.ImageSource GetImagePreview(IDAMImageModel imageModel, PreviewSizeEnum size, CancellationToken cancellationToken, bool originalState = true)
+        {
+            if (imageModel == null || cancellationToken.IsCancellationRequested)
+            {
+                return null;
+            }
+
+            if (originalState)
+            {
+                return _previewLoader.GetPreview(imageModel.GetImagePath(), GetPreviewProcessingSize(imageModel, PreviewContext.GetPreviewSize(size)));
+            }
+
+            var parameters = new ImageGetPreviewParameters(imageModel, size);
+            return Task.Run(() => GetPreviewAsync(parameters, cancellationToken)).GetAwaiter().GetResult()?.Source;
+        }
+
+        public BitmapSource GetBitmap(string path, IntSize size)
+        {
+            return _previewLoader.GetPreview(path, size, false)?.Source;
         }
 
         public void CleanDiskCache()
@@ -290,7 +317,7 @@ namespace Luminar.DAM.Core.Models.Preview
             IPreviewImage preview = null;
             if (byteArray != null)
             {
-                preview = PreviewImageFactory.CreatePreview(byteArray, bitmapCacheOption);
+                preview = PreviewImageFactory.CreatePreview(byteArray);
             }
 
             return Task.FromResult(preview);
@@ -358,7 +385,7 @@ namespace Luminar.DAM.Core.Models.Preview
                 var cachePreviewSize = PreviewContext.GetPreviewSize(parameters.PreviewSize);
                 var previewResizeDimension = GetPreviewProcessingSize(parameters.Model, cachePreviewSize);
 
-                preview = _previewLoader.GetPreview(parameters.Model.GetImagePath(), previewResizeDimension);
+                preview = PreviewImageFactory.CreatePreview(_previewLoader.GetPreview(parameters.Model.GetImagePath(), previewResizeDimension));
             }
 
             if (preview != null)
@@ -445,9 +472,8 @@ namespace Luminar.DAM.Core.Models.Preview
                 {
                     var res = _previewLoader.GetThumbnail(
                         filePath,
-                        model.Guid,
                         previewSize,
-                        ImageOpenFlagWrapper.PreviewAlwaysProduced);
+                        ImageOpenFlagWrapper.Preview);
                     result.SetResult(res);
                
                 }
@@ -472,9 +498,8 @@ namespace Luminar.DAM.Core.Models.Preview
                 {
                     var res = _previewLoader.GetThumbnail(
                         pathToLoad,
-                        model.Guid,
                         previewSize,
-                        ImageOpenFlagWrapper.PreviewAlwaysProduced);
+                        ImageOpenFlagWrapper.Preview);
 
                     // If the cached preview file exists but cannot be decoded, this retries with
                     // the source image, as long as the source still exists.
@@ -482,9 +507,8 @@ namespace Luminar.DAM.Core.Models.Preview
                     {
                         res = _previewLoader.GetThumbnail(
                             imagePath,
-                            model.Guid,
                             previewSize,
-                            ImageOpenFlagWrapper.PreviewAlwaysProduced);
+                            ImageOpenFlagWrapper.Preview);
                     }
 
                     result.SetResult(res);

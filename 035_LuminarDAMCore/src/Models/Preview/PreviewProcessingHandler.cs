@@ -43,8 +43,8 @@ namespace Luminar.DAM.Core.Models.Preview
             }
             // The image is rendered with the monitor's profile, so previews match what is shown on
             // screen.
-            var result = processing.GetCurrentCroppedImage().GetImage(MonitorInfo.ColorContext, MonitorInfo.MiplColorProfile);
-            var frame = result.GetData();
+            var image = processing.GetCurrentCroppedImage().GetImage(MonitorInfo.ColorContext, MonitorInfo.MiplColorProfile);
+            var frame = image != null ? BitmapFrame.Create(image) : null;
             if (frame != null)
             {
                 if (FlipRotateHelper.CheckForFlipRotate(FlipRotateInfo))
@@ -61,14 +61,12 @@ namespace Luminar.DAM.Core.Models.Preview
                     {
                         frame.Freeze();
                     }
-
-                    result.SetResult(frame);
                 }
             }
 
             // A null frame is passed to the factory as it is. No flip or rotate is tried in that
             // case.
-            return _previewImageFactory.CreatePreview(result.GetData());
+            return _previewImageFactory.CreatePreview(frame);
         }
 
         /// <summary>

@@ -23,6 +23,15 @@ namespace Common.MVVM.DataModels
         }
 
         /// <summary>
+        /// An entry named by its caption, with the shortcut text shown beside it.
+        /// </summary>
+        public MenuSelectableItem(string caption, ICommand command = null, string inputGestureText = null)
+            : this(caption, command)
+        {
+            InputGestureText = inputGestureText;
+        }
+
+        /// <summary>
         /// An entry that holds data (its ItemData) and may show the given element as its image.
         /// </summary>
         public MenuSelectableItem(object itemData, string name, ICommand command, FrameworkElement image = null)

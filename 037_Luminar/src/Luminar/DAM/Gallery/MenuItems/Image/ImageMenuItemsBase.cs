@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.MenuItems;
@@ -76,9 +77,8 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
             _commandsProvider = new ImageMenuCommandsProvider(events);
             // The event subscriptions hold this instance until Dispose releases them.
             var imageModelEventsGroup = events.OrThrowIfNull(nameof(events)).GetEvents<ImageModelEventsGroup>();
-            _flagUpdatedSubscription = imageModelEventsGroup.FlagUpdated.Subscribe(OnFlagUpdated);
-            _ratingUpdatedSubscription = imageModelEventsGroup.RatingUpdated.Subscribe(OnRatingUpdated);
-            _colorUpdatedSubscription = imageModelEventsGroup.ColorUpdated.Subscribe(OnColorUpdated);
+            // The catalogue tells of flag, rating and colour changes as one ImagesChanged event.
+            _flagUpdatedSubscription = imageModelEventsGroup.ImagesChanged.Subscribe(OnImagesChanged);
         }
 
         /// <summary>
@@ -243,13 +243,13 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
             {
                 Children = new List<ICommonMenuItem>
                 {
-                    CreateColorsContextMenuItem(ImageColorType.ColorAll, ""),
+                    CreateColorsContextMenuItem(ImageColorType.Uncolored, ""),
                     MenuItemsSeparator,
-                    CreateColorsContextMenuItem(ImageColorType.ColorRed, "6"),
-                    CreateColorsContextMenuItem(ImageColorType.ColorYellow, "7"),
-                    CreateColorsContextMenuItem(ImageColorType.ColorGreen, "8"),
-                    CreateColorsContextMenuItem(ImageColorType.ColorBlue, "9"),
-                    CreateColorsContextMenuItem(ImageColorType.ColorPurple, "")
+                    CreateColorsContextMenuItem(ImageColorType.Red, "6"),
+                    CreateColorsContextMenuItem(ImageColorType.Yellow, "7"),
+                    CreateColorsContextMenuItem(ImageColorType.Green, "8"),
+                    CreateColorsContextMenuItem(ImageColorType.Blue, "9"),
+                    CreateColorsContextMenuItem(ImageColorType.Purple, "")
                 }
             };
 
@@ -270,9 +270,9 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
                 caption: TranslatorExtension.Translate("Set Flag"));
                 _setFlagMenuItem.Children = new List<ICommonMenuItem>
                     {
-                        CreateSetFlagMenuItem(ImageFlagType.Accepted, "P"),
+                        CreateSetFlagMenuItem(ImageFlagType.Flagged, "P"),
                         CreateSetFlagMenuItem(ImageFlagType.Rejected, "X"),
-                        CreateSetFlagMenuItem(ImageFlagType.Unflagged, "U")
+                        CreateSetFlagMenuItem(ImageFlagType.Unmarked, "U")
                     };
 
             return _setFlagMenuItem;
@@ -391,6 +391,17 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
             }
         }
 
+        private void OnImagesChanged(IReadOnlyCollection<IDAMImageModel> images)
+        {
+            var model = _damImageModel;
+            if (model == null || !images.Contains(model))
+                return;
+
+            OnFlagUpdated(model.ImageFlag);
+            OnColorUpdated(model.ColorType);
+            OnRatingUpdated(model.Rating);
+        }
+
         private void OnFlagUpdated(ImageFlagType imageFlag)
         {
             // The null-conditional turns the event into a no-op until the submenu has been built.
@@ -412,7 +423,7 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
         {
             // Rating items get no initial check mark here. They are checked later by
             // UpdateMenuItems or by a rating event.
-            var item = new MenuSelectableItem(rating, caption: name, command: _commandsProvider.SetRatingContextMenuCommand)
+            var item = new MenuSelectableItem(rating, name: name, command: _commandsProvider.SetRatingContextMenuCommand)
             {
                 InputGestureText = rating.ToString()
             };
@@ -424,7 +435,7 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
         {
             var item = new MenuSelectableItem(
                     colorType, 
-                    caption: TranslatorExtension.Translate(EnumExtensions.GetDescription(colorType)), 
+                    name: TranslatorExtension.Translate(EnumExtensions.GetDescription(colorType)), 
                     command: _commandsProvider.SelectColorContextMenuCommand)
             {
                 InputGestureText = inputGestureText,
@@ -438,7 +449,7 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
         {
             var item = new MenuSelectableItem(
                 imageFlagType, 
-                caption: TranslatorExtension.Translate(imageFlagType.ToString()), 
+                name: TranslatorExtension.Translate(imageFlagType.ToString()), 
                 command: _commandsProvider.SetFlagContextMenuClickCommand)
             {
                 InputGestureText = inputGestureText,

@@ -264,3 +264,8 @@ namespace Tutorial.Extensions
 namespace Luminar5.Common.Hand
 {
 }
+
+// Declared with no type, so that it does not hide WPF's Dispatcher where Luminar.UI files name it.
+namespace Luminar.UI.Dispatcher
+{
+}

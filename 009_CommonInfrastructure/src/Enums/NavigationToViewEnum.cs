@@ -283,6 +283,13 @@ namespace Common.Infrastructure.Enums
         RemoveBackground,
         // The print order module: the photos uploaded for printing, ordered on the print lab's page.
         OrderPrint,
+        // The top toolbar's states: no module yet, the single image opened from develop, and the
+        // generative modules whose analytics it sends.
+        Undefined,
+        SingleImageCatalogFromDevelop,
+        ReplaceSky,
+        RelightAI,
+        Harmonize,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

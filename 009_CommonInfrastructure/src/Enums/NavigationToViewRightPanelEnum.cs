@@ -23,6 +23,7 @@ namespace Common.Infrastructure.Enums
         Correct,
         Template,
         MessagesPanel,
+        Presets,
         DevelopPanel = Develop,
         EditPanel = Edit
     }

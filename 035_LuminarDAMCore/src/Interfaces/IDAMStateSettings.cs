@@ -65,6 +65,7 @@ namespace Luminar.DAM.Core.Interfaces
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
+        bool IsUpdateAvailable { get; set; }
         bool IsPanoramaAnimationNeeded { get; set; }
         bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
         bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }

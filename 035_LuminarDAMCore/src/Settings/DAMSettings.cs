@@ -248,6 +248,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsUpscaleAnimationNeeded = value; _stateSettings.Save(); }
         }
 
+        public bool IsUpdateAvailable
+        {
+            get => _stateSettings.IsUpdateAvailable;
+            set { _stateSettings.IsUpdateAvailable = value; _stateSettings.Save(); }
+        }
+
         public bool IsPanoramaAnimationNeeded
         {
             get => _stateSettings.IsPanoramaAnimationNeeded;

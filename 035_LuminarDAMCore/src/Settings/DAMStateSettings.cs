@@ -78,6 +78,7 @@ namespace Luminar.DAM.Core.Settings
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
         public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
         public bool IsUpscaleAnimationNeeded { get => _data.IsUpscaleAnimationNeeded; set => _data.IsUpscaleAnimationNeeded = value; }
+        public bool IsUpdateAvailable { get => _data.IsUpdateAvailable; set => _data.IsUpdateAvailable = value; }
         public bool IsPanoramaAnimationNeeded { get => _data.IsPanoramaAnimationNeeded; set => _data.IsPanoramaAnimationNeeded = value; }
         public bool AlwaysApplyWithoutProOnSyncAdjustment { get => _data.AlwaysApplyWithoutProOnSyncAdjustment; set => _data.AlwaysApplyWithoutProOnSyncAdjustment = value; }
         public bool AlwaysApplyWithoutProFeatureOnEdit { get => _data.AlwaysApplyWithoutProFeatureOnEdit; set => _data.AlwaysApplyWithoutProFeatureOnEdit = value; }
@@ -183,6 +184,7 @@ namespace Luminar.DAM.Core.Settings
             public bool IsFocusStackingAnimationNeeded { get; set; } = true;
             public bool IsUpscaleAnimationNeeded { get; set; } = true;
             public bool IsPanoramaAnimationNeeded { get; set; } = true;
+            public bool IsUpdateAvailable { get; set; }
             public double AiAssistantPositionLeft { get; set; }
             public double AiAssistantPositionTop { get; set; }
             public double AiAssistantWidth { get; set; } = 400;

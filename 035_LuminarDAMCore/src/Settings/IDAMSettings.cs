@@ -107,6 +107,7 @@ namespace Luminar.DAM.Core.Settings
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
+        bool IsUpdateAvailable { get; set; }
         bool IsPanoramaAnimationNeeded { get; set; }
         bool AlwaysApplyWithoutProOnSyncAdjustment { get; set; }
         bool AlwaysApplyWithoutProFeatureOnEdit { get; set; }

@@ -21,5 +21,15 @@ namespace Common.Infrastructure.Interfaces.Plugin
         /// The images the host handed in.
         /// </summary>
         List<string> ImagePathsList { get; }
+
+        /// <summary>
+        /// Set once the edited image has been handed back to the host.
+        /// </summary>
+        bool IsExportCompleted { get; set; }
+
+        /// <summary>
+        /// Tells the host that the export it waits for is done.
+        /// </summary>
+        void ExportExecuted();
     }
 }

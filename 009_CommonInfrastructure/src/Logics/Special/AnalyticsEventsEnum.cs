@@ -199,5 +199,15 @@ namespace Common.Infrastructure.Logics.Special
         PanoramaCancel = 415,
         EmailInitializationAttempt = 350,
         EmailInitializationSuccessful = 351,
+        OnOpenLibraryButton = 500,
+        OnOpenDevelopButton = 501,
+        OnOpenPresetsButton = 502,
+        CloseApplication = 503,
+        Cancel = 504,
+        Accept = 505,
+        GenerativeRequestCanceled = 506,
+        OpenBuyProAppButton = 507,
+        OpenBuyNowButton = 508,
+        OpenExtensionsShop = 509,
     }
 }

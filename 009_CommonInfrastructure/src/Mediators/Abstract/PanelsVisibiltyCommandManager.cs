@@ -41,5 +41,12 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator FilmStripVisibilityChange { get; protected set; }
 
         public abstract CommandMediator ShowUserPresets { get; protected set; }
+
+        /// <summary>
+        /// The top toolbar's switches to the library, edit and presets panels.
+        /// </summary>
+        public CommandMediator ShowLibrary { get; } = new CommandMediator();
+        public CommandMediator ShowEdit { get; } = new CommandMediator();
+        public CommandMediator ShowPresets { get; } = new CommandMediator();
     }
 }

@@ -14,6 +14,8 @@ namespace Common.Infrastructure.Mediators.CommandManagers
         public CommandMediator SyncAdjustment { get; } = new CommandMediator();
         public CommandMediator ResetAdjustment { get; } = new CommandMediator();
         public CommandMediator SwitchView { get; } = new CommandMediator();
+        public CommandMediator NavigateToGalleryView { get; } = new CommandMediator();
+        public CommandMediator NavigateToSingleImageView { get; } = new CommandMediator();
         public CommandMediator NavigateToPreviousImage { get; } = new CommandMediator();
         public CommandMediator NavigateToNextImage { get; } = new CommandMediator();
         public CommandMediator NavigateToUpperImage { get; } = new CommandMediator();

@@ -26,6 +26,7 @@ using Common.Infrastructure.Events.TopToolbarEnabledEvents;
 using Common.Infrastructure.Event.UIEvents;
 using Common.Infrastructure.Events.UIEvents;
 using Common.Infrastructure.Events.WebEvents;
+using PluginExtensionType = Common.Infrastructure.Enums.Plugin.ExtensionType;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Loggers;
@@ -588,7 +589,7 @@ namespace Luminar.UI.ViewModels.TopToolBar
             // the same rule again later.
             IsLibraryModeEnabled = !_pluginHelper.IsPluginMode;
             _logger = LoggersFactory.CreatePerformanceLogger();
-            _topToolbarEnableModel = new TopToolbarEnabledModel(mainContainer, _pluginHelper, navigationManager, eventAggregator, rightPanelNavigationModel, topBarButtonsStateManager);
+            _topToolbarEnableModel = new TopToolbarEnabledModel(mainContainer, _pluginHelper, navigationManager, eventAggregator, rightPanelNavigationModel, topBarButtonsStateManager, global::Common.Infrastructure.Logics.AccountNavigationManager.Instance);
             _settingsToolbarEnableModel = new SettingsToolbarEnableModel(eventAggregator, settingsButtonsStateManager, navigationManager, _pluginHelper, _mediatorContainer, dispatcher);
             _topToolbarModel = new TopToolbarModel(renderManager, eventAggregator, historyService, licenseChecker, hintExecutor);
             _panelsVisibilityCommands = _mediatorContainer.PanelsVisibilityCommands;

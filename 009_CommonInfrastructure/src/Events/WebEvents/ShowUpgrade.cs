@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Common.Infrastructure.Events.WebEvents
+{
+    /// <summary>
+    /// Asks for the upgrade offer to be shown (a lite or free licence).
+    /// </summary>
+    public class ShowUpgrade : PubSubEvent
+    {
+    }
+}

@@ -264,3 +264,10 @@ namespace Tutorial.Extensions
 namespace Luminar5.Common.Hand
 {
 }
+
+namespace Luminar.UI.Models.Helpers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

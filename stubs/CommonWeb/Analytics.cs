@@ -53,6 +53,14 @@ namespace Common.Web.Helpers
         }
 
         /// <summary>
+        /// An event with one value (a setting's value, a score).
+        /// </summary>
+        public static void Send(AnalyticsEventsEnum analyticsEvent, object value)
+        {
+            Send(analyticsEvent, value?.ToString());
+        }
+
+        /// <summary>
         /// An event with named values.
         /// </summary>
         public static void Send<TValue>(AnalyticsEventsEnum analyticsEvent, System.Collections.Generic.IReadOnlyDictionary<string, TValue> values)

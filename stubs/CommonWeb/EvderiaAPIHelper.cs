@@ -1,5 +1,5 @@
 // Stand-in for the client of the maker's account web service (Common.Web.Helpers.EvderiaAPIHelper),
-// whose server is not to be had here: it knows no user, offers no survey, and survey interactions are written to
+// whose server is not to be had here: it knows no user, offers no survey or score, and survey interactions and votes are written to
 // the log instead of being sent.
 using System.Threading.Tasks;
 using Common.Infrastructure.Logics.Loggers;
@@ -31,6 +31,20 @@ namespace Common.Web.Helpers
         public string GetFeedbackViewUrl(string userToken)
         {
             return null;
+        }
+
+        /// <summary>
+        /// Whether the server asks for the user's score of the program; the server is not here, so no.
+        /// </summary>
+        public Task<bool> GetShowNps()
+        {
+            return Task.FromResult(false);
+        }
+
+        public Task SendVote(int rating)
+        {
+            Log.Info($"Score vote: {rating}");
+            return Task.CompletedTask;
         }
 
         public Task SendSurveyInteractionAsync(string surveyId, string interaction, string userToken, int launchNumber)

@@ -283,6 +283,10 @@ namespace Common.Infrastructure.Enums
         RemoveBackground,
         // The print order module: the photos uploaded for printing, ordered on the print lab's page.
         OrderPrint,
+        // The modules the main content hides the bottom panel and the lost-file hints in.
+        ProPresets,
+        LuminarAi,
+        ContentPaint,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later
@@ -316,5 +320,7 @@ namespace Common.Infrastructure.Enums
         /// The catalogue's image list, as the empty states name it.
         /// </summary>
         ImageListDAM = Gallery,
+        Presets = Preset,
+        Slides = MakeSlideshowView,
     }
 }

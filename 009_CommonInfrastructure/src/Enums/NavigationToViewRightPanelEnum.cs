@@ -24,6 +24,7 @@ namespace Common.Infrastructure.Enums
         Template,
         MessagesPanel,
         DevelopPanel = Develop,
-        EditPanel = Edit
+        EditPanel = Edit,
+        Presets = Template
     }
 }

@@ -76,6 +76,11 @@ namespace Common.Infrastructure.Logics
         public bool IsNotCropMode() => !IsCurrentModule(NavigationToViewEnum.Crop);
 
         /// <summary>
+        /// The generative modules: the object eraser and the generative swap.
+        /// </summary>
+        public bool IsCurrentModuleGenerative() => IsCurrentModule(NavigationToViewEnum.ObjectEraser) || IsCurrentModule(NavigationToViewEnum.GenerativeSwap);
+
+        /// <summary>
         /// The mask brush modules: luminosity, red eye and retouch masks.
         /// </summary>
         public bool IsBrushMode() => _currentModule == NavigationToViewEnum.LuminosityMask

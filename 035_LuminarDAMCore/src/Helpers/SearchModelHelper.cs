@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Models.Nodes;
 
 namespace Luminar.DAM.Core.Helpers
@@ -17,6 +18,17 @@ namespace Luminar.DAM.Core.Helpers
         {
             string path = folderPath?.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             return NodeManagerHelper.GetFolders(rootFolder).FirstOrDefault(x => string.Equals(x.Path, path, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// The catalogue's deepest folder that holds the image's folder; null when none does.
+        /// </summary>
+        public static FolderNodeModel FindParentRootFolderModel(FolderNodeModel rootFolder, IDAMImageModel image)
+        {
+            string path = Path.GetDirectoryName(image?.GetImagePath() ?? string.Empty) ?? string.Empty;
+            return NodeManagerHelper.GetFolders(rootFolder)
+                .Where(x => !string.IsNullOrEmpty(x.Path) && (string.Equals(path, x.Path, StringComparison.OrdinalIgnoreCase) || path.StartsWith(x.Path.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)))
+                .OrderByDescending(x => x.Path.Length).FirstOrDefault();
         }
     }
 }

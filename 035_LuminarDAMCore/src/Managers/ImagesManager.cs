@@ -46,6 +46,8 @@ namespace Luminar.DAM.Core.Managers
         private readonly IBackupManager _backupManager;
         private readonly IImageLoader _imageLoader;
         private readonly ImageModelEventsGroup _imageModelEvents;
+        private readonly IWindowBackgroundChanger _windowBackgroundChanger;
+        private readonly IPreviewLoader _previewLoader;
         private int _importIndex;
 
         public ImagesManager(IDBManager dbManager, DAMStorage storage, ContainerEventManager containerEventManager, IPreviewManager previewManager,
@@ -63,6 +65,20 @@ namespace Luminar.DAM.Core.Managers
             _backupManager = backupManager;
             _imageLoader = imageLoader;
             _imageModelEvents = mediatorContainer?.GetEvents<ImageModelEventsGroup>();
+            _windowBackgroundChanger = windowBackgroundChanger;
+            _previewLoader = previewLoader;
+        }
+
+        /// <summary>
+        /// Shows a screen-sized preview of the image as the window's background; nothing once cancelled.
+        /// </summary>
+        public void SetWindowsBackground(string imagePath, System.Threading.CancellationToken token)
+        {
+            var preview = _previewLoader?.GetPreview(imagePath, new System.Drawing.Size((int)System.Windows.SystemParameters.PrimaryScreenWidth, (int)System.Windows.SystemParameters.PrimaryScreenHeight));
+            if (preview != null && !token.IsCancellationRequested)
+            {
+                _windowBackgroundChanger?.SetPreview(new Common.Core.Images.Bitmap.BitmapImageControl(preview));
+            }
         }
 
         /// <summary>

@@ -32,6 +32,11 @@ namespace Luminar.DAM.Core.Mediators
         /// </summary>
         public ParametricCommandMediator<string> AddRefFolderByPath { get; } = new ParametricCommandMediator<string>();
 
+        /// <summary>
+        /// Asks the user where the missing folder given now is.
+        /// </summary>
+        public FolderCommandMediator LocateFolder { get; } = new FolderCommandMediator();
+
         public CommandMediator GoToFolder { get; } = new CommandMediator();
         public CommandMediator GoToDayNode { get; } = new CommandMediator();
     }

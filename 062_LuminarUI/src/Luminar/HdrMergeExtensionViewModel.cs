@@ -22,7 +22,8 @@ using Common.MVVM.Helper;
 using Common.Settings.Freemium;
 using Common.Web.Interfaces;
 using Common.Infrastructure.Common.Extensions;
-using IExifLoader = Common.Core.Interfaces.IExifLoader;
+using IExifLoader = Common.Infrastructure.Interfaces.IExifLoader;
+using Luminar.UI.Models;
 
 namespace Luminar
 {
@@ -36,7 +37,7 @@ namespace Luminar
                 private readonly HdrMergeModel _hdrMergeModel;
                 private readonly EvModel _evModel;
                 private readonly IExtensionsManager _extensionsManager;
-                private readonly Common.Core.Interfaces.IExifLoader _exifLoader;
+                private readonly Common.Infrastructure.Interfaces.IExifLoader _exifLoader;
 
                 public event EventHandler MergeExecuted;
                 public event EventHandler MergeCancel;

@@ -199,5 +199,12 @@ namespace Common.Infrastructure.Logics.Special
         PanoramaCancel = 415,
         EmailInitializationAttempt = 350,
         EmailInitializationSuccessful = 351,
+        NpsShow = 450,
+        NpsRated = 451,
+        ViewModeUsageAtStart = 452,
+        LibraryTabUsageAtStart = 453,
+        EditTabUsageAtStart = 454,
+        PresetTabUsageAtStart = 455,
+        Generative_CreditsFeedback = 456,
     }
 }

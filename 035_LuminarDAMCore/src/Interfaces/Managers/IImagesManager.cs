@@ -24,6 +24,8 @@ namespace Luminar.DAM.Core.Interfaces.Managers
 
         int GetTotalImagesCount();
 
+        void SetWindowsBackground(string imagePath, System.Threading.CancellationToken token);
+
         Task<int> GetTotalStatesCountAsync();
 
         Task<int> GetTotalResourcesCountAsync();

@@ -56,6 +56,7 @@ using Luminar5.EducationCenter.ViewModels;
 using Prism.Commands;
 using Prism.Events;
 using EventArgs = Common.Infrastructure.Events.EventArgs.EventArgs;
+using PluginExtensionType = Common.Infrastructure.Enums.Plugin.ExtensionType;
 
 namespace Luminar.UI.ViewModels.MainContent
 {

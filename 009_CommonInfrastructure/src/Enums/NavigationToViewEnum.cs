@@ -282,11 +282,11 @@ namespace Common.Infrastructure.Enums
         ShowAiSmartSelectionMaskingSettings,
         RemoveBackground,
         // The print order module: the photos uploaded for printing, ordered on the print lab's page.
-        OrderPrint,
         // The modules the main content hides the bottom panel and the lost-file hints in.
         ProPresets,
         LuminarAi,
         ContentPaint,
+        OrderPrint,
 
         /// <summary>
         /// The same views under the editor core's other names; they come last, so that no later

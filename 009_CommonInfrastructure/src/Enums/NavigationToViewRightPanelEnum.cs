@@ -24,7 +24,6 @@ namespace Common.Infrastructure.Enums
         Template,
         MessagesPanel,
         DevelopPanel = Develop,
-        EditPanel = Edit,
-        Presets = Template
+        EditPanel = Edit
     }
 }

@@ -269,3 +269,10 @@ namespace Luminar5.Common.Hand
 namespace Luminar.UI.Dispatcher
 {
 }
+
+namespace Luminar.UI.Models.Helpers
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

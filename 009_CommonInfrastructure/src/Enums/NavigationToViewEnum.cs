@@ -282,6 +282,10 @@ namespace Common.Infrastructure.Enums
         ShowAiSmartSelectionMaskingSettings,
         RemoveBackground,
         // The print order module: the photos uploaded for printing, ordered on the print lab's page.
+        // The modules the main content hides the bottom panel and the lost-file hints in.
+        ProPresets,
+        LuminarAi,
+        ContentPaint,
         OrderPrint,
         // The top toolbar's states: no module yet, the single image opened from develop, and the
         // generative modules whose analytics it sends.
@@ -323,5 +327,7 @@ namespace Common.Infrastructure.Enums
         /// The catalogue's image list, as the empty states name it.
         /// </summary>
         ImageListDAM = Gallery,
+        Presets = Preset,
+        Slides = MakeSlideshowView,
     }
 }

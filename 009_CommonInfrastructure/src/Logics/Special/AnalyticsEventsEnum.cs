@@ -209,5 +209,12 @@ namespace Common.Infrastructure.Logics.Special
         OpenBuyProAppButton = 507,
         OpenBuyNowButton = 508,
         OpenExtensionsShop = 509,
+        NpsShow = 450,
+        NpsRated = 451,
+        ViewModeUsageAtStart = 452,
+        LibraryTabUsageAtStart = 453,
+        EditTabUsageAtStart = 454,
+        PresetTabUsageAtStart = 455,
+        Generative_CreditsFeedback = 456,
     }
 }

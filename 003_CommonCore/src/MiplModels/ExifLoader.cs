@@ -23,5 +23,11 @@ namespace Common.Core.MiplModels
         {
             return MiplImageReader.ReadBatchExif(path);
         }
+
+        public System.Drawing.Size GetImageSize(string path)
+        {
+            var metadata = ReadMetadata(path, false);
+            return metadata == null ? System.Drawing.Size.Empty : new System.Drawing.Size(metadata.Width, metadata.Height);
+        }
     }
 }

@@ -14,5 +14,10 @@ namespace Common.Infrastructure.Interfaces
         ExifDataWrapper ReadMetadata(string path, bool isFull);
 
         BatchExifData ReadBatchExif(string path);
+
+        /// <summary>
+        /// The image's width and height in pixels; empty when the file cannot be read.
+        /// </summary>
+        System.Drawing.Size GetImageSize(string path);
     }
 }

@@ -12,5 +12,7 @@ public enum UpscaleType
     [Description("Experimental")]
     Universal,
     // The name the upscale tool gives its default model.
-    Natural = Gan
+    Natural = Gan,
+    // The name the plug-in's upscale view gives the same default model.
+    Standard = Gan
 }

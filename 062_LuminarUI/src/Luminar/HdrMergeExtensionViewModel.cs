@@ -185,7 +185,7 @@ namespace Luminar
                     _hdrMergeModel.ShowError(error);
                 }
 
-                private HdrMergeExtensionItemViewModel CreateHdrMergeItemViewModel(string image, float ev)
+                private HdrMergeExtensionItemViewModel CreateHdrMergeItemViewModel(string image, double ev)
                 {
                     var item = new HdrMergeExtensionItemViewModel
                     {

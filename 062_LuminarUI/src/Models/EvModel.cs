@@ -25,6 +25,14 @@ namespace Luminar.UI.Models
         }
 
         /// <summary>
+        /// The exposure as the list shows it: to one decimal.
+        /// </summary>
+        public double ConvertToVisualValueEv(double ev)
+        {
+            return Math.Round(ev, 1);
+        }
+
+        /// <summary>
         /// The light an exposure lets in, in stops: longer, wider and more sensitive is brighter.
         /// </summary>
         private static double? GetLight(IDAMImageModel image)

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.Core.Interfaces;
 using Common.Core.MiplModels;
+using Common.ImageProcessing.Primitives;
+using ImageProcessing;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
@@ -87,5 +90,32 @@ namespace Luminar.DAM.Core.Extensions.Modules
 				_ignorePathsProvider.UnlockPaths(new[] { resultPath });
 			}
 		}
-	}
+
+		/// <summary>
+		/// Stacks the shots for the host program, saves the result named after the reference photo
+		/// and opens it; false when the stack fails or is cancelled.
+		/// </summary>
+		public async Task<bool> MakeFocusStackInPluginAsync(List<IFocusStackingExtensionItem> items, FocusStackingSettingsWrapper settings,
+		                                                    string referenceFileName, string referenceFolder)
+		{
+			try
+			{
+				using var engine = new MiplFocusStacking();
+				var stacked = engine.MakeFocusStacking(items.Select(item => item.ImagePath).ToList(), settings);
+				if (settings.Cancel || stacked == null)
+				{
+					return false;
+				}
+
+				var image = new ExportImageInfo(new CreatedImageInfo(stacked.GetImageData()), WrapRenderResultStatusEnum.Success, string.Empty);
+				return await IsPluginExtensionReturnResultAsync(new BaseExtensionResult<IExtensionItemBase>(image, items, referenceFolder, referenceFileName));
+			}
+			catch (Exception ex)
+			{
+				Log.Error("Focus stacking failed", ex);
+				_dispatcher.Invoke(() => ShowError(TranslatorExtension.Translate("The images could not be stacked.")));
+				return false;
+			}
+		}
+}
 }

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Common.Core.Interfaces;
 using Common.Core.MiplModels;
+using Common.ImageProcessing.Primitives;
+using ImageProcessing;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
@@ -91,6 +94,38 @@ namespace Luminar.DAM.Core.Extensions.Modules
 			{
 				_currentSettings = null;
 				_ignorePathsProvider.UnlockPaths(new[] { resultPath });
+			}
+		}
+
+		/// <summary>
+		/// Merges the bracket for the host program, saves it named after the reference photo and
+		/// opens it; false when the merge fails or is cancelled.
+		/// </summary>
+		public async Task<bool> MakeInPluginAsync(List<IHdrMergeExtensionItem> items, HDRSettingWrapper settings,
+		                                          string referenceFileName, string referenceFolder)
+		{
+			_currentSettings = settings;
+			try
+			{
+				var wrapper = new HdrWrapper();
+				wrapper.MakeHDR(items.Select(item => item.ImagePath).ToArray(), settings);
+				if (settings.Cancel || wrapper.MiplImage == null)
+				{
+					return false;
+				}
+
+				var image = new ExportImageInfo(new CreatedImageInfo(wrapper.MiplImage.GetImageData()), WrapRenderResultStatusEnum.Success, string.Empty);
+				return await IsPluginExtensionReturnResultAsync(new BaseExtensionResult<IExtensionItemBase>(image, items, referenceFolder, referenceFileName));
+			}
+			catch (Exception ex)
+			{
+				Log.Error("HDR merge failed", ex);
+				_dispatcher.Invoke(() => ShowError(TranslatorExtension.Translate("The images could not be merged.")));
+				return false;
+			}
+			finally
+			{
+				_currentSettings = null;
 			}
 		}
 

@@ -1,6 +1,6 @@
 using Prism.Events;
 
-namespace Common.Infrastructure.Events.WebEvents
+namespace Common.Infrastructure.Events.LicenseEvents
 {
     /// <summary>
     /// Asks for the upgrade offer to be shown (a lite or free licence).

@@ -14,7 +14,7 @@ namespace Common.Core.Models.Document
     /// Lightweight document that holds the image, processing and cache references. Most managers
     /// and services are set from outside and may remain null.
     /// </summary>
-    public class PreviewImageDocument : IImageDocument
+    public class PreviewImageDocument : IImageDocument, IDisposable
     {
         private CancellationToken _externalCancellationToken;
 
@@ -232,6 +232,11 @@ namespace Common.Core.Models.Document
             Original = null;
 
             Layers.Clear();
+        }
+
+        public void Dispose()
+        {
+            CleanDocument();
         }
 
         /// <summary>

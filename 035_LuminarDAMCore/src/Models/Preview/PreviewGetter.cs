@@ -27,6 +27,7 @@ using Common.Native.Models;
 
 using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Helpers;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Infrastructure.Interfaces;
@@ -302,7 +303,7 @@ namespace Luminar.DAM.Core.Models.Preview
             if (_catalogPathsProvider.TryGetCurrentCatalogFolderPath(out var catalogFolder))
             {
                 var previewFilePath = PreviewNameGenerator.GetPreviewFilePathById(catalogFolder, previewId);
-                _previewDiskCacheManager.AddImage(preview, previewFilePath, previewId, imageGuid, previewSize, PriorityEnum.Low);
+                _previewDiskCacheManager.AddImage(preview.Source, previewFilePath, previewId, imageGuid, previewSize, PriorityEnum.Low);
 
                 // Old previews are cleaned after every disk write, which keeps the cache bounded
                 // as new previews arrive.

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.IO;
 using System.Threading;
-using System.Windows.Media.Imaging;
 using Common.Core.Containers;
 using Common.Core.DataModels;
 using Common.Core.Images.Base;
@@ -16,11 +15,9 @@ using Common.Core.Models.Document;
 using Common.Core.Models.History;
 using Common.Core.Models.Image;
 using Common.Core.Operations;
-using Common.Core.Processing;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Images;
-using Common.Native.Models;
 using Luminar.DAM.Core.Interfaces;
 using MiplWrapper;
 using Prism.Events;
@@ -31,8 +28,9 @@ namespace Luminar.DAM.Core.Models.Preview
     /// Renders an image's preview in its current edit state: a preview document is made over the unedited preview,
     /// the state's history step, kept in the catalogue's cache under the state's guid, is replayed on its layers as
     /// the editor replays a step on its document (layers, filters and their values, masks, then orientation and
-    /// crop), and the document is rendered at the preview's size. Without a step file the preview stays unedited.
-    /// The replay goes through a layers manager of its own, which tells the interface nothing.
+    /// crop), and the document's cropped result is turned into the preview by the preview processing handler.
+    /// Without a step file the preview stays unedited. The replay goes through a layers manager of its own, which
+    /// tells the interface nothing.
     /// </summary>
     public class PreviewProcessor
     {
@@ -77,16 +75,17 @@ namespace Luminar.DAM.Core.Models.Preview
         }
 
         /// <summary>
-        /// The document in the model's current state, rendered; null when the render gives no image.
+        /// The document in the model's current state as a preview; null when the render gives no image.
         /// </summary>
         public IPreviewImage GetEditedPreview(PreviewImageDocument document, ImageGetPreviewParameters parameters)
         {
             var token = document.CancellationToken;
+            var modelSize = new Size(parameters.Model.Width, parameters.Model.Height);
             var stepPath = document.CacheManager.GetNameHistoryStepFile(parameters.Model.CurrentState.Guid);
             if (File.Exists(stepPath))
             {
-                var deserializeSpecific = new PreviewDeserializeSpecific(_previewLoader,
-                    new Size(parameters.Model.Width, parameters.Model.Height), document.ImageStorage.ImageInfo.ImageSize);
+                var deserializeSpecific = new PreviewDeserializeSpecific(_previewLoader, modelSize,
+                    document.ImageStorage.ImageInfo.ImageSize);
                 var step = new SetHistoryStepModel(_layersManager);
                 if (step.SetStep(document, deserializeSpecific, stepPath, token, true) == DocumentErrorsEnum.None)
                 {
@@ -97,58 +96,19 @@ namespace Luminar.DAM.Core.Models.Preview
 
                     var crop = CropHelper.ChangeCropCanvasSize(step.Result.CropAdjustment, step.Result.PreferredCropImageSize,
                         document.ImageStorage.ImageInfo.ImageSize);
+                    // The crop reaches the main processing before the render below; the fitted view's render
+                    // that it also asks for is not waited for.
                     if (crop != null)
                     {
-                        document.CropManager.CropImage(document, crop, token).GetAwaiter().GetResult();
+                        document.CropManager.CropImage(document, crop, token);
                     }
                 }
             }
 
-            var bitmap = Render(document, token);
-            return bitmap == null ? null : _previewImageFactory.CreatePreview(BitmapFrame.Create(bitmap));
-        }
-
-        /// <summary>
-        /// The whole image, cut to its crop, at its own size; the orientation is applied to the rendered bitmap.
-        /// </summary>
-        private static BitmapSource Render(PreviewImageDocument document, CancellationToken token)
-        {
             token.ThrowIfCancellationRequested();
-            var storage = document.ImageStorage;
-            var size = storage.CropAdjustment?.CropSize ?? storage.ImageInfo.ImageSize;
-            var renderSetting = new RenderSetting(storage.FlipRotateInfo, false)
-            {
-                ImageProcessorSettings = new ImageProcessorSettingsWrapper
-                {
-                    ProcessingROI = new Rectangle(Point.Empty, size),
-                    ProcessingSize = size,
-                    FinalRect = Rectangle.Empty,
-                    IsApplyCrop = true,
-                    IsExportMode = false,
-                    IsLensCorrectionPreview = false,
-                    IsPreviewQuality = true,
-                    IsUseCache = false
-                },
-                ImageResultSize = Size.Empty,
-                ProcessingRender = ProcessingRenderEnum.Original
-            };
-
-            var operation = new PauseOperation<BitmapSource>(processing =>
-            {
-                BitmapSource bitmap = processing?.GetCurrentImage(renderSetting)?.GetImage(MonitorInfo.ColorContext, MonitorInfo.MiplColorProfile);
-                if (bitmap != null && FlipRotateHelper.CheckForFlipRotate(renderSetting.FlipRotateInfo))
-                {
-                    bitmap = FlipRotateHelper.ApplyFlipRotateTransform(new WriteableBitmap(bitmap), renderSetting.FlipRotateInfo);
-                }
-
-                if (bitmap != null && bitmap.CanFreeze)
-                {
-                    bitmap.Freeze();
-                }
-
-                return bitmap;
-            });
-            return document.ProcessingManager.EnqueueOperationMainAsync(operation).GetAwaiter().GetResult();
+            var handler = new PreviewProcessingHandler(modelSize, _previewImageFactory, document.ImageStorage.FlipRotateInfo);
+            return document.ProcessingManager.EnqueueOperationMainAsync(new PauseOperation<IPreviewImage>(handler.ProcessPreview))
+                .GetAwaiter().GetResult();
         }
     }
 }

@@ -27,6 +27,11 @@ namespace Common.Core.DTO
 
         public string Uuid { get; set; }
 
+        /// <summary>
+        /// Id of the preset last applied to the layer; null when none is recorded.
+        /// </summary>
+        public string LastAppliedPresetUuid { get; set; }
+
         public bool IsFavorite { get; set; }
 
         public string PresetFilePath { get; set; }

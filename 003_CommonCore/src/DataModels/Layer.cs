@@ -411,6 +411,15 @@ namespace Common.Core.DataModels
             FiltersGroup.Uuid = preset.Uuid;
         }
 
+        /// <summary>
+        /// Forgets the layer's preset, so no template is found through its ids any more.
+        /// </summary>
+        public void ClearPreset()
+        {
+            FiltersGroup.Uuid = null;
+            FiltersGroup.LastAppliedPresetUuid = null;
+        }
+
         public void SetMaskCachedFlag()
         {
             IsMaskCached = true;

@@ -78,6 +78,8 @@ namespace Common.Core.Interfaces
 
         void PresetCreated(IFiltersGroupDTO preset);
 
+        void ClearPreset();
+
         void SetMaskCachedFlag();
     }
 }

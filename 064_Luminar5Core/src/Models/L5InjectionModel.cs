@@ -120,6 +120,7 @@ internal class L5InjectionModel : IInjectionModel
 		_unityContainer.RegisterSingletons<ITemplateNotifier, ITemplateReporter, TemplateNotifier>();
 		_unityContainer.RegisterSingletons<ITemplatesProvider, ITemplatesCreator, TemplatesProvider>();
 		_unityContainer.RegisterSingleton<ITemplateImageCreator, TemplateImageCreator>();
+		_unityContainer.RegisterSingleton<ISelectedTemplateGetter, SelectedTemplateStorage>();
 		_unityContainer.RegisterSingleton<ITemplateSaver, TemplateSaver>();
 		_unityContainer.RegisterSingleton<IGuidedTutorialFeedbackActions, GuidedTutorialFeedbackActions>();
 		_unityContainer.RegisterSingleton<IMigrator, L5Migrator>();

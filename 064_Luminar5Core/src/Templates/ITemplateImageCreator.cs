@@ -1,3 +1,4 @@
+using Common.Infrastructure.Images;
 using Luminar5.Core.Templates.Models;
 
 namespace Luminar5.Core.Templates;
@@ -21,4 +22,10 @@ public interface ITemplateImageCreator
         void CancelPreviewGenerationIfNeed();
 
         void ClearCache();
+
+        /// <summary>
+        /// A picture of the open image as it is edited now, for a template made from it or an
+        /// edited template's card; its image is null when nothing has been rendered yet.
+        /// </summary>
+        Task<LazyImageControl> GetTemplateImageFromCurrentDocumentAsync();
     }

@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
+using Common.Core.Images.Bitmap;
+using Common.Core.Models.Image;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
+using Common.Infrastructure.Images;
 using Common.PresetsList.Models.PresetPreview.Cache;
 using Common.UI.Events;
 using Common.UI.Events.SystemEvents;
 using JetBrains.Annotations;
+using Luminar5.Core.ImageProcessing;
 using Luminar5.Core.Templates.Interfaces;
 using Luminar5.Core.Templates.Models;
 using Prism.Events;
@@ -103,6 +108,15 @@ public class TemplateImageCreator : ITemplateImageCreator
         CancelPreviewGenerationIfNeed();
         _presetPreviewCache.ClearCache();
         CachedCleared?.Invoke();
+    }
+
+    public Task<LazyImageControl> GetTemplateImageFromCurrentDocumentAsync()
+    {
+        // The composer's last render of the image is taken now, so later edits leave the picture
+        // as it is; it is turned into a bitmap when the picture is first asked for.
+        ICommonImageInfo render = (_composerStorage.CurrentImageComposer as ImageComposer)?.OriginalImage;
+        return Task.FromResult(new LazyImageControl(() => Task.Run<IImageControl>(() =>
+            NativeImageCodec.CreateBitmapFrame(render) is { } frame ? new BitmapImageControl(frame) : null)));
     }
 
     private void OnComposerInit(bool obj)

@@ -16,7 +16,7 @@ namespace Luminar5.Core.Templates.ActiveTemplate
 {
     public interface IActiveTemplateModel
     {
-        Task<bool> SaveCurrentTemplateAsNewAsync();
+        Task<bool> SaveCurrentTemplateAsNewAsync(string name = null);
         Task<bool> HasChanges();
         Task<string> GetHeaderNameAsync();
         Task<IImageControl> GetImageAsync();
@@ -50,7 +50,7 @@ namespace Luminar5.Core.Templates.ActiveTemplate
                 .Subscribe(OnFiltersAmountChanged, true);
         }
 
-        public async Task<bool> SaveCurrentTemplateAsNewAsync()
+        public async Task<bool> SaveCurrentTemplateAsNewAsync(string name = null)
         {
             // With no selected template there is nothing to copy, so the method returns false.
             var activeTemplate = GetCurrentTemplate();
@@ -61,16 +61,16 @@ namespace Luminar5.Core.Templates.ActiveTemplate
                 {
                     var imagePreviewAsync = await _templateImageCreator
                                                   .GetTemplateImageFromCurrentDocumentAsync().FreeContext();
-                    // The new template takes the selected template's name and a preview rendered
-                    // from the current document.
+                    // The new template takes the given name (else the selected template's) and a
+                    // preview rendered from the current document.
                     var createdTemplate = await _templatesCreator
-                                                .CreateNewTemplateAsync(activeTemplate.Name, imagePreviewAsync)
+                                                .CreateNewTemplateAsync(name ?? activeTemplate.Name, imagePreviewAsync)
                                                 .KeepContext();
                     if (createdTemplate != null)
                     {
                         // The result is whatever selecting the new template reports; any exception
                         // along the way is logged and turns into false.
-                        return await createdTemplate.SelectAsync().FreeContext();
+                        return createdTemplate.Select();
                     }
                 }
                 catch (Exception ex)

@@ -2,6 +2,7 @@ using System.IO;
 using System.IO.Abstractions;
 using Common.Core.Document;
 using Common.Core.Presets;
+using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.Extensions;
@@ -10,6 +11,7 @@ using Common.Infrastructure.Images;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Managers;
 using Luminar.DAM.Core.Helpers;
+using Luminar5.Core.Templates.Deserializing;
 using Luminar5.Core.Templates.Deserializing.ResourceImages;
 using Luminar5.Core.Templates.Models;
 using Luminar5.Core.Templates.Storages;
@@ -36,8 +38,11 @@ internal class TemplateSaver : ITemplateSaver
 
 	private readonly IImageComposerStorage _composerStorage;
 
-	public TemplateSaver(IPresetSaver presetSaver, IPathsProvider pathsProvider, IFileSystem fileSystemApi, ITemplateResourceImagesSaver resourceImagesSaver, IAppSettings appSettings, IDocumentStateReporter documentStateReporter, INavigationManager navigationManager, INewTemplateStorage templateStorage, IImageComposerStorage composerStorage)
+	private readonly ITemplatesDeserializer _templatesDeserializer;
+
+	public TemplateSaver(IPresetSaver presetSaver, IPathsProvider pathsProvider, IFileSystem fileSystemApi, ITemplateResourceImagesSaver resourceImagesSaver, IAppSettings appSettings, IDocumentStateReporter documentStateReporter, INavigationManager navigationManager, INewTemplateStorage templateStorage, IImageComposerStorage composerStorage, ITemplatesDeserializer templatesDeserializer)
 	{
+		_templatesDeserializer = templatesDeserializer;
 		_presetSaver = presetSaver;
 		_fileSystemApi = fileSystemApi;
 		_resourceImagesSaver = resourceImagesSaver;
@@ -50,14 +55,38 @@ internal class TemplateSaver : ITemplateSaver
 	}
 
 	/// <summary>
-	/// Computes a unique name and leaves brush mode, but always returns null without creating a
-	/// template.
+	/// Computes a unique name, leaves brush mode and has the composer write the image's edits as a
+	/// preset; the template read back from its folder takes the picture, which is saved beside it,
+	/// and joins the stored templates. Null when no template could be read back.
 	/// </summary>
 	public async Task<INewTemplateModel?> SaveNewUserTemplateAsync(string name, LazyImageControl lazyImage)
 	{
-		UniqueNamingHelper.GetUniqueName(name, GetTemplateNames());
+		string uniqueName = UniqueNamingHelper.GetUniqueName(name, GetTemplateNames());
 		await _navigationManager.ExitBrushModeAsync().KeepContext();
-		return null;
+		var created = new TaskCompletionSource<PresetInfo>(TaskCreationOptions.RunContinuationsAsynchronously);
+		Action<PresetInfo> onCreated = info => created.TrySetResult(info);
+		_composerStorage.PresetCreated += onCreated;
+		PresetInfo presetInfo;
+		try
+		{
+			_composerStorage.CurrentImageComposer.CreatePreset(new SavePresetSettings(_userTemplatesFolderPath, uniqueName));
+			presetInfo = await created.Task.KeepContext();
+		}
+		finally
+		{
+			_composerStorage.PresetCreated -= onCreated;
+		}
+		var template = await _templatesDeserializer.GetUserTemplateAsync(_fileSystemApi.DirectoryInfo.New(Path.Combine(_userTemplatesFolderPath, presetInfo.Folder)));
+		if (template != null)
+		{
+			template.SetImage(lazyImage);
+			await SaveTemplateAsync(template).KeepContext();
+			if (_templateStorage.GetTemplateByGuid(template.Guid) == null)
+			{
+				template.AddUserPresetToStorage();
+			}
+		}
+		return template;
 	}
 
 	public void SaveUserTemplate(string name)

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Common.Core.Events.DocumentEvents;
 using Common.Core.Interfaces;
-using Common.Infrastructure.Logics;
 using Prism.Events;
 
 namespace Common.Core.Document
@@ -16,9 +15,9 @@ namespace Common.Core.Document
     {
         private volatile IImageDocument _document;
 
-        public DocumentStateSynchronizer()
+        public DocumentStateSynchronizer(IEventAggregator eventAggregator)
         {
-            EventContainer.EventInstance.EventAggregator.GetEvent<NewDocumentCreated>()
+            eventAggregator.GetEvent<NewDocumentCreated>()
                 .Subscribe(document => _document = document, ThreadOption.PublisherThread, true);
         }
 

@@ -6,3 +6,8 @@ namespace Sydalin.UI.Managers
     {
     }
 }
+
+// The web pages manager imports these and uses nothing of them.
+namespace DbCore.Helpers { }
+namespace Luminar.DAM.Gallery.Managers { }
+namespace Common.WebBrowser.Data { }

@@ -340,7 +340,7 @@ public abstract class BaseInjectionModel : IInjectionModel
 
             .RegisterSingleton<ExportLockEditsModel>()
             .RegisterFactory<IPluginHelper>(_ => _context.PluginHelper)
-            .RegisterSingleton<IExportDialog, ExportDialog>()
+            .RegisterFactory<IExportDialog>(c => (IExportDialog)c.Resolve<IExportService>())
 
             .RegisterSingleton<IImageSizeCalculator, ImageSizeCalculator>()
             .RegisterSingleton<IHardwareHelper, HardwareHelper>()

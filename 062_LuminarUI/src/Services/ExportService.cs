@@ -49,7 +49,7 @@ using ExportParameters = Common.Files.Export.ExportParameters;
 
 namespace Luminar.UI.Services;
 
-public class ExportService : IExportService
+public class ExportService : IExportService, IExportDialog
 {
     private readonly IEventAggregator _eventAggregator;
     private const string ExportPhaseString = "ExportImages";

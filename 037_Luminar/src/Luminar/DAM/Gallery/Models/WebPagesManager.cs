@@ -7,6 +7,7 @@ using Common.Core.Interfaces;
 using Common.Core.Tasks;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Events.WebEvents;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;

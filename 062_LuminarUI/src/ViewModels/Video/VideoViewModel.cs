@@ -3,6 +3,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.MVVM;
 using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Interfaces;
 
 namespace Luminar.UI.ViewModels.Video
 {
@@ -28,6 +29,7 @@ namespace Luminar.UI.ViewModels.Video
 			_navigationManager = navigationManager;
 		}
 		public void OnNavigateTo(){}
+		void INavigateAware.OnNavigateTo(IImageDocument document) => OnNavigateTo();
 		public void OnNavigateFrom(){}
 		
 		public void HandleVideoPlaybackError()

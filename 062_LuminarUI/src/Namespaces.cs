@@ -276,3 +276,8 @@ namespace Luminar.UI.Models.Helpers
     {
     }
 }
+
+// The CN login view imports these and uses nothing of them.
+namespace Common.Infrastructure.Views { }
+namespace Common.Infrastructure.Web.Modules.Trial { }
+namespace Common.MVVM.Views { }

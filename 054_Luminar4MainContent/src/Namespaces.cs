@@ -20,3 +20,6 @@ namespace LuminarAI.EducationCenter
     {
     }
 }
+
+// DialogMediatorCommandManager imports this namespace and uses nothing of it.
+namespace Common.Infrastructure.Interfaces.Commands { }

@@ -64,6 +64,17 @@ namespace Common.Settings
             }
         }
 
+        public void DeleteUserPreset(string uuid)
+        {
+            lock (_sync)
+            {
+                if (_values.UserPresets.Remove(uuid))
+                {
+                    Save();
+                }
+            }
+        }
+
         public void TryAddFavoritePresets(IEnumerable<string> uuids) => TryAdd(_values.FavoritePresets, uuids);
 
         public void TryAddUserPresets(IEnumerable<string> uuids) => TryAdd(_values.UserPresets, uuids);

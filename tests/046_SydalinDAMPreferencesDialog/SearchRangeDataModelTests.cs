@@ -1,4 +1,4 @@
-using Sydalin.DAM.PreferencesDialog.DataModels;
+using Luminar.DAM.PreferencesDialog.DataModels;
 using Xunit;
 
 namespace Tests.SydalinDAMPreferencesDialog

@@ -329,5 +329,11 @@ namespace Common.Infrastructure.Enums
         ImageListDAM = Gallery,
         Presets = Preset,
         Slides = MakeSlideshowView,
+
+        /// <summary>
+        /// The two-image compare view and the overlays view, in which import is not offered.
+        /// </summary>
+        DualView = 281,
+        Overlays = 282,
     }
 }

@@ -22,5 +22,13 @@ namespace Common.Infrastructure.Extensions
             if (value == null)
                 throw new ArgumentNullException(name);
         }
+
+        /// <summary>
+        /// Whether the value is none of the given values.
+        /// </summary>
+        public static bool NotIn<T>(this T value, params T[] values)
+        {
+            return Array.IndexOf(values, value) < 0;
+        }
     }
 }

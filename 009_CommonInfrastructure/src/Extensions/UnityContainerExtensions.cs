@@ -14,5 +14,13 @@ namespace Common.Infrastructure.Extensions
                 .RegisterFactory<TFrom1>(c => c.Resolve<TTo>())
                 .RegisterFactory<TFrom2>(c => c.Resolve<TTo>());
         }
+
+        /// <summary>
+        /// The given object, given for T on every resolve.
+        /// </summary>
+        public static IUnityContainer RegisterObject<T>(this IUnityContainer container, T instance)
+        {
+            return container.RegisterInstance(instance);
+        }
     }
 }

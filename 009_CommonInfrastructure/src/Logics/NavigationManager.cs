@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
+using Common.Infrastructure.Interfaces.Managers;
 using Prism.Events;
 
 namespace Common.Infrastructure.Logics
@@ -9,17 +10,18 @@ namespace Common.Infrastructure.Logics
     /// Process-wide record of the module the editor shows. Navigating keeps the module left behind
     /// and announces the new one through NavigationToModuleEvent, then NavigationToModuleFinishedEvent.
     /// </summary>
-    public class NavigationManager
+    public class NavigationManager : INavigationManager
     {
         private static readonly object SyncRoot = new object();
         private static NavigationManager _instance;
 
         private readonly IEventAggregator _eventAggregator;
 
-        private NavigationToViewEnum _currentModule;
-        private NavigationToViewEnum _previousModule;
+        // Static, so the instance the container makes and Instance record one module.
+        private static NavigationToViewEnum _currentModule;
+        private static NavigationToViewEnum _previousModule;
 
-        private NavigationManager()
+        public NavigationManager()
         {
             _eventAggregator = EventContainer.EventInstance.EventAggregator;
         }
@@ -91,5 +93,26 @@ namespace Common.Infrastructure.Logics
         /// Leaves a mask brush module for the module shown before it; elsewhere does nothing.
         /// </summary>
         public Task ExitBrushModeAsync() => IsBrushMode() ? NavigateToPreviousModuleAsync() : Task.CompletedTask;
+
+        /// <summary>
+        /// The tool modules, which work on the image in place of the editor's panels.
+        /// </summary>
+        public bool IsInToolsMode() => _currentModule is NavigationToViewEnum.Crop or NavigationToViewEnum.Erase
+            or NavigationToViewEnum.Clone or NavigationToViewEnum.Transform or NavigationToViewEnum.SetOrientation
+            or NavigationToViewEnum.ObjectEraser or NavigationToViewEnum.GenerativeSwap || IsInExtendedToolsMode();
+
+        /// <summary>
+        /// The masking modules a filter opens over its panel; collapsing the filter leaves them.
+        /// </summary>
+        public bool IsInExtendedToolsMode() => _currentModule is NavigationToViewEnum.Masking or NavigationToViewEnum.FilterMasking
+            or NavigationToViewEnum.LocalAdjustmentMasking or NavigationToViewEnum.MaskActions
+            or NavigationToViewEnum.SmartObjectMaskingSettingsView or NavigationToViewEnum.ColorSelection || IsBrushMode();
+
+        /// <summary>
+        /// Nothing here locks navigation by the licence, so there is nothing to unlock.
+        /// </summary>
+        public void UnLockByLicense()
+        {
+        }
     }
 }

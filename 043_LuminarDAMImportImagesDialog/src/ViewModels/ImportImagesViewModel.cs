@@ -136,7 +136,7 @@ namespace Luminar.DAM.ImportImagesDialog.ViewModels
         /// manager throws ArgumentNullException, and so does a null list, through the
         /// ObservableCollection constructor.
         /// </summary>
-        public ImportImagesViewModel(List<NodeItemViewModel> nodeItemsList, IFolderImporter folderImporter, NodeManager nodeManager)
+        public ImportImagesViewModel(List<NodeItemViewModel> nodeItemsList, IFolderImporter folderImporter, INodeManager nodeManager)
         {
             _folderImporter = folderImporter ?? throw new ArgumentNullException(nameof(folderImporter));
             nodeManager = nodeManager ?? throw new ArgumentNullException(nameof(nodeManager));
@@ -159,7 +159,7 @@ namespace Luminar.DAM.ImportImagesDialog.ViewModels
         /// Offers only this node as a target. IsImportToSpecificNode also disables the target combo
         /// box in the view, so the user cannot change it.
         /// </summary>
-        public ImportImagesViewModel(NodeItemViewModel nodeItem, IFolderImporter folderImporter, NodeManager nodeManager)
+        public ImportImagesViewModel(NodeItemViewModel nodeItem, IFolderImporter folderImporter, INodeManager nodeManager)
             : this(nodeItem.ToSingleItemList(), folderImporter, nodeManager)
         {
             IsImportToSpecificNode = true;

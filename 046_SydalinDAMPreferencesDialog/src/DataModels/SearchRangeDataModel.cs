@@ -2,7 +2,7 @@ using Common.Infrastructure.Common.Extensions;
 using Common.Localizer.Helpers;
 using System.ComponentModel;
 
-namespace Sydalin.DAM.PreferencesDialog.DataModels
+namespace Luminar.DAM.PreferencesDialog.DataModels
 {
     public class SearchRangeDataModel
     {

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Sydalin.DAM.PreferencesDialog.DataModels
+namespace Luminar.DAM.PreferencesDialog.DataModels
 {
     /// <summary>
     /// On is 0, so an uninitialized SwitcherEnum reads as On.

@@ -1,6 +1,6 @@
-using Sydalin.DAM.PreferencesDialog.DataModels;
+using Luminar.DAM.PreferencesDialog.DataModels;
 
-namespace Sydalin.DAM.PreferencesDialog.ViewModels
+namespace Luminar.DAM.PreferencesDialog.ViewModels
 {
     /// <summary>
     /// Pairs an on/off choice with its display text; both stay reassignable after construction.

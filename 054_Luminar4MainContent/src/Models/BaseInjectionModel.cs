@@ -154,6 +154,7 @@ using Luminar4.Core.Presets;
 using Luminar4.Filters.Factories;
 using Luminar4.MainContent.Loggers;
 using Luminar4.MainContent.Mediators;
+using Luminar4.MainContent.MenuItems.Image;
 using Luminar5.Core.Interfaces.Export;
 using Luminar5.Core.Tutorial;
 using Luminar5.EducationCenter.Services;
@@ -173,6 +174,7 @@ using IDispatcher = Common.Infrastructure.ApplicationEnvironment.IDispatcher;
 using IEventAggregator = Prism.Events.IEventAggregator;
 using FilesBlackListManager = Luminar.DAM.Core.Models.FilePathsModel;
 using ImageReaderWrapper = Common.Core.MiplModels.CommonWrapper;
+using FlipRotateImageManager = Luminar.DAM.Core.Managers.FlipRotateImageManager;
 
 namespace Luminar4.MainContent.Models;
 

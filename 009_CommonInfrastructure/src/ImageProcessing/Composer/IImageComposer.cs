@@ -293,6 +293,11 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// Saves the image's edits as a preset; PresetCreated tells when it is written.
         /// </summary>
         void CreatePreset(SavePresetSettings settings);
+
+        /// <summary>
+        /// Applies the preset file at the settings' amount as one history step; the locked tools keep their edits.
+        /// </summary>
+        void ApplyWhitePreset(PresetSettings settings, IEnumerable<string> lockedTools);
     
 
         string MiplImageId { get; }

@@ -23,3 +23,6 @@ namespace LuminarAI.EducationCenter
 
 // DialogMediatorCommandManager imports this namespace and uses nothing of it.
 namespace Common.Infrastructure.Interfaces.Commands { }
+
+// AccessibleImageMenuItems imports this namespace and uses nothing of it.
+namespace Common.Infrastructure.OldInterfaces { }

@@ -11,7 +11,12 @@ namespace Common.Core.Interfaces
 		/// Called when page navigated to new one.
 		/// </summary>
 		/// <param name="document">Document which is puted on page.</param>
-		void OnNavigateTo(IImageDocument document);
+		void OnNavigateTo(IImageDocument document) => OnNavigateToAsync();
+
+		/// <summary>
+		/// The later form of OnNavigateTo, which takes no document; a page implements one of the two.
+		/// </summary>
+		Task OnNavigateToAsync() => Task.CompletedTask;
 
 		/// <summary>
 		/// Called when page navigated from.

@@ -158,5 +158,20 @@ namespace Common.Infrastructure.Enums
         FTUnknown = Unknown,
         Error = Unknown,
         None = Unknown,
+
+        // Tools and panels of the later editor, numbered on after the last kind.
+        AIAdjustments = 140,
+        Brush,
+        CloneStamp,
+        CompositionAiCrop,
+        Erase,
+        HDR,
+        LayerProperties,
+        Layers,
+        MaskingLayer,
+        Radial,
+        RadialGradient,
+        SupresLocal,
+        Templates,
     }
 }

@@ -25,6 +25,9 @@ namespace Common.Infrastructure.Enums
         MessagesPanel,
         Presets,
         DevelopPanel = Develop,
-        EditPanel = Edit
+        EditPanel = Edit,
+        SuggestedTemplates = 19,
+        Layers,
+        LeftPanel
     }
 }

@@ -1,12 +1,19 @@
 using System.Windows.Media;
 using Common.Core.DataModels;
 using Common.Core.Interfaces.Filters;
+using Common.Infrastructure.Enums;
 
 namespace Luminar5.UI.RightPanel
 {
     public class FilterIconsColorProvider : IFilterIconsColorProvider
     {
         public string DefaultColor { get; } = "#FFFFFF";
+
+        /// <summary>
+        /// The current layout gives each group its gradient through IconColor; a group kind alone
+        /// carries no colours, so it gets the default.
+        /// </summary>
+        public string GetIconColor(FilterGroupType filterGroupType, int totalCount, int index) => DefaultColor;
         
         public string GetIconColor(IconColor iconColor)
         {

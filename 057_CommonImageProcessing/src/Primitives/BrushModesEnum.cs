@@ -15,5 +15,6 @@ public enum BrushModesEnum
     Brush,
     ExtendedBrush,
     Erase,
-    EraseDodgeNBurn
+    EraseDodgeNBurn,
+    PartialErase
 }

@@ -17,5 +17,12 @@ namespace Common.Infrastructure.Interfaces.ViewModels
         /// Opens the tool's panel, in its mask mode when asked, or the view that navigation names.
         /// </summary>
         void ExpandInstrument(FilterType filterType, AnalyticsEventsEnum? analyticsEvent, bool navigateToMaskMode, NavigationToViewEnum navigation);
+
+        /// <summary>
+        /// Lets the tutorial follow, or stop following, the user's changes in the filter.
+        /// </summary>
+        void HookUserChange(FilterType filterType, Interfaces.Filters.IUserAction userAction);
+
+        void UnHookUserChange(FilterType filterType, Interfaces.Filters.IUserAction userAction);
     }
 }

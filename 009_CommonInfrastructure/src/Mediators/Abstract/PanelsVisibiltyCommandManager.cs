@@ -48,5 +48,6 @@ namespace Common.Infrastructure.Mediators.Abstract
         public CommandMediator ShowLibrary { get; } = new CommandMediator();
         public CommandMediator ShowEdit { get; } = new CommandMediator();
         public CommandMediator ShowPresets { get; } = new CommandMediator();
+        public CommandMediator ShowExport { get; } = new CommandMediator();
     }
 }

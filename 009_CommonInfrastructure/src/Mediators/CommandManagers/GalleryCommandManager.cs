@@ -22,5 +22,6 @@ namespace Common.Infrastructure.Mediators.CommandManagers
         public CommandMediator NavigateToLowerImage { get; } = new CommandMediator();
         public CommandMediator SelectAll { get; } = new CommandMediator();
         public CommandMediator DeselectAll { get; } = new CommandMediator();
+        public CommandMediator NavigateToGenEraseView { get; } = new CommandMediator();
     }
 }

@@ -33,7 +33,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity;
+using global::Unity;
 
 /// <summary>
 /// Erase mode state: mask strokes, erase requests, brush mode and the link between the erase edit

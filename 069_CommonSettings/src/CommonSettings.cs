@@ -270,6 +270,61 @@ namespace Common.Settings
             }
         }
 
+        public IReadOnlyList<string> GetFavoriteTools()
+        {
+            lock (_sync)
+            {
+                return _values.FavoriteTools.ToList();
+            }
+        }
+
+        public void ReorderFavoriteTools(List<string> tools)
+        {
+            lock (_sync)
+            {
+                _values.FavoriteTools = tools?.Distinct().ToList() ?? new List<string>();
+                Save();
+            }
+        }
+
+        public bool IsFavoriteToolsOrdered
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.IsFavoriteToolsOrdered;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.IsFavoriteToolsOrdered = value;
+                    Save();
+                }
+            }
+        }
+
+        public bool IsDefaultFavoriteToolsAdded
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.IsDefaultFavoriteToolsAdded;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.IsDefaultFavoriteToolsAdded = value;
+                    Save();
+                }
+            }
+        }
+
         public IReadOnlySet<string> GetCollapsedFilterGroups()
         {
             lock (_sync)
@@ -693,6 +748,10 @@ namespace Common.Settings
             public List<string> RecentCropRatios { get; set; } = new List<string>();
 
             public List<string> FavoriteTools { get; set; } = new List<string>();
+
+            public bool IsFavoriteToolsOrdered { get; set; }
+
+            public bool IsDefaultFavoriteToolsAdded { get; set; }
 
             public List<string> CollapsedFilterGroups { get; set; } = new List<string>();
 

@@ -25,6 +25,26 @@ namespace Common.Settings
         void DeleteFavoriteTool(string tool);
 
         /// <summary>
+        /// The favourite tools, in the user's order.
+        /// </summary>
+        IReadOnlyList<string> GetFavoriteTools();
+
+        /// <summary>
+        /// Keeps the favourite tools in the given order.
+        /// </summary>
+        void ReorderFavoriteTools(List<string> tools);
+
+        /// <summary>
+        /// Whether the favourite tools have been given their first order.
+        /// </summary>
+        bool IsFavoriteToolsOrdered { get; set; }
+
+        /// <summary>
+        /// Whether the default favourite tools have been added once.
+        /// </summary>
+        bool IsDefaultFavoriteToolsAdded { get; set; }
+
+        /// <summary>
         /// The tool groups the user left collapsed, by name.
         /// </summary>
         IReadOnlySet<string> GetCollapsedFilterGroups();

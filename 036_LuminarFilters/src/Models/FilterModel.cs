@@ -71,6 +71,8 @@ namespace Luminar.Filters.Models
         /// <summary>
         /// Raised after the filter's values changed (a value stored, the edit read again, a reset).
         /// </summary>
+        private readonly List<IUserAction> _userActions = new List<IUserAction>();
+
         public event Action FilterUpdated;
 
         /// <summary>
@@ -382,6 +384,7 @@ namespace Luminar.Filters.Models
             SetDtoValue(effect, value);
             _editsManager.SetEffectParameter(GetToolDescription(), effect.EffectName, effect.ParamName, ToMiplValue(effect), oldMiplValue, false);
             StoreChange(effect);
+            RaiseUserChange(effect.ParamName);
         }
 
         /// <summary>
@@ -425,6 +428,32 @@ namespace Luminar.Filters.Models
             _editsManager.SetEffectParameters(GetToolDescription(), parameters, oldParameters, false);
             ChangeFilterState();
             RaiseFilterUpdated();
+            foreach (var effect in effects.Keys)
+            {
+                RaiseUserChange(effect.ParamName);
+            }
+        }
+
+        /// <summary>
+        /// The hooked actions (the tutorial's) are told of each parameter the user sets, until
+        /// they are unhooked.
+        /// </summary>
+        public void HookUserChange(IUserAction userAction)
+        {
+            if (userAction != null && !_userActions.Contains(userAction))
+            {
+                _userActions.Add(userAction);
+            }
+        }
+
+        public void UnHookUserChange(IUserAction userAction) => _userActions.Remove(userAction);
+
+        private void RaiseUserChange(string paramName)
+        {
+            foreach (var userAction in _userActions.ToList())
+            {
+                userAction.EffectParameterChanged(paramName);
+            }
         }
 
         public void PreviewSetOptionalData(IEffectDTO effect, object optionalData)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common.Core.Interfaces.Filters;
@@ -11,6 +12,8 @@ using Common.MVVM;
 using Common.Web.Licensing;
 using Luminar.Filters.DataModels.PanelItems;
 using Luminar.Filters.Interfaces;
+using Luminar.Filters.ViewModels.Base;
+using Common.Infrastructure.Common.Extensions;
 
 namespace Luminar.Filters.ViewModels
 {
@@ -64,6 +67,22 @@ namespace Luminar.Filters.ViewModels
         /// </summary>
         public virtual void SetCurrentLayer(LayerInfo layerInfo)
         {
+            ReinitFiltersSafe();
+            SetFilterIconsColor();
+            HighlightChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Raised after a layer has given the tools their marks, so the tab recounts its changed tools.
+        /// </summary>
+        public event Action HighlightChanged;
+
+        /// <summary>
+        /// Makes the group's views once, without the filters this machine does not support; later
+        /// calls keep the views there are.
+        /// </summary>
+        public void ReinitFiltersSafe()
+        {
             if (!_isCreated)
             {
                 _isCreated = true;
@@ -73,7 +92,13 @@ namespace Luminar.Filters.ViewModels
                     Filters.Add(view);
                 }
             }
+        }
 
+        /// <summary>
+        /// Gives every tool the group's name, paid mark and its icon colour by its place.
+        /// </summary>
+        public void SetFilterIconsColor()
+        {
             bool isPaidTool = CheckIsPaidTool();
             for (int i = 0; i < Filters.Count; i++)
             {
@@ -82,6 +107,42 @@ namespace Luminar.Filters.ViewModels
                 Filters[i].Data.IconColor = GetIconColor(i);
             }
         }
+
+        public IEnumerable<BaseFilterViewModel> GetFiltersViewModels() => Filters.Select(f => f?.Data).OfType<BaseFilterViewModel>();
+
+        public IEnumerable<InstrumentViewModel> GetInstruments() => Filters.Select(f => f?.Data).OfType<InstrumentViewModel>();
+
+        public InstrumentViewModel GetCropFilter() => GetInstruments().FirstOrDefault(i => i.FilterType == FilterType.Crop);
+
+        public InstrumentViewModel GetLayerProperties() => GetInstruments().FirstOrDefault(i => i.FilterType == FilterType.LayerProperties);
+
+        public void ExpandFirstFilter()
+        {
+            IsExpanded = true;
+            Filters.FirstOrDefault()?.Data?.ExpandAsync().DontAwait();
+        }
+
+        /// <summary>
+        /// Puts the view at the position, or at the end when the position is past it.
+        /// </summary>
+        public void AddFilter(IFilterView filterView, int position)
+        {
+            Filters.Insert(Math.Clamp(position, 0, Filters.Count), filterView);
+            SetFilterIconsColor();
+        }
+
+        public void RemoveFilter(IFilterView filterView)
+        {
+            Filters.Remove(filterView);
+            SetFilterIconsColor();
+        }
+
+        /// <summary>
+        /// Takes the tool out of the layout the group's views are made from, and gives it back.
+        /// </summary>
+        public IItemInfo RemoveFilterDataFromInitList(FilterType filterType) => RemoveGroupItem(filterType);
+
+        public void AddFilterDataToInitList(IItemInfo item, int index) => AddGroupItem(item, index);
 
         protected abstract IItemInfo RemoveGroupItem(FilterType filterType, bool isNeedRemove = true);
 

@@ -19,6 +19,11 @@ namespace Common.Infrastructure.ImageProcessing
         event Action<IImageComposer> ComposerChanged;
 
         /// <summary>
+        /// Raised with each render of the current image's visible part.
+        /// </summary>
+        event Action<RenderImageArgs> ImageZoomDataChanged;
+
+        /// <summary>
         /// Raised with the composer that is being let go.
         /// </summary>
         event Action<IImageComposer> ComposerCleaning;

@@ -30,6 +30,26 @@ namespace Luminar.Filters.Edits
 
         bool CreateEditIfNeed(ToolDescription toolDescription);
 
+        /// <summary>
+        /// Prepares the layer's current edit for the tool while it is open, and drops that when it
+        /// closes.
+        /// </summary>
+        void PreProcessTool(ToolDescription toolDescription);
+
+        void CancelProcessTool(ToolDescription toolDescription);
+
+        /// <summary>
+        /// Erases, on the current layer, what the mask covers, the wires or the dust;
+        /// RestoreMasked brings the masked part back.
+        /// </summary>
+        void Erase();
+
+        void EraseWires();
+
+        void EraseDust();
+
+        void RestoreMasked();
+
         bool TrySetRawEdit(FilterType filterType);
 
         Dictionary<string, List<IParameter>> GetModeCurrentEdit(ToolDescription toolDescription);

@@ -99,7 +99,44 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void FinishStroke();
 
+        /// <summary>
+        /// Paints the brush at the point, between StartStroke and FinishStroke.
+        /// </summary>
+        void Stroke(Offset point, RoundBrushSettings brushSetting);
+
         void SetBrushMode(BrushModesEnum mode);
+
+        /// <summary>
+        /// The clone and stamp mode of a layer: the source and target points, a preview of the
+        /// stamp under the brush, and its end.
+        /// </summary>
+        void BeginCloneAndStampModeOnLayer(string layerId);
+
+        void SetClonePoint(Offset clonePoint);
+
+        void SetStampPoint(Offset stampPoint);
+
+        void Preview(Offset point, RoundBrushSettings brushSettings);
+
+        void CancelPreview();
+
+        void FinishCloneAndStampMode();
+
+        /// <summary>
+        /// Stores the mask, the erase result or the stamps as they are now and gives their id;
+        /// the restore calls bring a stored one back.
+        /// </summary>
+        string StoreMask();
+
+        void RestoreMask(string maskId);
+
+        string StoreErase();
+
+        void RestoreErase(string eraseId);
+
+        string StoreCloneAndStamp();
+
+        void RestoreCloneAndStamp(string cloneId);
 
         void SetShowMask(bool showMask);
 

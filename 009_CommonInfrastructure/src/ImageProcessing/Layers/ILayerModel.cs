@@ -80,6 +80,23 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void RestoreMasked();
 
         /// <summary>
+        /// The erase tool's mode on the layer, from its opening to its end.
+        /// </summary>
+        void BeginEraseModeOnLayer();
+
+        void FinishEraseMode();
+
+        /// <summary>
+        /// Raised with the status and the layer's id when the wires, the dust or the masked part
+        /// have been erased.
+        /// </summary>
+        event Action<ImageInpaintStatuses, string> EraseWiresRequested;
+
+        event Action<ImageInpaintStatuses, string> EraseDustRequested;
+
+        event Action<ImageInpaintStatuses, string> EraseMaskedRequested;
+
+        /// <summary>
         /// Stores the state of the current edit and gives its id.
         /// </summary>
         string StoreCurrentEdit();

@@ -18,6 +18,7 @@ using Common.Infrastructure.Base.Events;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events;
+using TopToolbarEnabledEvents = Common.Infrastructure.Events.TopToolbarEnabledEvents;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Layers;

@@ -253,7 +253,6 @@ namespace Common.Infrastructure.Layers { }
 namespace Common.Infrastructure.Logics.Development { }
 namespace Common.Infrastructure.Managers.DirectoriesManager { }
 namespace Common.Infrastructure.Models.Edits.Interfaces.AdjustmentLogics { }
-namespace Common.Infrastructure.Modes { }
 namespace Common.Infrastructure.PipeMessage.Logger { }
 namespace Common.Infrastructure.Pipeline.Mask { }
 namespace Common.Infrastructure.RenderServer { }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Common.Core.DataModels;
+using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.Core.Models.Zoom.Points;
 using Common.Cursors.DynamicCursors;

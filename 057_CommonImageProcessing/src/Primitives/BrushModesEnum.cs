@@ -16,5 +16,10 @@ public enum BrushModesEnum
     ExtendedBrush,
     Erase,
     EraseDodgeNBurn,
-    PartialErase
+    PartialErase,
+
+    // Names the panels give the same modes.
+    Add = Brush,
+    DrawMode = Brush,
+    EraseMode = Erase
 }

@@ -7,5 +7,6 @@ public enum ImageInpaintStatuses
 {
     Ok = 0,
     Canceled = 1,
-    LargeMask = 2
+    LargeMask = 2,
+    AreaTooLargeStatus = LargeMask
 }

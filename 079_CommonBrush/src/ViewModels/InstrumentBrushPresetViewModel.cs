@@ -52,6 +52,11 @@ namespace Common.Brush.ViewModels
             set => SetProperty(ref _softness, value);
         }
 
+        /// <summary>
+        /// The preset's picture, where it has one.
+        /// </summary>
+        public System.Windows.Media.ImageSource Image { get; set; }
+
         public int Opacity
         {
             get => _opacity;
@@ -65,7 +70,7 @@ namespace Common.Brush.ViewModels
 
         public object Clone()
         {
-            return new InstrumentBrushPresetViewModel(_cursor) { Size = Size, Softness = Softness, Opacity = Opacity };
+            return new InstrumentBrushPresetViewModel(_cursor) { Image = Image, Size = Size, Softness = Softness, Opacity = Opacity };
         }
     }
 }

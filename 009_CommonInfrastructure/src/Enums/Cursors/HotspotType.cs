@@ -6,6 +6,8 @@ namespace Common.Infrastructure.Enums.Cursors
     public enum HotspotType
     {
         MiddleCenter,
-        BottomLeft
+        BottomLeft,
+        CenterBottom,
+        CenterTop
     }
 }

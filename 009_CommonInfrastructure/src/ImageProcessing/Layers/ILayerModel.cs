@@ -87,6 +87,15 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void FinishEraseMode();
 
         /// <summary>
+        /// Whether an erase of the masked part, the dust or the wires is under way.
+        /// </summary>
+        bool IsErasing { get; }
+
+        bool IsDustRemoving { get; }
+
+        bool IsWiresRemoving { get; }
+
+        /// <summary>
         /// Raised with the status and the layer's id when the wires, the dust or the masked part
         /// have been erased.
         /// </summary>

@@ -216,7 +216,7 @@ namespace Common.Infrastructure.Logics.Special
         EditTabUsageAtStart = 454,
         PresetTabUsageAtStart = 455,
         Generative_CreditsFeedback = 456,
-        OpenPreferences = 530,
+        OpenPreferences = 557,
         opened_upgrade_shop_from_gen_erase = 530,
         BackgroundRemoval = 531,
         BackgroundRemovalFeedbackSelect = 532,

@@ -476,3 +476,13 @@ namespace Luminar5.UI.Views.Warden.Views.Library.Panorama
     {
     }
 }
+
+namespace Luminar5.UI.Commands { }
+
+namespace Luminar5.UI.Contracts { }
+
+namespace Luminar5.UI.Contracts.ViewModels { }
+
+namespace Luminar5.UI.Resources { }
+
+namespace Luminar5.UI.ViewModels.Extensions { }

@@ -66,6 +66,8 @@ namespace Common.Core.Interfaces
 
         void SetIsCompareVisible(bool isVisible);
 
+        void SetIsQuickCompareVisible(bool isVisible);
+
         /// <summary>
         /// Tells that the user changed the view himself (a zoom picked in the menu).
         /// </summary>

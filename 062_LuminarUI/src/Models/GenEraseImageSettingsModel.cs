@@ -129,7 +129,7 @@ namespace Luminar.UI.Models
 
                 // Blind mode is entered and left only while split compare is hidden, so toggling
                 // split compare in between can leave a begin without its finish.
-                if (_renderManager.ImageState.ImageStateInfo.IsSplitCompareVisible == false)
+                if (_renderManager.ImageState.ImageStateInfo.IsCompareVisibile == false)
                 {
                     genEraseProcessor?.BeginCompareBlindMode();
                 }
@@ -138,7 +138,7 @@ namespace Luminar.UI.Models
             {
                 _renderManager.ImageState.SetIsQuickCompareVisible(false);
 
-                if (_renderManager.ImageState.ImageStateInfo.IsSplitCompareVisible == false)
+                if (_renderManager.ImageState.ImageStateInfo.IsCompareVisibile == false)
                 {
                     genEraseProcessor?.FinishCompareBlindMode();
                 }

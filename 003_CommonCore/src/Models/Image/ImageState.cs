@@ -211,6 +211,16 @@ namespace Common.Core.Models.Image
                 RaiseImageStateInfoChanged();
             }
         }
+
+        public void SetIsQuickCompareVisible(bool isVisible)
+        {
+            if (_imageStateInfo.IsQuickCompareVisible != isVisible)
+            {
+                _imageStateInfo.IsQuickCompareVisible = isVisible;
+                RaiseImageStateInfoChanged();
+            }
+        }
+
         public void ZoomScaleStepChange(bool isIncrease)
         {
             var imageStateInfo = ImageStateInfo;

@@ -35,6 +35,8 @@ namespace Common.Core.Models.Image
 
         public bool IsCompareVisibile { get; internal set; }
 
+        public bool IsQuickCompareVisible { get; internal set; }
+
         public FlipRotateInfo FlipRotateInfo { get; internal set; }
 
         /// <summary>

@@ -16,5 +16,9 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator FitToScreen { get; protected set; }
         public abstract CommandMediator Zoom100 { get; protected set; }
         public abstract CommandMediator ChangeZoomMode { get; protected set; }
+        public abstract CommandMediator GenerativeFitToScreen { get; protected set; }
+        public abstract CommandMediator GenerativeZoom100 { get; protected set; }
+        public abstract CommandMediator GenerativeZoomIn { get; protected set; }
+        public abstract CommandMediator GenerativeZoomOut { get; protected set; }
     }
 }

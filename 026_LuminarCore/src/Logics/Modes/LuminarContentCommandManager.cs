@@ -18,6 +18,10 @@ namespace Luminar.Core.Logics.Modes
         private CommandMediator _fitToScreen;
         private CommandMediator _zoom100;
         private CommandMediator _changeZoom;
+        private CommandMediator _generativeFitToScreen;
+        private CommandMediator _generativeZoom100;
+        private CommandMediator _generativeZoomIn;
+        private CommandMediator _generativeZoomOut;
 
         public override CommandMediator Compare
         {
@@ -75,6 +79,30 @@ namespace Luminar.Core.Logics.Modes
             // ChangeZoomMode is backed by _changeZoom; the names differ, but the field belongs to
             // this property.
             protected set => _changeZoom = value;
+        }
+
+        public override CommandMediator GenerativeFitToScreen
+        {
+            get => _generativeFitToScreen ?? (_generativeFitToScreen = new CommandMediator());
+            protected set => _generativeFitToScreen = value;
+        }
+
+        public override CommandMediator GenerativeZoom100
+        {
+            get => _generativeZoom100 ?? (_generativeZoom100 = new CommandMediator());
+            protected set => _generativeZoom100 = value;
+        }
+
+        public override CommandMediator GenerativeZoomIn
+        {
+            get => _generativeZoomIn ?? (_generativeZoomIn = new CommandMediator());
+            protected set => _generativeZoomIn = value;
+        }
+
+        public override CommandMediator GenerativeZoomOut
+        {
+            get => _generativeZoomOut ?? (_generativeZoomOut = new CommandMediator());
+            protected set => _generativeZoomOut = value;
         }
     }
 }

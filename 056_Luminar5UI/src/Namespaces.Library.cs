@@ -486,3 +486,5 @@ namespace Luminar5.UI.Contracts.ViewModels { }
 namespace Luminar5.UI.Resources { }
 
 namespace Luminar5.UI.ViewModels.Extensions { }
+
+namespace Luminar5.UI.Views.Tools.Crop { }

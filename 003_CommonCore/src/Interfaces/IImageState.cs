@@ -56,6 +56,15 @@ namespace Common.Core.Interfaces
 
         void ZoomScaleToPointChange(Int32 scaleDelta, System.Windows.Point newPosition);
 
+        /// <summary>
+        /// The same, for a point of a view whose images grid is moved by gridDelta.
+        /// </summary>
+        void ZoomScaleToPointChange(double scale, Point newPosition, Point gridDelta);
+
+        void ZoomScaleToPointChange(Int32 scaleDelta, Point newPosition, Point gridDelta);
+
+        void ZoomToPointWithZoomModeChange(ZoomModeEnum zoomMode, Point newPosition, Point gridDelta);
+
         void ZoomImageToPoint(Point newZoomPosition);
 
         void MoveImage(Vector offset, System.Windows.Point currentPosition);

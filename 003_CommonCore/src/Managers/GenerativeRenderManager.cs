@@ -12,7 +12,15 @@ namespace Common.Core.Managers
     {
         public event Action RenderInitialized;
 
-        public bool IsBusy { get; private set; }
+        public event Action ImageStateInfoChanging;
+
+        public event Action NavigatedToGallery;
+
+        public event Action NavigatedFromGallery;
+
+        public bool IsBusy { get; set; }
+
+        public double FitToScreenScaleCoefficient { get; set; } = 1;
 
         /// <summary>
         /// The preview shown now, kept for the view.
@@ -27,10 +35,22 @@ namespace Common.Core.Managers
 
         public new void InitRender(IntSize fullImageSize)
         {
+            ImageStateInfoChanging?.Invoke();
             base.InitRender(fullImageSize);
             RenderInitialized?.Invoke();
         }
 
         public void SetPreview(RenderImageArgs renderArgs) => Preview = renderArgs;
+
+        public void RaiseNavigatedToGallery() => NavigatedToGallery?.Invoke();
+
+        /// <summary>
+        /// A generative tool opens from the gallery: the preview of the image shown before is dropped.
+        /// </summary>
+        public void OnNavigatedFromGallery()
+        {
+            Preview = null;
+            NavigatedFromGallery?.Invoke();
+        }
     }
 }

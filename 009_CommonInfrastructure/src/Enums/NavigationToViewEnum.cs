@@ -329,5 +329,11 @@ namespace Common.Infrastructure.Enums
         ImageListDAM = Gallery,
         Presets = Preset,
         Slides = MakeSlideshowView,
+
+        /// <summary>
+        /// The generative tools' image controls: the erase and swap brush, the expand frame.
+        /// </summary>
+        GenAdd = 300,
+        GenerativeXpand = 301,
     }
 }

@@ -29,6 +29,12 @@ namespace Common.Infrastructure.Enums
         /// <summary>
         /// Fit under the name the mask tools use.
         /// </summary>
-        FitWindow = Fit
+        FitWindow = Fit,
+
+        /// <summary>
+        /// The generative view's modes: fit under its name, and a scale the user scrolled to.
+        /// </summary>
+        FitPage = Fit,
+        Scroll = 3
     }
 }

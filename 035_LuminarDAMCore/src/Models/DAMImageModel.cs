@@ -200,6 +200,11 @@ namespace Luminar.DAM.Core.Models
             _behavior?.ImageUnselected();
         }
 
+        public void NavigateToGallery()
+        {
+            _behavior?.ImageSelected();
+        }
+
         public void SetImagePreview(IImagePreviewDataModel args)
         {
             _behavior?.PreviewUpdated(args);

@@ -182,6 +182,11 @@ namespace Luminar.DAM.Core.Models
         void RaiseImageUnselected();
 
         /// <summary>
+        /// The program is back in the gallery from a tool on this image: its views show it selected.
+        /// </summary>
+        void NavigateToGallery();
+
+        /// <summary>
         /// Takes a preview made for the image.
         /// </summary>
         void SetImagePreview(IImagePreviewDataModel args);

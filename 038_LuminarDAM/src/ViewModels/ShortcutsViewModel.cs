@@ -603,10 +603,12 @@ namespace Luminar.DAM.ViewModels
             if (isPressed)
             {
                 _eventAggregator.GetEvent<SpaceKeyDownEvent>().Publish();
+                _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(true);
             }
             else
             {
                 _eventAggregator.GetEvent<SpaceKeyUpEvent>().Publish();
+                _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(false);
             }
 
             // The view switch fires on release, after SpaceKeyUpEvent has been published.

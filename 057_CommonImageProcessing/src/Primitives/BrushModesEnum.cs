@@ -15,5 +15,15 @@ public enum BrushModesEnum
     Brush,
     ExtendedBrush,
     Erase,
-    EraseDodgeNBurn
+    EraseDodgeNBurn,
+    Add,
+    Remove,
+    BrushSensitive,
+
+    /// <summary>
+    /// The generative erase's select and deselect brush: its model sets Add and Erase, its panel
+    /// reads them under these names.
+    /// </summary>
+    Include = Add,
+    Exclude = Erase
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Interfaces.Cursors;
 
 namespace Common.Core.Interfaces.ImageView
 {
@@ -11,6 +12,11 @@ namespace Common.Core.Interfaces.ImageView
     public interface IControlSettings
     {
         bool IsCanCompare { get; }
+
+        /// <summary>
+        /// The cursor the control shows over the image (null: the default one).
+        /// </summary>
+        IDynamicCursor Cursor { get; }
 
         bool IsCanQuickCompare { get; }
 

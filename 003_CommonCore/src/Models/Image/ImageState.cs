@@ -158,6 +158,18 @@ namespace Common.Core.Models.Image
             RaiseEvents(imageStateInfo);
         }
 
+        public void ZoomScaleToPointChange(double scale, Point newPosition, Point gridDelta) =>
+            ZoomScaleToPointChange(scale, OnGrid(newPosition, gridDelta));
+
+        public void ZoomScaleToPointChange(Int32 scaleDelta, Point newPosition, Point gridDelta) =>
+            ZoomScaleToPointChange(scaleDelta, OnGrid(newPosition, gridDelta));
+
+        public void ZoomToPointWithZoomModeChange(ZoomModeEnum zoomMode, Point newPosition, Point gridDelta) =>
+            ZoomToPointWithZoomModeChange(zoomMode, OnGrid(newPosition, gridDelta));
+
+        private static Point OnGrid(Point position, Point gridDelta) =>
+            new Point(position.X + gridDelta.X, position.Y + gridDelta.Y);
+
         public void ZoomImageToPoint(Point newZoomPosition)
         {
             var oldImageStateInfo = ImageStateInfo;

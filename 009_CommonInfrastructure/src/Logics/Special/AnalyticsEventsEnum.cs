@@ -216,5 +216,21 @@ namespace Common.Infrastructure.Logics.Special
         EditTabUsageAtStart = 454,
         PresetTabUsageAtStart = 455,
         Generative_CreditsFeedback = 456,
+
+        /// <summary>
+        /// The generative tools' panels.
+        /// </summary>
+        NeoPanel_OpenedGenerativeFillPanel = 600,
+        NeoPanel_ExportedGenerativeFill = 601,
+        GenRemoveClickedReset = 602,
+        GenRemoveClickedSelect = 603,
+        GenRemoveClickedDeselect = 604,
+        GenRemoveClickedApply = 605,
+        GenExpand_Apply = 606,
+        ViewEdit = 607,
+        InfoWhatsThis = 608,
+        Undo = 609,
+        Redo = 610,
+        Remove = 611,
     }
 }

@@ -20,5 +20,6 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator GenerativeZoom100 { get; protected set; }
         public abstract CommandMediator GenerativeZoomIn { get; protected set; }
         public abstract CommandMediator GenerativeZoomOut { get; protected set; }
+        public abstract CommandMediator GenerativeQuickCompare { get; protected set; }
     }
 }

@@ -65,5 +65,12 @@ namespace Common.Infrastructure.Mediators.Abstract
         public abstract CommandMediator ChangeDodgeBurnBrushMode { get; protected set; }
 
         public abstract CommandMediator CropAspectRotate { get; protected set; }
+
+        /// <summary>
+        /// The generative erase's brush size and select/deselect hooks.
+        /// </summary>
+        public abstract CommandMediator DecreaseBrushSizeGenErase { get; protected set; }
+        public abstract CommandMediator IncreaseBrushSizeGenErase { get; protected set; }
+        public abstract CommandMediator ChangeGenEraseBrushMode { get; protected set; }
     }
 }

@@ -16,6 +16,8 @@ namespace Common.Infrastructure.Mediators.CommandManagers
         public CommandMediator SwitchView { get; } = new CommandMediator();
         public CommandMediator NavigateToGalleryView { get; } = new CommandMediator();
         public CommandMediator NavigateToSingleImageView { get; } = new CommandMediator();
+        public CommandMediator NavigateToGenSwapView { get; } = new CommandMediator();
+        public CommandMediator NavigateToGenXpandView { get; } = new CommandMediator();
         public CommandMediator NavigateToPreviousImage { get; } = new CommandMediator();
         public CommandMediator NavigateToNextImage { get; } = new CommandMediator();
         public CommandMediator NavigateToUpperImage { get; } = new CommandMediator();

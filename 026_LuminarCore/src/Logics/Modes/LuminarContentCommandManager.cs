@@ -22,6 +22,7 @@ namespace Luminar.Core.Logics.Modes
         private CommandMediator _generativeZoom100;
         private CommandMediator _generativeZoomIn;
         private CommandMediator _generativeZoomOut;
+        private CommandMediator _generativeQuickCompare;
 
         public override CommandMediator Compare
         {
@@ -103,6 +104,12 @@ namespace Luminar.Core.Logics.Modes
         {
             get => _generativeZoomOut ?? (_generativeZoomOut = new CommandMediator());
             protected set => _generativeZoomOut = value;
+        }
+
+        public override CommandMediator GenerativeQuickCompare
+        {
+            get => _generativeQuickCompare ?? (_generativeQuickCompare = new CommandMediator());
+            protected set => _generativeQuickCompare = value;
         }
     }
 }

@@ -31,6 +31,9 @@ namespace Luminar.Core.Logics.Modes
         private CommandMediator _increaseBrushSoftness;
         private CommandMediator _decreaseBrushSizeCnS;
         private CommandMediator _increaseBrushSizeCnS;
+        private CommandMediator _decreaseBrushSizeGenErase;
+        private CommandMediator _increaseBrushSizeGenErase;
+        private CommandMediator _changeGenEraseBrushMode;
         private CommandMediator _decreaseBrushSizeErase;
         private CommandMediator _increaseBrushSizeErase;
         private CommandMediator _decreaseBrushSoftnessCnS;
@@ -229,6 +232,24 @@ namespace Luminar.Core.Logics.Modes
         {
             get => _changeDodgeBurnBrushMode ??= new CommandMediator();
             protected set => _changeDodgeBurnBrushMode = value;
+        }
+
+        public override CommandMediator DecreaseBrushSizeGenErase
+        {
+            get => _decreaseBrushSizeGenErase ??= new CommandMediator();
+            protected set => _decreaseBrushSizeGenErase = value;
+        }
+
+        public override CommandMediator IncreaseBrushSizeGenErase
+        {
+            get => _increaseBrushSizeGenErase ??= new CommandMediator();
+            protected set => _increaseBrushSizeGenErase = value;
+        }
+
+        public override CommandMediator ChangeGenEraseBrushMode
+        {
+            get => _changeGenEraseBrushMode ??= new CommandMediator();
+            protected set => _changeGenEraseBrushMode = value;
         }
     }
 }

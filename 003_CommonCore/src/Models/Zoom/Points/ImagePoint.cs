@@ -10,6 +10,8 @@ namespace Common.Core.Models.Zoom.Points
     {
         public static ImagePoint Empty => default;
 
+        public bool IsEmpty => this == Empty;
+
         public static implicit operator ImagePoint(Point point) => new ImagePoint(point.X, point.Y);
 
         public static implicit operator Point(ImagePoint point) => new Point(point.X, point.Y);

@@ -41,9 +41,13 @@ public class GenerativeBrushModel {
     }
 
     public void LoadModel(IControlSettings controlSettings) {
-        _startDraw = controlSettings.StartDraw;
-        _drawing = controlSettings.Drawing;
-        _stopDraw = controlSettings.StopDraw;
+        // The control settings' stroke callbacks take points (their ImagePoint converts) and no stroke.
+        var startDraw = controlSettings.StartDraw;
+        var drawing = controlSettings.Drawing;
+        var stopDraw = controlSettings.StopDraw;
+        _startDraw = startDraw == null ? null : point => startDraw(point);
+        _drawing = drawing == null ? null : point => drawing(point);
+        _stopDraw = stopDraw == null ? null : _ => stopDraw();
 
         _lastPoint = ImagePoint.Empty;
     }

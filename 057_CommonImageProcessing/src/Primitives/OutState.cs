@@ -5,4 +5,8 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class OutState
 {
+    /// <summary>
+    /// The prompt of the request that made the restored state (swap, expand).
+    /// </summary>
+    public string Prompt { get; set; }
 }

@@ -1,3 +1,6 @@
+using System.Windows.Input;
+using Common.Infrastructure.Enums;
+
 namespace Common.Core.Interfaces.ImageView
 {
     /// <summary>
@@ -8,5 +11,10 @@ namespace Common.Core.Interfaces.ImageView
         void LoadControlSettings(IControlSettings controlSettings);
 
         void ResetControlSettings();
+
+        /// <summary>
+        /// A touch stroke ends.
+        /// </summary>
+        void StopBrush(ZoomModeEnum zoomMode, ManipulationCompletedEventArgs args);
     }
 }

@@ -6,6 +6,7 @@ using Common.Core.Models.Image;
 using Common.Core.Models.Layers;
 using Common.Core.Models.Zoom.Points;
 using Common.Core.Providers;
+using Common.ImageView.Models;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces;

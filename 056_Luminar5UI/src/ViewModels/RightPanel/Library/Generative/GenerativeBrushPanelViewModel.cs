@@ -3,6 +3,7 @@ using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.Core.Models.Zoom.Points;
 using Common.Cursors.DynamicCursors;
+using Common.ImageView.Models;
 using Common.Infrastructure;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Enums.Cursors;
@@ -51,6 +52,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
         private readonly DynamicRoundCursor _roundCursor;
 
         private ImagePoint _lastPoint;
+
+        private ImagePoint _lastDrawnPoint;
 
         private bool _maskExists;
 
@@ -301,9 +304,11 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
                 ControlType = NavigationToViewEnum.GenAdd,
                 IsCanQuickCompare = true,
                 IsCanSplitCompare = false,
-                StartDraw = OnStartDraw,
-                StopDraw = OnStopDraw,
-                Drawing = OnDrawing
+                // The control settings' callbacks take points and end a stroke without them: the
+                // stroke's last point is the last one drawn.
+                StartDraw = point => OnStartDraw(point),
+                StopDraw = () => OnStopDraw(new[] { _lastDrawnPoint }),
+                Drawing = point => OnDrawing(_lastDrawnPoint = point)
             };
         }
 

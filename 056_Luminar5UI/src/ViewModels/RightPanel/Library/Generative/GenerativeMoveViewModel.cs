@@ -154,7 +154,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
             if (args.Source is Control sendControl)
             {
                 var sendSource = (FrameworkElement)sendControl;
-                var glImageControl = sendSource.FindChild("GlImageControl");
+                var glImageControl = sendSource.FindChild("GlImageControl") as FrameworkElement;
                 if (glImageControl != null)
                 {
                     Point mousePosition = args.GetPosition(glImageControl);

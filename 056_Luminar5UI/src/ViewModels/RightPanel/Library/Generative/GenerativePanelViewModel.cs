@@ -7,6 +7,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
     using Common.Infrastructure.Common.Extensions;
     using Common.Infrastructure.Enums;
     using Common.Infrastructure.Events.LicenseEvents;
+    using Common.Infrastructure.Events.WebEvents;
     using Common.Infrastructure.Interfaces;
     using Common.Infrastructure.Interfaces.Base.Commands;
     using Common.Infrastructure.Interfaces.Filters;

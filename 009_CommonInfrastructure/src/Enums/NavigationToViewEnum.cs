@@ -411,5 +411,9 @@ namespace Common.Infrastructure.Enums
         TrainedAiLooks,
         VignetteView,
         WBandShiftView,
+        /// The generative tools' image controls: the erase and swap brush, the expand frame.
+        /// </summary>
+        GenAdd = 300,
+        GenerativeXpand = 301,
     }
 }

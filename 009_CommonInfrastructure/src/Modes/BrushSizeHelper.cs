@@ -3,12 +3,20 @@ using System;
 namespace Common.Infrastructure.Modes
 {
     /// <summary>
-    /// Steps a brush's size (in screen pixels) up and down within its range.
+    /// Steps a brush size up and down (buttons, shortcuts, the mouse wheel) and keeps it within the
+    /// tool's bounds.
     /// </summary>
     public class BrushSizeHelper
     {
+        private const int DefaultMinBrushSize = 1;
+        private const int DefaultMaxBrushSize = 500;
+
+        public int MinBrushSize { get; }
+
+        public int MaxBrushSize { get; }
+
         public BrushSizeHelper()
-            : this(10, 200)
+            : this(DefaultMinBrushSize, DefaultMaxBrushSize)
         {
         }
 
@@ -18,16 +26,12 @@ namespace Common.Infrastructure.Modes
             MaxBrushSize = maxBrushSize;
         }
 
-        public int MinBrushSize { get; }
+        public int IncreaseBrushSize(int size, int delta) => ChangeBrushSize(size, Math.Abs(delta));
 
-        public int MaxBrushSize { get; }
-
-        public int IncreaseBrushSize(int size, int step) => ChangeBrushSize(size, Math.Abs(step));
-
-        public int DecreaseBrushSize(int size, int step) => ChangeBrushSize(size, -Math.Abs(step));
+        public int DecreaseBrushSize(int size, int delta) => ChangeBrushSize(size, -Math.Abs(delta));
 
         /// <summary>
-        /// The size moved by the delta, kept within the range.
+        /// The size moved by the delta (negative: smaller), kept within the bounds.
         /// </summary>
         public int ChangeBrushSize(int size, int delta) => Math.Clamp(size + delta, MinBrushSize, MaxBrushSize);
     }

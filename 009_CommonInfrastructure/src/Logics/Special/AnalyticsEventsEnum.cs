@@ -244,5 +244,21 @@ namespace Common.Infrastructure.Logics.Special
         StepCollapsed = 554,
         StepCollapsedWithModifications = 555,
         used_mask_type = 556,
+
+        /// <summary>
+        /// The generative tools' panels.
+        /// </summary>
+        NeoPanel_OpenedGenerativeFillPanel = 600,
+        NeoPanel_ExportedGenerativeFill = 601,
+        GenRemoveClickedReset = 602,
+        GenRemoveClickedSelect = 603,
+        GenRemoveClickedDeselect = 604,
+        GenRemoveClickedApply = 605,
+        GenExpand_Apply = 606,
+        ViewEdit = 607,
+        InfoWhatsThis = 608,
+        Undo = 609,
+        Redo = 610,
+        Remove = 611,
     }
 }

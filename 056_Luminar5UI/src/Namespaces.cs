@@ -210,3 +210,7 @@ namespace Luminar5.UI.Native
     {
     }
 }
+
+namespace Luminar5.UI.Command
+{
+}

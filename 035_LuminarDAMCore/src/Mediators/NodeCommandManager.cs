@@ -37,6 +37,11 @@ namespace Luminar.DAM.Core.Mediators
         /// </summary>
         public FolderCommandMediator LocateFolder { get; } = new FolderCommandMediator();
 
+        /// <summary>
+        /// Creates a folder inside the selected folder.
+        /// </summary>
+        public CommandMediator CreateSubFolder { get; } = new CommandMediator();
+
         public CommandMediator GoToFolder { get; } = new CommandMediator();
         public CommandMediator GoToDayNode { get; } = new CommandMediator();
     }

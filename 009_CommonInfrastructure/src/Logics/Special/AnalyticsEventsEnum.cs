@@ -216,5 +216,6 @@ namespace Common.Infrastructure.Logics.Special
         EditTabUsageAtStart = 454,
         PresetTabUsageAtStart = 455,
         Generative_CreditsFeedback = 456,
+        UIAccess = 520,
     }
 }

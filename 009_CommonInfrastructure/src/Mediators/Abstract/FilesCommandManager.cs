@@ -27,6 +27,16 @@ namespace Common.Infrastructure.Mediators.Abstract
         public CommandMediator SmugMug { get; } = new CommandMediator();
 
         /// <summary>
+        /// Export again with the previous export's settings, and the quick exports of a fixed
+        /// format and quality; whoever runs the export handles these.
+        /// </summary>
+        public CommandMediator ExportWithPreviousParameters { get; } = new CommandMediator();
+        public CommandMediator ExportJPEG100 { get; } = new CommandMediator();
+        public CommandMediator ExportJPEG80 { get; } = new CommandMediator();
+        public CommandMediator ExportTIFF16 { get; } = new CommandMediator();
+        public CommandMediator ExportTIFF8 { get; } = new CommandMediator();
+
+        /// <summary>
         /// Show the workspaces' and the presets' folders; whoever keeps them handles these.
         /// </summary>
         public CommandMediator OpenWorkspacesFolder { get; } = new CommandMediator();

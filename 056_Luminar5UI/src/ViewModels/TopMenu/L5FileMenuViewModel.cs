@@ -82,7 +82,7 @@ namespace Luminar5.UI.ViewModels.TopMenu
             {
                 // Wraps the shared node command once; RaiseCommandsCanExecute refreshes this
                 // cached instance, so it must not be rebuilt per get.
-                return _newAlbumCommand ??= _nodeCommands.CreateCollection.ToDelegateCommand();
+                return _newAlbumCommand ??= _nodeCommands.CreateCollection.ToDelegateCommand(null);
             }
         }
 

@@ -1,0 +1,232 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using Common.Core.Interfaces;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.Navigation;
+using Common.Infrastructure.Events.WebEvents;
+using Common.Infrastructure.Interfaces;
+using Common.Infrastructure.Interfaces.Models;
+using Common.Infrastructure.Logics;
+using Common.Infrastructure.Mediators;
+using Common.MVVM.Helper;
+using Common.Web.Licensing;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Interfaces.Managers;
+using Luminar5.UI.Models.Factories;
+using Prism.Events;
+
+namespace Luminar5.UI.Models
+{
+    /// <summary>
+    /// The main content's navigation in this version: the module's view made by the navigation
+    /// factory, the image strip, the web pages shown over the content, the licence screens shown
+    /// before the first activated view, and closing.
+    /// </summary>
+    public class L5NavigationModel : INavigationModel
+    {
+        private readonly L5NavigationFactory _navigationFactory;
+        private readonly IEventAggregator _eventAggregator;
+        private readonly IDispatcher _dispatcher;
+        private readonly MainContainer _mainContainer;
+        private readonly IDAMPanelsVisibilityManager _panelsVisibilityManager;
+        private readonly ILicenseChecker _licenseChecker;
+
+        private FrameworkElement _currentView;
+        private object _currentStripeViewModel;
+        private bool _isAppClosing;
+
+        /// <summary>
+        /// Set while a licence screen is shown at start; SetFirstActivatedView completes it.
+        /// </summary>
+        private TaskCompletionSource<bool> _tcs;
+
+        public event Action<object> CurrentViewChanged;
+        public event Action<object> CurrentLeftPanelViewModelChanged;
+        public event Action<object> CurrentStripeViewModelChanged;
+        public event Action<IView> WebViewChanged;
+        public event Func<NavigationToViewEnum, Task> NavigationStarted;
+
+        public L5NavigationModel(L5NavigationFactory navigationFactory, IEventAggregator eventAggregator, IDispatcher dispatcher,
+            MainContainer mainContainer, IDAMPanelsVisibilityManager panelsVisibilityManager, ILicenseChecker licenseChecker)
+        {
+            _navigationFactory = navigationFactory;
+            _eventAggregator = eventAggregator;
+            _dispatcher = dispatcher;
+            _mainContainer = mainContainer;
+            _panelsVisibilityManager = panelsVisibilityManager;
+            _licenseChecker = licenseChecker;
+
+            _eventAggregator.GetEvent<NavigationToModuleEvent>().Subscribe(OnNavigationToModule, ThreadOption.PublisherThread, true);
+            _eventAggregator.GetEvent<ShowWebScreen>().Subscribe(OnShowWebScreen, ThreadOption.UIThread, true);
+            CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands.Close.ActionExecute = Close;
+        }
+
+        public void InitViewModels()
+        {
+            _navigationFactory.InitViewModels();
+            RaiseStripeViewModelChanged(_navigationFactory.GetStripeViewModel());
+        }
+
+        /// <summary>
+        /// An activated licence goes straight on. Otherwise the window is shown with the licence
+        /// screen that the licence type needs, and the call waits until SetFirstActivatedView.
+        /// </summary>
+        public async Task<bool> ShowActivationViewAsync(LicenseTypeEnum licenseType)
+        {
+            if (licenseType == LicenseTypeEnum.Activated)
+            {
+                return true;
+            }
+
+            DisplayApplicationHelper.ShowApplication();
+            _tcs = new TaskCompletionSource<bool>();
+            await NavigationManager.Instance.NavigateToModuleAsync(GetLicenseView(licenseType)).KeepContext();
+            return await _tcs.Task.FreeContext();
+        }
+
+        /// <summary>
+        /// During a trial the trial screen is shown until SetFirstActivatedView; returns whether it
+        /// was shown.
+        /// </summary>
+        public async Task<bool> ShowTrialViewAsync()
+        {
+            if (!_licenseChecker.IsTrial)
+            {
+                return false;
+            }
+
+            DisplayApplicationHelper.ShowApplication();
+            _tcs = new TaskCompletionSource<bool>();
+            await NavigationManager.Instance.NavigateToModuleAsync(NavigationToViewEnum.TrialInfo).KeepContext();
+            await _tcs.Task.FreeContext();
+            return true;
+        }
+
+        /// <summary>
+        /// The tutorial's notice is shown by the tutorial itself in this version.
+        /// </summary>
+        public void ShowTutorialNotification()
+        {
+        }
+
+        /// <summary>
+        /// Opens the editor's image view (the right panel shows the library, edit or presets panel
+        /// kept in the settings) and releases a start that waits behind a licence screen.
+        /// </summary>
+        public void SetFirstActivatedView()
+        {
+            NavigationManager.Instance.NavigateToModuleAsync(NavigationToViewEnum.SingleImageEdit).DontAwait();
+            _tcs?.TrySetResult(true);
+        }
+
+        public void ChangePanelVisibilityOnModuleChanged()
+        {
+            RaiseStripeViewModelChanged(_navigationFactory.GetStripeViewModel());
+        }
+
+        /// <summary>
+        /// Closes the catalogue once, then the main window, which ends the program.
+        /// </summary>
+        public void Close()
+        {
+            if (_isAppClosing)
+            {
+                return;
+            }
+
+            _isAppClosing = true;
+            _mainContainer.CloseCurrentCatalogAsync()
+                .ContinueWith(_ => DisplayApplicationHelper.CloseApplication(), TaskScheduler.Default).DontAwait();
+        }
+
+        private static NavigationToViewEnum GetLicenseView(LicenseTypeEnum licenseType)
+        {
+            return licenseType switch
+            {
+                LicenseTypeEnum.Trial => NavigationToViewEnum.TrialInfo,
+                LicenseTypeEnum.Offline => NavigationToViewEnum.TrialInfo,
+                LicenseTypeEnum.Expired => NavigationToViewEnum.SubscriptionOverdue,
+                _ => NavigationToViewEnum.LoginRequest
+            };
+        }
+
+        private void OnNavigationToModule(NavigationToViewEnum mode)
+        {
+            _dispatcher.Invoke(() => NavigateToModuleAsync(mode).DontAwaitLogError());
+        }
+
+        /// <summary>
+        /// The new view is made first, the old one is left, the new one entered and shown, and
+        /// the panels follow the module. A module that has no view of its own keeps the current
+        /// view.
+        /// </summary>
+        private async Task NavigateToModuleAsync(NavigationToViewEnum mode)
+        {
+            if (NavigationStarted != null)
+            {
+                await NavigationStarted.Invoke(mode).KeepContext();
+            }
+
+            FrameworkElement view = _navigationFactory.GetImageModeView(mode);
+            if (view != null && view != _currentView)
+            {
+                await CallOnNavigateFromAsync(_currentView).KeepContext();
+                CallOnNavigateTo(view);
+                _currentView = view;
+                CurrentViewChanged?.Invoke(view);
+            }
+
+            _panelsVisibilityManager.OnNavigateToModule(mode);
+        }
+
+        /// <summary>
+        /// This version's views read the open image from the composer storage, so no document is
+        /// handed on.
+        /// </summary>
+        private static void CallOnNavigateTo(FrameworkElement view)
+        {
+            switch (view.DataContext)
+            {
+                case INavigateAwareAsync navigateAwareAsync:
+                    navigateAwareAsync.OnNavigateTo(null);
+                    break;
+                case INavigateAware navigateAware:
+                    navigateAware.OnNavigateTo(null);
+                    break;
+            }
+        }
+
+        private static async Task CallOnNavigateFromAsync(FrameworkElement view)
+        {
+            switch (view?.DataContext)
+            {
+                case INavigateAwareAsync navigateAwareAsync:
+                    await navigateAwareAsync.OnNavigateFromAsync().KeepContext();
+                    break;
+                case INavigateAware navigateAware:
+                    navigateAware.OnNavigateFrom();
+                    break;
+            }
+        }
+
+        private void OnShowWebScreen(WebScreenType type)
+        {
+            IView view = type == WebScreenType.Referral
+                ? _navigationFactory.GetReferralPageView()
+                : _navigationFactory.GetMembershipPageView();
+            WebViewChanged?.Invoke(view);
+        }
+
+        private void RaiseStripeViewModelChanged(object stripeViewModel)
+        {
+            if (_currentStripeViewModel != stripeViewModel)
+            {
+                _currentStripeViewModel = stripeViewModel;
+                CurrentStripeViewModelChanged?.Invoke(stripeViewModel);
+            }
+        }
+    }
+}

@@ -214,3 +214,23 @@ namespace Luminar5.UI.Native
 namespace Luminar5.UI.Command
 {
 }
+
+namespace Common.Infrastructure.Events.Menu
+{
+}
+
+namespace Common.Infrastructure.Localization.Interface
+{
+}
+
+namespace Common.Infrastructure.Translation
+{
+}
+
+namespace Common.Localizer.Extensions
+{
+}
+
+namespace Common.Web.Dialogs.Activation
+{
+}

@@ -9,5 +9,9 @@ namespace Common.Infrastructure.Enums
         SingleImage = 1,
         List,
         ImageView,
+        /// <summary>
+        /// The catalogue's library panel.
+        /// </summary>
+        MyLibrary,
     }
 }

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
+using Common.Infrastructure.Mediators;
 using Prism.Events;
 
 namespace Common.Infrastructure.Logics
@@ -71,6 +72,20 @@ namespace Common.Infrastructure.Logics
         public Task NavigateToPreviousModuleAsync()
         {
             return NavigateToModuleAsync(_previousModule);
+        }
+
+        /// <summary>
+        /// Shows the view mode given; the library is shown through the panels' ShowLibrary command,
+        /// as the top toolbar's library button does.
+        /// </summary>
+        public Task NavigateToViewModeAsync(ViewModesEnum viewMode)
+        {
+            if (viewMode == ViewModesEnum.MyLibrary)
+            {
+                CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().PanelsVisibilityCommands.ShowLibrary.Execute();
+            }
+
+            return Task.CompletedTask;
         }
 
         public bool IsNotCropMode() => !IsCurrentModule(NavigationToViewEnum.Crop);

@@ -65,6 +65,7 @@ namespace Luminar.DAM.Core.Interfaces
         bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
         bool AlwaysApplyWithoutProOnPreset { get; set; }
         bool IsHdrMergeAnimationNeeded { get; set; }
+        bool IsMobileToDesktopBannerShowed { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

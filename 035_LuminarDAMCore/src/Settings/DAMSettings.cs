@@ -236,6 +236,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsHdrMergeAnimationNeeded = value; _stateSettings.Save(); }
         }
 
+        public bool IsMobileToDesktopBannerShowed
+        {
+            get => _stateSettings.IsMobileToDesktopBannerShowed;
+            set { _stateSettings.IsMobileToDesktopBannerShowed = value; _stateSettings.Save(); }
+        }
+
         public bool IsFocusStackingAnimationNeeded
         {
             get => _stateSettings.IsFocusStackingAnimationNeeded;

@@ -78,6 +78,7 @@ namespace Luminar.DAM.Core.Settings
         public bool AlwaysApplyWithoutProFeatureOnExport { get => _data.AlwaysApplyWithoutProFeatureOnExport; set => _data.AlwaysApplyWithoutProFeatureOnExport = value; }
         public bool AlwaysApplyWithoutProOnPreset { get => _data.AlwaysApplyWithoutProOnPreset; set => _data.AlwaysApplyWithoutProOnPreset = value; }
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
+        public bool IsMobileToDesktopBannerShowed { get => _data.IsMobileToDesktopBannerShowed; set => _data.IsMobileToDesktopBannerShowed = value; }
         public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
         public bool IsUpscaleAnimationNeeded { get => _data.IsUpscaleAnimationNeeded; set => _data.IsUpscaleAnimationNeeded = value; }
         public bool IsUpdateAvailable { get => _data.IsUpdateAvailable; set => _data.IsUpdateAvailable = value; }
@@ -184,6 +185,7 @@ namespace Luminar.DAM.Core.Settings
             public bool IsSurveyCompleted { get; set; }
             public bool IsHistogramVisible { get; set; }
             public bool IsHdrMergeAnimationNeeded { get; set; } = true;
+            public bool IsMobileToDesktopBannerShowed { get; set; }
             public bool IsFocusStackingAnimationNeeded { get; set; } = true;
             public bool IsUpscaleAnimationNeeded { get; set; } = true;
             public bool IsPanoramaAnimationNeeded { get; set; } = true;

@@ -105,6 +105,10 @@ namespace Luminar.DAM.Core.Settings
         /// Whether the HDR merge and focus stacking panels still play their one-time animation.
         /// </summary>
         bool IsHdrMergeAnimationNeeded { get; set; }
+        /// <summary>
+        /// Whether the cloud popup's banner for the mobile app was closed.
+        /// </summary>
+        bool IsMobileToDesktopBannerShowed { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

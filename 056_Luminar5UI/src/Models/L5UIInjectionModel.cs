@@ -59,6 +59,8 @@ using Luminar5.UI.ViewModels.TopToolBar;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Core.Models.Picker;
+using Common.Web.Cloud;
+using Common.Web.Cloud.Interfaces;
 using Luminar.Core.Interfaces.Tutorial;
 using Luminar.Filters.Interfaces;
 using Luminar.Filters.Tabs;
@@ -119,6 +121,9 @@ namespace Luminar5.UI.Models
       container.RegisterSingleton<IViewModelsLocator, L5ViewModelsLocator>();
 
       container.RegisterSingleton<ITopToolbarViewModel, TopToolbarViewModel>();
+      // One reporter: the cloud sync reports the storage's size through it, the toolbar's cloud
+      // popup hears it.
+      container.RegisterSingletons<ICloudSizeReporter, ICloudSizeNotifier, CloudSizeReporter>();
 
       container.RegisterSingleton<IAiAssistantViewModel, AiAssistantViewModel>();
 

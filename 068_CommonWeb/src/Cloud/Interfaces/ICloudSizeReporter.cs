@@ -1,15 +1,11 @@
-using System;
-
 namespace Common.Web.Cloud.Interfaces
 {
     /// <summary>
     /// Tells how much of the cloud storage the user has and uses, in gigabytes, each time the
     /// cloud says so.
     /// </summary>
-    public interface ICloudSizeReporter
+    public interface ICloudSizeReporter : ICloudSizeNotifier
     {
-        event Action<double, double> StorageSizeUpdateReceived;
-
         void RaiseStorageSizeUpdateReceived(double memoryLimit, double usedMemory);
     }
 }

@@ -260,5 +260,6 @@ namespace Common.Infrastructure.Logics.Special
         Undo = 609,
         Redo = 610,
         Remove = 611,
+        UIAccess = 520,
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the client of the maker's account web service (Common.Web.Helpers.EvderiaAPIHelper),
-// whose server is not to be had here: it knows no user, offers no survey or score, and survey interactions and votes are written to
+// whose server is not to be had here: it knows no user, offers no survey, score or marketplace arrivals, and survey interactions and votes are written to
 // the log instead of being sent.
 using System.Threading.Tasks;
 using Common.Infrastructure.Logics.Loggers;
@@ -39,6 +39,14 @@ namespace Common.Web.Helpers
         public Task<bool> GetShowNps()
         {
             return Task.FromResult(false);
+        }
+
+        /// <summary>
+        /// The marketplace's new arrivals (JSON) for the user; the server is not here, so none.
+        /// </summary>
+        public Task<string> GetMarketplaceArrivalsJson(string userToken)
+        {
+            return Task.FromResult<string>(null);
         }
 
         public Task SendVote(int rating)

@@ -105,5 +105,13 @@ namespace Common.Core.Interfaces
 		/// Обновление информации об состоянии картинки (ширина, высота, разрядность, ICC профиль)
 		/// </summary>
 		void UpdateImageStateInfo();
+
+		/// <summary>
+		/// Shows the preview of the presets under the pointer in place of the image, while the
+		/// presets panel is open; HidePreview shows the image again.
+		/// </summary>
+		void ShowPreview();
+
+		void HidePreview();
 	}
 }

@@ -155,6 +155,27 @@ namespace Common.Core.Managers
             RaiseClearView();
         }
 
+        /// <summary>
+        /// Raised with true when the presets' preview is to be shown in place of the image, and
+        /// with false when the image is to be shown again.
+        /// </summary>
+        public event Action<bool> PreviewVisibilityChanged;
+
+        public bool IsPreviewVisible { get; private set; }
+
+        public void ShowPreview() => SetPreviewVisible(true);
+
+        public void HidePreview() => SetPreviewVisible(false);
+
+        private void SetPreviewVisible(bool isVisible)
+        {
+            if (IsPreviewVisible != isVisible)
+            {
+                IsPreviewVisible = isVisible;
+                PreviewVisibilityChanged?.Invoke(isVisible);
+            }
+        }
+
         public void RaiseClearView()
         {
             ImageOriginalChanged?.Invoke(null);

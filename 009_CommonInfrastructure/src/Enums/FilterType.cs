@@ -154,6 +154,10 @@ namespace Common.Infrastructure.Enums
         BokehNew,
         Levels,
 
+        // The applied preset, as the edits panel and the presets panel's model name it (056).
+        Templates,
+        Preset = Templates,
+
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,
         Error = Unknown,

@@ -329,5 +329,11 @@ namespace Common.Infrastructure.Enums
         ImageListDAM = Gallery,
         Presets = Preset,
         Slides = MakeSlideshowView,
+
+        // The applied preset's step in the edits panel (056).
+        PresetHistoryStep = 283,
+
+        // The view that moves, scales and turns the current layer (056).
+        ImageTransformation = 284,
     }
 }

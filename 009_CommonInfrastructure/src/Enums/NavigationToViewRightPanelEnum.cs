@@ -24,6 +24,7 @@ namespace Common.Infrastructure.Enums
         Template,
         MessagesPanel,
         Presets,
+        RetouchTools = 22,
         DevelopPanel = Develop,
         EditPanel = Edit
     }

@@ -18,6 +18,11 @@ namespace Common.Infrastructure.Interfaces
 
         string GetMorePresets { get; }
 
+        /// <summary>
+        /// The shop page of presets, where the presets panel's "get more" goes.
+        /// </summary>
+        string BuyTemplates => GetMorePresets;
+
         string LoadImageMorePresets { get; }
 
         string LoadImageTutorial { get; }

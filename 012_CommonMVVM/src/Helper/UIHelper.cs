@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
@@ -63,6 +65,59 @@ namespace Common.MVVM.Helper
                     return found;
 
                 T foundBelow = FindChild<T>(child);
+                if (foundBelow != null)
+                    return foundBelow;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Waits until an element of the program's windows is a TControl whose DataContext is a
+        /// TDataContext that the predicate accepts, and gives it; null when none appears within
+        /// the timeout (in milliseconds). The windows are searched on the UI thread, again every
+        /// tenth of a second.
+        /// </summary>
+        public static async Task<TControl> FindChildAsync<TControl, TDataContext>(Func<TDataContext, TControl, bool> predicate, int timeout)
+            where TControl : FrameworkElement
+        {
+            var application = Application.Current;
+            if (application == null)
+                return null;
+
+            var deadline = DateTime.UtcNow.AddMilliseconds(timeout);
+            while (true)
+            {
+                var found = await application.Dispatcher.InvokeAsync(() =>
+                {
+                    foreach (Window window in application.Windows)
+                    {
+                        var control = FindChild(window, predicate);
+                        if (control != null)
+                            return control;
+                    }
+
+                    return null;
+                });
+
+                if (found != null || DateTime.UtcNow >= deadline)
+                    return found;
+
+                await Task.Delay(100).ConfigureAwait(false);
+            }
+        }
+
+        private static TControl FindChild<TControl, TDataContext>(DependencyObject parent, Func<TDataContext, TControl, bool> predicate)
+            where TControl : FrameworkElement
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is TControl control && control.DataContext is TDataContext dataContext && predicate(dataContext, control))
+                    return control;
+
+                TControl foundBelow = FindChild(child, predicate);
                 if (foundBelow != null)
                     return foundBelow;
             }

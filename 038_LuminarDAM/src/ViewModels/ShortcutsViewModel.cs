@@ -609,6 +609,8 @@ namespace Luminar.DAM.ViewModels
                 _eventAggregator.GetEvent<SpaceKeyUpEvent>().Publish();
             }
 
+            _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(isPressed);
+
             // The view switch fires on release, after SpaceKeyUpEvent has been published.
             if (!isPressed && SwitchView.CanExecute())
             {

@@ -5,6 +5,26 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class MatrixData
 {
+    /// <summary>
+    /// The identity: no move, scale or turn.
+    /// </summary>
+    public MatrixData()
+    {
+    }
+
+    /// <summary>
+    /// The values in the order of a WPF matrix.
+    /// </summary>
+    public MatrixData(double m11, double m12, double m21, double m22, double offsetX, double offsetY)
+    {
+        M11 = m11;
+        M12 = m12;
+        M21 = m21;
+        M22 = m22;
+        OffsetX = offsetX;
+        OffsetY = offsetY;
+    }
+
     public double M11 { get; set; } = 1;
 
     public double M12 { get; set; }

@@ -6,5 +6,10 @@ namespace Common.Core.Interfaces.ImageView
     public interface IImageView
     {
         IImageViewModel ViewModel { get; }
+
+        /// <summary>
+        /// Raises the event on the view, as an element does (a tool hands on the wheel this way).
+        /// </summary>
+        void RaiseEvent(System.Windows.RoutedEventArgs e);
     }
 }

@@ -25,6 +25,8 @@ namespace Common.Infrastructure.Common.Extensions
 
         public static ConfiguredTaskAwaitable<T> KeepContext<T>(this Task<T> task) => task.ConfigureAwait(true);
 
+        public static ConfiguredValueTaskAwaitable KeepContext(this ValueTask task) => task.ConfigureAwait(true);
+
         /// <summary>
         /// Lets the task run on without waiting; its failure is observed and dropped.
         /// </summary>

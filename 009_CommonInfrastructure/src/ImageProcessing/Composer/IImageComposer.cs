@@ -385,5 +385,20 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void ExportCurrentImageToDNG(string path, int rating, System.Threading.CancellationTokenSource tokenSource = null);
 
+        /// <summary>
+        /// The amount of the preset applied to the image, or none when no preset is applied.
+        /// </summary>
+        float? GetPresetAmount();
+
+        /// <summary>
+        /// Keeps the current state, to which a preset's undo goes back.
+        /// </summary>
+        void CacheCurrentState();
+
+        /// <summary>
+        /// Fits the vignette made after the crop to the layer's new placement.
+        /// </summary>
+        void UpdatePostCropVignette(string layerId);
+
     }
 }

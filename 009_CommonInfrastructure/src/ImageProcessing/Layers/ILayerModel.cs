@@ -150,5 +150,31 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void FlipVertically();
 
         void SetBlendMode(IMiplBlendMode miplBlendMode);
+
+        /// <summary>
+        /// Raised when the layer is reset, and with the layer's new placement when it is moved,
+        /// scaled or turned (none when it is to be read again from the layer).
+        /// </summary>
+        event Action Reset;
+
+        event Action<System.Windows.Media.Matrix?> TransformChanged;
+
+        /// <summary>
+        /// The layer's placement over the image, and the one it has before it is moved.
+        /// </summary>
+        MatrixData GetTransform();
+
+        MatrixData GetDefaultTransform();
+
+        /// <summary>
+        /// Places the layer; raises no TransformChanged, which RaiseTransformChanged does.
+        /// </summary>
+        void SetTransform(MatrixData matrixData);
+
+        void RaiseTransformChanged(System.Windows.Media.Matrix transform);
+
+        void SetAutoScale(ScaleMode scaleMode);
+
+        ScaleMode GetOriginalScaleMode();
     }
 }

@@ -216,5 +216,19 @@ namespace Common.Infrastructure.Logics.Special
         EditTabUsageAtStart = 454,
         PresetTabUsageAtStart = 455,
         Generative_CreditsFeedback = 456,
+        // The presets panel's events (056).
+        Presets_Button_Clicked = 5600,
+        TemplateDetails = 5601,
+        TemplateCategoryDetail = 5602,
+        TemplateApplyRecomendedPro = 5603,
+        TemplateAddFavorites = 5604,
+        TemplateRemoveFavorites = 5605,
+        TemplateRemove = 5606,
+        ShowMarketplaceTemplate = 5607,
+        ReopenedSectionFromIngredientsCategory = 5608,
+        FreemiumMarketplaceTemplateShowMoreTemplatesButton = 5609,
+        VisitMarketplaceShop_from_Templates_Panel = 5610,
+        Tutorial_MyCollection_RestorePresetsFromInstallationDirectory = 5611,
+        Button_Exec_RightTemplatesBuyTemplatesSelected = 5612,
     }
 }

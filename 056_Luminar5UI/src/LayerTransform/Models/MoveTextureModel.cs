@@ -4,6 +4,7 @@ using Common.Core.Interfaces.ImageView;
 using Common.Core.Interfaces.Texture;
 using Common.Core.Models.Image;
 using Common.ImageProcessing.Primitives;
+using Common.ImageView.Models;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;

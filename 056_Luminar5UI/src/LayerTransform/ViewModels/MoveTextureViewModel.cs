@@ -144,6 +144,8 @@ namespace Luminar5.UI.LayerTransform.ViewModels
             _eventAggregator.GetEvent<GlobalEvents.TopToolbarEnabledEvents.QuickCompareEnabled>().Publish(true);
         }
 
+        void INavigateAware.OnNavigateTo(IImageDocument document) => OnNavigateTo();
+
         public void OnNavigateFrom()
         {
             // Cleared first so frame changes raised during teardown don't write to the layer.

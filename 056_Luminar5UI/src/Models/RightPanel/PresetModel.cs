@@ -32,6 +32,8 @@ namespace Luminar5.UI.Models.RightPanel
             return Task.CompletedTask;
         }
 
+        void INavigateAwareAsync.OnNavigateTo(IImageDocument document) => OnNavigateToAsync();
+
         public Task OnNavigateFromAsync()
         {
             return Task.CompletedTask;

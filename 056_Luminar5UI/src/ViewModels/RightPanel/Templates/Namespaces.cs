@@ -15,6 +15,10 @@ namespace Common.Core.Interfaces.Tutorial.ToolTips
     }
 }
 
+namespace Common.Infrastructure.ImageProcessing.Transformations
+{
+}
+
 namespace Common.Infrastructure.Interfaces.ImageProcessing
 {
     internal static class NamespaceHolder

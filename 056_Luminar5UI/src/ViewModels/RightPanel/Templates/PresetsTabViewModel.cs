@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Common.Core.Events;
 using Common.Core.Interfaces.Tutorial.ToolTips;
 using Common.Infrastructure;
@@ -39,6 +40,7 @@ using Common.Settings.FeaturesDiscoverability;
 using Common.Settings.Freemium;
 using Prism.Commands;
 using Prism.Events;
+using DocumentEvents = Common.Core.Events.DocumentEvents;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Templates
 {
@@ -169,7 +171,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
 		{
 			// Refreshes the preview amount of the template selected before the reset, before
 			// selection moves to the preset named in presetInfo.
-			_templateStorage.GetAllTemplates().FirstOrDefault(t => t.IsSelected)?.UpdatePreviewAmount(_composerStorage.CurrentImageComposer?.ImageGuid);
+			_templateStorage.GetAllTemplates().FirstOrDefault(t => t.IsSelected)?.UpdatePreviewAmount(_composerStorage.CurrentImageComposer?.ImageGuid, CancellationToken.None, BaseTemplateViewModel.MiplDefaultAmount);
 			ChangePresetSelection(presetInfo);
 		}
 

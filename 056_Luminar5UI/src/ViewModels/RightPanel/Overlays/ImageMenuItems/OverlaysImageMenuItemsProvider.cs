@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Common.Core.Interfaces.Textures;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Extensions;
@@ -37,9 +39,9 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.ImageMenuItems
         {
             // Children are rebuilt from the manager each time the menu opens, so added or removed
             // overlays show up and check marks match the current selection.
-            _selectLayerMenuItem.Children = GetOverlaysList();
+            _selectLayerMenuItem.Children = GetOverlaysList().ToList();
 
-            return new CommonMenuItem[]
+            return new ICommonMenuItem[]
             {
                 _selectLayerMenuItem,
                 new SelectableMenuItem(TranslatorExtension.Translate("Duplicate"), _overlaysCommandProvider.DuplicateCommand),

@@ -124,8 +124,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.Base
             TemplateCollectionModel = templateCollectionModel;
             IsFavorite = TemplateCollectionModel.IsFavorite;
             // A collection with no children list counts as neither membership nor purchased.
-            IsXMembership = TemplateCollectionModel.Children?.Any(x => x.TemplateType == TemplateType.Membership) ?? false;
-            IsPurchased = TemplateCollectionModel.Children?.Any(x => x.TemplateType == TemplateType.Marketplace) ?? false;
+            IsXMembership = TemplateCollectionModel.Children?.Any(x => x.TemplateType == TemplateType.XMembership) ?? false;
+            IsPurchased = TemplateCollectionModel.Children?.Any(x => x.TemplateType == TemplateType.Purchased) ?? false;
             RaisePropertyChanged(nameof(IsContextMenuVisible));
             TemplateCollectionModel.IsFavoriteChanged += OnIsFavoriteChanged;
             CollectionContextMenuItems = GetContextMenuItems();

@@ -31,7 +31,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.Navigation
         public async Task NavigateToTemplateAsync(INewTemplateModel templateModel)
         {
             if (templateModel != null 
-                && !templateModel.GetIs(TemplateType.Promo) 
+                && !templateModel.IsPromo 
                 && templateModel.GetIs(TemplateType.Default))
             {
                 // Navigate raises an event, so it would do nothing if the tabs page has not yet

@@ -611,6 +611,8 @@ namespace Luminar.DAM.ViewModels
                 _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(false);
             }
 
+            _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(isPressed);
+
             // The view switch fires on release, after SpaceKeyUpEvent has been published.
             if (!isPressed && SwitchView.CanExecute())
             {

@@ -154,10 +154,6 @@ namespace Common.Infrastructure.Enums
         BokehNew,
         Levels,
 
-        // The applied preset, as the edits panel and the presets panel's model name it (056).
-        Templates,
-        Preset = Templates,
-
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,
         Error = Unknown,
@@ -177,5 +173,8 @@ namespace Common.Infrastructure.Enums
         RadialGradient,
         SupresLocal,
         Templates,
+
+        // The applied preset, as the presets panel's model names it (056).
+        Preset = Templates,
     }
 }

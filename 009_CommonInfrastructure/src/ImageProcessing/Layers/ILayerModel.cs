@@ -178,12 +178,9 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void SetBlendMode(IMiplBlendMode miplBlendMode);
 
         /// <summary>
-        /// Raised when the layer is reset, and with the layer's new placement when it is moved,
-        /// scaled or turned (none when it is to be read again from the layer).
+        /// Raised when the layer is reset (the layer model's TransformChanged tells its new placement).
         /// </summary>
         event Action Reset;
-
-        event Action<System.Windows.Media.Matrix?> TransformChanged;
 
         /// <summary>
         /// The layer's placement over the image, and the one it has before it is moved.
@@ -193,11 +190,9 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         MatrixData GetDefaultTransform();
 
         /// <summary>
-        /// Places the layer; raises no TransformChanged, which RaiseTransformChanged does.
+        /// Places the layer; raises no TransformChanged, which the layer's RaiseTransformChanged does.
         /// </summary>
         void SetTransform(MatrixData matrixData);
-
-        void RaiseTransformChanged(System.Windows.Media.Matrix transform);
 
         void SetAutoScale(ScaleMode scaleMode);
 

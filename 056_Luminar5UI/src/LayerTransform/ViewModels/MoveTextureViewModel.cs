@@ -18,6 +18,7 @@ using Common.Transformation.Control.Events;
 using Common.UI.Events.KeyDownEvents;
 using Common.UI.Extensions;
 using Prism.Commands;
+using Luminar5.Core.Layers;
 using Luminar5.UI.LayerTransform.Models;
 using Prism.Events;
 using GlobalEvents = Common.Infrastructure.Events;
@@ -192,7 +193,7 @@ namespace Luminar5.UI.LayerTransform.ViewModels
         {
             _subscribedLayer = _composerStorage.CurrentImageComposer?.CurrentLayer;
             _subscribedLayer.Reset += SetDefaultTransform;
-            _subscribedLayer.TransformChanged += OnTransformChanged;
+            ((LayerModel)_subscribedLayer).TransformChanged += OnTransformChanged;
         }
 
         private void UnsubscribeFromLayerEvents()
@@ -200,7 +201,7 @@ namespace Luminar5.UI.LayerTransform.ViewModels
             if (_subscribedLayer != null)
             {
                 _subscribedLayer.Reset -= SetDefaultTransform;
-                _subscribedLayer.TransformChanged -= OnTransformChanged;
+                ((LayerModel)_subscribedLayer).TransformChanged -= OnTransformChanged;
             }
         }
 
@@ -233,7 +234,7 @@ namespace Luminar5.UI.LayerTransform.ViewModels
                 layer.SetTransform(transform);
                 // Raising the event sends the matrix back to the frame through OnTransformChanged
                 // for the subscribed layer.
-                layer.RaiseTransformChanged(currentTransform);
+                ((LayerModel)layer).RaiseTransformChanged(currentTransform);
                 _composerStorage?.CurrentImageComposer?.UpdatePostCropVignette(layer.Id);
             }
         }

@@ -8,6 +8,7 @@ using Common.ImageProcessing.Primitives;
 using Common.UI.Extensions;
 using Common.Web.Helpers;
 using Luminar.Filters.ViewModels.Base;
+using Luminar5.Core.Layers;
 using Prism.Commands;
 using System.Threading.Tasks;
 
@@ -194,7 +195,7 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
                 return;
             }
 
-            layer.RaiseTransformChanged(prevoiusTransform.ToMatrix());
+            ((LayerModel)layer).RaiseTransformChanged(prevoiusTransform.ToMatrix());
         }
 
         #endregion

@@ -178,6 +178,14 @@ namespace Common.Settings
                     return _values.NeedShowAiBgRemoval;
                 }
             }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.NeedShowAiBgRemoval = value;
+                    Save();
+                }
+            }
         }
 
         /// <summary>

@@ -24,6 +24,13 @@ namespace Common.Infrastructure.ImageProcessing
         event Action<RenderImageArgs> ImageZoomDataChanged;
 
         /// <summary>
+        /// Raised with a layer's id when it is shown again or hidden.
+        /// </summary>
+        event Action<string> LayerEnabled;
+
+        event Action<string> LayerDisabled;
+
+        /// <summary>
         /// Raised with the composer that is being let go.
         /// </summary>
         event Action<IImageComposer> ComposerCleaning;

@@ -60,6 +60,12 @@ namespace Common.Infrastructure.Logics
             }
         }
 
+        /// <summary>
+        /// Whether the mode is one of the three mask modes.
+        /// </summary>
+        public bool IsMaskMode(NavigationToViewEnum mode) =>
+            mode == NavigationToViewEnum.Brush || mode == NavigationToViewEnum.GradientMask || mode == NavigationToViewEnum.RadialMask;
+
         public void NavigateToMode(NavigationToViewEnum navigationToViewEnum)
         {
             // Only the three mask modes are remembered and navigated to; any other value is

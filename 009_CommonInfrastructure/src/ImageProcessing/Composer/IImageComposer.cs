@@ -138,6 +138,13 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         void RestoreCloneAndStamp(string cloneId);
 
+        /// <summary>
+        /// The layer's properties are being edited, from the begin to the finish.
+        /// </summary>
+        void BeginEditLayerProperties(string layerId);
+
+        void FinishEditLayerProperties(string layerId);
+
         void SetShowMask(bool showMask);
 
         string ClearMask();

@@ -96,6 +96,36 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         bool IsWiresRemoving { get; }
 
         /// <summary>
+        /// The layer's properties: whether it is shown, its mask, blend mode and opacity, stored
+        /// and restored as one, and reset.
+        /// </summary>
+        bool IsEnabled { get; }
+
+        void SetHasMask(bool hasMask);
+
+        IMiplBlendMode GetBlendMode();
+
+        float GetOpacity();
+
+        void SetOpacity(float opacity);
+
+        string StoreLayerProperties();
+
+        void RestoreLayerProperties(string storedLayerPropertiesId);
+
+        void ResetLayerProperties();
+
+        /// <summary>
+        /// The layer's placement on the image: its transform, set without telling listeners, and
+        /// its fit to the image.
+        /// </summary>
+        MatrixData GetTransform();
+
+        void SetTransform(MatrixData matrixData);
+
+        void SetAutoScale(ScaleMode scaleMode);
+
+        /// <summary>
         /// Raised with the status and the layer's id when the wires, the dust or the masked part
         /// have been erased.
         /// </summary>

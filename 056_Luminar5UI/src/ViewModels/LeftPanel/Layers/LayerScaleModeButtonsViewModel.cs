@@ -194,7 +194,7 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
                 return;
             }
 
-            layer.RaiseTransformChanged(prevoiusTransform.ToMatrix());
+            (layer as Luminar5.Core.Layers.LayerModel)?.RaiseTransformChanged(prevoiusTransform.ToMatrix());
         }
 
         #endregion

@@ -20,3 +20,9 @@ namespace LuminarAI.EducationCenter
     {
     }
 }
+
+// DialogMediatorCommandManager imports this namespace and uses nothing of it.
+namespace Common.Infrastructure.Interfaces.Commands { }
+
+// AccessibleImageMenuItems imports this namespace and uses nothing of it.
+namespace Common.Infrastructure.OldInterfaces { }

@@ -329,6 +329,12 @@ namespace Common.Infrastructure.Enums
         ImageListDAM = Gallery,
         Presets = Preset,
         Slides = MakeSlideshowView,
+
+        /// <summary>
+        /// The two-image compare view and the overlays view, in which import is not offered.
+        /// </summary>
+        DualView = 281,
+        Overlays = 282,
         // Views, tools and panels of the later editor, numbered on after Harmonize.
         AILooksView = 206,
         Abstract,

@@ -245,7 +245,6 @@ namespace Common.Infrastructure.EventAggregatorMessages.Panels { }
 namespace Common.Infrastructure.EventAggregatorMessages.View { }
 namespace Common.Infrastructure.Events.ImageEvents { }
 namespace Common.Infrastructure.Events.ModelEvents { }
-namespace Common.Infrastructure.Events.NavigationEvents { }
 namespace Common.Infrastructure.ImageProcessing.Dto { }
 namespace Common.Infrastructure.Interfaces.Commands { }
 namespace Common.Infrastructure.Interfaces.Extensions { }
@@ -271,7 +270,6 @@ namespace Luminar5.Core.Filters.Factories.Filters { }
 namespace Luminar5.Core.Masking.Models { }
 namespace Luminar5.Core.Masking.Tools { }
 namespace Luminar5.Styles.Controls.Move { }
-namespace Luminar5.UI.Events.ArrangePanel { }
 namespace Luminar5.UI.L5ApplicationState { }
 namespace Luminar5.UI.RightPanel.Filters.Interfaces { }
 namespace Luminar5.UI.RightPanel.ViewModels { }

@@ -48,7 +48,6 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
    using Luminar5.UI.Intefaces;
    using Luminar5.UI.Models;
    using Luminar5.UI.Utils.Messages.Render;
-   using Luminar5.UI.ViewModels.Common.ImageCollections;
    using Luminar5.UI.ViewModels.LeftPanel.Base;
    using Luminar5.UI.ViewModels.RightPanel;
    using Luminar5.UI.ViewModels.RightPanel.Adjustments;

@@ -12,6 +12,7 @@ using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Models;
 using Luminar5.Core.Layers;
+using ILayerManipulator = Luminar5.Core.Layers.ILayerManipulator;
 using Luminar5.Core.Overlays.Factories;
 using Luminar5.Core.Overlays.Serialization;
 using Luminar5.Core.Templates.Navigation;

@@ -64,6 +64,17 @@ namespace Common.Settings
             }
         }
 
+        public void DeleteUserPreset(string uuid)
+        {
+            lock (_sync)
+            {
+                if (_values.UserPresets.Remove(uuid))
+                {
+                    Save();
+                }
+            }
+        }
+
         public void TryAddFavoritePresets(IEnumerable<string> uuids) => TryAdd(_values.FavoritePresets, uuids);
 
         public void TryAddUserPresets(IEnumerable<string> uuids) => TryAdd(_values.UserPresets, uuids);
@@ -265,6 +276,61 @@ namespace Common.Settings
             {
                 if (_values.FavoriteTools.Remove(tool))
                 {
+                    Save();
+                }
+            }
+        }
+
+        public IReadOnlyList<string> GetFavoriteTools()
+        {
+            lock (_sync)
+            {
+                return _values.FavoriteTools.ToList();
+            }
+        }
+
+        public void ReorderFavoriteTools(List<string> tools)
+        {
+            lock (_sync)
+            {
+                _values.FavoriteTools = tools?.Distinct().ToList() ?? new List<string>();
+                Save();
+            }
+        }
+
+        public bool IsFavoriteToolsOrdered
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.IsFavoriteToolsOrdered;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.IsFavoriteToolsOrdered = value;
+                    Save();
+                }
+            }
+        }
+
+        public bool IsDefaultFavoriteToolsAdded
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _values.IsDefaultFavoriteToolsAdded;
+                }
+            }
+            set
+            {
+                lock (_sync)
+                {
+                    _values.IsDefaultFavoriteToolsAdded = value;
                     Save();
                 }
             }
@@ -693,6 +759,10 @@ namespace Common.Settings
             public List<string> RecentCropRatios { get; set; } = new List<string>();
 
             public List<string> FavoriteTools { get; set; } = new List<string>();
+
+            public bool IsFavoriteToolsOrdered { get; set; }
+
+            public bool IsDefaultFavoriteToolsAdded { get; set; }
 
             public List<string> CollapsedFilterGroups { get; set; } = new List<string>();
 

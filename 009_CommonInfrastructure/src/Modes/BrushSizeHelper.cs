@@ -3,20 +3,12 @@ using System;
 namespace Common.Infrastructure.Modes
 {
     /// <summary>
-    /// Steps a brush size up and down (buttons, shortcuts, the mouse wheel) and keeps it within the
-    /// tool's bounds.
+    /// Steps a brush's size (in screen pixels) up and down within its range.
     /// </summary>
     public class BrushSizeHelper
     {
-        private const int DefaultMinBrushSize = 1;
-        private const int DefaultMaxBrushSize = 500;
-
-        public int MinBrushSize { get; }
-
-        public int MaxBrushSize { get; }
-
         public BrushSizeHelper()
-            : this(DefaultMinBrushSize, DefaultMaxBrushSize)
+            : this(10, 200)
         {
         }
 
@@ -26,12 +18,16 @@ namespace Common.Infrastructure.Modes
             MaxBrushSize = maxBrushSize;
         }
 
-        public int IncreaseBrushSize(int size, int delta) => ChangeBrushSize(size, Math.Abs(delta));
+        public int MinBrushSize { get; }
 
-        public int DecreaseBrushSize(int size, int delta) => ChangeBrushSize(size, -Math.Abs(delta));
+        public int MaxBrushSize { get; }
+
+        public int IncreaseBrushSize(int size, int step) => ChangeBrushSize(size, Math.Abs(step));
+
+        public int DecreaseBrushSize(int size, int step) => ChangeBrushSize(size, -Math.Abs(step));
 
         /// <summary>
-        /// The size moved by the delta (negative: smaller), kept within the bounds.
+        /// The size moved by the delta, kept within the range.
         /// </summary>
         public int ChangeBrushSize(int size, int delta) => Math.Clamp(size + delta, MinBrushSize, MaxBrushSize);
     }

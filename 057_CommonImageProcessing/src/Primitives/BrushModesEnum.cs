@@ -16,9 +16,14 @@ public enum BrushModesEnum
     ExtendedBrush,
     Erase,
     EraseDodgeNBurn,
-    Add,
+    PartialErase,
     Remove,
     BrushSensitive,
+
+    // Names the panels give the same modes.
+    Add = Brush,
+    DrawMode = Brush,
+    EraseMode = Erase,
 
     /// <summary>
     /// The generative erase's select and deselect brush: its model sets Add and Erase, its panel

@@ -18,6 +18,7 @@ using Common.Infrastructure.Base.Events;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events;
+using TopToolbarEnabledEvents = Common.Infrastructure.Events.TopToolbarEnabledEvents;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Layers;
@@ -33,7 +34,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity;
+using global::Unity;
 
 /// <summary>
 /// Erase mode state: mask strokes, erase requests, brush mode and the link between the erase edit

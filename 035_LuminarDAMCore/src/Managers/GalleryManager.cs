@@ -57,6 +57,14 @@ namespace Luminar.DAM.Core.Managers
             }
         }
 
+        /// <summary>
+        /// The selected images that can be published: the videos among them are left out.
+        /// </summary>
+        public List<IDAMImageModel> GetFilteredMultiselectedImageModels()
+        {
+            return GetMultiselectedImageModels().Where(model => !model.IsVideo).ToList();
+        }
+
         public void AddImageToMultiselectedCollection(IDAMImageModel model, bool raiseMultiselectionChanged = true)
         {
             AddImagesToMultiselectedCollection(new[] { model }, raiseMultiselectionChanged);

@@ -10,6 +10,9 @@ namespace Common.Files.Export
         ExportLuminar,
         Parameters,
         JPEG100,
-        AfterFilterLab
+        AfterFilterLab,
+        JPEG80,
+        TIFF16,
+        TIFF8
     }
 }

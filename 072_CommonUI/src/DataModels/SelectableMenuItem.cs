@@ -59,5 +59,10 @@ namespace Common.UI.DataModels
         /// The name by which UI tests find the entry.
         /// </summary>
         public string AutomationID { get; set; }
+
+        /// <summary>
+        /// The text shown after the name, dimmed (such as a quick export's quality).
+        /// </summary>
+        public string SecondaryText { get; set; }
     }
 }

@@ -217,5 +217,11 @@ namespace Common.Infrastructure.Logics.Special
         PresetTabUsageAtStart = 455,
         Generative_CreditsFeedback = 456,
         UIAccess = 520,
+        ProcessTabQuickExportExecute = 521,
+        ProcessTabExportExecute = 522,
+        ExportWith = 523,
+        ShareExportWithPreviousParameters = 524,
+        SharingPage = 525,
+        AddToExistingSharingPage = 526,
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
 using Common.Enums.Analytics;
@@ -373,9 +375,9 @@ public class PublishViewModel : ObservableItem
                 : string.Format("{0} Photos Selected".Translate(), count));
     }
 
-    private ObservableCollection<ICommonMenuItem> GetPublishToWebSubItems()
+    private List<ICommonMenuItem> GetPublishToWebSubItems()
     {
-        var items = new ObservableCollection<ICommonMenuItem>
+        var items = new List<ICommonMenuItem>
         {
             new SelectableMenuItem("New Space".Translate(), _publishToWebPageCommand)
         };

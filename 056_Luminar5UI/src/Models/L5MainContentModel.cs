@@ -14,6 +14,7 @@ using Luminar.DAM.Infrastructure.Interfaces;
 using System.Threading.Tasks;
 using Luminar4.MainContent.Mediators;
 using Luminar5.Core.LuminarContainer;
+using Luminar5.Core.Templates.PurchasedTemplates;
 
 namespace Luminar5.UI.Models
 {

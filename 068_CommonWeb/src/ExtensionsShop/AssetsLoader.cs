@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using Common.Infrastructure.Logics.Loggers;
 using Common.Web.DataModels;
 using Common.Web.Enums;
 using Common.Web.Interfaces;
@@ -20,6 +22,16 @@ namespace Common.Web.ExtensionsShop
         public IEnumerable<MarketplaceAssetInfo> GetPurchasedMarketplaceAssets()
         {
             return Enumerable.Empty<MarketplaceAssetInfo>();
+        }
+
+        /// <summary>
+        /// A pack is installed only once the marketplace confirms it was bought; the marketplace
+        /// is not here, so none is installed.
+        /// </summary>
+        public Task InstallAssetFromDiskAsync(string assetPath)
+        {
+            Log.Warning("The asset pack is not installed: the marketplace can't confirm it was bought. " + assetPath);
+            return Task.CompletedTask;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Common.Web.DataModels;
 using Common.Web.Enums;
 
@@ -16,5 +17,10 @@ namespace Common.Web.Interfaces
         event Action<AssetType> PurchaseAssetLoaded;
 
         IEnumerable<MarketplaceAssetInfo> GetPurchasedMarketplaceAssets();
+
+        /// <summary>
+        /// Installs a bought asset pack that the user opened from disk.
+        /// </summary>
+        Task InstallAssetFromDiskAsync(string assetPath);
     }
 }

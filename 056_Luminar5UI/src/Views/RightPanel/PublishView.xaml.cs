@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System.Windows.Controls;
 using Common.Infrastructure.Interfaces;
 
@@ -20,6 +21,12 @@ namespace Luminar5.UI.Views.RightPanel
         #region Implementation of IView
 
         object IView.DataContext => DataContext;
+
+        Task IView.OnNavigateToAsync() => Task.CompletedTask;
+
+        void IView.OnNavigateFrom()
+        {
+        }
 
         #endregion
     }

@@ -63,6 +63,12 @@ public abstract class BaseRightPanelNavigationModel : IRightPanelNavigationModel
         _licenseChecker = licenseChecker;
 
         _licenseChecker.IsLiteVersionChanged += OnIsLiteVersionChanged;
+
+        // The top toolbar's library, edit and presets buttons switch this panel.
+        var panelsVisibilityCommands = _mediatorContainer.PanelsVisibilityCommands;
+        panelsVisibilityCommands.ShowLibrary.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Library);
+        panelsVisibilityCommands.ShowEdit.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Edit);
+        panelsVisibilityCommands.ShowPresets.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Presets);
     }
 
     /// <summary>

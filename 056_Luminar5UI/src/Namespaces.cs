@@ -211,29 +211,6 @@ namespace Luminar5.UI.Native
     }
 }
 
-namespace Luminar5.UI.Command
-{
-}
-
-namespace Common.Infrastructure.Events.Menu
-{
-}
-
-namespace Common.Infrastructure.Localization.Interface
-{
-}
-
-namespace Common.Infrastructure.Translation
-{
-}
-
-namespace Common.Localizer.Extensions
-{
-}
-
-namespace Common.Web.Dialogs.Activation
-{
-}
 
 // The editor panels' files import these namespaces too and use nothing from them; no file of the
 // program declares anything there.
@@ -304,3 +281,26 @@ namespace Luminar5.UI.ViewModels.RightPanel.Adjustments { }
 namespace Luminar5.UI.ViewModels.RightPanel.Overlays.Editor { }
 namespace Luminar5.UI.ViewModels.RightPanel.Tabs.ButtonTabs { }
 namespace UICommon.Settings { }
+namespace Luminar5.UI.Command
+{
+}
+
+namespace Common.Infrastructure.Events.Menu
+{
+}
+
+namespace Common.Infrastructure.Localization.Interface
+{
+}
+
+namespace Common.Infrastructure.Translation
+{
+}
+
+namespace Common.Localizer.Extensions
+{
+}
+
+namespace Common.Web.Dialogs.Activation
+{
+}

@@ -173,5 +173,8 @@ namespace Common.Infrastructure.Enums
         RadialGradient,
         SupresLocal,
         Templates,
+
+        // The applied preset, as the presets panel's model names it (056).
+        Preset = Templates,
     }
 }

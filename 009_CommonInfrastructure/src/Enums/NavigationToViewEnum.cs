@@ -335,6 +335,7 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         DualView = 281,
         Overlays = 282,
+
         // Views, tools and panels of the later editor, numbered on after Harmonize.
         AILooksView = 206,
         Abstract,
@@ -411,5 +412,17 @@ namespace Common.Infrastructure.Enums
         TrainedAiLooks,
         VignetteView,
         WBandShiftView,
+
+        /// <summary>
+        /// The generative tools' image controls: the erase and swap brush, the expand frame.
+        /// </summary>
+        GenAdd = 300,
+        GenerativeXpand = 301,
+
+        // The applied preset's step in the edits panel (056).
+        PresetHistoryStep = 283,
+
+        // The view that moves, scales and turns the current layer (056).
+        ImageTransformation = 284,
     }
 }

@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
-using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Interfaces.Managers;
+using Common.Infrastructure.Mediators;
 using Prism.Events;
 
 namespace Common.Infrastructure.Logics

@@ -603,11 +603,15 @@ namespace Luminar.DAM.ViewModels
             if (isPressed)
             {
                 _eventAggregator.GetEvent<SpaceKeyDownEvent>().Publish();
+                _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(true);
             }
             else
             {
                 _eventAggregator.GetEvent<SpaceKeyUpEvent>().Publish();
+                _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(false);
             }
+
+            _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(isPressed);
 
             // The view switch fires on release, after SpaceKeyUpEvent has been published.
             if (!isPressed && SwitchView.CanExecute())

@@ -176,5 +176,26 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void FlipVertically();
 
         void SetBlendMode(IMiplBlendMode miplBlendMode);
+
+        /// <summary>
+        /// Raised when the layer is reset (the layer model's TransformChanged tells its new placement).
+        /// </summary>
+        event Action Reset;
+
+        /// <summary>
+        /// The layer's placement over the image, and the one it has before it is moved.
+        /// </summary>
+        MatrixData GetTransform();
+
+        MatrixData GetDefaultTransform();
+
+        /// <summary>
+        /// Places the layer; raises no TransformChanged, which the layer's RaiseTransformChanged does.
+        /// </summary>
+        void SetTransform(MatrixData matrixData);
+
+        void SetAutoScale(ScaleMode scaleMode);
+
+        ScaleMode GetOriginalScaleMode();
     }
 }

@@ -1,6 +1,7 @@
 using System.Windows;
 using Common.Core.Images.Base;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.ImageView;
 using Common.Core.Managers;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces;

@@ -154,13 +154,26 @@ namespace Common.Infrastructure.Enums
         BokehNew,
         Levels,
 
-        // The applied preset, as the edits panel and the presets panel's model name it (056).
-        Templates,
-        Preset = Templates,
-
         // Names of the kind that is no tool: an identifier that names none.
         FTUnknown = Unknown,
         Error = Unknown,
         None = Unknown,
+
+        // Tools and panels of the later editor, numbered on after the last kind.
+        AIAdjustments = 140,
+        Brush,
+        CloneStamp,
+        CompositionAiCrop,
+        Erase,
+        HDR,
+        LayerProperties,
+        Layers,
+        MaskingLayer,
+        Radial,
+        RadialGradient,
+        SupresLocal,
+        Templates,
+        // The applied preset, as the presets panel's model names it (056).
+        Preset = Templates,
     }
 }

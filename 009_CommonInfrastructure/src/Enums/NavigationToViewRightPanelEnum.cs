@@ -26,6 +26,9 @@ namespace Common.Infrastructure.Enums
         Presets,
         RetouchTools = 22,
         DevelopPanel = Develop,
-        EditPanel = Edit
+        EditPanel = Edit,
+        SuggestedTemplates = 19,
+        Layers,
+        LeftPanel
     }
 }

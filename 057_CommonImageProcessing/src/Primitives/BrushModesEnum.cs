@@ -15,5 +15,11 @@ public enum BrushModesEnum
     Brush,
     ExtendedBrush,
     Erase,
-    EraseDodgeNBurn
+    EraseDodgeNBurn,
+    PartialErase,
+
+    // Names the panels give the same modes.
+    Add = Brush,
+    DrawMode = Brush,
+    EraseMode = Erase
 }

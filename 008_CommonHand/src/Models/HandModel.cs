@@ -22,9 +22,17 @@ namespace Common.Hand.Models
             _layersManager = layersManager ?? throw new System.ArgumentNullException(nameof(layersManager));  
         }
 
+        /// <summary>
+        /// Without a layers manager: NavigateTo only turns the toolbar buttons on.
+        /// </summary>
+        public HandModel(IEventAggregator eventAggregator)
+        {
+            _eventAggregator = eventAggregator;
+        }
+
         public void NavigateTo(IImageDocument document)
         {
-            // The constructor rejects null, so the null check here never skips the call.
+            // Skipped when the model was made without a layers manager.
             _layersManager?.SetCurrentModeLayout(document);
             // The three buttons are only enabled here; nothing in this class disables them.
             _eventAggregator.GetEvent<ZoomEnabled>().Publish(true);

@@ -13,6 +13,7 @@ using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.Views;
 using Common.Hand.Models;
 using Common.Infrastructure.Enums;
+using Prism.Events;
 
 
 namespace Common.Hand.ViewModels
@@ -56,6 +57,18 @@ namespace Common.Hand.ViewModels
             // is built, or the cast throws.
             _imageViewModel = (IImageViewModel)imageView.DataContext;
             _moveModel = new HandModel(layersManager);
+        }
+
+      /// <summary>
+      /// The navigation factory's form, over the editor's one image view (a GLImageView): no
+      /// layers manager sets a mode layout, and the toolbar events go through the given aggregator.
+      /// </summary>
+      public HandViewModel(IImageView imageView, IEventAggregator eventAggregator, IControlSettings settings)
+        {
+            ImageView = (Common.GLImageView.Views.GLImageView)imageView;
+            _controlSettings = settings;
+            _imageViewModel = imageView.ViewModel;
+            _moveModel = new HandModel(eventAggregator);
         }
 
       public BitmapSource Image

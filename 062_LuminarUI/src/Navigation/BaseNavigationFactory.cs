@@ -13,6 +13,8 @@ using Luminar.UI.Views.Trial;
 using Prism.Events;
 using System.Windows;
 using Luminar.UI.Views;
+using Common.ImageView.Models;
+using Luminar4.MainContent.Helpers;
 
 namespace Luminar.UI.Navigation
 {
@@ -101,7 +103,7 @@ namespace Luminar.UI.Navigation
                 // The true flag and the gallery navigation command are fixed when the model is
                 // first created; later calls do not rebuild the settings.
                 ControlSettings controlSettings = ControlSettingsHelper.CreateSingleImageViewSettings(
-                    CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().GalleryCommands.NavigateToGalleryView.ToDelegateCommand(), true);
+                    CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().GalleryCommands.NavigateToGalleryView.ToDelegateCommand().Execute, true);
                 _handViewModel = new HandViewModel(GetImageView(), _eventAggregator, controlSettings);
             }
 

@@ -23,7 +23,7 @@ using Common.PlaceCenter.Views;
 using Common.RadialGradient.Views;
 using Common.SunRays.Views;
 using Common.Transform.Views;
-using Luminar.DAM.MainContent.Helpers;
+using Luminar4.MainContent.Helpers;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Documents;
 using Luminar.DAM.Gallery.Views;

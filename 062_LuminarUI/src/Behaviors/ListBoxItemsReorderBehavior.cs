@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -6,6 +7,7 @@ using System.Windows.Media;
 using Common.Infrastructure.Logics.Loggers;
 using Common.MVVM.Helper;
 using Common.UI.Controls;
+using Common.UserControls.Controls;
 using Luminar.Filters.ViewModels.Base;
 using Microsoft.Xaml.Behaviors;
 

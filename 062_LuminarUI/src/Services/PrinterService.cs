@@ -27,6 +27,8 @@ using Luminar.UI.Interfaces;
 
 namespace Luminar.UI.Services;
 
+using Dispatcher = System.Windows.Threading.Dispatcher;
+
 public class PrinterService : IPrinterService
 {
     private const string PdfPrinterName = "Microsoft Print to PDF";

@@ -59,7 +59,8 @@ namespace Luminar.UI.Services
         public override DocumentPage GetPage(int pageNumber)
         {
             _token.ThrowIfCancellationRequested();
-            while (pageNumber >= _images.Count && TryMakeNext())
+            // One page is made ahead, so the count is known when the last page is given.
+            while (pageNumber + 1 >= _images.Count && TryMakeNext())
             {
             }
 

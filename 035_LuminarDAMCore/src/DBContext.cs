@@ -345,6 +345,20 @@ namespace Luminar.DAM.Core
             });
         }
 
+        /// <summary>
+        /// Whether the image is a virtual copy whose original and other copies are all gone from the
+        /// catalogue.
+        /// </summary>
+        public bool IsLastVirtualCopy(IDBImageWrapper image)
+        {
+            return Read(tables =>
+            {
+                ImageRow row = FindImage(tables, image.Id);
+                return row != null && row.SourceImageId != 0 &&
+                       !tables.Images.Any(x => x.Id != row.Id && (x.Id == row.SourceImageId || x.SourceImageId == row.SourceImageId));
+            });
+        }
+
         public int GetVirtualCopyCount(IDBImageWrapper image)
         {
             return GetVirtualCopiesForImage(image).Count;

@@ -281,3 +281,8 @@ namespace Luminar.UI.Models.Helpers
 namespace Common.Infrastructure.Views { }
 namespace Common.Infrastructure.Web.Modules.Trial { }
 namespace Common.MVVM.Views { }
+
+// The gallery set imports these and uses nothing of them.
+namespace Common.Core.Interfaces.Utilities { }
+namespace Luminar.DAM.Core.Commands { }
+namespace Luminar.DAM.Core.Models.Nodes.SmartFilters { }

@@ -45,5 +45,10 @@ namespace Common.Infrastructure.MenuItems
         /// The group a list shows the entry under; entries of no group have none.
         /// </summary>
         string GroupName => null;
+
+        /// <summary>
+        /// The item's command asks again whether it can run.
+        /// </summary>
+        void RaiseCanExecuteChanged() => (Command as Prism.Commands.DelegateCommandBase)?.RaiseCanExecuteChanged();
     }
 }

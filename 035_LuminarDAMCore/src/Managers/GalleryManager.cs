@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Images;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Operations.Images;
+using Unity;
 using Luminar.DAM.Core.Models;
 
 namespace Luminar.DAM.Core.Managers
@@ -93,6 +97,15 @@ namespace Luminar.DAM.Core.Managers
                 _multiselectedModels.Clear();
             }
             MultiselectionChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Whether the image is a virtual copy with no original or other copy left in the catalogue.
+        /// </summary>
+        public bool IsLastVirtualCopy(IDAMImageModel model)
+        {
+            return model is { IsVirtualCopy: true } && IOContainer.Instance.Resolve<IDBManager>() is DBManager dbManager &&
+                   dbManager.ExecuteAsync(new IsLastVirtualCopyOperation(model.DBImage)).GetAwaiter().GetResult();
         }
     }
 }

@@ -147,7 +147,16 @@ namespace Luminar.DAM.Core.Models
         public void SetRawJpgType(RawJpgType rawJpgType)
         {
             RawJpgType = rawJpgType;
+            RawJpgAndVirtualCopyChanged?.Invoke();
         }
+
+        public event Action RawJpgAndVirtualCopyChanged;
+
+        public bool IsVirtualCopy => DBImage.UserAttributes.IsVirtualCopy;
+
+        public int VirtualCopyIndex => DBImage.UserAttributes.VirtualCopyIndex;
+
+        public bool IsGuidedTutorial => false;
 
         public void SetMarkedToDelete(bool value)
         {

@@ -93,6 +93,23 @@ namespace Luminar.DAM.Core.Models
         RawJpgType RawJpgType { get; }
 
         /// <summary>
+        /// The image's pairing or its virtual copy attributes changed.
+        /// </summary>
+        event Action RawJpgAndVirtualCopyChanged;
+
+        bool IsVirtualCopy { get; }
+
+        /// <summary>
+        /// The number of the virtual copy among those of its original.
+        /// </summary>
+        int VirtualCopyIndex { get; }
+
+        /// <summary>
+        /// Whether the image is a guided tutorial's.
+        /// </summary>
+        bool IsGuidedTutorial { get; }
+
+        /// <summary>
         /// The pairing that bound the image to its RAW or JPG twin.
         /// </summary>
         IRawJpgPairProcessor RawJpgPairProcessor { get; set; }

@@ -9,5 +9,6 @@ public enum RawJpgPairDisplayOptions
 {
     [Description("Show Separately")] Both,
     [Description("Show Raw Only")] RawOnly,
-    [Description("Show JPG Only")] JpgOnly
+    [Description("Show JPG Only")] JpgOnly,
+    AsSeparateImages = Both
 }

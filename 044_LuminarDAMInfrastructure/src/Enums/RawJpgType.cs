@@ -7,5 +7,6 @@ public enum RawJpgType
 {
     NotBound,
     Raw,
-    Jpg
+    Jpg,
+    None = NotBound
 }

@@ -13,6 +13,7 @@ namespace Common.Infrastructure.Mediators.CommandManagers
         public CommandMediator PasteAdjustment { get; } = new CommandMediator();
         public CommandMediator SyncAdjustment { get; } = new CommandMediator();
         public CommandMediator ResetAdjustment { get; } = new CommandMediator();
+        public CommandMediator ResetEdits => ResetAdjustment;
         public CommandMediator SwitchView { get; } = new CommandMediator();
         public CommandMediator NavigateToGalleryView { get; } = new CommandMediator();
         public CommandMediator NavigateToSingleImageView { get; } = new CommandMediator();

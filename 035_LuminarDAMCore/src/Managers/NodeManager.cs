@@ -196,6 +196,7 @@ namespace Luminar.DAM.Core.Managers
             {
                 DefaultSmartFiltersEnum.Tutorial => new TutorialNodeModel(type, RootFavorites, this, _licenseChecker, dbSmartFilter, selectQuery, _smartFilterNameConverter, _containerEventManager),
                 DefaultSmartFiltersEnum.LuminarMobile => _storage.LuminarMobileNodeModel = new LuminarMobileNodeModel(type, RootFavorites, this, dbSmartFilter, selectQuery, _containerEventManager, _licenseChecker, _extensionsManager),
+                DefaultSmartFiltersEnum.RecentSearch => new RecentlySearchedNodeModel(type, RootFavorites, this, dbSmartFilter, selectQuery, _containerEventManager),
                 DefaultSmartFiltersEnum.AllPhotos => new AllPhotosNodeModel(type, RootFavorites, this, dbSmartFilter, selectQuery, _containerEventManager),
                 _ => new SmartFilterNodeModel(type, RootFavorites, this, dbSmartFilter, selectQuery, _containerEventManager)
             };

@@ -115,5 +115,7 @@ namespace Luminar.DAM.Infrastructure.Enums
         UnflaggedFilter = 1 << 20,
         HasEditorChanges = 1 << 21,
         HasNoEditorChanges = 1 << 22,
+        RawJpgPair = 1 << 23,
+        SortType = 1 << 24,
     }
 }

@@ -277,5 +277,7 @@ namespace Common.Infrastructure.Logics.Special
         Button_Exec_RightTemplatesBuyTemplatesSelected = 5612,
         Global_ShowContextualMenu = 640,
         Menu_AddFolderAsNavigator = 641,
+        Global_ImagesSorted = 642,
+        Global_FilterSelected = 643,
     }
 }

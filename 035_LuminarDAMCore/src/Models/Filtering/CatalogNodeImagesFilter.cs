@@ -17,6 +17,7 @@ namespace Luminar.DAM.Core.Models.Filtering
     {
         private readonly IDAMSettings _settings;
         private SortSettingsDataModel _sortSettings;
+        private readonly FilterSettingsDataModel _filterSettings = new FilterSettingsDataModel();
 
         protected CatalogNodeImagesFilter(IDAMSettings settings, string extendedId)
         {
@@ -28,6 +29,11 @@ namespace Luminar.DAM.Core.Models.Filtering
         /// The node's id, under which its order is saved.
         /// </summary>
         public string ExtendedId { get; }
+
+        /// <summary>
+        /// The node's filters, as the node sets them.
+        /// </summary>
+        public FilterSettingsDataModel GetFilterSettings() => _filterSettings;
 
         public virtual SortSettingsDataModel GetSortSettings()
         {

@@ -436,17 +436,23 @@ namespace Luminar.DAM.Core.Models.Nodes
         {
             return filter switch
             {
-                FilterTypeEnum.Flagged => image.ImageFlag == ImageFlagType.Flagged,
-                FilterTypeEnum.Rejected => image.ImageFlag == ImageFlagType.Rejected,
-                FilterTypeEnum.Unmarked => image.ImageFlag == ImageFlagType.Unmarked,
-                FilterTypeEnum.Unrated => image.Rating == 0,
-                FilterTypeEnum.Stars1 => image.Rating == 1,
-                FilterTypeEnum.Stars2 => image.Rating == 2,
-                FilterTypeEnum.Stars3 => image.Rating == 3,
-                FilterTypeEnum.Stars4 => image.Rating == 4,
-                FilterTypeEnum.Stars5 => image.Rating == 5,
-                FilterTypeEnum.Edited => !image.IsOriginalState,
-                FilterTypeEnum.Unedited => image.IsOriginalState,
+                FilterTypeEnum.Flagged or FilterTypeEnum.FlaggedFilter => image.ImageFlag == ImageFlagType.Flagged,
+                FilterTypeEnum.Rejected or FilterTypeEnum.RejectedFilter => image.ImageFlag == ImageFlagType.Rejected,
+                FilterTypeEnum.Unmarked or FilterTypeEnum.UnflaggedFilter => image.ImageFlag == ImageFlagType.Unmarked,
+                FilterTypeEnum.Unrated or FilterTypeEnum.ZeroStarsFilter => image.Rating == 0,
+                FilterTypeEnum.Stars1 or FilterTypeEnum.OneStarFilter => image.Rating == 1,
+                FilterTypeEnum.Stars2 or FilterTypeEnum.TwoStarsFilter => image.Rating == 2,
+                FilterTypeEnum.Stars3 or FilterTypeEnum.ThreeStarsFilter => image.Rating == 3,
+                FilterTypeEnum.Stars4 or FilterTypeEnum.FourStarsFilter => image.Rating == 4,
+                FilterTypeEnum.Stars5 or FilterTypeEnum.FiveStarsFilter => image.Rating == 5,
+                FilterTypeEnum.Edited or FilterTypeEnum.HasEditorChanges => !image.IsOriginalState,
+                FilterTypeEnum.Unedited or FilterTypeEnum.HasNoEditorChanges => image.IsOriginalState,
+                FilterTypeEnum.ColorRedFilter => image.ColorType == ImageColorType.Red,
+                FilterTypeEnum.ColorYellowFilter => image.ColorType == ImageColorType.Yellow,
+                FilterTypeEnum.ColorGreenFilter => image.ColorType == ImageColorType.Green,
+                FilterTypeEnum.ColorBlueFilter => image.ColorType == ImageColorType.Blue,
+                FilterTypeEnum.ColorPurpleFilter => image.ColorType == ImageColorType.Purple,
+                FilterTypeEnum.ColorNoneFilter => image.ColorType == ImageColorType.Uncolored,
                 _ => true
             };
         }
@@ -462,10 +468,12 @@ namespace Luminar.DAM.Core.Models.Nodes
                 if (isChecked)
                 {
                     _attributesFilters.Add(attributesFilter);
+                    ImagesFilter.GetFilterSettings().AttributesFilter[attributesFilter.Key] = attributesFilter.Value;
                 }
                 else
                 {
                     _attributesFilters.Remove(attributesFilter);
+                    ImagesFilter.GetFilterSettings().AttributesFilter.Remove(attributesFilter.Key);
                 }
             }
             RefreshCurrentNodeAsync().DontAwaitLogError();
@@ -474,6 +482,7 @@ namespace Luminar.DAM.Core.Models.Nodes
         public void SetRawJpgFilterSettings(RawJpgPairDisplayOptions rawJpgPairDisplayOption)
         {
             _rawJpgPairDisplayOption = rawJpgPairDisplayOption;
+            ImagesFilter.GetFilterSettings().RawJpgFilter = rawJpgPairDisplayOption;
             RefreshCurrentNodeAsync().DontAwaitLogError();
         }
 

@@ -6,6 +6,7 @@ using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Models.Nodes.SmartFilters;
 using Luminar.DAM.Infrastructure.Enums;
 using Luminar.UI.Interfaces;
+using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Extensions;
 using Prism.Commands;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models.Filtering;
@@ -9,6 +10,7 @@ using Luminar.DAM.Core.Models.Nodes.SmartFilters;
 using Luminar.DAM.Infrastructure.DataModels;
 using Luminar.DAM.Infrastructure.Enums;
 using Luminar.UI.Interfaces;
+using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
 using Luminar.UI.Models.Sorting;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics.Special;

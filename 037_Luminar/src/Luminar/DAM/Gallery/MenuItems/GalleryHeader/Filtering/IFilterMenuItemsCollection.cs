@@ -14,6 +14,19 @@ namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering
         /// </summary>
         void CheckFilter(FilterTypeEnum filterType);
 
-        event System.Action<FilterTypeEnum> FilterSettingsChanged;
+        /// <summary>
+        /// A filter was checked (true) or unchecked (false) in the menu.
+        /// </summary>
+        event System.Action<KeyValuePair<FilterTypeEnum, string>, bool> FilterSettingsChanged;
+
+        /// <summary>
+        /// Checks the items of the given filters, and only those.
+        /// </summary>
+        void SetFilterSettings(IDictionary<FilterTypeEnum, string> attributesFilter);
+
+        /// <summary>
+        /// Unchecks every filter, so all photos show.
+        /// </summary>
+        void ResetFilters();
     }
 }

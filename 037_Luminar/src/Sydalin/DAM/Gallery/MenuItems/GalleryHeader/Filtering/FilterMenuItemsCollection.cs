@@ -31,7 +31,7 @@ namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering
 
         protected readonly FilterMenuItem AllPhotosMenuItem;
 
-        public event Action<FilterTypeEnum> FilterSettingsChanged;
+        public event Action<KeyValuePair<FilterTypeEnum, string>, bool> FilterSettingsChanged;
         
         /// <summary>
         /// Header state depends on this item; its check state decides between the "All photos" text
@@ -139,10 +139,51 @@ namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering
             // The subclass updates selection before listeners are told the new filter.
             if (menuItem.ItemData is FilterTypeEnum filterType)
             {
+                var wasChecked = GetFilterItems().ToDictionary(x => x, x => x.IsChecked);
                 SetFilterSettings(menuItem);
-                FilterSettingsChanged?.Invoke(filterType);
+                RaiseChangedFilters(wasChecked);
                 Analytics.SendAsync(AnalyticsEventsEnum.FilterChanged, filterType.GetDescription());
             }
+        }
+
+        public void SetFilterSettings(IDictionary<FilterTypeEnum, string> attributesFilter)
+        {
+            var isFiltered = false;
+            foreach (var item in GetFilterItems().Where(x => x != AllPhotosMenuItem))
+            {
+                item.IsChecked = attributesFilter?.ContainsKey(item.FilterType) == true;
+                isFiltered |= item.IsChecked;
+            }
+
+            AllPhotosMenuItem.IsChecked = !isFiltered;
+            SetHeaderStatus(GetSelectedItems());
+        }
+
+        public void ResetFilters()
+        {
+            var wasChecked = GetFilterItems().ToDictionary(x => x, x => x.IsChecked);
+            SetFilterSettings((IDictionary<FilterTypeEnum, string>)null);
+            RaiseChangedFilters(wasChecked);
+        }
+
+        /// <summary>
+        /// Each filter item whose check changed is reported; "all photos" is no filter of its own.
+        /// </summary>
+        private void RaiseChangedFilters(Dictionary<FilterMenuItem, bool> wasChecked)
+        {
+            foreach (var (item, isChecked) in wasChecked)
+            {
+                if (item != AllPhotosMenuItem && item.IsChecked != isChecked)
+                {
+                    FilterSettingsChanged?.Invoke(new KeyValuePair<FilterTypeEnum, string>(item.FilterType, null), item.IsChecked);
+                }
+            }
+        }
+
+        private List<FilterMenuItem> GetFilterItems()
+        {
+            return Items.Union(Items.Where(x => x.Children.HasItems()).SelectMany(x => x.Children))
+                        .OfType<FilterMenuItem>().Distinct().ToList();
         }
 
         [NotNull]

@@ -424,8 +424,5 @@ namespace Common.Infrastructure.Enums
 
         // The view that moves, scales and turns the current layer (056).
         ImageTransformation = 284,
-
-        // The catalogue's library, as the gallery set names it (062).
-        DAM_Library = Library,
     }
 }

@@ -9,6 +9,5 @@ public enum RawJpgPairDisplayOptions
 {
     [Description("Show Separately")] Both,
     [Description("Show Raw Only")] RawOnly,
-    [Description("Show JPG Only")] JpgOnly,
-    AsSeparateImages = Both
+    [Description("Show JPG Only")] JpgOnly
 }

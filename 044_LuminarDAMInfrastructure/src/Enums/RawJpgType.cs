@@ -7,6 +7,5 @@ public enum RawJpgType
 {
     NotBound,
     Raw,
-    Jpg,
-    None = NotBound
+    Jpg
 }

@@ -131,7 +131,7 @@ public class GuidedTutorialToolbarViewModel : ObservableItem
         // so the selection is cleared and the exit event is published while navigation may still
         // be running.
         await _collapser.CollapseLastExpandedAsync();
-        _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.DAM_Library).DontAwait();
+        _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.Library).DontAwait();
         _galleryManager.SelectImage(null, null, true);
         _eventAggregator.GetEvent<GuidedTutorialExited>().Publish();
     }

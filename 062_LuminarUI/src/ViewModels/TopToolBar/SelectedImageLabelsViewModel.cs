@@ -64,7 +64,7 @@ namespace Luminar.UI.ViewModels.TopToolBar
         /// The raw+JPEG label hides when pairs are shown as separate images, when nothing is
         /// selected, or when the image is not part of a pair.
         /// </summary>
-        public bool IsRawJpgLabelVisible => HasSelectedImage && RawJpgMode != RawJpgPairDisplayOptions.AsSeparateImages && RawJpgType != RawJpgType.None;
+        public bool IsRawJpgLabelVisible => HasSelectedImage && RawJpgMode != RawJpgPairDisplayOptions.Both && RawJpgType != RawJpgType.NotBound;
 
         public bool HasVisibleLabels => IsRawJpgLabelVisible || IsVirtualCopy;
 
@@ -144,7 +144,7 @@ namespace Luminar.UI.ViewModels.TopToolBar
 
             _selectedImageModel = null;
             HasSelectedImage = false;
-            RawJpgType = RawJpgType.None;
+            RawJpgType = RawJpgType.NotBound;
             VirtualCopyIndex = 0;
             IsVirtualCopy = false;
         }

@@ -452,6 +452,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<IImageWriterWrapper, ImageWriterWrapper>()
             .RegisterSingleton<IWatermarkService, WatermarkService>()
             .RegisterSingleton<IExportService, ExportService>()
+            .RegisterSingleton<IPrinterService, PrinterService>()
             ;
     }
 

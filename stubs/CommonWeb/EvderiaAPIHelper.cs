@@ -1,9 +1,13 @@
 // Stand-in for the client of the maker's account web service (Common.Web.Helpers.EvderiaAPIHelper),
 // whose server is not to be had here: it knows no user, offers no survey, score or marketplace arrivals, and survey interactions and votes are written to
-// the log instead of being sent.
+// the log instead of being sent. Its account pages (sign-in, activation, password, licences) are
+// addressed on this machine (AccountPagesUrl), where no such site runs.
+using System;
 using System.Threading.Tasks;
 using Common.Infrastructure.Logics.Loggers;
 using Common.Web.DataModels;
+using Common.Web.DataModels.EvderiaAccount;
+using Newtonsoft.Json;
 
 namespace Common.Web.Helpers
 {
@@ -59,6 +63,56 @@ namespace Common.Web.Helpers
         {
             Log.Info($"Survey {surveyId}: {interaction} (launch {launchNumber})");
             return Task.CompletedTask;
+        }
+    
+        /// <summary>
+        /// Where the account web site's pages are looked for: this machine.
+        /// </summary>
+        public const string AccountPagesUrl = "http://localhost:8080/account/";
+
+        public string GetAccountLoginUrl()
+        {
+            return AccountPagesUrl + "login";
+        }
+
+        public string GetActivationViewUrl(string userToken)
+        {
+            return WithToken(AccountPagesUrl + "activation", userToken);
+        }
+
+        public string GetChangePasswordUrl(string userToken)
+        {
+            return WithToken(AccountPagesUrl + "change-password", userToken);
+        }
+
+        public string GetLicensesListUrl(string socToken)
+        {
+            return WithToken(AccountPagesUrl + "licenses", socToken);
+        }
+
+        /// <summary>
+        /// A page that the overdue subscription page links to, with the user's token added.
+        /// </summary>
+        public string GetOverdueSubscriptionUrl(string url, string userToken)
+        {
+            return WithToken(url, userToken);
+        }
+
+        /// <summary>
+        /// The size an account page asks for, from its JSON ({"width":..,"height":..}).
+        /// </summary>
+        public static CallbackSizeDataModel GetSizeDataModel(string json)
+        {
+            return JsonConvert.DeserializeObject<CallbackSizeDataModel>(json) ?? new CallbackSizeDataModel();
+        }
+
+        private static string WithToken(string url, string token)
+        {
+            if (string.IsNullOrEmpty(token))
+                return url;
+
+            var separator = url.Contains('?') ? "&" : "?";
+            return url + separator + "token=" + Uri.EscapeDataString(token);
         }
     }
 }

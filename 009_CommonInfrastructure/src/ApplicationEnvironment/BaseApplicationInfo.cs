@@ -35,6 +35,11 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         public abstract ApplicationTypeEnum ApplicationType { get; }
 
+        /// <summary>
+        /// The maker distributes the build unless an edition says otherwise.
+        /// </summary>
+        public virtual DistributorType DistributorType => DistributorType.None;
+
         public abstract BundleIdEnum BundleId { get; }
 
         public abstract int DefaultPresetGroupId { get; }

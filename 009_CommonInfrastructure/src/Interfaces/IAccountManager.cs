@@ -15,6 +15,11 @@ namespace Common.Infrastructure.Interfaces
 
         void InitUserData(string json);
 
+        /// <summary>
+        /// The licence an activation page hands over: refreshed for the signed-in user, else a sign-in.
+        /// </summary>
+        Task UpdateActivation(string userDataJson);
+
         Task SignOut();
 
         void ContinueTrial(bool canUnlockNavigation);

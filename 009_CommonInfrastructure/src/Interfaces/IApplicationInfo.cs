@@ -19,6 +19,11 @@ namespace Common.Infrastructure.Interfaces
 
         bool IsChineseVersion { get; }
 
+        /// <summary>
+        /// Who distributes the build.
+        /// </summary>
+        DistributorType DistributorType => DistributorType.None;
+
         int DefaultPresetGroupId { get; }
 
         ApplicationIDEnum ApplicationID { get; }

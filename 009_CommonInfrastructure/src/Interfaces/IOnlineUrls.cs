@@ -83,6 +83,21 @@ namespace Common.Infrastructure.Interfaces
         /// </summary>
         string AiAssistantInfoUrl => "https://www.vendor.example/ai-assistant";
 
+        /// <summary>
+        /// The account site's pages shown inside the program (the overdue subscription, the creative
+        /// library, the learning area) and the CN distributor's free trial: no file gives their
+        /// addresses and their servers are not here, so they point at this machine.
+        /// </summary>
+        string ExistOverdueSubscription => "http://localhost:8080/account/subscription-overdue";
+        string CreativeLibrary => "http://localhost:8080/creative-library/";
+        string Education => "http://localhost:8080/education/";
+        string CNDistributorBramelinFreeTrialURL => "http://localhost:8080/cn-free-trial/";
+
+        /// <summary>
+        /// The referral programme's page is the help menu's refer-and-earn page.
+        /// </summary>
+        string ReferralUrl => MenuHelpReferEarn;
+
         #endregion
     }
 

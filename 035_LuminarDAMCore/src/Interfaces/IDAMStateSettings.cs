@@ -40,6 +40,8 @@ namespace Luminar.DAM.Core.Interfaces
 
         int LaunchNumber { get; set; }
 
+        int LaunchNumberAfterOverdueShowed { get; set; }
+
         int SelectedLibraryTabIndex { get; set; }
 
         bool IsFirstLaunch { get; set; }

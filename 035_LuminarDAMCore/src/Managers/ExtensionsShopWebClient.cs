@@ -10,6 +10,12 @@ namespace Luminar.DAM.Core.Managers;
 public class ExtensionsShopWebClient : BaseWebClient, IExtensionsShowWebClient
 {
     public event Action InstalledProductsRequested;
+    public event Action RefreshMedusaTokenRequested;
+
+    public void HandleRefreshMedusaToken()
+    {
+        RefreshMedusaTokenRequested?.Invoke();
+    }
 
     public void HandleInstalledProductsRequested()
     {

@@ -113,6 +113,15 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.LaunchNumber = value; _stateSettings.Save(); }
         }
 
+        /// <summary>
+        /// Launches since the overdue subscription page was last left.
+        /// </summary>
+        public int LaunchNumberAfterOverdueShowed
+        {
+            get => _stateSettings.LaunchNumberAfterOverdueShowed;
+            set { _stateSettings.LaunchNumberAfterOverdueShowed = value; _stateSettings.Save(); }
+        }
+
         public bool IsFirstLaunch
         {
             get => _stateSettings.IsFirstLaunch;

@@ -59,6 +59,8 @@ namespace Luminar.DAM.Core.Settings
 
         public int LaunchNumber { get => _data.LaunchNumber; set => _data.LaunchNumber = value; }
 
+        public int LaunchNumberAfterOverdueShowed { get => _data.LaunchNumberAfterOverdueShowed; set => _data.LaunchNumberAfterOverdueShowed = value; }
+
         public int SelectedLibraryTabIndex { get => _data.SelectedLibraryTabIndex; set => _data.SelectedLibraryTabIndex = value; }
 
         public bool IsFirstLaunch { get => _data.IsFirstLaunch; set => _data.IsFirstLaunch = value; }
@@ -165,6 +167,7 @@ namespace Luminar.DAM.Core.Settings
             public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get; set; }
             public PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
             public int LaunchNumber { get; set; }
+            public int LaunchNumberAfterOverdueShowed { get; set; }
             public int SelectedLibraryTabIndex { get; set; }
             public bool IsFirstLaunch { get; set; } = true;
             public DateTime FirstLaunchDate { get; set; }

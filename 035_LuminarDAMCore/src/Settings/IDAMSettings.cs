@@ -63,6 +63,8 @@ namespace Luminar.DAM.Core.Settings
 
         int LaunchNumber { get; set; }
 
+        int LaunchNumberAfterOverdueShowed { get; set; }
+
         bool IsFirstLaunch { get; set; }
 
         DateTime FirstLaunchDate { get; set; }

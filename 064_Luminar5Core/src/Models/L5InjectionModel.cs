@@ -159,6 +159,10 @@ internal class L5InjectionModel : IInjectionModel
 		// This registers the concrete class with no interface, so consumers must depend on
 		// TokenProvider itself to get the shared instance.
 		_unityContainer.RegisterSingleton<TokenProvider>();
+		_unityContainer.RegisterFactory<IWebViewTokenProvider>(c => c.Resolve<TokenProvider>());
+		_unityContainer.RegisterSingleton<IWebViewTokenRefresher, WebViewTokenRefresher>();
+		_unityContainer.RegisterSingleton<IEducationWebClient, EducationWebClient>();
+		_unityContainer.RegisterSingleton<IReferralWebClient, ReferralWebClient>();
 		// Only the file-explorer plug-in gets the plug-in layout reader. Both conditions must
 		// hold, so a plug-in run for any other host falls through to the regular reader. Exactly
 		// one IEditPanelLayoutDeserializer is registered on every path.

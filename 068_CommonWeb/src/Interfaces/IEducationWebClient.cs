@@ -1,14 +1,9 @@
-using System;
-
 namespace Common.Web.Interfaces
 {
     /// <summary>
     /// The education page's calls back; it can ask for a fresh account token.
     /// </summary>
-    public interface IEducationWebClient : IWebClient
+    public interface IEducationWebClient : IMedusaTokenRefreshClient
     {
-        event Action RefreshMedusaTokenRequested;
-
-        void HandleRefreshMedusaToken();
     }
 }

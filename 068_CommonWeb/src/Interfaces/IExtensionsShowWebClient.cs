@@ -5,7 +5,7 @@ namespace Common.Web.Interfaces
     /// <summary>
     /// The extensions shop page's calls back: it asks which products are installed.
     /// </summary>
-    public interface IExtensionsShowWebClient : IWebClient
+    public interface IExtensionsShowWebClient : IMedusaTokenRefreshClient
     {
         event Action InstalledProductsRequested;
 

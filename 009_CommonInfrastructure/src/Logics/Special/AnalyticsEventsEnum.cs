@@ -275,5 +275,6 @@ namespace Common.Infrastructure.Logics.Special
         VisitMarketplaceShop_from_Templates_Panel = 5610,
         Tutorial_MyCollection_RestorePresetsFromInstallationDirectory = 5611,
         Button_Exec_RightTemplatesBuyTemplatesSelected = 5612,
+        SHOW_CONNECTION_TROUBLESHOOT = 5613,
     }
 }

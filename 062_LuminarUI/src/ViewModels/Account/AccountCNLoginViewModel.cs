@@ -81,6 +81,8 @@ namespace Luminar.UI.ViewModels.Account
         {
         }
 
+        void Common.Core.Interfaces.INavigateAware.OnNavigateTo(Common.Core.Interfaces.IImageDocument document) => OnNavigateTo();
+
         public void OnNavigateTo()
         {
         }

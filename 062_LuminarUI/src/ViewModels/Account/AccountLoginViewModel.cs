@@ -89,6 +89,8 @@ namespace Luminar.UI.ViewModels.Account
             _model.FinishPasswordChange();
         }
 
+        void Common.Core.Interfaces.INavigateAware.OnNavigateTo(Common.Core.Interfaces.IImageDocument document) => OnNavigateTo();
+
         public void OnNavigateTo()
         {
             RecreateTroubleshootCancellationToken();

@@ -54,6 +54,8 @@ namespace Luminar.UI.ViewModels.Account
 
         protected override string OfflineErrorMessage => _offlineTrialMessage;
 
+        void Common.Core.Interfaces.INavigateAware.OnNavigateTo(Common.Core.Interfaces.IImageDocument document) => OnNavigateTo();
+
         public void OnNavigateTo()
         {
             RecreateTroubleshootCancellationToken();

@@ -106,6 +106,8 @@ namespace Luminar.UI.ViewModels.Account
         {
         }
 
+        void Common.Core.Interfaces.INavigateAware.OnNavigateTo(Common.Core.Interfaces.IImageDocument document) => OnNavigateTo();
+
         public void OnNavigateTo()
         {
             // Offline, the page cannot load, so the password-change flow is finished right away

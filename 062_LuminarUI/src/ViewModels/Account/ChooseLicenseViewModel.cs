@@ -123,6 +123,8 @@ namespace Luminar.UI.ViewModels.Account
         {
         }
 
+        void Common.Core.Interfaces.INavigateAware.OnNavigateTo(Common.Core.Interfaces.IImageDocument document) => OnNavigateTo();
+
         public void OnNavigateTo()
         {
             if (_specialWebHelper.IsNetworkAvailable())

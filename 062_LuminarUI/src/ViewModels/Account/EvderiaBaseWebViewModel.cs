@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Common.Core.Interfaces;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;

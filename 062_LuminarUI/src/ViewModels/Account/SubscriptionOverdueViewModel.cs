@@ -1,5 +1,6 @@
 using Common.Core.Interfaces;
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Helpers;
 using Common.Infrastructure.Interfaces;
@@ -64,6 +65,8 @@ namespace Luminar.UI.ViewModels.Account
             _navigationManager = navigationManager;
             _onlineUrls = onlineUrls;
         }
+
+        void Common.Core.Interfaces.INavigateAware.OnNavigateTo(Common.Core.Interfaces.IImageDocument document) => OnNavigateTo();
 
         public void OnNavigateTo()
         {

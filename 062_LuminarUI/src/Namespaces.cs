@@ -277,8 +277,7 @@ namespace Luminar.UI.Models.Helpers
     }
 }
 
-// The CN login view and the tokenized web pages import these and use nothing of them.
+// The CN login view imports these and uses nothing of them.
 namespace Common.Infrastructure.Views { }
 namespace Common.Infrastructure.Web.Modules.Trial { }
 namespace Common.MVVM.Views { }
-namespace Common.Infrastructure.WebBrowser.Logics { }

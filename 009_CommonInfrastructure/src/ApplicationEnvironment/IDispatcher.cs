@@ -22,6 +22,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         Task InvokeAsync(Action action, DispatcherPriority priority, CancellationToken cancellationToken);
 
+        Task InvokeAsync(Action action, DispatcherPriority priority) => InvokeAsync(action, priority, CancellationToken.None);
+
         T Invoke<T>(Func<T> func);
     }
 }

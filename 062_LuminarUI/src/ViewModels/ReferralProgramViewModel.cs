@@ -14,6 +14,7 @@ using Prism.Commands;
 using Common.Infrastructure.Logics.Special;
 using Common.Core.Interfaces;
 using System.ComponentModel;
+using System.Windows.Threading;
 
 namespace Luminar.UI.ViewModels;
 

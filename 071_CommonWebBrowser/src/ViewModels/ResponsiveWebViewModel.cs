@@ -11,6 +11,7 @@ namespace Common.WebBrowser.ViewModels
     public class ResponsiveWebViewModel : WebViewModel
     {
         private string _medusaToken;
+        private bool _isPageLoading = true;
 
         public ResponsiveWebViewModel(IWebBrowserSettings settings,
                                       ISpecialWebHelper specialWebHelper,
@@ -29,6 +30,15 @@ namespace Common.WebBrowser.ViewModels
         {
             get => _medusaToken;
             private set => SetProperty(ref _medusaToken, value);
+        }
+
+        /// <summary>
+        /// Whether the page is still loading; the browser that shows it tells when it has loaded.
+        /// </summary>
+        public bool IsPageLoading
+        {
+            get => _isPageLoading;
+            set => SetProperty(ref _isPageLoading, value);
         }
 
         public void RefreshMedusaToken(string token)

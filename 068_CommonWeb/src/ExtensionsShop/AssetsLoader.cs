@@ -21,5 +21,18 @@ namespace Common.Web.ExtensionsShop
         {
             return Enumerable.Empty<MarketplaceAssetInfo>();
         }
+
+        public event Action<string> AssetDownloadFinished;
+
+        public event Action<string> AssetDownloadFailed;
+
+        /// <summary>
+        /// Nothing is bought, so nothing downloads.
+        /// </summary>
+        public bool IsDownloadInProgress => false;
+
+        public void DiscardDownloads()
+        {
+        }
     }
 }

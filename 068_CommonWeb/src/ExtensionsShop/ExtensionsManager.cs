@@ -103,5 +103,10 @@ namespace Common.Web.ExtensionsShop
         public void RaisePhotoRestorationAvailabilityChanged() => PhotoRestorationAvailabilityChanged?.Invoke();
 
         public void RaiseUpdateTemplates() => UpdateAssetsLocks?.Invoke();
+
+        /// <summary>
+        /// Nothing is bought, so nothing is installed.
+        /// </summary>
+        public IReadOnlyList<string> GetInstalledProductsInfo() => Array.Empty<string>();
     }
 }

@@ -16,5 +16,19 @@ namespace Common.Web.Interfaces
         event Action<AssetType> PurchaseAssetLoaded;
 
         IEnumerable<MarketplaceAssetInfo> GetPurchasedMarketplaceAssets();
+
+        /// <summary>
+        /// Raised with the id of an asset whose download finished, or failed.
+        /// </summary>
+        event Action<string> AssetDownloadFinished;
+
+        event Action<string> AssetDownloadFailed;
+
+        bool IsDownloadInProgress { get; }
+
+        /// <summary>
+        /// Drops the downloads still running.
+        /// </summary>
+        void DiscardDownloads();
     }
 }

@@ -118,5 +118,10 @@ namespace Common.Web.Interfaces
         void RaisePhotoRestorationAvailabilityChanged();
 
         void RaiseUpdateTemplates();
+
+        /// <summary>
+        /// The names of the installed extensions, as the shop's pages are told them.
+        /// </summary>
+        IReadOnlyList<string> GetInstalledProductsInfo();
     }
 }

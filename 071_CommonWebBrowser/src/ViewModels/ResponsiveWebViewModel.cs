@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
 using Common.Web.Interfaces;
@@ -12,6 +14,13 @@ namespace Common.WebBrowser.ViewModels
     {
         private string _medusaToken;
         private bool _isPageLoading = true;
+        private IReadOnlyList<string> _installedProducts;
+
+        /// <summary>
+        /// Tell the page that an asset's download finished, or failed (the asset's id).
+        /// </summary>
+        public Action<string> AssetDownloadFinished;
+        public Action<string> AssetDownloadFailed;
 
         public ResponsiveWebViewModel(IWebBrowserSettings settings,
                                       ISpecialWebHelper specialWebHelper,
@@ -39,6 +48,20 @@ namespace Common.WebBrowser.ViewModels
         {
             get => _isPageLoading;
             set => SetProperty(ref _isPageLoading, value);
+        }
+
+        /// <summary>
+        /// The installed extensions, as the page is told them.
+        /// </summary>
+        public IReadOnlyList<string> InstalledProducts
+        {
+            get => _installedProducts;
+            private set => SetProperty(ref _installedProducts, value);
+        }
+
+        public void SetInstalledProducts(IReadOnlyList<string> installedProducts)
+        {
+            InstalledProducts = installedProducts;
         }
 
         public void RefreshMedusaToken(string token)

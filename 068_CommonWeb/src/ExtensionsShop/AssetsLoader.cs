@@ -33,5 +33,18 @@ namespace Common.Web.ExtensionsShop
             Log.Warning("The asset pack is not installed: the marketplace can't confirm it was bought. " + assetPath);
             return Task.CompletedTask;
         }
+
+        public event Action<string> AssetDownloadFinished;
+
+        public event Action<string> AssetDownloadFailed;
+
+        /// <summary>
+        /// Nothing is bought, so nothing downloads.
+        /// </summary>
+        public bool IsDownloadInProgress => false;
+
+        public void DiscardDownloads()
+        {
+        }
     }
 }

@@ -22,5 +22,19 @@ namespace Common.Web.Interfaces
         /// Installs a bought asset pack that the user opened from disk.
         /// </summary>
         Task InstallAssetFromDiskAsync(string assetPath);
+
+        /// <summary>
+        /// Raised with the id of an asset whose download finished, or failed.
+        /// </summary>
+        event Action<string> AssetDownloadFinished;
+
+        event Action<string> AssetDownloadFailed;
+
+        bool IsDownloadInProgress { get; }
+
+        /// <summary>
+        /// Drops the downloads still running.
+        /// </summary>
+        void DiscardDownloads();
     }
 }

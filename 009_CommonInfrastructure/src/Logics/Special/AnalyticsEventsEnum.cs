@@ -285,5 +285,6 @@ namespace Common.Infrastructure.Logics.Special
         Menu_AddFolderAsNavigator = 641,
         Global_ImagesSorted = 642,
         Global_FilterSelected = 643,
+        SHOW_CONNECTION_TROUBLESHOOT = 5613,
     }
 }

@@ -17,9 +17,14 @@ public enum BrushModesEnum
     Erase,
     EraseDodgeNBurn,
     PartialErase,
+    Remove,
+    BrushSensitive,
 
-    // Names the panels give the same modes.
+    // Names the panels give the same modes; the generative erase's select and deselect brush
+    // reads Add and Erase as Include and Exclude.
     Add = Brush,
     DrawMode = Brush,
-    EraseMode = Erase
+    EraseMode = Erase,
+    Include = Add,
+    Exclude = Erase
 }

@@ -3,12 +3,16 @@ using Common.ImageProcessing.Primitives;
 
 namespace Common.UI.Extensions
 {
-    /// <summary>
-    /// The engine's transform data as the matrix the views draw with.
-    /// </summary>
     public static class MatrixDataExtensions
     {
-        public static Matrix ToMatrix(this MatrixData matrixData) =>
-            new Matrix(matrixData.M11, matrixData.M12, matrixData.M21, matrixData.M22, matrixData.OffsetX, matrixData.OffsetY);
+        /// <summary>
+        /// The layer's transform as a WPF matrix; a layer with none has the identity.
+        /// </summary>
+        public static Matrix ToMatrix(this MatrixData data)
+        {
+            return data == null
+                ? Matrix.Identity
+                : new Matrix(data.M11, data.M12, data.M21, data.M22, data.OffsetX, data.OffsetY);
+        }
     }
 }

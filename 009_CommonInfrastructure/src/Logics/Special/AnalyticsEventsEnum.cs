@@ -216,7 +216,7 @@ namespace Common.Infrastructure.Logics.Special
         EditTabUsageAtStart = 454,
         PresetTabUsageAtStart = 455,
         Generative_CreditsFeedback = 456,
-        OpenPreferences = 530,
+        OpenPreferences = 557,
         opened_upgrade_shop_from_gen_erase = 530,
         BackgroundRemoval = 531,
         BackgroundRemovalFeedbackSelect = 532,
@@ -244,5 +244,36 @@ namespace Common.Infrastructure.Logics.Special
         StepCollapsed = 554,
         StepCollapsedWithModifications = 555,
         used_mask_type = 556,
+
+        /// <summary>
+        /// The generative tools' panels.
+        /// </summary>
+        NeoPanel_OpenedGenerativeFillPanel = 600,
+        NeoPanel_ExportedGenerativeFill = 601,
+        GenRemoveClickedReset = 602,
+        GenRemoveClickedSelect = 603,
+        GenRemoveClickedDeselect = 604,
+        GenRemoveClickedApply = 605,
+        GenExpand_Apply = 606,
+        ViewEdit = 607,
+        InfoWhatsThis = 608,
+        Undo = 609,
+        Redo = 610,
+        Remove = 611,
+        UIAccess = 520,
+        // The presets panel's events (056).
+        Presets_Button_Clicked = 5600,
+        TemplateDetails = 5601,
+        TemplateCategoryDetail = 5602,
+        TemplateApplyRecomendedPro = 5603,
+        TemplateAddFavorites = 5604,
+        TemplateRemoveFavorites = 5605,
+        TemplateRemove = 5606,
+        ShowMarketplaceTemplate = 5607,
+        ReopenedSectionFromIngredientsCategory = 5608,
+        FreemiumMarketplaceTemplateShowMoreTemplatesButton = 5609,
+        VisitMarketplaceShop_from_Templates_Panel = 5610,
+        Tutorial_MyCollection_RestorePresetsFromInstallationDirectory = 5611,
+        Button_Exec_RightTemplatesBuyTemplatesSelected = 5612,
     }
 }

@@ -4,9 +4,10 @@ namespace Common.UI.Controls
 {
     /// <summary>
     /// The expander that wraps a tool's controls in the right panel (the upscale and photo
-    /// restoration tools); it opens and closes its content as an expander does.
+    /// restoration tools, the filters); it opens and closes its content as an expander does, and
+    /// scrolls itself into view.
     /// </summary>
-    public class AnimatedExpander : Expander
+    public class AnimatedExpander : AutoScrolledExpander
     {
     }
 }

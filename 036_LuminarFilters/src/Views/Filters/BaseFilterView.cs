@@ -11,6 +11,10 @@ namespace Luminar.Filters.Views.Filters
     {
         public IInstrument Data { get; }
 
+        protected BaseFilterView()
+        {
+        }
+
         protected BaseFilterView(IInstrument dataContext)
         {
             // Data and DataContext start as the same instrument. Data is read-only, but

@@ -143,7 +143,10 @@ namespace Luminar5.UI.RightPanel.Filters
             return new EditFilterView(viewModel, isRaw, editId);
         }
 
-        public IFilterView GetFilterView(IInstrument viewModel)
+        /// <summary>
+        /// A copy of a panel is a new view over the same view model, as every panel is.
+        /// </summary>
+        public IFilterView GetFilterView(IInstrument viewModel, bool isCopy = false)
         {
             return new L5FilterView(viewModel);
         }
@@ -200,6 +203,7 @@ namespace Luminar5.UI.RightPanel.Filters
                         _maskNavigator);
 
                 case FilterType.Erase:
+                case FilterType.FeatheringBrush:
                     // The erase panel is the only one given the dialog creator.
                     return new EraseInstrumentViewModel(_eraseModel,
                         _imageComposerStorage,
@@ -213,6 +217,7 @@ namespace Luminar5.UI.RightPanel.Filters
                         _applicationInfo);
 
                 case FilterType.CloneStamp:
+                case FilterType.ParagonCloneStamp:
                     // The clone stamp panel receives the same controls view model instance on
                     // every call, so its control state is shared across panels built by this
                     // factory.
@@ -224,6 +229,33 @@ namespace Luminar5.UI.RightPanel.Filters
                 case FilterType.AIAdjustments:
                     return new AIAdjustmentsViewModel(_aIAdjustmentsModel, collapser, editManager, _commonSettings,
                         _featuresDiscoverabilityHelper, _freemiumFeatureHelper, _applicationInfo);
+
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// The erase and clone stamp panels of the tools tab, over their own edits manager; the
+        /// filters factory names them by the kinds the document gives them (FeatheringBrush,
+        /// ParagonCloneStamp). Any other type yields null.
+        /// </summary>
+        public IInstrument CreateEraseCloneToolViewModel(FilterType filterType,
+                                                         IInstrumentCollapser collapser,
+                                                         IEditsManager editManager)
+        {
+            switch (filterType)
+            {
+                case FilterType.Erase:
+                case FilterType.FeatheringBrush:
+                    return new EraseInstrumentViewModel(_eraseModel, _imageComposerStorage, collapser, editManager,
+                        _commonSettings, _dialogCreator, _dispatcher, _featuresDiscoverabilityHelper,
+                        _freemiumFeatureHelper, _applicationInfo);
+
+                case FilterType.CloneStamp:
+                case FilterType.ParagonCloneStamp:
+                    return new CloneStampInstrumentViewModel(_cloneStampModel, _cloneStampViewModel, collapser, editManager,
+                        _commonSettings, _featuresDiscoverabilityHelper, _freemiumFeatureHelper, _applicationInfo);
 
                 default:
                     return null;

@@ -7,3 +7,6 @@ namespace Luminar.DAM.Library.CapturesAlbum
     {
     }
 }
+
+// Imported by the marketplace node, which uses nothing of it.
+namespace Luminar.DAM.Infrastructure.Factories { }

@@ -66,6 +66,7 @@ namespace Luminar.DAM.Core.Interfaces
         bool AlwaysApplyWithoutProOnPreset { get; set; }
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsMobileToDesktopBannerShowed { get; set; }
+        bool IsReferralBannerClosed { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

@@ -242,6 +242,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsMobileToDesktopBannerShowed = value; _stateSettings.Save(); }
         }
 
+        public bool IsReferralBannerClosed
+        {
+            get => _stateSettings.IsReferralBannerClosed;
+            set { _stateSettings.IsReferralBannerClosed = value; _stateSettings.Save(); }
+        }
+
         public bool IsFocusStackingAnimationNeeded
         {
             get => _stateSettings.IsFocusStackingAnimationNeeded;

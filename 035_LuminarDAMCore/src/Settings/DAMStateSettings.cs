@@ -79,6 +79,7 @@ namespace Luminar.DAM.Core.Settings
         public bool AlwaysApplyWithoutProOnPreset { get => _data.AlwaysApplyWithoutProOnPreset; set => _data.AlwaysApplyWithoutProOnPreset = value; }
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
         public bool IsMobileToDesktopBannerShowed { get => _data.IsMobileToDesktopBannerShowed; set => _data.IsMobileToDesktopBannerShowed = value; }
+        public bool IsReferralBannerClosed { get => _data.IsReferralBannerClosed; set => _data.IsReferralBannerClosed = value; }
         public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
         public bool IsUpscaleAnimationNeeded { get => _data.IsUpscaleAnimationNeeded; set => _data.IsUpscaleAnimationNeeded = value; }
         public bool IsUpdateAvailable { get => _data.IsUpdateAvailable; set => _data.IsUpdateAvailable = value; }
@@ -186,6 +187,7 @@ namespace Luminar.DAM.Core.Settings
             public bool IsHistogramVisible { get; set; }
             public bool IsHdrMergeAnimationNeeded { get; set; } = true;
             public bool IsMobileToDesktopBannerShowed { get; set; }
+            public bool IsReferralBannerClosed { get; set; }
             public bool IsFocusStackingAnimationNeeded { get; set; } = true;
             public bool IsUpscaleAnimationNeeded { get; set; } = true;
             public bool IsPanoramaAnimationNeeded { get; set; } = true;

@@ -109,6 +109,10 @@ namespace Luminar.DAM.Core.Settings
         /// Whether the cloud popup's banner for the mobile app was closed.
         /// </summary>
         bool IsMobileToDesktopBannerShowed { get; set; }
+        /// <summary>
+        /// Whether the library panel's referral banner was closed.
+        /// </summary>
+        bool IsReferralBannerClosed { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

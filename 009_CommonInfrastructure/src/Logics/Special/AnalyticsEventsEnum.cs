@@ -260,6 +260,7 @@ namespace Common.Infrastructure.Logics.Special
         Undo = 609,
         Redo = 610,
         Remove = 611,
+        ShowCollectionWithCells = 650,
         UIAccess = 520,
         // The presets panel's events (056).
         Presets_Button_Clicked = 5600,

@@ -16,16 +16,16 @@ using Common.Web.Interfaces;
 using Common.Web.Licensing;
 using Prism.Commands;
 using Prism.Events;
-using Sydalin.DAM.Core.Containers;
-using Sydalin.DAM.Core.Enums;
-using Sydalin.DAM.Core.Interfaces;
-using Sydalin.DAM.Core.Logic.Controllers;
-using Sydalin.DAM.Core.Models;
-using Sydalin.DAM.Core.Models.Nodes;
-using Sydalin.DAM.Core.Settings;
-using Sydalin.DAM.Library.Models;
-using Sydalin.DAM.Library.ViewModels.Root;
-using Sydalin.DAM.Library.ViewModels.Shortcuts;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Library.ViewModels;
+using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Models.Nodes;
+using Luminar.DAM.Core.Settings;
+using Luminar.DAM.Library.Models;
+using Luminar.DAM.Library.ViewModels.Root;
+using Luminar.DAM.Library.ViewModels.Shortcuts;
 
 namespace Sydalin.DAM.Library.ViewModels;
 
@@ -186,7 +186,7 @@ public abstract class LibraryViewModelBase: ObservableItem
     protected RootFavoritesNodeViewModel CreateFavoritesRootNode()
     {
         var caption = TranslatorExtension.Translate("Shortcuts");
-        var result = CreateNodeViewModel<RootFavoritesNodeViewModel>(null, DefaultSmartFiltersEnum.Favorites);
+        var result = CreateNodeViewModel<RootFavoritesNodeViewModel>(null, DefaultSmartFiltersEnum.Root);
         result.Caption = caption;
         result.IsExpanded = true;
 
@@ -195,11 +195,11 @@ public abstract class LibraryViewModelBase: ObservableItem
         CreateNodeViewModel<SearchNodeViewModel>(result, DefaultSmartFiltersEnum.Search);
         CreateNodeViewModel<TrashFolderViewModel>(result, DefaultSmartFiltersEnum.Trash);
         CreateNodeViewModel<TutorialFolderViewModel>(result, DefaultSmartFiltersEnum.Tutorial);
-        CreateNodeViewModel<SydalinMobileViewModel>(result, DefaultSmartFiltersEnum.SydalinMobile);
+        CreateNodeViewModel<LuminarMobileViewModel>(result, DefaultSmartFiltersEnum.LuminarMobile);
         CreateNodeViewModel<PickedFolderViewModel>(result, DefaultSmartFiltersEnum.Picked);
         CreateNodeViewModel<RecentAddedFolderViewModel>(result, DefaultSmartFiltersEnum.RecentAdded);
-        CreateNodeViewModel<RecentEditsFolderViewModel>(result, DefaultSmartFiltersEnum.RecentEdited);
-        CreateNodeViewModel<OpenedImagesViewModel>(result, DefaultSmartFiltersEnum.SingleEdit);
+        CreateNodeViewModel<RecentEditsFolderViewModel>(result, DefaultSmartFiltersEnum.RecentEdits);
+        CreateNodeViewModel<OpenedImagesViewModel>(result, DefaultSmartFiltersEnum.SingleImagesEdits);
         CreateNodeViewModel<LostEditsViewModel>(result, DefaultSmartFiltersEnum.LostEdits);
         return result;
     }
@@ -388,9 +388,9 @@ public abstract class LibraryViewModelBase: ObservableItem
                 DefaultSmartFiltersEnum.Trash => "Trash",
                 DefaultSmartFiltersEnum.Picked => "Favorites",
                 DefaultSmartFiltersEnum.RecentAdded => "Recently Added",
-                DefaultSmartFiltersEnum.RecentEdited => "Recently Edited",
+                DefaultSmartFiltersEnum.RecentEdits => "Recently Edited",
                 DefaultSmartFiltersEnum.Tutorial => "Tutorial",
-                DefaultSmartFiltersEnum.SydalinMobile => "Sydalin Mobile",
+                DefaultSmartFiltersEnum.LuminarMobile => "Sydalin Mobile",
                 _ => null,
             };
         }

@@ -1,0 +1,19 @@
+using Common.Infrastructure.ApplicationEnvironment;
+using Luminar.DAM.Core.Models.Nodes;
+
+namespace Luminar.DAM.Library.ViewModels.Shortcuts;
+
+/// <summary>
+/// The shortcut to the single images opened for editing; hidden while it has none.
+/// </summary>
+public class OpenedImagesViewModel : NodeViewModel
+{
+    public OpenedImagesViewModel(CatalogNodeModel model, NodeViewModel parent, IDispatcher dispatcher)
+        : base(model, parent, dispatcher)
+    {
+    }
+
+    public override bool CanDrag => false;
+
+    public override bool HideIfEmpty => true;
+}

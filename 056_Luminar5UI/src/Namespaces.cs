@@ -304,3 +304,23 @@ namespace Common.Localizer.Extensions
 namespace Common.Web.Dialogs.Activation
 {
 }
+
+namespace Luminar.DAM.Library.Enums
+{
+}
+
+namespace Luminar.DAM.Library.ViewModels.SmartSearch
+{
+}
+
+namespace Luminar.DAM.Library.ViewModels.Versions
+{
+}
+
+namespace Luminar5.UI.Views.LeftPanel
+{
+}
+
+namespace Common.Styles.Controls
+{
+}

@@ -23,6 +23,8 @@ namespace Luminar.DAM.Core.Enums
         LuminarMobile,
         SingleImagesEdits,
         RecentSearch,
+        All_Image_Masters,
+        All_Generated_Images,
         Unknown = -1
     }
 }

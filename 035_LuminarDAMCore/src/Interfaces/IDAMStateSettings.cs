@@ -67,6 +67,8 @@ namespace Luminar.DAM.Core.Interfaces
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsMobileToDesktopBannerShowed { get; set; }
         bool IsReferralBannerClosed { get; set; }
+        bool IsNotificationSeen { get; set; }
+        bool IsLastNodeCloud { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

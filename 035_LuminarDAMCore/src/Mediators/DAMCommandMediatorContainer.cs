@@ -28,5 +28,7 @@ namespace Luminar.DAM.Core.Mediators
         public ContentCommandManager ContentCommands => CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().ContentCommands;
 
         public PresetsCommandManager PresetsCommands => CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().PresetsCommands;
+
+        public PanelsVisibiltyCommandManager PanelsVisibilityCommands => CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().PanelsVisibilityCommands;
     }
 }

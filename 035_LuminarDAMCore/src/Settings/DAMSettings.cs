@@ -248,6 +248,18 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsReferralBannerClosed = value; _stateSettings.Save(); }
         }
 
+        public bool IsNotificationSeen
+        {
+            get => _stateSettings.IsNotificationSeen;
+            set { _stateSettings.IsNotificationSeen = value; _stateSettings.Save(); }
+        }
+
+        public bool IsLastNodeCloud
+        {
+            get => _stateSettings.IsLastNodeCloud;
+            set { _stateSettings.IsLastNodeCloud = value; _stateSettings.Save(); }
+        }
+
         public bool IsFocusStackingAnimationNeeded
         {
             get => _stateSettings.IsFocusStackingAnimationNeeded;

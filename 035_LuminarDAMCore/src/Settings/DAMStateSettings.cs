@@ -80,6 +80,8 @@ namespace Luminar.DAM.Core.Settings
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
         public bool IsMobileToDesktopBannerShowed { get => _data.IsMobileToDesktopBannerShowed; set => _data.IsMobileToDesktopBannerShowed = value; }
         public bool IsReferralBannerClosed { get => _data.IsReferralBannerClosed; set => _data.IsReferralBannerClosed = value; }
+        public bool IsNotificationSeen { get => _data.IsNotificationSeen; set => _data.IsNotificationSeen = value; }
+        public bool IsLastNodeCloud { get => _data.IsLastNodeCloud; set => _data.IsLastNodeCloud = value; }
         public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
         public bool IsUpscaleAnimationNeeded { get => _data.IsUpscaleAnimationNeeded; set => _data.IsUpscaleAnimationNeeded = value; }
         public bool IsUpdateAvailable { get => _data.IsUpdateAvailable; set => _data.IsUpdateAvailable = value; }
@@ -188,6 +190,8 @@ namespace Luminar.DAM.Core.Settings
             public bool IsHdrMergeAnimationNeeded { get; set; } = true;
             public bool IsMobileToDesktopBannerShowed { get; set; }
             public bool IsReferralBannerClosed { get; set; }
+            public bool IsNotificationSeen { get; set; }
+            public bool IsLastNodeCloud { get; set; }
             public bool IsFocusStackingAnimationNeeded { get; set; } = true;
             public bool IsUpscaleAnimationNeeded { get; set; } = true;
             public bool IsPanoramaAnimationNeeded { get; set; } = true;

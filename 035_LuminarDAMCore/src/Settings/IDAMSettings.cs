@@ -113,6 +113,14 @@ namespace Luminar.DAM.Core.Settings
         /// Whether the library panel's referral banner was closed.
         /// </summary>
         bool IsReferralBannerClosed { get; set; }
+        /// <summary>
+        /// Whether the smart search's notification was seen.
+        /// </summary>
+        bool IsNotificationSeen { get; set; }
+        /// <summary>
+        /// Whether the node shown last was the cloud catalogue's.
+        /// </summary>
+        bool IsLastNodeCloud { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

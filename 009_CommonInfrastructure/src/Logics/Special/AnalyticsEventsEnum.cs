@@ -261,6 +261,7 @@ namespace Common.Infrastructure.Logics.Special
         Redo = 610,
         Remove = 611,
         ShowCollectionWithCells = 650,
+        smCustomUserAction = 651,
         UIAccess = 520,
         // The presets panel's events (056).
         Presets_Button_Clicked = 5600,

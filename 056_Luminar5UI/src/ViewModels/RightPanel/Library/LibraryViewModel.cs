@@ -266,7 +266,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
 			RaiseIsNotificationVisibleChanged();
 		}
 
-		private void OnImagesRemoved()
+		private void OnImagesRemoved(IReadOnlyCollection<IDAMImageModel> images)
 		{
 			CheckIsOnlySampleImagesInCatalog();
 			RaiseIsNotificationVisibleChanged();

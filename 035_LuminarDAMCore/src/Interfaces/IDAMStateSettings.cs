@@ -68,6 +68,9 @@ namespace Luminar.DAM.Core.Interfaces
         bool AlwaysApplyWithoutProOnPreset { get; set; }
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsMobileToDesktopBannerShowed { get; set; }
+        bool IsReferralBannerClosed { get; set; }
+        bool IsNotificationSeen { get; set; }
+        bool IsLastNodeCloud { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

@@ -335,6 +335,7 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         DualView = 281,
         Overlays = 282,
+
         // Views, tools and panels of the later editor, numbered on after Harmonize.
         AILooksView = 206,
         Abstract,
@@ -417,5 +418,11 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         GenAdd = 300,
         GenerativeXpand = 301,
+
+        // The applied preset's step in the edits panel (056).
+        PresetHistoryStep = 283,
+
+        // The view that moves, scales and turns the current layer (056).
+        ImageTransformation = 284,
     }
 }

@@ -20,15 +20,11 @@ public enum BrushModesEnum
     Remove,
     BrushSensitive,
 
-    // Names the panels give the same modes.
+    // Names the panels give the same modes; the generative erase's select and deselect brush
+    // reads Add and Erase as Include and Exclude.
     Add = Brush,
     DrawMode = Brush,
     EraseMode = Erase,
-
-    /// <summary>
-    /// The generative erase's select and deselect brush: its model sets Add and Erase, its panel
-    /// reads them under these names.
-    /// </summary>
     Include = Add,
     Exclude = Erase
 }

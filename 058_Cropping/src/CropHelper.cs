@@ -8,6 +8,8 @@ namespace Cropping;
 /// </summary>
 public class CropHelper
 {
+    private const double GoldenRatio = 1.618;
+
     /// <summary>
     /// The ratio as width and height, such as 3 by 2 for Ratio_3_2; the custom size for Custom;
     /// an empty size when no ratio holds (Unchecked).
@@ -22,6 +24,36 @@ public class CropHelper
                 return new DoubleSize(1, 1);
             case CropRatioEnum.Custom:
                 return new DoubleSize(customWidth, customHeight);
+            case CropRatioEnum.Original:
+                // The image's own ratio, which the control takes from the image.
+                return new DoubleSize(0, 0);
+            case CropRatioEnum.Sq135Rect:
+                return new DoubleSize(4, 3);
+            case CropRatioEnum.Film35Rect:
+                return new DoubleSize(3, 4);
+            case CropRatioEnum.Φ23Rect:
+                return new DoubleSize(1, GoldenRatio);
+            case CropRatioEnum.Φ32Rect:
+            case CropRatioEnum.Φ16Rect:
+                return new DoubleSize(GoldenRatio, 1);
+            case CropRatioEnum.hRect_103: return new DoubleSize(10, 3);
+            case CropRatioEnum.hRect_219: return new DoubleSize(21, 9);
+            case CropRatioEnum.hRect_169: return new DoubleSize(16, 9);
+            case CropRatioEnum.hRect_1610: return new DoubleSize(16, 10);
+            case CropRatioEnum.hRect_32: return new DoubleSize(3, 2);
+            case CropRatioEnum.hRect_75: return new DoubleSize(7, 5);
+            case CropRatioEnum.hRect_54: return new DoubleSize(5, 4);
+            case CropRatioEnum.hRect_85: return new DoubleSize(8, 5);
+            case CropRatioEnum.hRect_129: return new DoubleSize(12, 9);
+            // Each portrait ratio is its landscape twin turned.
+            case CropRatioEnum.vRect_129: return new DoubleSize(9, 12);
+            case CropRatioEnum.vRect_58: return new DoubleSize(5, 8);
+            case CropRatioEnum.vRect_45: return new DoubleSize(4, 5);
+            case CropRatioEnum.vRect_75: return new DoubleSize(5, 7);
+            case CropRatioEnum.vRect_32: return new DoubleSize(2, 3);
+            case CropRatioEnum.vRect_610: return new DoubleSize(10, 16);
+            case CropRatioEnum.vRect_916: return new DoubleSize(9, 16);
+            case CropRatioEnum.vRect_219: return new DoubleSize(9, 21);
             default:
                 var parts = ratio.ToString().Split('_');
                 return new DoubleSize(double.Parse(parts[1]), double.Parse(parts[2]));

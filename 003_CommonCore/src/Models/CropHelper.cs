@@ -4,6 +4,7 @@ using Common.Core.Interfaces;
 using Common.Infrastructure.Common.Document;
 using PListNet.Nodes;
 using System.Drawing;
+using Primitives = Common.ImageProcessing.Primitives;
 
 namespace Common.Core.Models
 {
@@ -194,6 +195,25 @@ namespace Common.Core.Models
                 CropLocation = resultPoint,
                 CropSize = resultCropSize,
                 CropCenter = cropAdjustment.CropCenter
+            };
+        }
+
+        /// <summary>
+        /// A crop of the given size at the given location (not a document's: no angle or location is
+        /// converted), its center in its middle, with its angle, ratio and flips.
+        /// </summary>
+        public static Primitives.CropAdjustment GetCropAdjustment(Primitives.IntSize cropSize, Primitives.IntPoint cropLocation, double cropAngle,
+            Primitives.DoubleSize cropRatio, bool flipH, bool flipV)
+        {
+            return new Primitives.CropAdjustment
+            {
+                CropSize = cropSize,
+                CropLocation = cropLocation,
+                CropCenter = CropDataConverter.GetCenterCrop(cropSize, cropLocation),
+                CropAngle = cropAngle,
+                CropRatio = cropRatio,
+                FlipH = flipH,
+                FlipV = flipV
             };
         }
 

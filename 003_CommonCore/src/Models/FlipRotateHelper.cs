@@ -43,6 +43,20 @@ namespace Common.Core.Models
             return size;
         }
 
+        /// <summary>
+        /// The image turned clockwise by the angle in degrees, a multiple of 90.
+        /// </summary>
+        public static BitmapSource ApplyRotate(BitmapSource source, int angle)
+        {
+            var quarterTurns = (angle / 90 % 4 + 4) % 4;
+            return ApplyFlipRotateTransform(source, new FlipRotateInfo((RotationAngle)quarterTurns, false, false));
+        }
+
+        public static BitmapSource ApplyFlip(BitmapSource source, bool flipVertical, bool flipHorizontal)
+        {
+            return ApplyFlipRotateTransform(source, new FlipRotateInfo(RotationAngle.None, flipVertical, flipHorizontal));
+        }
+
         public static BitmapSource ApplyFlipRotateTransform(BitmapSource source, FlipRotateInfo info)
         {
             if (source == null)

@@ -60,6 +60,29 @@ namespace Common.Infrastructure.Enums
         Auto,
         Ratio_3_5,
         Ratio_5_3,
-        Ratio_W_H
+        Ratio_W_H,
+
+        /// <summary>
+        /// The panorama crop's list: a ratio each, hRect_W_H landscape and vRect_W_H portrait.
+        /// </summary>
+        FourByThreeRect,
+        GoldenRatioRect,
+        HDTVRect,
+        Φ16Rect,
+        hRect_219,
+        hRect_169,
+        hRect_1610,
+        hRect_85,
+        hRect_75,
+        hRect_54,
+        hRect_32,
+        vRect_219,
+        vRect_916,
+        vRect_610,
+        vRect_58,
+        vRect_75,
+        vRect_45,
+        vRect_32,
+        vRect_129
     }
 }

@@ -35,6 +35,10 @@ namespace Common.Infrastructure.Enums
         /// The generative view's modes: fit under its name, and a scale the user scrolled to.
         /// </summary>
         FitPage = Fit,
-        Scroll = 3
+        Scroll = 3,
+
+        // The panorama's names: Zoom is the fitted view, where a click zooms in; Move the zoomed one, which is panned.
+        Zoom = Fit,
+        Move = Scroll
     }
 }

@@ -17,6 +17,16 @@ namespace MiplWrapper
         kMiplImageOrientationRotate90Flip = 5,
         kMiplImageOrientationRotate90 = 6,
         kMiplImageOrientationRotate270Flip = 7,
-        kMiplImageOrientationRotate270 = 8
+        kMiplImageOrientationRotate270 = 8,
+
+        // The EXIF tag's own names.
+        Regular = kMiplImageOrientationNormal,
+        FlipHorizontal = kMiplImageOrientationNormalFlipX,
+        Rotate180 = kMiplImageOrientationNormalFlipXY,
+        FlipTransverseRotate90 = kMiplImageOrientationNormalFlipY,
+        Transpose = kMiplImageOrientationRotate90Flip,
+        Rotate90 = kMiplImageOrientationRotate90,
+        Transverse = kMiplImageOrientationRotate270Flip,
+        Rotate270 = kMiplImageOrientationRotate270
     }
 }

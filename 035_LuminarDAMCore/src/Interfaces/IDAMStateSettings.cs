@@ -64,6 +64,7 @@ namespace Luminar.DAM.Core.Interfaces
         bool AlwaysApplyWithoutProOnExport { get; set; }
         bool AlwaysApplyWithoutProFeatureOnExport { get; set; }
         bool AlwaysApplyWithoutProOnPreset { get; set; }
+        bool IsPanoramaAnimationShowed { get; set; }
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsMobileToDesktopBannerShowed { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }

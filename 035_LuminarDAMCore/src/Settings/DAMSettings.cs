@@ -230,6 +230,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.AlwaysApplyWithoutProOnPreset = value; _stateSettings.Save(); }
         }
 
+        public bool IsPanoramaAnimationShowed
+        {
+            get => _stateSettings.IsPanoramaAnimationShowed;
+            set { _stateSettings.IsPanoramaAnimationShowed = value; _stateSettings.Save(); }
+        }
+
         public bool IsHdrMergeAnimationNeeded
         {
             get => _stateSettings.IsHdrMergeAnimationNeeded;

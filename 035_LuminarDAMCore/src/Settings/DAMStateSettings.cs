@@ -77,6 +77,7 @@ namespace Luminar.DAM.Core.Settings
         public bool AlwaysApplyWithoutProOnExport { get => _data.AlwaysApplyWithoutProOnExport; set => _data.AlwaysApplyWithoutProOnExport = value; }
         public bool AlwaysApplyWithoutProFeatureOnExport { get => _data.AlwaysApplyWithoutProFeatureOnExport; set => _data.AlwaysApplyWithoutProFeatureOnExport = value; }
         public bool AlwaysApplyWithoutProOnPreset { get => _data.AlwaysApplyWithoutProOnPreset; set => _data.AlwaysApplyWithoutProOnPreset = value; }
+        public bool IsPanoramaAnimationShowed { get => _data.IsPanoramaAnimationShowed; set => _data.IsPanoramaAnimationShowed = value; }
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
         public bool IsMobileToDesktopBannerShowed { get => _data.IsMobileToDesktopBannerShowed; set => _data.IsMobileToDesktopBannerShowed = value; }
         public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
@@ -184,6 +185,7 @@ namespace Luminar.DAM.Core.Settings
             public bool AlwaysApplyWithoutProFeatureOnSyncAdjustment { get; set; }
             public bool IsSurveyCompleted { get; set; }
             public bool IsHistogramVisible { get; set; }
+            public bool IsPanoramaAnimationShowed { get; set; }
             public bool IsHdrMergeAnimationNeeded { get; set; } = true;
             public bool IsMobileToDesktopBannerShowed { get; set; }
             public bool IsFocusStackingAnimationNeeded { get; set; } = true;

@@ -102,6 +102,10 @@ namespace Luminar.DAM.Core.Settings
         bool AlwaysApplyWithoutProOnPreset { get; set; }
 
         /// <summary>
+        /// Whether the panorama's projection step has played its one-time animation.
+        /// </summary>
+        bool IsPanoramaAnimationShowed { get; set; }
+        /// <summary>
         /// Whether the HDR merge and focus stacking panels still play their one-time animation.
         /// </summary>
         bool IsHdrMergeAnimationNeeded { get; set; }

@@ -8,6 +8,19 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class CropAdjustment : ICropAdjustment
 {
+    public CropAdjustment()
+    {
+    }
+
+    /// <summary>
+    /// A crop that keeps the whole image of the given size.
+    /// </summary>
+    public CropAdjustment(int width, int height)
+    {
+        CropSize = new IntSize(width, height);
+        CropCenter = new IntPoint(width / 2, height / 2);
+    }
+
     public IntSize CropSize { get; set; }
 
     public IntPoint CropCenter { get; set; }

@@ -7,6 +7,10 @@ public readonly record struct IntRect(int X, int Y, int Width, int Height)
 {
     public IntRect(int x, int y, IntSize size) : this(x, y, size.Width, size.Height) { }
 
+    public IntRect(IntPoint location, IntSize size) : this(location.X, location.Y, size.Width, size.Height) { }
+
+    public bool IsEmpty => this == Empty;
+
     public static IntRect Empty => default;
 
     public IntSize Size => new IntSize(Width, Height);

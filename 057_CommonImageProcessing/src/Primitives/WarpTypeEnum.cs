@@ -21,5 +21,6 @@ public enum WarpTypeEnum
     PaniniPortraitA2B1,
     PaniniPortraitA15B1,
     Mercator,
-    TransverseMercator
+    TransverseMercator,
+    FishEye = Fisheye
 }

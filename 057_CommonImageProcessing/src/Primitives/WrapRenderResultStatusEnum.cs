@@ -10,5 +10,6 @@ public enum WrapRenderResultStatusEnum
     // The names the composers and their callers use.
     NoError = OK,
     Success = OK,
-    StatusOK = OK
+    StatusOK = OK,
+    General = RENDER_ERROR
 }

@@ -23,5 +23,15 @@ public enum PointPositionEnum
   DownRight,
   DownLeft,
   LeftDown,
-  LeftUp
+  LeftUp,
+
+  // Short names of the corners and sides.
+  TL = TopLeft,
+  T = Top,
+  TR = TopRight,
+  R = Right,
+  BR = BottomRight,
+  B = Bottom,
+  BL = BottomLeft,
+  L = Left
 }

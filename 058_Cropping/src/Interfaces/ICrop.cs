@@ -1,3 +1,5 @@
+using Common.Core.Managers;
+using Common.ImageProcessing.Primitives;
 using Cropping.Enums;
 using System.Windows.Media.Imaging;
 using Point = System.Drawing.Point;
@@ -31,6 +33,21 @@ namespace Cropping.Interfaces
         /// and the frame's center, in image pixels.
         /// </summary>
         void SetImageData(Size imagePixelSize, Size cropPixelSize, double angle, Point cropCenter);
+
+        /// <summary>
+        /// As above, with the frame's ratio (width and height parts); isRatioFixed holds the frame to it.
+        /// </summary>
+        void SetImageData(Size imagePixelSize, Size cropPixelSize, double angle, Point cropCenter, DoubleSize cropRatio, bool isRatioFixed);
+
+        /// <summary>
+        /// Shows a new image and lays the crop frame out on it at once.
+        /// </summary>
+        void SetImageAndImageData(BitmapSource image, Size imagePixelSize, Size cropPixelSize, double angle, Point cropCenter, DoubleSize cropRatio, bool isRatioFixed);
+
+        /// <summary>
+        /// Readies the control for a new crop; its changes are recorded in the history manager given.
+        /// </summary>
+        void Init(bool isEditor, CropHistoryManager historyManager);
 
         /// <summary>
         /// Puts the crop frame back around the whole image, unturned.

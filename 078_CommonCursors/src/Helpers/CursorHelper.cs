@@ -20,5 +20,11 @@ namespace Common.Cursors.Helpers
         /// The colour picker's cursor.
         /// </summary>
         public Cursor Picker => System.Windows.Input.Cursors.Pen;
+
+        /// <summary>
+        /// The rotate cursor of the given cursor file, one for each corner of a crop frame. The cursor
+        /// files are not part of this build: every corner shows the system's four-way arrow.
+        /// </summary>
+        public Cursor GetRotateCursor(string cursorFileName) => System.Windows.Input.Cursors.SizeAll;
     }
 }

@@ -275,5 +275,12 @@ namespace Common.Infrastructure.Logics.Special
         VisitMarketplaceShop_from_Templates_Panel = 5610,
         Tutorial_MyCollection_RestorePresetsFromInstallationDirectory = 5611,
         Button_Exec_RightTemplatesBuyTemplatesSelected = 5612,
+        CropApplyButton = 660,
+        CropCancelButton = 661,
+        CropMode = 662,
+        CropRotateCanvasButton = 663,
+        CropResetButton = 664,
+        UflPSandardPanoParameters = 665,
+        ApplyProjections = 666,
     }
 }

@@ -19,6 +19,7 @@ using Unity;
 using Common.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces;
 using Common.Crop.Converters;
+using ICropAdjustment = Common.ImageProcessing.Primitives.ICropAdjustment;
 
 namespace Luminar5.UI.Models.Modes.Panorama
 {
@@ -216,7 +217,11 @@ namespace Luminar5.UI.Models.Modes.Panorama
             // The rotation is folded into the adjustment before it is stored. The angle is cleared
             // only afterwards, because RotateCropAdjustment reads it.
             cropAdjustment = RotateCropAdjustment(cropAdjustment);
-            _renderManager.ImageStorage.CropAdjustment = cropAdjustment;
+            _renderManager.ImageStorage.CropAdjustment = new Common.Core.DataModels.CropAdjustment
+            {
+                CropSize = cropAdjustment.CropSize, CropCenter = cropAdjustment.CropCenter,
+                CropLocation = cropAdjustment.CropLocation, CropAngle = cropAdjustment.CropAngle
+            };
             _renderManager.SetRenderGLView(false);
             _renderManager.ImageStorage.UpdateImageSize(null);
             _rotateAngle = 0;

@@ -2,7 +2,11 @@ using Common.Core.Interfaces;
 using Common.GLImageView.Models;
 using Common.Infrastructure.Enums;
 using Common.MVVM;
+using Common.MVVM.Helper;
+using System;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
 
@@ -184,7 +188,7 @@ public class PanoramaMoveViewModel : ObservableItem
         var source = args.Source as Control;
         if (source != null)
         {
-            var imageControl = source.FindChild("GlImageControl");
+            var imageControl = source.FindChild("GlImageControl") as FrameworkElement;
 
             if (imageControl != null)
             {

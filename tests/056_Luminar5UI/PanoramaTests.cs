@@ -70,5 +70,20 @@ namespace Tests.Luminar5UI
             Assert.Equal(new IntSize(128, 32), handedOn.GetExportedImage().Size);
             Assert.False(model.IsResultExists);
         }
+
+        [Fact]
+        public void CropQuarterTurns_AddUpWithinOneTurn_AndMirrorsTurnTheAngleBack()
+        {
+            var model = new Luminar5.UI.Models.Modes.Panorama.PanoramaCropModel(new Prism.Events.EventAggregator(), null, null);
+
+            model.SetRotateAngle(90);
+            Assert.Equal(ImageOrientationEnum.Rotate90, model.GetImageOrientation());
+            Assert.True(model.IsOrientationChanged());
+            model.SetRotateAngle(270);
+            Assert.Equal(0, model.GetRotateAngle());
+            Assert.Equal(ImageOrientationEnum.Regular, model.GetImageOrientation());
+            Assert.Equal(-7.5, model.GetFlipRotateAngle(7.5, ImageOrientationEnum.Transpose));
+            Assert.Equal(7.5, model.GetFlipRotateAngle(7.5, ImageOrientationEnum.Rotate270));
+        }
     }
 }

@@ -288,5 +288,12 @@ namespace Common.Infrastructure.Logics.Special
         Global_ImagesSorted = 642,
         Global_FilterSelected = 643,
         SHOW_CONNECTION_TROUBLESHOOT = 5613,
+        CropApplyButton = 660,
+        CropCancelButton = 661,
+        CropMode = 662,
+        CropRotateCanvasButton = 663,
+        CropResetButton = 664,
+        UflPSandardPanoParameters = 665,
+        ApplyProjections = 666,
     }
 }

@@ -116,16 +116,6 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void ResetLayerProperties();
 
         /// <summary>
-        /// The layer's placement on the image: its transform, set without telling listeners, and
-        /// its fit to the image.
-        /// </summary>
-        MatrixData GetTransform();
-
-        void SetTransform(MatrixData matrixData);
-
-        void SetAutoScale(ScaleMode scaleMode);
-
-        /// <summary>
         /// Raised with the status and the layer's id when the wires, the dust or the masked part
         /// have been erased.
         /// </summary>

@@ -302,3 +302,7 @@ namespace Common.Localizer.Extensions
 namespace Common.Web.Dialogs.Activation
 {
 }
+
+namespace Luminar5.UI.ViewModels.Generative
+{
+}

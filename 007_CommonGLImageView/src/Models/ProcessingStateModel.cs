@@ -14,9 +14,12 @@ namespace Common.GLImageView.Models
     {
         public event Action<bool> ImageProcessingStateChanged;
 
-        public ProcessingStateModel()
+        public ProcessingStateModel() : this(EventContainer.EventInstance.EventAggregator)
         {
-            var eventAggregator = EventContainer.EventInstance.EventAggregator;
+        }
+
+        public ProcessingStateModel(IEventAggregator eventAggregator)
+        {
             eventAggregator.GetEvent<ShowProgress>().Subscribe(OnShowProgress, ThreadOption.UIThread);
             eventAggregator.GetEvent<HideProgress>().Subscribe(OnHideProgress, ThreadOption.UIThread);
         }

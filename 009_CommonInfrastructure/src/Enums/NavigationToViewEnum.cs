@@ -424,5 +424,12 @@ namespace Common.Infrastructure.Enums
 
         // The view that moves, scales and turns the current layer (056).
         ImageTransformation = 284,
+
+        // The top toolbar's names of the generative erase and expand modules (056).
+        GenerativeErase = GenErase,
+        GenerativeExpand = GenerativeXpand,
+
+        // The photo-out module, in which the top toolbar shows no processing animation (056).
+        Photoout = 285,
     }
 }

@@ -27,5 +27,12 @@ namespace Common.Infrastructure.Mediators.Abstract
         /// </summary>
         public abstract CommandMediator ShowHideClipping { get; protected set; }
 
+        /// <summary>
+        /// The generative erase, swap and expand tools' actions, which the top toolbar sets.
+        /// </summary>
+        public CommandMediator GenErase { get; } = new CommandMediator();
+        public CommandMediator GenSwap { get; } = new CommandMediator();
+        public CommandMediator GenExpand { get; } = new CommandMediator();
+
     }
 }

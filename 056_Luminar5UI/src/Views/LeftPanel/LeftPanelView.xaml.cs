@@ -1,8 +1,11 @@
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Controls;
 
 using Common.Infrastructure.Interfaces;
 using Luminar5.Core.Templates.Navigation;
+using Luminar5.UI.ViewModels.LeftPanel.Base;
+using Luminar.Filters.Tabs;
 
 namespace Luminar5.UI.Views.LeftPanel
 {
@@ -11,6 +14,14 @@ namespace Luminar5.UI.Views.LeftPanel
         public LeftPanelView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The panel's view model shows its tabs in this frame.
+        /// </summary>
+        private void OnMainFrameLoaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as TabbedFrameViewModel<BaseLayersTabContent>)?.LoadedCommand.Execute((Frame)sender);
         }
 
         #region Implementation of IView

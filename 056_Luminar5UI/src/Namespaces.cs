@@ -320,5 +320,6 @@ namespace Luminar5.UI.Views.LeftPanel
 }
 
 namespace Common.Styles.Controls
+namespace Luminar5.UI.ViewModels.Generative
 {
 }

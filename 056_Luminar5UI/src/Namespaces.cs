@@ -320,6 +320,9 @@ namespace Luminar5.UI.Views.LeftPanel
 }
 
 namespace Common.Styles.Controls
+{
+}
+
 namespace Luminar5.UI.ViewModels.Generative
 {
 }

@@ -85,12 +85,13 @@ namespace Common.Infrastructure.Interfaces
 
         /// <summary>
         /// The account site's pages shown inside the program (the overdue subscription, the creative
-        /// library, the learning area) and the CN distributor's free trial: no file gives their
+        /// library, the learning area, the membership) and the CN distributor's free trial: no file gives their
         /// addresses and their servers are not here, so they point at this machine.
         /// </summary>
         string ExistOverdueSubscription => "http://localhost:8080/account/subscription-overdue";
         string CreativeLibrary => "http://localhost:8080/creative-library/";
         string Education => "http://localhost:8080/education/";
+        string Membership => "http://localhost:8080/membership/";
         string CNDistributorBramelinFreeTrialURL => "http://localhost:8080/cn-free-trial/";
 
         /// <summary>

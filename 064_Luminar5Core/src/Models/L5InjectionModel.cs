@@ -163,6 +163,7 @@ internal class L5InjectionModel : IInjectionModel
 		_unityContainer.RegisterSingleton<IWebViewTokenRefresher, WebViewTokenRefresher>();
 		_unityContainer.RegisterSingleton<IEducationWebClient, EducationWebClient>();
 		_unityContainer.RegisterSingleton<IReferralWebClient, ReferralWebClient>();
+		_unityContainer.RegisterSingleton<IMembershipWebClient, MembershipWebClient>();
 		// Only the file-explorer plug-in gets the plug-in layout reader. Both conditions must
 		// hold, so a plug-in run for any other host falls through to the regular reader. Exactly
 		// one IEditPanelLayoutDeserializer is registered on every path.

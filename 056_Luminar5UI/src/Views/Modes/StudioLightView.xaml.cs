@@ -109,5 +109,8 @@ namespace Luminar5.UI.Views.Modes
             IsMouseOverImageView = isMouseOverStudioLightSpots || isMouseOverContextMenu;
         }
 
+        private void OnSpotsSizeChanged(object sender, SizeChangedEventArgs e) =>
+            (DataContext as StudioLightViewModel)?.SetAreaSize(e.NewSize);
+
     }
 }

@@ -26,5 +26,7 @@ public enum BrushModesEnum
     DrawMode = Brush,
     EraseMode = Erase,
     Include = Add,
-    Exclude = Erase
+    Exclude = Erase,
+    // The erase tool's recover stroke, which takes erased areas back out of the mask.
+    Recover = PartialErase
 }

@@ -13,6 +13,11 @@ namespace Common.Cursors.DynamicCursors
 
         public int Radius { get; private set; }
 
+        /// <summary>
+        /// False while the tool cannot paint yet (the clone stamp before its source is picked).
+        /// </summary>
+        public bool IsEnabled { get; private set; } = true;
+
         public IDisposable Cursor => System.Windows.Input.Cursors.Cross;
 
         public void SetHotspot(HotspotType hotspot)
@@ -23,6 +28,11 @@ namespace Common.Cursors.DynamicCursors
         public void SetRadius(int radius)
         {
             Radius = radius;
+        }
+
+        public void SetEnabled(bool isEnabled)
+        {
+            IsEnabled = isEnabled;
         }
     }
 }

@@ -18,6 +18,8 @@ namespace Common.Core.Interfaces.ImageView
 
         bool IsMaskVisible { get; set; }
 
+        bool IsFillEmptyMask { get; set; }
+
         /// <summary>
         /// The rendered part of the image that a tool shows zoomed; null when no tool shows one.
         /// </summary>

@@ -8,6 +8,8 @@ namespace Common.Infrastructure.Enums.Cursors
         MiddleCenter,
         BottomLeft,
         CenterBottom,
-        CenterTop
+        CenterTop,
+        PixelBorder,
+        Disabled
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Common.Cursors.DynamicCursors;
+using Common.ImageView.Models;
 using Common.Cursors.Instruments.CloneStamp;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
@@ -58,6 +59,7 @@ public class L5CloneStampViewModel : ObservableItem, INavigateAwareAsync
     private ImagePoint _initialClonePoint;
     private ImagePoint _initialStampPoint;
     private ImagePoint _lastMousePoint;
+    private ImagePoint _lastDrawnPoint;
     private readonly IImageViewModel _imageViewModel;
     private DelegateCommand<MouseWheelEventArgs> _mouseWheelCommand;
     private DelegateCommand _rightMouseButtonClickCommand;
@@ -456,10 +458,10 @@ public class L5CloneStampViewModel : ObservableItem, INavigateAwareAsync
             ControlType = NavigationToViewEnum.CloneStampTool,
             IsCanQuickCompare = true,
             IsCanSplitCompare = false,
-            StartDraw = OnStartDraw,
-            StopDraw = OnStopDraw,
-            Drawing = OnDrawing,
-            Moving = OnMoving
+            StartDraw = point => OnStartDraw(_lastDrawnPoint = point),
+            StopDraw = () => OnStopDraw(new[] { _lastDrawnPoint }),
+            Drawing = point => OnDrawing(_lastDrawnPoint = point),
+            Moving = point => OnMoving(point)
         };
     }
 

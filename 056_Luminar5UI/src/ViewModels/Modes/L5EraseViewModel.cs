@@ -6,6 +6,7 @@ using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.Core.Models.Zoom.Points;
 using Common.Cursors.DynamicCursors;
+using Common.ImageView.Models;
 using Common.Infrastructure.DataModels;
 using Common.Infrastructure.Enums.Cursors;
 using Common.Infrastructure.Enums;
@@ -43,6 +44,7 @@ public class L5EraseViewModel : ObservableItem, INavigateAwareAsync
     private readonly IImageViewModel _imageViewModel;
     private IPerformanceLogger _logger;
     private ImagePoint _lastPoint;
+    private ImagePoint _lastDrawnPoint;
 
     private DynamicRoundCursor RoundCursor { get; }
 
@@ -150,9 +152,9 @@ public class L5EraseViewModel : ObservableItem, INavigateAwareAsync
             ControlType = NavigationToViewEnum.EraseTool,
             IsCanQuickCompare = true,
             IsCanSplitCompare = false,
-            StartDraw = OnStartDraw,
-            StopDraw = OnStopDraw,
-            Drawing = OnDrawing,
+            StartDraw = point => OnStartDraw(_lastDrawnPoint = point),
+            StopDraw = () => OnStopDraw(new[] { _lastDrawnPoint }),
+            Drawing = point => OnDrawing(_lastDrawnPoint = point),
         };
     }
 

@@ -12,6 +12,8 @@ namespace Common.Core.Models.Zoom.Points
 
         public bool IsEmpty => this == Empty;
 
+        public Point ToPoint() => new Point(X, Y);
+
         public static implicit operator ImagePoint(Point point) => new ImagePoint(point.X, point.Y);
 
         public static implicit operator Point(ImagePoint point) => new Point(point.X, point.Y);

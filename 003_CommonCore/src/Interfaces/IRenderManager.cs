@@ -36,6 +36,11 @@ namespace Common.Core.Interfaces
 		void SetStartLoadingImage(string imageGuid, string imageFilePath);
 
 		/// <summary>
+		/// The file of the image that last started loading.
+		/// </summary>
+		string LoadingImageFilePath { get; }
+
+		/// <summary>
 		/// Tells that the engine started a render of the image.
 		/// </summary>
 		void RenderStarted();

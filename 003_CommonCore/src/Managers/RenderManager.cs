@@ -55,7 +55,13 @@ namespace Common.Core.Managers
 
         public bool IsRenderGLView { get; private set; }
 
-        public void SetStartLoadingImage(string imageGuid, string imageFilePath) => StartLoadingImage?.Invoke(imageGuid, imageFilePath);
+        public string LoadingImageFilePath { get; private set; }
+
+        public void SetStartLoadingImage(string imageGuid, string imageFilePath)
+        {
+            LoadingImageFilePath = imageFilePath;
+            StartLoadingImage?.Invoke(imageGuid, imageFilePath);
+        }
 
         public void RenderStarted() => ImageUpdating?.Invoke();
 

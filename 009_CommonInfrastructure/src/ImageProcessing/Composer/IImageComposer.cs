@@ -449,5 +449,11 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         /// </summary>
         void UpdatePostCropVignette(string layerId);
 
+        void DisableLayer(string layerId, string name);
+
+        void EnabledLayer(string layerId, string name);
+
+        bool MergeLayers(System.Collections.Generic.List<string> layerIds);
+
     }
 }

@@ -217,5 +217,12 @@ namespace Common.Infrastructure.ImageProcessing.Layers
         void SetAutoScale(ScaleMode scaleMode);
 
         ScaleMode GetOriginalScaleMode();
+
+        /// <summary>
+        /// The layer's image file, and that file's name.
+        /// </summary>
+        string Path { get; }
+
+        string GetLayerFileName();
     }
 }

@@ -112,7 +112,7 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
          this._order = -1;
 
          var layerFileName = this._layerModel.GetLayerFileName();
-         var originalName = composerStorage.CurrentImageComposer?.CacheManager.GetOriginalNameToResourceByCacheName(layerFileName);
+         var originalName = (composerStorage.CurrentImageComposer as Luminar5.Core.ImageProcessing.ImageComposer)?.CacheManager.GetOriginalNameToResourceByCacheName(layerFileName);
          // Uses the original resource name when the cache knows it, and otherwise the cache file
          // name.
          this.Name = string.IsNullOrEmpty(originalName) ? layerFileName : originalName;

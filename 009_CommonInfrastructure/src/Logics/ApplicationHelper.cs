@@ -64,5 +64,16 @@ namespace Common.Infrastructure.Logics
         {
             return false;
         }
+
+        /// <summary>
+        /// Whether another of the maker's programs, by its name, is installed: its folder under the
+        /// maker's folder in Program Files exists.
+        /// </summary>
+        public static bool IsEvderiaAppInstalled(string appName)
+        {
+            var programFiles = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);
+            return !string.IsNullOrEmpty(programFiles) && !string.IsNullOrEmpty(appName)
+                && System.IO.Directory.Exists(System.IO.Path.Combine(programFiles, "Evderia", appName));
+        }
     }
 }

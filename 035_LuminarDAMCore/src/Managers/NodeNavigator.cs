@@ -46,6 +46,10 @@ namespace Luminar.DAM.Core.Managers
 
         public bool IsCurrentNodeLostEdits => (CurrentNode as SmartFilterModel)?.SmartFilterType == DefaultSmartFiltersEnum.LostEdits;
 
+        public bool IsCurrentNodeLuminarMobile => (CurrentNode as SmartFilterModel)?.SmartFilterType == DefaultSmartFiltersEnum.LuminarMobile;
+
+        public bool IsCurrentNodeTutorial => (CurrentNode as SmartFilterModel)?.SmartFilterType == DefaultSmartFiltersEnum.Tutorial;
+
         public bool IsAllPhotosSelected => (CurrentNode as SmartFilterModel)?.SmartFilterType == DefaultSmartFiltersEnum.AllPhotos;
 
         /// <summary>

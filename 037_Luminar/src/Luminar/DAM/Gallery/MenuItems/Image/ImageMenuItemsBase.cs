@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.MenuItems;
 using Common.Localizer.Helpers;
 using Common.MVVM.DataModels;
 using Common.MVVM.DataModels.Abstract;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models;
 using Luminar.DAM.Gallery.MenuItems.Image.Providers;
@@ -33,6 +37,8 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
         protected List<ICommonMenuItem> _calendarItems;
 
         private IDAMImageModel _damImageModel;
+
+        protected ImageMenuCommandsProvider CommandsProvider => _commandsProvider;
 
         private ICommonMenuItem _ratingMenuItem;
         private ICommonMenuItem _selectColorMenuItem;
@@ -73,8 +79,21 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
         /// Constructor
         /// </summary>
         public ImageMenuItemsBase(IEventMediatorContainer events)
+            : this(events, new ImageMenuCommandsProvider(events))
         {
-            _commandsProvider = new ImageMenuCommandsProvider(events);
+        }
+
+        /// <summary>
+        /// The menus of the gallery: their commands can also publish the selected images as a web page.
+        /// </summary>
+        public ImageMenuItemsBase(IEventMediatorContainer events, IDispatcher dispatcher, MainContainer container, IWebPagesManager webPagesManager, GalleryManager galleryManager)
+            : this(events, new ImageMenuCommandsProvider(events, webPagesManager, galleryManager))
+        {
+        }
+
+        private ImageMenuItemsBase(IEventMediatorContainer events, ImageMenuCommandsProvider commandsProvider)
+        {
+            _commandsProvider = commandsProvider;
             // The event subscriptions hold this instance until Dispose releases them.
             var imageModelEventsGroup = events.OrThrowIfNull(nameof(events)).GetEvents<ImageModelEventsGroup>();
             // The catalogue tells of flag, rating and colour changes as one ImagesChanged event.
@@ -226,6 +245,50 @@ namespace Luminar.DAM.Gallery.MenuItems.Image
 
 
             return _ratingMenuItem;
+        }
+
+        /// <summary>
+        /// The shared rating submenu under the name the gallery menus call.
+        /// </summary>
+        protected ICommonMenuItem GetSetRatingMenuItem() => GetRatingMenuItem();
+
+        protected ICommonMenuItem GetFlipMenuItem()
+        {
+            return new MenuSelectableItem(caption: TranslatorExtension.Translate("Flip"))
+            {
+                Children = new List<ICommonMenuItem>
+                {
+                    new MenuSelectableItem(
+                        caption: TranslatorExtension.Translate("Flip Horizontal"),
+                        command: _commandsProvider.FlipHorizontalCommand),
+
+                    new MenuSelectableItem(
+                        caption: TranslatorExtension.Translate("Flip Vertical"),
+                        command: _commandsProvider.FlipVerticalCommand)
+                }
+            };
+        }
+
+        protected ICommonMenuItem GetVirtualCopyMenuItem()
+        {
+            return new MenuSelectableItem(
+                caption: TranslatorExtension.Translate("Create Virtual Copy"),
+                command: _commandsProvider.CreateVirtualCopyCommand);
+        }
+
+        protected ICommonMenuItem GetPublishToWebPageMenuItem()
+        {
+            return new MenuSelectableItem(
+                caption: TranslatorExtension.Translate("Publish to Web Page"),
+                command: _commandsProvider.PublishToWebPageCommand);
+        }
+
+        /// <summary>
+        /// No command opens an image in the other app, so the item carries none.
+        /// </summary>
+        protected ICommonMenuItem GetEditInApertyMenuItem()
+        {
+            return new MenuSelectableItem(caption: TranslatorExtension.Translate("Edit in Aperty"));
         }
 
         /// <summary>

@@ -11,6 +11,8 @@ using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Common.Infrastructure.MenuItems;
 using Luminar.DAM.Core.DataModels;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Managers;
 
 namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
 {
@@ -26,6 +28,9 @@ namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
         private readonly NodeCommandManager _nodeCommands;
         private readonly GalleryCommandManager _galleryCommands;
         private readonly ImageCommandManager _imageCommands;
+        private readonly PanelsVisibiltyCommandManager _panelsVisibilityCommands;
+        private readonly IWebPagesManager _webPagesManager;
+        private readonly GalleryManager _galleryManager;
 
         private DelegateCommand _deleteFromTrashCommand;
         private DelegateCommand _recoverFromTrashCommand;
@@ -47,6 +52,11 @@ namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
         private DelegateCommand _exportImageCommand;
         private DelegateCommand _rotateLeftCommand;
         private DelegateCommand _rotateRightCommand;
+        private DelegateCommand _flipHorizontalCommand;
+        private DelegateCommand _flipVerticalCommand;
+        private DelegateCommand _createVirtualCopyCommand;
+        private DelegateCommand _publishToWebPageCommand;
+        private DelegateCommand _histogramCommand;
 
         #endregion
 
@@ -59,6 +69,19 @@ namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
         public DelegateCommand RotateLeftCommand => _rotateLeftCommand ?? (_rotateLeftCommand = _imageCommands.RotateLeft.ToDelegateCommand());
 
         public DelegateCommand RotateRightCommand => _rotateRightCommand ?? (_rotateRightCommand = _imageCommands.RotateRight.ToDelegateCommand());
+
+        public DelegateCommand FlipHorizontalCommand => _flipHorizontalCommand ??= _imageCommands.FlipHorizontal.ToDelegateCommand();
+
+        public DelegateCommand FlipVerticalCommand => _flipVerticalCommand ??= _imageCommands.FlipVertical.ToDelegateCommand();
+
+        public DelegateCommand CreateVirtualCopyCommand => _createVirtualCopyCommand ??= _attributesCommands.CreateVirtualCopyCommand.ToDelegateCommand();
+
+        public DelegateCommand HistogramCommand => _histogramCommand ??= _panelsVisibilityCommands.HistogramPanelVisibilityChange.ToDelegateCommand();
+
+        /// <summary>
+        /// Opens the new web page window with the selected images (videos left out).
+        /// </summary>
+        public DelegateCommand PublishToWebPageCommand => _publishToWebPageCommand ??= new DelegateCommand(PublishToWebPageExecute);
 
         public DelegateCommand CopyAdjustmentCommand => _copyAdjustment ?? (_copyAdjustment = new DelegateCommand(CopyAdjustmentExecute, CopyAdjustmentCanExecute));
 
@@ -128,10 +151,21 @@ namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
             var commonMediatorContainer = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>();
 
             _imageCommands = commonMediatorContainer.ImageCommands;
+            _panelsVisibilityCommands = commonMediatorContainer.PanelsVisibilityCommands;
 
             // Subscribes for the provider's lifetime; whether the reset entry is enabled depends
             // on image state, so it is re-queried when an image first changes.
             eventMediatorContainer.GetEvents<ImageModelEventsGroup>().ImageFirstlyChanged.Subscribe(OnImageFirstlyChanged);
+        }
+
+        /// <summary>
+        /// With the web pages manager and the gallery manager the publish command can run.
+        /// </summary>
+        public ImageMenuCommandsProvider(IEventMediatorContainer eventMediatorContainer, IWebPagesManager webPagesManager, GalleryManager galleryManager)
+            : this(eventMediatorContainer)
+        {
+            _webPagesManager = webPagesManager;
+            _galleryManager = galleryManager;
         }
 
         /// <summary>
@@ -255,6 +289,11 @@ namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
         private void RemoveFromOpenedImagesCommandExecute(ICommonMenuItem obj)
         {
             _nodeCommands.RemoveFromOpenedImages.Execute(new List<IDAMImageModel>());
+        }
+
+        private void PublishToWebPageExecute()
+        {
+            _webPagesManager?.ShowNewWebPageInfoWindow(null, _galleryManager?.GetFilteredMultiselectedImageModels() ?? new List<IDAMImageModel>());
         }
 
         private void GoToFolderExecute()

@@ -253,7 +253,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<IPresetSerializer, PresetSerializer>()
             .RegisterSingleton<IPresetSaver, PresetSaver>()
             .RegisterSingleton<IMiplCoreMigrator, MiplMigrator>()
-            .RegisterSingleton<INonAccessibleImageMenuItems, NonAccessibleImageMenuItems>()
+            .RegisterSingleton<INonAccessibleImageMenuItems, Luminar.DAM.Gallery.MenuItems.Image.NonAccessibleImageMenuItems>()
             .RegisterSingleton<TopMenuViewModel>()
             .RegisterSingleton<IShortcutsViewModelFactory, ShortcutsViewModelFactory>()
             .RegisterSingleton<FilterValuesSaver>()

@@ -295,5 +295,7 @@ namespace Common.Infrastructure.Logics.Special
         CropResetButton = 664,
         UflPSandardPanoParameters = 665,
         ApplyProjections = 666,
+        HISTOGRAM_CHANGED_TO_VISIBLE = 670,
+        HISTOGRAM_CHANGED_TO_UNVISIBLE = 671,
     }
 }

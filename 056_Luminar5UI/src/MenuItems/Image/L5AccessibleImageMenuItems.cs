@@ -81,7 +81,7 @@ public class L5AccessibleImageMenuItems : Luminar.DAM.Gallery.MenuItems.Image.Ac
         // the item is added. The same list is changed and returned.
         if (CommandsProvider.HistogramCommand.CanExecute())
         {
-            baseMenuItems.Add(MenuItemsCollection.MenuItemsSeparator);
+            baseMenuItems.Add(Luminar.DAM.Gallery.MenuItems.MenuItemsCollection.MenuItemsSeparator);
             baseMenuItems.Add(GetGistogramMenuItem());
         }
 

@@ -19,6 +19,7 @@ using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models;
 using Luminar.DAM.Infrastructure.DataModels;
 using Luminar.DAM.Infrastructure.Enums;
+using Luminar.DAM.Gallery.MenuItems.Image.Providers;
 using Moq;
 using Tests.LuminarDAMCore;
 using Unity;
@@ -157,6 +158,20 @@ namespace Tests.LuminarGallery
                 Assert.Equal(image.CurrentState.Guid, (await catalogue.DB.GetCurrentImageStateAsync(image)).Guid);
             }
             Assert.Equal("7", adjustments.MiplStateVersion);
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
+        public async Task PublishMenuCommand_OpensANewWebPage_WithTheSelectedImages()
+        {
+            var (catalogue, images, _, gallery, _) = await OpenAsync(_root);
+            var pages = new Mock<IWebPagesManager>();
+            var menu = new ImageMenuCommandsProvider(IOContainer.Instance.Resolve<Common.Infrastructure.Interfaces.IEventMediatorContainer>(), pages.Object, gallery);
+            gallery.AddImagesToMultiselectedCollection(new[] { images[0], images[2] });
+
+            menu.PublishToWebPageCommand.Execute();
+
+            pages.Verify(x => x.ShowNewWebPageInfoWindow(null, It.Is<List<IDAMImageModel>>(l => l.SequenceEqual(new[] { images[0], images[2] })), ""));
             await catalogue.CloseAsync();
         }
     }

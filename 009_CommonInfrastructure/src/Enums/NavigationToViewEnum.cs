@@ -431,5 +431,28 @@ namespace Common.Infrastructure.Enums
 
         // The photo-out module, in which the top toolbar shows no processing animation (056).
         Photoout = 285,
+
+        // The names the editor's view factory gives to the mask, tool and generative views (056).
+        Color = ColorSelection,
+        SmartObject = SmartObjectMaskingSettingsView,
+        MaskingActions = MaskActions,
+        PlaceBlurCenter = BlurCenter,
+        MoveTexture = MoveTexturePaint,
+        GenerativeEraseView = GenErase,
+        GenerativeSwapView = GenerativeSwap,
+        GenerativeExpandView = GenerativeXpand,
+        Video = 302,
+        Animation = 303,
+        HorizonControl = 304,
+        ImagePreview = 305,
+        ExportGallery = 306,
+        ExportOnlyVideo = 307,
+
+        // The licence and sign-in messages the editor shows (056).
+        TrialInfo = 308,
+        LoginRequest = 309,
+        ChooseLicense = 310,
+        SubscriptionOverdue = 311,
+        PasswordNotification = 312,
     }
 }

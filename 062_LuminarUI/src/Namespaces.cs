@@ -286,3 +286,10 @@ namespace Common.MVVM.Views { }
 namespace Common.Core.Interfaces.Utilities { }
 namespace Luminar.DAM.Core.Commands { }
 namespace Luminar.DAM.Core.Models.Nodes.SmartFilters { }
+
+namespace Luminar.UI.ViewModels.Trial
+{
+    internal static class NamespaceHolder
+    {
+    }
+}

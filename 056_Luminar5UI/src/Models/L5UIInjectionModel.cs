@@ -19,6 +19,8 @@ using Luminar.DAM.TopMenu.ViewModels;
 using Luminar.UI.Interfaces;
 using Luminar.UI.ViewModels.BottomPanel;
 using Luminar4.MainContent.Models;
+using Luminar4.MainContent.Converters;
+using Luminar4.MainContent.Migration;
 using Luminar5.Core.ImageProcessing;
 using Luminar5.Core.Overlays.Dialogs;
 using Luminar5.Core.Overlays.Menu;

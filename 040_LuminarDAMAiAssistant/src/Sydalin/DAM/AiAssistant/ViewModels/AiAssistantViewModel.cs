@@ -40,7 +40,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace Sydalin.DAM.AiAssistant.ViewModels
+namespace Luminar.DAM.AiAssistant.ViewModels
 {
     public class AiAssistantViewModel : ObservableItem, IAiAssistantViewModel
     {

@@ -1,9 +1,12 @@
 using System;
+using System.Windows;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Brush;
 using Common.Core.Interfaces.Instruments;
 using Common.Core.Models.Brush;
+using Common.ImageProcessing.Base;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums;
 using Common.Infrastructure.Enums.Cursors;
 using Common.Infrastructure.ImageProcessing;
 using Luminar.Core.Interfaces.Tutorial;
@@ -19,6 +22,9 @@ namespace Common.Brush.Models
     public class BrushModel : BaseBrushModel, IPaintBrushModel
     {
         private readonly IImageComposerStorage _imageComposerStorage;
+        private readonly IRenderManager _renderManager;
+        private readonly ICurrentInstrumentStorage _instrumentStorage;
+        private readonly IBrushHistoryManager _brushHistoryManager;
 
         public BrushModel(
             IRenderManager renderManager,
@@ -32,6 +38,9 @@ namespace Common.Brush.Models
             : base(renderManager)
         {
             _imageComposerStorage = imageComposerStorage;
+            _renderManager = renderManager;
+            _instrumentStorage = instrumentStorage;
+            _brushHistoryManager = brushHistoryManager;
         }
 
         public event Action<BrushModeEnum, bool> BrushModeChanged;
@@ -73,6 +82,37 @@ namespace Common.Brush.Models
         public HotspotType GetCurrentCursorHotspot()
         {
             return SelectedBrushMode == BrushModeEnum.Add ? HotspotType.MiddleCenter : HotspotType.BottomLeft;
+        }
+    
+        /// <summary>
+        /// A stroke of the brush: the current tool's edit is readied for its mask first.
+        /// </summary>
+        public void StartStroke()
+        {
+            _instrumentStorage?.CurrentInstrument?.PrepareModelForEditMask();
+            _imageComposerStorage.CurrentImageComposer?.StartStroke();
+        }
+
+        /// <summary>
+        /// Paints the preset at the image point; nothing while the view shows no image.
+        /// </summary>
+        public void Stroke(Point imagePoint, BrushPresetModel preset)
+        {
+            var setting = preset.ToMiplType(_renderManager);
+            if (setting != null)
+            {
+                _imageComposerStorage.CurrentImageComposer?.Stroke(new Offset(imagePoint.X, imagePoint.Y),
+                    new RoundBrushSettings(setting.Radius, setting.Opacity, setting.Softness));
+            }
+        }
+
+        /// <summary>
+        /// Each finished stroke is one step of the mask's history.
+        /// </summary>
+        public void FinishStroke()
+        {
+            _imageComposerStorage.CurrentImageComposer?.FinishStroke();
+            _brushHistoryManager?.AddOperation(MaskingType.Paint);
         }
     }
 }

@@ -158,6 +158,11 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void SetShowColdPixels(bool isShow);
 
         /// <summary>
+        /// Draws a linear gradient into the mask through the point, turned by the rotation.
+        /// </summary>
+        void AppendGradient(float blend, Offset point, float rotation, bool applyToPreview, bool subtract);
+
+        /// <summary>
         /// With justMask set, the settings only go to the mask, not to the preview.
         /// </summary>
         void AppendLuminosity(LuminositySettings settings, bool justMask);

@@ -34,8 +34,9 @@ namespace Common.Brush.ViewModels
         public IImageView ImageView { get; }
 
         /// <summary>
-        /// The panel shows the preset of the current mode (the default one the first time) before
-        /// the image view takes the brush's strokes.
+        /// The composer, which other tools leave in their own brush mode, gets the mask brush's
+        /// mode again, and the panel shows the preset of that mode (the default one the first
+        /// time) before the image view takes the brush's strokes.
         /// </summary>
         public void OnNavigateTo()
         {
@@ -43,6 +44,7 @@ namespace Common.Brush.ViewModels
             _model.BrushModeChanged += OnBrushModeChanged;
             _model.OnNavigateTo();
             _settingsViewModel.OnNavigateTo();
+            _settingsViewModel.SetBrushMode(_model.SelectedBrushMode);
             if (_settingsViewModel.SelectedOption == null)
             {
                 _settingsViewModel.UpdateSelectedOption(_model.SelectedBrushMode);

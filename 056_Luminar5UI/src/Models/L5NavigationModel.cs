@@ -173,7 +173,7 @@ namespace Luminar5.UI.Models
             FrameworkElement view = _navigationFactory.GetImageModeView(mode);
             if (view != null && view != _currentView)
             {
-                await CallOnNavigateFromAsync(_currentView).KeepContext();
+                await CallOnNavigateFromAsync(_currentView, mode).KeepContext();
                 CallOnNavigateTo(view);
                 _currentView = view;
                 CurrentViewChanged?.Invoke(view);
@@ -196,10 +196,13 @@ namespace Luminar5.UI.Models
                 case INavigateAware navigateAware:
                     navigateAware.OnNavigateTo(null);
                     break;
+                case INavigateAwareExtended navigateAwareExtended:
+                    navigateAwareExtended.OnNavigateTo();
+                    break;
             }
         }
 
-        private static async Task CallOnNavigateFromAsync(FrameworkElement view)
+        private static async Task CallOnNavigateFromAsync(FrameworkElement view, NavigationToViewEnum destinationMode)
         {
             switch (view?.DataContext)
             {
@@ -208,6 +211,9 @@ namespace Luminar5.UI.Models
                     break;
                 case INavigateAware navigateAware:
                     navigateAware.OnNavigateFrom();
+                    break;
+                case INavigateAwareExtended navigateAwareExtended:
+                    navigateAwareExtended.OnNavigateFrom(destinationMode);
                     break;
             }
         }

@@ -14,7 +14,7 @@ namespace Common.MVVM.Helper
         /// <summary>
         /// Returns the first descendant of parent whose Name is childName (depth first), or null.
         /// </summary>
-        public static DependencyObject FindChild(this DependencyObject parent, string childName)
+        public static FrameworkElement FindChild(this DependencyObject parent, string childName)
         {
             if (parent == null || string.IsNullOrEmpty(childName))
                 return null;
@@ -24,9 +24,9 @@ namespace Common.MVVM.Helper
             {
                 DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 if (child is FrameworkElement element && element.Name == childName)
-                    return child;
+                    return element;
 
-                DependencyObject found = FindChild(child, childName);
+                FrameworkElement found = FindChild(child, childName);
                 if (found != null)
                     return found;
             }
@@ -47,6 +47,32 @@ namespace Common.MVVM.Helper
             }
 
             return parent as T;
+        }
+
+        /// <summary>
+        /// Returns the nearest ancestor of child that is a TControl whose DataContext is a
+        /// TDataContext, or null.
+        /// </summary>
+        public static FrameworkElement FindParent<TControl, TDataContext>(this DependencyObject child)
+            where TControl : FrameworkElement
+        {
+            var parent = GetParent(child);
+            while (parent != null && !(parent is TControl control && control.DataContext is TDataContext))
+            {
+                parent = GetParent(parent);
+            }
+
+            return parent as FrameworkElement;
+        }
+
+        /// <summary>
+        /// Returns the first descendant of parent (depth first) that is a TControl whose DataContext
+        /// is a TDataContext, or null.
+        /// </summary>
+        public static FrameworkElement FindChild<TControl, TDataContext>(this DependencyObject parent)
+            where TControl : FrameworkElement
+        {
+            return parent == null ? null : FindChild<TControl, TDataContext>(parent, (_, _) => true);
         }
 
         /// <summary>

@@ -8,6 +8,8 @@ namespace Luminar.UI.Enums
 		MergeLayers,
 		PostCropVignette,
 		AutoAdjust,
-		Export
+		Export,
+		TopBarOnboard,
+		Advanced
 	}
 }

@@ -24,5 +24,12 @@ namespace Common.Web.DataModels
         public List<string> HostsListToOpenInExternalBrowser { get; set; } = new List<string>();
 
         public BaseCefJsObjectContainer CefJsObjectContainer { get; protected set; }
+
+        /// <summary>
+        /// The page's size in device-independent units.
+        /// </summary>
+        public double Width { get; set; }
+
+        public double Height { get; set; }
     }
 }

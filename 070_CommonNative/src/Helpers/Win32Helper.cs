@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Common.Native.Helpers.Types;
 
 namespace Common.Native.Helpers
 {
@@ -37,6 +38,12 @@ namespace Common.Native.Helpers
 
         [DllImport("user32.dll")]
         public static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+        /// <summary>
+        /// The cursor's position in screen pixels.
+        /// </summary>
+        [DllImport("user32.dll")]
+        public static extern bool GetCursorPos(out POINT lpPoint);
 
         [DllImport("kernel32.dll")]
         public static extern uint GetCurrentThreadId();

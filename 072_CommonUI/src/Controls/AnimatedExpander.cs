@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 
 namespace Common.UI.Controls
@@ -9,5 +10,15 @@ namespace Common.UI.Controls
     /// </summary>
     public class AnimatedExpander : AutoScrolledExpander
     {
+        /// <summary>
+        /// Raised once the expander has opened.
+        /// </summary>
+        public event Action ExpandFinished;
+
+        protected override void OnExpanded()
+        {
+            base.OnExpanded();
+            ExpandFinished?.Invoke();
+        }
     }
 }

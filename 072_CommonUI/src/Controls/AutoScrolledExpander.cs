@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -9,9 +10,15 @@ namespace Common.UI.Controls
     /// </summary>
     public class AutoScrolledExpander : Expander
     {
+        /// <summary>
+        /// Raised when the expander has brought itself or its header into view.
+        /// </summary>
+        public event Action AutoScrollFinished;
+
         public void AutoBringIntoView()
         {
             BringIntoView();
+            AutoScrollFinished?.Invoke();
         }
 
         public void AutoBringHeaderIntoView()
@@ -20,6 +27,7 @@ namespace Common.UI.Controls
             // expander is brought into view.
             double height = GetTemplateChild("HeaderSite") is FrameworkElement header ? header.ActualHeight : ActualHeight;
             BringIntoView(new Rect(0, 0, ActualWidth, height));
+            AutoScrollFinished?.Invoke();
         }
     }
 }

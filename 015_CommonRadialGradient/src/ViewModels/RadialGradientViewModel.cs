@@ -62,7 +62,7 @@ namespace Common.RadialGradient.ViewModels
         private bool _isMaskVisible;
         private double _imageControlWidth;
         private double _imageControlHeight;
-        private GLImageView.Views.GLImageView _imageView;
+        private IImageView _imageView;
         private IImageViewModel _imageViewModel;
         private FrameworkElement _toolbarView;
 
@@ -209,7 +209,7 @@ namespace Common.RadialGradient.ViewModels
             }
         }
 
-        public GLImageView.Views.GLImageView ImageView
+        public IImageView ImageView
         {
             get => _imageView;
             set
@@ -223,12 +223,12 @@ namespace Common.RadialGradient.ViewModels
         }
 
 
-        public RadialGradientViewModel(IRenderManager renderManager, ILayersManager layersManager, GLImageView.Views.GLImageView imageView)
+        public RadialGradientViewModel(IRenderManager renderManager, ILayersManager layersManager, IImageView imageView)
         {
             ImageView = imageView ?? throw new ArgumentNullException(nameof(imageView));
             // The image view's DataContext must already be an IImageViewModel when this view model
-            // is built, or the cast throws.
-            _imageViewModel = (IImageViewModel)ImageView.DataContext;
+            // is built.
+            _imageViewModel = ImageView.ViewModel;
             _gradientModel = new RadialGradientModel(renderManager, layersManager);
             Init();
         }

@@ -2,6 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.Views;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
@@ -19,13 +20,13 @@ namespace Common.RadialGradient.Views
         /// Takes the image view from the caller rather than from the container, because the view
         /// model reads that view's DataContext as its image view model.
         /// </summary>
-        public RadialGradientView(GLImageView.Views.GLImageView imageView)
+        public RadialGradientView(IImageView imageView)
         {
             InitializeComponent();
             LoadDataContext(imageView);
         }
 
-        private void LoadDataContext(GLImageView.Views.GLImageView imageView)
+        private void LoadDataContext(IImageView imageView)
         {
             // Both managers are resolved here and handed to the view model, which builds its own
             // gradient model from them.

@@ -79,8 +79,8 @@ namespace Common.SunRays.ViewModels
                 return _changedCommand;
             }
         }
-        private Common.GLImageView.Views.GLImageView _imageView;
-        public Common.GLImageView.Views.GLImageView ImageView
+        private IImageView _imageView;
+        public IImageView ImageView
         {
             get { return _imageView; }
             set
@@ -128,10 +128,10 @@ namespace Common.SunRays.ViewModels
         #endregion
 
         #region Constructors
-        public SunRaysViewModel(IRenderManager renderManager, Common.GLImageView.Views.GLImageView imageView)
+        public SunRaysViewModel(IRenderManager renderManager, IImageView imageView)
         {
             ImageView = imageView ?? throw new ArgumentNullException(nameof(imageView));
-            _imageViewModel = (IImageViewModel)imageView.DataContext;
+            _imageViewModel = imageView.ViewModel;
 
             _model = new SunRaysModel(renderManager);
             Init();

@@ -1,3 +1,5 @@
+using Common.Core.Interfaces;
+using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.Views;
 using Common.SunRays.ViewModels;
 using System.Windows.Controls;
@@ -12,17 +14,17 @@ namespace Common.SunRays.Views
     {
         /// <summary>
         /// The image view is passed in rather than resolved, because the view model reads the image
-        /// view's data context as its IImageViewModel.
+        /// view's view model as its IImageViewModel. Without a render manager, the container's is used.
         /// </summary>
-        public SunRaysView(Common.GLImageView.Views.GLImageView imageView)
+        public SunRaysView(IImageView imageView, IRenderManager renderManager = null)
         {
             this.InitializeComponent();
-            LoadDataContext(imageView);
+            LoadDataContext(imageView, renderManager);
         }
 
-        private void LoadDataContext(Common.GLImageView.Views.GLImageView imageView)
+        private void LoadDataContext(IImageView imageView, IRenderManager renderManager)
         {
-            var viewModel = new SunRaysViewModel(Infrastructure.ApplicationEnvironment.IOContainer.Instance.Resolve<Core.Interfaces.IRenderManager>(), imageView);
+            var viewModel = new SunRaysViewModel(renderManager ?? Infrastructure.ApplicationEnvironment.IOContainer.Instance.Resolve<IRenderManager>(), imageView);
             this.DataContext = viewModel;
         }
     }

@@ -1,6 +1,12 @@
 using Common.Core;
 using Common.Core.DataModels;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.Instruments;
+using Common.Core.Models.Instruments.Settings;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Interfaces.Filters;
+using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.DataModels;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Events.CropEvents;
@@ -19,6 +25,8 @@ using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Unity;
 using TopToolbarEnabledEvents = Common.Infrastructure.Events.TopToolbarEnabledEvents;
+using CropAdjustment = Common.Core.DataModels.CropAdjustment;
+using ImageCropAdjustment = Common.ImageProcessing.Primitives.CropAdjustment;
 
 
 namespace Common.Crop.Models
@@ -27,7 +35,7 @@ namespace Common.Crop.Models
     /// Links the crop views to the event aggregator: "Changing" events come in and are passed to
     /// the delegate fields, and "Changed" methods publish the result back out.
     /// </summary>
-    public class CropImageModel
+    public class CropImageModel : IInstrumentModel
     {
         private readonly IUIController _uiController;
         private readonly ILayersManager _layersManager;
@@ -35,6 +43,7 @@ namespace Common.Crop.Models
 
         private IImageDocument _document;
         private SubscriptionToken _flipRotateSubscription;
+        private FlipRotateInfo _flipRotateInfo;
 
         /// <summary>
         /// The delegate fields are set by whichever view owns the crop; any that stay null are
@@ -72,12 +81,46 @@ namespace Common.Crop.Models
         public event Action<bool> CropControlLoaded;
 
         /// <summary>
+        /// Raised on every crop model when the crop on the crop control comes to differ from the
+        /// crop it was opened with (true), or to match it again (false).
+        /// </summary>
+        public event Action<bool> ModifiedChanged;
+
+        /// <summary>
+        /// Raised when the image's crop was set here, or its edit changed from outside, so the
+        /// crop tool reads IsCropChanged again.
+        /// </summary>
+        public event Action UpdateIsCropChanged;
+
+        /// <summary>
+        /// Raised with the crop that was set on the image.
+        /// </summary>
+        public event Action<ImageCropAdjustment> CropChanged;
+
+        public bool IsModified { get; private set; }
+
+        /// <summary>
         /// The current image's composer; the container sets it on the crop panels' model.
         /// </summary>
         [Dependency]
         public IImageComposerStorage ImageComposerStorage { get; set; }
 
         public bool IsImageTutorial => ImageComposerStorage?.CurrentImageComposer?.IsImageTutorial ?? false;
+
+        /// <summary>
+        /// The tools' descriptions; the container sets it on the crop panels' model.
+        /// </summary>
+        [Dependency]
+        public IDescriptionInfoProvider DescriptionInfoProvider { get; set; }
+
+        public FilterType FilterType => FilterType.Crop;
+
+        /// <summary>
+        /// The crop works on no edit and paints no mask.
+        /// </summary>
+        public string EditId => string.Empty;
+
+        public IInstrumentBrushSettings BrushSettings { get; } = new InstrumentBrushSettings();
 
                 public CropImageModel(IUIController uiController, ILayersManager layersManager)
         {
@@ -127,6 +170,178 @@ namespace Common.Crop.Models
         {
             _eventAggregator.GetEvent<CropRotateEvent>().Subscribe(() => RotateCrop?.Invoke(), ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropControlLoadedEvent>().Publish(isLoaded);
+            // A crop control that is left has nothing more to apply.
+            _eventAggregator.GetEvent<CropModifiedEvent>().Publish(isLoaded && IsCropAdjusted());
+        }
+
+        /// <summary>
+        /// Sets the crop control back to the whole image, on every crop view.
+        /// </summary>
+        public void OnCropReset()
+        {
+            _eventAggregator.GetEvent<CropResetEvent>().Publish(true);
+        }
+
+        /// <summary>
+        /// Takes the crop off: the crop views go back to the whole image, and so does the image's
+        /// own crop.
+        /// </summary>
+        public void Reset()
+        {
+            OnCropReset();
+            var composer = ImageComposerStorage?.CurrentImageComposer;
+            if (IsImageCropChanged(composer))
+            {
+                var size = composer.GetImageSize();
+                SetImageCrop(composer, new ImageCropAdjustment(size.Width, size.Height));
+            }
+        }
+
+        /// <summary>
+        /// True when the crop being made differs from the one the crop view opened with, or the
+        /// image is cropped, turned or flipped.
+        /// </summary>
+        public bool IsCropChanged()
+        {
+            return IsModified || IsFlipRotateChanged() || IsImageCropChanged(ImageComposerStorage?.CurrentImageComposer);
+        }
+
+        /// <summary>
+        /// True when the image is flipped or turned: as its document says, or else as the last
+        /// flip or rotate the crop models were told of.
+        /// </summary>
+        public bool IsFlipRotateChanged()
+        {
+            var flipRotateInfo = _document?.ImageStorage?.FlipRotateInfo ?? _flipRotateInfo;
+            return flipRotateInfo != null && flipRotateInfo.GetImageOrientation() != ImageOrientationEnum.kMiplImageOrientationNormal;
+        }
+
+        /// <summary>
+        /// Asks the engine for the crop that composes the image best, and sets it on the image.
+        /// </summary>
+        public void GetAutoCropRect()
+        {
+            _ = GetAutoCropRectAsync();
+        }
+
+        /// <summary>
+        /// Ends once the engine's crop is set on the image (at once with no image). The tool offers
+        /// it only where no fixed ratio is chosen, so no aspect is asked for.
+        /// </summary>
+        public Task GetAutoCropRectAsync()
+        {
+            var composer = ImageComposerStorage?.CurrentImageComposer;
+            if (composer?.CurrentLayer == null)
+            {
+                return Task.CompletedTask;
+            }
+
+            var cropSet = new TaskCompletionSource<bool>();
+
+            void OnRect(IntRect rect)
+            {
+                composer.AutoCropRectChanged -= OnRect;
+                SetImageCrop(composer, new ImageCropAdjustment
+                {
+                    CropSize = rect.Size,
+                    CropLocation = new IntPoint(rect.X, rect.Y),
+                    CropCenter = new IntPoint(rect.X + rect.Width / 2, rect.Y + rect.Height / 2),
+                });
+                cropSet.TrySetResult(true);
+            }
+
+            composer.AutoCropRectChanged += OnRect;
+            composer.GetAutoCropRect(composer.CurrentLayer.Id, 0, 0, composer.GetImageSize());
+            return cropSet.Task;
+        }
+
+        /// <summary>
+        /// As GetAutoHorizonAngle; ends once the angle has turned the crop views (at once with no
+        /// image).
+        /// </summary>
+        public Task GetAutoHorizonAngleAsync()
+        {
+            var composer = ImageComposerStorage?.CurrentImageComposer;
+            if (composer?.CurrentLayer == null)
+            {
+                return Task.CompletedTask;
+            }
+
+            var angleSet = new TaskCompletionSource<bool>();
+
+            void OnAngle(float angle)
+            {
+                composer.AutoHorizonAngleChanged -= OnAngle;
+                _eventAggregator.GetEvent<CropAngleChangingEvent>().Publish(angle);
+                angleSet.TrySetResult(true);
+            }
+
+            composer.AutoHorizonAngleChanged += OnAngle;
+            composer.GetAutoHorizonAngle(composer.CurrentLayer.Id);
+            return angleSet.Task;
+        }
+
+        public void SendAnalyticsEvent(AnalyticsEventsEnum analyticsEvent, object additionalData = null)
+        {
+        }
+
+        public IDescriptionInfo GetDescriptionInfo(FilterType filterType)
+        {
+            return DescriptionInfoProvider?.GetDescriptionInfo(filterType);
+        }
+
+        public void PrepareModelForEditMask()
+        {
+        }
+
+        public void NavigateToMask()
+        {
+        }
+
+        public void NavigateToAdjustments(int previousFilterTabIndex, int filterTabIndex)
+        {
+        }
+
+        public void NavigateToSunRays()
+        {
+        }
+
+        public void OnEditUpdated()
+        {
+            UpdateIsCropChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// The image's crop, when it cuts, turns or flips the image.
+        /// </summary>
+        private static bool IsImageCropChanged(IImageComposer composer)
+        {
+            var crop = composer?.GetFinalCropDescription();
+            return crop != null && !crop.IsDefault() && crop.IsCropAdjustmentChanged(composer.GetImageSize());
+        }
+
+        private void SetImageCrop(IImageComposer composer, ImageCropAdjustment crop)
+        {
+            composer.SetCropDescription(crop);
+            CropChanged?.Invoke(crop);
+            UpdateIsCropChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Only the model whose view holds the crop can tell; the others have no crop to compare.
+        /// </summary>
+        private bool IsCropAdjusted()
+        {
+            var initial = GetInitialCropAdjustment?.Invoke();
+            return initial != null && !Equals(GetActualCropAdjustment?.Invoke(), initial);
+        }
+
+        private void UpdateIsModified()
+        {
+            if (GetInitialCropAdjustment?.Invoke() != null)
+            {
+                _eventAggregator.GetEvent<CropModifiedEvent>().Publish(IsCropAdjusted());
+            }
         }
 
         /// <summary>
@@ -154,16 +369,19 @@ namespace Common.Crop.Models
                 public void CropAngleChanged(double angle)
         {
             _eventAggregator.GetEvent<CropAngleChangedEvent>().Publish(angle);
+            UpdateIsModified();
         }
 
         public void CropWidthChanged(int width)
         {
             _eventAggregator.GetEvent<CropWidthChangedEvent>().Publish(width);
+            UpdateIsModified();
         }
 
         public void CropHeightChanged(int height)
         {
             _eventAggregator.GetEvent<CropHeightChangedEvent>().Publish(height);
+            UpdateIsModified();
         }
 
         public void CropIsGoldenRatioChanged(bool isGoldenRatio)
@@ -215,6 +433,17 @@ namespace Common.Crop.Models
             _eventAggregator.GetEvent<CropAngleManipulationEvent>().Subscribe(OnCropAngleManipulationEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropRotateEvent>().Subscribe(() => RotateCrop?.Invoke(), ThreadOption.UIThread);
             _eventAggregator.GetEvent<CropControlLoadedEvent>().Subscribe(isLoaded => CropControlLoaded?.Invoke(isLoaded), ThreadOption.UIThread);
+            _eventAggregator.GetEvent<CropModifiedEvent>().Subscribe(OnCropModifiedEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FlipRotateChanged>().Subscribe(info => _flipRotateInfo = info);
+        }
+
+        private void OnCropModifiedEvent(bool isModified)
+        {
+            if (IsModified != isModified)
+            {
+                IsModified = isModified;
+                ModifiedChanged?.Invoke(isModified);
+            }
         }
 
         void OnCropAngleManipulationEvent(bool isActive)

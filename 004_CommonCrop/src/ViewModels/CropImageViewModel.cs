@@ -28,7 +28,7 @@ using Common.Infrastructure.Enums;
 
 namespace Common.Crop.ViewModels
 {
-	public class CropImageViewModel : ObservableItem, Core.Interfaces.INavigateAwareAsync
+	public class CropImageViewModel : ObservableItem, ICropImageViewModel, Core.Interfaces.INavigateAwareAsync
 	{
 		#region Fields
 

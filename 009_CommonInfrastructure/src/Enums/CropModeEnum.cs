@@ -83,6 +83,12 @@ namespace Common.Infrastructure.Enums
         vRect_75,
         vRect_45,
         vRect_32,
-        vRect_129
+        vRect_129,
+
+        /// <summary>
+        /// A crop mode with no fixed ratio, where the crop panel offers its composition as it
+        /// does for Custom.
+        /// </summary>
+        NoXmp
     }
 }

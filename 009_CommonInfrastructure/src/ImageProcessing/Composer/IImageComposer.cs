@@ -27,6 +27,24 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         event Action<float> AutoHorizonAngleChanged;
 
         /// <summary>
+        /// Asks the engine for the crop that composes the layer's image best, at the aspect given
+        /// (0 and 0 for none); the rectangle comes with AutoCropRectChanged.
+        /// </summary>
+        void GetAutoCropRect(string layerId, float aspectX, float aspectY, IntSize originalSize);
+
+        event Action<IntRect> AutoCropRectChanged;
+
+        /// <summary>
+        /// Gives the image this crop, and raises CropChanged.
+        /// </summary>
+        void SetCropDescription(ICropAdjustment cropAdjustment);
+
+        /// <summary>
+        /// The size of the image itself, before its crop.
+        /// </summary>
+        IntSize GetImageSize();
+
+        /// <summary>
         /// The layer of the image itself, under the others.
         /// </summary>
         ILayerModel BaseLayer { get; }

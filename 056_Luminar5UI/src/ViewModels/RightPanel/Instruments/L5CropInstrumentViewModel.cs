@@ -1,5 +1,6 @@
 using Common.Core.Interfaces.Instruments;
 using Common.Crop.Models;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Events.FlipRotateEvents;
@@ -45,6 +46,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments
         private readonly ILicenseChecker _licenseChecker;
         private readonly IFreemiumFeatureHelper _freemiumFeatureHelper;
         private readonly IEditsManager _editsManager;
+        private readonly IDispatcher _dispatcher;
 
         private bool _isMouseOver;
 
@@ -79,7 +81,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments
             ILicenseChecker licenseChecker,
             IFeaturesDiscoverabilityHelper featuresDiscoverabilityHelper,
             IFreemiumFeatureHelper freemiumFeatureHelper,
-            IApplicationInfo applicationInfo)
+            IApplicationInfo applicationInfo,
+            IDispatcher dispatcher)
             : base(NavigationToViewEnum.CropImage, collapser, cropImageModel, editsManager, commonSettings, featuresDiscoverabilityHelper, freemiumFeatureHelper, applicationInfo, true)
         {
             _cropModel = cropImageModel;
@@ -87,6 +90,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments
             _editsManager = editsManager;
             _licenseChecker = licenseChecker;
             _freemiumFeatureHelper = freemiumFeatureHelper;
+            _dispatcher = dispatcher;
 
             // Modification, crop-changed and flip/rotate signals all go to RaiseInstrumentChanged,
             // which keeps IsFilterChanged and the Apply button's enabled state current.
@@ -142,7 +146,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments
             // Kept in a field so it can be hidden together with the composition button.
             _aiCompositionMargin = new MarginItemViewModel(MarginItemsEnum.Height12);
 
-            _cropModeViewModel = new CropModeViewModel(cropImageModel, _hintExecutor);
+            _cropModeViewModel = new CropModeViewModel(cropImageModel, _hintExecutor, _dispatcher);
             _cropModeViewModel.CropModeValueChanged += OnCropModeValueChanged;
 
             var straightenButtonsViewModel = new StraightenButtonsViewModel(cropImageModel, _hintExecutor);
@@ -203,7 +207,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments
         /// </summary>
         private bool CompositionAiCropCanExecute()
         {
-            var cropMode = _cropModeViewModel.CropMode;
+            var cropMode = _cropModeViewModel.CropMode?.CropMode;
 
             return cropMode == CropModeEnum.Custom
                 || cropMode == CropModeEnum.NoXmp;

@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Common.Core.Controllers;
+using Common.Core.DataModels;
+using Common.Core.Managers.Layers;
+using Common.Crop.Models;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Events.CropEvents;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
+using Common.Infrastructure.Logics;
+using Moq;
+using Xunit;
+using CropAdjustment = Common.Core.DataModels.CropAdjustment;
+using ImageCropAdjustment = Common.ImageProcessing.Primitives.CropAdjustment;
+
+namespace Tests.CommonCrop
+{
+    /// <summary>
+    /// The crop tool's panel and the crop view each hold a crop model: the panel learns through the
+    /// aggregator whether the view's crop differs from the one it opened with, and its reset goes
+    /// back to the view and takes the image's own crop off.
+    /// </summary>
+    [Collection("IOContainer")]
+    public class CropImageModelTests
+    {
+        [Fact]
+        public void TheCropToolIsChanged_WhileTheCropDiffers_AndItsResetTakesTheCropOff()
+        {
+            var aggregator = EventContainer.EventInstance.EventAggregator;
+            aggregator.GetEvent<CropModifiedEvent>().SynchronizationContext = null;
+            aggregator.GetEvent<CropResetEvent>().SynchronizationContext = null;
+            aggregator.GetEvent<CropControlLoadedEvent>().SynchronizationContext = null;
+            var opened = new CropAdjustment { CropSize = new Size(400, 300) };
+            var actual = opened;
+            var view = NewModel();
+            view.GetInitialCropAdjustment = () => opened;
+            view.GetActualCropAdjustment = () => actual;
+            view.ResetCrop = () => { actual = opened; view.CropWidthChanged(400); };
+            ICropAdjustment imageCrop = new ImageCropAdjustment { CropSize = new IntSize(200, 300), CropLocation = new IntPoint(100, 0) };
+            var composer = new Mock<IImageComposer>();
+            composer.Setup(c => c.GetImageSize()).Returns(new IntSize(400, 300));
+            composer.Setup(c => c.GetFinalCropDescription()).Returns(() => imageCrop);
+            composer.Setup(c => c.SetCropDescription(It.IsAny<ICropAdjustment>())).Callback<ICropAdjustment>(crop => imageCrop = crop);
+            var panel = NewModel();
+            panel.ImageComposerStorage = Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == composer.Object);
+            var modified = new List<bool>();
+            panel.ModifiedChanged += modified.Add;
+
+            view.CropControlLoadedChanged(true);
+            actual = new CropAdjustment { CropSize = new Size(200, 300) };
+            view.CropWidthChanged(200);
+            Assert.True(panel.IsCropChanged());
+
+            panel.Reset();
+
+            Assert.Equal(new[] { true, false }, modified);
+            Assert.False(panel.IsCropChanged());
+            view.CropControlLoadedChanged(false);
+        }
+
+        private static CropImageModel NewModel() => new CropImageModel(new UIController(), new LayersManager(null, null, null, null));
+    }
+}

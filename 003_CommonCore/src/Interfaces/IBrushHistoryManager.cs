@@ -1,3 +1,4 @@
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
 
 namespace Common.Core.Interfaces
@@ -11,6 +12,16 @@ namespace Common.Core.Interfaces
         /// Adds a history step for the mask as the given tool left it.
         /// </summary>
         void AddOperation(MaskingType maskingType);
+
+        /// <summary>
+        /// Adds a history step for a found object that the given tool added to the mask.
+        /// </summary>
+        void AddMaskingObjectOperation(MaskingType maskingType, AIMaskingObject maskingObject);
+
+        /// <summary>
+        /// Adds a history step for a found object that the given tool took out of the mask.
+        /// </summary>
+        void AddRemoveMaskingObjectOperation(MaskingType maskingType, AIMaskingObject maskingObject);
 
         /// <summary>
         /// Starts the local history of a painting tool: its strokes are undone one by one while it
@@ -27,5 +38,11 @@ namespace Common.Core.Interfaces
         /// Raised when an undo or redo has moved the image to another history step.
         /// </summary>
         event System.Action ImageHistoryStepChanged;
+
+        /// <summary>
+        /// Raised when the mask's history has moved to another step; a masking step tells the found
+        /// objects each tool has in the mask.
+        /// </summary>
+        event System.Action<LocalHistoryStepEventArgs> LocalHistoryStepChanged;
     }
 }

@@ -21,4 +21,5 @@ public enum AIMaskingObject
     [Description("Natural Ground")] NaturalGround = 8,
     [Description("Man Made Ground")] ManMadeGround = 9,
     [Description("Main Object")] MainObject = 10,
+    [Description("Select All")] SelectAll = 11,
 }

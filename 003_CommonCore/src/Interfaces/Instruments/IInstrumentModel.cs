@@ -44,5 +44,10 @@ namespace Common.Core.Interfaces.Instruments
         /// The tool's edit was changed from outside the tool: its values are read again.
         /// </summary>
         void OnEditUpdated();
+
+        /// <summary>
+        /// Whether the tool's edit differs from its defaults.
+        /// </summary>
+        bool IsFilterChanged();
     }
 }

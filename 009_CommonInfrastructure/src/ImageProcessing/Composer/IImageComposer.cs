@@ -210,6 +210,16 @@ namespace Common.Infrastructure.ImageProcessing.Composer
 
         event Action<IReadOnlyCollection<AIMaskingObject>> AiMaskingObtained;
 
+        /// <summary>
+        /// Adds a found object to the current edit's mask.
+        /// </summary>
+        void AddObjectMask(AIMaskingObject maskingObject);
+
+        /// <summary>
+        /// Takes a found object out of the current edit's mask.
+        /// </summary>
+        void TakeAwayObjectMask(AIMaskingObject maskingObject);
+
         void HasAiObject(AIMaskingObject maskingObject);
 
         event Action<bool> HasAiObjectObtained;

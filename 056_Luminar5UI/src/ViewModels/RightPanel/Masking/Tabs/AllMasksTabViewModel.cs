@@ -22,6 +22,7 @@ using Common.Core.Interfaces.Instruments;
 using Common.Settings;
 using Prism.Events;
 using Clr = System.Windows.Input;
+using ApplicationEnvironment = Common.Infrastructure.ApplicationEnvironment;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
 {

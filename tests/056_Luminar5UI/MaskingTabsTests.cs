@@ -1,7 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Common.Core.Controllers;
+using Common.Core.Interfaces;
 using Common.Core.Interfaces.Instruments;
+using Common.Core.Managers;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.ImageProcessing.Layers;
+using Common.Infrastructure.ImageProcessing.Layers.Edits;
 using Common.Core.Models.Instruments.Settings;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
@@ -99,6 +105,44 @@ namespace Tests.Luminar5UI
             _composer.Verify(c => c.FinishSAMPreviewMode(), Times.Once);
             _composer.Verify(c => c.SetShowMask(false), Times.AtLeastOnce);
             Assert.True(tab.IsInProgress);
+        }
+
+        /// <summary>
+        /// The AI masking tab lists the objects the engine found: checking one adds it to the mask
+        /// as a masking step of the history, whose objects the tab's boxes follow; another edit's
+        /// mask starts with none, and unchecking takes the object away.
+        /// </summary>
+        [Fact]
+        public void TheAiMaskingTab_AddsACheckedObjectToTheMask_AndItsBoxesFollowTheMaskingSteps()
+        {
+            var layer = new Mock<ILayerModel>();
+            layer.Setup(l => l.Id).Returns("layer");
+            layer.Setup(l => l.GetCurrentEdit()).Returns(Mock.Of<IEditModel>(e => e.Id == "edit"));
+            _composer.Setup(c => c.CurrentLayer).Returns(layer.Object);
+            var history = new BrushHistoryManager(_composers, Mock.Of<ILocalOperationManager>(), new EventAggregator());
+            var tab = new AiMaskingTabViewModel(_composers, _navigation.Object, new UIController(), new EventAggregator(), _tools, history);
+
+            tab.OnNavigateTo();
+            _composer.Verify(c => c.ObtainAiMasking(), Times.Once);
+            _composer.Raise(c => c.AiMaskingObtained += null, (IReadOnlyCollection<AIMaskingObject>)new[] { AIMaskingObject.Sky, AIMaskingObject.Water });
+            Assert.False(tab.IsInProgress);
+            var sky = tab.MaskObjects[0];
+            var water = tab.MaskObjects[1];
+
+            sky.Command.Execute(true);
+            _composer.Verify(c => c.AddObjectMask(AIMaskingObject.Sky), Times.Once);
+            _composer.Verify(c => c.RecordRestoreEdit(It.IsAny<string>()), Times.Once);
+            Assert.True(sky.IsChecked);
+            Assert.False(water.IsChecked);
+
+            layer.Setup(l => l.GetCurrentEdit()).Returns(Mock.Of<IEditModel>(e => e.Id == "another edit"));
+            water.Command.Execute(true);
+            Assert.False(sky.IsChecked);
+            Assert.True(water.IsChecked);
+
+            water.Command.Execute(false);
+            _composer.Verify(c => c.TakeAwayObjectMask(AIMaskingObject.Water), Times.Once);
+            Assert.False(water.IsChecked);
         }
 
         [Fact]

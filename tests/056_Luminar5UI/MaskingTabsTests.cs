@@ -13,6 +13,8 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Interfaces.Managers;
+using Common.Settings.FeaturesDiscoverability;
+using Common.Web.Interfaces;
 using Luminar5.UI.ViewModels.RightPanel.Masking;
 using Luminar5.UI.ViewModels.RightPanel.Masking.Tabs;
 using Moq;
@@ -143,6 +145,33 @@ namespace Tests.Luminar5UI
             water.Command.Execute(false);
             _composer.Verify(c => c.TakeAwayObjectMask(AIMaskingObject.Water), Times.Once);
             Assert.False(water.IsChecked);
+        }
+
+        /// <summary>
+        /// The masking panel opens on the list of mask tools, opens the tab of the mask tool chosen
+        /// elsewhere, and goes back to the list, ending the tool's brush mode.
+        /// </summary>
+        [Fact]
+        public void TheMaskingPanel_OpensTheToolChosenElsewhere_AndGoesBackToTheList()
+        {
+            var tabNavigator = new MaskingTabNavigator();
+            var maskNavigator = new MaskNavigator();
+            var allMasks = new AllMasksTabViewModel(tabNavigator, null, null, null, null, _navigation.Object, _composers, new UIController(),
+                new EventAggregator(), _tools, null, Mock.Of<IExtensionsManager>(), null, Mock.Of<IFeaturesDiscoverabilityHelper>(), null, null, null, null);
+            var panel = new MaskingViewModel(null, _composers, allMasks, tabNavigator, maskNavigator, new EventAggregator());
+
+            panel.OnNavigateTo();
+            Assert.Same(allMasks, panel.CurrentTab);
+            Assert.False(panel.IsBackButtonVisible);
+
+            maskNavigator.SelectMaskTab(NavigationToViewEnum.GradientMask);
+            Assert.IsType<LinearGradientTabViewModel>(panel.CurrentTab);
+            Assert.Equal(MaskingType.LinearGradient, _brush.MaskingButtonType);
+            Assert.True(panel.IsBackButtonVisible);
+
+            panel.BackCommand.Execute();
+            Assert.Same(allMasks, panel.CurrentTab);
+            _navigation.Verify(n => n.ExitBrushModeAsync(), Times.Once);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace Luminar5.UI.Views.RightPanel.Filters
             new PropertyMetadata(new SelectableMenuItem()));
 
         public static readonly DependencyProperty SelectedMaskModeProperty = DependencyProperty.Register(
-            "SelectedMaskMode", typeof(NavigationToViewEnum), typeof(EditMaskPopupMenuBase), new PropertyMetadata(null));
+            "SelectedMaskMode", typeof(NavigationToViewEnum), typeof(EditMaskPopupMenuBase), new PropertyMetadata(default(NavigationToViewEnum)));
 
         public static readonly DependencyProperty ChangeSelectCommandPostActionProperty =
             DependencyProperty.Register("ChangeSelectCommandPostAction", typeof(DelegateCommand),

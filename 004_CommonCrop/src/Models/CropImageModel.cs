@@ -207,6 +207,11 @@ namespace Common.Crop.Models
         }
 
         /// <summary>
+        /// The crop tool's edit is changed when the image is cropped, turned or flipped.
+        /// </summary>
+        public bool IsFilterChanged() => IsCropChanged();
+
+        /// <summary>
         /// True when the image is flipped or turned: as its document says, or else as the last
         /// flip or rotate the crop models were told of.
         /// </summary>

@@ -3,6 +3,7 @@ using Common.Core.Interfaces.Filters;
 using Common.Core.Interfaces.History;
 using Common.Core.Interfaces.Instruments;
 using Common.Core.Models.History;
+using Common.ImageProcessing.Base;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.CrashLogging;
 using Common.Infrastructure.Consts;
@@ -122,6 +123,7 @@ internal class L5InjectionModel : IInjectionModel
 		_unityContainer.RegisterSingleton<ITemplateImageCreator, TemplateImageCreator>();
 		_unityContainer.RegisterSingleton<ISelectedTemplateGetter, SelectedTemplateStorage>();
 		_unityContainer.RegisterSingleton<ITemplateSaver, TemplateSaver>();
+		_unityContainer.RegisterSingleton<IPresetsHandler, PresetsHandler>();
 		_unityContainer.RegisterSingleton<IGuidedTutorialFeedbackActions, GuidedTutorialFeedbackActions>();
 		_unityContainer.RegisterSingleton<IMigrator, L5Migrator>();
 		_unityContainer.RegisterSingleton<INewTemplateStorage, NewTemplateStorage>();

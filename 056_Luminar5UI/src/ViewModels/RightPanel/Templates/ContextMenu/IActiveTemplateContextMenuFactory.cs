@@ -14,7 +14,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.ContextMenu
         /// <summary>
         /// Gets context menu items for active template.
         /// </summary>
-        public Task<IReadOnlyCollection<ICommonMenuItem>> GetActiveTemplateMenuAsync(ITemplateModel templateModel,
+        public Task<IReadOnlyCollection<ICommonMenuItem>> GetActiveTemplateMenuAsync(INewTemplateModel templateModel,
             DelegateCommandBase saveCommand,
             DelegateCommandBase editCommand,
             DelegateCommandBase resetCommand);

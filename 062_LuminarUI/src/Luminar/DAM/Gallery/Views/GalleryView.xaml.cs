@@ -1,7 +1,7 @@
-using Luminar.DAM.Gallery.VIewModels;
+using Luminar.DAM.Gallery.ViewModels;
 using System.Windows.Controls;
 
-namespace Sydalin.DAM.Gallery.Views
+namespace Luminar.DAM.Gallery.Views
 {
     /// <summary>
     /// Interaction logic for GalleryView.xaml

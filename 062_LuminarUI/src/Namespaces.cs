@@ -293,3 +293,36 @@ namespace Luminar.UI.ViewModels.Trial
     {
     }
 }
+
+// 062's gallery core (GalleryModel, GalleryImageViewModel, GalleryImageAttributesViewModel,
+// AttributesPanelViewModel) and the gallery view model import these and use nothing of them.
+namespace Common.Infrastructure.Interfaces.Editors { }
+namespace Common.Infrastructure.Interfaces.Events { }
+namespace Common.Infrastructure.Interfaces.Helpers { }
+namespace Common.Infrastructure.Models.Common { }
+namespace Common.Infrastructure.Models.Images { }
+namespace Common.Infrastructure.Serialization { }
+namespace Luminar.DAM.Core.ContainerEventManagers { }
+namespace Luminar.DAM.Core.Interfaces.ContainerEventManager { }
+namespace Luminar.DAM.Core.Interfaces.Editors { }
+namespace Luminar.DAM.Core.Interfaces.Events { }
+namespace Luminar.DAM.Core.Models.Attributes { }
+namespace Luminar.DAM.Core.Models.Containers { }
+namespace Luminar.DAM.Core.Models.Images { }
+namespace Luminar.FastStart.Controls.Events { }
+namespace Luminar.UI.Mvvm { }
+namespace Luminar.UI.ViewModels.Gallery { }
+namespace LuminarAI.Controls.Events { }
+namespace LuminarAI.EducationCenter { }
+namespace Luminar.DAM.Core.Mediators.Arguments { }
+namespace Luminar.DAM.Core.Mediators.Arguments.Results { }
+namespace Luminar.DAM.Infrastructure.Settings.Gallery { }
+namespace Common.Core.Logger { }
+namespace Common.Infrastructure.Events.Gallery.Attributes { }
+namespace Common.Log { }
+namespace Common.Core.UI.Item { }
+namespace Luminar.UI.ViewModels.GalleryToolBars.ContextMenus { }
+namespace Common.UI.Converters { }
+namespace Common.Infrastructure.Commands { }
+namespace Common.Infrastructure.Interfaces.Mediators { }
+namespace Luminar.DAM.Gallery.Events { }

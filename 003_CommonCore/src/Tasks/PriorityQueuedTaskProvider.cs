@@ -55,6 +55,20 @@ namespace Common.Core.Tasks
             }
         }
 
+        /// <summary>
+        /// Drops every task still waiting; the ones a worker took run on.
+        /// </summary>
+        public void Clear()
+        {
+            lock (_sync)
+            {
+                foreach (var queue in _queues)
+                {
+                    queue.Clear();
+                }
+            }
+        }
+
         public void CancelTask(LinkedListNode<PriorityQueueItem<Action>> node)
         {
             lock (_sync)

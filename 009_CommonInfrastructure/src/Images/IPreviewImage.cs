@@ -18,6 +18,8 @@ namespace Common.Infrastructure.Images
         /// </summary>
         IImageControl UniformImage { get; }
 
+        IImageControl UniformToFillImage { get; }
+
         /// <summary>
         /// The preview encoded as a file's bytes, as the preview caches keep it.
         /// </summary>

@@ -69,6 +69,8 @@ namespace Luminar.DAM.Core.Interfaces
         bool IsPanoramaAnimationShowed { get; set; }
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsMobileToDesktopBannerShowed { get; set; }
+
+        bool GalleryPreviewAnimationEnabled { get; set; }
         bool IsReferralBannerClosed { get; set; }
         bool IsNotificationSeen { get; set; }
         bool IsLastNodeCloud { get; set; }

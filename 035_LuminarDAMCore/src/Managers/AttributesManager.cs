@@ -27,6 +27,8 @@ namespace Luminar.DAM.Core.Managers
             AttributesCommandManager commands = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands;
             commands.SetRating.ActionExecute = rating => _mainContainer.Current?.ImagesManager.SetImagesRatingAttribute(GetImages(), rating, true);
             commands.SetFlag.ActionExecute = flag => GetImages().ForEach(x => x.SetImageFlag(flag));
+            commands.SetRatingWithoutSelection.ActionExecute = args => _mainContainer.Current?.ImagesManager.SetImagesRatingAttribute(new List<IDAMImageModel> { args.Image }, args.Rating, true);
+            commands.SetFlagWithoutSelection.ActionExecute = args => args.Image.SetImageFlag(args.Flag);
             commands.SetColor.ActionExecute = color => GetImages().ForEach(x => x.SetColorType(color));
             commands.MoveToTrash.ActionExecute = () => _mainContainer.Current?.ImagesManager.SetImagesTrashedAttribute(GetImages(), true, true);
             commands.RecoverFromTrash.ActionExecute = () => _mainContainer.Current?.ImagesManager.SetImagesTrashedAttribute(GetImages(), false, true);

@@ -7,6 +7,9 @@ using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Operations.Images;
 using Unity;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.EventArgs;
 
 namespace Luminar.DAM.Core.Managers
 {
@@ -37,6 +40,68 @@ namespace Luminar.DAM.Core.Managers
         /// The catalogue is open and the main window ready: the gallery may load its images.
         /// </summary>
         public event Action ReadyForImagesLoading;
+
+        /// <summary>
+        /// Moves within the gallery's rows and selections, which the gallery view model carries out.
+        /// </summary>
+        public event Action NextImageSelected;
+        public event Action PreviousImageSelected;
+        public event Action UpperImageSelected;
+        public event Action LowerImageSelected;
+        public event Action FirstInRowImageSelected;
+        public event Action LastInRowImageSelected;
+        public event Action FirstImageSelected;
+        public event Action LastImageSelected;
+        public event Action PageUpImageSelected;
+        public event Action PageDownImageSelected;
+        public event Action AllImagesSelected;
+        public event Action AllImagesDeselected;
+
+        private LuminarContainer _currentContainer;
+
+        /// <summary>
+        /// The preview size that suits the gallery's thumbnail height.
+        /// </summary>
+        public PreviewSizeEnum PreferredPreviewSize { get; private set; } = PreviewSizeEnum.Size300;
+
+        /// <summary>
+        /// The container whose images the gallery shows.
+        /// </summary>
+        public void SetCurrentContainer(LuminarContainer container)
+        {
+            _currentContainer = container;
+        }
+
+        public void SetPreferredItemHeight(PreferredItemHeightEnum itemHeight)
+        {
+            PreferredPreviewSize = itemHeight switch
+            {
+                PreferredItemHeightEnum.Small => PreviewSizeEnum.Size120,
+                PreferredItemHeightEnum.Medium => PreviewSizeEnum.Size300,
+                _ => PreviewSizeEnum.Large
+            };
+        }
+
+        /// <summary>
+        /// The gallery shows the node's images anew: the selected image, when it is among them and
+        /// the caller asks for it, is selected in the gallery again.
+        /// </summary>
+        public void GalleryImagesUpdated(GalleryImagesUpdatedArgs args, bool needSetSelected)
+        {
+            if (needSetSelected && CurrentSelectedModel != null && args?.ChildImages?.Contains(CurrentSelectedModel) == true)
+            {
+                SelectGalleryImage?.Invoke(CurrentSelectedModel);
+            }
+        }
+
+        /// <summary>
+        /// Drops the previews still waiting to be loaded for the gallery's container.
+        /// </summary>
+        public void ClearImagesPreviewsQueue()
+        {
+            _currentContainer?.CommonPreviewTaskProvider?.Clear();
+            _currentContainer?.GeneratingPreviewTaskProvider?.Clear();
+        }
 
         public void RaiseReadyForImagesLoading()
         {

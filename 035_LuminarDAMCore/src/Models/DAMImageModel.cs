@@ -63,7 +63,13 @@ namespace Luminar.DAM.Core.Models
         /// </summary>
         public bool IsVideo => VideoDuration > TimeSpan.Zero;
 
-        public TimeSpan VideoDuration { get; set; }
+        public TimeSpan VideoDuration
+        {
+            get => _videoDuration;
+            set { _videoDuration = value; VideoDurationChanged?.Invoke(); }
+        }
+
+        private TimeSpan _videoDuration;
 
         public IDBImageStateWrapper CurrentState { get; private set; }
 
@@ -152,6 +158,12 @@ namespace Luminar.DAM.Core.Models
 
         public event Action RawJpgAndVirtualCopyChanged;
 
+        public event Action StartNavigateToImage;
+
+        public event Action StartNavigateToGallery;
+
+        public event Action VideoDurationChanged;
+
         public bool IsVirtualCopy => DBImage.UserAttributes.IsVirtualCopy;
 
         public int VirtualCopyIndex => DBImage.UserAttributes.VirtualCopyIndex;
@@ -212,7 +224,23 @@ namespace Luminar.DAM.Core.Models
         public void NavigateToGallery()
         {
             _behavior?.ImageSelected();
+            StartNavigateToGallery?.Invoke();
         }
+
+        public void RaiseImageSelected()
+        {
+            _behavior?.ImageSelected();
+        }
+
+        public void UpdateRawJpgAndVirtualCopyAttributes()
+        {
+            _behavior?.UpdateRawJpgAndVirtualCopyAttributes();
+        }
+
+        /// <summary>
+        /// An image whose current state is not its original one has edits.
+        /// </summary>
+        public bool GetImageWasEdited() => !IsOriginalState;
 
         public void SetImagePreview(IImagePreviewDataModel args)
         {

@@ -97,6 +97,18 @@ namespace Luminar.DAM.Core.Models
         /// </summary>
         event Action RawJpgAndVirtualCopyChanged;
 
+        event Action StartNavigateToImage;
+
+        event Action StartNavigateToGallery;
+
+        event Action VideoDurationChanged;
+
+        void RaiseImageSelected();
+
+        void UpdateRawJpgAndVirtualCopyAttributes();
+
+        bool GetImageWasEdited();
+
         bool IsVirtualCopy { get; }
 
         /// <summary>

@@ -251,6 +251,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsHdrMergeAnimationNeeded = value; _stateSettings.Save(); }
         }
 
+        public bool GalleryPreviewAnimationEnabled
+        {
+            get => _stateSettings.GalleryPreviewAnimationEnabled;
+            set { _stateSettings.GalleryPreviewAnimationEnabled = value; _stateSettings.Save(); }
+        }
+
         public bool IsMobileToDesktopBannerShowed
         {
             get => _stateSettings.IsMobileToDesktopBannerShowed;

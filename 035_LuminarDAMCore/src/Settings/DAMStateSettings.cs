@@ -82,6 +82,7 @@ namespace Luminar.DAM.Core.Settings
         public bool IsPanoramaAnimationShowed { get => _data.IsPanoramaAnimationShowed; set => _data.IsPanoramaAnimationShowed = value; }
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
         public bool IsMobileToDesktopBannerShowed { get => _data.IsMobileToDesktopBannerShowed; set => _data.IsMobileToDesktopBannerShowed = value; }
+        public bool GalleryPreviewAnimationEnabled { get => _data.GalleryPreviewAnimationEnabled; set => _data.GalleryPreviewAnimationEnabled = value; }
         public bool IsReferralBannerClosed { get => _data.IsReferralBannerClosed; set => _data.IsReferralBannerClosed = value; }
         public bool IsNotificationSeen { get => _data.IsNotificationSeen; set => _data.IsNotificationSeen = value; }
         public bool IsLastNodeCloud { get => _data.IsLastNodeCloud; set => _data.IsLastNodeCloud = value; }
@@ -194,6 +195,7 @@ namespace Luminar.DAM.Core.Settings
             public bool IsPanoramaAnimationShowed { get; set; }
             public bool IsHdrMergeAnimationNeeded { get; set; } = true;
             public bool IsMobileToDesktopBannerShowed { get; set; }
+            public bool GalleryPreviewAnimationEnabled { get; set; } = true;
             public bool IsReferralBannerClosed { get; set; }
             public bool IsNotificationSeen { get; set; }
             public bool IsLastNodeCloud { get; set; }

@@ -115,6 +115,11 @@ namespace Luminar.DAM.Core.Settings
         /// Whether the cloud popup's banner for the mobile app was closed.
         /// </summary>
         bool IsMobileToDesktopBannerShowed { get; set; }
+
+        /// <summary>
+        /// Whether a thumbnail shows that its preview is being updated.
+        /// </summary>
+        bool GalleryPreviewAnimationEnabled { get; set; }
         /// <summary>
         /// Whether the library panel's referral banner was closed.
         /// </summary>

@@ -117,5 +117,7 @@ namespace Luminar.DAM.Infrastructure.Enums
         HasNoEditorChanges = 1 << 22,
         RawJpgPair = 1 << 23,
         SortType = 1 << 24,
+        RawJpgTypeRaw = 1 << 25,
+        RawJpgTypeJpeg = 1 << 26,
     }
 }

@@ -9,6 +9,7 @@ using Common.Infrastructure.Images;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Common.Infrastructure.Mediators.CommandManagers;
 using Luminar.DAM.Core.DataModels;
 using Luminar.DAM.Core.Enums;
@@ -176,11 +177,11 @@ public class GalleryImageModel : IGalleryImageModel, IPreviewGalleryImageModel, 
         NavigateToSingleImage();
         if (_nodeManager.CurrentNode is LuminarMobileNodeModel)
         {
-            _rightPanelNavigationModel.SetView(NavigationToViewRightPanelEnum.Information);
+            _rightPanelNavigationModel.SetView(NavigationToViewRightPanelEnum.Info);
         }
         else
         {
-            _rightPanelNavigationModel.SetView(NavigationToViewRightPanelEnum.Collection);
+            _rightPanelNavigationModel.SetView(NavigationToViewRightPanelEnum.Develop);
         }
     }
 
@@ -192,7 +193,7 @@ public class GalleryImageModel : IGalleryImageModel, IPreviewGalleryImageModel, 
     private async Task NavigateToGenXpandViewAsync()
     {
         await _navigationManager.ExitBrushModeAsync().FreeContext();
-        await _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.Express).FreeContext();
+        await _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.GenerativeXpand).FreeContext();
     }
 
     public async Task UpdateColorContextAsync()
@@ -328,9 +329,9 @@ public class GalleryImageModel : IGalleryImageModel, IPreviewGalleryImageModel, 
     private void EnqueueGetPreview(PreviewSizeEnum neededPreviewSize, CancellationToken token)
     {
         if (!IsImageAvailable() || _previewLoadOperationTokens is null) return;
-        SubPriorityEnum priority = SubPriorityEnum.Default;
+        SubPriorityEnum priority = SubPriorityEnum.NormalPriority;
         if (_imageAttributesManager.IsFoldersImporting)
-            priority = SubPriorityEnum.ImportFoldersHigh;
+            priority = SubPriorityEnum.HighPriority;
 
         LinkedListNode<PriorityQueueItem<Action>> token1 =
             GetPreviewLoadOperationToken(neededPreviewSize);
@@ -358,7 +359,7 @@ public class GalleryImageModel : IGalleryImageModel, IPreviewGalleryImageModel, 
     {
         IDAMImageModel model = DamModel;
         if (_disposed || token.IsCancellationRequested || model is null) return;
-        SubPriorityEnum priority = SubPriorityEnum.DefaultPreviewLowPriority;
+        SubPriorityEnum priority = SubPriorityEnum.LowPriority;
 
         var operationToken0 = _defaultLoadOperationToken;
         var isHigherPreviewInCache = _previewManager.IsPreviewInMemoryCache(model, PreviewSizeEnum.SizeImportSmallPreview) ||

@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Common.Infrastructure;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Messages;
@@ -50,10 +55,10 @@ using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Services;
 using Luminar.DAM.Infrastructure.Enums;
 using Luminar.DAM.Gallery.Interfaces;
+using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
 using Luminar.FastStart.Controls.Events;
 using Luminar.UI.Helpers;
 using Luminar.UI.Interfaces;
-using Luminar.UI.Models.Common;
 using Luminar.UI.Mvvm;
 using Luminar.UI.ViewModels.BottomPanel;
 using Luminar.UI.ViewModels.Gallery;
@@ -337,7 +342,7 @@ public class GalleryModel : IDisposable
             // The selection is re-applied only on a full reload, and only when no status filter is
             // active.
             var needSetSelected = updateArgs.UpdateMode == ImagesUpdateModeEnum.UpdateAll &&
-                                  !_filterMenuItems.IsFilterBy(FilterTypeEnum.Status);
+                                  !_filterMenuItems.IsFilterBy(FilterTypeEnum.Edit);
             _galleryManager.GalleryImagesUpdated(updateArgs, needSetSelected);
             // This must run before UpdateImages. On UpdateAll it disposes and clears every view
             // model, so the loop below rebuilds _images from scratch in ChildImages order.
@@ -378,7 +383,7 @@ public class GalleryModel : IDisposable
     /// </summary>
     public void UpdateFilteredImages()
     {
-        if (!_filterMenuItems.IsFilterBy(FilterTypeEnum.Status))
+        if (!_filterMenuItems.IsFilterBy(FilterTypeEnum.Edit))
         {
             return;
         }

@@ -5,6 +5,7 @@ using System.Threading.Channels;
 using System.Threading.Tasks;
 using Luminar.DAM.Core.EventArgs;
 using Luminar.UI.Enums;
+using Luminar.DAM.Gallery.Enums;
 
 namespace Luminar.UI.Models;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Common.Infrastructure.MenuItems;
 using Common.MVVM.DataModels;
 using Prism.Commands;
@@ -38,6 +39,17 @@ namespace Common.UI.DataModels
             : base(itemData, name, command)
         {
             MouseEnterCommand = previewCommand;
+        }
+
+        /// <summary>
+        /// An entry with a picture of the size given beside its caption.
+        /// </summary>
+        public SelectableMenuItem(object itemData, string name, ICommand command, BitmapImage image, double imageWidth, double imageHeight)
+            : this(itemData, name, command)
+        {
+            Image = image;
+            ImageWidth = imageWidth;
+            ImageHeight = imageHeight;
         }
 
         /// <summary>

@@ -24,6 +24,11 @@ namespace Common.Core.Images.Bitmap
 
         public IImageControl UniformImage => Source == null || IsDisposed ? null : new BitmapImageControl(Source);
 
+        /// <summary>
+        /// The same picture: the view that shows it fills its cell.
+        /// </summary>
+        public IImageControl UniformToFillImage => UniformImage;
+
         public BitmapPreviewImage(BitmapFrame source, ITaskManager taskManager, IDispatcher dispatcher)
         {
             Source = source;

@@ -297,5 +297,15 @@ namespace Common.Infrastructure.Logics.Special
         ApplyProjections = 666,
         HISTOGRAM_CHANGED_TO_VISIBLE = 670,
         HISTOGRAM_CHANGED_TO_UNVISIBLE = 671,
+        SetRating = 680,
+        SetPick = 681,
+        SetReject = 682,
+        SelectedImages = 683,
+        ImagePropertyGalleryOpen = 684,
+        ThumbnailRightClickContextMenu = 685,
+        OpenCatalog = 686,
+        OpenEdit = 687,
+        ToggleOff = 688,
+        ToggleOn = 689,
     }
 }

@@ -26,5 +26,7 @@ namespace Common.Infrastructure.Mediators.CommandManagers
         public CommandMediator SelectAll { get; } = new CommandMediator();
         public CommandMediator DeselectAll { get; } = new CommandMediator();
         public CommandMediator NavigateToGenEraseView { get; } = new CommandMediator();
+        public CommandMediator ZoomIn { get; } = new CommandMediator();
+        public CommandMediator ZoomOut { get; } = new CommandMediator();
     }
 }

@@ -28,6 +28,10 @@ namespace Luminar.DAM.Core.Interfaces.Gallery
         bool CanNavigateToSingleImageView();
         void NavigateToSingleImageDevelopView();
 
+        void NavigateToSingleImage();
+
+        bool CanNavigateToDevelopView();
+
         Task UpdateColorContextAsync();
 
         /// <summary>

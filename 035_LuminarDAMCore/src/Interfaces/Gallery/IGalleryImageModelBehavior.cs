@@ -39,7 +39,9 @@ namespace Luminar.DAM.Core.Interfaces.Gallery
 
         void RatingUpdated(int rating);
 
-        void UpdateImageAttributes();
+        void UpdateRawJpgAndVirtualCopyAttributes();
+
+        void UserAttributesUpdated();
 
         void ColorUpdated(ImageColorType imageColorType);
 

@@ -248,13 +248,13 @@ public class GalleryImageAttributesViewModel : ObservableItem, IDisposable
 
    private void PickExecute()
    {
-      var pickFlag = ImageFlag == ImageFlagType.Pick
+      var pickFlag = ImageFlag == ImageFlagType.Flagged
          ? ImageFlagType.None
-         : ImageFlagType.Pick;
+         : ImageFlagType.Flagged;
 
       SetFlag(pickFlag);
 
-      if (pickFlag == ImageFlagType.Pick)
+      if (pickFlag == ImageFlagType.Flagged)
       {
          Analytics.Send(AnalyticsEventsEnum.SetPick);
       }
@@ -262,13 +262,13 @@ public class GalleryImageAttributesViewModel : ObservableItem, IDisposable
 
    private void RejectExecute()
    {
-      var rejectFlag = ImageFlag == ImageFlagType.Reject
+      var rejectFlag = ImageFlag == ImageFlagType.Rejected
          ? ImageFlagType.None
-         : ImageFlagType.Reject;
+         : ImageFlagType.Rejected;
 
       SetFlag(rejectFlag);
 
-      if (rejectFlag == ImageFlagType.Reject)
+      if (rejectFlag == ImageFlagType.Rejected)
       {
          Analytics.Send(AnalyticsEventsEnum.SetReject);
       }
@@ -310,24 +310,24 @@ public class GalleryImageAttributesViewModel : ObservableItem, IDisposable
 
    private void SetFlagCommandExecute()
    {
-      if (ImageFlag == ImageFlagType.Pick)
+      if (ImageFlag == ImageFlagType.Flagged)
       {
          SetFlag(ImageFlagType.None);
          return;
       }
 
-      SetFlag(ImageFlagType.Pick);
+      SetFlag(ImageFlagType.Flagged);
    }
 
    private void SetRejectCommandExecute()
    {
-      if (ImageFlag == ImageFlagType.Reject)
+      if (ImageFlag == ImageFlagType.Rejected)
       {
          SetFlag(ImageFlagType.None);
          return;
       }
 
-      SetFlag(ImageFlagType.Reject);
+      SetFlag(ImageFlagType.Rejected);
    }
 
    #endregion
@@ -336,7 +336,7 @@ public class GalleryImageAttributesViewModel : ObservableItem, IDisposable
 
    private ObservableCollection<ICommonMenuItem> GetColorsContextMenu()
    {
-      var noColor = CreateColorsMenuItem(ImageColorType.None);
+      var noColor = CreateColorsMenuItem(ImageColorType.Uncolored);
       var red = CreateColorsMenuItem(ImageColorType.Red, "6");
       var yellow = CreateColorsMenuItem(ImageColorType.Yellow, "7");
       var green = CreateColorsMenuItem(ImageColorType.Green, "8");

@@ -27,6 +27,8 @@ using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Settings;
 using Luminar.DAM.Gallery.Interfaces;
+using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
+using Luminar.DAM.Gallery.VirtualCanvas;
 using Luminar.DAM.Infrastructure.Enums;
 using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.UI.Interfaces;
@@ -72,6 +74,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
         public IGalleryImageModel Model { get; }
         public Rect GalleryBounds { get; set; }
         public Rect HorizontalStripeBounds { get; set; }
+        Rect IVirtualChild.StripeBounds => HorizontalStripeBounds;
 
         public GalleryImageAttributesViewModel AttributesViewModel { get; }
 
@@ -342,7 +345,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
         #region Commands' handlers
         private ObservableCollection<ICommonMenuItem> GetContextMenuItems()
         {
-            return new ObservableCollection<ICommonMenuItem>(_menuItemsFactory.GetContextMenuItems(ExportQueueRemoveSourceEnum.ContextMenu));
+            return new ObservableCollection<ICommonMenuItem>(_menuItemsFactory.GetContextMenuItems());
         }
 
         private void NavigateToSingleImageViewExecute()
@@ -369,12 +372,12 @@ namespace Luminar.UI.ViewModels.BottomPanel
         /// </summary>
         private void NavigateToGenEraseViewExecute()
         {
-            _generativeToolsNavigator.NavigateToGenerativeModeAsync(Model?.DamModel, NavigationToViewEnum.ImageGenFill);
+            _generativeToolsNavigator.NavigateToGenerativeModeAsync(Model?.DamModel, NavigationToViewEnum.GenErase);
         }
 
         private void NavigateToGenSwapViewExecute()
         {
-            _generativeToolsNavigator.NavigateToGenerativeModeAsync(Model?.DamModel, NavigationToViewEnum.ImageGenFillSky);
+            _generativeToolsNavigator.NavigateToGenerativeModeAsync(Model?.DamModel, NavigationToViewEnum.GenerativeSwap);
         }
 
         private void NavigateToGenXpandViewExecute()
@@ -522,15 +525,15 @@ namespace Luminar.UI.ViewModels.BottomPanel
             AttributesViewModel.OnImageStateChanged();
             
             // update raw+jpg
-            var isFilterBy = _filterMenuItems.IsFilterBy(FilterTypeEnum.RawJpgType);
+            var isFilterBy = _filterMenuItems.IsFilterBy(FilterTypeEnum.RawJpgPair);
             var damModel = Model.DamModel;
             if (isFilterBy && damModel != null)
             {
-                var isFilterByRaw = _filterMenuItems.IsFilterBySubType(FilterTypeEnum.RawJpgType, FilterTypeEnum.RawJpgTypeRaw);
-                var isFilterByJpeg = _filterMenuItems.IsFilterBySubType(FilterTypeEnum.RawJpgType, FilterTypeEnum.RawJpgTypeJpeg);
+                var isFilterByRaw = _filterMenuItems.IsFilterBySubType(FilterTypeEnum.RawJpgPair, FilterTypeEnum.RawJpgTypeRaw);
+                var isFilterByJpeg = _filterMenuItems.IsFilterBySubType(FilterTypeEnum.RawJpgPair, FilterTypeEnum.RawJpgTypeJpeg);
                 if (!isFilterByJpeg || !isFilterByRaw)
                 {
-                    if (NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.CatalogGallery))
+                    if (NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Gallery))
                     {
                         if (isFilterByJpeg && damModel.IsOriginalState)
                         {

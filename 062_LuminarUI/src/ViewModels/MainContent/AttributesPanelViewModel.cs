@@ -25,6 +25,7 @@ using Luminar.DAM.Core.Models.MainContent;
 using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Mediators;
 using Luminar.UI.Interfaces;
+using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
 using Luminar.UI.Models;
 using Luminar.UI.ViewModels.BottomPanel;
 using Prism.Commands;
@@ -263,19 +264,19 @@ public class AttributesPanelViewModel : ObservableItem
              !_mainContainer.IsCurrentNodeLuminarMobile;
    }
 
-   private bool GetIsInGallery() => NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.LibraryGallery);
+   private bool GetIsInGallery() => NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Gallery);
 
    private async Task NavigateToTabAsync(int index)
    {
       switch (index)
       {
-         case CatalogTabIndex when !NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.LibraryGallery):
+         case CatalogTabIndex when !NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Gallery):
             await Task.Delay(AnimationDelay);
             _galleryCommands.NavigateToGalleryView.Execute();
             Analytics.Send(AnalyticsEventsEnum.OpenCatalog);
             break;
 
-         case SivTabIndex when NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.LibraryGallery):
+         case SivTabIndex when NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Gallery):
             await Task.Delay(AnimationDelay);
             _galleryCommands.NavigateToSingleImageView.Execute();
             Analytics.Send(AnalyticsEventsEnum.OpenEdit);

@@ -31,7 +31,7 @@ using Luminar.DAM.Core.Settings;
 using Common.UI.Interfaces;
 using Common.Infrastructure.MenuItems;
 using IStateSettings = Luminar.DAM.Core.Interfaces.IDAMStateSettings;
-using SydalinContainer = Luminar.DAM.Core.Containers.SydalinContainer;
+using SydalinContainer = Luminar.DAM.Core.Containers.LuminarContainer;
 using Luminar.DAM.Gallery.Models;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Enums;
@@ -44,6 +44,8 @@ using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Gallery.Events;
 using Luminar.DAM.Gallery.Helpers;
 using Luminar.DAM.Gallery.Interfaces;
+using Luminar.UI.Models;
+using Luminar.UI.ViewModels.BottomPanel;
 using Prism.Commands;
 using Prism.Events;
 using Common.Web.Interfaces;
@@ -64,7 +66,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         private readonly INavigationManager _navigationManager;
         private readonly IWindowBackgroundChanger _windowBackgroundChanger;
         private readonly IInstrumentCollapser _instrumentCollapser;
-        private readonly Sydalin.DAM.Core.Containers.MainContainer _mainContainer;
+        private readonly MainContainer _mainContainer;
         private readonly GalleryModel _model;
 
         private PreferredItemViewTypeEnum _preferredItemViewType;
@@ -213,9 +215,9 @@ namespace Luminar.DAM.Gallery.ViewModels
 
             _model =
                    new GalleryModel(galleryManager, mainContainer, menuItemsFactory, rawJpgPairManager,
-                                    damSettings, mediatorContainer, eventAggregator, navigationManager,
+                                    damSettings, eventAggregator, navigationManager,
                                     pluginHelper, preferredItemHeightManager, imageComposerStorage,
-                                    generativeToolsNavigator, filterMenuItems, dispatcher);
+                                    generativeToolsNavigator, filterMenuItems, dispatcher, rightPanelNavigationModel);
 
             // Sizes pulls the sorted images lazily through this delegate each time it
             // recalculates.
@@ -290,6 +292,8 @@ namespace Luminar.DAM.Gallery.ViewModels
             _model?.NavigateTo();
             ScrollIntoViewSelectItem?.Invoke();
         }
+
+        void INavigateAware.OnNavigateTo(IImageDocument document) => OnNavigateTo();
 
         public void OnNavigateFrom()
         {
@@ -568,7 +572,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// </summary>
         private void OnNodeChanged(CatalogNodeModel nodeModel)
         {
-            IsCurrentNodeSydalinMobile = nodeModel is SydalinMobileNodeModel;
+            IsCurrentNodeSydalinMobile = nodeModel is LuminarMobileNodeModel;
             var container = IsCurrentNodeSydalinMobile
                 ? _mainContainer.Cloud
                 : _mainContainer.Current;

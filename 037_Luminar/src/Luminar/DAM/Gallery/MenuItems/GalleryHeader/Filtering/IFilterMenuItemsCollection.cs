@@ -28,5 +28,15 @@ namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering
         /// Unchecks every filter, so all photos show.
         /// </summary>
         void ResetFilters();
+
+        /// <summary>
+        /// Whether a filter of the given kind (Rating, Flag, Edit, RawJpgPair) is checked.
+        /// </summary>
+        bool IsFilterBy(FilterTypeEnum filterKind);
+
+        /// <summary>
+        /// Whether the given filter of that kind is checked.
+        /// </summary>
+        bool IsFilterBySubType(FilterTypeEnum filterKind, FilterTypeEnum subType);
     }
 }

@@ -166,6 +166,34 @@ namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering
             RaiseChangedFilters(wasChecked);
         }
 
+        public bool IsFilterBy(FilterTypeEnum filterKind)
+        {
+            return GetFilterItems().Any(x => x != AllPhotosMenuItem && x.IsChecked && GetFilterKind(x.FilterType) == filterKind);
+        }
+
+        public bool IsFilterBySubType(FilterTypeEnum filterKind, FilterTypeEnum subType)
+        {
+            return GetFilterKind(subType) == filterKind
+                   && GetFilterItems().Any(x => x != AllPhotosMenuItem && x.IsChecked && x.FilterType == subType);
+        }
+
+        private static FilterTypeEnum GetFilterKind(FilterTypeEnum filterType)
+        {
+            return filterType switch
+            {
+                FilterTypeEnum.FiveStarsFilter or FilterTypeEnum.FourStarsFilter or FilterTypeEnum.ThreeStarsFilter
+                    or FilterTypeEnum.TwoStarsFilter or FilterTypeEnum.OneStarFilter or FilterTypeEnum.ZeroStarsFilter
+                    or FilterTypeEnum.Stars5 or FilterTypeEnum.Stars4 or FilterTypeEnum.Stars3 or FilterTypeEnum.Stars2
+                    or FilterTypeEnum.Stars1 or FilterTypeEnum.Unrated => FilterTypeEnum.Rating,
+                FilterTypeEnum.FlaggedFilter or FilterTypeEnum.RejectedFilter or FilterTypeEnum.UnflaggedFilter
+                    or FilterTypeEnum.Flagged or FilterTypeEnum.Rejected or FilterTypeEnum.Unmarked => FilterTypeEnum.Flag,
+                FilterTypeEnum.HasEditorChanges or FilterTypeEnum.HasNoEditorChanges
+                    or FilterTypeEnum.Edited or FilterTypeEnum.Unedited => FilterTypeEnum.Edit,
+                FilterTypeEnum.RawJpgTypeRaw or FilterTypeEnum.RawJpgTypeJpeg => FilterTypeEnum.RawJpgPair,
+                _ => filterType
+            };
+        }
+
         /// <summary>
         /// Each filter item whose check changed is reported; "all photos" is no filter of its own.
         /// </summary>

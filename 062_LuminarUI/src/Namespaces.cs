@@ -326,3 +326,5 @@ namespace Common.UI.Converters { }
 namespace Common.Infrastructure.Commands { }
 namespace Common.Infrastructure.Interfaces.Mediators { }
 namespace Luminar.DAM.Gallery.Events { }
+namespace Luminar.DAM.Infrastructure.Messages { }
+namespace Luminar.DAM.Core.Auxiliary.MVVM { }

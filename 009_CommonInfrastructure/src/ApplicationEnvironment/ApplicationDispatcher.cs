@@ -19,6 +19,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         public bool CheckAccess() => _dispatcher.CheckAccess();
 
+        public DispatcherTimer CreateDispatcherTimer(DispatcherPriority priority) => new DispatcherTimer(priority, _dispatcher);
+
         public void Invoke(Action action) => _dispatcher.Invoke(action);
 
         public void BeginInvoke(Action action, DispatcherPriority priority = DispatcherPriority.Normal) =>

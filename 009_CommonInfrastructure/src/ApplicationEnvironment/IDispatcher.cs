@@ -16,6 +16,11 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         void BeginInvoke(Action action, DispatcherPriority priority = DispatcherPriority.Normal);
 
+        /// <summary>
+        /// A timer whose ticks run on this dispatcher's thread.
+        /// </summary>
+        DispatcherTimer CreateDispatcherTimer(DispatcherPriority priority);
+
         Task InvokeAsync(Action action);
 
         Task<T> InvokeAsync<T>(Func<T> func);

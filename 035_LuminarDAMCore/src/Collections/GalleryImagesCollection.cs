@@ -313,6 +313,82 @@ namespace Luminar.DAM.Core.Collections
 			}
 		}
 
+		/// <summary>
+		/// Moves the current image without moving the super-selection (a keyboard move with Shift):
+		/// the new image joins the selection, or leaves it when it was in it; the image left
+		/// leaves instead when it is not super-selected. Null clears the selection.
+		/// </summary>
+		public void SetCurrentItemWithoutSuperSelection(IGalleryImageViewModel next, IGalleryImageViewModel current = null)
+		{
+			if (next != null)
+			{
+				_currentImagePosition = IndexOf(next);
+				bool isCurrentItemMultiselected = _multiselectedImages.Contains(next);
+
+				if (current != null && !current.IsSuperSelected && isCurrentItemMultiselected)
+				{
+					_multiselectedImages.Remove(current, IndexOf(current));
+				}
+				else if (isCurrentItemMultiselected && !next.IsSuperSelected)
+				{
+					_multiselectedImages.Remove(next, _currentImagePosition);
+				}
+				else
+				{
+					_multiselectedImages.Add(next, _currentImagePosition);
+				}
+
+				CurrentSelectedImage = next;
+				CurrentImageChanged?.Invoke(CurrentSelectedImage);
+			}
+			else
+			{
+				_multiselectedImages.Clear();
+			}
+		}
+
+		/// <summary>
+		/// Selects (or unselects) the images of a row from first to last, the super-selected one
+		/// aside, and makes first or last the current image.
+		/// </summary>
+		public void SetCurrentItemWithoutSuperSelection(IGalleryImagesRowViewModel row,
+			IGalleryImageViewModel first, IGalleryImageViewModel last, bool selectRow, bool setCurrentToFirst)
+		{
+			int itemFirstIndex = row.Images.IndexOf(first);
+			int itemLastIndex = row.Images.IndexOf(last);
+
+			if (itemFirstIndex < 0 || itemLastIndex < 0 || itemFirstIndex > itemLastIndex)
+				return;
+
+			for (int i = itemFirstIndex; i <= itemLastIndex; i++)
+			{
+				var image = row.Images[i];
+				_currentImagePosition = IndexOf(image);
+
+				bool isImageMultiselected = _multiselectedImages.Contains(image);
+
+				if (!image.IsSuperSelected)
+				{
+					if (isImageMultiselected && !selectRow)
+					{
+						_multiselectedImages.Remove(image, _currentImagePosition);
+					}
+					else if (!isImageMultiselected & selectRow)
+					{
+						_multiselectedImages.Add(image, _currentImagePosition);
+					}
+				}
+			}
+
+			var currentItem = setCurrentToFirst ? first : last;
+
+			if (currentItem != null)
+			{
+				CurrentSelectedImage = currentItem;
+				CurrentImageChanged?.Invoke(CurrentSelectedImage);
+			}
+		}
+
 		public void MultiSelect(IEnumerable<IGalleryImageViewModel> galleryImages)
 		{
 			if (galleryImages == null || !galleryImages.Any())

@@ -38,6 +38,8 @@ namespace Luminar.DAM.Core.Interfaces
 
         PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
 
+        PreferredItemViewTypeEnum SelectedGalleryItemViewType { get; set; }
+
         int LaunchNumber { get; set; }
 
         int LaunchNumberAfterOverdueShowed { get; set; }

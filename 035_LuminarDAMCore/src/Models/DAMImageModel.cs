@@ -63,6 +63,8 @@ namespace Luminar.DAM.Core.Models
         /// </summary>
         public bool IsVideo => VideoDuration > TimeSpan.Zero;
 
+        public double AspectRatio => Width > 0 && Height > 0 ? (double)Width / Height : 1;
+
         public TimeSpan VideoDuration
         {
             get => _videoDuration;

@@ -24,6 +24,11 @@ namespace Luminar.DAM.Core.Models
         int Height { get; }
 
         /// <summary>
+        /// Width over height; 1 when the size is not known.
+        /// </summary>
+        double AspectRatio { get; }
+
+        /// <summary>
         /// The size of the image's file, in bytes.
         /// </summary>
         long Size { get; }

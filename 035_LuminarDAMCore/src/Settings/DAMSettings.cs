@@ -101,6 +101,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.SelectedLeftPanelView = value; _stateSettings.Save(); }
         }
 
+        public PreferredItemViewTypeEnum SelectedGalleryItemViewType
+        {
+            get => _stateSettings.SelectedGalleryItemViewType;
+            set { _stateSettings.SelectedGalleryItemViewType = value; _stateSettings.Save(); }
+        }
+
         public PreferredItemHeightEnum SelectedGalleryItemHeight
         {
             get => _stateSettings.SelectedGalleryItemHeight;

@@ -56,6 +56,7 @@ namespace Luminar.DAM.Core.Settings
         public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get => _data.SelectedLeftPanelView; set => _data.SelectedLeftPanelView = value; }
 
         public PreferredItemHeightEnum SelectedGalleryItemHeight { get => _data.SelectedGalleryItemHeight; set => _data.SelectedGalleryItemHeight = value; }
+        public PreferredItemViewTypeEnum SelectedGalleryItemViewType { get => _data.SelectedGalleryItemViewType; set => _data.SelectedGalleryItemViewType = value; }
 
         public int LaunchNumber { get => _data.LaunchNumber; set => _data.LaunchNumber = value; }
 
@@ -171,6 +172,7 @@ namespace Luminar.DAM.Core.Settings
             public NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
             public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get; set; }
             public PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
+            public PreferredItemViewTypeEnum SelectedGalleryItemViewType { get; set; }
             public int LaunchNumber { get; set; }
             public int LaunchNumberAfterOverdueShowed { get; set; }
             public int SelectedLibraryTabIndex { get; set; }

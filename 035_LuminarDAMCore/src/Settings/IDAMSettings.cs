@@ -61,6 +61,8 @@ namespace Luminar.DAM.Core.Settings
 
         PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
 
+        PreferredItemViewTypeEnum SelectedGalleryItemViewType { get; set; }
+
         int LaunchNumber { get; set; }
 
         int LaunchNumberAfterOverdueShowed { get; set; }

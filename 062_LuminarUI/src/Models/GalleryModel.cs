@@ -88,6 +88,12 @@ public class GalleryModel : IDisposable
     public event Action<PreferredItemHeightEnum>? PreferredItemHeightChanged;
     public event Action<bool>? IsCacheMultiSelection; 
 
+    /// <summary>
+    /// Nothing changes the thumbnails' view type in this version (the zoom menu offers none), so
+    /// it is not raised.
+    /// </summary>
+    public event Action<PreferredItemViewTypeEnum>? PreferredItemViewTypeChanged;
+
     private readonly MainContainer _mainContainer;
     private readonly GalleryManager _galleryManager;
     private readonly IContextMenuItemsFactory _menuItemsFactory;

@@ -37,6 +37,14 @@ namespace Common.Infrastructure.Mediators.Base
         /// <summary>
         /// A parameterless command that always passes the given value, for shortcuts and menu items.
         /// </summary>
+        /// <summary>
+        /// A command that hands its parameter on.
+        /// </summary>
+        public DelegateCommand<T> ToDelegateCommand()
+        {
+            return new DelegateCommand<T>(Execute, CanExecute);
+        }
+
         public DelegateCommand ToDelegateCommand(T parameter)
         {
             return new DelegateCommand(() => Execute(parameter), () => CanExecute(parameter));

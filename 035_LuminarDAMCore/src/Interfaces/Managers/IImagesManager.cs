@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
@@ -63,6 +64,10 @@ namespace Luminar.DAM.Core.Interfaces.Managers
         Task RemoveImagesFromCatalogImmediately(List<IDAMImageModel> images, bool raiseRemoved = true);
 
         Task SetImagesRatingAttribute(List<IDAMImageModel> images, int rating, bool addToHistory);
+
+        event Action VirtualCopyCreationStarted;
+
+        event Action<IReadOnlyCollection<IDAMImageModel>> VirtualCopyAdded;
 
         Task SetImagesTrashedAttribute(List<IDAMImageModel> images, bool isTrashed, bool addToHistory);
 

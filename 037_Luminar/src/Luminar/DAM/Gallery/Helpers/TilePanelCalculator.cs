@@ -12,7 +12,7 @@ namespace Luminar.DAM.Gallery.Helpers
     /// Lays out tiles in rows. Each item is given by its width/height ratio, and each row's height
     /// is kept close to the preferred height.
     /// </summary>
-    internal class TilePanelCalculator
+    public class TilePanelCalculator
     {
         /// <summary>
         /// Space kept free at the row edges, 2 on the left and 5 on the right. It is taken off the

@@ -226,10 +226,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             _imagesRows = new List<GalleryImagesRowViewModel>();
             // Navigation shares _imagesRows by reference, which is why the rows are only ever
             // mutated in place.
-            Navigation = new GalleryNavigationViewModel(_mainContainer, _imagesRows,
-                                                        Sizes, rightPanelNavigationModel,
-                                                        pluginManager, pluginHelper,
-                                                        extensionsManager, eventAggregator, processingManager);
+            Navigation = new GalleryNavigationViewModel(null, _imagesRows, Sizes);
 
             Sizes.SizesRecalculated += OnSizesRecalculated;
             _model.ImagesUpdated += OnImagesUpdated;
@@ -248,12 +245,8 @@ namespace Luminar.DAM.Gallery.ViewModels
             galleryManager.LastImageSelected += Navigation.OnMoveLastRequested;
             galleryManager.PageUpImageSelected += Navigation.OnMovePageUpRequested;
             galleryManager.PageDownImageSelected += Navigation.OnMovePageDownRequested;
-            HeaderViewModel = new GalleryHeaderViewModel(_mainContainer, rawJpgPairManager,
-                                                         _model, mediatorContainer,
-                                                         filterSettingsMenuItems, dateIntervalFormatter,
-                                                         settings, eventAggregator, _dispatcher, commonSettings,
-                                                         webPagesManager, onlineUrls, pathsProvider,
-                                                         licenseChecker, extensionsManager);
+            HeaderViewModel = new GalleryHeaderViewModel(rawJpgPairManager, _model, null, mediatorContainer,
+                                                         filterSettingsMenuItems, dateIntervalFormatter);
             licenseChecker.IsLiteVersionChanged += OnIsLiteVersionChanged;
             _commandMediator = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>();
 
@@ -510,7 +503,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             await _instrumentCollapser.CollapseLastExpandedAsync(null);
         }
 
-        public void OnVirtualCopyAdded(IReadOnlyCollection<IDAMImageModel> images, ICatalogNodeModel catalogNodeModel)
+        public void OnVirtualCopyAdded(IReadOnlyCollection<IDAMImageModel> images)
         {
             // After virtual copies are added, the last copy in the batch becomes selected. An
             // empty batch changes nothing.
@@ -638,7 +631,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             _rowsOffsets = args.Rows.Select(x => x.VerticalOffset).ToArray();
 
             _argsNew = args;
-            if (args.UpdateMode == ImagesUpdateModeEnum.Replace && _lastShowedNodeModel != null && _lastShowedNodeModel != _currentContainer?.NodeManager?.CurrentNode)
+            if (args.UpdateMode is ImagesUpdateModeEnum.Replace or ImagesUpdateModeEnum.UpdateAll && _lastShowedNodeModel != null && _lastShowedNodeModel != _currentContainer?.NodeManager?.CurrentNode)
             {
                 // Above MaxImagesWithoutAnimationReplace items, and only if the view has set
                 // AnimateReplaceImagesCommand, the swap is deferred. The sorted items are stashed
@@ -688,7 +681,10 @@ namespace Luminar.DAM.Gallery.ViewModels
         {
             switch (args.UpdateMode)
             {
+                // The gallery model names a full reload UpdateAll, new images NewImagesAvailable(InEnd)
+                // and removed ones ImagesRemoved.
                 case ImagesUpdateModeEnum.Replace:
+                case ImagesUpdateModeEnum.UpdateAll:
                     if (isScrollToSelected)
                     {
                         Images.ReplaceFullScrollToSelected(args.SortedImages);
@@ -700,6 +696,7 @@ namespace Luminar.DAM.Gallery.ViewModels
                     break;
 
                 case ImagesUpdateModeEnum.Remove:
+                case ImagesUpdateModeEnum.ImagesRemoved:
                     // Removes from the highest index down so that each removal leaves the lower
                     // recorded indices still valid. For example, deleting indices 2 and 5 in
                     // ascending order would shift the old item 5 to 4.
@@ -723,6 +720,8 @@ namespace Luminar.DAM.Gallery.ViewModels
                     break;
 
                 case ImagesUpdateModeEnum.Add:
+                case ImagesUpdateModeEnum.NewImagesAvailable:
+                case ImagesUpdateModeEnum.NewImagesAvailableInEnd:
                     foreach (var image in args.AddImages)
                     {
                         var model = image.model;

@@ -10,6 +10,15 @@ namespace Luminar.DAM.Gallery.Views
     {
         #region Public Methods
         /// <summary>
+        /// The view that the navigation factory makes; its view model is the one the view models'
+        /// locator registers for it.
+        /// </summary>
+        public GalleryView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
         /// The view model is injected by the container and becomes the binding source for the whole
         /// view.
         /// </summary>

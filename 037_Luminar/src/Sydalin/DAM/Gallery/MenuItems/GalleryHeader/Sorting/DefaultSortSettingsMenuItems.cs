@@ -5,7 +5,7 @@ using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Gallery.MenuItems.GalleryHeader.Sorting
 {
-    internal class DefaultSortSettingsMenuItems : SortSettingsMenuItems
+    public class DefaultSortSettingsMenuItems : SortSettingsMenuItems
     {
         protected override IEnumerable<SortTypeEnum> GetSortTypes()
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Common.Infrastructure.Interfaces;
@@ -11,7 +13,9 @@ using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models.Filtering;
 using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Models.Nodes.SmartFilters;
-using Luminar.DAM.Gallery.Collections;
+using Luminar.DAM.Core.Collections;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.UI.Models;
 using Luminar.DAM.Gallery.Helpers;
 using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Filtering;
 using Luminar.DAM.Gallery.MenuItems.GalleryHeader.Sorting;
@@ -22,7 +26,7 @@ using Luminar.DAM.Infrastructure.Messages;
 using Prism.Commands;
 using Luminar.DAM.Core.Enums;
 
-namespace Luminar.DAM.Gallery.VIewModels
+namespace Luminar.DAM.Gallery.ViewModels
 {
     /// <summary>
     /// Header for the current catalog node. It shows the title, photo count, date span and
@@ -37,7 +41,7 @@ namespace Luminar.DAM.Gallery.VIewModels
         private CatalogNodeModel _catalogNodeModel;
         private readonly IRawJpgPairManager _rawJpgPairManager;
         private readonly GalleryModel _model;
-        private readonly GalleryImagesCollection _galleryImages;
+        private GalleryImagesCollection _galleryImages;
         private readonly IDateIntervalFormatter _dateIntervalFormatter;
         private DelegateCommand _deselectCommand;
         private DelegateCommand _emptyTrashCommand;
@@ -341,6 +345,19 @@ namespace Luminar.DAM.Gallery.VIewModels
         /// that node's state. With a count of zero, the empty buttons and the date span are hidden,
         /// but the span text is still formatted.
         /// </summary>
+        /// <summary>
+        /// The collection of the container whose images the gallery shows.
+        /// </summary>
+        public void SetGalleryImagesCollection(GalleryImagesCollection galleryImages)
+        {
+            if (_galleryImages != null)
+            {
+                _galleryImages.SelectedCollectionChanged -= MultiselectedImagesChanged;
+            }
+            _galleryImages = galleryImages;
+            _galleryImages.SelectedCollectionChanged += MultiselectedImagesChanged;
+        }
+
         public void UpdateImagesStatistic(int imagesCount, DateTime minImageDate, DateTime maxImageDate)
         {
             CurrentNodeImagesCountText = string.Format("{0} Photos".Translate(), imagesCount);
@@ -360,8 +377,6 @@ namespace Luminar.DAM.Gallery.VIewModels
 
         private void Init(IEventMediatorContainer mediatorContainer, IFilterMenuItemsCollection filterSettingsMenuItems)
         {
-            _galleryImages.SelectedCollectionChanged += MultiselectedImagesChanged;
-
             RawJpgPairEventsGroup rawJpgPairEventsGroup = mediatorContainer.GetEvents<RawJpgPairEventsGroup>();
             _rawJpgPairDisplayOptionChangedSubscription = rawJpgPairEventsGroup.RawJpgPairDisplayOptionChanged.Subscribe(OnRawJpgPairDisplayOptionChanged);
 
@@ -372,7 +387,7 @@ namespace Luminar.DAM.Gallery.VIewModels
         private void OnRawJpgPairDisplayOptionChanged(RawJpgPairDisplayOptions rawJpgPairDisplayOptions)
         {
             // Any change of the raw/jpg display option also clears the current selection.
-            _model.SetRawPairFilterOption(rawJpgPairDisplayOptions);
+            _model.SetRawPairFilterOption(rawJpgPairDisplayOptions, _galleryImages);
             DeselectCommandExecute();
         }
 
@@ -401,7 +416,7 @@ namespace Luminar.DAM.Gallery.VIewModels
         {
             // Only the generated-copies smart filter is limited to sorting by date added.
             IsSortOnlyByDateAdded = nodeModel is SmartFilterNodeModel smartFilterNodeModel 
-                                    && smartFilterNodeModel.SmartFilterType == DefaultSmartFiltersEnum.GeneratedCopiesFilter;
+                                    && smartFilterNodeModel.SmartFilterType == DefaultSmartFiltersEnum.All_Generated_Images;
         }
 
         private void OnSortSettingsChanged(SortSettingsDataModel sortSettings)
@@ -410,9 +425,9 @@ namespace Luminar.DAM.Gallery.VIewModels
             _catalogNodeModel?.SetSortSettings(sortSettings);
         }
 
-        private void ItemsOnAttributesFilterSettingsChanged(FilterTypeEnum attributesFilterSettings)
+        private void ItemsOnAttributesFilterSettingsChanged(KeyValuePair<FilterTypeEnum, string> attributesFilterSettings, bool isChecked)
         {
-            _catalogNodeModel?.SetFilterSettings(attributesFilterSettings);
+            _catalogNodeModel?.SetFilterSettings(attributesFilterSettings, isChecked);
         }
 
         private void SetIsCurrentNodeTrash(CatalogNodeModel nodeModel)
@@ -428,7 +443,12 @@ namespace Luminar.DAM.Gallery.VIewModels
 
         private void SetIsCurrentNodeLostEdits(CatalogNodeModel nodeModel)
         {
-            _isCurrentNodeLostEdits = nodeModel is LostEditsNodeModel;
+            _isCurrentNodeLostEdits = nodeModel is SmartFilterNodeModel { SmartFilterType: DefaultSmartFiltersEnum.LostEdits };
+        }
+
+        private void OnNodeTitleChanged()
+        {
+            SetCurrentNodeTitle(_catalogNodeModel?.Title);
         }
 
         public void SetCurrentNodeTitle(string title)
@@ -444,10 +464,10 @@ namespace Luminar.DAM.Gallery.VIewModels
             CurrentSortType = sortSettings.SortType;
         }
 
-        private void SetCurrentFilterSettings(ImagesFilterSettings filterType)
+        private void SetCurrentFilterSettings(FilterSettingsDataModel filterType)
         {
-            FilterSettingsMenuItems.CheckFilter(filterType.AttributesFilter);
-            CurrentFilterType = filterType.AttributesFilter;
+            FilterSettingsMenuItems.SetFilterSettings(filterType.AttributesFilter);
+            CurrentFilterType = filterType.AttributesFilter?.Keys.Aggregate(FilterTypeEnum.None, (all, filter) => all | filter) ?? FilterTypeEnum.None;
         }
 
         private void DeselectCommandExecute()
@@ -457,27 +477,27 @@ namespace Luminar.DAM.Gallery.VIewModels
 
         private void EmptyTrashExecute()
         {
-            CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands.EmptyTrash.Execute();
+            CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands.DeleteFromTrash.Execute();
         }
 
         private void EmptyLostEditsExecute()
         {
-            CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands.EmptyLostEdits.Execute();
+            CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands.DeleteFromLostEdits.Execute();
         }
 
         private void UnsubscribeNodeEvents(CatalogNodeModel nodeModel)
         {
             if (nodeModel != null)
             {
-                nodeModel.TitleChanged -= SetCurrentNodeTitle;
-                nodeModel.NodeRenameOperationStarted -= SetCurrentNodeTitle;
+                nodeModel.TitleChanged -= OnNodeTitleChanged;
+                nodeModel.NodeRenameOperationStarted -= OnNodeTitleChanged;
             }
         }
 
         private void SubscribeNodeEvents(CatalogNodeModel nodeModel)
         {
-            nodeModel.TitleChanged += SetCurrentNodeTitle;
-            nodeModel.NodeRenameOperationStarted += SetCurrentNodeTitle;
+            nodeModel.TitleChanged += OnNodeTitleChanged;
+            nodeModel.NodeRenameOperationStarted += OnNodeTitleChanged;
         }
 
         #region IDisposable

@@ -4,7 +4,8 @@ namespace Luminar.DAM.Gallery.ViewModels
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Input;
-    using Collections;
+    using Luminar.DAM.Core.Collections;
+    using Luminar.DAM.Core.Interfaces.Gallery;
     using VIewModels;
     using Common.MVVM;
     using Common.Web.Helpers;
@@ -30,14 +31,14 @@ namespace Luminar.DAM.Gallery.ViewModels
 
         private double[] _rowsOffsets;
 
-        private GalleryImageViewModel _selectedImage;
+        private IGalleryImageViewModel _selectedImage;
         private GalleryImagesRowViewModel _selectedImagesRow;
 
         #endregion
 
         #region Public Properties
 
-        public GalleryImageViewModel SelectedImage
+        public IGalleryImageViewModel SelectedImage
         {
             get { return _selectedImage; }
             private set
@@ -90,7 +91,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// Syncs the selection from outside, e.g. a click. The row is only updated when the image's
         /// offset maps to a known row; otherwise the previous row stays selected.
         /// </summary>
-        public void UpdateSelected(GalleryImageViewModel image)
+        public void UpdateSelected(IGalleryImageViewModel image)
         {
             SelectedImage = image;
             if (image != null)
@@ -107,6 +108,14 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// Offsets must be ascending, one per row, in the same order as the rows list, because
         /// lookup uses a binary search and indexes rows by the result.
         /// </summary>
+        /// <summary>
+        /// The collection of the container whose images the gallery shows.
+        /// </summary>
+        public void SetGalleryImagesCollection(GalleryImagesCollection images)
+        {
+            _images = images;
+        }
+
         public void SetRowsOffsets(double[] rowsOffsets)
         {
             _rowsOffsets = rowsOffsets;
@@ -134,13 +143,13 @@ namespace Luminar.DAM.Gallery.ViewModels
         {
             _images.CurrentSelectedImage.NavigateToSingleImageViewCommand?.Execute();
             // The analytics call is fire-and-forget so navigation never waits on it.
-            Analytics.SendAsync(AnalyticsEventsEnum.ScreenView, NavigationToViewEnum.SingleImage).DontAwait();
+            Analytics.SendAsync(AnalyticsEventsEnum.ScreenView, NavigationToViewEnum.SingleImage.ToString()).DontAwait();
         }
 
         private void NavigateToGalleryViewExecute()
         {
             NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Gallery);
-            Analytics.SendAsync(AnalyticsEventsEnum.ScreenView, NavigationToViewEnum.Gallery).DontAwait();
+            Analytics.SendAsync(AnalyticsEventsEnum.ScreenView, NavigationToViewEnum.Gallery.ToString()).DontAwait();
         }
 
         /// <summary>
@@ -172,7 +181,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         private bool SwitchViewCanExecute()
         {
             return (NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Gallery) ? NavigateToSingleImageViewCanExecute() : NavigateToGalleryViewCanExecute())
-                && !Common.Plugin.PluginHelper.Instance.IsPluginMode;
+                && !Common.Plugin.PluginManager.Instance.IsPluginMode;
         }
 
         /// <summary>
@@ -184,7 +193,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             var currentImage = _images?.CurrentSelectedImage;
             if (currentImage != null)
             {
-                GetImageToTheLeft(currentImage.VerticalOffset, currentImage.HorizontalOffset, out GalleryImagesRowViewModel destinationRow, out GalleryImageViewModel destinationImage);
+                GetImageToTheLeft(currentImage.VerticalOffset, currentImage.HorizontalOffset, out GalleryImagesRowViewModel destinationRow, out IGalleryImageViewModel destinationImage);
                 ChangeImagesSelection(destinationRow, destinationImage);
             }
         }
@@ -198,7 +207,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             var currentImage = _images?.CurrentSelectedImage;
             if (currentImage != null)
             {
-                GetImageToTheRight(currentImage.VerticalOffset, currentImage.HorizontalOffset, out GalleryImagesRowViewModel destinationRow, out GalleryImageViewModel destinationImage);
+                GetImageToTheRight(currentImage.VerticalOffset, currentImage.HorizontalOffset, out GalleryImagesRowViewModel destinationRow, out IGalleryImageViewModel destinationImage);
                 ChangeImagesSelection(destinationRow, destinationImage);
             }
         }
@@ -210,7 +219,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             {
                 // The target is probed at the horizontal middle of the current preview so the
                 // image above is picked by overlap, not by left edge.
-                GetImageAbove(currentImage.VerticalOffset, currentImage.HorizontalOffset + currentImage.PreviewWidth / 2, out GalleryImagesRowViewModel destinationRow, out GalleryImageViewModel destinationImage);
+                GetImageAbove(currentImage.VerticalOffset, currentImage.HorizontalOffset + currentImage.PreviewWidth / 2, out GalleryImagesRowViewModel destinationRow, out IGalleryImageViewModel destinationImage);
                 // With Shift held, selection grows by whole rows: the current row from its start
                 // up to the selected image, and the destination row from the target to its end.
                 if (ImageMultiSelectionModifierPressed())
@@ -253,7 +262,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             var currentImage = _images?.CurrentSelectedImage;
             if (currentImage != null)
             {
-                GetImageBelow(currentImage.VerticalOffset, currentImage.HorizontalOffset + currentImage.PreviewWidth / 2, out GalleryImagesRowViewModel destinationRow, out GalleryImageViewModel destinationImage);
+                GetImageBelow(currentImage.VerticalOffset, currentImage.HorizontalOffset + currentImage.PreviewWidth / 2, out GalleryImagesRowViewModel destinationRow, out IGalleryImageViewModel destinationImage);
                 if (ImageMultiSelectionModifierPressed())
                 {
                     var currentImageRowIdx = GetImagesRowIndexByVerticalOffset(SelectedImage.VerticalOffset);
@@ -358,7 +367,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             if (currentImage != null)
             {
                 var middleLeftOffset = currentImage.HorizontalOffset + currentImage.PreviewWidth / 2;
-                GetImageAboveToPage(currentImage.VerticalOffset, middleLeftOffset, out GalleryImagesRowViewModel destinationRow, out GalleryImageViewModel destinationImage);
+                GetImageAboveToPage(currentImage.VerticalOffset, middleLeftOffset, out GalleryImagesRowViewModel destinationRow, out IGalleryImageViewModel destinationImage);
                 if (destinationImage != SelectedImage && destinationImage != null)
                 {
                     ChangeImagesSelection(destinationRow, destinationImage);
@@ -372,7 +381,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             if (currentImage != null)
             {
                 var middleLeftOffset = currentImage.HorizontalOffset + currentImage.PreviewWidth / 2;
-                GetImageBelowToPage(currentImage.VerticalOffset, middleLeftOffset, out GalleryImagesRowViewModel destinationRow, out GalleryImageViewModel destinationImage);
+                GetImageBelowToPage(currentImage.VerticalOffset, middleLeftOffset, out GalleryImagesRowViewModel destinationRow, out IGalleryImageViewModel destinationImage);
                 if (destinationImage != SelectedImage && destinationImage != null)
                 {
                     ChangeImagesSelection(destinationRow, destinationImage);
@@ -407,7 +416,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// Shift extends the selection only inside the gallery module; elsewhere a move always
         /// replaces the selection.
         /// </summary>
-        private void ChangeImagesSelection(GalleryImagesRowViewModel row, GalleryImageViewModel image)
+        private void ChangeImagesSelection(GalleryImagesRowViewModel row, IGalleryImageViewModel image)
         {
             if (ImageMultiSelectionModifierPressed() && NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Gallery))
             {
@@ -419,7 +428,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             }
         }
 
-        private void GetImageToTheRight(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out GalleryImageViewModel image)
+        private void GetImageToTheRight(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out IGalleryImageViewModel image)
         {
             row = null;
             image = null;
@@ -439,7 +448,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             }
         }
 
-        private void GetImageToTheLeft(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out GalleryImageViewModel image)
+        private void GetImageToTheLeft(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out IGalleryImageViewModel image)
         {
             row = null;
             image = null;
@@ -457,7 +466,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             }
         }
 
-        private void GetImageAbove(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out GalleryImageViewModel image)
+        private void GetImageAbove(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out IGalleryImageViewModel image)
         {
             row = null;
             image = null;
@@ -476,7 +485,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             }
         }
 
-        private void GetImageBelow(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out GalleryImageViewModel image)
+        private void GetImageBelow(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out IGalleryImageViewModel image)
         {
             row = null;
             image = null;
@@ -495,7 +504,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             }
         }
 
-        private void GetImageAboveToPage(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out GalleryImageViewModel image)
+        private void GetImageAboveToPage(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out IGalleryImageViewModel image)
         {
             row = null;
             image = null;
@@ -520,7 +529,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             }
         }
 
-        private void GetImageBelowToPage(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out GalleryImageViewModel image)
+        private void GetImageBelowToPage(double verticalOffset, double horizontalOffset, out GalleryImagesRowViewModel row, out IGalleryImageViewModel image)
         {
             row = null;
             image = null;
@@ -570,7 +579,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// The row is updated even when the image is null, so a move to an empty row still changes
         /// the selected row.
         /// </summary>
-        private void SetCurrent(GalleryImagesRowViewModel row, GalleryImageViewModel image)
+        private void SetCurrent(GalleryImagesRowViewModel row, IGalleryImageViewModel image)
         {
             SelectedImagesRow = row;
             if (image != null)
@@ -583,7 +592,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// <summary>
         /// The previous selection is passed along so the collection can extend the range from it.
         /// </summary>
-        private void SetCurrentForMultiSelection(GalleryImagesRowViewModel row, GalleryImageViewModel image)
+        private void SetCurrentForMultiSelection(GalleryImagesRowViewModel row, IGalleryImageViewModel image)
         {
             SelectedImagesRow = row;
             if (image != null)
@@ -598,7 +607,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// Both ends must exist before anything changes besides the row; the current image becomes
         /// the first or last end as requested.
         /// </summary>
-        private void SetCurrentForRowSelection(GalleryImagesRowViewModel row, GalleryImageViewModel first, GalleryImageViewModel last, bool selectRow, bool setCurrentToFirst)
+        private void SetCurrentForRowSelection(GalleryImagesRowViewModel row, IGalleryImageViewModel first, IGalleryImageViewModel last, bool selectRow, bool setCurrentToFirst)
         {
             SelectedImagesRow = row;
             if (first != null && last != null)

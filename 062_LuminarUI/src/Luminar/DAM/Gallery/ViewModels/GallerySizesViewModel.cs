@@ -7,6 +7,10 @@ using Common.MVVM;
 using Luminar.DAM.Gallery.DataModels;
 using Luminar.DAM.Gallery.Helpers;
 using Luminar.DAM.Gallery.VIewModels;
+using Common.Infrastructure.Logics;
+using Luminar.DAM.Core.Enums;
+using Luminar.UI.ViewModels.BottomPanel;
+using Unity;
 
 namespace Luminar.DAM.Gallery.ViewModels
 {
@@ -18,6 +22,7 @@ namespace Luminar.DAM.Gallery.ViewModels
     public class GallerySizesViewModel : ObservableItem
     {
         private const double DefaultItemHeight = 200;
+        private static readonly TimeSpan DefaultTileRecalculationDelay = TimeSpan.FromMilliseconds(100);
 
         private readonly TilePanelCalculator _tileCalculator;
         private readonly DispatcherTimer _updateTimer;
@@ -38,7 +43,13 @@ namespace Luminar.DAM.Gallery.ViewModels
 
         private double _extentHeight;
 
-        public event Action<List<GalleryImageViewModel>, List<GalleryImagesRowViewModel>> SizesRecalculated;
+        public event Action<SizesRecalculatedArgs> SizesRecalculated;
+
+        // The change to the image collection that the next layout carries; a layout alone (the
+        // gallery resized) carries Snapshot with nothing to add.
+        private ImagesUpdateModeEnum _updateMode = ImagesUpdateModeEnum.Snapshot;
+        private List<(GalleryImageViewModel model, int index)> _addImages;
+        private List<(GalleryImageViewModel model, int index)> _deleteImages;
 
         public double ExtentHeight
         {
@@ -128,6 +139,52 @@ namespace Luminar.DAM.Gallery.ViewModels
             }
         }
 
+        /// <summary>
+        /// The zoom as the number of thumbnails in a row: a row is about as high as the gallery's
+        /// width shared among that many cells.
+        /// </summary>
+        public int CellsInRowCount
+        {
+            get => _cellsInRowCount;
+            set
+            {
+                if (_cellsInRowCount != value)
+                {
+                    _cellsInRowCount = value;
+                    _needUpdateGallery = true;
+                    ScheduleSizesRecalculation(isStripeRecalculationNeeded: false);
+                }
+            }
+        }
+
+        private int _cellsInRowCount;
+
+        private int GetRowHeight()
+        {
+            return _cellsInRowCount > 0 && _galleryWidth > double.Epsilon
+                ? (int)(_galleryWidth / _cellsInRowCount)
+                : _preferredItemHeight;
+        }
+
+        public GallerySizesViewModel(Func<List<GalleryImageViewModel>> getSortedImages)
+            : this(DefaultTileRecalculationDelay, getSortedImages, IOContainer.Instance.Resolve<IDispatcher>())
+        {
+        }
+
+        /// <summary>
+        /// A change to the images is laid out at once, so that each change reaches the view once.
+        /// </summary>
+        public void ScheduleSizesRecalculation(bool isStripeRecalculationNeeded, ImagesUpdateModeEnum updateMode,
+            List<(GalleryImageViewModel, int)> addImages, List<(GalleryImageViewModel, int)> deleteImages)
+        {
+            _needUpdateGallery = true;
+            _needUpdateStripe |= isStripeRecalculationNeeded;
+            _updateMode = updateMode;
+            _addImages = addImages;
+            _deleteImages = deleteImages;
+            RecalculateSizes();
+        }
+
         public GallerySizesViewModel(TimeSpan tileRecalculationDelay, Func<List<GalleryImageViewModel>> getSortedImages, IDispatcher uiDispatcher)
         {
             _getSortedImages = getSortedImages;
@@ -170,10 +227,10 @@ namespace Luminar.DAM.Gallery.ViewModels
             _updateTimer.Stop();
 
             List<GalleryImageViewModel> sortedImages = _getSortedImages();
-            double[] aspectRatios = sortedImages.ConvertAll(image => image.Model.AspectRatio).ToArray();
+            double[] aspectRatios = sortedImages.ConvertAll(image => image.Model.DamModel?.AspectRatio ?? 1).ToArray();
             // Rows are rebuilt and applied to the images on every call. _needUpdateGallery only
             // decides whether ExtentHeight is refreshed.
-            List<GalleryImagesRowViewModel> rows = CalculateImageRows(sortedImages, aspectRatios, _galleryWidth, _preferredItemHeight);
+            List<GalleryImagesRowViewModel> rows = CalculateImageRows(sortedImages, aspectRatios, _galleryWidth, GetRowHeight());
             if (_needUpdateStripe && _stripeWidth > 0)
             {
                 CalculateImageStripe(sortedImages, aspectRatios, _stripeWidth);
@@ -189,7 +246,11 @@ namespace Luminar.DAM.Gallery.ViewModels
                 _needUpdateGallery = false;
             }
 
-            SizesRecalculated?.Invoke(sortedImages, rows);
+            var args = new SizesRecalculatedArgs(sortedImages, rows, _updateMode, _addImages, _deleteImages);
+            _updateMode = ImagesUpdateModeEnum.Snapshot;
+            _addImages = null;
+            _deleteImages = null;
+            SizesRecalculated?.Invoke(args);
         }
 
         private List<GalleryImagesRowViewModel> CreateImagesRows(List<GalleryImageViewModel> sortedImages, List<TiledSizesRow> layoutSizes)
@@ -220,24 +281,24 @@ namespace Luminar.DAM.Gallery.ViewModels
         private List<GalleryImagesRowViewModel> CalculateImageRows(List<GalleryImageViewModel> sortedImages, double[] aspectRatios, double galleryWidth, int preferredItemHeight)
         {
             var sizes = galleryWidth > double.Epsilon 
-                ?_tileCalculator.GetLayout(galleryWidth, aspectRatios, preferredItemHeight, -1, ignoreMinJustification:false) 
-                :_tileCalculator.GetLayout(galleryWidth, aspectRatios, DefaultItemHeight, 1, ignoreMinJustification:true);
+                ?_tileCalculator.GetLayout(galleryWidth, aspectRatios, preferredItemHeight, -1) 
+                :_tileCalculator.GetLayout(galleryWidth, aspectRatios, DefaultItemHeight, 1);
             // With no images, an empty row list is returned and no image is touched.
             return !sortedImages.Any() ? new List<GalleryImagesRowViewModel>() : CreateImagesRows(sortedImages, sizes);
         }
 
         private void CalculateImageStripe(List<GalleryImageViewModel> sortedImages, double[] aspectRatios, double stripeWidth)
         {
-            List<TiledSizesRow> stripeSizes = _tileCalculator.GetLayout(stripeWidth + 4, aspectRatios, DefaultItemHeight, 1, ignoreMinJustification:true);
+            List<TiledSizesRow> stripeSizes = _tileCalculator.GetLayout(stripeWidth + 4, aspectRatios, DefaultItemHeight, 1);
             int imageIndex = 0;
             sortedImages.ForEach(image =>
             {
                 // This relies on the layout returning one row per image, each holding exactly one
                 // item.
                 TiledSizesRow sizes = stripeSizes[imageIndex++];
-                image.StripePreviewWidth = sizes.ItemsSizes[0].Width;
-                image.StripePreviewHeight = sizes.Height;
-                image.StripeBounds = new System.Windows.Rect(sizes.ItemsSizes[0].HorizontalOffset, sizes.VerticalOffset, sizes.ItemsSizes[0].Width, sizes.Height);
+                image.HorizontalStripePreviewWidth = sizes.ItemsSizes[0].Width;
+                image.HorizontalStripePreviewHeight = sizes.Height;
+                image.HorizontalStripeBounds = new System.Windows.Rect(sizes.ItemsSizes[0].HorizontalOffset, sizes.VerticalOffset, sizes.ItemsSizes[0].Width, sizes.Height);
             });
         }
     }

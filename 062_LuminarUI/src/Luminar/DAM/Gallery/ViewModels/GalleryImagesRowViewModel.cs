@@ -4,6 +4,7 @@ using System.Linq;
 using System.Timers;
 using Common.MVVM;
 using Luminar.DAM.Core.Interfaces.Gallery;
+using Luminar.UI.ViewModels.BottomPanel;
 
 namespace Luminar.DAM.Gallery.ViewModels
 {

@@ -60,6 +60,13 @@ namespace Luminar.DAM.Core.Managers
         private LuminarContainer _currentContainer;
 
         /// <summary>
+        /// Asks the gallery to move to the image above or below the current one.
+        /// </summary>
+        public void SelectUpperImage() => UpperImageSelected?.Invoke();
+
+        public void SelectLowerImage() => LowerImageSelected?.Invoke();
+
+        /// <summary>
         /// The preview size that suits the gallery's thumbnail height.
         /// </summary>
         public PreviewSizeEnum PreferredPreviewSize { get; private set; } = PreviewSizeEnum.Size300;

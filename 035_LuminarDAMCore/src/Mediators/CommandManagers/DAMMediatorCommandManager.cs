@@ -5,6 +5,9 @@ using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Mediators;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Managers;
+using Common.Infrastructure.ApplicationEnvironment;
+using Unity;
 
 namespace Luminar.DAM.Core.Mediators.CommandManagers
 {
@@ -37,6 +40,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.GalleryCommands.DeselectAll.ActionExecute = () => _container.Current?.GalleryImagesCollection?.DeselectAll();
             mediator.GalleryCommands.NavigateToPreviousImage.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectPrevious();
             mediator.GalleryCommands.NavigateToNextImage.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectNext();
+            mediator.GalleryCommands.NavigateToUpperImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectUpperImage();
+            mediator.GalleryCommands.NavigateToLowerImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectLowerImage();
         }
 
         private void OpenImagesExecute()

@@ -38,6 +38,8 @@ namespace Luminar.DAM.Core.Interfaces
 
         PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
 
+        PreferredItemViewTypeEnum SelectedGalleryItemViewType { get; set; }
+
         int LaunchNumber { get; set; }
 
         int LaunchNumberAfterOverdueShowed { get; set; }
@@ -69,6 +71,8 @@ namespace Luminar.DAM.Core.Interfaces
         bool IsPanoramaAnimationShowed { get; set; }
         bool IsHdrMergeAnimationNeeded { get; set; }
         bool IsMobileToDesktopBannerShowed { get; set; }
+
+        bool GalleryPreviewAnimationEnabled { get; set; }
         bool IsReferralBannerClosed { get; set; }
         bool IsNotificationSeen { get; set; }
         bool IsLastNodeCloud { get; set; }

@@ -24,6 +24,11 @@ namespace Luminar.DAM.Core.Models
         int Height { get; }
 
         /// <summary>
+        /// Width over height; 1 when the size is not known.
+        /// </summary>
+        double AspectRatio { get; }
+
+        /// <summary>
         /// The size of the image's file, in bytes.
         /// </summary>
         long Size { get; }
@@ -96,6 +101,18 @@ namespace Luminar.DAM.Core.Models
         /// The image's pairing or its virtual copy attributes changed.
         /// </summary>
         event Action RawJpgAndVirtualCopyChanged;
+
+        event Action StartNavigateToImage;
+
+        event Action StartNavigateToGallery;
+
+        event Action VideoDurationChanged;
+
+        void RaiseImageSelected();
+
+        void UpdateRawJpgAndVirtualCopyAttributes();
+
+        bool GetImageWasEdited();
 
         bool IsVirtualCopy { get; }
 

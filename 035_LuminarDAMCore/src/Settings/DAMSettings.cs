@@ -101,6 +101,12 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.SelectedLeftPanelView = value; _stateSettings.Save(); }
         }
 
+        public PreferredItemViewTypeEnum SelectedGalleryItemViewType
+        {
+            get => _stateSettings.SelectedGalleryItemViewType;
+            set { _stateSettings.SelectedGalleryItemViewType = value; _stateSettings.Save(); }
+        }
+
         public PreferredItemHeightEnum SelectedGalleryItemHeight
         {
             get => _stateSettings.SelectedGalleryItemHeight;
@@ -249,6 +255,12 @@ namespace Luminar.DAM.Core.Settings
         {
             get => _stateSettings.IsHdrMergeAnimationNeeded;
             set { _stateSettings.IsHdrMergeAnimationNeeded = value; _stateSettings.Save(); }
+        }
+
+        public bool GalleryPreviewAnimationEnabled
+        {
+            get => _stateSettings.GalleryPreviewAnimationEnabled;
+            set { _stateSettings.GalleryPreviewAnimationEnabled = value; _stateSettings.Save(); }
         }
 
         public bool IsMobileToDesktopBannerShowed

@@ -56,6 +56,7 @@ namespace Luminar.DAM.Core.Settings
         public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get => _data.SelectedLeftPanelView; set => _data.SelectedLeftPanelView = value; }
 
         public PreferredItemHeightEnum SelectedGalleryItemHeight { get => _data.SelectedGalleryItemHeight; set => _data.SelectedGalleryItemHeight = value; }
+        public PreferredItemViewTypeEnum SelectedGalleryItemViewType { get => _data.SelectedGalleryItemViewType; set => _data.SelectedGalleryItemViewType = value; }
 
         public int LaunchNumber { get => _data.LaunchNumber; set => _data.LaunchNumber = value; }
 
@@ -82,6 +83,7 @@ namespace Luminar.DAM.Core.Settings
         public bool IsPanoramaAnimationShowed { get => _data.IsPanoramaAnimationShowed; set => _data.IsPanoramaAnimationShowed = value; }
         public bool IsHdrMergeAnimationNeeded { get => _data.IsHdrMergeAnimationNeeded; set => _data.IsHdrMergeAnimationNeeded = value; }
         public bool IsMobileToDesktopBannerShowed { get => _data.IsMobileToDesktopBannerShowed; set => _data.IsMobileToDesktopBannerShowed = value; }
+        public bool GalleryPreviewAnimationEnabled { get => _data.GalleryPreviewAnimationEnabled; set => _data.GalleryPreviewAnimationEnabled = value; }
         public bool IsReferralBannerClosed { get => _data.IsReferralBannerClosed; set => _data.IsReferralBannerClosed = value; }
         public bool IsNotificationSeen { get => _data.IsNotificationSeen; set => _data.IsNotificationSeen = value; }
         public bool IsLastNodeCloud { get => _data.IsLastNodeCloud; set => _data.IsLastNodeCloud = value; }
@@ -170,6 +172,7 @@ namespace Luminar.DAM.Core.Settings
             public NavigationToViewRightPanelEnum SelectedRightPanelView { get; set; }
             public NavigationToViewLeftPanelEnum SelectedLeftPanelView { get; set; }
             public PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
+            public PreferredItemViewTypeEnum SelectedGalleryItemViewType { get; set; }
             public int LaunchNumber { get; set; }
             public int LaunchNumberAfterOverdueShowed { get; set; }
             public int SelectedLibraryTabIndex { get; set; }
@@ -194,6 +197,7 @@ namespace Luminar.DAM.Core.Settings
             public bool IsPanoramaAnimationShowed { get; set; }
             public bool IsHdrMergeAnimationNeeded { get; set; } = true;
             public bool IsMobileToDesktopBannerShowed { get; set; }
+            public bool GalleryPreviewAnimationEnabled { get; set; } = true;
             public bool IsReferralBannerClosed { get; set; }
             public bool IsNotificationSeen { get; set; }
             public bool IsLastNodeCloud { get; set; }

@@ -61,6 +61,8 @@ namespace Luminar.DAM.Core.Settings
 
         PreferredItemHeightEnum SelectedGalleryItemHeight { get; set; }
 
+        PreferredItemViewTypeEnum SelectedGalleryItemViewType { get; set; }
+
         int LaunchNumber { get; set; }
 
         int LaunchNumberAfterOverdueShowed { get; set; }
@@ -115,6 +117,11 @@ namespace Luminar.DAM.Core.Settings
         /// Whether the cloud popup's banner for the mobile app was closed.
         /// </summary>
         bool IsMobileToDesktopBannerShowed { get; set; }
+
+        /// <summary>
+        /// Whether a thumbnail shows that its preview is being updated.
+        /// </summary>
+        bool GalleryPreviewAnimationEnabled { get; set; }
         /// <summary>
         /// Whether the library panel's referral banner was closed.
         /// </summary>

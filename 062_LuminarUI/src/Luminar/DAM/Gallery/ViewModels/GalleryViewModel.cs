@@ -31,7 +31,7 @@ using Luminar.DAM.Core.Settings;
 using Common.UI.Interfaces;
 using Common.Infrastructure.MenuItems;
 using IStateSettings = Luminar.DAM.Core.Interfaces.IDAMStateSettings;
-using SydalinContainer = Luminar.DAM.Core.Containers.SydalinContainer;
+using SydalinContainer = Luminar.DAM.Core.Containers.LuminarContainer;
 using Luminar.DAM.Gallery.Models;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Enums;
@@ -44,6 +44,8 @@ using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Gallery.Events;
 using Luminar.DAM.Gallery.Helpers;
 using Luminar.DAM.Gallery.Interfaces;
+using Luminar.UI.Models;
+using Luminar.UI.ViewModels.BottomPanel;
 using Prism.Commands;
 using Prism.Events;
 using Common.Web.Interfaces;
@@ -64,7 +66,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         private readonly INavigationManager _navigationManager;
         private readonly IWindowBackgroundChanger _windowBackgroundChanger;
         private readonly IInstrumentCollapser _instrumentCollapser;
-        private readonly Sydalin.DAM.Core.Containers.MainContainer _mainContainer;
+        private readonly MainContainer _mainContainer;
         private readonly GalleryModel _model;
 
         private PreferredItemViewTypeEnum _preferredItemViewType;
@@ -213,9 +215,9 @@ namespace Luminar.DAM.Gallery.ViewModels
 
             _model =
                    new GalleryModel(galleryManager, mainContainer, menuItemsFactory, rawJpgPairManager,
-                                    damSettings, mediatorContainer, eventAggregator, navigationManager,
+                                    damSettings, eventAggregator, navigationManager,
                                     pluginHelper, preferredItemHeightManager, imageComposerStorage,
-                                    generativeToolsNavigator, filterMenuItems, dispatcher);
+                                    generativeToolsNavigator, filterMenuItems, dispatcher, rightPanelNavigationModel);
 
             // Sizes pulls the sorted images lazily through this delegate each time it
             // recalculates.
@@ -224,10 +226,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             _imagesRows = new List<GalleryImagesRowViewModel>();
             // Navigation shares _imagesRows by reference, which is why the rows are only ever
             // mutated in place.
-            Navigation = new GalleryNavigationViewModel(_mainContainer, _imagesRows,
-                                                        Sizes, rightPanelNavigationModel,
-                                                        pluginManager, pluginHelper,
-                                                        extensionsManager, eventAggregator, processingManager);
+            Navigation = new GalleryNavigationViewModel(null, _imagesRows, Sizes);
 
             Sizes.SizesRecalculated += OnSizesRecalculated;
             _model.ImagesUpdated += OnImagesUpdated;
@@ -246,12 +245,8 @@ namespace Luminar.DAM.Gallery.ViewModels
             galleryManager.LastImageSelected += Navigation.OnMoveLastRequested;
             galleryManager.PageUpImageSelected += Navigation.OnMovePageUpRequested;
             galleryManager.PageDownImageSelected += Navigation.OnMovePageDownRequested;
-            HeaderViewModel = new GalleryHeaderViewModel(_mainContainer, rawJpgPairManager,
-                                                         _model, mediatorContainer,
-                                                         filterSettingsMenuItems, dateIntervalFormatter,
-                                                         settings, eventAggregator, _dispatcher, commonSettings,
-                                                         webPagesManager, onlineUrls, pathsProvider,
-                                                         licenseChecker, extensionsManager);
+            HeaderViewModel = new GalleryHeaderViewModel(rawJpgPairManager, _model, null, mediatorContainer,
+                                                         filterSettingsMenuItems, dateIntervalFormatter);
             licenseChecker.IsLiteVersionChanged += OnIsLiteVersionChanged;
             _commandMediator = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>();
 
@@ -290,6 +285,8 @@ namespace Luminar.DAM.Gallery.ViewModels
             _model?.NavigateTo();
             ScrollIntoViewSelectItem?.Invoke();
         }
+
+        void INavigateAware.OnNavigateTo(IImageDocument document) => OnNavigateTo();
 
         public void OnNavigateFrom()
         {
@@ -506,7 +503,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             await _instrumentCollapser.CollapseLastExpandedAsync(null);
         }
 
-        public void OnVirtualCopyAdded(IReadOnlyCollection<IDAMImageModel> images, ICatalogNodeModel catalogNodeModel)
+        public void OnVirtualCopyAdded(IReadOnlyCollection<IDAMImageModel> images)
         {
             // After virtual copies are added, the last copy in the batch becomes selected. An
             // empty batch changes nothing.
@@ -568,7 +565,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         /// </summary>
         private void OnNodeChanged(CatalogNodeModel nodeModel)
         {
-            IsCurrentNodeSydalinMobile = nodeModel is SydalinMobileNodeModel;
+            IsCurrentNodeSydalinMobile = nodeModel is LuminarMobileNodeModel;
             var container = IsCurrentNodeSydalinMobile
                 ? _mainContainer.Cloud
                 : _mainContainer.Current;
@@ -634,7 +631,7 @@ namespace Luminar.DAM.Gallery.ViewModels
             _rowsOffsets = args.Rows.Select(x => x.VerticalOffset).ToArray();
 
             _argsNew = args;
-            if (args.UpdateMode == ImagesUpdateModeEnum.Replace && _lastShowedNodeModel != null && _lastShowedNodeModel != _currentContainer?.NodeManager?.CurrentNode)
+            if (args.UpdateMode is ImagesUpdateModeEnum.Replace or ImagesUpdateModeEnum.UpdateAll && _lastShowedNodeModel != null && _lastShowedNodeModel != _currentContainer?.NodeManager?.CurrentNode)
             {
                 // Above MaxImagesWithoutAnimationReplace items, and only if the view has set
                 // AnimateReplaceImagesCommand, the swap is deferred. The sorted items are stashed
@@ -684,7 +681,10 @@ namespace Luminar.DAM.Gallery.ViewModels
         {
             switch (args.UpdateMode)
             {
+                // The gallery model names a full reload UpdateAll, new images NewImagesAvailable(InEnd)
+                // and removed ones ImagesRemoved.
                 case ImagesUpdateModeEnum.Replace:
+                case ImagesUpdateModeEnum.UpdateAll:
                     if (isScrollToSelected)
                     {
                         Images.ReplaceFullScrollToSelected(args.SortedImages);
@@ -696,6 +696,7 @@ namespace Luminar.DAM.Gallery.ViewModels
                     break;
 
                 case ImagesUpdateModeEnum.Remove:
+                case ImagesUpdateModeEnum.ImagesRemoved:
                     // Removes from the highest index down so that each removal leaves the lower
                     // recorded indices still valid. For example, deleting indices 2 and 5 in
                     // ascending order would shift the old item 5 to 4.
@@ -719,6 +720,8 @@ namespace Luminar.DAM.Gallery.ViewModels
                     break;
 
                 case ImagesUpdateModeEnum.Add:
+                case ImagesUpdateModeEnum.NewImagesAvailable:
+                case ImagesUpdateModeEnum.NewImagesAvailableInEnd:
                     foreach (var image in args.AddImages)
                     {
                         var model = image.model;

@@ -1,7 +1,7 @@
-using Luminar.DAM.Gallery.VIewModels;
+using Luminar.DAM.Gallery.ViewModels;
 using System.Windows.Controls;
 
-namespace Sydalin.DAM.Gallery.Views
+namespace Luminar.DAM.Gallery.Views
 {
     /// <summary>
     /// Interaction logic for GalleryView.xaml
@@ -9,6 +9,15 @@ namespace Sydalin.DAM.Gallery.Views
     public partial class GalleryView : UserControl
     {
         #region Public Methods
+        /// <summary>
+        /// The view that the navigation factory makes; its view model is the one the view models'
+        /// locator registers for it.
+        /// </summary>
+        public GalleryView()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// The view model is injected by the container and becomes the binding source for the whole
         /// view.

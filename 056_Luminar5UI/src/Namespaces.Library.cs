@@ -488,3 +488,19 @@ namespace Luminar5.UI.Resources { }
 namespace Luminar5.UI.ViewModels.Extensions { }
 
 namespace Luminar5.UI.Views.Tools.Crop { }
+
+// The library panel's tool views import these namespaces, which hold nothing they use; declared
+// here with no type.
+namespace Common.Controls.Extensions { }
+namespace Common.Filters.Models.Settings { }
+namespace Common.Infrastructure.ViewModels { }
+namespace Common.UI.Panels { }
+namespace CustomizationProperties.Luminar.Base { }
+namespace Luminar.DAM.Core.Assets { }
+namespace Luminar.DAM.Core.Messanging { }
+namespace Luminar.DAM.Core.ViewModels { }
+namespace Luminar.DAM.Library.Controls { }
+namespace Luminar.DAM.Library.Extensions { }
+namespace Luminar.DAM.Library.Interfaces.Library { }
+namespace Luminar.DAM.ViewModels.Tools { }
+namespace LuminarAI.Core.Base.Library { }

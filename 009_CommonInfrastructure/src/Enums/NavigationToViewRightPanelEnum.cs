@@ -29,6 +29,7 @@ namespace Common.Infrastructure.Enums
         EditPanel = Edit,
         SuggestedTemplates = 19,
         Layers,
-        LeftPanel
+        LeftPanel,
+        SmartEditing = 23
     }
 }

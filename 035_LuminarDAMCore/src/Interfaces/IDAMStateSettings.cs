@@ -72,6 +72,8 @@ namespace Luminar.DAM.Core.Interfaces
         bool IsReferralBannerClosed { get; set; }
         bool IsNotificationSeen { get; set; }
         bool IsLastNodeCloud { get; set; }
+        bool IsNewFreemiumUpgradeClosed { get; set; }
+        int BannerVersion { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

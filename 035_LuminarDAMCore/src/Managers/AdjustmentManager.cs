@@ -104,6 +104,7 @@ namespace Luminar.DAM.Core.Managers
                 }
             }
             await CurrentImageUpdateAsync(images).ConfigureAwait(false);
+            Common.Infrastructure.Logics.EventContainer.EventInstance.EventAggregator.GetEvent<DAMEvents.AdjustmentReset>().Publish();
         }
 
         public Task CurrentImageUpdateAsync(IList<IDAMImageModel> images)

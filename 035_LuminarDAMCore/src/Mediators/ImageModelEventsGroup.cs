@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Mediators;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Mediators
 {
@@ -27,6 +28,11 @@ namespace Luminar.DAM.Core.Mediators
         /// </summary>
         public IEventMediatorEvent<IReadOnlyCollection<IDAMImageModel>> ExivDataUpdated { get; }
 
+        /// <summary>
+        /// Carries the flag an image was given.
+        /// </summary>
+        public IEventMediatorEvent<ImageFlagType> FlagUpdated { get; }
+
         public ImageModelEventsGroup()
         {
             // Created once in the constructor, so every subscriber shares one event.
@@ -34,6 +40,7 @@ namespace Luminar.DAM.Core.Mediators
             NewImagesAdded = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
             ImageFirstlyChanged = new EventMediatorEvent<IDAMImageModel>();
             ExivDataUpdated = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
+            FlagUpdated = new EventMediatorEvent<ImageFlagType>();
         }
     }
 }

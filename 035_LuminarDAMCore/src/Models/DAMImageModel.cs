@@ -238,6 +238,7 @@ namespace Luminar.DAM.Core.Models
             DBImage.UserAttributes.Marker = (int)imageFlag;
             SaveUserAttributes();
             _behavior?.FlagUpdated(imageFlag);
+            _events?.FlagUpdated.Push(imageFlag);
         }
 
         /// <summary>

@@ -275,6 +275,18 @@ namespace Luminar.DAM.Core.Settings
             set { _stateSettings.IsLastNodeCloud = value; _stateSettings.Save(); }
         }
 
+        public bool IsNewFreemiumUpgradeClosed
+        {
+            get => _stateSettings.IsNewFreemiumUpgradeClosed;
+            set { _stateSettings.IsNewFreemiumUpgradeClosed = value; _stateSettings.Save(); }
+        }
+
+        public int BannerVersion
+        {
+            get => _stateSettings.BannerVersion;
+            set { _stateSettings.BannerVersion = value; _stateSettings.Save(); }
+        }
+
         public bool IsFocusStackingAnimationNeeded
         {
             get => _stateSettings.IsFocusStackingAnimationNeeded;

@@ -85,6 +85,8 @@ namespace Luminar.DAM.Core.Settings
         public bool IsReferralBannerClosed { get => _data.IsReferralBannerClosed; set => _data.IsReferralBannerClosed = value; }
         public bool IsNotificationSeen { get => _data.IsNotificationSeen; set => _data.IsNotificationSeen = value; }
         public bool IsLastNodeCloud { get => _data.IsLastNodeCloud; set => _data.IsLastNodeCloud = value; }
+        public bool IsNewFreemiumUpgradeClosed { get => _data.IsNewFreemiumUpgradeClosed; set => _data.IsNewFreemiumUpgradeClosed = value; }
+        public int BannerVersion { get => _data.BannerVersion; set => _data.BannerVersion = value; }
         public bool IsFocusStackingAnimationNeeded { get => _data.IsFocusStackingAnimationNeeded; set => _data.IsFocusStackingAnimationNeeded = value; }
         public bool IsUpscaleAnimationNeeded { get => _data.IsUpscaleAnimationNeeded; set => _data.IsUpscaleAnimationNeeded = value; }
         public bool IsUpdateAvailable { get => _data.IsUpdateAvailable; set => _data.IsUpdateAvailable = value; }
@@ -197,6 +199,8 @@ namespace Luminar.DAM.Core.Settings
             public bool IsReferralBannerClosed { get; set; }
             public bool IsNotificationSeen { get; set; }
             public bool IsLastNodeCloud { get; set; }
+            public bool IsNewFreemiumUpgradeClosed { get; set; }
+            public int BannerVersion { get; set; }
             public bool IsFocusStackingAnimationNeeded { get; set; } = true;
             public bool IsUpscaleAnimationNeeded { get; set; } = true;
             public bool IsPanoramaAnimationNeeded { get; set; } = true;

@@ -127,6 +127,14 @@ namespace Luminar.DAM.Core.Settings
         /// Whether the node shown last was the cloud catalogue's.
         /// </summary>
         bool IsLastNodeCloud { get; set; }
+        /// <summary>
+        /// Whether the library panel's freemium upgrade banner was closed.
+        /// </summary>
+        bool IsNewFreemiumUpgradeClosed { get; set; }
+        /// <summary>
+        /// The version of the library panel's upgrade banner that was last closed (0: none).
+        /// </summary>
+        int BannerVersion { get; set; }
         bool IsFocusStackingAnimationNeeded { get; set; }
         bool IsUpscaleAnimationNeeded { get; set; }
         bool IsUpdateAvailable { get; set; }

@@ -5,4 +5,8 @@ namespace Common.ImageProcessing.Primitives;
 /// </summary>
 public class RestorationRequest
 {
+    /// <summary>
+    /// The photo as the processor prepared it for the service.
+    /// </summary>
+    public byte[] Image { get; set; }
 }

@@ -13,4 +13,6 @@ public enum RestorationTask
     Color = 1,
     [Description("Scratches")]
     Scratches = 2,
+    [Description("Autodetect")]
+    Autodetect = 3,
 }

@@ -1,7 +1,8 @@
 // Stand-in for the engine wrapper's composer factory (part of the image engine's wrapper, not
 // rebuilt): it makes the stand-in composers over the stand-in engine. Its panoramas of photos set
 // the photos side by side (MiplPanorama); it builds none of a video or of HDR brackets, renders no
-// previews and loads no ML framework, so it gives no generative processor.
+// previews and loads no ML framework, so it gives no generative erase or expand processor; its
+// restoration processor (MiplGenRestoration) sends the photo as it is.
 using System;
 using System.Collections.Generic;
 using Common.ImageProcessing.Base;
@@ -58,7 +59,8 @@ namespace MiplWrapper
         public IGenEraseWrapper CreateGenEraseProcessor(IBaseImageComposer composer, string colorProfile) => null;
         public IGenExpandWrapper CreateGenExpandProcessor(string imagePath, StateSettings stateSetting, string colorProfile, string presetPath) => null;
         public IGenExpandWrapper CreateGenExpandProcessor(IBaseImageComposer composer, string colorProfile) => null;
-        public IGenRestorationWrapper CreateGenRestorationProcessor(string imagePath, StateSettings stateSetting, string presetPath) => null;
+        public IGenRestorationWrapper CreateGenRestorationProcessor(string imagePath, StateSettings stateSetting, string presetPath) =>
+            new MiplGenRestoration(imagePath);
 
         /// <summary>
         /// The engine renders nothing: a preset preview gives no image.

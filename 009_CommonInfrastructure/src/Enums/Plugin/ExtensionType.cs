@@ -20,6 +20,7 @@ namespace Common.Infrastructure.Enums.Plugin
         OpticalMetamorphosis,
         LightroomPlugin,
         PhotoshopPlugin,
+        photoRestoration,
         // The name the upscale tool gives its kind.
         upscale = Upscale
     }

@@ -297,5 +297,22 @@ namespace Common.Infrastructure.Logics.Special
         ApplyProjections = 666,
         HISTOGRAM_CHANGED_TO_VISIBLE = 670,
         HISTOGRAM_CHANGED_TO_UNVISIBLE = 671,
+        // The library panel's tools (056: photo restoration, HDR, focus stacking, panorama, upscale).
+        kdaBeforeUploadForPhotoRestoration = 690,
+        KdaPhotoRestorationDropAll = 691,
+        PhotoRestorationOption = 692,
+        PhotoRestorationOnExtensionPanelAction = 693,
+        PhotoRestorationControl_SelectionRemoved = 694,
+        AboutPanel = 695,
+        FocusStackingRemoveImage = 696,
+        FocusStackingLeftArrowClick = 697,
+        FocusStackingRightArrowClick = 698,
+        SkyEdit_Hdr_Item_Remove = 699,
+        SkyEdit_Hdr_ArrowLeft = 700,
+        SkyEdit_Hdr_ArrowRight = 701,
+        FileDeleted = 702,
+        BeforeOptionsShow = 703,
+        AfterOptionsShow = 704,
+        SmartObjectBrush_Remove_Single = 705,
     }
 }

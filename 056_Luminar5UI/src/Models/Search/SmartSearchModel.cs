@@ -12,6 +12,7 @@ using DBCoreWinWrapper;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Models.Search;
 using Luminar.DAM.Core.Settings;
 using MiplWrapper;
 using Prism.Events;
@@ -63,7 +64,7 @@ namespace Luminar5.UI.Models.Search
         private readonly MainContainer _mainContainer;
         private CancellationTokenSource? _stopThreadTokenSource;
         private Thread? _thread;
-        private SmartSearch _smartSearch;
+        private SmartSearchWrapper _smartSearch;
         private volatile bool _disposed = false;
 
         private static int _threadNumber = 1;
@@ -81,7 +82,7 @@ namespace Luminar5.UI.Models.Search
             _settings = settings;
             _mainContainer = mainContainer;
             _extensionsManager = extensionsManager;
-            _smartSearch = new SmartSearch(settings);
+            _smartSearch = new SmartSearchWrapper(settings);
 
             _isWorkAvailable = new ManualResetEventSlim();
 

@@ -128,7 +128,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
         /// With no selection this reports NoFlag, and PickExecute would then set FlagPick.
         /// PickCanExecute blocks that case.
         /// </summary>
-        public ImageFlagType ImageFlag => _mainContainer.SelectedModel?.ImageFlag ?? ImageFlagType.NoFlag;
+        public ImageFlagType ImageFlag => _mainContainer.SelectedModel?.ImageFlag ?? ImageFlagType.None;
         /// <summary>
         /// No selection counts as not a video.
         /// </summary>
@@ -339,7 +339,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
         {
             // This is a toggle. A picked image goes back to NoFlag, and any other flag becomes
             // FlagPick.
-            var flag = ImageFlag == ImageFlagType.FlagPick ? ImageFlagType.NoFlag : ImageFlagType.FlagPick;
+            var flag = ImageFlag == ImageFlagType.Flagged ? ImageFlagType.None : ImageFlagType.Flagged;
 
             _attributesCommandManager.SetFlag.Execute(flag);
         }

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Common.Core.Interfaces;
 using Common.Infrastructure;
 using Common.Infrastructure.Logics.Loggers;
+using Luminar.DAM.Core.Interfaces;
 using Luminar5.UI.Views.RightPanel.Library.Panorama;
 using Microsoft.Wpf.Interop.DirectX;
 using Windows.Graphics.DirectX.Direct3D11;

@@ -1,6 +1,7 @@
 using Common.Infrastructure.Logics;
 using Luminar5.UI.ViewModels.RightPanel.Instruments;
 using Luminar5.UI.ViewModels.RightPanel.Library;
+using Luminar5.UI.ViewModels.RightPanel.Extension;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -96,13 +97,13 @@ namespace Luminar5.UI.Views.RightPanel.Library.PhotoRestoration
 
         /// <summary>
         /// The highlight is reset before any check, so it clears even when the drop is refused or
-        /// the DataContext is not an UpscaleViewModel.
+        /// the DataContext is not a PhotoRestorationViewModel.
         /// </summary>
         private void ItemsReceiver_Drop(object sender, DragEventArgs e)
         {
             var frameworkElement = sender as FrameworkElement;
             VisualStateManager.GoToElementState(frameworkElement, "Normal", true);
-            if (frameworkElement?.DataContext is UpscaleViewModel vm)
+            if (frameworkElement?.DataContext is PhotoRestorationViewModel vm)
             {
                 if (CanDrag(e))
                 {

@@ -1,6 +1,7 @@
 using Common.Infrastructure.Logics;
 using Luminar5.UI.ViewModels.RightPanel.Instruments;
 using Luminar5.UI.ViewModels.RightPanel.Library;
+using Luminar5.UI.ViewModels.RightPanel.ToolViewModels.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -251,7 +251,7 @@ public partial class PanoramaMediaPlayer : UserControl
 			{
 				if (_videoHelper == null)
 				{
-					_videoHelper = Unity.UnityContainerExtensions.Resolve<IVideoFilesHelper>(ApplicationEnvironment.IOContainer.Instance, Array.Empty<Unity.Resolution.ResolverOverride>());
+					_videoHelper = Unity.UnityContainerExtensions.Resolve<IVideoFilesHelper>(Common.Infrastructure.ApplicationEnvironment.IOContainer.Instance, Array.Empty<Unity.Resolution.ResolverOverride>());
 				}
 				bool isCodecInstalled = false;
 				// Codec installation is offered only when the error is not a decoding error. A

@@ -148,7 +148,7 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 			if (e.OriginalSource is FrameworkElement { Name: "PART_SelectionStartThumb" } selectionStartThumb)
 			{
 				IsDraggingTrim = true;
-				slider.Cursor = Cursors.SizeWE;
+				slider.Cursor = System.Windows.Input.Cursors.SizeWE;
 				_mouseCaptureMode = TrackMouseCaptureMode.SelectionStart;
 	            // The playhead thumb is hidden while a trim handle is dragged and shown again on
 	            // mouse up.
@@ -160,7 +160,7 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 			else if (e.OriginalSource is FrameworkElement { Name: "PART_SelectionEndThumb" } selectionEndThumb)
 			{
 				IsDraggingTrim = true;
-				slider.Cursor = Cursors.SizeWE;
+				slider.Cursor = System.Windows.Input.Cursors.SizeWE;
 				_mouseCaptureMode = TrackMouseCaptureMode.SelectionEnd;
 	            _track.Thumb.Visibility = Visibility.Hidden;
 				// For the end thumb the grab point is measured from its left edge, so the
@@ -183,7 +183,7 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 				return;
 			}
 
-			slider.Cursor = Cursors.Arrow;
+			slider.Cursor = System.Windows.Input.Cursors.Arrow;
 
 			// Only a press that took capture restores playback and ends the drag; a stray release
 			// just resets the cursor, thumb and offset.

@@ -491,7 +491,6 @@ namespace Luminar5.UI.Views.Tools.Crop { }
 
 // The library panel's tool views import these namespaces, which hold nothing they use; declared
 // here with no type.
-namespace Common.Controls.Extensions { }
 namespace Common.Filters.Models.Settings { }
 namespace Common.Infrastructure.ViewModels { }
 namespace Common.UI.Panels { }

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Common.Core.Interfaces;
 using Common.Infrastructure;
 using Common.Infrastructure.Logics.Loggers;
+using Luminar.DAM.Core.Interfaces;
 using Luminar5.UI.Views.RightPanel.Library.Panorama;
 using Microsoft.Wpf.Interop.DirectX;
 using Windows.Graphics.DirectX.Direct3D11;
@@ -250,7 +251,7 @@ public partial class PanoramaMediaPlayer : UserControl
 			{
 				if (_videoHelper == null)
 				{
-					_videoHelper = Unity.UnityContainerExtensions.Resolve<IVideoFilesHelper>(ApplicationEnvironment.IOContainer.Instance, Array.Empty<Unity.Resolution.ResolverOverride>());
+					_videoHelper = Unity.UnityContainerExtensions.Resolve<IVideoFilesHelper>(Common.Infrastructure.ApplicationEnvironment.IOContainer.Instance, Array.Empty<Unity.Resolution.ResolverOverride>());
 				}
 				bool isCodecInstalled = false;
 				// Codec installation is offered only when the error is not a decoding error. A

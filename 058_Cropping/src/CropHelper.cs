@@ -1,10 +1,12 @@
+using System;
 using Common.ImageProcessing.Primitives;
 using Cropping.Enums;
 
 namespace Cropping;
 
 /// <summary>
-/// Turns a crop frame's ratio into its width and height parts.
+/// Turns a crop frame's ratio into its width and height parts, and lays a turned frame on its
+/// image.
 /// </summary>
 public class CropHelper
 {
@@ -58,5 +60,44 @@ public class CropHelper
                 var parts = ratio.ToString().Split('_');
                 return new DoubleSize(double.Parse(parts[1]), double.Parse(parts[2]));
         }
+    }
+
+    /// <summary>
+    /// The size of the upright box that holds a frame of the given size turned by the angle, in
+    /// degrees.
+    /// </summary>
+    public DoubleSize GetRotatedBounds(DoubleSize size, double angle)
+    {
+        var radians = angle * Math.PI / 180;
+        var cos = Math.Abs(Math.Cos(radians));
+        var sin = Math.Abs(Math.Sin(radians));
+        return new DoubleSize(size.Width * cos + size.Height * sin, size.Width * sin + size.Height * cos);
+    }
+
+    /// <summary>
+    /// Whether a frame of the given size and centre, turned by the angle, lies wholly on the image.
+    /// </summary>
+    public bool IsCropInside(DoubleSize image, DoubleSize crop, double centerX, double centerY, double angle)
+    {
+        const double tolerance = 1e-6;
+        var bounds = GetRotatedBounds(crop, angle);
+        return centerX - bounds.Width / 2 >= -tolerance && centerX + bounds.Width / 2 <= image.Width + tolerance
+            && centerY - bounds.Height / 2 >= -tolerance && centerY + bounds.Height / 2 <= image.Height + tolerance;
+    }
+
+    /// <summary>
+    /// Lays a frame, turned by the angle, on the image: it keeps its size where that fits, else it
+    /// is scaled down, ratio kept, to the largest that fits; then its centre moves as little as
+    /// needed to bring it wholly onto the image.
+    /// </summary>
+    public (DoubleSize Size, double CenterX, double CenterY) FitCrop(DoubleSize image, DoubleSize crop, double centerX, double centerY, double angle)
+    {
+        var bounds = GetRotatedBounds(crop, angle);
+        var scale = Math.Min(1, Math.Min(image.Width / bounds.Width, image.Height / bounds.Height));
+        var halfWidth = bounds.Width * scale / 2;
+        var halfHeight = bounds.Height * scale / 2;
+        return (new DoubleSize(crop.Width * scale, crop.Height * scale),
+            Math.Max(halfWidth, Math.Min(image.Width - halfWidth, centerX)),
+            Math.Max(halfHeight, Math.Min(image.Height - halfHeight, centerY)));
     }
 }

@@ -12,5 +12,17 @@ namespace Prism.Mvvm
         {
             Factories[typeof(T)] = factory;
         }
+
+        /// <summary>
+        /// Gives the view the view model registered for its type, through the callback; a view
+        /// whose type has none registered gets nothing.
+        /// </summary>
+        public static void AutoWireViewModelChanged(object view, Action<object, object> setDataContextCallback)
+        {
+            if (view != null && Factories.TryGetValue(view.GetType(), out var factory))
+            {
+                setDataContextCallback(view, factory());
+            }
+        }
     }
 }

@@ -1,4 +1,7 @@
 using Luminar5.UI.Views.Tools.Crop;
+using Luminar5.UI.ViewModels.RightPanel.Library.Panorama;
+using Prism.Mvvm;
+using System.Windows;
 
 namespace Luminar5.UI.Views.RightPanel.Library.Panorama;
 
@@ -13,5 +16,18 @@ public partial class PanoramaCropView
     public PanoramaCropView()
     {
         InitializeComponent();
+        // The view models locator pairs this view with PanoramaCropViewModel; each time the step
+        // is shown, the view model gets the crop control and then loads the step.
+        ViewModelLocationProvider.AutoWireViewModelChanged(this, (view, viewModel) => DataContext = viewModel);
+        Loaded += OnLoaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is PanoramaCropViewModel viewModel)
+        {
+            viewModel.CropInstance = CropControl;
+            viewModel.LoadedCommand.Execute(null);
+        }
     }
 }

@@ -140,5 +140,12 @@ namespace Common.Infrastructure.Enums
         RetouchLayer = 102,
         TechFilters = 103,
         TemperatureAndTintFilter = 104,
+
+        /// <summary>
+        /// The edit panel's tools under their tool kind's names (FilterType), which the filters
+        /// factory reads back from a filter's kind.
+        /// </summary>
+        RAW = 105,
+        LensCorrections = 106,
     }
 }

@@ -9,7 +9,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// Binds the shared mask commands to this view's mask manager; the handlers are attached once,
     /// from the constructor.
     /// </summary>
-    internal class MaskMediatorCommandManager
+    public class MaskMediatorCommandManager
     {
         private readonly IMaskManager _maskManager;
 

@@ -112,6 +112,12 @@ public abstract class BaseMainContentModel
     public Mediators.CommandManagers.DAMMediatorCommandManager CommandManager { get; set; }
 
     [Dependency]
+    public Mediators.CommandManagers.CloudMediatorCommandManager CloudCommandManager { get; set; }
+
+    [Dependency]
+    public Mediators.CommandManagers.MaskMediatorCommandManager MaskCommandManager { get; set; }
+
+    [Dependency]
     public IUpdateDialog UpdateDialog { get; init; }
 
     protected IEventAggregator EventAggregator { get; }

@@ -145,7 +145,7 @@ namespace Common.Crop.Models
             _eventAggregator.GetEvent<TopToolbarEnabledEvents.CompareEnabled>().Publish(false);
             _eventAggregator.GetEvent<TopToolbarEnabledEvents.QuickCompareEnabled>().Publish(false);
 
-            _document.LayersService.BackupDisableColdHotPixels(document);
+            _document?.LayersService.BackupDisableColdHotPixels(document);
 
             // The token is kept so NavigateFrom can remove exactly this subscription.
             _flipRotateSubscription = _eventAggregator.GetEvent<FlipRotateChanged>().Subscribe(FlipRotateChangedEvent);
@@ -408,6 +408,14 @@ namespace Common.Crop.Models
             return _document;
         }
 
+        /// <summary>
+        /// Without a document the image is the current composer's: its size before the crop, and
+        /// the crop it is shown with (null with no composer).
+        /// </summary>
+        public IntSize GetImageSize() => ImageComposerStorage?.CurrentImageComposer?.GetImageSize() ?? IntSize.Empty;
+
+        public Common.ImageProcessing.Primitives.ICropAdjustment GetImageCrop() => ImageComposerStorage?.CurrentImageComposer?.GetFinalCropDescription();
+
         public Task<ImageVary> GetImageWithoutCrop()
         {
             var document = GetImageDocument();
@@ -476,6 +484,25 @@ namespace Common.Crop.Models
             // no change.
             if (!Equals(cropAdjustment, initCropAdjustment))
             {
+                // Without a document the crop is set on the composer's image, keeping its flips
+                // and ratio.
+                if (document == null)
+                {
+                    var composer = ImageComposerStorage?.CurrentImageComposer;
+                    var current = composer?.GetFinalCropDescription();
+                    if (composer != null && cropAdjustment != null)
+                    {
+                        SetImageCrop(composer, new ImageCropAdjustment
+                        {
+                            CropSize = cropAdjustment.CropSize, CropCenter = cropAdjustment.CropCenter,
+                            CropLocation = cropAdjustment.CropLocation, CropAngle = cropAdjustment.CropAngle,
+                            CropRatio = current?.CropRatio ?? default, FlipH = current?.FlipH == true, FlipV = current?.FlipV == true,
+                        });
+                    }
+
+                    return;
+                }
+
                 // No flip/rotate info counts as NONE, so the crop is used as given.
                 var orientation = document.ImageStorage.FlipRotateInfo?.GetImageOrientation() ?? ImageOrientationEnum.None;
 

@@ -462,6 +462,16 @@ namespace Common.Crop.ViewModels
 			Init();
 		}
 
+		/// <summary>
+		/// The current image's composer, handed to the view's own crop model.
+		/// </summary>
+		[Dependency]
+		public Infrastructure.ImageProcessing.IImageComposerStorage ImageComposerStorage
+		{
+			get => _model.ImageComposerStorage;
+			set => _model.ImageComposerStorage = value;
+		}
+
 		public void InitDefaultSettings()
 		{
 			_model.InitDefaultSettings();
@@ -745,6 +755,7 @@ namespace Common.Crop.ViewModels
 
 			if (iDoc == null)
 			{
+				LoadComposerCropping();
 				return;
 			}
 
@@ -781,6 +792,30 @@ namespace Common.Crop.ViewModels
 			// Saved after loading so a later reset or compare sees the crop as it was on entry; in
 			// the cropped branch this reads whatever the view model holds once SetImageData
 			// returns.
+			_initialCropAdjustment = GetActualCropAdjustment();
+			_model.CropControlLoadedChanged(true);
+		}
+
+		/// <summary>
+		/// Without a document the image is the composer's: the control gets the image's size and
+		/// its own crop, over the current render where there is one.
+		/// </summary>
+		private void LoadComposerCropping()
+		{
+			var imageSize = _model.GetImageSize();
+			var imageCrop = _model.GetImageCrop();
+			if (imageCrop == null)
+			{
+				return;
+			}
+
+			Image = _renderManager.GetImageCurrent()?.Image;
+			CropInstance.SetImage(Image, imageSize);
+			if (imageCrop.IsCropAdjustmentChanged(imageSize))
+			{
+				CropInstance.SetImageData(imageSize, imageCrop.CropSize, imageCrop.CropAngle, imageCrop.CropCenter);
+			}
+
 			_initialCropAdjustment = GetActualCropAdjustment();
 			_model.CropControlLoadedChanged(true);
 		}

@@ -353,6 +353,10 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<EvderiaAPIHelper>()
             .RegisterSingleton<IImageSizeCoefficientCalculator, ImageSizeCoefficientCalculator>()
             .RegisterSingleton<CropImageModel>()
+            // The crop's models take the layers manager, which works on a document where one is given.
+            .RegisterSingleton<ILayersManager, Common.Core.Managers.Layers.LuminarLayersManager>()
+            .RegisterType<IBindManager, Luminar.Core.Managers.BindManager>()
+            .RegisterFactory<IFiltersInfo>("LuminarFInfo", c => c.Resolve<IFiltersInfo>())
             .RegisterFactory<ICommonSettings>(_ => CommonSettings.Instance, FactoryLifetime.Singleton)
             .RegisterSingleton<IFileSystem, FileSystem>()
             .RegisterSingleton<IArchiver, ZipArchiver>()

@@ -86,6 +86,8 @@ namespace Luminar5.UI.Models.Factories
                 case NavigationToViewEnum.PasswordNotification:
                     output = GetPasswordNotificationView();
                     break;
+                // The tools go back to the editor's image view as Develop.
+                case NavigationToViewEnum.Develop:
                 case NavigationToViewEnum.SingleImageEdit:
                     output = GetSingleImageViewModule();
                     break;

@@ -83,7 +83,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments
             IFreemiumFeatureHelper freemiumFeatureHelper,
             IApplicationInfo applicationInfo,
             IDispatcher dispatcher)
-            : base(NavigationToViewEnum.CropImage, collapser, cropImageModel, editsManager, commonSettings, featuresDiscoverabilityHelper, freemiumFeatureHelper, applicationInfo, true)
+            : base(NavigationToViewEnum.Crop, collapser, cropImageModel, editsManager, commonSettings, featuresDiscoverabilityHelper, freemiumFeatureHelper, applicationInfo, true)
         {
             _cropModel = cropImageModel;
             _hintExecutor = hintExecutor;

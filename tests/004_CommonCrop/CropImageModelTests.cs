@@ -1,15 +1,22 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Threading.Tasks;
 using Common.Core.Controllers;
 using Common.Core.DataModels;
 using Common.Core.Managers.Layers;
 using Common.Crop.Models;
+using Common.ImageProcessing.Factories;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Events.CropEvents;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Logics;
+using Luminar5.Core.Extensions;
 using Moq;
+using Tests.LuminarDAMCore;
+using Unity;
 using Xunit;
 using CropAdjustment = Common.Core.DataModels.CropAdjustment;
 using ImageCropAdjustment = Common.ImageProcessing.Primitives.CropAdjustment;
@@ -57,6 +64,38 @@ namespace Tests.CommonCrop
             Assert.Equal(new[] { true, false }, modified);
             Assert.False(panel.IsCropChanged());
             view.CropControlLoadedChanged(false);
+        }
+
+        /// <summary>
+        /// This version hands the crop view no document: the crop made on it is set on the
+        /// composer's image (here the stand-in engine's, through the composer's crop members).
+        /// </summary>
+        [Fact]
+        public async Task WithoutADocument_TheCropMadeBecomesTheComposersCrop()
+        {
+            var root = Directory.CreateTempSubdirectory("crop-tests").FullName;
+            var image = Path.Combine(root, "photo.png");
+            CatalogueFixture.WritePng(image, 40, 30);
+            var engine = new UnityContainer().RegisterMipl().Resolve<IComposerFactory>()
+                .CreateComposer(image, root, new StateSettings(root, ""), "", Array.Empty<string>(), false, "guid");
+            var composer = new Mock<IImageComposer>();
+            composer.Setup(c => c.GetImageSize()).Returns(new IntSize(40, 30));
+            composer.Setup(c => c.GetFinalCropDescription()).Returns(engine.GetCropDescription);
+            composer.Setup(c => c.SetCropDescription(It.IsAny<ICropAdjustment>())).Callback<ICropAdjustment>(engine.SetCropDescription);
+            var model = NewModel();
+            model.ImageComposerStorage = Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == composer.Object);
+            model.NavigateTo(null);
+            var whole = model.GetImageCrop();
+            model.GetInitialCropAdjustment = () => new CropAdjustment { CropSize = whole.CropSize, CropCenter = whole.CropCenter };
+            model.GetActualCropAdjustment = () => new CropAdjustment
+                { CropSize = new Size(20, 10), CropCenter = new Point(15, 10), CropLocation = new Point(5, 5), CropAngle = 3 };
+
+            await model.CropImage();
+
+            var crop = engine.GetCropDescription();
+            Assert.Equal((new IntSize(20, 10), new IntPoint(15, 10), new IntPoint(5, 5), 3d), (crop.CropSize, crop.CropCenter, crop.CropLocation, crop.CropAngle));
+            Assert.True(model.IsCropChanged());
+            Directory.Delete(root, true);
         }
 
         private static CropImageModel NewModel() => new CropImageModel(new UIController(), new LayersManager(null, null, null, null));

@@ -12,7 +12,7 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 	/// <see cref="VirtualCanvas"/> uses the item container recycling behavior of <see cref="VirtualizingPanel"/>
 	/// to significantly minimize the number of child objects used to display the logical items.
 	/// In addition to reusing child objects, it arranges child objects within its area
-	/// by using the <see cref="IVirtualChild.Bounds"/> property to position the child within its layout.
+	/// by using the <see cref="IVirtualChild.GalleryBounds"/> property to position the child within its layout.
 	/// </summary>
 	public class VirtualCanvas : VirtualizingPanel, IScrollInfo
 	{
@@ -100,7 +100,7 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 			var index = 0;
 			foreach (var container in itemsControl.Items.Cast<IVirtualChild>())
 			{
-				var bounds = container.Bounds;
+				var bounds = container.GalleryBounds;
 				if (bounds.Width > 0 && bounds.Height > 0)
 				{
 					// Only items with a positive size get an index, so Index counts laid-out items
@@ -115,7 +115,7 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 			_index.Bounds = new Rect(0,0, extent.Width, extent.Height);
 			foreach (var container in itemsControl.Items.Cast<IVirtualChild>())
 			{
-				var bounds = container.Bounds;
+				var bounds = container.GalleryBounds;
 				if (bounds.Width > 0 && bounds.Height > 0)
 				{
 					_index.Insert(container, bounds);
@@ -197,11 +197,11 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 
 							if (child.DataContext is IVirtualChild item)
 							{
-								child.Measure(item.Bounds.Size);
+								child.Measure(item.GalleryBounds.Size);
 								// Raised on every measure pass for every item in range, not only
 								// for newly realized ones, so the handler may run many times for
 								// one item.
-								item.ImageScreenVisibleCommand?.Execute();
+								item.AppearInVisibleRange();
 							}
 						}
 					}
@@ -236,7 +236,7 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 					{
 						if (itemIndex < minDesiredGenerated || itemIndex > maxDesiredGenerated)
 						{
-							(itemsControl.Items[itemIndex] as IVirtualChild)?.ImageScreenHidedCommand?.Execute();
+							(itemsControl.Items[itemIndex] as IVirtualChild)?.DisappearFromVisibleRange();
 							generator.Recycle(childGeneratorPos, 1);
 							cleaned++;
 						}
@@ -290,7 +290,7 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 			{
 				if (child?.DataContext is IVirtualChild item)
 				{
-					child.Arrange(item.Bounds);
+					child.Arrange(item.GalleryBounds);
 				}
 			}
 			return finalSize;
@@ -339,8 +339,8 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 		{
 			if (item is IVirtualChild child)
 			{
-				var topLeft = child.Bounds.TopLeft;
-				var bottomRight = child.Bounds.BottomRight;
+				var topLeft = child.GalleryBounds.TopLeft;
+				var bottomRight = child.GalleryBounds.BottomRight;
 				var scroll = false;
 				var offset = new Point(HorizontalOffset, VerticalOffset);
 				if (topLeft.X < HorizontalOffset)

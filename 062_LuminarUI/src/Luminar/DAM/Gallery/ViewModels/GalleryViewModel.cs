@@ -666,6 +666,7 @@ namespace Luminar.DAM.Gallery.ViewModels
                 ImagesRows.Clear();
                 ImagesRows.AddRange(args.Rows);
                 actionUpdate?.Invoke(args, isScrollToSelected);
+                RaisePropertyChanged(nameof(HasItems));
                 Navigation.SetRowsOffsets(rowsOffsets);
                 HeaderViewModel.UpdateImagesStatistic(Images.Count, Images.MinImageDate, Images.MaxImageDate);
                 // While ImagesOnCurrentImageChanged is running, the selection is left alone so

@@ -1,5 +1,8 @@
 using Luminar.DAM.Gallery.ViewModels;
+using System;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Luminar.DAM.Gallery.Views
 {
@@ -27,6 +30,61 @@ namespace Luminar.DAM.Gallery.Views
             InitializeComponent();
 
             this.DataContext = viewModel;
+        }
+        #endregion
+
+        #region Private Methods
+        private GalleryViewModel _viewModel;
+        private VirtualCanvas.VirtualCanvas _canvas;
+
+        /// <summary>
+        /// The gallery's width is the sizes view model's to lay out; a layout moves the images, so
+        /// the canvas measures them again; the view model scrolls the selected image into view.
+        /// </summary>
+        private void OnGalleryDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (_viewModel != null)
+            {
+                _viewModel.Sizes.SizesRecalculated -= OnSizesRecalculated;
+                _viewModel.ScrollIntoViewSelectItem = null;
+            }
+            _viewModel = e.NewValue as GalleryViewModel;
+            if (_viewModel != null)
+            {
+                _viewModel.Sizes.SizesRecalculated += OnSizesRecalculated;
+                _viewModel.ScrollIntoViewSelectItem = ScrollIntoViewSelectedItem;
+                if (_canvas != null)
+                {
+                    _viewModel.Sizes.GalleryWidth = _canvas.ActualWidth;
+                }
+            }
+        }
+
+        private void OnGalleryCanvasSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            _canvas = (VirtualCanvas.VirtualCanvas)sender;
+            if (_viewModel != null)
+            {
+                _viewModel.Sizes.GalleryWidth = e.NewSize.Width;
+            }
+        }
+
+        private void OnSizesRecalculated(SizesRecalculatedArgs args)
+        {
+            Dispatcher.BeginInvoke(new Action(() => _canvas?.InvalidateMeasure()));
+        }
+
+        private void ScrollIntoViewSelectedItem()
+        {
+            Dispatcher.BeginInvoke(new Action(() => _canvas?.ScrollIntoView(_viewModel?.Navigation.SelectedImage)));
+        }
+
+        /// <summary>
+        /// A click in the gallery gives it the keyboard, so that Enter opens the selected image.
+        /// </summary>
+        private void OnGalleryItemsMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            GalleryItems.Focus();
         }
         #endregion
     }

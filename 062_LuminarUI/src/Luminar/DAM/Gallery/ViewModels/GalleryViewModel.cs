@@ -670,8 +670,10 @@ namespace Luminar.DAM.Gallery.ViewModels
                 Navigation.SetRowsOffsets(rowsOffsets);
                 HeaderViewModel.UpdateImagesStatistic(Images.Count, Images.MinImageDate, Images.MaxImageDate);
                 // While ImagesOnCurrentImageChanged is running, the selection is left alone so
-                // that setting the current item here does not fight the change in progress.
-                if (!_isImageChanging)
+                // that setting the current item here does not fight the change in progress. A
+                // layout alone (the gallery resized or zoomed: a snapshot that adds nothing) keeps
+                // the selection as it is.
+                if (!_isImageChanging && (args.UpdateMode != ImagesUpdateModeEnum.Snapshot || args.AddImages.Count > 0))
                 {
                     SelectImage();
                 }

@@ -5,6 +5,7 @@ using Common.Core.Interfaces;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.LicenseEvents;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Events.WebEvents;
 using Common.Infrastructure.Interfaces;
@@ -25,7 +26,7 @@ namespace Luminar5.UI.Models
     /// factory, the image strip, the web pages shown over the content, the licence screens shown
     /// before the first activated view, and closing.
     /// </summary>
-    public class L5NavigationModel : INavigationModel
+    public class L5NavigationModel : INavigationModel, IAccountNavigationModel
     {
         private readonly L5NavigationFactory _navigationFactory;
         private readonly IEventAggregator _eventAggregator;
@@ -120,6 +121,26 @@ namespace Luminar5.UI.Models
         {
             NavigationManager.Instance.NavigateToModuleAsync(NavigationToViewEnum.SingleImageEdit).DontAwait();
             _tcs?.TrySetResult(true);
+        }
+
+        /// <summary>
+        /// A signed-in user's activation is handed to the licence checker; once it is activated,
+        /// a start that waits behind a licence screen goes on to the first view.
+        /// </summary>
+        public async Task UpdateActivation(string userDataJson)
+        {
+            await _licenseChecker.OnActivationResultAsync(userDataJson).FreeContext();
+            _eventAggregator.GetEvent<TrialChanged>().Publish();
+
+            if (_licenseChecker.IsActivated)
+            {
+                _dispatcher.Invoke(SetFirstActivatedView);
+            }
+        }
+
+        public Task ShowSubscriptionOverdueViewAsync()
+        {
+            return NavigationManager.Instance.NavigateToModuleAsync(NavigationToViewEnum.SubscriptionOverdue);
         }
 
         public void ChangePanelVisibilityOnModuleChanged()

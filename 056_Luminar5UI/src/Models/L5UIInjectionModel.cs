@@ -142,6 +142,8 @@ namespace Luminar5.UI.Models
       container.RegisterSingleton<ITemplatesButtonsFactory, TemplatesButtonsFactory>();
 
       container.RegisterSingleton<INavigationModel, L5NavigationModel>();
+      container.RegisterFactory<IAccountNavigationModel>(c => (IAccountNavigationModel)c.Resolve<INavigationModel>());
+      container.RegisterSingleton<ISmartSearchModel, Luminar5.UI.Models.Search.SmartSearchModel>();
 
       container.RegisterSingleton<L5EraseModel>();
       container.RegisterSingleton<PickerModel>();

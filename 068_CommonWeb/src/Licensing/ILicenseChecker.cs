@@ -127,5 +127,10 @@ namespace Common.Web.Licensing
         Task OnFirstTrialAsync();
 
         Task UpdateUserExtensionsLicenseDataAsync();
+
+        /// <summary>
+        /// Takes in the activation that the account page hands back for a signed-in user.
+        /// </summary>
+        Task OnActivationResultAsync(string userDataJson);
     }
 }

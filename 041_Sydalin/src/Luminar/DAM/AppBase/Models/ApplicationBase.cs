@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -8,7 +9,9 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces.Migration;
 using Common.Infrastructure.Logics.Loggers;
+using Common.Plugin;
 using Common.Settings.Application;
+using Common.Settings.Trace;
 using Common.UI.Helpers;
 using Common.Web.Helpers.Hardware;
 using Luminar.DAM.Helpers;
@@ -101,6 +104,9 @@ public abstract class ApplicationBase : Application
                 EventAggregator = EventContainer.EventInstance.EventAggregator,
                 Dispatcher = new ApplicationDispatcher(Dispatcher),
                 WindowHelper = WindowHelper,
+                ArgsProvider = new ArgumentsProvider(Environment.GetCommandLineArgs().Skip(1).ToList(), ResourceAssembly.GetName().Name.ToLowerInvariant() + "://"),
+                DebugSettings = new DebugSettingsProvider(),
+                PluginHelper = PluginHelper.Instance,
             });
             IOContainer.Instance = container;
 

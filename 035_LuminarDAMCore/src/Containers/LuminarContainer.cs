@@ -178,7 +178,11 @@ namespace Luminar.DAM.Core.Containers
 
         public ILostEditsManger LostEditsManger { get; private set; }
 
-        public IFlipRotateImageService FlipRotateImageService { get; private set; }
+        /// <summary>
+        /// The editor's flip and rotate of an open document: resolved when it is asked for, since
+        /// it works over a document, and none is open while the catalogue opens.
+        /// </summary>
+        public IFlipRotateImageService FlipRotateImageService => IOContainer.Instance.Resolve<IFlipRotateImageService>();
 
         public ITaskManager TaskManager { get; protected set; }
 
@@ -264,8 +268,6 @@ namespace Luminar.DAM.Core.Containers
                                        LostEditsManger = IOContainer.Instance.Resolve<ILostEditsManger>();
                                        AdjustmentManager = IOContainer.Instance.Resolve<IAdjustmentManager>();
                                        ImportForQuickEditsManager = IOContainer.Instance.Resolve<ImportForQuickEditsManager>();
-
-                                       FlipRotateImageService = IOContainer.Instance.Resolve<IFlipRotateImageService>();
                                    });
 
             DAMCacheManager cacheManager = new DAMCacheManager(_pathsProvider, catalogPathsProvider, filtersPreview, _fileSystemApi, _imageComposerStorage);

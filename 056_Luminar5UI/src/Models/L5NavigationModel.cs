@@ -115,10 +115,18 @@ namespace Luminar5.UI.Models
 
         /// <summary>
         /// Opens the editor's image view (the right panel shows the library, edit or presets panel
-        /// kept in the settings) and releases a start that waits behind a licence screen.
+        /// kept in the settings) and releases a start that waits behind a licence screen. While
+        /// that screen waits, only a licence that lets the program be used (activated, a trial, an
+        /// overdue subscription's grace) goes on past it: the start's own call does not.
         /// </summary>
         public void SetFirstActivatedView()
         {
+            if (_tcs is { Task.IsCompleted: false } && !_licenseChecker.IsActivated && !_licenseChecker.IsTrial
+                && !_licenseChecker.IsExistOverdueSubscription)
+            {
+                return;
+            }
+
             NavigationManager.Instance.NavigateToModuleAsync(NavigationToViewEnum.SingleImageEdit).DontAwait();
             _tcs?.TrySetResult(true);
         }

@@ -30,6 +30,7 @@ public abstract class LayersPanelNavigationModel : ILayersPanelNavigationModel
     public LayersPanelNavigationModel(IEventAggregator eventAggregator)
     {
         _eventAggregator = eventAggregator;
+        Init();
     }
 
     /// <summary>

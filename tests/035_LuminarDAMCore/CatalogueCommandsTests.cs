@@ -2,12 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Plugin;
+using Common.Infrastructure.Interfaces.Managers;
+using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
+using Luminar.Core.Logics.Modes;
+using Luminar.DAM.Core.DAMEvents;
+using Luminar.DAM.Core.Documents;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Settings;
+using Luminar.DAM.Infrastructure.Interfaces;
 using Common.Web.Licensing;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Managers;
@@ -19,6 +29,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces;
 using Common.Settings.Application;
 using Moq;
+using Prism.Events;
 using Unity;
 using Xunit;
 
@@ -31,6 +42,9 @@ namespace Tests.LuminarDAMCore
     public class CatalogueCommandsTests : IDisposable
     {
         private readonly string _root = Directory.CreateTempSubdirectory("catalogue-commands-").FullName;
+        private readonly Mock<IImageComposerCreator> _composers = new Mock<IImageComposerCreator>();
+        private readonly Mock<INavigationManager> _navigation = new Mock<INavigationManager>();
+        private readonly FilesCommandManager _files = new LuminarFilesCommandManager(null);
 
         public void Dispose() => Directory.Delete(_root, true);
 
@@ -63,10 +77,12 @@ namespace Tests.LuminarDAMCore
         {
             var catalogue = await CatalogueFixture.OpenAsync(_root);
             var commands = new DAMCommandMediatorContainer();
-            IOContainer.Instance.RegisterInstance<IDAMCommandMediatorContainer>(commands);
+            IOContainer.Instance.RegisterInstance<IDAMCommandMediatorContainer>(commands)
+                .RegisterInstance(Mock.Of<ICommonCommandMediatorContainer>(x => x.FilesCommands == _files));
             var main = new Main(catalogue);
             var gallery = new GalleryManager();
-            _ = new DAMMediatorCommandManager(main, new OpenImagesModel(main, gallery, Mock.Of<INavigationManager>(), Mock.Of<IDialogCreator>()), Mock.Of<IDialogCreator>());
+            _ = new DAMMediatorCommandManager(main, new OpenImagesModel(main, gallery, _navigation.Object, Mock.Of<IDialogCreator>()), Mock.Of<IDialogCreator>(),
+                new DAMLoader(main, _composers.Object, gallery));
             return (catalogue, gallery, commands);
         }
 
@@ -111,6 +127,30 @@ namespace Tests.LuminarDAMCore
             Assert.Equal(new[] { "a.png", "b.png" }, catalogue.Folder(folder).Images.Select(x => Path.GetFileName(x.GetImagePath())).OrderBy(x => x));
             var model = new OpenImagesModel(new Main(catalogue), gallery, Mock.Of<INavigationManager>(), Mock.Of<IDialogCreator>());
             Assert.Empty(await model.OpenImagesAsync(new[] { Path.Combine(_root, "none.png") }));
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
+        public async Task Open_BuildsTheSelectedImagesComposer_ShowsTheEditor_AndKeepsTheImageForTheNextStart()
+        {
+            var (catalogue, gallery, _) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Edit", "a.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+            var image = catalogue.Image(Path.Combine(folder, "a.png"));
+            var selected = new List<IDAMImageModel>();
+            var selection = EventContainer.EventInstance.EventAggregator.GetEvent<SelectedImageModelChanged>();
+            var token = selection.Subscribe(x => selected.Add(x.SelectedModel), ThreadOption.PublisherThread, true, x => x.SelectedModel == image);
+
+            _files.Open.Execute();
+            _navigation.Verify(x => x.NavigateToModuleAsync(It.IsAny<NavigationToViewEnum>()), Times.Never);
+            gallery.SelectImage(image);
+            _files.Open.Execute();
+
+            selection.Unsubscribe(token);
+            Assert.Equal(new[] { image }, selected);
+            _composers.Verify(x => x.CreateImageComposer(image, It.IsAny<IDAMCatalogPathsProvider>(), It.IsAny<Common.Core.Interfaces.ICacheManager>(), It.IsAny<CancellationToken>(), false), Times.Once);
+            _navigation.Verify(x => x.NavigateToModuleAsync(NavigationToViewEnum.Develop), Times.Once);
+            Assert.Equal(image.Guid, SettingsProvider.DAMSettings.SelectedDocumentGuid);
             await catalogue.CloseAsync();
         }
 

@@ -57,6 +57,23 @@ public class DAMLoader
     }
 
     /// <summary>
+    /// Opens the gallery's selected image, which is kept as the image to open at the next start;
+    /// false when no image is selected.
+    /// </summary>
+    public bool LoadSelectedImage()
+    {
+        var model = _galleryManager.CurrentSelectedModel;
+        if (model == null)
+        {
+            return false;
+        }
+
+        SettingsProvider.DAMSettings.SelectedDocumentGuid = model.Guid;
+        Load(model, false);
+        return true;
+    }
+
+    /// <summary>
     /// Drops the image's current step (its previous one becomes current) and opens it again;
     /// false when the image has no step before the current one.
     /// </summary>

@@ -10,6 +10,9 @@ using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Core.DAMEvents;
+using Luminar.DAM.Core.DataModels;
+using Common.Infrastructure.Logics;
 
 namespace Luminar.DAM.Core.Managers
 {
@@ -120,9 +123,22 @@ namespace Luminar.DAM.Core.Managers
             SelectGalleryTutorialImage?.Invoke(tutorialId);
         }
 
+        /// <summary>
+        /// The image becomes the gallery's current image and its container's selected one; another
+        /// image than the current one is announced through SelectedImageModelChanged.
+        /// </summary>
         public void SelectImage(IDAMImageModel model, IPreviewImage previewImage = null, bool ignoreDelay = false)
         {
+            var isChanged = !Equals(CurrentSelectedModel, model);
             CurrentSelectedModel = model;
+            if (_currentContainer?.Storage != null)
+            {
+                _currentContainer.Storage.SelectedModel = model;
+            }
+            if (isChanged)
+            {
+                EventContainer.EventInstance.EventAggregator.GetEvent<SelectedImageModelChanged>().Publish(new SelectedImageChangedParameters(model, _currentContainer));
+            }
         }
 
         public List<IDAMImageModel> GetMultiselectedImageModels()

@@ -4,6 +4,7 @@ using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Mediators;
 using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Documents;
 using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Managers;
 using Common.Infrastructure.ApplicationEnvironment;
@@ -14,19 +15,22 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// <summary>
     /// Handles the catalogue's undo and redo (its operation history) and its file commands: images
     /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
-    /// and the gallery's selection commands on the current catalogue's gallery.
+    /// the gallery's selection commands on the current catalogue's gallery; and the file command
+    /// Open, which opens the gallery's selected image in the editor.
     /// </summary>
     public class DAMMediatorCommandManager
     {
         private readonly MainContainer _container;
         private readonly OpenImagesModel _openImagesModel;
         private readonly IDialogCreator _dialogCreator;
+        private readonly DAMLoader _loader;
 
-        public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator)
+        public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator, DAMLoader loader)
         {
             _container = container;
             _openImagesModel = openImagesModel;
             _dialogCreator = dialogCreator;
+            _loader = loader;
 
             IDAMCommandMediatorContainer mediator = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>();
             mediator.DamHistoryCommands.Undo.ActionExecute = () => _container.Current.OperationManager.Undo();
@@ -42,6 +46,15 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.GalleryCommands.NavigateToNextImage.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectNext();
             mediator.GalleryCommands.NavigateToUpperImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectUpperImage();
             mediator.GalleryCommands.NavigateToLowerImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectLowerImage();
+            CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands.Open.ActionExecute = OpenSelectedImage;
+        }
+
+        private void OpenSelectedImage()
+        {
+            if (_loader.LoadSelectedImage())
+            {
+                _openImagesModel.NavigateToDevelop();
+            }
         }
 
         private void OpenImagesExecute()

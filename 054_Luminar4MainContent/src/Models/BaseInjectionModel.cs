@@ -252,6 +252,12 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterFactory<ICurrentInstrumentStorage>(c => c.Resolve<IInstrumentCollapser>())
             .RegisterSingleton<IPresetSerializer, PresetSerializer>()
             .RegisterSingleton<IPresetSaver, PresetSaver>()
+            // The editor's command mediator container: the menus, shortcuts and bars reach its
+            // command groups through CommandMediatorContainer.GetMediator.
+            .RegisterSingleton<Luminar.Core.Containers.LuminarContainer>()
+            .RegisterSingleton<ITaskManager, TaskManager>()
+            .RegisterSingleton<Common.Core.Interfaces.History.IHistoryStepNamesProvider, HistoryStepNamesProvider>()
+            .RegisterSingleton<ICommonCommandMediatorContainer, Luminar.Core.Logics.LuminarCommandMediatorContainer>()
             .RegisterSingleton<IMiplCoreMigrator, MiplMigrator>()
             .RegisterSingleton<INonAccessibleImageMenuItems, Luminar.DAM.Gallery.MenuItems.Image.NonAccessibleImageMenuItems>()
             .RegisterSingleton<TopMenuViewModel>()

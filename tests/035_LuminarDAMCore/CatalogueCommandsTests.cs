@@ -36,7 +36,7 @@ using Xunit;
 namespace Tests.LuminarDAMCore
 {
     /// <summary>
-    /// The catalogue's undo and redo and the opening of image files, through the command manager
+    /// The catalogue's undo and redo and the opening of image files and folders, through the command manager
     /// that handles them, over a catalogue made in the test.
     /// </summary>
     public class CatalogueCommandsTests : IDisposable
@@ -55,7 +55,7 @@ namespace Tests.LuminarDAMCore
                 var container = new Catalogue(this, catalogue);
                 foreach (var (name, value) in new (string, object)[] { (nameof(LuminarContainer.OperationManager), catalogue.Operations),
                              (nameof(LuminarContainer.ImportManager), catalogue.Import), (nameof(LuminarContainer.DBManager), catalogue.DB),
-                             (nameof(LuminarContainer.BlackListManager), catalogue.BlackList) })
+                             (nameof(LuminarContainer.BlackListManager), catalogue.BlackList), (nameof(LuminarContainer.FolderImporter), catalogue.Importer) })
                 {
                     typeof(LuminarContainer).GetProperty(name).SetValue(container, value);
                 }
@@ -127,6 +127,19 @@ namespace Tests.LuminarDAMCore
             Assert.Equal(new[] { "a.png", "b.png" }, catalogue.Folder(folder).Images.Select(x => Path.GetFileName(x.GetImagePath())).OrderBy(x => x));
             var model = new OpenImagesModel(new Main(catalogue), gallery, Mock.Of<INavigationManager>(), Mock.Of<IDialogCreator>());
             Assert.Empty(await model.OpenImagesAsync(new[] { Path.Combine(_root, "none.png") }));
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
+        public async Task ADraggedFolder_IsAddedToTheCatalogue_WithItsImages()
+        {
+            var (catalogue, _, commands) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Dropped", "a.png", "b.png");
+
+            commands.DamFilesCommands.OpenDraggedImages.Execute(new List<string> { folder });
+
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Folder(folder)?.Images.Count() == 2);
+            Assert.Same(catalogue.Nodes.RootFolder, catalogue.Folder(folder).Parent);
             await catalogue.CloseAsync();
         }
 

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Common.Files.Helpers;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces.Dialogs;
@@ -16,7 +18,9 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// Handles the catalogue's undo and redo (its operation history) and its file commands: images
     /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
     /// the gallery's selection commands on the current catalogue's gallery; and the file command
-    /// Open, which opens the gallery's selected image in the editor.
+    /// Open, which opens the gallery's selected image in the editor; the folder commands add a folder
+    /// (chosen, given or dragged in) to the current catalogue through its folder importer, or find a
+    /// missing one again.
     /// </summary>
     public class DAMMediatorCommandManager
     {
@@ -24,6 +28,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
         private readonly OpenImagesModel _openImagesModel;
         private readonly IDialogCreator _dialogCreator;
         private readonly DAMLoader _loader;
+        private readonly NodeCommandManager _nodeCommands;
 
         public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator, DAMLoader loader)
         {
@@ -33,12 +38,16 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _loader = loader;
 
             IDAMCommandMediatorContainer mediator = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>();
+            _nodeCommands = mediator.NodeCommands;
             mediator.DamHistoryCommands.Undo.ActionExecute = () => _container.Current.OperationManager.Undo();
             mediator.DamHistoryCommands.Undo.FunctionCanExecute = () => _container.Current?.OperationManager?.CanUndo() == true;
             mediator.DamHistoryCommands.Redo.ActionExecute = () => _container.Current.OperationManager.Redo();
             mediator.DamHistoryCommands.Redo.FunctionCanExecute = () => _container.Current?.OperationManager?.CanRedo() == true;
             mediator.DamFilesCommands.OpenImages.ActionExecute = OpenImagesExecute;
             mediator.DamFilesCommands.OpenDraggedImages.ActionExecute = OpenImages;
+            mediator.NodeCommands.AddRefFolder.ActionExecute = parent => _container.Current?.FolderImporter.AddNewFolderWithDialog(parent);
+            mediator.NodeCommands.AddRefFolderByPath.ActionExecute = path => _container.Current?.FolderImporter.AddNewRefFolder(path, null);
+            mediator.NodeCommands.LocateFolder.ActionExecute = folder => _container.Current?.FolderImporter.LocateFolderWithDialog(folder);
             mediator.DamFilesCommands.OpenCatalogFromHistory.ActionExecute = path => _container.Current.CatalogOperationsManager.OpenCatalogAsync(path).DontAwait();
             mediator.GalleryCommands.SelectAll.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectAll();
             mediator.GalleryCommands.DeselectAll.ActionExecute = () => _container.Current?.GalleryImagesCollection?.DeselectAll();
@@ -66,8 +75,15 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             }
         }
 
+        /// <summary>
+        /// The files come in as images; a folder among them (dragged in) is added with its images.
+        /// </summary>
         private void OpenImages(List<string> paths)
         {
+            foreach (string folder in paths.Where(Directory.Exists))
+            {
+                _nodeCommands.AddRefFolderByPath.Execute(folder);
+            }
             _openImagesModel.OpenImagesAsync(paths).DontAwait();
         }
     }

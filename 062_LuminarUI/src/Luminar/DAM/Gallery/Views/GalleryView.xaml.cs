@@ -1,5 +1,6 @@
 using Luminar.DAM.Gallery.ViewModels;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -77,6 +78,17 @@ namespace Luminar.DAM.Gallery.Views
         private void ScrollIntoViewSelectedItem()
         {
             Dispatcher.BeginInvoke(new Action(() => _canvas?.ScrollIntoView(_viewModel?.Navigation.SelectedImage)));
+        }
+
+        /// <summary>
+        /// The files and folders dropped from outside go to the view model's dragged images command.
+        /// </summary>
+        private void OnGalleryDrop(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetData(DataFormats.FileDrop) is string[] paths)
+            {
+                _viewModel?.OpenDraggedImagesCommand.Execute(paths.ToList());
+            }
         }
 
         /// <summary>

@@ -70,6 +70,18 @@ namespace Luminar.DAM.Core.Managers
         public void SelectLowerImage() => LowerImageSelected?.Invoke();
 
         /// <summary>
+        /// Asks the gallery to move to the image after or before the current one, and to select
+        /// all its images or none.
+        /// </summary>
+        public void SelectNextImage() => NextImageSelected?.Invoke();
+
+        public void SelectPreviousImage() => PreviousImageSelected?.Invoke();
+
+        public void SelectAllImages() => AllImagesSelected?.Invoke();
+
+        public void DeselectAllImages() => AllImagesDeselected?.Invoke();
+
+        /// <summary>
         /// The preview size that suits the gallery's thumbnail height.
         /// </summary>
         public PreviewSizeEnum PreferredPreviewSize { get; private set; } = PreviewSizeEnum.Size300;

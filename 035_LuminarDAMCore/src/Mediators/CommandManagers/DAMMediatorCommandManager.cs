@@ -15,7 +15,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// <summary>
     /// Handles the catalogue's undo and redo (its operation history) and its file commands: images
     /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
-    /// the gallery's selection commands on the current catalogue's gallery; and the file command
+    /// the gallery's moves and selection commands, which the gallery carries out through GalleryManager; and the file command
     /// Open, which opens the gallery's selected image in the editor.
     /// </summary>
     public class DAMMediatorCommandManager
@@ -40,10 +40,11 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.DamFilesCommands.OpenImages.ActionExecute = OpenImagesExecute;
             mediator.DamFilesCommands.OpenDraggedImages.ActionExecute = OpenImages;
             mediator.DamFilesCommands.OpenCatalogFromHistory.ActionExecute = path => _container.Current.CatalogOperationsManager.OpenCatalogAsync(path).DontAwait();
-            mediator.GalleryCommands.SelectAll.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectAll();
-            mediator.GalleryCommands.DeselectAll.ActionExecute = () => _container.Current?.GalleryImagesCollection?.DeselectAll();
-            mediator.GalleryCommands.NavigateToPreviousImage.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectPrevious();
-            mediator.GalleryCommands.NavigateToNextImage.ActionExecute = () => _container.Current?.GalleryImagesCollection?.SelectNext();
+            // The gallery carries out its moves and selections on the images it shows (GalleryViewModel).
+            mediator.GalleryCommands.SelectAll.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectAllImages();
+            mediator.GalleryCommands.DeselectAll.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().DeselectAllImages();
+            mediator.GalleryCommands.NavigateToPreviousImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectPreviousImage();
+            mediator.GalleryCommands.NavigateToNextImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectNextImage();
             mediator.GalleryCommands.NavigateToUpperImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectUpperImage();
             mediator.GalleryCommands.NavigateToLowerImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectLowerImage();
             CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands.Open.ActionExecute = OpenSelectedImage;

@@ -1,9 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Media;
 using Common.UI.Helpers;
 using Luminar.DAM.AppBase.Interfaces;
+using Luminar.DAM.AppBase.ViewModels;
+using Luminar.DAM.ViewModels;
 
 namespace Luminar.DAM.AppBase.Models;
 
@@ -22,6 +25,7 @@ public abstract class MainWindowBase : Window
         windowHelper.Attach(this);
         windowHelper.SystemAccentColorChanged += OnSystemAccentColorChanged;
         SourceInitialized += OnSourceInitialized;
+        AttachShortcuts();
     }
 
     public IMainWindowViewModelBase ViewModel { get; }
@@ -48,6 +52,28 @@ public abstract class MainWindowBase : Window
         WindowStartupLocation = WindowStartupLocation.Manual;
         Left = workArea.Left + (workArea.Width - width) / 2;
         Top = workArea.Top + (workArea.Height - height) / 2;
+    }
+
+    /// <summary>
+    /// The view model's shortcuts see the keys before the focused element does (the arrows move in
+    /// the gallery; space, backslash and Alt); Ctrl+A and Ctrl+D select all the gallery's images or
+    /// none. The commands are bound by name, since the shortcuts replace them when they are set up.
+    /// </summary>
+    private void AttachShortcuts()
+    {
+        if ((ViewModel as MainWindowViewModelBase)?.ShortcutsViewModel is not ShortcutsViewModel shortcuts)
+        {
+            return;
+        }
+
+        PreviewKeyDown += (_, e) => shortcuts.LastKeyDownChangedCommand?.Execute(e);
+        PreviewKeyUp += (_, e) => shortcuts.LastKeyUpChangedCommand?.Execute(e);
+        foreach (var (key, command) in new[] { (Key.A, nameof(ShortcutsViewModel.SelectAll)), (Key.D, nameof(ShortcutsViewModel.DeselectAll)) })
+        {
+            var binding = new KeyBinding { Gesture = new KeyGesture(key, ModifierKeys.Control) };
+            BindingOperations.SetBinding(binding, InputBinding.CommandProperty, new Binding(command) { Source = shortcuts });
+            InputBindings.Add(binding);
+        }
     }
 
     private void OnSourceInitialized(object sender, EventArgs e)

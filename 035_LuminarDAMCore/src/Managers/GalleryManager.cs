@@ -82,6 +82,22 @@ namespace Luminar.DAM.Core.Managers
         public void DeselectAllImages() => AllImagesDeselected?.Invoke();
 
         /// <summary>
+        /// Asks the gallery to move to the first or last image of the current row or of the
+        /// gallery, or a screen of rows up or down.
+        /// </summary>
+        public void SelectFirstInRowImage() => FirstInRowImageSelected?.Invoke();
+
+        public void SelectLastInRowImage() => LastInRowImageSelected?.Invoke();
+
+        public void SelectFirstImage() => FirstImageSelected?.Invoke();
+
+        public void SelectLastImage() => LastImageSelected?.Invoke();
+
+        public void SelectPageUpImage() => PageUpImageSelected?.Invoke();
+
+        public void SelectPageDownImage() => PageDownImageSelected?.Invoke();
+
+        /// <summary>
         /// The preview size that suits the gallery's thumbnail height.
         /// </summary>
         public PreviewSizeEnum PreferredPreviewSize { get; private set; } = PreviewSizeEnum.Size300;

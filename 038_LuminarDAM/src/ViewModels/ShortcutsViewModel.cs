@@ -11,6 +11,8 @@ using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.MVVM;
 using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Managers;
+using Unity;
 using Common.Native;
 using Common.UI.Events.KeyDownEvents;
 using Common.Infrastructure.Mediators.Abstract;
@@ -32,7 +34,7 @@ using Common.Infrastructure.Interfaces.ViewModels;
 namespace Luminar.DAM.ViewModels
 {
     /// <summary>
-    /// Exposes keyboard shortcuts as bindable commands and routes arrow, space, backslash and Alt
+    /// Exposes keyboard shortcuts as bindable commands and routes arrow, Home, End, Page Up, Page Down, space, backslash and Alt
     /// keys. Every command except CloseApp is null until InitShortcuts runs, and becomes null again
     /// whenever BlockShortcuts runs.
     /// </summary>
@@ -511,6 +513,14 @@ namespace Luminar.DAM.ViewModels
                 e.Handled = IsHandled;
                 break;
 
+                case Key.Home:
+                case Key.End:
+                case Key.PageUp:
+                case Key.PageDown:
+                GalleryKeyPressed(e.Key);
+                e.Handled = IsHandled;
+                break;
+
                 // Backslash runs quick compare on both key down and key up. Auto-repeat is
                 // filtered inside QuickCompare.
                 case Key.Oem5:
@@ -655,6 +665,34 @@ namespace Luminar.DAM.ViewModels
             if (command != null && command.CanExecute())
             {
                 command.Execute();
+            }
+        }
+
+        /// <summary>
+        /// Home and End move to the first or last image of the gallery's row, with Ctrl of the
+        /// gallery; Page Up and Page Down move a screen of rows.
+        /// </summary>
+        private void GalleryKeyPressed(Key key)
+        {
+            if (!_isInitialized)
+                return;
+
+            var gallery = IOContainer.Instance.Resolve<GalleryManager>();
+            bool isControl = Keyboard.Modifiers == ModifierKeys.Control;
+            switch (key)
+            {
+                case Key.Home:
+                    if (isControl) gallery.SelectFirstImage(); else gallery.SelectFirstInRowImage();
+                    break;
+                case Key.End:
+                    if (isControl) gallery.SelectLastImage(); else gallery.SelectLastInRowImage();
+                    break;
+                case Key.PageUp:
+                    gallery.SelectPageUpImage();
+                    break;
+                case Key.PageDown:
+                    gallery.SelectPageDownImage();
+                    break;
             }
         }
 

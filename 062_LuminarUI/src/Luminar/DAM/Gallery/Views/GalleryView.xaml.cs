@@ -38,7 +38,8 @@ namespace Luminar.DAM.Gallery.Views
         private VirtualCanvas.VirtualCanvas _canvas;
 
         /// <summary>
-        /// The gallery's width is the sizes view model's to lay out; a layout moves the images, so
+        /// The gallery's width is the sizes view model's to lay out, and its height the page that
+        /// Page Up and Page Down move by; a layout moves the images, so
         /// the canvas measures them again; the view model scrolls the selected image into view.
         /// </summary>
         private void OnGalleryDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -56,6 +57,7 @@ namespace Luminar.DAM.Gallery.Views
                 if (_canvas != null)
                 {
                     _viewModel.Sizes.GalleryWidth = _canvas.ActualWidth;
+                    _viewModel.Sizes.GalleryHeight = _canvas.ActualHeight;
                 }
             }
         }
@@ -66,6 +68,7 @@ namespace Luminar.DAM.Gallery.Views
             if (_viewModel != null)
             {
                 _viewModel.Sizes.GalleryWidth = e.NewSize.Width;
+                _viewModel.Sizes.GalleryHeight = e.NewSize.Height;
             }
         }
 

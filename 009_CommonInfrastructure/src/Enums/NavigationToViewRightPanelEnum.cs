@@ -11,8 +11,10 @@ namespace Common.Infrastructure.Enums
         None,
         Catalog,
         MainView,
-        Edit,
-        DefaultView,
+        // The edit tab is the develop panel: the top toolbar and the main content name it Edit,
+        // the develop panel and its view model Develop.
+        Edit = Develop,
+        DefaultView = 7,
         ToolsView,
         CrossDeviceEditing,
         PresetEditor,

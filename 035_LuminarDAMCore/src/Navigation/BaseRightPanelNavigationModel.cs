@@ -4,7 +4,9 @@ using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Settings;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Events.EventArgs;
 using Common.Infrastructure.Events.Navigation;
+using Common.Infrastructure.Events.PanelsVisibility;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Logics;
@@ -33,6 +35,7 @@ public abstract class BaseRightPanelNavigationModel : IRightPanelNavigationModel
 
     private IView _currentView;
     private NavigationToViewRightPanelEnum _currentPanel;
+    private bool _isVisible = true;
 
     /// <summary>
     /// Occurs when the current view has changed.
@@ -69,6 +72,12 @@ public abstract class BaseRightPanelNavigationModel : IRightPanelNavigationModel
         panelsVisibilityCommands.ShowLibrary.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Library);
         panelsVisibilityCommands.ShowEdit.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Edit);
         panelsVisibilityCommands.ShowPresets.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Presets);
+        // The right panel's show/hide toggle; the main content shows the panel of the current mode.
+        panelsVisibilityCommands.RightPanelVisibilityChange.ActionExecute = () =>
+        {
+            _isVisible = !_isVisible;
+            PublishVisibility();
+        };
     }
 
     /// <summary>
@@ -213,6 +222,10 @@ public abstract class BaseRightPanelNavigationModel : IRightPanelNavigationModel
             RaiseNavigateToDefaultView();
             _eventAggregator.GetEvent<NavigationToModuleRightPanelEvent>().Publish(_currentPanel);
         }
+
+        // The main content shows the panels of the current mode (the library's at start, when the
+        // library gives no view and nothing above is published).
+        PublishVisibility();
     }
 
     /// <summary>
@@ -236,6 +249,12 @@ public abstract class BaseRightPanelNavigationModel : IRightPanelNavigationModel
                 _mediatorContainer?.FilesCommands?.Open?.Execute();
             }
         }
+    }
+
+    private void PublishVisibility()
+    {
+        _eventAggregator.GetEvent<RightPanelVisibilityChanged>().Publish(_isVisible);
+        _eventAggregator.GetEvent<LibraryRightPanelVisibilityChanged>().Publish(new LibraryRightPanelVisibilityArgs(_isVisible, true));
     }
 
     private void RaiseNavigateToDefaultView()

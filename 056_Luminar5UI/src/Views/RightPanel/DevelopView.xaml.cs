@@ -1,7 +1,9 @@
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces;
+using Luminar.RightPanel.ViewModels;
 using Luminar5.Core.Templates.Navigation;
 
 namespace Luminar5.UI.Views.RightPanel;
@@ -28,6 +30,14 @@ public partial class DevelopView : IView
 	private void OnLoaded(object sender, RoutedEventArgs e)
 	{
 		_taskCompletionSource.TrySetResult(true);
+	}
+
+	/// <summary>
+	/// The panel's view model keeps the frame its tabs are shown in.
+	/// </summary>
+	private void OnFrameLoaded(object sender, RoutedEventArgs e)
+	{
+		(DataContext as DevelopViewModelBase)?.LoadedCommand.Execute((Frame)sender);
 	}
 
 	/// <summary>

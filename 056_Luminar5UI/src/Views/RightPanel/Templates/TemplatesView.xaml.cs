@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Common.Infrastructure.Interfaces;
 using Luminar5.Core.Templates.Navigation;
+using Luminar5.UI.ViewModels.RightPanel.Templates;
 
 namespace Luminar5.UI.Views.RightPanel.Templates
 {
@@ -33,5 +34,13 @@ namespace Luminar5.UI.Views.RightPanel.Templates
         }
 
         object IView.DataContext => DataContext;
+
+        /// <summary>
+        /// The panel's view model keeps the frame its tabs are shown in.
+        /// </summary>
+        private void OnFrameLoaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as PresetsTabViewModel)?.LoadedCommand.Execute((Frame)sender);
+        }
     }
 }

@@ -3,6 +3,8 @@ using Luminar.Styles.UserControls;
 using Luminar5.Core.Masking.Models;
 using Luminar5.Core.Masking.Tools;
 using System.Windows.Controls;
+using Luminar5.Core.Templates.Navigation;
+using Luminar5.UI.ViewModels.RightPanel.Masking;
 
 namespace Luminar5.UI.Views.RightPanel.Masking
 {
@@ -27,6 +29,23 @@ namespace Luminar5.UI.Views.RightPanel.Masking
         public MaskListControl()
         {
             InitializeComponent();
+            IsVisibleChanged += OnIsVisibleChanged;
+        }
+
+        /// <summary>
+        /// Shown, the panel opens on the list of mask tools unless a tool's tab was asked for
+        /// (the layer panel's mask mode); hidden, the panel is left.
+        /// </summary>
+        private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (IsVisible && DataContext is MaskingViewModel { CurrentTab: null } viewModel)
+            {
+                viewModel.OnNavigateTo();
+            }
+            else if (!IsVisible)
+            {
+                (DataContext as INavigationItem)?.OnNavigateFrom();
+            }
         }
 
     }

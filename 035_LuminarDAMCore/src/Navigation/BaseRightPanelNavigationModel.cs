@@ -254,7 +254,8 @@ public abstract class BaseRightPanelNavigationModel : IRightPanelNavigationModel
     private void PublishVisibility()
     {
         _eventAggregator.GetEvent<RightPanelVisibilityChanged>().Publish(_isVisible);
-        _eventAggregator.GetEvent<LibraryRightPanelVisibilityChanged>().Publish(new LibraryRightPanelVisibilityArgs(_isVisible, true));
+        _eventAggregator.GetEvent<LibraryRightPanelVisibilityChanged>().Publish(new LibraryRightPanelVisibilityArgs(
+            _isVisible && IsCurrentMode(NavigationToViewRightPanelEnum.Library), true));
     }
 
     private void RaiseNavigateToDefaultView()

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
+using Common.Files.Export;
 using Common.Infrastructure.Common.Collections;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
@@ -10,9 +12,12 @@ using Common.Infrastructure.Interfaces.Plugin;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
+using Common.Settings;
 using Common.Web.Helpers;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces.Managers;
+using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Settings;
@@ -21,6 +26,7 @@ using Luminar.DAM.ImportImagesDialog.Views;
 using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.DAM.PreferencesDialog.ViewModels;
 using Luminar.DAM.PreferencesDialog.Views;
+using Luminar.UI.Interfaces;
 using Prism.Events;
 
 namespace Luminar4.MainContent.Mediators
@@ -82,6 +88,13 @@ namespace Luminar4.MainContent.Mediators
         /// </summary>
         private readonly IPluginHelper _pluginHelper;
 
+        /// <summary>
+        /// Exports the gallery's selected images.
+        /// </summary>
+        private readonly IExportDialog _exportDialog;
+
+        private readonly GalleryManager _galleryManager;
+
         #endregion
 
         #region Constructors
@@ -99,8 +112,12 @@ namespace Luminar4.MainContent.Mediators
             IDAMPathsProvider pathsProvider,
             IDialogCreator dialogCreator,
             IApplicationInfo applicationInfo,
-            IPluginHelper pluginHelper)
+            IPluginHelper pluginHelper,
+            IExportDialog exportDialog,
+            GalleryManager galleryManager)
         {
+            _exportDialog = exportDialog;
+            _galleryManager = galleryManager;
             _installerSettings = installerSettings;
             _settings = settings;
             _eventAggregator = eventAggregator;
@@ -122,6 +139,16 @@ namespace Luminar4.MainContent.Mediators
             _damMediatorContainer.NodeCommands.ImportImages.ActionExecute = ImportImagesExecute;
             _damMediatorContainer.NodeCommands.ImportImages.FunctionCanExecute = ImportImagesCanExecute;
             _damMediatorContainer.DamFilesCommands.ShowPreferences.ActionExecute = ShowPreferencesExecute;
+
+            // The export and the quick exports of the file commands export the gallery's selected images.
+            FilesCommandManager filesCommands = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands;
+            filesCommands.Export.ActionExecute = () => ExportSelectedImages(ExportParametersType.ExportLuminar);
+            filesCommands.Export.FunctionCanExecute = () => _galleryManager.GetFilteredMultiselectedImageModels().Count > 0;
+            filesCommands.ExportWithPreviousParameters.ActionExecute = () => ExportSelectedImages(ExportParametersType.Parameters);
+            filesCommands.ExportJPEG100.ActionExecute = () => ExportSelectedImages(ExportParametersType.JPEG100);
+            filesCommands.ExportJPEG80.ActionExecute = () => ExportSelectedImages(ExportParametersType.JPEG80);
+            filesCommands.ExportTIFF16.ActionExecute = () => ExportSelectedImages(ExportParametersType.TIFF16);
+            filesCommands.ExportTIFF8.ActionExecute = () => ExportSelectedImages(ExportParametersType.TIFF8);
 
             // Subscriptions to the node manager belong to the catalog that is current at the
             // moment, so they must be dropped before a catalog switch and remade afterwards, or
@@ -224,6 +251,19 @@ namespace Luminar4.MainContent.Mediators
             };
 
             dialog.ShowDialog();
+        }
+
+        /// <summary>
+        /// Exports the gallery's selected images (videos left out) with the parameters of the given
+        /// kind: the previous export's as they were saved, else the saved ones set to the kind.
+        /// </summary>
+        private void ExportSelectedImages(ExportParametersType parametersType)
+        {
+            ExportParameters saved = CommonSettings.Instance.ExportParameters;
+            ExportParameters parameters = parametersType == ExportParametersType.Parameters
+                ? saved?.Clone() ?? new ExportParameters()
+                : ExportParameters.GetParameters(parametersType, saved, default);
+            _exportDialog.ExportSelectedImagesAsync(parametersType, parameters, _galleryManager.GetFilteredMultiselectedImageModels()).DontAwaitLogError();
         }
 
         /// <summary>

@@ -95,16 +95,26 @@ namespace Common.Files.Export
         }
 
         /// <summary>
-        /// The parameters an export of the given kind starts from: the saved ones, or the best
-        /// JPEG for a JPEG100 export.
+        /// The parameters an export of the given kind starts from: the saved ones, or for a quick
+        /// export the saved ones at the image's own size in its format (JPEG at 100 or 80 quality,
+        /// TIFF of 16 or 8 bits).
         /// </summary>
         public static ExportParameters GetParameters(ExportParametersType type, ExportParameters savedParameters, IntSize size)
         {
             var parameters = GetDefaultParameters(savedParameters, size);
-            if (type == ExportParametersType.JPEG100)
+            if (type == ExportParametersType.JPEG100 || type == ExportParametersType.JPEG80)
             {
                 parameters.FileFormat = FileFormats.JPEG;
-                parameters.Quality = 100;
+                parameters.Quality = type == ExportParametersType.JPEG100 ? 100 : 80;
+            }
+            else if (type == ExportParametersType.TIFF16 || type == ExportParametersType.TIFF8)
+            {
+                parameters.FileFormat = FileFormats.TIFF;
+                parameters.ColorDepth = type == ExportParametersType.TIFF16 ? ColorDepths.Bits16 : ColorDepths.Bits8;
+            }
+            if (type is ExportParametersType.JPEG100 or ExportParametersType.JPEG80 or ExportParametersType.TIFF16 or ExportParametersType.TIFF8)
+            {
+                parameters.ResizeType = ResizeTypes.ActualSize;
             }
             return parameters;
         }

@@ -15,12 +15,25 @@ namespace Luminar.Core.Models.Files
             _container = container;
         }
 
+        /// <summary>
+        /// With no editor document current, the handler assigned to the command decides (the
+        /// catalogue's export of its selected images).
+        /// </summary>
+        public override bool CanExecute()
+        {
+            return _container.CurrentImageDocument == null && FunctionCanExecute != null ? FunctionCanExecute() : base.CanExecute();
+        }
+
         public override void Execute()
         {
             // The current document is captured once, so a switch while the dialog is open does not
             // affect this export.
             var document = _container.CurrentImageDocument;
-            if (document != null)
+            if (document == null)
+            {
+                base.Execute();
+            }
+            else
             {
                 var exportDialogView = new ExportDialogView();
                 var exportViewModel = new ExportDialogViewModel(new LuminarExportInformationProvider(document));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Common.Files.Export;
 using Common.Infrastructure.Common.Collections;
@@ -26,7 +27,10 @@ using Luminar.DAM.ImportImagesDialog.Views;
 using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.DAM.PreferencesDialog.ViewModels;
 using Luminar.DAM.PreferencesDialog.Views;
+using Luminar.DAM.Core.Models;
 using Luminar.UI.Interfaces;
+using Luminar.UI.ViewModels.Dialogs;
+using Luminar.UI.Views.Dialogs;
 using Prism.Events;
 
 namespace Luminar4.MainContent.Mediators
@@ -95,6 +99,8 @@ namespace Luminar4.MainContent.Mediators
 
         private readonly GalleryManager _galleryManager;
 
+        private readonly ISignatureImagesService _signatureImagesService;
+
         #endregion
 
         #region Constructors
@@ -114,10 +120,12 @@ namespace Luminar4.MainContent.Mediators
             IApplicationInfo applicationInfo,
             IPluginHelper pluginHelper,
             IExportDialog exportDialog,
-            GalleryManager galleryManager)
+            GalleryManager galleryManager,
+            ISignatureImagesService signatureImagesService)
         {
             _exportDialog = exportDialog;
             _galleryManager = galleryManager;
+            _signatureImagesService = signatureImagesService;
             _installerSettings = installerSettings;
             _settings = settings;
             _eventAggregator = eventAggregator;
@@ -142,7 +150,7 @@ namespace Luminar4.MainContent.Mediators
 
             // The export and the quick exports of the file commands export the gallery's selected images.
             FilesCommandManager filesCommands = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands;
-            filesCommands.Export.ActionExecute = () => ExportSelectedImages(ExportParametersType.ExportLuminar);
+            filesCommands.Export.ActionExecute = ShowExportDialog;
             filesCommands.Export.FunctionCanExecute = () => _galleryManager.GetFilteredMultiselectedImageModels().Count > 0;
             filesCommands.ExportWithPreviousParameters.ActionExecute = () => ExportSelectedImages(ExportParametersType.Parameters);
             filesCommands.ExportJPEG100.ActionExecute = () => ExportSelectedImages(ExportParametersType.JPEG100);
@@ -251,6 +259,27 @@ namespace Luminar4.MainContent.Mediators
             };
 
             dialog.ShowDialog();
+        }
+
+        /// <summary>
+        /// The export dialog for the gallery's selected images (videos left out); they are exported
+        /// with the parameters of its sections once it is confirmed.
+        /// </summary>
+        private void ShowExportDialog()
+        {
+            List<IDAMImageModel> models = _galleryManager.GetFilteredMultiselectedImageModels();
+            IDAMImageModel first = models.FirstOrDefault();
+            var viewModel = new ExportParametersViewModel(first?.Width ?? 0, first?.Height ?? 0, models.Count > 1, _dialogCreator, _signatureImagesService);
+            var dialog = new ExportDialogView
+            {
+                DataContext = viewModel,
+                Owner = Application.Current.MainWindow,
+            };
+
+            if (dialog.ShowDialog() == true)
+            {
+                _exportDialog.ExportSelectedImagesAsync(ExportParametersType.ExportLuminar, viewModel.GetFinalParameters(), models).DontAwaitLogError();
+            }
         }
 
         /// <summary>

@@ -467,6 +467,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<ExportImageService>()
             .RegisterSingleton<IImageWriterWrapper, ImageWriterWrapper>()
             .RegisterSingleton<IWatermarkService, WatermarkService>()
+            .RegisterSingleton<ISignatureImagesService, SignatureImagesService>()
             .RegisterSingleton<IExportService, ExportService>()
             .RegisterSingleton<IPrinterService, PrinterService>()
             ;

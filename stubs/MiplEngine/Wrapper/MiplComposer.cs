@@ -1,7 +1,8 @@
 // Stand-in for the engine wrapper's composer (part of the image engine's wrapper, not rebuilt): it
 // opens the image through the stand-in engine, keeps in memory what is set (layers and their order, edits,
 // stored states, masks, crop, context, colour profile, locked tools) and gives it back. It renders
-// nothing, finds no objects and loads no ML framework.
+// no effect (an export is the top image layer, cut and scaled), finds no objects and loads no ML
+// framework.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -332,8 +333,41 @@ namespace MiplWrapper
 
         public override void GenerateDataForPartialImage(string layerId, IntSize size, IntPoint imageCenter) { }
 
-        public override void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource tokenSource = null) =>
-            RaiseExportStatusChanged(false, "The engine renders nothing.");
+        /// <summary>
+        /// The engine renders no effect: the export is the top image layer as it is, cut to the crop
+        /// and fitted into the size (a render error when no layer's image can be read).
+        /// </summary>
+        public override void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource tokenSource = null)
+        {
+            MiplImageData image = null;
+            MiplLayer top = _layers.LastOrDefault(layer => layer.IsEnabled && File.Exists(layer.ImagePath));
+            if (top != null)
+            {
+                using var reader = new MiplImageReader(new ResultFactory(), null);
+                var result = reader.OpenImage(top.ImagePath, -1).GetData();
+                if (result.LoadResult == MiplReaderErrorCode.IR_OK)
+                {
+                    using (result.Image) image = result.Image.GetImageData();
+                }
+            }
+
+            if (image != null)
+            {
+                var region = new System.Drawing.Rectangle(0, 0, image.Width, image.Height);
+                if (_crop != null && _crop.CropSize.Width > 0 && _crop.CropSize.Height > 0)
+                {
+                    region.Intersect(new System.Drawing.Rectangle(_crop.CropLocation.X, _crop.CropLocation.Y, _crop.CropSize.Width, _crop.CropSize.Height));
+                }
+
+                var scale = size.Width > 0 && size.Height > 0 && region.Width > 0 && region.Height > 0
+                    ? Math.Min((double)size.Width / region.Width, (double)size.Height / region.Height) : 1.0;
+                image = MiplImageProcessor.Scale(image, region, new System.Drawing.Size(Math.Max(1, (int)(region.Width * scale)), Math.Max(1, (int)(region.Height * scale))));
+            }
+
+            RaiseExportRequested(image == null
+                ? new ExportImageInfo(null, WrapRenderResultStatusEnum.RENDER_ERROR, string.Empty)
+                : new ExportImageInfo(new CreatedImageInfo(image), WrapRenderResultStatusEnum.Success, string.Empty));
+        }
 
         public override Dictionary<string, List<IParameter>> GetToolParameters(string layerId, ToolDescription toolDescription)
         {

@@ -78,7 +78,7 @@ namespace Luminar.Core.Containers
 		public IDeserializeSpecific<ILuminarImageDocument> DeserializeSpecific { get; set; }
 
 		[Dependency]
-		public LuminarStorage LuminarStorage { get; protected set; }
+		public LuminarStorage LuminarStorage { get; set; }
 
 		public string GetExtensionFilterForOpenFileDialog()
 		{

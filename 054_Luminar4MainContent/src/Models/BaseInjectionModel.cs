@@ -337,13 +337,6 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterFactory<IWindowHelper>(_ => _windowHelper)
             .RegisterFactory<IEventAggregator>(_ => _eventAggregator)
             .RegisterSingleton<IUIController, UIController>()
-            // The menus, shortcuts and tool bars reach the file, tool and mask commands through the
-            // editor container's command mediator container.
-            .RegisterSingleton<ITaskManager, Common.Core.Managers.TaskManager>()
-            .RegisterSingleton<Common.Core.Interfaces.History.IHistoryStepNamesProvider, Luminar.Core.Providers.HistoryStepNamesProvider>()
-            .RegisterSingleton<Luminar.Core.Containers.LuminarContainer>()
-            .RegisterFactory<ICommonCommandMediatorContainer>(c => new Luminar.Core.Logics.LuminarCommandMediatorContainer(
-                c.Resolve<Luminar.Core.Containers.LuminarContainer>()), FactoryLifetime.Singleton)
             .RegisterSingleton<IRenderManager, RenderManager>()
             .RegisterSingleton<IPanoramaRenderManager, PanoramaRenderManager>()
             .RegisterType<INumberGeneratorService, NumberGeneratorService>()

@@ -92,6 +92,7 @@ namespace Common.Infrastructure.Interfaces
         string CreativeLibrary => "http://localhost:8080/creative-library/";
         string Education => "http://localhost:8080/education/";
         string Membership => "http://localhost:8080/membership/";
+        string PrintingModuleURL => "http://localhost:8080/printing/";
         string CNDistributorBramelinFreeTrialURL => "http://localhost:8080/cn-free-trial/";
 
         /// <summary>

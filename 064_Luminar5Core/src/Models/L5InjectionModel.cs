@@ -166,6 +166,9 @@ internal class L5InjectionModel : IInjectionModel
 		_unityContainer.RegisterSingleton<IEducationWebClient, EducationWebClient>();
 		_unityContainer.RegisterSingleton<IReferralWebClient, ReferralWebClient>();
 		_unityContainer.RegisterSingleton<IMembershipWebClient, MembershipWebClient>();
+		_unityContainer.RegisterSingleton<IOrderPrintsWebClient, OrderPrintsWebClient>();
+		// One order model, so the page reads the ids that the upload stored.
+		_unityContainer.RegisterSingleton<Luminar.DAM.Core.Models.Export.OrderPrintModel>();
 		// Only the file-explorer plug-in gets the plug-in layout reader. Both conditions must
 		// hold, so a plug-in run for any other host falls through to the regular reader. Exactly
 		// one IEditPanelLayoutDeserializer is registered on every path.

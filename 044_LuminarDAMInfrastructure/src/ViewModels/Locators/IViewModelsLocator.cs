@@ -28,5 +28,6 @@ public interface IViewModelsLocator
 	INotifyPropertyChanged GetGenerativeExpandViewModel();
 	INotifyPropertyChanged GetMembershipPageViewModel();
 	INotifyPropertyChanged GetReferralPageViewModel();
+	INotifyPropertyChanged GetOrderPrintsViewModel();
 	INotifyPropertyChanged GetVideoViewModel();
 }

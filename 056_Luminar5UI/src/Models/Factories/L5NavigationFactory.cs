@@ -194,6 +194,9 @@ namespace Luminar5.UI.Models.Factories
                     _genSwap ??= new GenerativeEraseView(_viewModelsLocator.GetGenerativeSwapViewModel());
                     output = _genSwap;
                     break;
+                case NavigationToViewEnum.OrderPrint:
+                    output = new Sydalin.DAM.Gallery.Views.OrderPrintsView(_viewModelsLocator.GetOrderPrintsViewModel());
+                    break;
                 case NavigationToViewEnum.GenerativeExpandView:
                     _genXpand ??= new GenerativeEraseView(_viewModelsLocator.GetGenerativeExpandViewModel());
                     output = _genXpand;

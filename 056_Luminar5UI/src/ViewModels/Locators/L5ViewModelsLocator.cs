@@ -174,6 +174,12 @@ namespace Luminar5.UI.ViewModels.Locators
             return _container.Resolve<ReferralViewModel>();
         }
 
+        /// <inheritdoc />
+        public override INotifyPropertyChanged GetOrderPrintsViewModel()
+        {
+            return _container.Resolve<Luminar.DAM.Gallery.VIewModels.OrderPrintsViewModel>();
+        }
+
         public override INotifyPropertyChanged GetVideoViewModel()
         {
             return _container.Resolve<VideoViewModel>();

@@ -21,5 +21,10 @@ namespace Common.Infrastructure.Enums
         /// </summary>
         NormalThird = 500,
         Low = LowPriority,
+        /// <summary>
+        /// The web pages' preview loads: the default preview before the one of the needed size.
+        /// </summary>
+        Priority2 = NormalPriority,
+        Priority4 = LowPriority,
     }
 }

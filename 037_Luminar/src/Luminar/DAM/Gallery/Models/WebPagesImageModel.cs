@@ -150,6 +150,13 @@ namespace Luminar.DAM.Gallery.Models
 
         public bool CanNavigateToSingleImageView() => false;
 
+        public bool CanNavigateToDevelopView() => false;
+
+        public void NavigateToSingleImage()
+        {
+            //no-op
+        }
+
         public void NavigateToSingleImageDevelopView()
         {
             //no-op
@@ -393,7 +400,8 @@ namespace Luminar.DAM.Gallery.Models
         void IDAMImageModelBehavior.AccessibilityUpdated() { /* no-op */ }
         void IDAMImageModelBehavior.RawJpgTypeChanged(RawJpgType rawJpgType) { /* no-op */ }
         void IDAMImageModelBehavior.RatingUpdated(int rating) { /* no-op */ }
-        void IDAMImageModelBehavior.UpdateImageAttributes() { /* no-op */ }
+        void IDAMImageModelBehavior.UpdateRawJpgAndVirtualCopyAttributes() { /* no-op */ }
+        void IDAMImageModelBehavior.UserAttributesUpdated() { /* no-op */ }
         void IDAMImageModelBehavior.ColorUpdated(ImageColorType imageColorType) { /* no-op */ }
         void IDAMImageModelBehavior.FlagUpdated(ImageFlagType imageFlagType) { /* no-op */ }
 

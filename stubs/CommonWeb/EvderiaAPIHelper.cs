@@ -70,6 +70,20 @@ namespace Common.Web.Helpers
         /// </summary>
         public const string AccountPagesUrl = "http://localhost:8080/account/";
 
+        /// <summary>
+        /// The web pages site's upload progress page (the number of photos, a new or an existing page)
+        /// and a published page, on this machine like the account pages.
+        /// </summary>
+        public string GetUploadWebPageUrl(int imagesCount, bool isExistingSpace)
+        {
+            return $"{AccountPagesUrl}spaces/upload?count={imagesCount}&existing={(isExistingSpace ? "true" : "false")}";
+        }
+
+        public string GetWebPageUrl(string albumId)
+        {
+            return $"{AccountPagesUrl}spaces/{Uri.EscapeDataString(albumId ?? string.Empty)}";
+        }
+
         public string GetAccountLoginUrl()
         {
             return AccountPagesUrl + "login";

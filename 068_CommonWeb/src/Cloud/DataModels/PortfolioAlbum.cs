@@ -13,6 +13,9 @@ namespace Common.Web.Cloud.DataModels
 
         public int ImagesCount { get; set; }
 
+        /// <summary> The album's publishing status, "published" once its web page is out. </summary>
+        public string Status { get; set; } = string.Empty;
+
         public DateTimeOffset CreateAt { get; set; }
     }
 }

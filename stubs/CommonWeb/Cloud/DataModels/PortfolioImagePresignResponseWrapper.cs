@@ -7,5 +7,7 @@ namespace Common.Web.Cloud.DataModels
     /// </summary>
     public class PortfolioImagePresignResponseWrapper
     {
+        /// <summary> One upload address for each image of the request, in its order. </summary>
+        public System.Collections.Generic.List<PortfolioImagePresignResponse> Images { get; set; } = new();
     }
 }

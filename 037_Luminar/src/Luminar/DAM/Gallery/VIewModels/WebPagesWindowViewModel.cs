@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.Core.Tasks;
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.DataModels.Dialogs;
 using Common.Infrastructure.Enums.Dialogs;
 using Common.Core.Interfaces;
@@ -19,6 +20,7 @@ using Common.Web.Licensing;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Models.Export;
 using Luminar.DAM.Core.Settings;
 using Prism.Events;
 
@@ -35,6 +37,21 @@ public class WebPagesWindowViewModel : ObservableItem
     private readonly ILicenseChecker _licenseChecker;
     private readonly IExtensionsManager _extensionsManager;
     private readonly MainContainer _mainContainer;
+    private readonly IPreviewManager _previewManager;
+    private readonly PriorityQueuedTaskProvider _uploadQueuedTasksQueue;
+    private readonly PriorityQueuedTaskProvider _exportQueuedTasksQueue;
+    private readonly INavigationManager _navigationManager;
+    private readonly IDAMSettings _settings;
+    private readonly IDispatcher _dispatcher;
+    private readonly IEventAggregator _eventAggregator;
+    private readonly IWebPagesWebClient _webClient;
+    private readonly ISpecialWebHelper _specialWebHelper;
+    private readonly IInternetConnectionMonitor _connectionMonitor;
+    private readonly EvderiaAPIHelper _evderiaAPIHelper;
+    private readonly TokenProvider _tokenProvider;
+    private readonly WebPagesShareModel _shareModel;
+    private PublishWebPageViewModel _publishViewModel;
+    private UploadWebPageViewModel _uploadViewModel;
 
     private WebPageKind _currentPage;
     private string _name;
@@ -69,6 +86,37 @@ public class WebPagesWindowViewModel : ObservableItem
         _mainContainer = mainContainer;
         _dialogCreator = dialogCreator;
         _extensionsManager = extensionsManager;
+        _previewManager = previewManager;
+        _uploadQueuedTasksQueue = uploadQueuedTasksQueue;
+        _exportQueuedTasksQueue = exportQueuedTasksQueue;
+        _navigationManager = navigationManager;
+        _settings = settings;
+        _dispatcher = dispatcher;
+        _eventAggregator = eventAggregator;
+        _webClient = webClient;
+        _specialWebHelper = specialWebHelper;
+        _connectionMonitor = connectionMonitor;
+        _evderiaAPIHelper = evderiaAPIHelper;
+        _tokenProvider = tokenProvider;
+        _shareModel = new WebPagesShareModel(mainContainer, applicationInfo, imageWriter, composerCreator,
+            composerStorage, toolsLocker, pathsProvider as Luminar.DAM.Infrastructure.Interfaces.IDAMPathsProvider);
+    }
+
+    /// <summary> Asks the window to close (the last photo was removed, or the upload ended). </summary>
+    public event Action CloseRequested;
+
+    /// <summary> The new page's photos, title and publish command. </summary>
+    public PublishWebPageViewModel PublishViewModel
+    {
+        get => _publishViewModel;
+        private set => SetProperty(ref _publishViewModel, value);
+    }
+
+    /// <summary> The upload of the photos and then the published page. </summary>
+    public UploadWebPageViewModel UploadViewModel
+    {
+        get => _uploadViewModel;
+        private set => SetProperty(ref _uploadViewModel, value);
     }
 
     public WebPageKind CurrentPage
@@ -101,10 +149,32 @@ public class WebPagesWindowViewModel : ObservableItem
     public void ShowInfoWebPage(string name)
     {
         Name = name;
+        var publishViewModel = new PublishWebPageViewModel(_images ?? new List<IDAMImageModel>(), _previewManager,
+            _uploadQueuedTasksQueue, _exportQueuedTasksQueue, _navigationManager, _settings, _dispatcher, _eventAggregator, name);
+        // Publishing uploads the photos left on the page, in the page's order, to a new page.
+        publishViewModel.StartUploading += () =>
+        {
+            Name = publishViewModel.PageTitle;
+            StartUpload(publishViewModel.Images.Select(x => x.Image).ToList(), isExistingSpace: false);
+        };
+        publishViewModel.RaiseClosing += () => CloseRequested?.Invoke();
+        PublishViewModel = publishViewModel;
         CurrentPage = WebPageKind.Info;
     }
 
-    public void ShowUploadingWebPage() => CurrentPage = WebPageKind.Upload;
+    public void ShowUploadingWebPage() => StartUpload(_images ?? new List<IDAMImageModel>(), isExistingSpace: true);
+
+    /// <summary>
+    /// Shows the upload page and starts the upload at once, as the page's opening does.
+    /// </summary>
+    private void StartUpload(List<IDAMImageModel> images, bool isExistingSpace)
+    {
+        UploadViewModel = new UploadWebPageViewModel(_albumId, images, _webClient, _shareModel, _specialWebHelper,
+            _mainContainer.Current?.PortfolioManager, _connectionMonitor, _dispatcher, _evderiaAPIHelper, _tokenProvider,
+            isExistingSpace, _dialogCreator, () => CloseRequested?.Invoke());
+        CurrentPage = WebPageKind.Upload;
+        UploadViewModel.ShowCommand.ExecuteAsync().DontAwaitLogError();
+    }
 
     public void ShowPreviewWebPage() => CurrentPage = WebPageKind.Preview;
 

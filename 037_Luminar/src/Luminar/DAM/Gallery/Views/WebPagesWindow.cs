@@ -28,6 +28,7 @@ public class WebPagesWindow : Window
         ShowInTaskbar = false;
 
         _viewModel.PropertyChanged += OnViewModelPropertyChanged;
+        _viewModel.CloseRequested += OnCloseRequested;
         ShowPage();
     }
 
@@ -43,16 +44,20 @@ public class WebPagesWindow : Window
     {
         Content = _viewModel.CurrentPage switch
         {
-            WebPageKind.Upload => new UploadWebPage(),
+            WebPageKind.Upload => new UploadWebPage { DataContext = _viewModel.UploadViewModel },
             WebPageKind.Preview => new PreviewWebPage(),
-            _ => new InfoWebPage()
+            // A new page's photos, title and publish button; before any, its info.
+            _ => _viewModel.PublishViewModel is null ? new InfoWebPage() : new PublishWebPage { DataContext = _viewModel.PublishViewModel }
         };
     }
+
+    private void OnCloseRequested() => Dispatcher.BeginInvoke(new Action(Close));
 
     protected override void OnClosed(EventArgs e)
     {
         // The view model outlives the window (the manager keeps one), so the window lets it go.
         _viewModel.PropertyChanged -= OnViewModelPropertyChanged;
+        _viewModel.CloseRequested -= OnCloseRequested;
         base.OnClosed(e);
         _eventAggregator.GetEvent<ModalWebWindowClosed>().Publish();
     }

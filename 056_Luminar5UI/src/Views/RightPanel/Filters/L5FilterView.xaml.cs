@@ -7,6 +7,7 @@ using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Infrastructure.ViewModels.Instruments;
 using Luminar.RightPanel.ViewModels;
 using Luminar.RightPanel.ViewModels.TabsContent;
+using Luminar.Filters.ViewModels.Base;
 using Luminar.Filters.Views.Filters;
 
 namespace Luminar5.UI.Views.RightPanel.Filters
@@ -34,7 +35,49 @@ namespace Luminar5.UI.Views.RightPanel.Filters
             InitializeComponent();
           
             VisualStateManager.GoToElementState(this, nameof(EnterState), false);
+            FollowCollapsible();
         }
+        #endregion
+
+        #region Expand and collapse
+
+        /// <summary>
+        /// The expander follows the tool's IsCollapsed, and reports each end of an expand or
+        /// collapse back to the tool, which waits for it; a click on the expander asks the tool to
+        /// expand or collapse.
+        /// </summary>
+        private void FollowCollapsible()
+        {
+            if (!(Data is CollapsibleViewModel tool))
+            {
+                return;
+            }
+
+            FilterWrapButton.IsExpanded = !tool.IsCollapsed;
+            tool.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(CollapsibleViewModel.IsCollapsed))
+                {
+                    Dispatcher.BeginInvoke(new Action(() => OnToolCollapsedChanged(tool)));
+                }
+            };
+            FilterWrapButton.Expanded += (s, e) => { if (e.OriginalSource == FilterWrapButton && tool.IsCollapsed) tool.ExpandStartedCommand.Execute(); };
+            FilterWrapButton.Collapsed += (s, e) => { if (e.OriginalSource == FilterWrapButton && !tool.IsCollapsed) tool.CollapseStartedCommand.Execute(); };
+        }
+
+        private void OnToolCollapsedChanged(CollapsibleViewModel tool)
+        {
+            FilterWrapButton.SetCurrentValue(Expander.IsExpandedProperty, !tool.IsCollapsed);
+            if (tool.IsCollapsed)
+            {
+                tool.CollapseFinishedCommand.Execute();
+            }
+            else
+            {
+                tool.ExpandFinishedCommand.Execute();
+            }
+        }
+
         #endregion
 
         #region Public methods

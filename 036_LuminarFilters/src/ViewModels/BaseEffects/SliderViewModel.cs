@@ -1,3 +1,4 @@
+using Common.Core.DataModels.Layers;
 using Common.Filters.Interfaces;
 using Common.Infrastructure.ImageProcessing.Layers;
 using Luminar.Filters.ViewModels.Base;
@@ -89,6 +90,11 @@ namespace Luminar.Filters.ViewModels.BaseEffects
         {
             return _layerInfo == null || _layerInfo == layerInfo;
         }
+
+        /// <summary>
+        /// A slider made for raw layers.
+        /// </summary>
+        public override bool IsRaw => _layerInfo == DefaultLayerInfo.RawLayerInfo;
 
         public override void SetIsVisible(bool isVisible)
         {

@@ -77,6 +77,15 @@ namespace Luminar.Filters.ViewModels.Filters
             // A copy of Items is passed, so the visibility pass walks a snapshot rather than the
             // live collection.
             SetSubItemsVisibility(new List<IFilterItem>(Items));
+            // The items of a section (an expandable group) get the same pass.
+            foreach (var filterItem in Items)
+            {
+                var subItems = filterItem.GetSubItems();
+                if (subItems.Count > 0)
+                {
+                    SetSubItemsVisibility(subItems);
+                }
+            }
         }
 
         /// <exclude />
@@ -142,8 +151,8 @@ namespace Luminar.Filters.ViewModels.Filters
         }
 
         /// <summary>
-        /// Raw image: raw items and margins are always shown, and items that are neither a margin
-        /// nor an effect keep their current visibility.
+        /// Raw image: raw items and margins are always shown, and items that are neither a margin,
+        /// a slider nor an effect keep their current visibility.
         /// </summary>
         private void SetSubItemsVisibilityForRaw(List<IFilterItem> subItems)
         {
@@ -160,6 +169,15 @@ namespace Luminar.Filters.ViewModels.Filters
                 if (filterItem is MarginItemViewModel)
                 {
                     filterItem.SetIsVisible(true);
+                    continue;
+                }
+
+                // A slider for other layers is hidden where a raw slider of the same caption
+                // stands for it.
+                var slider = filterItem as SliderViewModel;
+                if (slider != null)
+                {
+                    filterItem.SetIsVisible(!subItems.Exists(x => x is SliderViewModel raw && raw.IsRaw && raw.Caption == slider.Caption));
                     continue;
                 }
 

@@ -433,6 +433,9 @@ namespace Luminar5.Core.Filters.Factories
                 case FilterType.DodgeBurn:
                     return new DodgeBurnFilterModel(filter, _effectsFactory, _brushSettingsViewModel, BrushStateReporter, editsManager,
                         _maskManager, _filtersAvailabilityProvider, _eventAggregator, _brushHistoryManager, _descriptionInfoProvider, _freemiumFeaturesHelper);
+                case FilterType.RAW:
+                    return new RAWFilterModel(filter, _effectsFactory, _dispatcher, editsManager, _maskManager,
+                        ImageComposerStorage, _filtersAvailabilityProvider, _eventAggregator, _descriptionInfoProvider, _freemiumFeaturesHelper);
                 case FilterType.Develop:
                     return new DevelopFilterModel(filter, _effectsFactory, _dispatcher, editsManager, _maskManager,
                         ImageComposerStorage, _filtersAvailabilityProvider, _eventAggregator, _descriptionInfoProvider, _freemiumFeaturesHelper);
@@ -507,6 +510,10 @@ namespace Luminar5.Core.Filters.Factories
                 case FilterType.Develop:
                 {
                     return new DevelopFilterViewModel(filterModel, ImageComposerStorage, _brushSettingsViewModel, _radialSettingsViewModel, _navigationManager, _collapser, _linearSettingsViewModel, _horizonSettingsViewModel, _imageOperationManager, _toolsFiltersTabStateNotifier, _maskNavigator, _commonSettings, _featuresDiscoverabilityHelper, _freemiumFeaturesHelper, _applicationInfo, _extensionsManager, _dispatcher, _autoDevelopParamList);
+                }
+                case FilterType.RAW:
+                {
+                    return new RAWFilterViewModel(filterModel, _brushSettingsViewModel, _radialSettingsViewModel, _navigationManager, _collapser, _linearSettingsViewModel, _horizonSettingsViewModel, _toolsFiltersTabStateNotifier, _maskNavigator, _commonSettings, _featuresDiscoverabilityHelper, _freemiumFeaturesHelper, _applicationInfo);
                 }
                 case FilterType.DenoiseAIFilter:
                 {

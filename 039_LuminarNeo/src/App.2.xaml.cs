@@ -137,9 +137,9 @@ namespace LuminarNeo
                     await Task.Delay(delay);
                 }
 
+                _isClosedByUser = false;
                 _splashScreenWindow?.Close();
                 _splashScreenWindow = null;
-                _isClosedByUser = false;
                 if (isMainWindowShowed)
                 {
                     _mainViewModel?.LoadingFinished();

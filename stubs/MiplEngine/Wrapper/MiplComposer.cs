@@ -19,7 +19,7 @@ namespace MiplWrapper
     /// <summary>
     /// An image document of the engine: its layers, edits, masks and settings.
     /// </summary>
-    public sealed class MiplComposer : BaseComposer
+    public sealed partial class MiplComposer : BaseComposer
     {
         private readonly MiplApi _api = new MiplApi();
         private readonly string _miplImageId = Guid.NewGuid().ToString();

@@ -11,7 +11,7 @@ using Common.ImageProcessing.Primitives;
 
 namespace MiplWrapper
 {
-    public sealed class MiplComposerFactory : IComposerFactory
+    public sealed partial class MiplComposerFactory : IComposerFactory
     {
         public IComposer CreateComposer(string filePath, string templatesFolder, StateSettings stateSettings, string colorProfile,
             IEnumerable<string> lockedTools, bool skipDump, string imageGuid) =>

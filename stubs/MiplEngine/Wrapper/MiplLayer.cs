@@ -61,7 +61,7 @@ namespace MiplWrapper
     /// <summary>
     /// A layer of a composer's document.
     /// </summary>
-    public sealed class MiplLayer : BaseLayer
+    public sealed partial class MiplLayer : BaseLayer
     {
         private readonly MiplComposer _composer;
         private readonly Dictionary<string, List<MiplEdit>> _storedEdits = new();

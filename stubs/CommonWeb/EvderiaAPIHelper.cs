@@ -1,6 +1,6 @@
 // Stand-in for the client of the maker's account web service (Common.Web.Helpers.EvderiaAPIHelper),
 // whose server is not to be had here: it knows no user, offers no survey, score or marketplace arrivals, and survey interactions and votes are written to
-// the log instead of being sent. Its account pages (sign-in, activation, password, licences) are
+// the log instead of being sent. Its account pages (sign-in, activation, password, licences, purchase) are
 // addressed on this machine (AccountPagesUrl), where no such site runs.
 using System;
 using System.Threading.Tasks;
@@ -102,6 +102,14 @@ namespace Common.Web.Helpers
         public string GetLicensesListUrl(string socToken)
         {
             return WithToken(AccountPagesUrl + "licenses", socToken);
+        }
+
+        /// <summary>
+        /// The account site's purchase page for the user (Buy).
+        /// </summary>
+        public string GetPurchaseUrl(string userToken)
+        {
+            return WithToken(AccountPagesUrl + "purchase", userToken);
         }
 
         /// <summary>

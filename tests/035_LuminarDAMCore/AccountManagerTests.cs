@@ -4,6 +4,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Models;
+using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.Abstract;
 using Common.Web.Helpers;
@@ -58,6 +59,8 @@ namespace Tests.LuminarDAMCore
 
             Assert.Equal("token", _manager.GetSocToken());
             Assert.Equal(new[] { NavigationToAccountViewEnum.Licenses }, _views);
+            // The announced screen is the module the navigation model shows (LicensesView).
+            Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.ChooseLicense));
         }
 
         [Fact]

@@ -448,9 +448,10 @@ namespace Common.Infrastructure.Enums
         ExportGallery = 306,
         ExportOnlyVideo = 307,
 
-        // The licence and sign-in messages the editor shows (056).
+        // The licence and sign-in messages the editor shows (056); the sign-in screen is Login, as
+        // the top toolbar reads it.
         TrialInfo = 308,
-        LoginRequest = 309,
+        LoginRequest = Login,
         ChooseLicense = 310,
         SubscriptionOverdue = 311,
         PasswordNotification = 312,

@@ -1,5 +1,7 @@
+using System;
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.LicenseEvents;
 using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Mediators;
@@ -10,6 +12,7 @@ namespace Common.Infrastructure.Logics
     /// <summary>
     /// Process-wide record of the module the editor shows. Navigating keeps the module left behind
     /// and announces the new one through NavigationToModuleEvent, then NavigationToModuleFinishedEvent.
+    /// While the licence holds the program (LockByLicense), only the licence screens are navigated to.
     /// </summary>
     public class NavigationManager : INavigationManager
     {
@@ -21,6 +24,10 @@ namespace Common.Infrastructure.Logics
         // Static, so the instance the container makes and Instance record one module.
         private static NavigationToViewEnum _currentModule;
         private static NavigationToViewEnum _previousModule;
+
+        // Set while the licence holds the program: it tells whether the licence now lets the
+        // program be used. Static, so every instance keeps one lock.
+        private static Func<bool> _licenseLock;
 
         public NavigationManager()
         {
@@ -50,10 +57,64 @@ namespace Common.Infrastructure.Logics
 
         public bool IsCurrentModule(NavigationToViewEnum module) => _currentModule == module;
 
+        /// <summary>
+        /// Whether the licence holds the program, so that only its licence screens may be used.
+        /// </summary>
+        public bool IsLockedByLicense => _licenseLock != null;
+
+        /// <summary>
+        /// The screens that ask for or tell of a licence: sign-in, trial and activation, licences,
+        /// an overdue subscription and the password change.
+        /// </summary>
+        public static bool IsLicenseModule(NavigationToViewEnum module) => module is NavigationToViewEnum.Login
+            or NavigationToViewEnum.TrialInfo or NavigationToViewEnum.ChooseLicense
+            or NavigationToViewEnum.SubscriptionOverdue or NavigationToViewEnum.PasswordNotification;
+
+        /// <summary>
+        /// Holds the program at its licence screens until UnLockByLicense finds that the licence
+        /// lets it be used; a lock already held keeps its own check.
+        /// </summary>
+        public void LockByLicense(Func<bool> isLicenseUsable)
+        {
+            lock (SyncRoot)
+            {
+                if (_licenseLock != null)
+                    return;
+
+                _licenseLock = isLicenseUsable;
+            }
+
+            _eventAggregator.GetEvent<LicenseLockChanged>().Publish(true);
+        }
+
+        /// <summary>
+        /// Releases the licence's hold when the licence now lets the program be used; otherwise the
+        /// program stays at its licence screens.
+        /// </summary>
+        public void UnLockByLicense()
+        {
+            lock (SyncRoot)
+            {
+                if (_licenseLock == null || !_licenseLock())
+                    return;
+
+                _licenseLock = null;
+            }
+
+            _eventAggregator.GetEvent<LicenseLockChanged>().Publish(false);
+        }
+
+        /// <summary>
+        /// While the licence holds the program, a module other than a licence screen is refused: it
+        /// is neither recorded nor announced.
+        /// </summary>
         public void NavigateToModule(NavigationToViewEnum module)
         {
             lock (SyncRoot)
             {
+                if (IsLockedByLicense && !IsLicenseModule(module))
+                    return;
+
                 _previousModule = _currentModule;
                 _currentModule = module;
             }
@@ -78,11 +139,11 @@ namespace Common.Infrastructure.Logics
 
         /// <summary>
         /// Shows the view mode given; the library is shown through the panels' ShowLibrary command,
-        /// as the top toolbar's library button does.
+        /// as the top toolbar's library button does. Refused while the licence holds the program.
         /// </summary>
         public Task NavigateToViewModeAsync(ViewModesEnum viewMode)
         {
-            if (viewMode == ViewModesEnum.MyLibrary)
+            if (viewMode == ViewModesEnum.MyLibrary && !IsLockedByLicense)
             {
                 CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().PanelsVisibilityCommands.ShowLibrary.Execute();
             }
@@ -122,12 +183,5 @@ namespace Common.Infrastructure.Logics
         public bool IsInExtendedToolsMode() => _currentModule is NavigationToViewEnum.Masking or NavigationToViewEnum.FilterMasking
             or NavigationToViewEnum.LocalAdjustmentMasking or NavigationToViewEnum.MaskActions
             or NavigationToViewEnum.SmartObjectMaskingSettingsView or NavigationToViewEnum.ColorSelection || IsBrushMode();
-
-        /// <summary>
-        /// Nothing here locks navigation by the licence, so there is nothing to unlock.
-        /// </summary>
-        public void UnLockByLicense()
-        {
-        }
     }
 }

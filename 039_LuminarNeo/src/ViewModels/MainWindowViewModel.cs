@@ -9,6 +9,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Enums.Analytics;
 using Common.Infrastructure.Enums.Migration;
 using Common.Infrastructure.Events;
+using Common.Infrastructure.Events.LicenseEvents;
 using Common.Infrastructure.Events.WebEvents;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
@@ -71,6 +72,11 @@ public class MainWindowViewModel : MainWindowViewModelBase
 
     public override async Task InitializeAsync(MigrationResult migrationResult, IUnityContainer unityContainer)
     {
+        // The program starts held by the licence: only the licence screens take input until the
+        // licence lets it be used (ShowActivationViewAsync, SetFirstActivatedView).
+        EventContainer.EventInstance.EventAggregator.GetEvent<LicenseLockChanged>().Subscribe(OnLicenseLockChanged, ThreadOption.UIThread, true);
+        IOContainer.Instance.Resolve<ILicenseChecker>().LockNavigation();
+
         UseDynamicBackground = SettingsProvider.DAMSettings.UseDynamicBackground;
         ICatalogPathCreator catalogPathCreator;
 
@@ -104,10 +110,23 @@ public class MainWindowViewModel : MainWindowViewModelBase
             InitDataAsync(unityContainer, container),
             taskLogin).FreeContext();
 
-        uiDispatcher.Invoke(async () =>
+        var licenseTask = uiDispatcher.Invoke(async () =>
         {
             await SetFirstViewLicenseAsync(await taskLogin).FreeContext();
-        }).DontAwait();
+        });
+
+        // Behind a licence screen the rest of the start waits until the licence lets the program be
+        // used: no image is reopened or opened from the command line before then.
+        var startTask = FinishStartAsync(licenseTask, unityContainer, container);
+        if (licenseTask.IsCompleted)
+            await startTask.FreeContext();
+        else
+            startTask.DontAwaitLogError();
+    }
+
+    private async Task FinishStartAsync(Task licenseTask, IUnityContainer unityContainer, MainContainer container)
+    {
+        await licenseTask.FreeContext();
 
         if (!MainContentViewModel.ShouldLoadSettingsFromArgs())
             LoadSettings(container);
@@ -273,7 +292,12 @@ public class MainWindowViewModel : MainWindowViewModelBase
 
     private void OnWebWindowClosed()
     {
-        IsManipulationBlocked = false;
+        IsManipulationBlocked = NavigationManager.Instance.IsLockedByLicense;
+    }
+
+    private void OnLicenseLockChanged(bool isLocked)
+    {
+        IsManipulationBlocked = isLocked;
     }
 
     private void OnWebWindowOpened()

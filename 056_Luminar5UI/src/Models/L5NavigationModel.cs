@@ -13,6 +13,7 @@ using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.MVVM.Helper;
+using Common.Web.Helpers;
 using Common.Web.Licensing;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces.Managers;
@@ -23,8 +24,8 @@ namespace Luminar5.UI.Models
 {
     /// <summary>
     /// The main content's navigation in this version: the module's view made by the navigation
-    /// factory, the image strip, the web pages shown over the content, the licence screens shown
-    /// before the first activated view, and closing.
+    /// factory, the image strip, the web pages shown over the content, the licence and account
+    /// screens, which hold the program until the licence lets it be used, and closing.
     /// </summary>
     public class L5NavigationModel : INavigationModel, IAccountNavigationModel
     {
@@ -34,6 +35,7 @@ namespace Luminar5.UI.Models
         private readonly MainContainer _mainContainer;
         private readonly IDAMPanelsVisibilityManager _panelsVisibilityManager;
         private readonly ILicenseChecker _licenseChecker;
+        private readonly EvderiaAPIHelper _evderiaAPIHelper;
 
         private FrameworkElement _currentView;
         private object _currentStripeViewModel;
@@ -51,7 +53,8 @@ namespace Luminar5.UI.Models
         public event Func<NavigationToViewEnum, Task> NavigationStarted;
 
         public L5NavigationModel(L5NavigationFactory navigationFactory, IEventAggregator eventAggregator, IDispatcher dispatcher,
-            MainContainer mainContainer, IDAMPanelsVisibilityManager panelsVisibilityManager, ILicenseChecker licenseChecker)
+            MainContainer mainContainer, IDAMPanelsVisibilityManager panelsVisibilityManager, ILicenseChecker licenseChecker,
+            EvderiaAPIHelper evderiaAPIHelper)
         {
             _navigationFactory = navigationFactory;
             _eventAggregator = eventAggregator;
@@ -59,9 +62,13 @@ namespace Luminar5.UI.Models
             _mainContainer = mainContainer;
             _panelsVisibilityManager = panelsVisibilityManager;
             _licenseChecker = licenseChecker;
+            _evderiaAPIHelper = evderiaAPIHelper;
 
             _eventAggregator.GetEvent<NavigationToModuleEvent>().Subscribe(OnNavigationToModule, ThreadOption.PublisherThread, true);
+            _eventAggregator.GetEvent<NavigationToAccountModuleEvent>().Subscribe(OnNavigationToAccountModule, ThreadOption.UIThread, true);
             _eventAggregator.GetEvent<ShowWebScreen>().Subscribe(OnShowWebScreen, ThreadOption.UIThread, true);
+            _eventAggregator.GetEvent<ShowPurchase>().Subscribe(OnShowPurchase, ThreadOption.UIThread, true);
+            _eventAggregator.GetEvent<ShowExtensionsShop>().Subscribe(OnShowExtensionsShop, ThreadOption.UIThread, true);
             CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands.Close.ActionExecute = Close;
         }
 
@@ -72,13 +79,15 @@ namespace Luminar5.UI.Models
         }
 
         /// <summary>
-        /// An activated licence goes straight on. Otherwise the window is shown with the licence
-        /// screen that the licence type needs, and the call waits until SetFirstActivatedView.
+        /// An activated licence goes straight on, released from the start's licence lock. Otherwise
+        /// the window is shown with the licence screen that the licence type needs, which keeps the
+        /// lock, and the call waits until SetFirstActivatedView.
         /// </summary>
         public async Task<bool> ShowActivationViewAsync(LicenseTypeEnum licenseType)
         {
             if (licenseType == LicenseTypeEnum.Activated)
             {
+                _licenseChecker.UnlockNavigation();
                 return true;
             }
 
@@ -115,14 +124,14 @@ namespace Luminar5.UI.Models
 
         /// <summary>
         /// Opens the editor's image view (the right panel shows the library, edit or presets panel
-        /// kept in the settings) and releases a start that waits behind a licence screen. While
-        /// that screen waits, only a licence that lets the program be used (activated, a trial, an
-        /// overdue subscription's grace) goes on past it: the start's own call does not.
+        /// kept in the settings) and releases a start that waits behind a licence screen. Only a
+        /// licence that lets the program be used (activated, a trial, an overdue subscription's
+        /// grace) releases the licence lock and goes on; otherwise the licence screen stays.
         /// </summary>
         public void SetFirstActivatedView()
         {
-            if (_tcs is { Task.IsCompleted: false } && !_licenseChecker.IsActivated && !_licenseChecker.IsTrial
-                && !_licenseChecker.IsExistOverdueSubscription)
+            _licenseChecker.UnlockNavigation();
+            if (NavigationManager.Instance.IsLockedByLicense)
             {
                 return;
             }
@@ -182,9 +191,29 @@ namespace Luminar5.UI.Models
             };
         }
 
+        /// <summary>
+        /// A licence screen holds the program (the licence lock) until the licence lets it be used.
+        /// </summary>
         private void OnNavigationToModule(NavigationToViewEnum mode)
         {
+            if (NavigationManager.IsLicenseModule(mode))
+            {
+                _licenseChecker.LockNavigation();
+            }
+
             _dispatcher.Invoke(() => NavigateToModuleAsync(mode).DontAwaitLogError());
+        }
+
+        /// <summary>
+        /// The account's main screen is the program's first activated view; the other account
+        /// screens are shown through their modules (AccountNavigationManager).
+        /// </summary>
+        private void OnNavigationToAccountModule(NavigationToAccountViewEnum view)
+        {
+            if (view == NavigationToAccountViewEnum.Main)
+            {
+                SetFirstActivatedView();
+            }
         }
 
         /// <summary>
@@ -253,6 +282,25 @@ namespace Luminar5.UI.Models
                 ? _navigationFactory.GetReferralPageView()
                 : _navigationFactory.GetMembershipPageView();
             WebViewChanged?.Invoke(view);
+        }
+
+        /// <summary>
+        /// Buy opens the account site's purchase page for the user in the web browser; nothing is
+        /// bought in the program.
+        /// </summary>
+        private void OnShowPurchase()
+        {
+            UrlManager.OpenUrl(_evderiaAPIHelper.GetPurchaseUrl(_licenseChecker.GetUserToken()));
+        }
+
+        /// <summary>
+        /// The extensions shop page (the membership page when asked for) is shown over the content.
+        /// </summary>
+        private void OnShowExtensionsShop(bool isMembership)
+        {
+            WebViewChanged?.Invoke(isMembership
+                ? _navigationFactory.GetMembershipPageView()
+                : _navigationFactory.GetExtensionsShopView());
         }
 
         private void RaiseStripeViewModelChanged(object stripeViewModel)

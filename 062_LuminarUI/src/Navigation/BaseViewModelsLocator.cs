@@ -27,6 +27,7 @@ namespace Luminar.UI.Navigation
         public abstract INotifyPropertyChanged GetCloneStampViewModel();
         public abstract INotifyPropertyChanged GetMembershipPageViewModel();
         public abstract INotifyPropertyChanged GetReferralPageViewModel();
+        public abstract INotifyPropertyChanged GetExtensionsShopViewModel();
         public abstract INotifyPropertyChanged GetOrderPrintsViewModel();
         public abstract INotifyPropertyChanged GetVideoViewModel();
         public abstract INotifyPropertyChanged GetGenerativeEraseViewModel();

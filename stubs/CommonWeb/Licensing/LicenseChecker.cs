@@ -1,9 +1,11 @@
 // Stand-in for the licence and account client (Common.Web.Licensing.LicenseChecker), whose licence
 // server is not to be had here. It always refuses: no user is signed in, nothing is activated, there
-// is no subscription and no trial left, and a sign-in attempt fails as when the server refuses it.
+// is no subscription and no trial left, and a sign-in attempt fails as when the server refuses it; so
+// the navigation lock it sets is never released.
 using System;
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Loggers;
 
 namespace Common.Web.Licensing
@@ -119,12 +121,21 @@ namespace Common.Web.Licensing
             UserChanged?.Invoke(GetUserName());
         }
 
+        /// <summary>
+        /// Holds the program at its licence screens until the licence lets it be used (activated, a
+        /// trial, an overdue subscription's grace), which with this stand-in it never does.
+        /// </summary>
         public void LockNavigation()
         {
+            NavigationManager.Instance.LockByLicense(() => IsActivated || IsTrial || IsExistOverdueSubscription);
         }
 
+        /// <summary>
+        /// Releases the hold only when the licence lets the program be used; here it stays.
+        /// </summary>
         public void UnlockNavigation()
         {
+            NavigationManager.Instance.UnLockByLicense();
         }
 
         public Task OnFirstTrialAsync()

@@ -28,6 +28,10 @@ public interface IViewModelsLocator
 	INotifyPropertyChanged GetGenerativeExpandViewModel();
 	INotifyPropertyChanged GetMembershipPageViewModel();
 	INotifyPropertyChanged GetReferralPageViewModel();
+	/// <summary>
+	/// The extensions shop page, made anew each time it is opened.
+	/// </summary>
+	INotifyPropertyChanged GetExtensionsShopViewModel();
 	INotifyPropertyChanged GetOrderPrintsViewModel();
 	INotifyPropertyChanged GetVideoViewModel();
 }

@@ -215,6 +215,11 @@ namespace Luminar5.UI.Models.Factories
             return new Views.WebView(_viewModelsLocator.GetReferralPageViewModel());
         }
 
+        public IView GetExtensionsShopView()
+        {
+            return new Views.WebView(_viewModelsLocator.GetExtensionsShopViewModel());
+        }
+
         private FrameworkElement GetGalleryView()
         {
             return _galleryView ?? (_galleryView = new Luminar.DAM.Gallery.Views.GalleryView());

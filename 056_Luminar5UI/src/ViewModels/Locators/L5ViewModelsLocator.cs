@@ -174,6 +174,15 @@ namespace Luminar5.UI.ViewModels.Locators
             return _container.Resolve<ReferralViewModel>();
         }
 
+        /// <summary>
+        /// The extensions shop is the content store page (its web client is the shop's); it is
+        /// not registered, so each opening gets a page that notes the extensions installed then.
+        /// </summary>
+        public override INotifyPropertyChanged GetExtensionsShopViewModel()
+        {
+            return _container.Resolve<Luminar.UI.ViewModels.CreativeLibraryViewModel>();
+        }
+
         /// <inheritdoc />
         public override INotifyPropertyChanged GetOrderPrintsViewModel()
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
 using Common.MVVM;
@@ -51,6 +50,12 @@ namespace Common.WebBrowser.ViewModels
         /// decides what going back means.
         /// </summary>
         public event Action NavigateBackRequested;
+
+        /// <summary>
+        /// The page asked to close the window that shows it; the control showing the page passes
+        /// it on to its owner.
+        /// </summary>
+        public event Action CloseRequested;
 
         public IWebBrowserSettings Settings { get; }
 
@@ -165,11 +170,11 @@ namespace Common.WebBrowser.ViewModels
         }
 
         /// <summary>
-        /// Closes the window that shows the page.
+        /// Asks the window that shows the page to close.
         /// </summary>
         public void CloseWindow()
         {
-            _dispatcher.Invoke(() => Application.Current?.MainWindow?.Close());
+            CloseRequested?.Invoke();
         }
 
         /// <summary>

@@ -8,12 +8,19 @@ namespace Luminar.UI.Dialogs
 {
     /// <summary>
     /// Shows the program's message box over the main window and gives the pressed button, with
-    /// CheckboxChecked added when its check box was ticked.
+    /// CheckboxChecked added when its check box was ticked. A call from another thread (a page's
+    /// delayed connection message) shows it on the program's UI thread.
     /// </summary>
     public class CustomMessageBox : ICustomMessageBox
     {
         public DialogResult ShowDialog(MessageBoxInfo info)
         {
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+            {
+                return dispatcher.Invoke(() => ShowDialog(info));
+            }
+
             var result = DialogResult.Cancel;
             var view = new CustomMessageBoxView();
             var owner = Application.Current?.MainWindow;

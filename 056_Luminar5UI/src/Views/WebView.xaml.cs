@@ -1,3 +1,5 @@
+using Common.Core.Interfaces;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
 using System.ComponentModel;
@@ -21,15 +23,17 @@ namespace Luminar5.UI.Views
             DataContext = dataContext;
         }
 
+        /// <summary>
+        /// The web pages shown here build and let go of their page asynchronously.
+        /// </summary>
         Task IView.OnNavigateToAsync()
         {
-            (DataContext as INavigationItem)?.OnNavigateTo();
-            return Task.CompletedTask;
+            return (DataContext as INavigateAwareAsync)?.OnNavigateToAsync() ?? Task.CompletedTask;
         }
 
         void IView.OnNavigateFrom()
         {
-            (DataContext as INavigationItem)?.OnNavigateFrom();
+            (DataContext as INavigateAwareAsync)?.OnNavigateFromAsync().DontAwaitLogError();
         }
 
         /// <summary>

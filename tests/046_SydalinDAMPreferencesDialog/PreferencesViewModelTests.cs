@@ -29,5 +29,20 @@ namespace Tests.SydalinDAMPreferencesDialog
             Assert.False(settings.Object.SmartSearchEnabled);
             Assert.False(published);
         }
+
+        [Fact]
+        public void SystemNotificationSwitch_IsOnWhileTheReminderIsToCome_AndOffStopsIt()
+        {
+            var settings = new Mock<IDAMSettings>();
+            settings.SetupProperty(x => x.ShowSystemNotification, false);
+            var viewModel = new PreferencesViewModel(null, settings.Object, new EventAggregator(), null, null, null, null, null);
+
+            viewModel.InitAsync();
+            Assert.Equal(SwitcherEnum.On, viewModel.SelectedSystemNotification.Key);
+
+            viewModel.SelectedSystemNotification = viewModel.Switchers[1];
+
+            Assert.True(settings.Object.ShowSystemNotification);
+        }
     }
 }

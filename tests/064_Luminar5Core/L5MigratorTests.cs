@@ -4,6 +4,7 @@ using System.IO.Abstractions;
 using Common.Core.Containers;
 using Common.Core.DataModels;
 using Common.Infrastructure.Interfaces;
+using Common.Infrastructure.Interfaces.Migration;
 using Common.Settings;
 using Luminar.DAM.Core.Settings;
 using Luminar4.Core.Presets;
@@ -18,8 +19,8 @@ using Xunit;
 namespace Tests.Luminar5Core
 {
     /// <summary>
-    /// The previous version's presets carried over on the first start, under a temp application
-    /// data folder.
+    /// The previous version's presets carried over on the first start, through the migrator the start
+    /// calls, under a temp application data folder.
     /// </summary>
     [Collection("AppData")]
     public class L5MigratorTests : IDisposable
@@ -29,7 +30,8 @@ namespace Tests.Luminar5Core
         private readonly ProcessingSettings _oldProcessingSettings = AppStorages.AppSettings.ProcessingSettings;
         private readonly L4PathsProvider _oldPaths;
         private readonly L4PathsProvider _paths;
-        private readonly L5Migrator _migrator;
+        private readonly Mock<IDAMSettings> _settings = new Mock<IDAMSettings>();
+        private readonly IMigrator _migrator;
 
         public L5MigratorTests()
         {
@@ -38,10 +40,10 @@ namespace Tests.Luminar5Core
             AppStorages.AppSettings.ProcessingSettings = new ProcessingSettings(System.Drawing.Color.Black, ".lmp", ".pack");
             _oldPaths = new L4PathsProvider("Luminar 4");
             _paths = new L4PathsProvider("New Product");
-            var settings = Mock.Of<IDAMSettings>(s => s.IsFirstLaunch);
+            _settings.SetupProperty(s => s.IsFirstLaunch, true);
             var appSettings = Mock.Of<IAppSettings>(s => s.TemplateExtension == ".tpl" && s.DefaultPresetName == "preset.lmp");
             var appInfo = Mock.Of<IApplicationInfo>(a => a.AppName == "New Product" && a.AppVersionShort == "2.0");
-            _migrator = new L5Migrator(settings, _paths, new FileSystem(), appSettings, Mock.Of<ICommonSettings>(), appInfo,
+            _migrator = new L5Migrator(_settings.Object, _paths, new FileSystem(), appSettings, Mock.Of<ICommonSettings>(), appInfo,
                 new PlistInfoProvider(), new MiplMigrator());
         }
 
@@ -83,6 +85,17 @@ namespace Tests.Luminar5Core
             Assert.Equal("New Product", json["CreationInfo"].Value<string>("AppName"));
             Assert.Equal("1.0.0", json["CreationInfo"].Value<string>("Version"));
             Assert.NotNull(json["AdjustmentLayers"]);
+        }
+
+        [Fact]
+        public void LaterLaunchesCarryNothingOver()
+        {
+            WriteOldPreset("Warm", Guid.NewGuid().ToString());
+            _settings.Object.IsFirstLaunch = false;
+
+            _migrator.MigrateResources();
+
+            Assert.False(Directory.Exists(_paths.GetLegacyTemplatesFolderPath()));
         }
 
         [Fact]

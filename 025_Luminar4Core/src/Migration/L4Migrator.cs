@@ -90,6 +90,13 @@ namespace Luminar4.Core.Migration
       }
     }
 
+    /// <summary>
+    /// The presets come over with the settings (MigrateSettings), so nothing is left to do here.
+    /// </summary>
+    public void MigrateResources()
+    {
+    }
+
     public Task<MigrationResult> MigrateInitialCatalogAsync()
     {
       var migrationDialog = IOContainer.Instance.Resolve<IMigrationDialog>(

@@ -96,7 +96,9 @@ namespace Luminar.DAM.PreferencesDialog.ViewModels
                 RaisePropertyChanged(() => SelectedSystemNotification);
                 if (wasSet)
                 {
-                    _settings.ShowSystemNotification = value.Key == SwitcherEnum.On;
+                    // The setting tells that the reminder has been shown (or is not wanted): the
+                    // switch is on while it is still to come.
+                    _settings.ShowSystemNotification = value.Key == SwitcherEnum.Off;
                 }
             }
         }
@@ -134,7 +136,7 @@ namespace Luminar.DAM.PreferencesDialog.ViewModels
         public Task InitAsync()
         {
             SelectedSmartSearch = Switchers.First(x => x.Key == (_settings.SmartSearchEnabled ? SwitcherEnum.On : SwitcherEnum.Off));
-            SelectedSystemNotification = Switchers.First(x => x.Key == (_settings.ShowSystemNotification ? SwitcherEnum.On : SwitcherEnum.Off));
+            SelectedSystemNotification = Switchers.First(x => x.Key == (_settings.ShowSystemNotification ? SwitcherEnum.Off : SwitcherEnum.On));
             CatalogFilePath = _catalogPathsProvider?.CurrentCatalogFilePath;
             AppVersion = _applicationInfo == null ? string.Empty : $"{_applicationInfo.AppName} {_applicationInfo.AppVersionShort}";
             return Task.CompletedTask;

@@ -189,6 +189,7 @@ namespace Luminar5.UI.Models
       container.RegisterSingleton<IVersionOnboardingExecutor, VersionOnboardingExecutor>();
 
       container.RegisterSingleton<LuminarNotification>();
+      container.RegisterSingleton<Common.Web.Interfaces.IPushNotificationApiHelper, Common.Web.Helpers.PushNotificationApiHelper>();
 
       container.RegisterSingleton<IPresetPreviewComposerCreator, PresetPreviewComposerCreator>();
       container.RegisterSingleton<IGenerativeToolsNavigator, GenerativeToolsNavigator>();

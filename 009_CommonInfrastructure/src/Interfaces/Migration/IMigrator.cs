@@ -13,6 +13,11 @@ namespace Common.Infrastructure.Interfaces.Migration
         void MigrateSettings();
 
         /// <summary>
+        /// Carries the previous version's presets over on the first launch.
+        /// </summary>
+        void MigrateResources();
+
+        /// <summary>
         /// Migrates the catalog the previous version used last, asking the user through the
         /// start-up dialog.
         /// </summary>

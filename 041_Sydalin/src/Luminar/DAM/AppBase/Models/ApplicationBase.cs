@@ -24,8 +24,8 @@ namespace Luminar.DAM.AppBase.Models;
 
 /// <summary>
 /// The program's start: one instance through the named mutex, the splash, the paths, the image
-/// engine, the container, the migration from the previous version, then the main window; on exit
-/// the engine is torn down. Crashes go to Sentry at the program's link.
+/// engine, the container, the migration from the previous version, the desktop notifications, then
+/// the main window; on exit the engine is torn down. Crashes go to Sentry at the program's link.
 /// </summary>
 public abstract class ApplicationBase : Application
 {
@@ -112,7 +112,15 @@ public abstract class ApplicationBase : Application
 
             var migrator = container.Resolve<IMigrator>();
             migrator.MigrateSettings();
+            migrator.MigrateResources();
             var migrationResult = await migrator.MigrateInitialCatalogAsync();
+
+            // While the first launch still holds: the welcome and the later reminder, the reminder
+            // once its day has come, then the server's notifications.
+            var notification = container.Resolve<LuminarNotification>();
+            notification.SendSystemNotificationFirstLaunch();
+            notification.SendNotification();
+            notification.StartServerNotificationTimer();
 
             var mainWindow = CreateMainWindow();
             _activationHelper = new DAMWindowHelper(mainWindow);

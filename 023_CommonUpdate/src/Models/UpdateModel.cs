@@ -33,6 +33,11 @@ namespace Common.Update.Models
         public Action ViewChanged;
         public Action DescriptionShowed;
 
+        /// <summary>
+        /// Raised with the check's answer: whether a newer version is available.
+        /// </summary>
+        public Action<bool> CheckFinished;
+
         private readonly CheckUpdateView _checkUpdateView;
         private readonly LoadUpdateView _loadUpdateView;
         private readonly UpdateDescriptionView _updateDescriptionView;
@@ -102,6 +107,8 @@ namespace Common.Update.Models
 
         private void OnCheckUpdateFinished(bool isUpdateAvailable)
         {
+            CheckFinished?.Invoke(isUpdateAvailable);
+
             if (isUpdateAvailable)
             {
                 SetDataContext(_updateDescriptionView, new UpdateDescriptionViewModel(_updateDescriptionModel));

@@ -19,6 +19,7 @@ namespace Common.Update.ViewModels
 
         public Action UpdateFinished;
         public Action DescriptionShowed;
+        public Action<bool> CheckFinished;
 
         public object CurrentView
         {
@@ -36,6 +37,7 @@ namespace Common.Update.ViewModels
             _updateModel.UpdateFinished += OnUpdateFinished;
             _updateModel.ViewChanged += OnViewChanged;
             _updateModel.DescriptionShowed += OnDescriptionShowed;
+            _updateModel.CheckFinished += isUpdateAvailable => CheckFinished?.Invoke(isUpdateAvailable);
         }
 
         public void SetDialogState(bool canShowDialogAfterCheck)

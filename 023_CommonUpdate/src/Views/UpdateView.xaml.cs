@@ -9,12 +9,18 @@ namespace Common.Update.Views
         private readonly UpdateViewModel _updateViewModel;
         private bool _isClosed;
 
+        /// <summary>
+        /// Raised with the check's answer: whether a newer version is available.
+        /// </summary>
+        public event System.Action<bool> CheckFinished;
+
         public UpdateView()
         {
             InitializeComponent();
             _updateViewModel = new UpdateViewModel();
             _updateViewModel.UpdateFinished += OnUpdateFinished;
             _updateViewModel.DescriptionShowed += OnDescriptionShowed;
+            _updateViewModel.CheckFinished += isUpdateAvailable => CheckFinished?.Invoke(isUpdateAvailable);
             DataContext = _updateViewModel;
         }
 

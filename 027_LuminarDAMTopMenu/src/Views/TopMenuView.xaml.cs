@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Luminar.DAM.TopMenu.ViewModels;
 
 namespace Luminar.DAM.TopMenu.Views
 {
@@ -12,6 +13,14 @@ namespace Luminar.DAM.TopMenu.Views
         {
             // backgroundItem and the menu exist only after this loads the XAML.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A menu that opens shows its items enabled as their commands say now.
+        /// </summary>
+        private void OnSubmenuOpened(object sender, RoutedEventArgs e)
+        {
+            (DataContext as TopMenuViewModel)?.RefreshCommands();
         }
     }
 }

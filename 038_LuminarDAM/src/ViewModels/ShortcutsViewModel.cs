@@ -54,6 +54,13 @@ namespace Luminar.DAM.ViewModels
         private readonly ModesCommandManager _modesCommandManager;
         private readonly MaskCommandManager _maskCommandManager;
         private readonly IEventAggregator _eventAggregator;
+        private readonly IDispatcher _dispatcher;
+        private readonly IImageComposerStorage _composerStorage;
+        private readonly IInstrumentCollapser _collapser;
+        private readonly IRightPanelNavigationModel _rightPanelNavigationModel;
+        private readonly INavigationManager _navigationManager;
+        private readonly IPluginHelper _pluginHelper;
+        private readonly IToolsFiltersTabStateNotifier _toolsFiltersTabStateNotifier;
 
         /// <summary>
         /// True only between InitShortcuts and the next BlockShortcuts. The key handlers check it
@@ -154,9 +161,13 @@ namespace Luminar.DAM.ViewModels
         /// Only CloseApp is created here. The other commands wait for InitShortcuts, so bindings
         /// see null commands until the owner calls it.
         /// </summary>
-        public ShortcutsViewModel()
+        public ShortcutsViewModel() : this(EventContainer.EventInstance.EventAggregator)
         {
-            _eventAggregator = EventContainer.EventInstance.EventAggregator;
+        }
+
+        private ShortcutsViewModel(IEventAggregator eventAggregator)
+        {
+            _eventAggregator = eventAggregator;
 
             // Progress events toggle the shortcuts: ShowProgress nulls them and HideProgress
             // rebuilds them.
@@ -186,8 +197,9 @@ namespace Luminar.DAM.ViewModels
         }
 
         /// <summary>
-        /// The form the shortcuts factory creates for each keyboard layout. The commands are reached
-        /// through the command mediators as above.
+        /// The form the shortcuts factory creates for each keyboard layout: the events go through the
+        /// aggregator given, the commands are reached through the command mediators as above, and the
+        /// services given are kept.
         /// </summary>
         public ShortcutsViewModel(
             IEventAggregator eventAggregator,
@@ -197,8 +209,15 @@ namespace Luminar.DAM.ViewModels
             IRightPanelNavigationModel rightPanelNavigationModel,
             INavigationManager navigationManager,
             IPluginHelper pluginHelper,
-            IToolsFiltersTabStateNotifier toolsFiltersTabStateNotifier) : this()
+            IToolsFiltersTabStateNotifier toolsFiltersTabStateNotifier) : this(eventAggregator)
         {
+            _dispatcher = dispatcher;
+            _composerStorage = composerStorage;
+            _collapser = collapser;
+            _rightPanelNavigationModel = rightPanelNavigationModel;
+            _navigationManager = navigationManager;
+            _pluginHelper = pluginHelper;
+            _toolsFiltersTabStateNotifier = toolsFiltersTabStateNotifier;
         }
 
         /// <summary>
@@ -613,12 +632,10 @@ namespace Luminar.DAM.ViewModels
             if (isPressed)
             {
                 _eventAggregator.GetEvent<SpaceKeyDownEvent>().Publish();
-                _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(true);
             }
             else
             {
                 _eventAggregator.GetEvent<SpaceKeyUpEvent>().Publish();
-                _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(false);
             }
 
             _eventAggregator.GetEvent<SpaceKeyEvent>().Publish(isPressed);

@@ -5,6 +5,7 @@ using Common.Files.Export;
 using Common.Infrastructure.Common.Collections;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.ExportEvents;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Commands;
@@ -157,6 +158,8 @@ namespace Luminar4.MainContent.Mediators
             filesCommands.ExportJPEG80.ActionExecute = () => ExportSelectedImages(ExportParametersType.JPEG80);
             filesCommands.ExportTIFF16.ActionExecute = () => ExportSelectedImages(ExportParametersType.TIFF16);
             filesCommands.ExportTIFF8.ActionExecute = () => ExportSelectedImages(ExportParametersType.TIFF8);
+            // The file menu's model and the tab menu ask for the export through OpenExportDialog.
+            _eventAggregator.GetEvent<OpenExportDialog>().Subscribe(ShowExportDialog, ThreadOption.UIThread, true);
 
             // Subscriptions to the node manager belong to the catalog that is current at the
             // moment, so they must be dropped before a catalog switch and remade afterwards, or

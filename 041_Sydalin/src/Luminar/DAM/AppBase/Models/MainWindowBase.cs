@@ -55,9 +55,63 @@ public abstract class MainWindowBase : Window
     }
 
     /// <summary>
+    /// The shortcuts' commands on the main window's keys: the gestures the menus print beside their
+    /// items, and the usual keys of a Windows editor for the rest. The keys that differ between
+    /// keyboard layouts (brackets) are put on the window by the shortcuts themselves.
+    /// </summary>
+    private static readonly (Key Key, ModifierKeys Modifiers, string Command)[] ShortcutKeys =
+    {
+        (Key.D0, ModifierKeys.None, nameof(ShortcutsViewModel.SetUnrated)),
+        (Key.D1, ModifierKeys.None, nameof(ShortcutsViewModel.SetOneStar)),
+        (Key.D2, ModifierKeys.None, nameof(ShortcutsViewModel.SetTwoStar)),
+        (Key.D3, ModifierKeys.None, nameof(ShortcutsViewModel.SetThreeStar)),
+        (Key.D4, ModifierKeys.None, nameof(ShortcutsViewModel.SetFourStar)),
+        (Key.D5, ModifierKeys.None, nameof(ShortcutsViewModel.SetFiveStar)),
+        (Key.D6, ModifierKeys.None, nameof(ShortcutsViewModel.SetRedLabel)),
+        (Key.D7, ModifierKeys.None, nameof(ShortcutsViewModel.SetYellowLabel)),
+        (Key.D8, ModifierKeys.None, nameof(ShortcutsViewModel.SetGreenLabel)),
+        (Key.D9, ModifierKeys.None, nameof(ShortcutsViewModel.SetBlueLabel)),
+        (Key.P, ModifierKeys.None, nameof(ShortcutsViewModel.SetFlagged)),
+        (Key.X, ModifierKeys.None, nameof(ShortcutsViewModel.SetRejected)),
+        (Key.U, ModifierKeys.None, nameof(ShortcutsViewModel.SetUnflagged)),
+        (Key.A, ModifierKeys.Control, nameof(ShortcutsViewModel.SelectAll)),
+        (Key.D, ModifierKeys.Control, nameof(ShortcutsViewModel.DeselectAll)),
+        (Key.Z, ModifierKeys.Control, nameof(ShortcutsViewModel.Undo)),
+        (Key.Y, ModifierKeys.Control, nameof(ShortcutsViewModel.Redo)),
+        (Key.O, ModifierKeys.Control, nameof(ShortcutsViewModel.OpenImageCommand)),
+        (Key.E, ModifierKeys.Control | ModifierKeys.Shift, nameof(ShortcutsViewModel.ExportCommand)),
+        (Key.P, ModifierKeys.Control, nameof(ShortcutsViewModel.PrintImageCommand)),
+        (Key.B, ModifierKeys.Control, nameof(ShortcutsViewModel.BatchProcessingCommand)),
+        (Key.Q, ModifierKeys.Control, nameof(ShortcutsViewModel.CloseApp)),
+        (Key.S, ModifierKeys.Control | ModifierKeys.Shift, nameof(ShortcutsViewModel.SyncAdjustmentCommand)),
+        (Key.C, ModifierKeys.Control, nameof(ShortcutsViewModel.CopyAdjustmentCommand)),
+        (Key.V, ModifierKeys.Control, nameof(ShortcutsViewModel.PasteAdjustmentCommand)),
+        (Key.R, ModifierKeys.Control | ModifierKeys.Shift, nameof(ShortcutsViewModel.ResetAdjustmentCommand)),
+        (Key.OemPlus, ModifierKeys.Control, nameof(ShortcutsViewModel.ZoomIn)),
+        (Key.OemMinus, ModifierKeys.Control, nameof(ShortcutsViewModel.ZoomOut)),
+        (Key.D1, ModifierKeys.Control, nameof(ShortcutsViewModel.Zoom100Command)),
+        (Key.D0, ModifierKeys.Control, nameof(ShortcutsViewModel.FitToScreenCommand)),
+        (Key.B, ModifierKeys.None, nameof(ShortcutsViewModel.BrushModeCommand)),
+        (Key.C, ModifierKeys.None, nameof(ShortcutsViewModel.CropCommand)),
+        (Key.G, ModifierKeys.None, nameof(ShortcutsViewModel.RadialModeCommand)),
+        (Key.T, ModifierKeys.Control, nameof(ShortcutsViewModel.TransformCommand)),
+        (Key.S, ModifierKeys.None, nameof(ShortcutsViewModel.CloneCommand)),
+        (Key.E, ModifierKeys.None, nameof(ShortcutsViewModel.EraseCommand)),
+        (Key.I, ModifierKeys.Control, nameof(ShortcutsViewModel.InvertMaskCommand)),
+        (Key.J, ModifierKeys.None, nameof(ShortcutsViewModel.ShowClippingCommand)),
+        (Key.I, ModifierKeys.None, nameof(ShortcutsViewModel.ImageInfoCommand)),
+        (Key.F5, ModifierKeys.None, nameof(ShortcutsViewModel.LibraryCommand)),
+        (Key.F6, ModifierKeys.None, nameof(ShortcutsViewModel.FiltersCatalogCommand)),
+        (Key.F7, ModifierKeys.None, nameof(ShortcutsViewModel.EditCommand)),
+        (Key.Tab, ModifierKeys.None, nameof(ShortcutsViewModel.ChangePanelsVisibilityCommand)),
+        (Key.Y, ModifierKeys.None, nameof(ShortcutsViewModel.CompareCommand)),
+        (Key.F11, ModifierKeys.None, nameof(ShortcutsViewModel.FullScreenCommand)),
+    };
+
+    /// <summary>
     /// The view model's shortcuts see the keys before the focused element does (the arrows move in
-    /// the gallery; space, backslash and Alt); Ctrl+A and Ctrl+D select all the gallery's images or
-    /// none. The commands are bound by name, since the shortcuts replace them when they are set up.
+    /// the gallery; space, backslash and Alt); the keys above run their commands. The commands are
+    /// bound by name, since the shortcuts replace them when they are set up.
     /// </summary>
     private void AttachShortcuts()
     {
@@ -68,9 +122,9 @@ public abstract class MainWindowBase : Window
 
         PreviewKeyDown += (_, e) => shortcuts.LastKeyDownChangedCommand?.Execute(e);
         PreviewKeyUp += (_, e) => shortcuts.LastKeyUpChangedCommand?.Execute(e);
-        foreach (var (key, command) in new[] { (Key.A, nameof(ShortcutsViewModel.SelectAll)), (Key.D, nameof(ShortcutsViewModel.DeselectAll)) })
+        foreach (var (key, modifiers, command) in ShortcutKeys)
         {
-            var binding = new KeyBinding { Gesture = new KeyGesture(key, ModifierKeys.Control) };
+            var binding = new KeyBinding { Key = key, Modifiers = modifiers };
             BindingOperations.SetBinding(binding, InputBinding.CommandProperty, new Binding(command) { Source = shortcuts });
             InputBindings.Add(binding);
         }

@@ -47,7 +47,7 @@ namespace Tests.Luminar4MainContent
                 It.IsAny<IEnumerable<IDAMImageModel>>())).Returns(Task.CompletedTask);
             var gallery = new GalleryManager();
             _ = new DialogMediatorCommandManager(new MainContainer(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>()),
-                Mock.Of<IDAMPanelsVisibilityManager>(), null, null, null, null, null, null, null, export.Object, gallery, null);
+                Mock.Of<IDAMPanelsVisibilityManager>(), null, null, new Prism.Events.EventAggregator(), null, null, null, null, export.Object, gallery, null);
             IOContainer.Instance = null;
             Assert.False(commands.FilesCommands.Export.CanExecute());
 

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -110,8 +111,9 @@ public abstract class MainWindowBase : Window
 
     /// <summary>
     /// The view model's shortcuts see the keys before the focused element does (the arrows move in
-    /// the gallery; space, backslash and Alt); the keys above run their commands. The commands are
-    /// bound by name, since the shortcuts replace them when they are set up.
+    /// the gallery; space, backslash and Alt); the keys above run their commands, those without Ctrl
+    /// only while no text box has the focus (there they are typed). The commands are bound by name,
+    /// since the shortcuts replace them when they are set up.
     /// </summary>
     private void AttachShortcuts()
     {
@@ -124,10 +126,26 @@ public abstract class MainWindowBase : Window
         PreviewKeyUp += (_, e) => shortcuts.LastKeyUpChangedCommand?.Execute(e);
         foreach (var (key, modifiers, command) in ShortcutKeys)
         {
-            var binding = new KeyBinding { Key = key, Modifiers = modifiers };
+            var binding = new InputBinding(ApplicationCommands.NotACommand, new ShortcutGesture(key, modifiers));
             BindingOperations.SetBinding(binding, InputBinding.CommandProperty, new Binding(command) { Source = shortcuts });
             InputBindings.Add(binding);
         }
+    }
+
+    private sealed class ShortcutGesture : InputGesture
+    {
+        private readonly Key _key;
+        private readonly ModifierKeys _modifiers;
+
+        public ShortcutGesture(Key key, ModifierKeys modifiers)
+        {
+            _key = key;
+            _modifiers = modifiers;
+        }
+
+        public override bool Matches(object targetElement, InputEventArgs inputEventArgs) =>
+            inputEventArgs is KeyEventArgs e && e.Key == _key && Keyboard.Modifiers == _modifiers &&
+            (_modifiers.HasFlag(ModifierKeys.Control) || Keyboard.FocusedElement is not TextBoxBase);
     }
 
     private void OnSourceInitialized(object sender, EventArgs e)

@@ -20,6 +20,11 @@ namespace Luminar.DAM.TopMenu.ViewModels
     {
         private readonly List<DelegateCommand> _commands = new List<DelegateCommand>();
 
+        /// <summary>
+        /// Kept, since the events hold their subscribers weakly and no item runs this model's methods.
+        /// </summary>
+        private readonly EditMenuModel _editMenu;
+
         public TopMenuViewModel(FileMenuViewModel fileMenuViewModel, EvderiaAccountMenuViewModel accountMenuViewModel, LuminarContainer container)
         {
             FileMenuViewModel = fileMenuViewModel;
@@ -48,7 +53,7 @@ namespace Luminar.DAM.TopMenu.ViewModels
             PreferencesCommand = Add(damCommands.DamFilesCommands.ShowPreferences.Execute, damCommands.DamFilesCommands.ShowPreferences.CanExecute);
             ExitCommand = Add(fileMenu.Exit, () => true);
 
-            var edit = new EditMenuModel(container);
+            var edit = _editMenu = new EditMenuModel(container);
             UndoCommand = Add(damCommands.DamHistoryCommands.Undo.Execute, damCommands.DamHistoryCommands.Undo.CanExecute);
             RedoCommand = Add(damCommands.DamHistoryCommands.Redo.Execute, damCommands.DamHistoryCommands.Redo.CanExecute);
             edit.CanCanUndoInHistoryChanged = UndoCommand.RaiseCanExecuteChanged;

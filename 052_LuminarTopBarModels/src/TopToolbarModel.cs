@@ -9,6 +9,7 @@ using Common.Infrastructure.Events.ExportEvents;
 using Common.Infrastructure.Mediators;
 using Common.UI.Popups.PopupEvents;
 using Common.Web.Licensing;
+using Luminar.DAM.Core.Mediators;
 using Luminar.Core.Interfaces.Tutorial;
 using Prism.Events;
 
@@ -64,9 +65,13 @@ public class TopToolbarModel
 		catch (OperationCanceledException)  {}
 	}
 
-	public void RedoHistory() {}
+	/// <summary>
+	/// As the shortcuts: the edited image's steps in the editor, the catalogue's operations in the
+	/// catalogue.
+	/// </summary>
+	public void RedoHistory() => CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().DamHistoryCommands.Redo.Execute();
 
-	public void UndoHistory() {}
+	public void UndoHistory() => CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().DamHistoryCommands.Undo.Execute();
 
 	public void ShowPopup(bool isShow)
 	{
@@ -86,8 +91,7 @@ public class TopToolbarModel
 		_mediatorContainer =
 			CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>();
 
-		// Undo and redo commands are routed to this model's handlers, which currently have empty
-		// bodies.
+		// Undo and redo commands are routed to this model's handlers.
 		_mediatorContainer.HistoryCommands.Undo.ActionExecute = UndoHistory;
 		_mediatorContainer.HistoryCommands.Redo.ActionExecute = RedoHistory;
 

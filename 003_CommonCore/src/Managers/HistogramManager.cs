@@ -1,62 +1,86 @@
 using System;
-using Common.Core.DataModels;
+using System.Linq;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Common.Core.Images.Bitmap;
-using Common.Core.Interfaces;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.Images;
 using Common.Infrastructure.Interfaces.Managers;
 
 namespace Common.Core.Managers
 {
     /// <summary>
-    /// Hands on the histograms that come with the renders: each new set becomes the current
-    /// generator, which shows the histogram of the kind asked for.
+    /// Hands on the histograms of the edited image's renders, which the composer gives: each new
+    /// one becomes the current generator, which draws the histogram of the kind asked for. Closing
+    /// the image leaves none.
     /// </summary>
     public class HistogramManager : IHistogramManager
     {
-        public HistogramManager(IRenderManager renderManager)
+        public HistogramManager(IImageComposerStorage composerStorage)
         {
-            renderManager.HistogramImagesChanged += OnHistogramImagesChanged;
-            var images = renderManager.GetHistogramImages();
-            if (images != null)
-            {
-                HistogramGenerator = new Generator(images);
-            }
+            composerStorage.HistogramChanged += histogram => SetHistogram(histogram == null ? null : new Generator(histogram));
+            composerStorage.ComposerCleaning += composer => SetHistogram(null);
         }
 
         public IHistogramGenerator HistogramGenerator { get; private set; }
 
         public event Action<IHistogramGenerator> HistogramGeneratorChanged;
 
-        private void OnHistogramImagesChanged(HistogramImages images)
+        private void SetHistogram(IHistogramGenerator generator)
         {
-            HistogramGenerator = images == null ? null : new Generator(images);
-            HistogramGeneratorChanged?.Invoke(HistogramGenerator);
+            HistogramGenerator = generator;
+            HistogramGeneratorChanged?.Invoke(generator);
         }
 
         private sealed class Generator : IHistogramGenerator
         {
-            private readonly HistogramImages _images;
+            private const int Width = 256;
+            private const int Height = 74;
+            private readonly IImageHistogram _histogram;
 
-            public Generator(HistogramImages images)
+            public Generator(IImageHistogram histogram)
             {
-                _images = images;
+                _histogram = histogram;
             }
 
             /// <summary>
-            /// Luma is the gray channel's histogram.
+            /// Each value's column is as high as its count against the highest count shown; the
+            /// mixed histogram lays the three colour channels over each other, luma and gray are the
+            /// luminance.
             /// </summary>
             public IImageControl CreateHistogram(HistogramEnum type)
             {
-                var image = type switch
+                var channels = type switch
                 {
-                    HistogramEnum.HistogramTypeRed => _images.HistogramRed,
-                    HistogramEnum.HistogramTypeGreen => _images.HistogramGreen,
-                    HistogramEnum.HistogramTypeBlue => _images.HistogramBlue,
-                    HistogramEnum.HistogramTypeMix => _images.HistogramMix,
-                    _ => _images.HistogramGray
+                    HistogramEnum.HistogramTypeRed => new[] { (_histogram.Red, Colors.Red) },
+                    HistogramEnum.HistogramTypeGreen => new[] { (_histogram.Green, Colors.Lime) },
+                    HistogramEnum.HistogramTypeBlue => new[] { (_histogram.Blue, Colors.Blue) },
+                    HistogramEnum.HistogramTypeMix => new[] { (_histogram.Red, Colors.Red), (_histogram.Green, Colors.Lime), (_histogram.Blue, Colors.Blue) },
+                    _ => new[] { (_histogram.Luminance, Colors.Silver) }
                 };
-                return image == null ? null : new BitmapImageControl(image);
+
+                int highest = Math.Max(1, channels.Max(channel => channel.Item1.Max()));
+                var pixels = new byte[Width * Height * 4];
+                foreach (var (counts, color) in channels)
+                {
+                    for (int x = 0; x < Width; x++)
+                    {
+                        for (int y = Height - (int)((long)counts[x] * Height / highest); y < Height; y++)
+                        {
+                            int i = (y * Width + x) * 4;
+                            pixels[i] = Math.Max(pixels[i], color.B);
+                            pixels[i + 1] = Math.Max(pixels[i + 1], color.G);
+                            pixels[i + 2] = Math.Max(pixels[i + 2], color.R);
+                            pixels[i + 3] = 255;
+                        }
+                    }
+                }
+
+                BitmapSource bitmap = BitmapSource.Create(Width, Height, 96, 96, PixelFormats.Bgra32, null, pixels, Width * 4);
+                bitmap.Freeze();
+                return new BitmapImageControl(bitmap);
             }
         }
     }

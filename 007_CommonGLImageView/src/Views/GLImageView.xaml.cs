@@ -4,6 +4,7 @@ using Common.Core.Commands;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.ViewModels;
+using Luminar.PreviewImage.ViewModels;
 using SharpGL.WPF;
 using System.Windows.Controls.Primitives;
 using Common.Core.Events;
@@ -20,6 +21,26 @@ namespace Common.GLImageView.Views
             // The render manager must reach the image control before it draws, so this runs right
             // after InitializeComponent has created the named children.
             GlImageControl.SetRenderManager(renderManager);
+            ViewGrid.SizeChanged += OnViewSizeChanged;
+            ViewGrid.MouseWheel += (sender, e) => Zoom?.MouseWheelCommand.Execute(e);
+            ViewGrid.MouseLeftButtonDown += (sender, e) => Zoom?.MouseLeftButtonDownCommand.Execute(e);
+            ViewGrid.MouseLeftButtonUp += (sender, e) => Zoom?.MouseLeftButtonUpCommand.Execute(e);
+            ViewGrid.MouseMove += (sender, e) => Zoom?.MouseMoveCommand.Execute(e);
+        }
+
+        private ZoomImageViewModel Zoom => (DataContext as GLImageViewModel)?.ZoomImageViewModel as ZoomImageViewModel;
+
+        /// <summary>
+        /// The zoom view model fits the image into the size the view has.
+        /// </summary>
+        private void OnViewSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            if (Zoom is { } zoom)
+            {
+                zoom.AvailableWidth = e.NewSize.Width;
+                zoom.AvailableHeight = e.NewSize.Height;
+                zoom.SizeChangedCommand.Execute();
+            }
         }
 
         public GLImageView(IRenderManager renderManager, GLImageViewModel viewModel) : this(renderManager)

@@ -167,8 +167,9 @@ namespace Common.Infrastructure.Enums
         Erase,
         HDR,
         LayerProperties,
-        Layers,
-        MaskingLayer,
+        // The layer tool: its model names it Layers, the tools panel LayerProperties.
+        Layers = LayerProperties,
+        MaskingLayer = LayerProperties + 2,
         Radial,
         RadialGradient,
         SupresLocal,

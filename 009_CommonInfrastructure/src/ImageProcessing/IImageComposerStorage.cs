@@ -36,6 +36,11 @@ namespace Common.Infrastructure.ImageProcessing
         event Action<IImageComposer> ComposerCleaning;
 
         /// <summary>
+        /// Raised with the histogram of the current image's render.
+        /// </summary>
+        event Action<IImageHistogram> HistogramChanged;
+
+        /// <summary>
         /// Raised with the current image's new depth mask.
         /// </summary>
         event Action<ICommonImageInfo> DepthMaskChanged;

@@ -741,8 +741,8 @@ namespace Luminar5.Core.ImageProcessing
                 var layerId = layer.Id;
                 var editId = resultEdit.Id;
 
-                // These handlers are added to the open transaction with Undo passed first,
-                // matching AddActionToTransaction's order rather than RecordAction's.
+                // The handler named Undo brings the edit back and goes first, as the step's redo;
+                // the one named Redo takes it away again and is the step's undo.
                 Task Redo()
                 {
                     _historyNavigator.SelectLayer(layerId);

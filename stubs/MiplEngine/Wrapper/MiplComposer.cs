@@ -1,8 +1,8 @@
 // Stand-in for the engine wrapper's composer (part of the image engine's wrapper, not rebuilt): it
 // opens the image through the stand-in engine, keeps in memory what is set (layers and their order, edits,
-// stored states, masks, crop, context, colour profile, locked tools) and gives it back. It renders
-// no effect (an export is the top image layer, cut and scaled), finds no objects and loads no ML
-// framework.
+// stored states with their crop and preset, masks, crop, context, colour profile, locked tools) and gives
+// it back. It renders no effect (an export is the top image layer, cut and scaled; the histogram is that
+// image's, see MiplComposer.History.cs), finds no objects and loads no ML framework.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +23,7 @@ namespace MiplWrapper
     {
         private readonly MiplApi _api = new MiplApi();
         private readonly string _miplImageId = Guid.NewGuid().ToString();
-        private readonly Dictionary<string, List<MiplLayer>> _states = new();
+        private readonly Dictionary<string, (List<MiplLayer> Layers, ICropAdjustment Crop, PresetSettings Preset)> _states = new();
         private readonly Dictionary<string, MiplLayer> _removedLayers = new();
         private readonly Dictionary<string, object> _stored = new();
         private List<MiplLayer> _layers = new();
@@ -83,6 +83,7 @@ namespace MiplWrapper
             IntSize size = ReadImageSize(imagePath);
             ImagePath = imagePath;
             _layers = new List<MiplLayer> { new MiplLayer(this, imagePath, size, 1, null, ScaleMode.Center) };
+            RaiseHistogram();
         }
 
         private MiplLayer Find(string layerId) => _layers.FirstOrDefault(layer => layer.Id == layerId);
@@ -146,14 +147,16 @@ namespace MiplWrapper
         public override string StoreState()
         {
             string id = Guid.NewGuid().ToString();
-            _states[id] = _layers.Select(layer => layer.Copy(true)).ToList();
+            _states[id] = (_layers.Select(layer => layer.Copy(true)).ToList(), _crop?.Copy(), _preset);
             return id;
         }
 
         public override bool RestoreState(string stateId)
         {
-            if (stateId == null || !_states.TryGetValue(stateId, out var layers)) return false;
-            _layers = layers.Select(layer => layer.Copy(true)).ToList();
+            if (stateId == null || !_states.TryGetValue(stateId, out var state)) return false;
+            _layers = state.Layers.Select(layer => layer.Copy(true)).ToList();
+            _crop = state.Crop?.Copy();
+            _preset = state.Preset;
             RaiseStateRestored((int)ProcessingStatusEnum.Finish);
             return true;
         }
@@ -206,6 +209,7 @@ namespace MiplWrapper
         {
             _api.DumpState();
             RaiseStateChanged(new CreatedImageState { Resources = new List<string>() });
+            RaiseHistogram();
         }
         public override void CancelRender() => _api.CancelRender();
         public override void CancelBackgroundRemove() => _api.CancelBackgroundRemove();
@@ -353,11 +357,7 @@ namespace MiplWrapper
 
             if (image != null)
             {
-                var region = new System.Drawing.Rectangle(0, 0, image.Width, image.Height);
-                if (_crop != null && _crop.CropSize.Width > 0 && _crop.CropSize.Height > 0)
-                {
-                    region.Intersect(new System.Drawing.Rectangle(_crop.CropLocation.X, _crop.CropLocation.Y, _crop.CropSize.Width, _crop.CropSize.Height));
-                }
+                var region = GetCropRegion(image.Width, image.Height);
 
                 var scale = size.Width > 0 && size.Height > 0 && region.Width > 0 && region.Height > 0
                     ? Math.Min((double)size.Width / region.Width, (double)size.Height / region.Height) : 1.0;

@@ -12,7 +12,7 @@ namespace Common.Core.Models.History
         /// Adds an action to the step being recorded, so that one undo reverts it with the rest of
         /// the step.
         /// </summary>
-        void AddActionToTransaction(Func<Task> undo, Func<Task> redo);
+        void AddActionToTransaction(Func<Task> redo, Func<Task> undo);
 
         /// <summary>
         /// Whether the edit being changed was created within the step being recorded.
@@ -32,7 +32,7 @@ namespace Common.Core.Models.History
         /// <summary>
         /// Starts a step to which later actions are added, until the next step is recorded.
         /// </summary>
-        void StartTransaction(Func<Task> undo, Func<Task> redo);
+        void StartTransaction(Func<Task> redo, Func<Task> undo);
 
         /// <summary>
         /// Raised when a step is recorded, with what the step was recorded for (an image's guid, or other data).
@@ -45,5 +45,19 @@ namespace Common.Core.Models.History
         event Action ImageHistoryStepChanged;
 
         void Clear();
+
+        bool CanUndo();
+
+        bool CanRedo();
+
+        /// <summary>
+        /// Reverts the last step, its actions in reverse order.
+        /// </summary>
+        Task Undo();
+
+        /// <summary>
+        /// Does again the last step undone.
+        /// </summary>
+        Task Redo();
     }
 }

@@ -9,11 +9,13 @@ namespace Common.Core.Models.History
     /// <summary>
     /// The steps of the edited image's history. A step keeps its actions with the ones that revert
     /// them; a transaction gathers the actions added to it into the next step that is recorded.
+    /// Undo reverts the last step and Redo does it again; a new step drops the steps undone.
     /// </summary>
     public class ImageOperationManager : IImageOperationManager
     {
         private readonly object _sync = new object();
         private readonly Stack<List<(Func<Task> Redo, Func<Task> Undo)>> _steps = new Stack<List<(Func<Task> Redo, Func<Task> Undo)>>();
+        private readonly Stack<List<(Func<Task> Redo, Func<Task> Undo)>> _undoneSteps = new Stack<List<(Func<Task> Redo, Func<Task> Undo)>>();
         private List<(Func<Task> Redo, Func<Task> Undo)> _transaction;
         private bool _isEditCreated;
 
@@ -40,7 +42,7 @@ namespace Common.Core.Models.History
             }
         }
 
-        public void StartTransaction(Func<Task> undo, Func<Task> redo)
+        public void StartTransaction(Func<Task> redo, Func<Task> undo)
         {
             lock (_sync)
             {
@@ -49,7 +51,7 @@ namespace Common.Core.Models.History
             }
         }
 
-        public void AddActionToTransaction(Func<Task> undo, Func<Task> redo)
+        public void AddActionToTransaction(Func<Task> redo, Func<Task> undo)
         {
             lock (_sync)
             {
@@ -72,6 +74,7 @@ namespace Common.Core.Models.History
                 var step = _transaction ?? new List<(Func<Task> Redo, Func<Task> Undo)>();
                 step.Add((redo, undo));
                 _steps.Push(step);
+                _undoneSteps.Clear();
                 _transaction = null;
                 _isEditCreated = false;
             }
@@ -84,9 +87,60 @@ namespace Common.Core.Models.History
             lock (_sync)
             {
                 _steps.Clear();
+                _undoneSteps.Clear();
                 _transaction = null;
                 _isEditCreated = false;
             }
+        }
+
+        public bool CanUndo()
+        {
+            lock (_sync)
+            {
+                return _steps.Count > 0;
+            }
+        }
+
+        public bool CanRedo()
+        {
+            lock (_sync)
+            {
+                return _undoneSteps.Count > 0;
+            }
+        }
+
+        public async Task Undo()
+        {
+            List<(Func<Task> Redo, Func<Task> Undo)> step;
+            lock (_sync)
+            {
+                if (!_steps.TryPop(out step)) return;
+                _undoneSteps.Push(step);
+            }
+
+            for (int i = step.Count - 1; i >= 0; i--)
+            {
+                if (step[i].Undo != null) await step[i].Undo();
+            }
+
+            ImageHistoryStepChanged?.Invoke();
+        }
+
+        public async Task Redo()
+        {
+            List<(Func<Task> Redo, Func<Task> Undo)> step;
+            lock (_sync)
+            {
+                if (!_undoneSteps.TryPop(out step)) return;
+                _steps.Push(step);
+            }
+
+            foreach (var action in step)
+            {
+                if (action.Redo != null) await action.Redo();
+            }
+
+            ImageHistoryStepChanged?.Invoke();
         }
 
         private void OnStepChanging(bool isChanging)

@@ -1,10 +1,22 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Common.Core.Models.History;
 using Common.Files.Helpers;
+using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.Navigation;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Interfaces.Dialogs;
+using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
+using Luminar.DAM.Core.Interfaces.Managers;
+using Prism.Events;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Documents;
 using Luminar.DAM.Core.Models;
@@ -15,7 +27,9 @@ using Unity;
 namespace Luminar.DAM.Core.Mediators.CommandManagers
 {
     /// <summary>
-    /// Handles the catalogue's undo and redo (its operation history) and its file commands: images
+    /// Handles undo and redo and the image commands' turns and flips: in the editor (an image open
+    /// and the right panel not the library's) the edited image's steps and the composer's crop, in
+    /// the catalogue its operation history and the selected images' states. Also its file commands: images
     /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
     /// the gallery's moves and selection commands, which the gallery carries out through GalleryManager;
     /// the file command Open, which opens the gallery's selected image in the editor; and the folder
@@ -29,20 +43,45 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
         private readonly IDialogCreator _dialogCreator;
         private readonly DAMLoader _loader;
         private readonly NodeCommandManager _nodeCommands;
+        private readonly IImageOperationManager _imageOperations;
+        private readonly IImageComposerStorage _composerStorage;
+        private readonly IFlipRotateImageManager _flipRotateImageManager;
+        private bool _isLibraryShown = true;
 
-        public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator, DAMLoader loader)
+        public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator, DAMLoader loader,
+            IImageOperationManager imageOperations, IImageComposerStorage composerStorage, IFlipRotateImageManager flipRotateImageManager)
         {
             _container = container;
             _openImagesModel = openImagesModel;
             _dialogCreator = dialogCreator;
             _loader = loader;
+            _imageOperations = imageOperations;
+            _composerStorage = composerStorage;
+            _flipRotateImageManager = flipRotateImageManager;
+            EventContainer.EventInstance.EventAggregator.GetEvent<NavigationToModuleRightPanelEvent>()
+                .Subscribe(panel => _isLibraryShown = panel == NavigationToViewRightPanelEnum.Library, ThreadOption.PublisherThread, true);
 
             IDAMCommandMediatorContainer mediator = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>();
             _nodeCommands = mediator.NodeCommands;
-            mediator.DamHistoryCommands.Undo.ActionExecute = () => _container.Current.OperationManager.Undo();
-            mediator.DamHistoryCommands.Undo.FunctionCanExecute = () => _container.Current?.OperationManager?.CanUndo() == true;
-            mediator.DamHistoryCommands.Redo.ActionExecute = () => _container.Current.OperationManager.Redo();
-            mediator.DamHistoryCommands.Redo.FunctionCanExecute = () => _container.Current?.OperationManager?.CanRedo() == true;
+            mediator.DamHistoryCommands.Undo.ActionExecute = () =>
+            {
+                if (GetEditedComposer() != null) _imageOperations.Undo().DontAwait();
+                else _container.Current.OperationManager.Undo();
+            };
+            mediator.DamHistoryCommands.Undo.FunctionCanExecute = () =>
+                GetEditedComposer() != null ? _imageOperations.CanUndo() : _container.Current?.OperationManager?.CanUndo() == true;
+            mediator.DamHistoryCommands.Redo.ActionExecute = () =>
+            {
+                if (GetEditedComposer() != null) _imageOperations.Redo().DontAwait();
+                else _container.Current.OperationManager.Redo();
+            };
+            mediator.DamHistoryCommands.Redo.FunctionCanExecute = () =>
+                GetEditedComposer() != null ? _imageOperations.CanRedo() : _container.Current?.OperationManager?.CanRedo() == true;
+            ImageCommandManager imageCommands = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().ImageCommands;
+            imageCommands.RotateLeft.ActionExecute = () => Turn(crop => TurnCrop(crop, -1), _flipRotateImageManager.RotateLeft);
+            imageCommands.RotateRight.ActionExecute = () => Turn(crop => TurnCrop(crop, 1), _flipRotateImageManager.RotateRight);
+            imageCommands.FlipHorizontal.ActionExecute = () => Turn(crop => { crop.FlipH = !crop.FlipH; return crop; }, _flipRotateImageManager.FlipHorizontal);
+            imageCommands.FlipVertical.ActionExecute = () => Turn(crop => { crop.FlipV = !crop.FlipV; return crop; }, _flipRotateImageManager.FlipVertical);
             mediator.DamFilesCommands.OpenImages.ActionExecute = OpenImagesExecute;
             mediator.DamFilesCommands.OpenDraggedImages.ActionExecute = OpenImages;
             mediator.NodeCommands.AddRefFolder.ActionExecute = parent => _container.Current?.FolderImporter.AddNewFolderWithDialog(parent);
@@ -57,6 +96,63 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.GalleryCommands.NavigateToUpperImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectUpperImage();
             mediator.GalleryCommands.NavigateToLowerImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectLowerImage();
             CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands.Open.ActionExecute = OpenSelectedImage;
+        }
+
+        /// <summary>
+        /// The composer of the image being edited: none while the library is shown.
+        /// </summary>
+        private IImageComposer GetEditedComposer() => _isLibraryShown ? null : _composerStorage.CurrentImageComposer;
+
+        /// <summary>
+        /// In the editor the image's crop is turned through the composer, as one step of its
+        /// history; in the catalogue the selected images (the current one when none is) get a
+        /// state turned so.
+        /// </summary>
+        private void Turn(Func<ICropAdjustment, ICropAdjustment> turn, Func<IList<IDAMImageModel>, Task> turnInCatalogue)
+        {
+            IImageComposer composer = GetEditedComposer();
+            if (composer == null)
+            {
+                GalleryManager gallery = IOContainer.Instance.Resolve<GalleryManager>();
+                List<IDAMImageModel> images = gallery.GetMultiselectedImageModels();
+                if (images.Count == 0 && gallery.CurrentSelectedModel != null)
+                {
+                    images.Add(gallery.CurrentSelectedModel);
+                }
+
+                turnInCatalogue(images).DontAwait();
+                return;
+            }
+
+            ICropAdjustment before = composer.GetFinalCropDescription();
+            ICropAdjustment after = turn(before.Copy());
+            Task SetCrop(ICropAdjustment crop)
+            {
+                composer.SetCropDescription(crop.Copy());
+                return Task.CompletedTask;
+            }
+
+            _imageOperations.RecordAction(() => SetCrop(after), () => SetCrop(before));
+        }
+
+        /// <summary>
+        /// A quarter turn of the image as shown (right for 1, left for -1): the crop's angle turns
+        /// and its sides swap about its centre. The flips come after the turn, so after a single
+        /// flip the angle turns the other way round.
+        /// </summary>
+        private static ICropAdjustment TurnCrop(ICropAdjustment crop, int quarterTurns)
+        {
+            if (crop.FlipH != crop.FlipV)
+            {
+                quarterTurns = -quarterTurns;
+            }
+
+            var center = new IntPoint(crop.CropLocation.X + crop.CropSize.Width / 2, crop.CropLocation.Y + crop.CropSize.Height / 2);
+            crop.CropAngle = ((crop.CropAngle + quarterTurns * 90) % 360 + 540) % 360 - 180;
+            crop.CropSize = new IntSize(crop.CropSize.Height, crop.CropSize.Width);
+            crop.CropCenter = center;
+            crop.CropLocation = new IntPoint(center.X - crop.CropSize.Width / 2, center.Y - crop.CropSize.Height / 2);
+            return crop;
         }
 
         private void OpenSelectedImage()

@@ -339,6 +339,7 @@ namespace Luminar5.Core.Filters.Factories
                 case FilterType.Crop:
                 case FilterType.Geometry:
                 case FilterType.LensCorrection:
+                case FilterType.Layers:
                 {
                     return _viewsCache.GetOrAdd(filterType, CreateToolView);
                 }

@@ -5,7 +5,8 @@ namespace Common.Core.Models.Mediators.Image
 {
     /// <summary>
     /// Base for the command that mirrors the current document's image left to right. Subclasses supply the
-    /// document; without one the command does nothing.
+    /// document; without one the command runs the
+    /// handler it was given.
     /// </summary>
     public abstract class FlipHorizontalModel : CommandMediator
     {
@@ -14,7 +15,13 @@ namespace Common.Core.Models.Mediators.Image
         public override void Execute()
         {
             var document = GetCurrentDocument();
-            document?.FlipRotateImageService.FlipHorizontal(document);
+            if (document == null)
+            {
+                base.Execute();
+                return;
+            }
+
+            document.FlipRotateImageService.FlipHorizontal(document);
         }
     }
 }

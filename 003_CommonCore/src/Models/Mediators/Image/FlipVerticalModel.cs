@@ -5,7 +5,8 @@ namespace Common.Core.Models.Mediators.Image
 {
     /// <summary>
     /// Base for the command that mirrors the current document's image top to bottom. Subclasses supply the
-    /// document; without one the command does nothing.
+    /// document; without one the command runs the
+    /// handler it was given.
     /// </summary>
     public abstract class FlipVerticalModel : CommandMediator
     {
@@ -14,7 +15,13 @@ namespace Common.Core.Models.Mediators.Image
         public override void Execute()
         {
             var document = GetCurrentDocument();
-            document?.FlipRotateImageService.FlipVertical(document);
+            if (document == null)
+            {
+                base.Execute();
+                return;
+            }
+
+            document.FlipRotateImageService.FlipVertical(document);
         }
     }
 }

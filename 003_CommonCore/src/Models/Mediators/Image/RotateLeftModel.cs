@@ -5,7 +5,8 @@ namespace Common.Core.Models.Mediators.Image
 {
     /// <summary>
     /// Base for the command that turns the current document's image a quarter turn to the left. Subclasses
-    /// supply the document; without one the command does nothing.
+    /// supply the document; without one the command runs the
+    /// handler it was given.
     /// </summary>
     public abstract class RotateLeftModel : CommandMediator
     {
@@ -14,7 +15,13 @@ namespace Common.Core.Models.Mediators.Image
         public override void Execute()
         {
             var document = GetDocument();
-            document?.FlipRotateImageService.RotateLeft(document);
+            if (document == null)
+            {
+                base.Execute();
+                return;
+            }
+
+            document.FlipRotateImageService.RotateLeft(document);
         }
     }
 }

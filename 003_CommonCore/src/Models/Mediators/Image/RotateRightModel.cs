@@ -5,7 +5,8 @@ namespace Common.Core.Models.Mediators.Image
 {
     /// <summary>
     /// Base for the command that turns the current document's image a quarter turn to the right. Subclasses
-    /// supply the document; without one the command does nothing.
+    /// supply the document; without one the command runs the
+    /// handler it was given.
     /// </summary>
     public abstract class RotateRightModel : CommandMediator
     {
@@ -14,7 +15,13 @@ namespace Common.Core.Models.Mediators.Image
         public override void Execute()
         {
             var document = GetDocument();
-            document?.FlipRotateImageService.RotateRight(document);
+            if (document == null)
+            {
+                base.Execute();
+                return;
+            }
+
+            document.FlipRotateImageService.RotateRight(document);
         }
     }
 }

@@ -77,6 +77,11 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 
 	public InstrumentViewModel LayerProperties => _layerProperties ?? (_layerProperties = GetLayerProperties());
 
+	/// <summary>
+	/// The layer tool's view, as the group that holds it made it; the tools page shows it.
+	/// </summary>
+	public IFilterView LayerPropertiesView => LayerProperties == null ? null : _firstGroupView.Filters.FirstOrDefault(view => ReferenceEquals(view.Data, LayerProperties));
+
 	public InstrumentViewModel CropFilter => _cropFilter ?? (_cropFilter = GetCropFilter());
 
 	public L5ToolsFiltersTabViewModel(IHistogramManager histogramManager, IFiltersDTOFactory filtersDTOFactory, IFiltersFactory filtersFactory, IFilterViewFactory filterViewFactory, IFilterIconsColorProvider filterIconsColorProvider, IToolsFiltersTabStateReporter toolsFiltersTabStateReporter, IRightPanelStateReporter rightPanelStateReporter, IInstrumentCollapser instrumentCollapser, IImageComposerStorage composerStorage, List<IExtendedGroupInfo> buttonInfoItems, ICommonSettings commonSettings, IFiltersAvailabilityProvider filtersAvailabilityProvider, IDispatcher dispatcher, IEventAggregator eventAggregator, ILicenseChecker licenseChecker, IDescriptionInfoProvider descriptionInfoProvider, string name)

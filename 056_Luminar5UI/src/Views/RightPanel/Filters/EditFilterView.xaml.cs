@@ -46,6 +46,7 @@ namespace Luminar5.UI.Views.RightPanel.Filters
             : base(dataContext)
         {
             InitializeComponent();
+            EditHost.Content = new L5FilterView(dataContext);
             IsEditRaw = isEditRaw;
             EditId = id;
             Loaded += OnLoaded;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Common.Core.Events.HistoryEvents;
@@ -33,6 +34,29 @@ namespace Tests.CommonCore
             Assert.Equal(1, redone);
             Assert.False(manager.IsEditCreated);
             Assert.Equal(new object[] { null }, recorded);
+        }
+
+        [Fact]
+        public async Task AStepIsUndoneLastActionFirst_RedoneInOrder_AndANewStepDropsTheStepsUndone()
+        {
+            var manager = new ImageOperationManager(_aggregator);
+            var done = new List<string>();
+            Func<Task> Log(string action) => () => { done.Add(action); return Task.CompletedTask; };
+
+            manager.StartTransaction(Log("redo start"), Log("undo start"));
+            manager.AddActionToTransaction(Log("redo edit"), Log("undo edit"));
+            manager.RecordActionWithoutExecute(Log("redo value"), Log("undo value"));
+            await manager.Undo();
+            Assert.Equal(new[] { "undo value", "undo edit", "undo start" }, done);
+            done.Clear();
+            await manager.Redo();
+            Assert.Equal(new[] { "redo start", "redo edit", "redo value" }, done);
+
+            await manager.Undo();
+            manager.RecordActionWithoutExecute(Log("redo other"), Log("undo other"));
+            Assert.False(manager.CanRedo());
+            await manager.Undo();
+            Assert.False(manager.CanUndo());
         }
 
         [Fact]

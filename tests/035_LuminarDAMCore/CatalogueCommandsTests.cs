@@ -28,6 +28,16 @@ using Luminar.DAM.Core.Models.MainContent;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces;
 using Common.Settings.Application;
+using Common.Core.Models.History;
+using Common.ImageProcessing.Factories;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Events.Navigation;
+using Common.Infrastructure.Extensions;
+using Luminar.DAM.Core.EventArgs;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
+using Luminar5.Core.Extensions;
+using MiplWrapper;
 using Moq;
 using Prism.Events;
 using Unity;
@@ -45,6 +55,9 @@ namespace Tests.LuminarDAMCore
         private readonly Mock<IImageComposerCreator> _composers = new Mock<IImageComposerCreator>();
         private readonly Mock<INavigationManager> _navigation = new Mock<INavigationManager>();
         private readonly FilesCommandManager _files = new LuminarFilesCommandManager(null);
+        private readonly ImageCommandManager _images = new LuminarImageCommandManager(new EditorContainer());
+        private readonly ImageOperationManager _history = new ImageOperationManager(new EventAggregator());
+        private readonly Mock<IImageComposerStorage> _composerStorage = new Mock<IImageComposerStorage>();
 
         public void Dispose() => Directory.Delete(_root, true);
 
@@ -63,6 +76,14 @@ namespace Tests.LuminarDAMCore
             }
         }
 
+        private sealed class EditorContainer : Luminar.Core.Containers.LuminarContainer
+        {
+            public EditorContainer() : base(null, null, null, null, null, null, null)
+            {
+                LuminarStorage = new Luminar.Core.Storages.LuminarStorage();
+            }
+        }
+
         private sealed class Catalogue : LuminarContainer
         {
             public Catalogue(MainContainer main, CatalogueFixture catalogue)
@@ -77,12 +98,12 @@ namespace Tests.LuminarDAMCore
         {
             var catalogue = await CatalogueFixture.OpenAsync(_root);
             var commands = new DAMCommandMediatorContainer();
-            IOContainer.Instance.RegisterInstance<IDAMCommandMediatorContainer>(commands)
-                .RegisterInstance(Mock.Of<ICommonCommandMediatorContainer>(x => x.FilesCommands == _files));
-            var main = new Main(catalogue);
             var gallery = new GalleryManager();
+            IOContainer.Instance.RegisterInstance<IDAMCommandMediatorContainer>(commands).RegisterInstance(gallery)
+                .RegisterInstance(Mock.Of<ICommonCommandMediatorContainer>(x => x.FilesCommands == _files && x.ImageCommands == _images));
+            var main = new Main(catalogue);
             _ = new DAMMediatorCommandManager(main, new OpenImagesModel(main, gallery, _navigation.Object, Mock.Of<IDialogCreator>()), Mock.Of<IDialogCreator>(),
-                new DAMLoader(main, _composers.Object, gallery));
+                new DAMLoader(main, _composers.Object, gallery), _history, _composerStorage.Object, new FlipRotateImageManager(main));
             return (catalogue, gallery, commands);
         }
 
@@ -164,6 +185,68 @@ namespace Tests.LuminarDAMCore
             _composers.Verify(x => x.CreateImageComposer(image, It.IsAny<IDAMCatalogPathsProvider>(), It.IsAny<Common.Core.Interfaces.ICacheManager>(), It.IsAny<CancellationToken>(), false), Times.Once);
             _navigation.Verify(x => x.NavigateToModuleAsync(NavigationToViewEnum.Develop), Times.Once);
             Assert.Equal(image.Guid, SettingsProvider.DAMSettings.SelectedDocumentGuid);
+            await catalogue.CloseAsync();
+        }
+
+        private static void ShowPanel(NavigationToViewRightPanelEnum panel) =>
+            EventContainer.EventInstance.EventAggregator.GetEvent<NavigationToModuleRightPanelEvent>().Publish(panel);
+
+        /// <summary>
+        /// An image opened by the engine stand-in, behind the composer the editor has open.
+        /// </summary>
+        private MiplComposer OpenInEditor(string image)
+        {
+            var engine = (MiplComposer)new UnityContainer().RegisterMipl().Resolve<IComposerFactory>()
+                .CreateComposer(image, _root, new StateSettings(_root, ""), "", Array.Empty<string>(), false, "guid");
+            var composer = new Mock<IImageComposer>();
+            composer.Setup(x => x.GetFinalCropDescription()).Returns(engine.GetCropDescription);
+            composer.Setup(x => x.SetCropDescription(It.IsAny<ICropAdjustment>())).Callback<ICropAdjustment>(engine.SetCropDescription);
+            _composerStorage.Setup(x => x.CurrentImageComposer).Returns(composer.Object);
+            ShowPanel(NavigationToViewRightPanelEnum.Edit);
+            return engine;
+        }
+
+        [Fact]
+        public async Task InTheEditor_TurnsAndFlipsGoToTheComposersCrop_AndUndoAndRedoTakeThemBackAndForth()
+        {
+            var (catalogue, _, commands) = await OpenAsync();
+            var engine = OpenInEditor(Path.Combine(catalogue.MakeFolder("Edit", "a.png"), "a.png"));
+            (double, bool) Crop() => (engine.GetCropDescription().CropAngle, engine.GetCropDescription().FlipH);
+
+            _images.RotateRight.Execute();
+            var crop = engine.GetCropDescription();
+            Assert.Equal((90.0, new IntSize(64, 64), new IntPoint(32, 32)), (crop.CropAngle, crop.CropSize, crop.CropCenter));
+            _images.FlipHorizontal.Execute();
+            _images.RotateRight.Execute();
+            Assert.Equal((0.0, true), Crop());
+            Assert.False(commands.DamHistoryCommands.Redo.CanExecute());
+
+            commands.DamHistoryCommands.Undo.Execute();
+            commands.DamHistoryCommands.Undo.Execute();
+            Assert.Equal((90.0, false), Crop());
+            commands.DamHistoryCommands.Redo.Execute();
+            Assert.Equal((90.0, true), Crop());
+            Assert.True(commands.DamHistoryCommands.Redo.CanExecute());
+            ShowPanel(NavigationToViewRightPanelEnum.Library);
+            Assert.False(commands.DamHistoryCommands.Undo.CanExecute());
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
+        public async Task InTheCatalogue_RotateRight_WritesTheSelectedImageATurnedState()
+        {
+            var (catalogue, gallery, _) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Turn", "a.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+            var image = catalogue.Image(Path.Combine(folder, "a.png"));
+            var state = await catalogue.DB.CreateImageStateAsync("a.state", "", "", Guid.NewGuid().ToString(), false, "1", null, 1, null);
+            image.AddStates(state.ToSingleItemList());
+            image.SetCurrentState(new ImageStateArgs(state, false, true));
+            gallery.SelectImage(image);
+
+            _images.RotateRight.Execute();
+            await CatalogueFixture.WaitUntilAsync(() => image.CurrentState.ImageOrientation == (long)ImageOrientationEnum.kMiplImageOrientationRotate90);
+            Assert.Equal(2, image.States.Count);
             await catalogue.CloseAsync();
         }
 

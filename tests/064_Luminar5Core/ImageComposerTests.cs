@@ -7,7 +7,11 @@ using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Interfaces;
 using Luminar5.Core.Extensions;
 using Luminar5.Core.Layers;
+using Common.Core.Managers;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 using Moq;
+using StbImageWriteSharp;
 using Tests.LuminarDAMCore;
 using Unity;
 using Xunit;
@@ -50,6 +54,34 @@ namespace Tests.Luminar5Core
             Assert.Empty(layer.GetEdits());
             layer.RestoreEditCollection(stored);
             Assert.Equal(0.5f, Amount());
+        }
+
+        [Fact]
+        public void AnOpenedImage_GivesTheHistogramManagerTheCountsOfItsPixels_AsTheCropCutsThem()
+        {
+            var image = Path.Combine(_root, "two.png");
+            using (var stream = File.Create(image))
+            {
+                new ImageWriter().WritePng(new byte[] { 255, 0, 0, 128, 128, 128 }, 2, 1, ColorComponents.RedGreenBlue, stream);
+            }
+            var factory = new UnityContainer().RegisterMipl().Resolve<IComposerFactory>();
+            var composer = factory.CreateComposer(image, _root, new StateSettings(_root, ""), "", Array.Empty<string>(), false, "guid");
+            var storage = new Mock<IImageComposerStorage>();
+            var manager = new HistogramManager(storage.Object);
+
+            // As the composer storage hands on the histogram that the composer kept before anyone listened.
+            var histogram = composer.InitialHistogram;
+            storage.Raise(x => x.HistogramChanged += null, histogram);
+            Assert.NotNull(manager.HistogramGenerator);
+            Assert.Equal((1, 1, 1, 1), (histogram.Red[255], histogram.Red[128], histogram.Green[0], histogram.Blue[128]));
+            Assert.Equal((1, 1), (histogram.Luminance[76], histogram.Luminance[128]));
+
+            composer.HistogramChanged += x => histogram = x;
+            composer.SetCropDescription(new CropAdjustment { CropSize = new IntSize(1, 1) });
+            composer.DumpState();
+            Assert.Equal((1, 0), (histogram.Red[255], histogram.Red[128]));
+            storage.Raise(x => x.ComposerCleaning += null, (IImageComposer)null);
+            Assert.Null(manager.HistogramGenerator);
         }
     }
 }

@@ -29,8 +29,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// <summary>
     /// Handles undo and redo and the image commands' turns and flips: in the editor (an image open
     /// and the right panel not the library's) the edited image's steps and the composer's crop, in
-    /// the catalogue its operation history and the selected images' states. Also its file commands: images
-    /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
+    /// the catalogue its operation history and the selected images' states. Also its file commands:
+    /// images chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
     /// the gallery's moves and selection commands, which the gallery carries out through GalleryManager;
     /// the file command Open, which opens the gallery's selected image in the editor; and the folder
     /// commands, which add a folder (chosen, given or dragged in) to the current catalogue through its

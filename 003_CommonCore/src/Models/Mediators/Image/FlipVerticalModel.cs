@@ -4,9 +4,8 @@ using Common.Infrastructure.Mediators.Base;
 namespace Common.Core.Models.Mediators.Image
 {
     /// <summary>
-    /// Base for the command that mirrors the current document's image top to bottom. Subclasses supply the
-    /// document; without one the command runs the
-    /// handler it was given.
+    /// Base for the command that mirrors the current document's image top to bottom. Subclasses supply
+    /// the document; without one the command runs the handler it was given.
     /// </summary>
     public abstract class FlipVerticalModel : CommandMediator
     {

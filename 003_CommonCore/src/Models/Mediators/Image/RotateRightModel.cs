@@ -4,9 +4,8 @@ using Common.Infrastructure.Mediators.Base;
 namespace Common.Core.Models.Mediators.Image
 {
     /// <summary>
-    /// Base for the command that turns the current document's image a quarter turn to the right. Subclasses
-    /// supply the document; without one the command runs the
-    /// handler it was given.
+    /// Base for the command that turns the current document's image a quarter turn to the right.
+    /// Subclasses supply the document; without one the command runs the handler it was given.
     /// </summary>
     public abstract class RotateRightModel : CommandMediator
     {

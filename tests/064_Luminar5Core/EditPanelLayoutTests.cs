@@ -30,16 +30,19 @@ namespace Tests.Luminar5Core
 
             Assert.Equal(new[] { ButtonType.Tools, ButtonType.Edits }, buttons.Select(x => x.Identifier));
             var tools = Assert.IsAssignableFrom<IExtendedButtonInfo>(buttons[0]);
-            var group = Assert.Single(tools.Items);
-            Assert.Equal("Essentials", group.Identifier);
-            Assert.Equal(new[] { FilterType.RAW, FilterType.LensCorrections }, group.Items.Select(x => x.Identifier));
+            // The first group, of no identifier, holds the tools the tools tab shows apart (crop,
+            // the layer's properties).
+            Assert.Equal(new[] { "", "Essentials", "Creative", "Portrait", "Professional" }, tools.Items.Select(x => x.Identifier));
+            Assert.Equal(new[] { FilterType.Crop, FilterType.LayerProperties }, tools.Items[0].Items.Select(x => x.Identifier));
+            var group = tools.Items[1];
+            Assert.Equal(new[] { FilterType.RAW, FilterType.Develop }, group.Items.Take(2).Select(x => x.Identifier));
 
             group.Items[1].CreateView();
-            filtersFactory.Verify(x => x.GetOrCreateView(FilterType.LensCorrections, false));
+            filtersFactory.Verify(x => x.GetOrCreateView(FilterType.Develop, false));
 
             buttons[0].Create();
             buttons[1].Create();
-            tabsFactory.Verify(x => x.CreateToolsButton(It.Is<List<IExtendedGroupInfo>>(g => g.Single() == group), "Tools"));
+            tabsFactory.Verify(x => x.CreateToolsButton(It.Is<List<IExtendedGroupInfo>>(g => g.SequenceEqual(tools.Items)), "Tools"));
             tabsFactory.Verify(x => x.CreateEditsButton("Edits"));
         }
     }

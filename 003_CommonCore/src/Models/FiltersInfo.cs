@@ -13,11 +13,15 @@ namespace Common.Core.Models
     /// The filters' descriptions by category, read from the filters info the provider gives: JSON
     /// of the form { "categories": [ { "name", "isHidden", "filters": [ { "identifier", "name",
     /// "nameRaw", "filterType", "infoImageName", "infoDescription", "effects", "imgEffects",
-    /// "rawEffects", "child" } ] } ] }.
+    /// "rawEffects", "child" } ] } ] }; an effect's kind and optional data type are given by name.
     /// </summary>
     public class FiltersInfo : IFiltersInfo
     {
-        private static readonly JsonSerializerOptions EffectOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+        private static readonly JsonSerializerOptions EffectOptions = new JsonSerializerOptions
+        {
+            PropertyNameCaseInsensitive = true,
+            Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() }
+        };
 
         private readonly IFiltersInfoProvider _filtersInfoProvider;
 
@@ -98,11 +102,38 @@ namespace Common.Core.Models
                 ReadFilters(filter, "child"))).ToList();
         }
 
-        private static List<IEffectDTO> ReadEffects(JsonElement filter, string name)
+        internal static List<IEffectDTO> ReadEffects(JsonElement filter, string name)
         {
-            return filter.TryGetProperty(name, out var effects)
-                ? JsonSerializer.Deserialize<List<EffectDTO>>(effects.GetRawText(), EffectOptions).Cast<IEffectDTO>().ToList()
-                : new List<IEffectDTO>();
+            if (!filter.TryGetProperty(name, out var effects))
+            {
+                return new List<IEffectDTO>();
+            }
+
+            var list = JsonSerializer.Deserialize<List<EffectDTO>>(effects.GetRawText(), EffectOptions);
+            foreach (var effect in list)
+            {
+                var data = effect.OptionalData;
+                effect.OptionalData = ReadOptionalData(data);
+                effect.OptionalDataDefault = ReadOptionalData(effect.OptionalDataDefault ?? data);
+            }
+
+            return list.Cast<IEffectDTO>().ToList();
+        }
+
+        /// <summary>
+        /// An effect's optional data as its models take it: a text (a texture's path) or a list of
+        /// numbers (a curve's points, the lights' order).
+        /// </summary>
+        private static object ReadOptionalData(object data)
+        {
+            return data is JsonElement element
+                ? element.ValueKind switch
+                {
+                    JsonValueKind.String => element.GetString(),
+                    JsonValueKind.Array => element.EnumerateArray().Select(x => x.GetSingle()).ToList(),
+                    _ => null
+                }
+                : data;
         }
 
         private static string GetString(JsonElement element, string name)

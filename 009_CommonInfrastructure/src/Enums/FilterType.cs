@@ -166,15 +166,21 @@ namespace Common.Infrastructure.Enums
         CompositionAiCrop,
         Erase,
         HDR,
-        LayerProperties,
         Layers,
         MaskingLayer,
         Radial,
         RadialGradient,
         SupresLocal,
         Templates,
+        // The plain tools of tone, colour and details.
+        Tone,
+        Color,
+        Details,
 
         // The applied preset, as the presets panel's model names it (056).
         Preset = Templates,
+
+        // The layer's properties tool, as the tools tab names the layers tool (056).
+        LayerProperties = Layers,
     }
 }

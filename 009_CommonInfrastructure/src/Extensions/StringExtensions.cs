@@ -33,5 +33,22 @@ namespace Common.Infrastructure.Extensions
         {
             return System.Enum.TryParse(value, out FilterType filterType) ? filterType : default;
         }
+
+        /// <summary>
+        /// The tool kind a filter names under any of its names (a filter of several names, such as
+        /// DEVELOP and Develop, gives only one of them as its text).
+        /// </summary>
+        public static FilterType ToFilterType(this Enums.Filters filter)
+        {
+            foreach (var name in System.Enum.GetNames(typeof(Enums.Filters)))
+            {
+                if (System.Enum.Parse<Enums.Filters>(name) == filter && name.ToFilterType() != FilterType.Unknown)
+                {
+                    return name.ToFilterType();
+                }
+            }
+
+            return default;
+        }
     }
 }

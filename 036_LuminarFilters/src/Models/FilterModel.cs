@@ -782,7 +782,7 @@ namespace Luminar.Filters.Models
         /// </summary>
         private static FilterType ToFilterType(IFilterDTO filter)
         {
-            return (filter?.FilterType.ToString()).ToFilterType();
+            return filter?.FilterType.ToFilterType() ?? default;
         }
     }
 }

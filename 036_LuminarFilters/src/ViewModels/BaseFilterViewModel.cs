@@ -1,11 +1,14 @@
+using Common.Core.DataModels.Layers;
 using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.ImageProcessing.Layers;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Instruments;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Settings;
 using Common.Settings.FeaturesDiscoverability;
 using Common.Web.Interfaces;
+using Luminar.Filters.Interfaces;
 using Luminar.Filters.Models;
 using Prism.Commands;
 
@@ -104,13 +107,35 @@ namespace Luminar.Filters.ViewModels
         }
 
         /// <summary>
-        /// Lets each item decide whether it is shown for the filter's current state.
+        /// Lets each item decide whether it is shown for the filter's current state; a setting
+        /// whose control is made once for raw layers and once for the others shows the one of the
+        /// current edit.
         /// </summary>
         public virtual void CheckElementsVisibility()
         {
+            var layerInfo = GetModel().IsFilterRaw ? DefaultLayerInfo.RawLayerInfo : DefaultLayerInfo.JpgLayerInfo;
             foreach (var item in Items)
             {
                 item?.CheckVisibilityElements();
+                ShowForEdit(item, layerInfo);
+            }
+        }
+
+        private static void ShowForEdit(IFilterItem item, LayerInfo layerInfo)
+        {
+            if (item == null)
+            {
+                return;
+            }
+
+            if (item.GetIsVisible(DefaultLayerInfo.RawLayerInfo) != item.GetIsVisible(DefaultLayerInfo.JpgLayerInfo))
+            {
+                item.SetIsVisible(item.GetIsVisible(layerInfo));
+            }
+
+            foreach (var subItem in item.GetSubItems())
+            {
+                ShowForEdit(subItem, layerInfo);
             }
         }
 

@@ -186,6 +186,7 @@ namespace Luminar.Filters.ViewModels
 
         void OnFilterUpdated()
         {
+            CheckElementsVisibility();
             RaisePropertyChanged(nameof(IsFilterChanged));
             RaisePropertyChanged(nameof(IsFilterEfftectsChanged));
             RaisePropertyChanged(nameof(IsRemoveEditVisible));

@@ -33,8 +33,15 @@ namespace Luminar.Filters.ViewModels.Base
             return new List<IFilterItem>();
         }
 
+        /// <summary>
+        /// The items of a section are checked with it.
+        /// </summary>
         public virtual void CheckVisibilityElements()
         {
+            foreach (var item in GetSubItems())
+            {
+                item?.CheckVisibilityElements();
+            }
         }
     }
 }

@@ -339,6 +339,7 @@ namespace Luminar5.Core.Filters.Factories
                 case FilterType.Crop:
                 case FilterType.Geometry:
                 case FilterType.LensCorrection:
+                case FilterType.LayerProperties:
                 {
                     return _viewsCache.GetOrAdd(filterType, CreateToolView);
                 }
@@ -430,6 +431,9 @@ namespace Luminar5.Core.Filters.Factories
                     return new BokehFilterModel(filter, _effectsFactory, _brushSettingsViewModel, _dispatcher, BrushStateReporter,
                         editsManager, _maskManager, ImageComposerStorage, _filtersAvailabilityProvider, _eventAggregator, _brushHistoryManager, 
                         _descriptionInfoProvider, _freemiumFeaturesHelper);
+                case FilterType.LensCorrections:
+                    return new LensGeometryFilterModel(filter, _effectsFactory, editsManager, _maskManager, _filtersAvailabilityProvider,
+                        _eventAggregator, _descriptionInfoProvider, _freemiumFeaturesHelper);
                 case FilterType.DodgeBurn:
                     return new DodgeBurnFilterModel(filter, _effectsFactory, _brushSettingsViewModel, BrushStateReporter, editsManager,
                         _maskManager, _filtersAvailabilityProvider, _eventAggregator, _brushHistoryManager, _descriptionInfoProvider, _freemiumFeaturesHelper);
@@ -601,7 +605,7 @@ namespace Luminar5.Core.Filters.Factories
         /// </summary>
         protected static FilterType ToFilterType(IFilterDTO filter)
         {
-            return filter.FilterType.ToString().ToFilterType();
+            return filter.FilterType.ToFilterType();
         }
 
         private void SetItemsFactory(FilterModel filterModel)

@@ -7,6 +7,7 @@ using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Infrastructure.ViewModels.Instruments;
 using Luminar.RightPanel.ViewModels;
 using Luminar.RightPanel.ViewModels.TabsContent;
+using Luminar.Filters.ViewModels;
 using Luminar.Filters.ViewModels.Base;
 using Luminar.Filters.Views.Filters;
 
@@ -91,6 +92,22 @@ namespace Luminar5.UI.Views.RightPanel.Filters
             Height = RenderSize.Height;
             VisualStateManager.GoToElementState(this, nameof(ExitState), false);
         }
+        #endregion
+
+        #region Tabs of a tool's settings
+
+        /// <summary>
+        /// A tab chosen in a tool's tab group (the neon tool's freeform and object tabs) is reported
+        /// to the group, whose index the tab control has already set.
+        /// </summary>
+        private void OnTabGroupSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.OriginalSource == sender && ((FrameworkElement)sender).DataContext is TabGroupViewModel tabGroup)
+            {
+                tabGroup.TabChangedCommand.Execute();
+            }
+        }
+
         #endregion
 
         #region Animation storyboard

@@ -174,6 +174,10 @@ namespace Common.Infrastructure.Enums
         RadialGradient,
         SupresLocal,
         Templates,
+        // The plain tools of tone, colour and details.
+        Tone,
+        Color,
+        Details,
 
         // The applied preset, as the presets panel's model names it (056).
         Preset = Templates,

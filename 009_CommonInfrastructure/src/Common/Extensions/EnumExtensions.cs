@@ -33,8 +33,10 @@ namespace Common.Infrastructure.Common.Extensions
         /// </summary>
         public static T ParseByDescription<T>(this string description) where T : Enum
         {
-            return Enum.GetValues(typeof(T)).Cast<T>()
-                .FirstOrDefault(value => value.GetDescription() == description);
+            // Read member by member, so a value with two names is read under either of them.
+            var field = typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(f => (f.GetCustomAttribute<DescriptionAttribute>()?.Description ?? f.Name) == description);
+            return field == null ? default : (T)field.GetValue(null);
         }
 
         /// <summary>

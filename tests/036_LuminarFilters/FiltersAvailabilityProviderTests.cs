@@ -39,14 +39,17 @@ namespace Tests.LuminarFilters
         [Fact]
         public void PaidTools_AreLocked_UntilTheirExtensionIsInstalled()
         {
-            var denoise = new Tool(FilterType.DenoiseAI, _provider);
+            // The tools as the filters factory names them.
+            var denoise = new Tool(FilterType.DenoiseAIFilter, _provider);
             Assert.True(denoise.IsLocked);
+            Assert.True(new Tool(FilterType.MagicLight, _provider).IsLocked);
+            Assert.True(new Tool(FilterType.NeonGlowNew, _provider).IsLocked);
             Assert.Contains("DenoiseAIRaw", _provider.NotSupportedToolsNames);
 
             Install(FilterType.DenoiseAI);
 
             Assert.False(denoise.IsLocked);
-            Assert.True(new Tool(FilterType.DeblurAI, _provider).IsLocked);
+            Assert.True(new Tool(FilterType.DeblurAIFilter, _provider).IsLocked);
             Assert.DoesNotContain("DenoiseAI", _provider.NotSupportedExtensionToolsNames);
             Assert.Contains("DeblurAI", _provider.NotSupportedExtensionToolsNames);
             Assert.Equal(1, _updates);
@@ -65,7 +68,7 @@ namespace Tests.LuminarFilters
 
             Assert.True(new Tool(FilterType.AIFaceDepth, _provider).IsLocked);
             Assert.True(new Tool(FilterType.SlimPeople, _provider).IsLocked);
-            Assert.True(new Tool(FilterType.DeblurAI, _provider).IsLocked);
+            Assert.True(new Tool(FilterType.DeblurAIFilter, _provider).IsLocked);
             Assert.False(new Tool(FilterType.DenoiseAI, _provider).IsLocked);
             Assert.Contains(FilterType.AIFaceDepth, _provider.NotSupportedLiteVersionFilters);
             Assert.Contains("SlimPeople_vn0_Effect", _provider.NotSupportedToolsNames);

@@ -81,7 +81,7 @@ namespace Tests.Luminar5Core
             Assert.IsType<List<float>>(filters[FilterType.AIFaceDepth].GetEffect("Order").OptionalData);
 
             var order = (ArrayNode)PList.Load(new MemoryStream(new L5FiltersOrderProvider().GetFiltersOrder()));
-            Assert.Equal(tools.Select(x => x.ToString()), order.Cast<StringNode>().Select(x => x.Value));
+            Assert.Equal(tools, order.Cast<StringNode>().Select(x => x.Value.ToFilterType()));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Common.Core.DataModels;
 using Common.Core.DTO;
 using Common.Core.Interfaces.Filters;
 using Common.Infrastructure.Enums;
@@ -20,7 +21,7 @@ namespace Common.Core.Models
 
         public IFilterDTO CreateFilter(FilterType filterType)
         {
-            var layerInfo = _filtersInfo.GetAdjustmentLayerInfo(filterType.ToString()) ??
+            var layerInfo = GetLayerInfo(filterType) ??
                             throw new ArgumentException($"The filters info has no filter {filterType}", nameof(filterType));
 
             // Each effect is cloned so the filter does not share effect objects with the info.
@@ -35,7 +36,17 @@ namespace Common.Core.Models
         /// </summary>
         public string GetFilterNameOriginal(FilterType filterType)
         {
-            return _filtersInfo.GetAdjustmentLayerInfo(filterType.ToString())?.NameRaw ?? filterType.ToString();
+            return GetLayerInfo(filterType)?.NameRaw ?? filterType.ToString();
+        }
+
+        /// <summary>
+        /// The filter the info lists under any of the kind's names (a kind of two names gives only
+        /// one of them as its text).
+        /// </summary>
+        private AdjustmentLayerInfo GetLayerInfo(FilterType filterType)
+        {
+            return Enum.GetNames(typeof(FilterType)).Where(name => Enum.Parse<FilterType>(name) == filterType)
+                .Select(name => _filtersInfo.GetAdjustmentLayerInfo(name)).FirstOrDefault(info => info != null);
         }
     }
 }

@@ -143,11 +143,7 @@ namespace Common.Infrastructure.Enums
         BodySlim,
         DodgeBurn,
         Develop,
-        DenoiseAIFilter,
-        DeblurAIFilter,
-        MagicLight,
         GaussianBlur,
-        NeonGlowNew,
         WaterColor,
         TwilightEnhancer,
         LightDepth,
@@ -181,5 +177,12 @@ namespace Common.Infrastructure.Enums
 
         // The applied preset, as the presets panel's model names it (056).
         Preset = Templates,
+
+        // The paid tools as the filters factory names them; the availability provider locks them
+        // under their first names.
+        DenoiseAIFilter = DenoiseAI,
+        DeblurAIFilter = DeblurAI,
+        MagicLight = AIMagicLighting,
+        NeonGlowNew = NewNeonLights,
     }
 }

@@ -72,6 +72,12 @@ public abstract class BaseRightPanelNavigationModel : IRightPanelNavigationModel
         panelsVisibilityCommands.ShowLibrary.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Library);
         panelsVisibilityCommands.ShowEdit.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Edit);
         panelsVisibilityCommands.ShowPresets.ActionExecute = () => SetView(NavigationToViewRightPanelEnum.Presets);
+        // Save as Preset: the presets panel on the user's own presets.
+        panelsVisibilityCommands.ShowUserPresets.ActionExecute = () =>
+        {
+            SetView(NavigationToViewRightPanelEnum.Presets);
+            _eventAggregator.GetEvent<NavigationToTemplates>().Publish();
+        };
         // The right panel's show/hide toggle; the main content shows the panel of the current mode.
         panelsVisibilityCommands.RightPanelVisibilityChange.ActionExecute = () =>
         {

@@ -177,13 +177,6 @@ namespace MiplWrapper
             RaisePresetApplyingStatusChanged((int)ProcessingStatusEnum.Finish);
         }
 
-        /// <summary>
-        /// The engine writes presets in its own format, which the stand-in has not: the preset is
-        /// named and placed but no file is written.
-        /// </summary>
-        public override void CreatePreset(SavePresetSettings settings) =>
-            RaisePresetCreated(new PresetInfo(settings.Name, Guid.NewGuid().ToString(), settings.FolderPath, 1));
-
         public override PresetInfo GetPresetInfo() =>
             _preset == null ? default : new PresetInfo(Path.GetFileNameWithoutExtension(_preset.Path), null, _preset.DirectoryName, _preset.Amount);
 

@@ -1,6 +1,7 @@
 // Stand-in for the engine wrapper's composer factory (part of the image engine's wrapper, not
 // rebuilt): it makes the stand-in composers over the stand-in engine. Its panoramas of photos set
-// the photos side by side (MiplPanorama); it builds none of a video or of HDR brackets, renders no
+// the photos side by side (MiplPanorama), those of HDR brackets their middle brackets
+// (MiplComposerFactory.Panorama.cs); it builds none of a video, renders no
 // previews and loads no ML framework, so it gives no generative erase or expand processor; its
 // restoration processor (MiplGenRestoration) sends the photo as it is.
 using System;
@@ -46,8 +47,6 @@ namespace MiplWrapper
 
         public IPanorama CreatePanoramaFromVideo(string videoPath, int startFrame, int stopFrame, IEnumerable<int> indices, IEnumerable<IntRect> rois) =>
             throw new NotSupportedException("The image engine builds no panoramas.");
-
-        public IPanorama CreateHDRPanorama(IEnumerable<IEnumerable<string>> brackets, PanoramaSettings settings, ExtensionHDRSettings hdrSettings) => null;
 
         public ICommonImageInfo CreatePreview(string filePath, StateSettings stateSettings, IntSize size, string colorProfileFile) => null;
 

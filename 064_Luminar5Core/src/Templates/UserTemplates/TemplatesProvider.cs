@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Abstractions;
 using System.Threading.Tasks;
+using Common.Files.Helpers;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Extensions;
@@ -46,6 +47,7 @@ internal class TemplatesProvider : ITemplatesProvider, ITemplatesCreator
     private readonly string _purchasedTemplatesFolderPath;
     private readonly string _xMembershipTemplatesFolderPath;
     private readonly string _defaultCategoriesConfigFilePath;
+    private readonly string _defaultTemplatesFolderPath;
     private readonly IExtensionsManager _extensionsManager;
     private IFileInfo _categoriesConfigFile;
     private FileSystemWatcher _userTemplatesWatcher;
@@ -74,6 +76,7 @@ internal class TemplatesProvider : ITemplatesProvider, ITemplatesCreator
         _xMembershipTemplatesFolderPath = pathsProvider.GetXMembershipTemplatesFolderPath();
         _legacyTemplatesFolderPath = pathsProvider.GetLegacyTemplatesFolderPath();
         _defaultCategoriesConfigFilePath = pathsProvider.GetDefaultCategoriesConfigFilePath();
+        _defaultTemplatesFolderPath = pathsProvider.GetDefaultTemplatesFolderPath();
         _templatePattern = $"*{appSettings.TemplateExtension}";
         _userTemplatesFolderPath = pathsProvider.GetUserTemplatesFolderPath();
 
@@ -85,6 +88,14 @@ internal class TemplatesProvider : ITemplatesProvider, ITemplatesCreator
     public async Task InitAsync()
     {
         using var load = _logger.WithMessage("User presets loading");
+
+        // The built-in templates ship beside the program (Data\Templates\Default); they are put in
+        // the default templates folder, where they are read from, while it has no categories file.
+        var shippedTemplatesFolderPath = Path.Combine(AppContext.BaseDirectory, "Data", "Templates", "Default");
+        if (!_fileSystemApi.File.Exists(_defaultCategoriesConfigFilePath) && _fileSystemApi.Directory.Exists(shippedTemplatesFolderPath))
+        {
+            FileSystemHelper.DirectoryCopy(shippedTemplatesFolderPath, _defaultTemplatesFolderPath, true, null, null, true);
+        }
 
         // CreateDirectory returns the existing folder if it is already there, so a first run with
         // no folders still loads, with empty results.

@@ -1,6 +1,8 @@
 using Common.Infrastructure.Interfaces;
 using Luminar5.Core.Templates.Navigation;
+using Luminar5.UI.ViewModels.RightPanel.Overlays.Container;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Luminar5.UI.Views.RightPanel;
@@ -28,5 +30,13 @@ public partial class OverlaysView : UserControl, IView
 	void IView.OnNavigateFrom()
 	{
 		(DataContext as INavigationItem)?.OnNavigateFrom();
+	}
+
+	/// <summary>
+	/// The panel's view model keeps the frame its tabs are shown in.
+	/// </summary>
+	private void OnFrameLoaded(object sender, RoutedEventArgs e)
+	{
+		(DataContext as OverlaysViewModel)?.LoadedCommand.Execute((Frame)sender);
 	}
 }

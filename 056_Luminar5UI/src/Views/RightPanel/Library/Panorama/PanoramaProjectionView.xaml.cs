@@ -15,4 +15,16 @@ public partial class PanoramaProjectionView
     {
         InitializeComponent();
     }
+
+    /// <summary>
+    /// The panorama is rendered at the size the image area has.
+    /// </summary>
+    private void OnImageAreaSizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
+    {
+        if (DataContext is ViewModels.RightPanel.Library.Panorama.PanoramaProjectionViewModel viewModel)
+        {
+            viewModel.AvailableWidth = e.NewSize.Width;
+            viewModel.AvailableHeight = e.NewSize.Height;
+        }
+    }
 }

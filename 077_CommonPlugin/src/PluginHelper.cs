@@ -5,8 +5,9 @@ using Common.Infrastructure.Interfaces.Plugin;
 namespace Common.Plugin
 {
     /// <summary>
-    /// Whether the program runs as a plug-in of another host program, and as which extension; one
-    /// for the program. A normal start is no plug-in and no extension.
+    /// Whether the program runs as a plug-in of another host program, and as which extension, as the
+    /// plug-in manager read them from the start; one for the program. A normal start is no plug-in
+    /// and no extension.
     /// </summary>
     public class PluginHelper : IPluginHelper
     {
@@ -14,9 +15,9 @@ namespace Common.Plugin
 
         public bool IsPluginMode => PluginManager.Instance.IsPluginMode;
 
-        public ExtensionType ExtensionType { get; set; } = ExtensionType.None;
+        public ExtensionType ExtensionType => PluginManager.Instance.ExtensionType;
 
-        public List<string> ImagePathsList { get; } = new List<string>();
+        public List<string> ImagePathsList => PluginManager.Instance.ImagePaths;
 
         public bool IsExportCompleted { get; set; }
 

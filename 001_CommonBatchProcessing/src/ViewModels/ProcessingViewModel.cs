@@ -1,44 +1,50 @@
 using System;
-using System.Drawing;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
 using Common.BatchProcessing.DataModels;
 using Common.BatchProcessing.Enums;
 using Common.BatchProcessing.ViewModels.Base;
 using Common.Core.Containers;
 using Common.Core.Interfaces.Filters;
-using Common.Core.Managers;
 using Common.Core.MiplModels;
+using Common.Core.Models.Export;
 using Common.Files.Export;
-using Common.Localizer.Helpers;
-using MiplWrapper;
+using Common.ImageProcessing.Base;
+using Common.ImageProcessing.Factories;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.ApplicationEnvironment;
 using Prism.Commands;
+using Unity;
 
 namespace Common.BatchProcessing.ViewModels
 {
     /// <summary>
-    /// Writes every image of the batch with its settings, one after another on a worker task,
-    /// then moves to the finish page, or to the error page when any image failed.
+    /// Writes every image of the batch with its settings, one after another on a worker task: the
+    /// engine's composer opens it, applies the chosen preset at its amount and renders it at the
+    /// resized size with the chosen sharpening. Then it moves to the finish page, or to the error
+    /// page when any image failed.
     /// </summary>
     public class ProcessingViewModel : BatchBaseViewModel
     {
         private readonly CommonWrapper _wrapper = new CommonWrapper();
-        // The filters a preset names; applying the batch preset needs the editor's document
-        // processing, which this part does not hold, so images are written without it.
-        private readonly IFiltersInfo _filtersInfo;
+        private readonly ImageExporter _exporter = new ImageExporter(null, new ImageWriterWrapper());
+        private readonly IComposerFactory _composerFactory;
         private BatchData _data;
         private CancellationTokenSource _cancellation;
         private volatile bool _isClosed;
         private int _progress;
         private string _currentFileName;
 
+        /// <summary>
+        /// The preset's filters are the engine's to apply, so the filters info is not needed here.
+        /// </summary>
         public ProcessingViewModel(BatchData data, IFiltersInfo filtersInfo)
         {
             Width = 700;
             Height = 437;
             _data = data;
-            _filtersInfo = filtersInfo;
+            _composerFactory = IOContainer.Instance.Resolve<IComposerFactory>();
             CancelCommand = new DelegateCommand(() => _cancellation?.Cancel());
         }
 
@@ -67,6 +73,8 @@ namespace Common.BatchProcessing.ViewModels
         {
             _cancellation = new CancellationTokenSource();
             var token = _cancellation.Token;
+            // The next page is shown on the thread that started the batch (the window's).
+            var context = SynchronizationContext.Current;
             _data.Errors.Clear();
             _data.ProcessedCount = 0;
             Progress = 0;
@@ -83,8 +91,12 @@ namespace Common.BatchProcessing.ViewModels
                     CurrentFileName = file;
                     try
                     {
-                        ProcessFile(file);
+                        ProcessFile(file, token);
                         _data.ProcessedCount++;
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        break;
                     }
                     catch (Exception e)
                     {
@@ -98,7 +110,14 @@ namespace Common.BatchProcessing.ViewModels
                 if (!_isClosed)
                 {
                     var next = _data.Errors.Count > 0 ? BatchNavigationEnum.Error : BatchNavigationEnum.Finish;
-                    Application.Current.Dispatcher.Invoke(() => NavgateTo?.Invoke(next, _data));
+                    if (context == null)
+                    {
+                        NavgateTo?.Invoke(next, _data);
+                    }
+                    else
+                    {
+                        context.Post(_ => NavgateTo?.Invoke(next, _data), null);
+                    }
                 }
             });
         }
@@ -116,36 +135,55 @@ namespace Common.BatchProcessing.ViewModels
         }
 
         /// <summary>
-        /// Reads the image at its resized size and writes it in the chosen format.
+        /// Renders the image through the engine's composer and writes it in the chosen format.
         /// </summary>
-        private void ProcessFile(string file)
+        private void ProcessFile(string file, CancellationToken token)
         {
             var settings = _data.Settings;
             var size = settings.ResizeSettings.GetSize(_wrapper.GetImageSize(file));
-            var flag = IsRawDevelopApply ? ImageOpenFlagWrapper.RawDevelopApply : ImageOpenFlagWrapper.Default;
 
-            using (var image = _wrapper.OpenImage(file, size, flag))
+            IExportImageInfo rendered;
+            using (IComposer composer = _composerFactory.CreateComposerOnlyForExport(file, null, new StateSettings(null, null), null,
+                       Array.Empty<string>(), true, Guid.NewGuid().ToString()))
             {
-                if (image == null)
+                if (_data.Preset != null)
                 {
-                    throw new Exception(TranslatorExtension.Translate("Incorrect image."));
+                    var presetPath = _data.Preset.PresetFilePath;
+                    composer.ApplyWhitePreset(new PresetSettings(presetPath, Path.GetDirectoryName(presetPath), (float)_data.Preset.Amount),
+                        Array.Empty<string>());
                 }
 
-                var export = settings.ExportSettings;
-                var parameters = new MiplExportParameters
+                var render = new TaskCompletionSource<IExportImageInfo>(TaskCreationOptions.RunContinuationsAsynchronously);
+                composer.ExportRequested += info => render.TrySetResult(info);
+                composer.GenerateDataForExport(new IntSize(size.Width, size.Height), false, false, null, settings.SharpenSettings.SharpenType);
+                render.Task.Wait(token);
+                rendered = render.Task.Result;
+            }
+
+            var export = settings.ExportSettings;
+            try
+            {
+                _exporter.Export(rendered, new ExportParameters
                 {
-                    FileName = settings.NamingSettings.GetFilePath(file, ExportParameters.GetExtension(export.FileFormat)),
-                    OriginalFileName = file,
-                    Ext = ExportManager.GetExportFileType(export.FileFormat),
+                    ExportFilePath = settings.NamingSettings.GetFilePath(file, ExportParameters.GetExtension(export.FileFormat)),
+                    FilePathOriginalMiddle = file,
+                    FileFormat = export.FileFormat,
+                    ColorSpace = export.ColorSpace,
+                    ColorDepth = export.ColorDepth,
+                    CompressionType = export.CompressionType,
                     Quality = export.Quality,
-                    ColorDepth = (int)export.ColorDepth,
-                    Compression = (ExportCompressionTypeEnum)export.CompressionType
-                };
+                    SharpenType = settings.SharpenSettings.SharpenType
+                });
+            }
+            finally
+            {
+                // The rendered image is the engine's memory, released once it is written.
+                rendered?.GetExportedImage()?.Dispose();
+            }
 
-                if (!_wrapper.WriteImageToFile(image, parameters))
-                {
-                    throw new Exception(string.Format(TranslatorExtension.Translate("The file {0} could not be written."), parameters.FileName));
-                }
+            if (_exporter.ExportError != null)
+            {
+                throw new Exception(_exporter.ExportError);
             }
         }
     }

@@ -1,9 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
+using Common.BatchProcessing.Models;
 using Common.Files.Export;
 using Common.Infrastructure.Common.Collections;
 using Common.Infrastructure.Common.Extensions;
+using Common.Infrastructure.DataModels.Export.Enums;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces;
@@ -17,6 +20,7 @@ using Common.Infrastructure.Mediators.Abstract;
 using Common.Settings;
 using Common.Web.Helpers;
 using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Interfaces.Printing;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Mediators;
@@ -28,6 +32,7 @@ using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.DAM.PreferencesDialog.ViewModels;
 using Luminar.DAM.PreferencesDialog.Views;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Models.Export;
 using Luminar.UI.Interfaces;
 using Luminar.UI.ViewModels.Dialogs;
 using Luminar.UI.Views.Dialogs;
@@ -101,6 +106,15 @@ namespace Luminar4.MainContent.Mediators
 
         private readonly ISignatureImagesService _signatureImagesService;
 
+        /// <summary>
+        /// Asks, before an export, about edits made with locked or paid tools.
+        /// </summary>
+        private readonly ExportLockEditsModel _exportLockEditsModel;
+
+        private readonly EmailShareModel _emailShareModel;
+
+        private readonly IPluginManager _pluginManager;
+
         #endregion
 
         #region Constructors
@@ -121,8 +135,16 @@ namespace Luminar4.MainContent.Mediators
             IPluginHelper pluginHelper,
             IExportDialog exportDialog,
             GalleryManager galleryManager,
-            ISignatureImagesService signatureImagesService)
+            ISignatureImagesService signatureImagesService,
+            ExportLockEditsModel exportLockEditsModel,
+            IPrintModel printModel,
+            NavigationModel batchNavigationModel,
+            EmailShareModel emailShareModel,
+            IPluginManager pluginManager)
         {
+            _exportLockEditsModel = exportLockEditsModel;
+            _emailShareModel = emailShareModel;
+            _pluginManager = pluginManager;
             _exportDialog = exportDialog;
             _galleryManager = galleryManager;
             _signatureImagesService = signatureImagesService;
@@ -157,6 +179,18 @@ namespace Luminar4.MainContent.Mediators
             filesCommands.ExportJPEG80.ActionExecute = () => ExportSelectedImages(ExportParametersType.JPEG80);
             filesCommands.ExportTIFF16.ActionExecute = () => ExportSelectedImages(ExportParametersType.TIFF16);
             filesCommands.ExportTIFF8.ActionExecute = () => ExportSelectedImages(ExportParametersType.TIFF8);
+
+            // Print and share by mail take the gallery's selection, the plug-in's Apply the image
+            // edited; the batch processing window has its licence for a gate.
+            filesCommands.Print.ActionExecute = printModel.Print;
+            filesCommands.Print.FunctionCanExecute = filesCommands.Export.FunctionCanExecute;
+            filesCommands.Email.ActionExecute = ShareByEmail;
+            filesCommands.Email.FunctionCanExecute = () => _mainContainer.SelectedModel is { IsVideo: false };
+            filesCommands.ExportToPlugin.ActionExecute = ExportToPlugin;
+            filesCommands.ExportToPlugin.FunctionCanExecute = () => _pluginManager.IsPluginMode && _galleryManager.CurrentSelectedModel != null;
+            BatchCommandManager batchCommands = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().BatchCommands;
+            batchCommands.ShowBatch.ActionExecute = batchNavigationModel.ShowBatch;
+            batchCommands.ShowBatch.FunctionCanExecute = batchNavigationModel.CanShowBatch;
 
             // Subscriptions to the node manager belong to the catalog that is current at the
             // moment, so they must be dropped before a catalog switch and remade afterwards, or
@@ -278,7 +312,7 @@ namespace Luminar4.MainContent.Mediators
 
             if (dialog.ShowDialog() == true)
             {
-                _exportDialog.ExportSelectedImagesAsync(ExportParametersType.ExportLuminar, viewModel.GetFinalParameters(), models).DontAwaitLogError();
+                Export(ExportParametersType.ExportLuminar, viewModel.GetFinalParameters(), models);
             }
         }
 
@@ -292,7 +326,43 @@ namespace Luminar4.MainContent.Mediators
             ExportParameters parameters = parametersType == ExportParametersType.Parameters
                 ? saved?.Clone() ?? new ExportParameters()
                 : ExportParameters.GetParameters(parametersType, saved, default);
-            _exportDialog.ExportSelectedImagesAsync(parametersType, parameters, _galleryManager.GetFilteredMultiselectedImageModels()).DontAwaitLogError();
+            Export(parametersType, parameters, _galleryManager.GetFilteredMultiselectedImageModels());
+        }
+
+        /// <summary>
+        /// Exports the images once the question about edits made with locked or paid tools lets it
+        /// (asked only when such edits are there and the settings do not always apply without them).
+        /// </summary>
+        private void Export(ExportParametersType parametersType, ExportParameters parameters, List<IDAMImageModel> models)
+        {
+            _exportLockEditsModel.Export(() => _exportDialog.ExportSelectedImagesAsync(parametersType, parameters, models).DontAwaitLogError(), models);
+        }
+
+        /// <summary>
+        /// Apply of a plug-in start: the image edited is exported at its own size, in the format of
+        /// the host's image, back to that file (the plug-in's path validator gives it).
+        /// </summary>
+        private void ExportToPlugin()
+        {
+            var parameters = new ExportParameters { ResizeType = ResizeTypes.ActualSize, IsPluginMode = true };
+            parameters.FileFormat = Path.GetExtension(_pluginManager.OriginalImagePath)?.ToLowerInvariant() switch
+            {
+                ".png" => FileFormats.PNG,
+                ".tif" or ".tiff" => FileFormats.TIFF,
+                ".gif" => FileFormats.Gif,
+                _ => FileFormats.JPEG
+            };
+            Export(ExportParametersType.ExportLuminar, parameters, new List<IDAMImageModel> { _galleryManager.CurrentSelectedModel });
+        }
+
+        /// <summary>
+        /// Shares the selected image by mail: the mail program gets it exported as a JPEG.
+        /// </summary>
+        private void ShareByEmail()
+        {
+            LuminarContainer container = _mainContainer.Current;
+            var provider = new DAMExportInformationProvider(_mainContainer.SelectedModel, _pathsProvider, container.CatalogPathsProvider);
+            _emailShareModel.ShareImageAsync(new[] { provider }, container.CatalogPathsProvider, container.CacheManager).DontAwaitLogError();
         }
 
         /// <summary>

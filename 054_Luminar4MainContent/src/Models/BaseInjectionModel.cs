@@ -353,7 +353,8 @@ public abstract class BaseInjectionModel : IInjectionModel
 
             .RegisterType<IHardwareConfiguration, Common.Web.Helpers.Hardware.HardwareConfiguration>()
             .RegisterSingleton<IPluginDialogCreator, PluginDialogCreator>()
-            .RegisterSingleton<IPluginManager, PluginManager>()
+            // The one plug-in manager, which the start initialised from the host's hand-over.
+            .RegisterObject<IPluginManager>(PluginManager.Instance)
 
             .RegisterSingleton<ExportLockEditsModel>()
             .RegisterFactory<IPluginHelper>(_ => _context.PluginHelper)

@@ -541,6 +541,8 @@ namespace Common.ImageProcessing.Base
         public abstract void GenerateDataForPartialImage(string layerId, IntSize size, IntPoint imageCenter);
         public abstract void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource tokenSource = null);
 
+        public abstract void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource tokenSource, SharpenTypes sharpenType);
+
         public abstract Dictionary<string, List<IParameter>> GetToolParameters(String layerId, ToolDescription toolDescription);
         public abstract void GenerateDataWithoutCrop(IntSize size);
         public abstract void SetCropDescription(ICropAdjustment cropAdjustment);

@@ -375,6 +375,11 @@ public interface IComposer : IDisposable
     void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource? tokenSource = null);
 
     /// <summary>
+    /// The same, with the sharpening the export asks for.
+    /// </summary>
+    void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource? tokenSource, SharpenTypes sharpenType);
+
+    /// <summary>
     /// Draws the image file (or, below, the text) over the rendered image; an empty path removes
     /// the watermark. WatermarkApplied tells when it is rendered.
     /// </summary>

@@ -1704,12 +1704,9 @@ namespace Luminar5.Core.ImageProcessing
             _composer.GenerateDataForExport(size, saveTransparency, collectPerformanceLog, tokenSource);
         }
 
-        /// <summary>
-        /// The engine's composer takes no sharpening: the image is rendered as the export size asks.
-        /// </summary>
         public void GenerateDataForExport(IntSize size, bool saveTransparency, bool collectPerformanceLog, CancellationTokenSource tokenSource, SharpenTypes sharpenType)
         {
-            _composer.GenerateDataForExport(size, saveTransparency, collectPerformanceLog, tokenSource);
+            _composer.GenerateDataForExport(size, saveTransparency, collectPerformanceLog, tokenSource, sharpenType);
         }
 
         public event Action WatermarkApplied

@@ -21,7 +21,7 @@ namespace Common.Core.Helpers.PathValidation
 
         public bool CanApplyToAll { get; set; }
 
-        public bool ValidatePath(string path, out string validPath, bool isPluginMode)
+        public virtual bool ValidatePath(string path, out string validPath, bool isPluginMode)
         {
             validPath = path;
             if (!File.Exists(path))

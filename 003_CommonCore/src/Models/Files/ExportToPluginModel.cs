@@ -12,6 +12,12 @@ namespace Common.Core.Models.Files
     {
         public override bool CanExecute()
         {
+            // A bound handler says itself when the image can go back to the host.
+            if (FunctionCanExecute != null)
+            {
+                return base.CanExecute();
+            }
+
             NavigationToViewEnum currentView = NavigationManager.Instance.GetCurrentModule();
 
             bool result = false;

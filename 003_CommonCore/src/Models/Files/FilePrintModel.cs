@@ -18,18 +18,30 @@ namespace Common.Core.Models.Files
         {
             IRenderManager renderManager = GetRenderManager();
             
-            // With no render manager there is nothing to print, so the command does nothing and
-            // throws nothing.
+            // With no render manager (the composer's editor sets none), the handler bound to the
+            // command prints, when it can.
             if (renderManager == null)
             {
+                base.Execute();
                 return;
             }
 
+            Print(renderManager);
+        }
+
+        private static void Print(IRenderManager renderManager)
+        {
             PrintHelper.Print(renderManager.GetImageCurrent().Image);
         }
 
         public override bool CanExecute()
         {
+            // A bound handler says itself when it can print.
+            if (FunctionCanExecute != null)
+            {
+                return base.CanExecute();
+            }
+
             NavigationToViewEnum currentView = NavigationManager.Instance.GetCurrentModule();
 
             bool result = false;

@@ -33,6 +33,11 @@ namespace Common.Infrastructure.Interfaces.Plugin
         void ShowInstallWindow();
 
         /// <summary>
+        /// The host programs installed on this machine that the plug-ins go into.
+        /// </summary>
+        IReadOnlyList<string> FindHosts();
+
+        /// <summary>
         /// Brings the plug-ins already installed in the host programs up to this version.
         /// </summary>
         void CheckPluginsUpdate();

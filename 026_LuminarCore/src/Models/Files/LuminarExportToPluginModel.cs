@@ -25,7 +25,13 @@ namespace Luminar.Core.Models.Files
         public override async void Execute()
         {
             var document = _container.CurrentImageDocument;
-            if (document != null)
+            // Without the older document (the composer's editor sets none), the handler bound to
+            // the command exports the image.
+            if (document == null)
+            {
+                base.Execute();
+            }
+            else
             {
                 var provider = new LuminarExportInformationProvider(document);
                 var dialog = new ExportDialogModel(null);

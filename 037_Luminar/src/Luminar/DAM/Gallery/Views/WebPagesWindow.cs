@@ -34,7 +34,9 @@ public class WebPagesWindow : Window
 
     private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(WebPagesWindowViewModel.CurrentPage))
+        // A new opening makes new page view models, whether or not the page kind changes.
+        if (e.PropertyName is nameof(WebPagesWindowViewModel.CurrentPage) or nameof(WebPagesWindowViewModel.PublishViewModel)
+            or nameof(WebPagesWindowViewModel.UploadViewModel))
         {
             ShowPage();
         }

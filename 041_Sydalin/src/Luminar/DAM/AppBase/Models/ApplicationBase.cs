@@ -98,14 +98,20 @@ public abstract class ApplicationBase : Application
             _appInitializer.CleanCache(_pathsProvider);
             _appInitializer.InitMipl(_pathsProvider, GetApplicationID(), CaptureSentryMessage);
 
+            // A host program that starts the program as its plug-in names itself and its image on
+            // the command line, which the plug-in manager reads before the container is built.
+            var arguments = Environment.GetCommandLineArgs().Skip(1).ToList();
+            PluginManager.Instance.Initialize(arguments);
             var container = GetUnityContainer(new InjectionModelContext
             {
                 PathsProvider = _pathsProvider,
                 EventAggregator = EventContainer.EventInstance.EventAggregator,
                 Dispatcher = new ApplicationDispatcher(Dispatcher),
                 WindowHelper = WindowHelper,
-                ArgsProvider = new ArgumentsProvider(Environment.GetCommandLineArgs().Skip(1).ToList(), ResourceAssembly.GetName().Name.ToLowerInvariant() + "://"),
+                ArgsProvider = new ArgumentsProvider(arguments, ResourceAssembly.GetName().Name.ToLowerInvariant() + "://"),
                 DebugSettings = new DebugSettingsProvider(),
+                IsPlugin = PluginManager.Instance.IsPluginMode,
+                CurrentPlugin = PluginManager.Instance.CurrentPlugin,
                 PluginHelper = PluginHelper.Instance,
             });
             IOContainer.Instance = container;

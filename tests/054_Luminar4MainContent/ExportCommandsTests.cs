@@ -146,6 +146,8 @@ namespace Tests.Luminar4MainContent
             string host = Path.Combine(Directory.CreateTempSubdirectory("plugin-tests").FullName, "host.png");
             CatalogueFixture.WritePng(host, 64, 48);
             var plugin = new PluginManager();
+            plugin.Initialize(new[] { host });
+            Assert.False(plugin.IsPluginMode);
             plugin.Initialize(new[] { "-plugin", "WindowsExplorer", host });
             Assert.True(plugin.IsPluginMode);
             Assert.Equal(PluginEnum.WindowsExplorer, plugin.CurrentPlugin);

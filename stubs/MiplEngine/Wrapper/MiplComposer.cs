@@ -168,7 +168,7 @@ namespace MiplWrapper
         }
 
         public override void FinishCurrentEdit(string layerId) { }
-        public override void GetImageDetection(string layerId) => RaiseImageDetectionChanged(default);
+        public override void GetImageDetection(string layerId) => Answer(() => RaiseImageDetectionChanged(default));
 
         public override void ApplyWhitePreset(PresetSettings settings, IEnumerable<string> lockedTools)
         {
@@ -182,7 +182,7 @@ namespace MiplWrapper
         /// named and placed but no file is written.
         /// </summary>
         public override void CreatePreset(SavePresetSettings settings) =>
-            RaisePresetCreated(new PresetInfo(settings.Name, Guid.NewGuid().ToString(), settings.FolderPath, 1));
+            Answer(() => RaisePresetCreated(new PresetInfo(settings.Name, Guid.NewGuid().ToString(), settings.FolderPath, 1)));
 
         public override PresetInfo GetPresetInfo() =>
             _preset == null ? default : new PresetInfo(Path.GetFileNameWithoutExtension(_preset.Path), null, _preset.DirectoryName, _preset.Amount);
@@ -205,7 +205,7 @@ namespace MiplWrapper
         public override void DumpState()
         {
             _api.DumpState();
-            RaiseStateChanged(new CreatedImageState { Resources = new List<string>() });
+            Answer(() => RaiseStateChanged(new CreatedImageState { Resources = new List<string>() }));
         }
         public override void CancelRender() => _api.CancelRender();
         public override void CancelBackgroundRemove() => _api.CancelBackgroundRemove();
@@ -215,7 +215,7 @@ namespace MiplWrapper
         public override void CancelProcessTool(ToolDescription toolDescription, string layerId, string editId) { }
 
         public override void ExportCurrentImageToDNG(string path, int rating, CancellationTokenSource tokenSource = null) =>
-            RaiseExportStatusChanged(false, "The engine writes no DNG.");
+            Answer(() => RaiseExportStatusChanged(false, "The engine writes no DNG."));
 
         /// <summary>
         /// The watermark is kept (an empty path removes it), not drawn.
@@ -257,15 +257,15 @@ namespace MiplWrapper
         public override void FinishDrawing()
         {
             _mode = null;
-            RaiseDrawingFinished();
+            Answer(RaiseDrawingFinished);
         }
 
         public override void StartStroke() { }
-        public override void Stroke(Offset point, RoundBrushSettings brushSetting) => RaiseBrushRendered();
+        public override void Stroke(Offset point, RoundBrushSettings brushSetting) => Answer(RaiseBrushRendered);
 
         public override string FinishStroke()
         {
-            RaiseStrokeFinished();
+            Answer(RaiseStrokeFinished);
             return StoreMask();
         }
 
@@ -294,8 +294,8 @@ namespace MiplWrapper
         public override void AppendGradient(float blend, Offset point, float rotation, bool applyToPreview, bool subtract) { }
         public override void AppendLuminosity(LuminositySettings settings, bool applyToPreview) => _api.AddLuminosity(settings, applyToPreview);
         public override void ResetLuminosityMask() => _api.ResetLuminosityMask();
-        public override void InitLuminosityMasking() => RaiseLuminosityMaskingInitialized(true);
-        public override void InitColorSelection() => RaiseColorSelectionMaskingInitialized(true);
+        public override void InitLuminosityMasking() => Answer(() => RaiseLuminosityMaskingInitialized(true));
+        public override void InitColorSelection() => Answer(() => RaiseColorSelectionMaskingInitialized(true));
         public override void SetColorSelectionColor(PixelRGBFloat color, bool applyToPreview) { }
         public override void SetColorSelectionRange(float range, bool applyToPreview) => _api.SetColorSelectionRange(range, applyToPreview);
         public override SelectedPixel GetColorForPickedPoint(string layerId, IntPoint point) => default;
@@ -314,20 +314,20 @@ namespace MiplWrapper
         public override void RestoreErase(string eraseId) { }
 
         // The engine loads no ML framework: no object is found.
-        public override void ObtainAiMaskingObjects() => RaiseAiMaskingObtained(Array.Empty<AIMaskingObject>());
-        public override void HasAiObject(AIMaskingObject maskingObject) => RaiseHasAiObject(false);
+        public override void ObtainAiMaskingObjects() => Answer(() => RaiseAiMaskingObtained(Array.Empty<AIMaskingObject>()));
+        public override void HasAiObject(AIMaskingObject maskingObject) => Answer(() => RaiseHasAiObject(false));
         public override void AddObjectMask(AIMaskingObject maskingObject) => _api.AddObjectMask(maskingObject);
         public override void TakeAwayObjectMask(AIMaskingObject maskingObject) => _api.TakeAwayObjectMask(maskingObject);
-        public override void StartDetectSAMPreview() => RaiseSAMPreviewsDetected(false);
+        public override void StartDetectSAMPreview() => Answer(() => RaiseSAMPreviewsDetected(false));
         public override void FinishSAMPreviewMode() => _api.FinishSAMPreviewMode();
         public override void ToggleObjectAtPoint(Offset point) { }
         public override void PreviewObjectAtPoint(Offset point) { }
         public override void CancelMaskingPreview() => _api.CancelMaskingPreview();
-        public override void RemoveBackgroundForObject(AIMaskingObject maskingObject) => RaiseBackgroundRemoved();
+        public override void RemoveBackgroundForObject(AIMaskingObject maskingObject) => Answer(RaiseBackgroundRemoved);
         public override void SetRefinementMode(RefinementMode mode) => _api.SetRefinementMode(mode);
         public override void SetTransparentBackground(bool isTransparent) => IsTransparentBackground = isTransparent;
-        public override void StartBackgroundRemovalPreview() => RaiseBackgroundRemovalObtained(Array.Empty<AIMaskingObject>());
-        public override void RemoveBackgroundForMask() => RaiseMaskBackgroundRemoved();
+        public override void StartBackgroundRemovalPreview() => Answer(() => RaiseBackgroundRemovalObtained(Array.Empty<AIMaskingObject>()));
+        public override void RemoveBackgroundForMask() => Answer(RaiseMaskBackgroundRemoved);
         public override TemperatureTint GetWhiteBalanceForPickedPoint(string layerId, IntPoint point) => default;
         public override LuminositySettings CalculateLuminosityBrackets(string layerId, IntPoint point) => default;
 
@@ -364,9 +364,10 @@ namespace MiplWrapper
                 image = MiplImageProcessor.Scale(image, region, new System.Drawing.Size(Math.Max(1, (int)(region.Width * scale)), Math.Max(1, (int)(region.Height * scale))));
             }
 
-            RaiseExportRequested(image == null
+            ExportImageInfo export = image == null
                 ? new ExportImageInfo(null, WrapRenderResultStatusEnum.RENDER_ERROR, string.Empty)
-                : new ExportImageInfo(new CreatedImageInfo(image), WrapRenderResultStatusEnum.Success, string.Empty));
+                : new ExportImageInfo(new CreatedImageInfo(image), WrapRenderResultStatusEnum.Success, string.Empty);
+            Answer(() => RaiseExportRequested(export));
         }
 
         public override Dictionary<string, List<IParameter>> GetToolParameters(string layerId, ToolDescription toolDescription)
@@ -381,10 +382,10 @@ namespace MiplWrapper
         public override void GenerateDataWithoutCrop(IntSize size) { }
         public override void SetCropDescription(ICropAdjustment cropAdjustment) => _crop = cropAdjustment?.Copy();
         public override ICropAdjustment GetCropDescription() => _crop?.Copy() ?? new CropAdjustment { CropSize = _layers.FirstOrDefault()?.Size ?? default };
-        public override void GetAutoHorizonAngle(string layerId) => RaiseAutoHorizonAngleChanged(0);
+        public override void GetAutoHorizonAngle(string layerId) => Answer(() => RaiseAutoHorizonAngleChanged(0));
 
         public override void GetAutoCropRect(string layerId, float aspectX, float aspectY, IntSize originalSize) =>
-            RaiseAutoCropRectChanged(new IntRect(0, 0, originalSize.Width, originalSize.Height));
+            Answer(() => RaiseAutoCropRectChanged(new IntRect(0, 0, originalSize.Width, originalSize.Height)));
 
         public override void DisableHighResolution() => _api.DisableHighResolution();
         public override void EnableHighResolution() => _api.EnableHighResolution();

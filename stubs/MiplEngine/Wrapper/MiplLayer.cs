@@ -244,11 +244,11 @@ namespace MiplWrapper
 
         public override void BeginEraseModeOnLayer() => InEraseMode = true;
         // The engine loads no ML framework: wires, dust and masked areas are not erased.
-        public override void EraseWires() => RaiseEraseWiresRequested(ImageInpaintStatuses.Canceled);
-        public override void EraseDust() => RaiseEraseDustRequested(ImageInpaintStatuses.Canceled);
+        public override void EraseWires() => _composer.Answer(() => RaiseEraseWiresRequested(ImageInpaintStatuses.Canceled));
+        public override void EraseDust() => _composer.Answer(() => RaiseEraseDustRequested(ImageInpaintStatuses.Canceled));
         public override void EraseMasked() => RaiseEraseMaskedRequested(ImageInpaintStatuses.Canceled);
         public override void RestoreMasked() { }
         public override void FinishEraseMode() => InEraseMode = false;
-        public override void ObtainAutoDevelopParameters() => RaiseAutoDevelopObtained(new Dictionary<string, List<IParameter>>());
+        public override void ObtainAutoDevelopParameters() => _composer.Answer(() => RaiseAutoDevelopObtained(new Dictionary<string, List<IParameter>>()));
     }
 }

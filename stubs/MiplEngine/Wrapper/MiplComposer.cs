@@ -1,6 +1,6 @@
 // Stand-in for the engine wrapper's composer (part of the image engine's wrapper, not rebuilt): it
 // opens the image through the stand-in engine, keeps in memory what is set (layers and their order, edits,
-// stored states, masks, crop, context, colour profile, locked tools) and gives it back. It renders
+// stored states, masks (MiplComposer.Masks.cs), crop, context, colour profile, locked tools) and gives it back. It renders
 // no effect (an export is the top image layer, cut and scaled), finds no objects and loads no ML
 // framework.
 using System;
@@ -250,39 +250,8 @@ namespace MiplWrapper
 
         public override void SetColorProfile(string profile) => ColorProfile = profile;
 
-        public override void BeginDrawingForLayer(string layerId) => _mode = "Drawing";
-        public override void BeginDrawingForEffectMask(string editId, string layerId, int effectMaskID) => _mode = "Drawing";
-        public override void BeginDrawingForEdit(string editId, string layerId) => _mode = "Drawing";
-
-        public override void FinishDrawing()
-        {
-            _mode = null;
-            Answer(RaiseDrawingFinished);
-        }
-
-        public override void StartStroke() { }
-        public override void Stroke(Offset point, RoundBrushSettings brushSetting) => Answer(RaiseBrushRendered);
-
-        public override string FinishStroke()
-        {
-            Answer(RaiseStrokeFinished);
-            return StoreMask();
-        }
-
         public override void SetBrushMode(BrushModesEnum mode) => BrushMode = mode;
 
-        private string Store(object value)
-        {
-            string id = Guid.NewGuid().ToString();
-            _stored[id] = value;
-            return id;
-        }
-
-        public override void RestoreMask(string maskId) { }
-        public override string StoreMask() => Store("mask");
-        public override string ClearMask() => Store("mask");
-        public override string FillMask() => Store("mask");
-        public override string InvertMask() => Store("mask");
         public override void SetShowMask(bool isShowMask) => IsMaskShown = isShowMask;
         public override void SetMaskFeatherExpandDensity(float feather, float expand, float density) { }
         public override MaskSettings GetMaskSettingForLayer(string layerId) => default;
@@ -290,8 +259,6 @@ namespace MiplWrapper
         public override void CopyMask() => _api.CopyMask();
         public override void PasteMask() => _api.PasteMask();
 
-        public override void AppendRadialGradient(Offset point, float rotation, float innerRadius, float outerRadius, float aspectRatio, bool invert, bool applyToPreview) { }
-        public override void AppendGradient(float blend, Offset point, float rotation, bool applyToPreview, bool subtract) { }
         public override void AppendLuminosity(LuminositySettings settings, bool applyToPreview) => _api.AddLuminosity(settings, applyToPreview);
         public override void ResetLuminosityMask() => _api.ResetLuminosityMask();
         public override void InitLuminosityMasking() => Answer(() => RaiseLuminosityMaskingInitialized(true));
@@ -302,16 +269,8 @@ namespace MiplWrapper
         public override void ResetColorSelection() => _api.ResetColorSelection();
         public override void BeginCompareBlindMode() => _api.BeginCompareBlindMode();
         public override void FinishCompareBlindMode() => _api.FinishCompareBlindMode();
-        public override void BeginCloneAndStampModeOnLayer(string layerId) => _mode = "CloneAndStamp";
-        public override void SetClonePoint(Offset clonePoint) { }
-        public override void SetStampPoint(Offset stampPoint) { }
         public override void Preview(Offset point, RoundBrushSettings brushSettings) { }
         public override void CancelPreview() => _api.CancelPreview();
-        public override void FinishCloneAndStampMode() { _mode = null; _api.FinishCloneAndStampMode(); }
-        public override string StoreCloneAndStamp() => Store("clone");
-        public override void RestoreCloneAndStamp(string cloneId) { }
-        public override string StoreErase() => Store("erase");
-        public override void RestoreErase(string eraseId) { }
 
         // The engine loads no ML framework: no object is found.
         public override void ObtainAiMaskingObjects() => Answer(() => RaiseAiMaskingObtained(Array.Empty<AIMaskingObject>()));

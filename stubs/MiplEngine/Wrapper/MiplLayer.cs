@@ -26,7 +26,7 @@ namespace MiplWrapper
     /// <summary>
     /// An edit of a layer: one tool's effects and the parameters set on them.
     /// </summary>
-    public sealed class MiplEdit : IEdit
+    public sealed partial class MiplEdit : IEdit
     {
         internal readonly Dictionary<string, Dictionary<string, MiplEditParameter>> Effects = new();
 
@@ -54,6 +54,7 @@ namespace MiplWrapper
             var copy = new MiplEdit(Name, Effects.Keys) { Id = keepId ? Id : Guid.NewGuid().ToString(), IsCurrent = IsCurrent, HasMask = HasMask, IsLocked = IsLocked, IsEnabled = IsEnabled };
             foreach (var effect in Effects)
                 copy.Effects[effect.Key] = new Dictionary<string, MiplEditParameter>(effect.Value);
+            CopyMasksTo(copy);
             return copy;
         }
     }
@@ -92,7 +93,6 @@ namespace MiplWrapper
         internal bool IsEnabled { get; private set; } = true;
         internal bool FlippedHorizontally { get; private set; }
         internal bool FlippedVertically { get; private set; }
-        internal bool InEraseMode { get; private set; }
 
         public override string Id => _id;
         public override bool IsMonochrome => false;
@@ -103,6 +103,7 @@ namespace MiplWrapper
             copy._id = keepId ? _id : Guid.NewGuid().ToString();
             copy._edits = _edits.Select(edit => edit.Copy(keepId)).ToList();
             copy._current = copy._edits.FirstOrDefault(edit => edit.IsCurrent);
+            CopyMasksTo(copy);
             return copy;
         }
 
@@ -242,13 +243,6 @@ namespace MiplWrapper
         public override void SetOpacity(float opacity) => Opacity = opacity;
         public override void SetTransform(MatrixData matrixData) => Transform = matrixData;
 
-        public override void BeginEraseModeOnLayer() => InEraseMode = true;
-        // The engine loads no ML framework: wires, dust and masked areas are not erased.
-        public override void EraseWires() => _composer.Answer(() => RaiseEraseWiresRequested(ImageInpaintStatuses.Canceled));
-        public override void EraseDust() => _composer.Answer(() => RaiseEraseDustRequested(ImageInpaintStatuses.Canceled));
-        public override void EraseMasked() => RaiseEraseMaskedRequested(ImageInpaintStatuses.Canceled);
-        public override void RestoreMasked() { }
-        public override void FinishEraseMode() => InEraseMode = false;
         public override void ObtainAutoDevelopParameters() => _composer.Answer(() => RaiseAutoDevelopObtained(new Dictionary<string, List<IParameter>>()));
     }
 }

@@ -95,10 +95,10 @@ namespace Tests.Luminar5UI
 
             _composer.Raise(c => c.SmartObjectMaskInitialized += null, true);
             Assert.False(tab.IsInProgress);
-            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.ShowSmartObjectBrushMaskingSettings), Times.Once);
+            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.SmartObject), Times.Once);
 
             events.GetEvent<Luminar.UI.Events.MaskCleared>().Publish();
-            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.ShowAiSmartSelectionMaskingSettings), Times.Once);
+            _navigation.Verify(n => n.NavigateToModuleAsync(NavigationToViewEnum.SmartObject), Times.Exactly(2));
             _composer.Verify(c => c.StartDetectSAMPreview(), Times.Exactly(2));
 
             _navigation.Setup(n => n.IsCurrentModule(NavigationToViewEnum.Masking)).Returns(true);

@@ -91,6 +91,8 @@ namespace Luminar5.UI.Models.Factories
                 case NavigationToViewEnum.SingleImageEdit:
                     output = GetSingleImageViewModule();
                     break;
+                // The masking panel's settings of a tool's mask: the mask actions over the image.
+                case NavigationToViewEnum.MaskingSettings:
                 case NavigationToViewEnum.MaskingActions:
                     // Mask and effect views get a new instance on every navigation. The field
                     // keeps only the latest one and is not read back here.

@@ -116,7 +116,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
                 // Only navigates if the same tool is still active as when the tab was opened.
                 if (_instrumentStorage.CurrentInstrument != null && _instrumentStorage.CurrentInstrument.FilterType == _currentFilterType)
                 {
-                    _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.ShowSmartObjectBrushMaskingSettings);
+                    _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.SmartObject);
                 }
             }
         }
@@ -129,7 +129,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
         protected override void ResetTabState()
         {
             // Resetting returns to the selection settings view and starts detection again.
-            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.ShowAiSmartSelectionMaskingSettings);
+            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.SmartObject);
 
             Init();
         }

@@ -190,7 +190,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
                     // single notification.
                     _composerStorage.CurrentImageComposer.ColorSelctionMaskInitialized -= OnColorSelectionMaskInitialized;
                 }
-                _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.ColorSelectionMask);
+                _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.Color);
                 IsColorSelected = false;
                 Range = DefaultRange;
                 _isInProgress = false;

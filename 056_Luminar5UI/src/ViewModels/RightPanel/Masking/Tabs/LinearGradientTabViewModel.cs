@@ -29,7 +29,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
         {
             // The navigation is not awaited, so base.OnNavigateTo runs before the module switch
             // completes.
-            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.LinearGradientMask);
+            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.GradientMask);
             base.OnNavigateTo();
         }
     }

@@ -213,7 +213,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
             
             // Navigation happens even when isInitialized is false. IsInitialized is what tells the
             // view whether the mask is usable.
-            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.LuminosityViewSettings);
+            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.Luminosity);
             
             RaisePropertyChanged(nameof(IsInProgress));
         }

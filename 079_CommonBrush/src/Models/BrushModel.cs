@@ -25,6 +25,7 @@ namespace Common.Brush.Models
         private readonly IRenderManager _renderManager;
         private readonly ICurrentInstrumentStorage _instrumentStorage;
         private readonly IBrushHistoryManager _brushHistoryManager;
+        private readonly IBrushManager _brushManager;
 
         public BrushModel(
             IRenderManager renderManager,
@@ -41,6 +42,7 @@ namespace Common.Brush.Models
             _renderManager = renderManager;
             _instrumentStorage = instrumentStorage;
             _brushHistoryManager = brushHistoryManager;
+            _brushManager = brushManager;
         }
 
         public event Action<BrushModeEnum, bool> BrushModeChanged;
@@ -85,12 +87,23 @@ namespace Common.Brush.Models
         }
     
         /// <summary>
-        /// A stroke of the brush: the current tool's edit is readied for its mask first.
+        /// A stroke of the brush: the current tool's edit is readied for its mask first, and the
+        /// composer is told that edit's mask is painted.
         /// </summary>
         public void StartStroke()
         {
             _instrumentStorage?.CurrentInstrument?.PrepareModelForEditMask();
+            _brushManager?.BeginBrush();
             _imageComposerStorage.CurrentImageComposer?.StartStroke();
+        }
+
+        /// <summary>
+        /// Drawing ends unless another mask tool's view is entered.
+        /// </summary>
+        public override void OnNavigateFrom(NavigationToViewEnum destinationMode)
+        {
+            _brushManager?.FinishBrush(destinationMode);
+            base.OnNavigateFrom(destinationMode);
         }
 
         /// <summary>

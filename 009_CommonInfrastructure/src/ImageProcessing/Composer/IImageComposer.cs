@@ -181,6 +181,23 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void AppendGradient(float blend, Offset point, float rotation, bool applyToPreview, bool subtract);
 
         /// <summary>
+        /// Draws a radial gradient into the mask: its centre and radii in image pixels, its rotation
+        /// in degrees, the ratio of its width to its height.
+        /// </summary>
+        void AppendRadialGradient(Offset point, float rotation, float innerRadius, float outerRadius, float aspectRatio, bool invert, bool applyToPreview);
+
+        /// <summary>
+        /// Drawing into the mask of an edit of a layer, from the begin to the finish.
+        /// </summary>
+        void BeginDrawingForEdit(string editId, string layerId);
+
+        void FinishDrawing();
+
+        void CopyMask();
+
+        void PasteMask();
+
+        /// <summary>
         /// With justMask set, the settings only go to the mask, not to the preview.
         /// </summary>
         void AppendLuminosity(LuminositySettings settings, bool justMask);

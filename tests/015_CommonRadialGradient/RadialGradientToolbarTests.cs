@@ -4,6 +4,7 @@ using Common.Core.Interfaces;
 using Common.Core.Managers.Layers;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.Abstract;
@@ -18,9 +19,7 @@ using static Common.Infrastructure.Logics.EventContainer;
 namespace Tests.CommonRadialGradient
 {
     /// <summary>
-    /// The radial gradient's toolbar over its model. The model's own work (brush controller,
-    /// gradient, history step) starts from the render manager and image view, whose signatures
-    /// carry WPF types, so it is followed through the code instead; the model here has no document.
+    /// The radial gradient's toolbar over its model, with no image open.
     /// </summary>
     [Collection("IOContainer")]
     public class RadialGradientToolbarTests
@@ -40,7 +39,7 @@ namespace Tests.CommonRadialGradient
             mediators.SetupGet(m => m.ModesCommands).Returns(_modes.Object);
             mediators.SetupGet(m => m.MaskCommands).Returns(masks.Object);
             IOContainer.Instance = new UnityContainer().RegisterInstance(mediators.Object);
-            _toolbar = new ToolBarViewModel(new RadialGradientModel(null, new LayersManager(null, null, null, null)));
+            _toolbar = new ToolBarViewModel(new RadialGradientModel(null, Mock.Of<IImageComposerStorage>(), null, null, null));
         }
 
         [Fact]

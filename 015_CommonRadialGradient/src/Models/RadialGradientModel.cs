@@ -1,35 +1,40 @@
 using System;
 using System.Windows;
 using Common.Core.DataModels;
-using Common.Core.Events.DocumentEvents;
 using Common.Core.Interfaces;
-using Common.Infrastructure.Logics;
+using Common.Core.Interfaces.Brush;
+using Common.Core.Interfaces.Instruments;
+using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.EventArgs;
+using Common.Infrastructure.Mediators;
+using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Models.FlipRotate;
-using MiplWrapper;
-using Prism.Events;
 
 namespace Common.RadialGradient.Models
 {
     /// <summary>
-    /// Draws the radial gradient into the current layout's mask through the document's brush
-    /// controller. Moves are previewed or applied; the gradient becomes one history step when the
-    /// module is left or the layout changes, unless it was cancelled. Also forwards the mask
-    /// commands of the toolbar and the image size, part image and layout changes while navigated
-    /// to a document.
+    /// The radial gradient mask tool over the open image's composer, one for the whole run (the
+    /// injection model registers it as a single instance). The gradient is drawn into the current
+    /// tool's mask in one stroke, from the first gradient applied until the tool is left or the
+    /// layer changes, which makes one history step unless it was cancelled. Moves are previewed or
+    /// applied. Also forwards the mask commands of the toolbar, the image size and the part image.
     /// </summary>
     public class RadialGradientModel : IRadialModel
     {
         private readonly IRenderManager _renderManager;
-        private readonly ILayersManager _layersManager;
-        private readonly IEventAggregator _eventAggregator;
-        private IImageDocument _document;
-        private ILayout _layout;
-        private SubscriptionToken _currentLayoutChangedToken;
-        private RadialGradientSettingWrapper _setting;
+        private readonly IImageComposerStorage _composerStorage;
+        private readonly ICurrentInstrumentStorage _instrumentStorage;
+        private readonly IBrushManager _brushManager;
+        private readonly IBrushHistoryManager _brushHistoryManager;
+        private GradientSetting _setting;
         private bool _isMaskInverted;
+        private bool _isStrokeStarted;
+        private string _storedMaskId;
 
         /// <summary>
-        /// Whether the layout's mask holds a gradient not yet recorded in the history.
+        /// Whether the mask holds a gradient not yet recorded in the history.
         /// </summary>
         private bool _isGradientChanged;
 
@@ -37,27 +42,38 @@ namespace Common.RadialGradient.Models
         public event Action<ImageVary> PartImageCurrentChanged;
         public event Action<Size> ImageSizeChanged;
 
-        public RadialGradientModel(IRenderManager renderManager, ILayersManager layersManager)
+        public RadialGradientModel(IRenderManager renderManager, IImageComposerStorage composerStorage,
+            ICurrentInstrumentStorage instrumentStorage, IBrushManager brushManager, IBrushHistoryManager brushHistoryManager)
         {
             _renderManager = renderManager;
-            _layersManager = layersManager;
-            _eventAggregator = EventContainer.EventInstance.EventAggregator;
+            _composerStorage = composerStorage;
+            _instrumentStorage = instrumentStorage;
+            _brushManager = brushManager;
+            _brushHistoryManager = brushHistoryManager;
         }
 
         /// <summary>
-        /// The orientation of the document's image; unturned while no document is open.
+        /// The gradient's centre, in image pixels; its radii in image pixels along the image's height;
+        /// its rotation in degrees.
         /// </summary>
-        public FlipRotateInfo FlipRotateInfo => _document?.ImageStorage?.FlipRotateInfo ?? new FlipRotateInfo();
+        private sealed record GradientSetting(Offset Center, float Rotation, float InnerRadius, float OuterRadius, float AspectRatio);
 
+        /// <summary>
+        /// The composer shows the image unturned.
+        /// </summary>
+        public FlipRotateInfo FlipRotateInfo => new FlipRotateInfo();
+
+        /// <summary>
+        /// This version's views read the open image from the composer storage; the document is not used.
+        /// </summary>
         public void NavigateTo(IImageDocument document)
         {
-            _document = document;
-            _layersManager.SetCurrentModeLayout(document);
             _renderManager.ImageCurrentPartZoomChanged += OnImageCurrentPartZoomChanged;
             _renderManager.ImagesGridSizeChanged += OnImagesGridSizeChanged;
-            _currentLayoutChangedToken = _eventAggregator.GetEvent<Core.Events.DocumentEvents.CurrentLayoutChanged>().Subscribe(OnCurrentLayoutChanged, ThreadOption.UIThread);
-
-            CreateBrushController(document.CurrentLayout);
+            _composerStorage.CurrentLayerChanged += OnCurrentLayerChanged;
+            // In this mode the mask commands' invert inverts the gradient.
+            CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().ModesCommands.InvertRadialMask.ActionExecute =
+                () => SetMaskInvert(!_isMaskInverted);
 
             if (_renderManager.ImageState != null)
             {
@@ -66,29 +82,19 @@ namespace Common.RadialGradient.Models
         }
 
         /// <summary>
-        /// Records a gradient still pending, then drops the brush controller.
+        /// Records a gradient still pending.
         /// </summary>
         public void NavigateFrom()
         {
             _renderManager.ImageCurrentPartZoomChanged -= OnImageCurrentPartZoomChanged;
             _renderManager.ImagesGridSizeChanged -= OnImagesGridSizeChanged;
-            if (_currentLayoutChangedToken != null)
-            {
-                _eventAggregator.GetEvent<Core.Events.DocumentEvents.CurrentLayoutChanged>().Unsubscribe(_currentLayoutChangedToken);
-                _currentLayoutChangedToken = null;
-            }
-            if (_document == null)
-            {
-                return;
-            }
+            _composerStorage.CurrentLayerChanged -= OnCurrentLayerChanged;
             SaveGradient();
-            _document.BrushService.FreeResources();
-            _document = null;
         }
 
         /// <summary>
         /// False when the control is set up again: the mask no longer holds the last gradient (the
-        /// layout changed or the mask was cleared), so there is nothing left to record.
+        /// layer changed or the mask was cleared), so there is nothing left to record.
         /// </summary>
         public void SetGradientChanged(bool isChanged)
         {
@@ -100,26 +106,31 @@ namespace Common.RadialGradient.Models
         }
 
         /// <summary>
-        /// Radii are fractions of the image size; the ratio is the inner ellipse's width over its
-        /// height. A null preview flag applies the gradient.
+        /// The centre and the radii are fractions of the image size (the radii of its height); the
+        /// ratio is the inner ellipse's width over its height. A null preview flag applies the gradient.
         /// </summary>
         public void UpdateGradient(Point centerPoint, double angleRadians, float innerRadius, float outerRadius, float axesAspectRatio, bool? isPreview)
         {
-            if (_document == null)
+            var composer = _composerStorage.CurrentImageComposer;
+            if (composer == null)
             {
                 return;
             }
-            _setting = new RadialGradientSettingWrapper
+
+            if (!_isStrokeStarted)
             {
-                CenterPoint = centerPoint,
-                RotationRadians = (float)angleRadians,
-                InnerRadius = innerRadius,
-                OuterRadius = outerRadius,
-                AxesAspectRatio = axesAspectRatio,
-                DoInvert = _isMaskInverted
-            };
+                _instrumentStorage?.CurrentInstrument?.PrepareModelForEditMask();
+                _brushManager?.BeginBrush();
+                _storedMaskId = composer.StoreMask();
+                composer.StartStroke();
+                _isStrokeStarted = true;
+            }
+
+            var size = composer.GetImageSize();
+            _setting = new GradientSetting(new Offset(centerPoint.X * size.Width, centerPoint.Y * size.Height),
+                (float)(angleRadians * 180 / Math.PI), innerRadius * size.Height, outerRadius * size.Height, axesAspectRatio);
             _isGradientChanged = true;
-            _document.BrushService.ApplyRadialGradient(_setting, isPreview == true);
+            Append(composer, isPreview == true);
         }
 
         /// <summary>
@@ -128,74 +139,76 @@ namespace Common.RadialGradient.Models
         public void SetMaskInvert(bool isInverted)
         {
             _isMaskInverted = isInverted;
-            if (_document == null || _setting == null)
+            var composer = _composerStorage.CurrentImageComposer;
+            if (composer == null || _setting == null)
             {
                 return;
             }
-            _setting.DoInvert = isInverted;
-            _document.BrushService.ApplyRadialGradient(_setting, false);
+            Append(composer, false);
         }
 
         /// <summary>
-        /// Takes the layout's mask back to where the brush controller started, with no history step.
+        /// Takes the mask back to where the gradient started, with no history step.
         /// </summary>
         public void CancelGradient()
         {
-            if (_document == null)
+            var composer = _composerStorage.CurrentImageComposer;
+            if (_isStrokeStarted)
             {
-                return;
+                composer?.FinishStroke();
+                composer?.RestoreMask(_storedMaskId);
+                _isStrokeStarted = false;
             }
-            _document.BrushService.CancelBrush();
             SetGradientChanged(false);
         }
 
-        public void StartReceiveMask() => _document?.BrushService.StartReceiveMask();
+        public void StartReceiveMask() => _composerStorage.CurrentImageComposer?.SetShowMask(true);
 
-        public void StopReceiveMask() => _document?.BrushService.StopReceiveMask();
+        public void StopReceiveMask() => _composerStorage.CurrentImageComposer?.SetShowMask(false);
 
-        public void ClearMask(uint idLayout) => _document.MasksService.ClearMask(_document, idLayout);
+        /// <summary>
+        /// The mask commands go to the mask drawn into; the toolbar's layout id is not needed.
+        /// </summary>
+        public void ClearMask(uint idLayout) => _composerStorage.CurrentImageComposer?.ClearMask();
 
-        public void InvertMask(uint idLayout) => _document.MasksService.InvertMask(_document, idLayout);
+        public void InvertMask(uint idLayout) => _composerStorage.CurrentImageComposer?.InvertMask();
 
-        public void FillMask(uint idLayout) => _document.MasksService.FillMask(_document, idLayout);
+        public void FillMask(uint idLayout) => _composerStorage.CurrentImageComposer?.FillMask();
 
-        public void CopyMask(uint idLayout) => _document.MasksService.CopyMask(_document, idLayout);
+        public void CopyMask(uint idLayout) => _composerStorage.CurrentImageComposer?.CopyMask();
 
-        public void PasteMask(uint idLayout) => _document.MasksService.PasteMask(_document, idLayout);
+        public void PasteMask(uint idLayout) => _composerStorage.CurrentImageComposer?.PasteMask();
 
-        private void CreateBrushController(ILayout layout)
+        private void Append(IImageComposer composer, bool isPreview)
         {
-            _layout = layout;
-            _document.BrushService.CreateMiplBrushController(layout);
-            _document.BrushService.SetImageOrientation(FlipRotateInfo);
+            composer.AppendRadialGradient(_setting.Center, _setting.Rotation, _setting.InnerRadius, _setting.OuterRadius,
+                _setting.AspectRatio, _isMaskInverted, isPreview);
         }
 
         /// <summary>
-        /// Only a gradient drawn since the last step is recorded. The mask is rendered again before
-        /// the step is added, so the step holds the gradient.
+        /// The stroke is finished; only a gradient drawn since the last step is recorded.
         /// </summary>
         private void SaveGradient()
         {
-            if (!_isGradientChanged || _setting == null)
+            if (_isStrokeStarted)
             {
-                return;
+                _composerStorage.CurrentImageComposer?.FinishStroke();
+                _isStrokeStarted = false;
             }
-            _layersManager.LayoutMaskUpdate(_document, _layout.ID);
-            _document.BrushService.SaveRadialGradient(_document.CancellationToken);
+
+            if (_isGradientChanged && _setting != null)
+            {
+                _brushHistoryManager?.AddOperation(MaskingType.Radial);
+            }
             SetGradientChanged(false);
         }
 
         /// <summary>
-        /// The gradient of the previous layout is recorded before the brush moves to the new one.
+        /// The gradient of the previous layer is recorded before the brush moves to the new one.
         /// </summary>
-        private void OnCurrentLayoutChanged(ILayout layout)
+        private void OnCurrentLayerChanged(CurrentLayerChangedEventArgs args)
         {
-            if (_document == null || layout == null || layout.ID == _layout?.ID)
-            {
-                return;
-            }
             SaveGradient();
-            CreateBrushController(layout);
             CurrentLayoutChanged?.Invoke();
         }
 

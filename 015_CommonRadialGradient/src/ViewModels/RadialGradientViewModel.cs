@@ -7,12 +7,14 @@ using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.Views;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Logics;
 using Common.MVVM;
 using Common.RadialGradient.Models;
 using Common.RadialGradient.Views;
 using Common.ImageView.Models;
 using Prism.Commands;
+using Unity;
 using FlipRotate = Common.Infrastructure.Enums.FlipRotate;
 
 namespace Common.RadialGradient.ViewModels
@@ -229,7 +231,7 @@ namespace Common.RadialGradient.ViewModels
             // The image view's DataContext must already be an IImageViewModel when this view model
             // is built.
             _imageViewModel = ImageView.ViewModel;
-            _gradientModel = new RadialGradientModel(renderManager, layersManager);
+            _gradientModel = IOContainer.Instance.Resolve<RadialGradientModel>();
             Init();
         }
 
@@ -331,11 +333,11 @@ namespace Common.RadialGradient.ViewModels
             ImageControlWidth = size.Width;
         }
 
+        /// <summary>
+        /// This version hands on no document: the model works on the open image's composer.
+        /// </summary>
         public void OnNavigateTo(IImageDocument document)
         {
-            if (document == null)
-                return;
-
             // Handlers are added on every navigation to the module and removed in OnNavigateFrom;
             // the two must stay paired or handlers pile up on repeat visits.
             _gradientModel.CurrentLayoutChanged += OnCurrentLayoutChanged;

@@ -28,8 +28,8 @@ namespace Common.RadialGradient.Views
 
         private void LoadDataContext(IImageView imageView)
         {
-            // Both managers are resolved here and handed to the view model, which builds its own
-            // gradient model from them.
+            // Both managers are resolved here and handed to the view model, which takes the
+            // container's gradient model.
             var renderManager = IOContainer.Instance.Resolve<IRenderManager>();
             var layersManager = IOContainer.Instance.Resolve<ILayersManager>();
 

@@ -1,22 +1,25 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
 using System.Windows;
 using Common.Core.DataModels;
 using Common.Core.Events.DocumentEvents;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
+using Common.Core.Interfaces.Instruments;
+using Common.Filters.Events;
+using Common.Filters.Events.FiltersEvents;
 using Common.Infrastructure.Logics;
+using Luminar.Filters.Models;
 using Prism.Events;
 
 namespace Common.SunRays.Models
 {
     /// <summary>
-    /// The sun centre of the current filter, held in its X and Y effects as fractions of the
-    /// image. Moves of the handle are previewed or applied with one history step; changes made
-    /// in the core (sliders, undo) are sent back to the handle, as are the image size, the part
-    /// image and a change of the current layer, while navigated to a document.
+    /// The sun centre of the open tool (the sun rays), held in its X and Y effects as fractions of
+    /// the image; the tool stores them in its edit of the open image's composer. Moves of the
+    /// handle are previewed or stored as one history step; changes made in the tool (sliders, undo)
+    /// are sent back to the handle, as are the image size, the part image and a change of the
+    /// current layer, while the mode is open.
     /// </summary>
     public class SunRaysModel
     {
@@ -24,13 +27,14 @@ namespace Common.SunRays.Models
         private const string YParamName = "Y";
 
         private readonly IRenderManager _renderManager;
+        private readonly ICurrentInstrumentStorage _instrumentStorage;
         private readonly IEventAggregator _eventAggregator;
-        private IImageDocument _document;
+        private FilterModel _filter;
         private SubscriptionToken _currentLayerChangedToken;
+        private SubscriptionToken _centerChangedToken;
 
         /// <summary>
-        /// The last centre known on both sides, so a render of a value that was sent from here is
-        /// not sent back.
+        /// The last centre known on both sides, so a change that was sent from here is not sent back.
         /// </summary>
         private double _x;
         private double _y;
@@ -42,30 +46,32 @@ namespace Common.SunRays.Models
         public event Action<double> SetYFromCore;
         public event Action<Size> ImageSizeChanged;
 
-        public SunRaysModel(IRenderManager renderManager)
+        public SunRaysModel(IRenderManager renderManager, ICurrentInstrumentStorage instrumentStorage)
         {
             _renderManager = renderManager;
+            _instrumentStorage = instrumentStorage;
             _eventAggregator = EventContainer.EventInstance.EventAggregator;
         }
 
         /// <summary>
-        /// Subscribes, then sends the image size and the centre that the document holds now.
+        /// Subscribes, then sends the image size and the centre that the tool holds now. This
+        /// version hands on no document: the open tool is the one whose centre is placed.
         /// </summary>
         public void NavigateTo(IImageDocument document)
         {
-            _document = document;
+            _filter = _instrumentStorage?.CurrentInstrument as FilterModel;
             _renderManager.ImageCurrentPartZoomChanged += OnImageCurrentPartZoomChanged;
             _renderManager.ImagesGridSizeChanged += OnImagesGridSizeChanged;
-            _renderManager.ImageCurrentChanged += OnImageCurrentChanged;
             _currentLayerChangedToken = _eventAggregator.GetEvent<CurrentLayerChanged>().Subscribe(OnCurrentLayerChanged, ThreadOption.UIThread);
+            _centerChangedToken = _eventAggregator.GetEvent<SunRaysCenterPointChanged>().Subscribe(OnCenterChanged, ThreadOption.UIThread);
 
             if (_renderManager.ImageState != null)
             {
                 OnImagesGridSizeChanged(_renderManager.ImageState.ImageStateInfo.ImagesGridSize);
             }
 
-            var xEffect = GetEffect(XParamName);
-            var yEffect = GetEffect(YParamName);
+            var xEffect = _filter?.GetEffect(XParamName);
+            var yEffect = _filter?.GetEffect(YParamName);
             if (xEffect == null || yEffect == null)
             {
                 return;
@@ -79,66 +85,58 @@ namespace Common.SunRays.Models
         {
             _renderManager.ImageCurrentPartZoomChanged -= OnImageCurrentPartZoomChanged;
             _renderManager.ImagesGridSizeChanged -= OnImagesGridSizeChanged;
-            _renderManager.ImageCurrentChanged -= OnImageCurrentChanged;
             if (_currentLayerChangedToken != null)
             {
                 _eventAggregator.GetEvent<CurrentLayerChanged>().Unsubscribe(_currentLayerChangedToken);
                 _currentLayerChangedToken = null;
             }
-            _document = null;
-        }
-
-        /// <summary>
-        /// Renders the filter with the centre, with no history step.
-        /// </summary>
-        public void PreviewUpdateCenterPoint(Point center)
-        {
-            var effectValuePairs = GetEffectValuePairs(center);
-            if (effectValuePairs == null)
+            if (_centerChangedToken != null)
             {
-                return;
+                _eventAggregator.GetEvent<SunRaysCenterPointChanged>().Unsubscribe(_centerChangedToken);
+                _centerChangedToken = null;
             }
-            _document.FiltersService.PreviewUpdateEffects(_document, effectValuePairs);
+            _filter = null;
         }
 
         /// <summary>
-        /// Sets the centre as one history step: the filter's name, with the centre as its value.
+        /// Shows the tool with the centre, with no history step.
         /// </summary>
-        public void UpdateCenterPoint(Point center)
-        {
-            var effectValuePairs = GetEffectValuePairs(center);
-            if (effectValuePairs == null)
-            {
-                return;
-            }
-            var stepValue = string.Format(CultureInfo.InvariantCulture, "{0:0.###}, {1:0.###}", center.X, center.Y);
-            _document.FiltersService.UpdateEffects(_document, _document.CurrentFilter.Name, stepValue, effectValuePairs);
-        }
+        public void PreviewUpdateCenterPoint(Point center) => SetCenter(center, true);
 
         /// <summary>
-        /// Null when no document is open or the current filter has no centre.
+        /// Stores both values of the centre as one history step.
         /// </summary>
-        private IList<(IEffectDTO, double)> GetEffectValuePairs(Point center)
+        public void UpdateCenterPoint(Point center) => SetCenter(center, false);
+
+        /// <summary>
+        /// Nothing when no tool with a centre is open.
+        /// </summary>
+        private void SetCenter(Point center, bool isPreview)
         {
-            var xEffect = GetEffect(XParamName);
-            var yEffect = GetEffect(YParamName);
+            var xEffect = _filter?.GetEffect(XParamName);
+            var yEffect = _filter?.GetEffect(YParamName);
             if (xEffect == null || yEffect == null)
             {
-                return null;
+                return;
             }
             _x = center.X;
             _y = center.Y;
-            return new List<(IEffectDTO, double)> { (xEffect, center.X), (yEffect, center.Y) };
+            var values = new Dictionary<IEffectDTO, double> { { xEffect.EffectData, center.X }, { yEffect.EffectData, center.Y } };
+            _filter.SetEffectParameters(values, null, isPreview);
         }
 
         /// <summary>
-        /// Each render may follow a change made in the core; only an axis that differs from the
-        /// last known centre is sent.
+        /// The tool tells of each change of its centre; only an axis that differs from the last
+        /// known centre is sent.
         /// </summary>
-        private void OnImageCurrentChanged(ImageVary image)
+        private void OnCenterChanged(FilterChangedParameters parameters)
         {
-            var xEffect = GetEffect(XParamName);
-            var yEffect = GetEffect(YParamName);
+            if (_filter == null || !ReferenceEquals(parameters?.FilterModel, _filter))
+            {
+                return;
+            }
+            var xEffect = _filter.GetEffect(XParamName);
+            var yEffect = _filter.GetEffect(YParamName);
             if (xEffect == null || yEffect == null)
             {
                 return;
@@ -168,25 +166,6 @@ namespace Common.SunRays.Models
         private void OnCurrentLayerChanged(ILayer layer)
         {
             CurrentLayoutChanged?.Invoke();
-        }
-
-        private IEffectDTO GetEffect(string paramName)
-        {
-            var filter = _document?.CurrentFilter;
-            return filter == null ? null : GetEffect(filter, paramName);
-        }
-
-        /// <summary>
-        /// Depth first: the filter's own effects, then each sub-filter in order.
-        /// </summary>
-        private static IEffectDTO GetEffect(IFilterDTO filter, string paramName)
-        {
-            var effect = filter.Effects.FirstOrDefault(eff => eff.ParamName == paramName);
-            if (effect != null || filter.SubFilters == null)
-            {
-                return effect;
-            }
-            return filter.SubFilters.Select(subFilter => GetEffect(subFilter, paramName)).FirstOrDefault(found => found != null);
         }
     }
 }

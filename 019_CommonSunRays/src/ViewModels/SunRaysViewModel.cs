@@ -3,6 +3,8 @@ using System.Windows;
 using Common.Core.DataModels;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
+using Common.Core.Interfaces.Instruments;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.GLImageView.Views;
 using Common.ImageView.Models;
 using Common.Infrastructure.Enums;
@@ -12,6 +14,7 @@ using Prism.Commands;
 using Common.UserControls.Utils;
 using Common.UserControls.Consts;
 using System.Windows.Threading;
+using Unity;
 using Common.UserControls.Controls;
 using Common.Core.EnumVars;
 
@@ -133,7 +136,7 @@ namespace Common.SunRays.ViewModels
             ImageView = imageView ?? throw new ArgumentNullException(nameof(imageView));
             _imageViewModel = imageView.ViewModel;
 
-            _model = new SunRaysModel(renderManager);
+            _model = new SunRaysModel(renderManager, IOContainer.Instance.Resolve<ICurrentInstrumentStorage>());
             Init();
         }
 
@@ -257,15 +260,11 @@ namespace Common.SunRays.ViewModels
 
         #region INavigateAware
         /// <summary>
-        /// A null document leaves nothing subscribed. Handlers are attached before NavigateTo so
-        /// events the model raises while navigating are not missed.
+        /// This version hands on no document: the model places the open tool's centre. Handlers
+        /// are attached before NavigateTo so events the model raises while navigating are not missed.
         /// </summary>
         public void OnNavigateTo(IImageDocument document)
         {
-            if (document == null)
-            {
-                return;
-            }
             _model.CurrentLayoutChanged += OnCurrentLayoutChanged;
             _model.PartImageCurrentChanged += OnPartImageCurrentChanged;
             _model.SetCenterPointFromCore += OnSetCenterPointFromCore;

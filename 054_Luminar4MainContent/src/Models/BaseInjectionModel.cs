@@ -398,6 +398,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<Common.ColorSelection.ViewModels.ColorSelectionSettingsViewModel>()
             .RegisterSingleton<Common.HorizonControl.ViewModels.HorizonSettingsViewModel>()
             .RegisterSingleton<Common.LinearGradient.Models.LinearGradientModel>()
+            .RegisterSingleton<Common.RadialGradient.Models.RadialGradientModel>()
             .RegisterSingleton<Common.MaskActions.Models.MaskActionsModel>()
             .RegisterSingleton<Common.Animation.Models.MaskingAnimationModel>()
             .RegisterSingleton<Common.Animation.Models.AnimationModel>()

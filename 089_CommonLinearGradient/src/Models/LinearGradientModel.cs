@@ -1,10 +1,12 @@
 using System.Windows;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.Brush;
 using Common.Core.Interfaces.Instruments;
 using Common.Core.Models.Brush;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.Mediators;
 
 namespace Common.LinearGradient.Models
 {
@@ -15,21 +17,21 @@ namespace Common.LinearGradient.Models
     /// </summary>
     public class LinearGradientModel : BaseBrushModel
     {
-        private readonly IRenderManager _renderManager;
         private readonly IImageComposerStorage _composerStorage;
         private readonly ICurrentInstrumentStorage _instrumentStorage;
         private readonly IBrushHistoryManager _brushHistoryManager;
+        private readonly IBrushManager _brushManager;
         private bool _isStrokeStarted;
         private bool _isGradientChanged;
 
         public LinearGradientModel(IRenderManager renderManager, IImageComposerStorage composerStorage,
-            ICurrentInstrumentStorage instrumentStorage, IBrushHistoryManager brushHistoryManager)
+            ICurrentInstrumentStorage instrumentStorage, IBrushHistoryManager brushHistoryManager, IBrushManager brushManager)
             : base(renderManager)
         {
-            _renderManager = renderManager;
             _composerStorage = composerStorage;
             _instrumentStorage = instrumentStorage;
             _brushHistoryManager = brushHistoryManager;
+            _brushManager = brushManager;
         }
 
         /// <summary>
@@ -40,8 +42,7 @@ namespace Common.LinearGradient.Models
         public void ApplyGradient(Point center, double rotation, double blend, bool isPreview)
         {
             var composer = _composerStorage.CurrentImageComposer;
-            var info = _renderManager.ImageState?.ImageStateInfo;
-            if (composer == null || info == null)
+            if (composer == null)
             {
                 return;
             }
@@ -49,14 +50,25 @@ namespace Common.LinearGradient.Models
             if (!_isStrokeStarted)
             {
                 _instrumentStorage?.CurrentInstrument?.PrepareModelForEditMask();
+                _brushManager?.BeginBrush();
                 composer.StartStroke();
                 _isStrokeStarted = true;
             }
 
-            var size = info.ImagePixelSize;
+            var size = composer.GetImageSize();
             composer.AppendGradient((float)(blend * size.Height), new Offset(center.X * size.Width, center.Y * size.Height),
                 (float)rotation, isPreview, false);
             _isGradientChanged |= !isPreview;
+        }
+
+        /// <summary>
+        /// In this mode the mask commands' invert inverts the gradient's mask.
+        /// </summary>
+        public override void OnNavigateTo()
+        {
+            CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().ModesCommands.InvertLinearMask.ActionExecute =
+                () => _composerStorage.CurrentImageComposer?.InvertMask();
+            base.OnNavigateTo();
         }
 
         public override void OnNavigateFrom(NavigationToViewEnum destinationMode)

@@ -10,6 +10,7 @@ using Common.Core.Processing.RenderSettings;
 using Prism.Events;
 using Common.Core.Models.Image;
 using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 
 namespace Common.Core.Managers
 {
@@ -34,11 +35,37 @@ namespace Common.Core.Managers
             _composerStorage = composerStorage;
         }
 
-        public void ClearMask() => _composerStorage.CurrentImageComposer?.ClearMask();
+        public void ClearMask() => OnCurrentEditMask(composer => composer.ClearMask());
 
-        public void InvertMask() => _composerStorage.CurrentImageComposer?.InvertMask();
+        public void InvertMask() => OnCurrentEditMask(composer => composer.InvertMask());
 
-        public void FillMask() => _composerStorage.CurrentImageComposer?.FillMask();
+        public void FillMask() => OnCurrentEditMask(composer => composer.FillMask());
+
+        /// <summary>
+        /// While a mask tool draws, its mask is acted on; otherwise the current edit's mask is drawn
+        /// into for the action only.
+        /// </summary>
+        private void OnCurrentEditMask(System.Action<IImageComposer> action)
+        {
+            var composer = _composerStorage.CurrentImageComposer;
+            var layer = composer?.CurrentLayer;
+            var editId = layer?.GetCurrentEdit()?.Id;
+            if (composer == null)
+            {
+                return;
+            }
+
+            var isDrawingBegun = !composer.IsDrawingActive && !string.IsNullOrEmpty(editId);
+            if (isDrawingBegun)
+            {
+                composer.BeginDrawingForEdit(editId, layer.Id);
+            }
+            action(composer);
+            if (isDrawingBegun)
+            {
+                composer.FinishDrawing();
+            }
+        }
 
         public void SetShowMask(bool isShow) => _composerStorage.CurrentImageComposer?.SetShowMask(isShow);
 

@@ -8,6 +8,8 @@ using Common.RadialGradient.ViewModels;
 using Common.Settings;
 using Common.Settings.FeaturesDiscoverability;
 using Common.Web.Interfaces;
+using Common.Infrastructure.Mediators;
+using Common.Infrastructure.Mediators.Abstract;
 using Luminar.Filters.ViewModels.Base;
 using Prism.Commands;
 
@@ -20,6 +22,18 @@ namespace Luminar.Filters.ViewModels;
 /// </summary>
 public abstract class BaseBrushViewModel : BaseInstrumentViewModel
 {
+        private DelegateCommand _fillMaskCommand;
+        private DelegateCommand _clearMaskCommand;
+        private DelegateCommand _copyMaskCommand;
+        private DelegateCommand _pasteMaskCommand;
+        private DelegateCommand _invertMaskCommand;
+
+        /// <summary>
+        /// The editor's mask commands, which the mask mediator command manager handles: a tool's
+        /// mask actions go there unless the tool has its own.
+        /// </summary>
+        private static MaskCommandManager MaskCommands =>
+            CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().MaskCommands;
 
 
         /// <summary>
@@ -54,31 +68,31 @@ public abstract class BaseBrushViewModel : BaseInstrumentViewModel
         /// Gets the fill mask command.
         /// </summary>
         /// <value>The fill mask command.</value>
-        public virtual DelegateCommand FillMaskCommand { get; }
+        public virtual DelegateCommand FillMaskCommand => _fillMaskCommand ??= MaskCommands.FillMask.ToDelegateCommand();
 
         /// <summary>
         /// Gets the clear mask command.
         /// </summary>
         /// <value>The clear mask command.</value>
-        public virtual DelegateCommand ClearMaskCommand { get; }
+        public virtual DelegateCommand ClearMaskCommand => _clearMaskCommand ??= MaskCommands.ClearMask.ToDelegateCommand();
 
         /// <summary>
         /// Gets the copy mask command.
         /// </summary>
         /// <value>The copy mask command.</value>
-        public virtual DelegateCommand CopyMaskCommand { get; }
+        public virtual DelegateCommand CopyMaskCommand => _copyMaskCommand ??= MaskCommands.CopyMask.ToDelegateCommand();
 
         /// <summary>
         /// Gets the paste mask command.
         /// </summary>
         /// <value>The paste mask command.</value>
-        public virtual DelegateCommand PasteMaskCommand { get; }
+        public virtual DelegateCommand PasteMaskCommand => _pasteMaskCommand ??= MaskCommands.PasteMask.ToDelegateCommand();
 
         /// <summary>
         /// Gets the invert mask command.
         /// </summary>
         /// <value>The invert mask command.</value>
-        public virtual DelegateCommand InvertMaskCommand { get; }
+        public virtual DelegateCommand InvertMaskCommand => _invertMaskCommand ??= MaskCommands.InvertMask.ToDelegateCommand();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="BaseBrushViewModel"/> class.

@@ -3,6 +3,8 @@ using Luminar.Styles.UserControls;
 using Luminar5.Core.Masking.Models;
 using Luminar5.Core.Masking.Tools;
 using System.Windows.Controls;
+using System.Windows.Data;
+using Luminar.Filters.Views.Filters;
 using Luminar5.Core.Templates.Navigation;
 using Luminar5.UI.ViewModels.RightPanel.Masking;
 
@@ -26,9 +28,16 @@ namespace Luminar5.UI.Views.RightPanel.Masking
             set => SetValue(AncestorDataContextProperty, value);
         }
 
+        /// <summary>
+        /// The outer context is the tool whose panel the control is in: its mask actions are shown.
+        /// </summary>
         public MaskListControl()
         {
             InitializeComponent();
+            SetBinding(AncestorDataContextProperty, new Binding(nameof(DataContext))
+            {
+                RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(BaseFilterView), 1)
+            });
             IsVisibleChanged += OnIsVisibleChanged;
         }
 

@@ -1,8 +1,9 @@
 // Stand-in for the engine wrapper's composer factory (part of the image engine's wrapper, not
 // rebuilt): it makes the stand-in composers over the stand-in engine. Its panoramas of photos set
 // the photos side by side (MiplPanorama); it builds none of a video or of HDR brackets, renders no
-// previews and loads no ML framework, so it gives no generative erase or expand processor; its
-// restoration processor (MiplGenRestoration) sends the photo as it is.
+// previews and loads no ML framework; its generative erase and expand processors
+// (MiplComposerFactory.Generative.cs) send the photo with the mask painted or the frame grown, and
+// its restoration processor (MiplGenRestoration) sends the photo as it is.
 using System;
 using System.Collections.Generic;
 using Common.ImageProcessing.Base;
@@ -55,10 +56,6 @@ namespace MiplWrapper
 
         public void CleanPreviewComposer(IPresetPreviewComposer composer) => composer?.CleanPreviewComposer();
 
-        public IGenEraseWrapper CreateGenEraseProcessor(string imagePath, StateSettings stateSetting, string colorProfile, string presetPath) => null;
-        public IGenEraseWrapper CreateGenEraseProcessor(IBaseImageComposer composer, string colorProfile) => null;
-        public IGenExpandWrapper CreateGenExpandProcessor(string imagePath, StateSettings stateSetting, string colorProfile, string presetPath) => null;
-        public IGenExpandWrapper CreateGenExpandProcessor(IBaseImageComposer composer, string colorProfile) => null;
         public IGenRestorationWrapper CreateGenRestorationProcessor(string imagePath, StateSettings stateSetting, string presetPath) =>
             new MiplGenRestoration(imagePath);
 

@@ -251,6 +251,13 @@ public class GalleryModel : IDisposable
     {
         _galleryManager.ReadyForImagesLoading += OnReadyForImagesLoading;
 
+        // The gallery's generative commands (the library panel's tools, the tutorial's hint) open
+        // the tool on the selected image.
+        var galleryCommands = _commandMediatorContainer.GalleryCommands;
+        galleryCommands.NavigateToGenEraseView.ActionExecute = () => NavigateToGenerativeMode(NavigationToViewEnum.GenErase);
+        galleryCommands.NavigateToGenSwapView.ActionExecute = () => NavigateToGenerativeMode(NavigationToViewEnum.GenerativeSwap);
+        galleryCommands.NavigateToGenXpandView.ActionExecute = () => NavigateToGenerativeMode(NavigationToViewEnum.GenerativeXpand);
+
         // Both handlers are called on a background thread, not the UI thread.
         _eventAggregator.GetEvent<PreferredItemHeightChanged>()
             .Subscribe(OnPreferredItemHeightChanged, ThreadOption.BackgroundThread);
@@ -258,6 +265,9 @@ public class GalleryModel : IDisposable
         _eventAggregator.GetEvent<MonitorColorProfileChanged>()
             .Subscribe(OnMonitorColorProfileChanged, ThreadOption.BackgroundThread);
     }
+
+    private void NavigateToGenerativeMode(NavigationToViewEnum mode) =>
+        _generativeToolsNavigator.NavigateToGenerativeModeAsync(GetSelectedImageModel(), mode).DontAwait();
 
     /// <summary>
     /// This enables notifications and then asks the view for a full refresh.

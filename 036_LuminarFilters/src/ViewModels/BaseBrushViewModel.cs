@@ -8,6 +8,8 @@ using Common.RadialGradient.ViewModels;
 using Common.Settings;
 using Common.Settings.FeaturesDiscoverability;
 using Common.Web.Interfaces;
+using Common.Core.Events.DocumentEvents;
+using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.Abstract;
 using Luminar.Filters.ViewModels.Base;
@@ -100,5 +102,18 @@ public abstract class BaseBrushViewModel : BaseInstrumentViewModel
         protected BaseBrushViewModel(IInstrumentCollapser collapser, IInstrumentModel model, ICommonSettings commonSettings, IFeaturesDiscoverabilityHelper featuresDiscoverabilityHelper, IFreemiumFeatureHelper freemiumFeatureHelper, IApplicationInfo applicationInfo)
             : base(collapser, model, commonSettings, featuresDiscoverabilityHelper, freemiumFeatureHelper, applicationInfo)
         {
+            EventContainer.EventInstance.EventAggregator.GetEvent<MaskChanged>().Subscribe(OnMaskChanged);
+        }
+
+        /// <summary>
+        /// The mask actions can run once the edit has a mask.
+        /// </summary>
+        private void OnMaskChanged()
+        {
+            _fillMaskCommand?.RaiseCanExecuteChanged();
+            _clearMaskCommand?.RaiseCanExecuteChanged();
+            _copyMaskCommand?.RaiseCanExecuteChanged();
+            _pasteMaskCommand?.RaiseCanExecuteChanged();
+            _invertMaskCommand?.RaiseCanExecuteChanged();
         }
 }

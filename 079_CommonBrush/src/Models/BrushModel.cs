@@ -26,6 +26,7 @@ namespace Common.Brush.Models
         private readonly ICurrentInstrumentStorage _instrumentStorage;
         private readonly IBrushHistoryManager _brushHistoryManager;
         private readonly IBrushManager _brushManager;
+        private readonly IUIController _uiController;
 
         public BrushModel(
             IRenderManager renderManager,
@@ -43,6 +44,7 @@ namespace Common.Brush.Models
             _instrumentStorage = instrumentStorage;
             _brushHistoryManager = brushHistoryManager;
             _brushManager = brushManager;
+            _uiController = uiController;
         }
 
         public event Action<BrushModeEnum, bool> BrushModeChanged;
@@ -120,12 +122,13 @@ namespace Common.Brush.Models
         }
 
         /// <summary>
-        /// Each finished stroke is one step of the mask's history.
+        /// Each finished stroke is one step of the mask's history; the tools hear that the mask changed.
         /// </summary>
         public void FinishStroke()
         {
             _imageComposerStorage.CurrentImageComposer?.FinishStroke();
             _brushHistoryManager?.AddOperation(MaskingType.Paint);
+            _uiController?.RaiseFilterMaskChanged();
         }
     }
 }

@@ -82,7 +82,7 @@ namespace Common.RadialGradient.Models
         }
 
         /// <summary>
-        /// Records a gradient still pending.
+        /// Records a gradient still pending and ends drawing (the view left names no destination).
         /// </summary>
         public void NavigateFrom()
         {
@@ -90,6 +90,7 @@ namespace Common.RadialGradient.Models
             _renderManager.ImagesGridSizeChanged -= OnImagesGridSizeChanged;
             _composerStorage.CurrentLayerChanged -= OnCurrentLayerChanged;
             SaveGradient();
+            _brushManager?.FinishBrush(NavigationToViewEnum.None);
         }
 
         /// <summary>

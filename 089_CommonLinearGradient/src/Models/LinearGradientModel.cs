@@ -85,6 +85,7 @@ namespace Common.LinearGradient.Models
 
             _isStrokeStarted = false;
             _isGradientChanged = false;
+            _brushManager?.FinishBrush(destinationMode);
             base.OnNavigateFrom(destinationMode);
         }
     }

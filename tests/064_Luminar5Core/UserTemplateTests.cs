@@ -98,12 +98,13 @@ namespace Tests.Luminar5Core
             layer.CreateEdit(new ToolDescription(new[] { "DefaultEffects" }, "RAW"));
             layer.SetCurrentEditEffectParameter("DefaultEffects", "Exposure", 0.5f, null);
             _composer.Setup(x => x.CreatePreset(It.IsAny<SavePresetSettings>())).Callback<SavePresetSettings>(engine.CreatePreset);
-            var created = new List<PresetInfo>();
-            engine.PresetCreated += info => { created.Add(info); _composers.Raise(x => x.PresetCreated += null, info); };
+            var created = new TaskCompletionSource<PresetInfo>();
+            engine.PresetCreated += info => { _composers.Raise(x => x.PresetCreated += null, info); created.TrySetResult(info); };
 
-            // Save as Preset, as the user collection then reads the new look from its folder.
+            // Save as Preset, as the user collection then reads the new look from its folder; the
+            // engine answers once the call has returned.
             _provider.CreateTemplate("My Preset");
-            var info = Assert.Single(created);
+            var info = await created.Task.WaitAsync(TimeSpan.FromSeconds(5));
             var folder = _fileSystem.DirectoryInfo.New(Path.Combine(_root, "User", info.Folder));
             var preset = Path.Combine(folder.FullName, "preset.lmp");
             Assert.Contains("\"Exposure\":0.5", File.ReadAllText(preset));

@@ -40,7 +40,7 @@ namespace MiplWrapper
             };
             string directory = Directory.CreateDirectory(Path.Combine(settings.FolderPath, folder)).FullName;
             File.WriteAllText(Path.Combine(directory, PresetFileName), JsonSerializer.Serialize(preset));
-            RaisePresetCreated(new PresetInfo(settings.Name, uuid, folder, 1));
+            Answer(() => RaisePresetCreated(new PresetInfo(settings.Name, uuid, folder, 1)));
         }
     }
 }

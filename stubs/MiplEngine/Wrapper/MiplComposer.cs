@@ -1,8 +1,8 @@
 // Stand-in for the engine wrapper's composer (part of the image engine's wrapper, not rebuilt): it
 // opens the image through the stand-in engine, keeps in memory what is set (layers and their order, edits,
-// stored states with their crop and preset, masks, crop, context, colour profile, locked tools) and gives
-// it back. It renders no effect (an export is the top image layer, cut and scaled; the histogram is that
-// image's, see MiplComposer.History.cs), finds no objects and loads no ML framework.
+// stored states with their crop and preset, masks (MiplComposer.Masks.cs), crop, context, colour profile,
+// locked tools) and gives it back. It renders no effect (an export is the top image layer, cut and scaled;
+// the histogram is that image's, see MiplComposer.History.cs), finds no objects and loads no ML framework.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -171,7 +171,7 @@ namespace MiplWrapper
         }
 
         public override void FinishCurrentEdit(string layerId) { }
-        public override void GetImageDetection(string layerId) => RaiseImageDetectionChanged(default);
+        public override void GetImageDetection(string layerId) => Answer(() => RaiseImageDetectionChanged(default));
 
         public override void ApplyWhitePreset(PresetSettings settings, IEnumerable<string> lockedTools)
         {
@@ -201,7 +201,7 @@ namespace MiplWrapper
         public override void DumpState()
         {
             _api.DumpState();
-            RaiseStateChanged(new CreatedImageState { Resources = new List<string>() });
+            Answer(() => RaiseStateChanged(new CreatedImageState { Resources = new List<string>() }));
             RaiseHistogram();
         }
         public override void CancelRender() => _api.CancelRender();
@@ -212,7 +212,7 @@ namespace MiplWrapper
         public override void CancelProcessTool(ToolDescription toolDescription, string layerId, string editId) { }
 
         public override void ExportCurrentImageToDNG(string path, int rating, CancellationTokenSource tokenSource = null) =>
-            RaiseExportStatusChanged(false, "The engine writes no DNG.");
+            Answer(() => RaiseExportStatusChanged(false, "The engine writes no DNG."));
 
         /// <summary>
         /// The watermark is kept (an empty path removes it), not drawn.
@@ -247,39 +247,8 @@ namespace MiplWrapper
 
         public override void SetColorProfile(string profile) => ColorProfile = profile;
 
-        public override void BeginDrawingForLayer(string layerId) => _mode = "Drawing";
-        public override void BeginDrawingForEffectMask(string editId, string layerId, int effectMaskID) => _mode = "Drawing";
-        public override void BeginDrawingForEdit(string editId, string layerId) => _mode = "Drawing";
-
-        public override void FinishDrawing()
-        {
-            _mode = null;
-            RaiseDrawingFinished();
-        }
-
-        public override void StartStroke() { }
-        public override void Stroke(Offset point, RoundBrushSettings brushSetting) => RaiseBrushRendered();
-
-        public override string FinishStroke()
-        {
-            RaiseStrokeFinished();
-            return StoreMask();
-        }
-
         public override void SetBrushMode(BrushModesEnum mode) => BrushMode = mode;
 
-        private string Store(object value)
-        {
-            string id = Guid.NewGuid().ToString();
-            _stored[id] = value;
-            return id;
-        }
-
-        public override void RestoreMask(string maskId) { }
-        public override string StoreMask() => Store("mask");
-        public override string ClearMask() => Store("mask");
-        public override string FillMask() => Store("mask");
-        public override string InvertMask() => Store("mask");
         public override void SetShowMask(bool isShowMask) => IsMaskShown = isShowMask;
         public override void SetMaskFeatherExpandDensity(float feather, float expand, float density) { }
         public override MaskSettings GetMaskSettingForLayer(string layerId) => default;
@@ -287,44 +256,34 @@ namespace MiplWrapper
         public override void CopyMask() => _api.CopyMask();
         public override void PasteMask() => _api.PasteMask();
 
-        public override void AppendRadialGradient(Offset point, float rotation, float innerRadius, float outerRadius, float aspectRatio, bool invert, bool applyToPreview) { }
-        public override void AppendGradient(float blend, Offset point, float rotation, bool applyToPreview, bool subtract) { }
         public override void AppendLuminosity(LuminositySettings settings, bool applyToPreview) => _api.AddLuminosity(settings, applyToPreview);
         public override void ResetLuminosityMask() => _api.ResetLuminosityMask();
-        public override void InitLuminosityMasking() => RaiseLuminosityMaskingInitialized(true);
-        public override void InitColorSelection() => RaiseColorSelectionMaskingInitialized(true);
+        public override void InitLuminosityMasking() => Answer(() => RaiseLuminosityMaskingInitialized(true));
+        public override void InitColorSelection() => Answer(() => RaiseColorSelectionMaskingInitialized(true));
         public override void SetColorSelectionColor(PixelRGBFloat color, bool applyToPreview) { }
         public override void SetColorSelectionRange(float range, bool applyToPreview) => _api.SetColorSelectionRange(range, applyToPreview);
         public override SelectedPixel GetColorForPickedPoint(string layerId, IntPoint point) => default;
         public override void ResetColorSelection() => _api.ResetColorSelection();
         public override void BeginCompareBlindMode() => _api.BeginCompareBlindMode();
         public override void FinishCompareBlindMode() => _api.FinishCompareBlindMode();
-        public override void BeginCloneAndStampModeOnLayer(string layerId) => _mode = "CloneAndStamp";
-        public override void SetClonePoint(Offset clonePoint) { }
-        public override void SetStampPoint(Offset stampPoint) { }
         public override void Preview(Offset point, RoundBrushSettings brushSettings) { }
         public override void CancelPreview() => _api.CancelPreview();
-        public override void FinishCloneAndStampMode() { _mode = null; _api.FinishCloneAndStampMode(); }
-        public override string StoreCloneAndStamp() => Store("clone");
-        public override void RestoreCloneAndStamp(string cloneId) { }
-        public override string StoreErase() => Store("erase");
-        public override void RestoreErase(string eraseId) { }
 
         // The engine loads no ML framework: no object is found.
-        public override void ObtainAiMaskingObjects() => RaiseAiMaskingObtained(Array.Empty<AIMaskingObject>());
-        public override void HasAiObject(AIMaskingObject maskingObject) => RaiseHasAiObject(false);
+        public override void ObtainAiMaskingObjects() => Answer(() => RaiseAiMaskingObtained(Array.Empty<AIMaskingObject>()));
+        public override void HasAiObject(AIMaskingObject maskingObject) => Answer(() => RaiseHasAiObject(false));
         public override void AddObjectMask(AIMaskingObject maskingObject) => _api.AddObjectMask(maskingObject);
         public override void TakeAwayObjectMask(AIMaskingObject maskingObject) => _api.TakeAwayObjectMask(maskingObject);
-        public override void StartDetectSAMPreview() => RaiseSAMPreviewsDetected(false);
+        public override void StartDetectSAMPreview() => Answer(() => RaiseSAMPreviewsDetected(false));
         public override void FinishSAMPreviewMode() => _api.FinishSAMPreviewMode();
         public override void ToggleObjectAtPoint(Offset point) { }
         public override void PreviewObjectAtPoint(Offset point) { }
         public override void CancelMaskingPreview() => _api.CancelMaskingPreview();
-        public override void RemoveBackgroundForObject(AIMaskingObject maskingObject) => RaiseBackgroundRemoved();
+        public override void RemoveBackgroundForObject(AIMaskingObject maskingObject) => Answer(RaiseBackgroundRemoved);
         public override void SetRefinementMode(RefinementMode mode) => _api.SetRefinementMode(mode);
         public override void SetTransparentBackground(bool isTransparent) => IsTransparentBackground = isTransparent;
-        public override void StartBackgroundRemovalPreview() => RaiseBackgroundRemovalObtained(Array.Empty<AIMaskingObject>());
-        public override void RemoveBackgroundForMask() => RaiseMaskBackgroundRemoved();
+        public override void StartBackgroundRemovalPreview() => Answer(() => RaiseBackgroundRemovalObtained(Array.Empty<AIMaskingObject>()));
+        public override void RemoveBackgroundForMask() => Answer(RaiseMaskBackgroundRemoved);
         public override TemperatureTint GetWhiteBalanceForPickedPoint(string layerId, IntPoint point) => default;
         public override LuminositySettings CalculateLuminosityBrackets(string layerId, IntPoint point) => default;
 
@@ -357,9 +316,10 @@ namespace MiplWrapper
                 image = MiplImageProcessor.Scale(image, region, new System.Drawing.Size(Math.Max(1, (int)(region.Width * scale)), Math.Max(1, (int)(region.Height * scale))));
             }
 
-            RaiseExportRequested(image == null
+            ExportImageInfo export = image == null
                 ? new ExportImageInfo(null, WrapRenderResultStatusEnum.RENDER_ERROR, string.Empty)
-                : new ExportImageInfo(new CreatedImageInfo(image), WrapRenderResultStatusEnum.Success, string.Empty));
+                : new ExportImageInfo(new CreatedImageInfo(image), WrapRenderResultStatusEnum.Success, string.Empty);
+            Answer(() => RaiseExportRequested(export));
         }
 
         public override Dictionary<string, List<IParameter>> GetToolParameters(string layerId, ToolDescription toolDescription)
@@ -374,10 +334,10 @@ namespace MiplWrapper
         public override void GenerateDataWithoutCrop(IntSize size) { }
         public override void SetCropDescription(ICropAdjustment cropAdjustment) => _crop = cropAdjustment?.Copy();
         public override ICropAdjustment GetCropDescription() => _crop?.Copy() ?? new CropAdjustment { CropSize = _layers.FirstOrDefault()?.Size ?? default };
-        public override void GetAutoHorizonAngle(string layerId) => RaiseAutoHorizonAngleChanged(0);
+        public override void GetAutoHorizonAngle(string layerId) => Answer(() => RaiseAutoHorizonAngleChanged(0));
 
         public override void GetAutoCropRect(string layerId, float aspectX, float aspectY, IntSize originalSize) =>
-            RaiseAutoCropRectChanged(new IntRect(0, 0, originalSize.Width, originalSize.Height));
+            Answer(() => RaiseAutoCropRectChanged(new IntRect(0, 0, originalSize.Width, originalSize.Height)));
 
         public override void DisableHighResolution() => _api.DisableHighResolution();
         public override void EnableHighResolution() => _api.EnableHighResolution();

@@ -10,7 +10,10 @@ using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Settings;
 using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.GuidedTutorial.Models;
+using Luminar.GuidedTutorial.Models.Enums;
 using Luminar.GuidedTutorial.Services;
+using Luminar.GuidedTutorial.ViewModels;
+using Luminar5.Core.Providers;
 using Moq;
 using Tests.CommonUpdate;
 using Xunit;
@@ -68,6 +71,23 @@ namespace Tests.LuminarGuidedTutorial
             Install("portrait", "portrait-basics");
             Assert.Equal("portrait-basics", (await launcher.ResolveAsync("portrait-basics")).TutorialId);
             Assert.False(await launcher.OpenAsync("missing"));
+        }
+
+        [Fact]
+        public async Task ShippedTutorial_IsListedFromWhereTheProgramReadsIt_AndItsCardOpensIt()
+        {
+            var folder = new L5PathsProvider("Tests").GetUserGuidedTutorialsFolderPath();
+            var tutorial = Assert.Single(await new GuidedTutorialLoader().LoadAsync(folder));
+
+            Assert.Equal(Path.Combine(AppContext.BaseDirectory, "Data", "GuidedTutorials", "get_started_luminar_neo"), tutorial.DirectoryPath);
+            Assert.Equal((LevelEnum.Beginner, TopicEnum.GetStarted, "Crop"), (tutorial.Level, Assert.Single(tutorial.Topics), Assert.Single(tutorial.Tools)));
+            Assert.NotEmpty(Assert.Single(tutorial.Chapters).Steps);
+
+            var launcher = new Mock<IGuidedTutorialLauncher>();
+            var card = new GuidedTutorialCardViewModel(tutorial, new GuidedTutorialStateService(StateSettings()), launcher.Object);
+            Assert.False(card.IsCompleted);
+            card.OpenCommand.Execute();
+            launcher.Verify(x => x.Open(tutorial), Times.Once);
         }
 
         /// <summary>

@@ -37,7 +37,8 @@ namespace Common.Infrastructure.ApplicationEnvironment
         string GetExternalPresetsPath();
 
         /// <summary>
-        /// The folder of the installed guided tutorials, one folder a tutorial.
+        /// The folder of the installed guided tutorials, one folder a tutorial: the program's own
+        /// Data\GuidedTutorials, where they ship.
         /// </summary>
         string GetUserGuidedTutorialsFolderPath();
 

@@ -64,7 +64,7 @@ namespace Common.Infrastructure.ApplicationEnvironment
 
         public string GetUserGuidedTutorialsFolderPath()
         {
-            return Path.Combine(GetAppSettingsFolder(), DataFolderName, "GuidedTutorials");
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DataFolderName, "GuidedTutorials");
         }
 
         public string GetDefaultTemplatesFolderPath() => Path.Combine(GetTemplatesFolderPath(), "Default");

@@ -184,5 +184,9 @@ namespace Common.Infrastructure.Enums
         DeblurAIFilter = DeblurAI,
         MagicLight = AIMagicLighting,
         NeonGlowNew = NewNeonLights,
+
+        // The crop tool's later variants, as the guided tutorials name them.
+        CropExtend = Details + 1,
+        CropTheWater,
     }
 }

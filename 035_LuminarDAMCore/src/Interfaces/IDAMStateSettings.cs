@@ -105,6 +105,11 @@ namespace Luminar.DAM.Core.Interfaces
 
         SerializableDictionary<string, TutorialStateEnum> GuidedTutorialStates { get; set; }
 
+        /// <summary>
+        /// The filters chosen on the guided tutorials' page; null until one is chosen.
+        /// </summary>
+        Luminar.DAM.Core.DataModels.GuidedTutorialFiltersDataModel GuidedTutorialFilters { get; set; }
+
         bool IsExist();
 
         /// <summary>

@@ -114,6 +114,8 @@ namespace Luminar.DAM.Core.Settings
 
         public SerializableDictionary<string, TutorialStateEnum> GuidedTutorialStates { get => _data.GuidedTutorialStates; set => _data.GuidedTutorialStates = value; }
 
+        public Luminar.DAM.Core.DataModels.GuidedTutorialFiltersDataModel GuidedTutorialFilters { get => _data.GuidedTutorialFilters; set => _data.GuidedTutorialFilters = value; }
+
         public bool IsExist()
         {
             return File.Exists(_stateSettingsPath);
@@ -218,6 +220,7 @@ namespace Luminar.DAM.Core.Settings
             public SerializableDictionary<SortSettingType, NodeSortSettingsDataModel> FolderNodesSortSettings { get; set; } = new SerializableDictionary<SortSettingType, NodeSortSettingsDataModel>();
             public SerializableDictionary<string, SortSettingsDataModel> ImagesSortSettings { get; set; } = new SerializableDictionary<string, SortSettingsDataModel>();
             public SerializableDictionary<string, TutorialStateEnum> GuidedTutorialStates { get; set; } = new SerializableDictionary<string, TutorialStateEnum>();
+            public Luminar.DAM.Core.DataModels.GuidedTutorialFiltersDataModel GuidedTutorialFilters { get; set; }
         }
     }
 }

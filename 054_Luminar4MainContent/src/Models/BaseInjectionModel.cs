@@ -439,6 +439,8 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<IGuidedTutorialResourceDownloader, GuidedTutorialResourceDownloader>()
             .RegisterSingleton<IGuidedTutorialLauncher, GuidedTutorialLauncher>()
             .RegisterSingleton<IQuestionnaireAnswersService, QuestionnaireAnswersService>()
+            .RegisterSingleton<Common.Infrastructure.Interfaces.Models.ILeftPanelNavigationModel, Luminar.DAM.Core.Navigation.LeftPanelNavigationModel>()
+            .RegisterSingleton<ILeftPanelToggleService, Luminar.DAM.Core.Navigation.LeftPanelToggleService>()
             .RegisterSingleton<IMaskManager, MaskManager>()
             .RegisterSingleton<IBrushManager, BaseBrushManager>()
             .RegisterSingleton<IBrushHistoryManager, BrushHistoryManager>()

@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.Web.Helpers;
@@ -18,6 +22,8 @@ public class GuidedTutorialCardViewModel : GuidedTutorialViewModelBase
 {
     private readonly IGuidedTutorialStateService _guidedTutorialStateService;
     private readonly IGuidedTutorialLauncher _launcher;
+    private string _preview;
+    private PreviewScaleEnum _previewScale;
 
     /// <summary>
     /// Shows only the first genre; empty when the list is null or empty.
@@ -50,6 +56,23 @@ public class GuidedTutorialCardViewModel : GuidedTutorialViewModelBase
 
     public DelegateCommand OpenCommand { get; }
 
+    /// <summary>
+    /// The card's picture: the file of the tutorial's preview last loaded; null until one is.
+    /// </summary>
+    public string Preview
+    {
+        get => _preview;
+        private set
+        {
+            if (SetProperty(ref _preview, value))
+            {
+                RaisePropertyChanged(nameof(HasPreview));
+            }
+        }
+    }
+
+    public bool HasPreview => Preview != null;
+
     public GuidedTutorialCardViewModel(GuidedTutorialModel model, IGuidedTutorialStateService guidedTutorialStateService, IGuidedTutorialLauncher launcher)
         : base(model)
     {
@@ -60,6 +83,31 @@ public class GuidedTutorialCardViewModel : GuidedTutorialViewModelBase
     }
 
     internal void RefreshState() => RaisePropertyChanged(nameof(IsCompleted));
+
+    /// <summary>
+    /// Takes the tutorial's preview of the scale, else the one of the nearest scale it has, when
+    /// its file is there. A preview already loaded for the scale is kept unless a reload is asked;
+    /// a load cancelled meanwhile changes nothing.
+    /// </summary>
+    internal async Task LoadPreviewForScaleAsync(PreviewScaleEnum scale, CancellationToken token, bool reload)
+    {
+        PreviewModel preview = Model.Resources?.Previews?
+            .Where(p => !string.IsNullOrEmpty(p.Path))
+            .OrderBy(p => Math.Abs(p.Scale - scale))
+            .FirstOrDefault();
+        if (preview == null || Model.DirectoryPath == null || (!reload && HasPreview && _previewScale == scale))
+        {
+            return;
+        }
+
+        string path = Path.GetFullPath(Path.Combine(Model.DirectoryPath, preview.Path));
+        bool exists = await Task.Run(() => File.Exists(path)).ConfigureAwait(false);
+        if (exists && !token.IsCancellationRequested)
+        {
+            _previewScale = scale;
+            Preview = path;
+        }
+    }
 
     private void OnOpenExecute()
     {

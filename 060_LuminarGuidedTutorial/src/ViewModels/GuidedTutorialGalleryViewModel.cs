@@ -786,15 +786,15 @@ public class GuidedTutorialGalleryViewModel : ObservableItem, INavigateAware
     }
 
     /// <summary>
-    /// Medium and Large heights share the large preview scale; unknown heights fall back to medium.
+    /// The two largest heights share the large preview scale; unknown heights fall back to medium.
     /// </summary>
     private static PreviewScaleEnum ToPreviewScale(PreferredItemHeightEnum preferredHeight)
     {
         return preferredHeight switch
         {
             PreferredItemHeightEnum.Small => PreviewScaleEnum.Small,
-            PreferredItemHeightEnum.Itemheight100 => PreviewScaleEnum.Medium,
-            PreferredItemHeightEnum.Medium or PreferredItemHeightEnum.Large => PreviewScaleEnum.Large,
+            PreferredItemHeightEnum.Medium => PreviewScaleEnum.Medium,
+            PreferredItemHeightEnum.Large or PreferredItemHeightEnum.Largest => PreviewScaleEnum.Large,
             _ => PreviewScaleEnum.Medium
         };
     }

@@ -33,6 +33,8 @@ namespace Luminar.UI.Navigation
         public abstract INotifyPropertyChanged GetGenerativeEraseViewModel();
         public abstract INotifyPropertyChanged GetGenerativeSwapViewModel();
         public abstract INotifyPropertyChanged GetGenerativeExpandViewModel();
+        public abstract INotifyPropertyChanged GetGuidedTutorialsViewModel();
+        public abstract INotifyPropertyChanged GetEducationViewModel();
 
         public event Action<IDevelopViewModel> DevelopCreated;
 

@@ -29,5 +29,15 @@ namespace Common.Infrastructure.Interfaces.Filters
         /// Limits the edit tools to those a guided tutorial plays; null lifts the limit.
         /// </summary>
         void SetTutorialTools(IReadOnlyCollection<string> toolIds);
+
+        /// <summary>
+        /// The variant of the filter that this program offers in its place.
+        /// </summary>
+        FilterType GetActiveFilterType(FilterType filterType);
+
+        /// <summary>
+        /// The crop tool that this program offers for the crop's variants.
+        /// </summary>
+        FilterType GetActiveCropFilterType();
     }
 }

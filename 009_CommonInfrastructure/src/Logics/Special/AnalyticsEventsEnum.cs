@@ -121,6 +121,9 @@ namespace Common.Infrastructure.Logics.Special
         AiAssistantMessageRated = 100,
         AIAssistantInstrumentOpened = 101,
         EditPhotoTemplate = 102,
+        // The guided tutorials' page: its visit and a filter chosen on it.
+        VisitOfferTutorialsPage = 706,
+        FilterByCategory = 707,
         UI_ZipModuleSettingsOpen = 160,
         RatingDialog_ExcellentRate_Success = 161,
         RatingDialog_PoorRate_Success = 162,

@@ -34,4 +34,9 @@ public interface IViewModelsLocator
 	INotifyPropertyChanged GetExtensionsShopViewModel();
 	INotifyPropertyChanged GetOrderPrintsViewModel();
 	INotifyPropertyChanged GetVideoViewModel();
+	/// <summary>
+	/// The guided tutorials' page and the learning page, one each.
+	/// </summary>
+	INotifyPropertyChanged GetGuidedTutorialsViewModel();
+	INotifyPropertyChanged GetEducationViewModel();
 }

@@ -45,6 +45,8 @@ namespace Luminar5.UI.Models.Factories
         private GenerativeEraseView _genSwap;
         private GenerativeEraseView _genXpand;
         private Common.ColorSelection.Views.ColorSelectionView _colorSelectionMask;
+        private FrameworkElement _guidedTutorials;
+        private FrameworkElement _education;
 
         public L5NavigationFactory(
             IViewModelsLocator viewModelsLocator, 
@@ -200,6 +202,14 @@ namespace Luminar5.UI.Models.Factories
                 case NavigationToViewEnum.GenerativeExpandView:
                     _genXpand ??= new GenerativeEraseView(_viewModelsLocator.GetGenerativeExpandViewModel());
                     output = _genXpand;
+                    break;
+                // The modules that the catalogue's Tutorials and Learn Photography sections name
+                // (MarketplaceSectionNodeModel): the guided tutorials' page and the learning page.
+                case NavigationToViewEnum.VideoTutorials:
+                    output = _guidedTutorials ??= new Luminar.GuidedTutorial.Views.GuidedTutorialGalleryView(_viewModelsLocator.GetGuidedTutorialsViewModel());
+                    break;
+                case NavigationToViewEnum.SharePortfolio:
+                    output = _education ??= new Sydalin.DAM.Gallery.Views.EducationView(_viewModelsLocator.GetEducationViewModel());
                     break;
             }
             return output;

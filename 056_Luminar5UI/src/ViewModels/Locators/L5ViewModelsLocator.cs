@@ -75,6 +75,8 @@ namespace Luminar5.UI.ViewModels.Locators
             // returns a new instance.
             _container.RegisterType<VideoViewModel>();
             _container.RegisterSingleton<PanoramaImageViewModel>();
+            _container.RegisterSingleton<Luminar.GuidedTutorial.ViewModels.GuidedTutorialGalleryViewModel>();
+            _container.RegisterSingleton<Luminar.UI.ViewModels.EducationViewModel>();
             // One GenerativeBrushViewModel instance is shared behind both interfaces, so code that
             // reports brush state and code that uses the brush view model see the same object.
             _container.RegisterSingletons<IGenerativeBrushStateReporter, IGenerativeBrushViewModel, GenerativeBrushViewModel>();
@@ -192,6 +194,16 @@ namespace Luminar5.UI.ViewModels.Locators
         public override INotifyPropertyChanged GetVideoViewModel()
         {
             return _container.Resolve<VideoViewModel>();
+        }
+
+        public override INotifyPropertyChanged GetGuidedTutorialsViewModel()
+        {
+            return _container.Resolve<Luminar.GuidedTutorial.ViewModels.GuidedTutorialGalleryViewModel>();
+        }
+
+        public override INotifyPropertyChanged GetEducationViewModel()
+        {
+            return _container.Resolve<Luminar.UI.ViewModels.EducationViewModel>();
         }
 
         /// <summary>

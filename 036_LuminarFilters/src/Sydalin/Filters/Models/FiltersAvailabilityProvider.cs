@@ -94,6 +94,22 @@ namespace Luminar.Filters.Models
             NotSupportedFiltersUpdated?.Invoke();
         }
 
+        /// <summary>
+        /// This program has one variant of each filter: the filter itself.
+        /// </summary>
+        public FilterType GetActiveFilterType(FilterType filterType)
+        {
+            return filterType;
+        }
+
+        /// <summary>
+        /// The crop's variants (extend, the water's crop) are all offered as the one crop tool.
+        /// </summary>
+        public FilterType GetActiveCropFilterType()
+        {
+            return FilterType.Crop;
+        }
+
         private void OnIsLiteVersionChanged(bool isLiteVersion)
         {
             _isLiteVersion = isLiteVersion;

@@ -18,6 +18,7 @@ using Luminar.DAM.Core;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Helpers;
 using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Interfaces.Tutorial;
 using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models;
@@ -72,12 +73,17 @@ namespace Tests.LuminarDAMCore
             var ignorePaths = new IgnorePathsProvider();
             var fileSystemManager = new FileSystemManager(ignorePaths, _taskManager);
             Nodes = new NodeManager(null, false, Events, DB, Storage, fileSystemManager, pathManager, _taskManager, BlackList, Images, Backup, ignorePaths, Import,
-                new ImportForQuickEditsManager(), Mock.Of<ISmartFilterNameConverter>(), null, null, navigator, null, mediator, new RawJpgPairManager(), Updating,
+                new ImportForQuickEditsManager(Tutorials.Object), Mock.Of<ISmartFilterNameConverter>(), null, null, navigator, null, mediator, new RawJpgPairManager(), Updating,
                 Mock.Of<ILicenseChecker>(), EventContainer.EventInstance.EventAggregator, new GalleryManager(), null, null, videos, Mock.Of<IExtensionsManager>());
             Importer = new FolderImporter(Nodes, Images, Updating, fileSystemManager, Storage, _taskManager, null, null);
         }
 
         public string Root { get; }
+
+        /// <summary>
+        /// The education centre's lessons the catalogue is offered: none unless a test says.
+        /// </summary>
+        public Mock<ITutorialService> Tutorials { get; } = new Mock<ITutorialService>();
 
         public string CatalogPath => Path.Combine(Root, "Catalog", "catalog.luminar");
 

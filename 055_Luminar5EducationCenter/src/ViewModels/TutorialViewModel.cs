@@ -122,7 +122,8 @@ namespace Luminar5.EducationCenter.ViewModels
                 return false;
             }
 
-            if (view == NavigationToViewEnum.ImageEditorView)
+            // The editor's image view is shown as SingleImageEdit, and as Develop by the tools.
+            if (view is NavigationToViewEnum.ImageEditorView or NavigationToViewEnum.SingleImageEdit or NavigationToViewEnum.Develop)
             {
                 return true;
             }

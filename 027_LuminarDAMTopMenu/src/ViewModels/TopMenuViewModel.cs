@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Luminar.Core.Containers;
 using Luminar.DAM.Core.Mediators;
@@ -101,6 +103,10 @@ namespace Luminar.DAM.TopMenu.ViewModels
             VideoTutorialsCommand = Add(help.OpenVideoTutorials, () => true);
             BlogCommand = Add(help.OpenTelmeniaBlog, () => true);
             AboutCommand = Add(help.OpenAboutWindow, () => true);
+            // The guided tutorials' and the learning pages, the modules the catalogue's Tutorials and
+            // Learn Photography sections name.
+            GuidedTutorialsCommand = Add(() => NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.VideoTutorials), () => true);
+            LearnPhotographyCommand = Add(() => NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.SharePortfolio), () => true);
         }
 
         public FileMenuViewModel FileMenuViewModel { get; }
@@ -115,6 +121,8 @@ namespace Luminar.DAM.TopMenu.ViewModels
         public DelegateCommand PrintCommand { get; }
         public DelegateCommand BatchProcessingCommand { get; }
         public DelegateCommand InstallPluginsCommand { get; }
+        public DelegateCommand GuidedTutorialsCommand { get; }
+        public DelegateCommand LearnPhotographyCommand { get; }
         public DelegateCommand PreferencesCommand { get; }
         public DelegateCommand ExitCommand { get; }
 

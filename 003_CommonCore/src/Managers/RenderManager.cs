@@ -17,7 +17,9 @@ namespace Common.Core.Managers
     /// it was, and hands every new one to the image view through its events and render hooks. It
     /// owns the one image state that every document shows through: when the zoom, position or
     /// view size changes it renders the visible part again, and when the comparison is shown it
-    /// renders the image as it was.
+    /// renders the image as it was. It owns the image storage over that state too, whose image
+    /// info (empty until then) InitRender fills for the image opened, until a document hands in
+    /// its own storage.
     /// </summary>
     public class RenderManager : IRenderManager
     {
@@ -67,7 +69,11 @@ namespace Common.Core.Managers
 
         public void RenderFinished() => ImageUpdated?.Invoke();
 
-        public void InitRender(Common.ImageProcessing.Primitives.IntSize fullImageSize) => _imageState.InitImageState(fullImageSize);
+        public void InitRender(Common.ImageProcessing.Primitives.IntSize fullImageSize)
+        {
+            ImageStorage.ImageInfo = new ImageInfo { ImageSize = fullImageSize, CurrentImageSize = fullImageSize };
+            _imageState.InitImageState(fullImageSize);
+        }
 
         public void SetRenderGLView(bool isGLView) => IsRenderGLView = isGLView;
 
@@ -75,6 +81,7 @@ namespace Common.Core.Managers
         {
             _uiController = uiController;
             _imageState = new ImageState();
+            ImageStorage = new ImageStorage { ImageState = _imageState, ImageInfo = new ImageInfo() };
             _imageState.PositionChanged += position => PositionChanged?.Invoke(position);
             _imageState.ScaleChanged += scale => ScaleChanged?.Invoke(scale);
             _imageState.FitToScreenScaleChanged += scale => FitToScreenScaleChanged?.Invoke(scale);

@@ -142,6 +142,8 @@ namespace Luminar5.Core.ImageProcessing
                 if(imageModel == _mainContainer.SelectedModel)
                 {
                     _imageModel = imageModel;
+                    // As on reinit, the render manager starts at the full model size; a stored crop resizes it below.
+                    _renderManager.InitRender(new IntSize(imageModel.Width, imageModel.Height));
                     var imageContext = CreateImageContext(_renderManager.ImageState);
                     StateSettings stateSettings = _stateManager.GetCurrentImageStateSettings();
                     result = CreateImageComposer(imageModel, imageContext, stateSettings,

@@ -1,6 +1,7 @@
 using Common.Core.Interfaces;
 using Common.Core.Models.History;
 using Common.Infrastructure.Enums;
+using Common.Infrastructure.Events.PanelsVisibility;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Managers;
@@ -20,14 +21,18 @@ using Prism.Events;
 namespace Luminar.DAM.Core.Logics
 {
     /// <summary>
-    /// Takes the panels' visibility commands: it remembers the view navigated to, and opens and
-    /// closes the search, telling the views each time.
+    /// Takes the panels' visibility commands: it remembers the view navigated to, opens and
+    /// closes the search, shows and hides the film strip (the gallery) and all the panels at once,
+    /// and switches the right panel to the library or edit panel, telling the views each time.
     /// </summary>
     public class DAMPanelsVisibilityManager : IDAMPanelsVisibilityManager
     {
         protected readonly IEventAggregator _eventAggregator;
         protected readonly PanelsVisibiltyCommandManager _panelsVisibilityCommands;
         protected NavigationToViewEnum _currentModule;
+        private readonly IRightPanelNavigationModel _rightPanelNavigation;
+        private bool _isFilmStripVisible = true;
+        private bool _isRightPanelVisible = true;
 
         public DAMPanelsVisibilityManager(MainContainer mainContainer, ICommonSettings commonSettings, IDAMSettings damSettings,
             IPanelsVisibilitySettings panelsVisibilitySettings, INavigationManager navigationManager, IEventAggregator eventAggregator,
@@ -39,6 +44,13 @@ namespace Luminar.DAM.Core.Logics
             _panelsVisibilityCommands = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().PanelsVisibilityCommands;
             // Added to the handlers, so the views that also listen to the command keep theirs.
             _panelsVisibilityCommands.SearchDialogVisibilityChange.ActionExecute += SearchDialogVisibilityChange;
+            _rightPanelNavigation = rightPanelNavigationModel;
+            _panelsVisibilityCommands.FilmStripVisibilityChange.ActionExecute = () => SetFilmStripVisible(!_isFilmStripVisible);
+            _panelsVisibilityCommands.PanelsVisibilityChange.ActionExecute = PanelsVisibilityChange;
+            _panelsVisibilityCommands.LibraryPanelVisibilityChange.ActionExecute = _panelsVisibilityCommands.ShowLibrary.Execute;
+            _panelsVisibilityCommands.EditPanelVisibilityChange.ActionExecute = _panelsVisibilityCommands.ShowEdit.Execute;
+            _panelsVisibilityCommands.InfoPanelVisibilityChange.ActionExecute = InfoPanelVisibilityChange;
+            _eventAggregator.GetEvent<RightPanelVisibilityChanged>().Subscribe(isVisible => _isRightPanelVisible = isVisible, ThreadOption.PublisherThread, true);
         }
 
         public bool IsSearchVisible { get; private set; }
@@ -46,6 +58,43 @@ namespace Luminar.DAM.Core.Logics
         public virtual void OnNavigateToModule(NavigationToViewEnum view)
         {
             _currentModule = view;
+            // Each module shows the strip as the user last left it.
+            SetFilmStripVisible(_isFilmStripVisible);
+        }
+
+        private void SetFilmStripVisible(bool isVisible)
+        {
+            _isFilmStripVisible = isVisible;
+            _eventAggregator.GetEvent<FilmStripVisibilityChanged>().Publish(isVisible);
+        }
+
+        /// <summary>
+        /// While any panel shows, all are hidden; else all are shown again.
+        /// </summary>
+        private void PanelsVisibilityChange()
+        {
+            bool isVisible = !(_isFilmStripVisible || _isRightPanelVisible);
+            if (_isRightPanelVisible != isVisible)
+            {
+                _panelsVisibilityCommands.RightPanelVisibilityChange.Execute();
+            }
+            SetFilmStripVisible(isVisible);
+        }
+
+        /// <summary>
+        /// The image's info sits in the library's right panel: outside the library it is opened
+        /// there, in the library the panel is shown or hidden.
+        /// </summary>
+        private void InfoPanelVisibilityChange()
+        {
+            if (_rightPanelNavigation.IsCurrentMode(NavigationToViewRightPanelEnum.Library))
+            {
+                _panelsVisibilityCommands.RightPanelVisibilityChange.Execute();
+            }
+            else
+            {
+                _panelsVisibilityCommands.ShowLibrary.Execute();
+            }
         }
 
         private void SearchDialogVisibilityChange()

@@ -494,12 +494,11 @@ namespace Luminar.UI.ViewModels.MainContent
             _model.HistoryLoadFailed += OnImageProcessingOperationFailed;
             _model.ImageLoadFailed += OnImageLoadFailed;
 
-            _navigationModel.InitViewModels();
-            // These handlers are attached after InitViewModels, so any view change raised while it
-            // runs is not handled here.
+            // Attached before InitViewModels, which announces the gallery strip's view model.
             _navigationModel.CurrentViewChanged += OnCurrentViewChanged;
             _navigationModel.CurrentStripeViewModelChanged += OnCurrentStripeViewModelChanged;
             _navigationModel.WebViewChanged += OnWebViewChanged;
+            _navigationModel.InitViewModels();
 
             _eventAggregator.GetEvent<Common.Infrastructure.Events.Navigation.NavigationToModuleRightPanelEvent>().Subscribe(OnRightPanelModuleChanged, ThreadOption.UIThread);
             _eventAggregator.GetEvent<Common.Infrastructure.Events.Navigation.NavigationToModuleEvent>().Subscribe(OnModuleChanged, ThreadOption.UIThread);

@@ -16,8 +16,9 @@ namespace Luminar5.UI.Extensions
         {
             container.RegisterCore(context);
             // The catalogue's command managers: one set, shared by the menus that raise the
-            // commands and the managers that handle them.
-            container.RegisterSingleton<IDAMCommandMediatorContainer, DAMCommandMediatorContainer>();
+            // commands and the managers that handle them, under its interface and its own name.
+            container.RegisterSingleton<DAMCommandMediatorContainer>()
+                .RegisterFactory<IDAMCommandMediatorContainer>(c => c.Resolve<DAMCommandMediatorContainer>());
             new L5UIInjectionModel(context, container).InitIOC();
         }
     }

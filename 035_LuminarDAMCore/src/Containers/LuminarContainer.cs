@@ -267,6 +267,8 @@ namespace Luminar.DAM.Core.Containers
                                        PreviewPredictionService = new PreviewPredictionService(PreviewManager, _galleryManager, TaskManager);
                                        LostEditsManger = IOContainer.Instance.Resolve<ILostEditsManger>();
                                        AdjustmentManager = IOContainer.Instance.Resolve<IAdjustmentManager>();
+                                       // Binds the rating, flag, label and trash commands once.
+                                       IOContainer.Instance.Resolve<AttributesManager>();
                                        ImportForQuickEditsManager = IOContainer.Instance.Resolve<ImportForQuickEditsManager>();
                                    });
 

@@ -286,6 +286,7 @@ public abstract class BaseInjectionModel : IInjectionModel
             .RegisterSingleton<GalleryManager>()
             .RegisterSingleton<MainContainer>()
             .RegisterSingleton<IAdjustmentManager, AdjustmentManager>()
+            .RegisterSingleton<AttributesManager>()
             .RegisterSingleton<ICloudDownloadManager, CloudDownloadManager>()
             .RegisterSingleton<IPreviewImageModel, PreviewImageModel>()
             .RegisterSingleton<IImageMenuItemsProvider, ImageMenuItemsProvider>()

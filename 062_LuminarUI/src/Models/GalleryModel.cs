@@ -191,6 +191,14 @@ public class GalleryModel : IDisposable
         return _galleryManager.CurrentSelectedModel;
     }
 
+    /// <summary>
+    /// Takes every image in the trash out of the open catalogue.
+    /// </summary>
+    public Task EmptyTrashAsync()
+    {
+        return _mainContainer.Current?.ImagesManager.EmptyTrashAsync() ?? Task.CompletedTask;
+    }
+
     public void SetRawPairFilterOption(RawJpgPairDisplayOptions rawJpgPairDisplayOption,
         GalleryImagesCollection galleryImages)
     {

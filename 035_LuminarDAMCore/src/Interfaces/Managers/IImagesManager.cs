@@ -63,6 +63,8 @@ namespace Luminar.DAM.Core.Interfaces.Managers
         /// </summary>
         Task RemoveImagesFromCatalogImmediately(List<IDAMImageModel> images, bool raiseRemoved = true);
 
+        Task EmptyTrashAsync();
+
         Task SetImagesRatingAttribute(List<IDAMImageModel> images, int rating, bool addToHistory);
 
         event Action VirtualCopyCreationStarted;

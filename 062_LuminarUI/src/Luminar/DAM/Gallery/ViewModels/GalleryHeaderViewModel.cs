@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Mediators;
 using Common.Localizer.Helpers;
@@ -475,9 +476,12 @@ namespace Luminar.DAM.Gallery.ViewModels
             _galleryImages.DeselectAll();
         }
 
+        /// <summary>
+        /// Empties the whole trash; the images' own menu deletes the selected ones.
+        /// </summary>
         private void EmptyTrashExecute()
         {
-            CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands.DeleteFromTrash.Execute();
+            _model.EmptyTrashAsync().DontAwaitLogError();
         }
 
         private void EmptyLostEditsExecute()

@@ -81,6 +81,7 @@ namespace Tests.LuminarDAMCore
                 .RegisterInstance(Mock.Of<ICommonCommandMediatorContainer>(x => x.FilesCommands == _files));
             var main = new Main(catalogue);
             var gallery = new GalleryManager();
+            IOContainer.Instance.RegisterInstance(gallery);
             _ = new DAMMediatorCommandManager(main, new OpenImagesModel(main, gallery, _navigation.Object, Mock.Of<IDialogCreator>()), Mock.Of<IDialogCreator>(),
                 new DAMLoader(main, _composers.Object, gallery));
             return (catalogue, gallery, commands);
@@ -110,6 +111,33 @@ namespace Tests.LuminarDAMCore
 
             var reopened = await CatalogueFixture.OpenAsync(_root);
             Assert.Equal(5, reopened.Image(Path.Combine(folder, "a.png")).Rating);
+            reopened.Dispose();
+        }
+
+        [Fact]
+        public async Task SelectedImages_BecomeAnAlbum_AndAVirtualCopy_AndTheSelectedFolderGetsASubfolder()
+        {
+            var (catalogue, gallery, commands) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Trip", "a.png", "b.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+            var images = new[] { "a.png", "b.png" }.Select(x => catalogue.Image(Path.Combine(folder, x))).ToList();
+            _ = new AttributesManager(new Main(catalogue), gallery);
+            gallery.AddImagesToMultiselectedCollection(images);
+
+            commands.NodeCommands.CreateCollection.Execute(null);
+            gallery.ClearMultiselectedModels();
+            gallery.SelectImage(images[0]);
+            commands.AttributesCommands.CreateVirtualCopyCommand.Execute();
+            catalogue.Nodes.NodeNavigator.SetCurrentNode(catalogue.Folder(folder));
+            commands.NodeCommands.CreateSubFolder.Execute();
+
+            Assert.NotNull(catalogue.Folder(Path.Combine(folder, "New Folder")));
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Folder(folder).Images.Count() == 3);
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Nodes.RootCollection.Children.SingleOrDefault()?.Images.Count == 2);
+            await catalogue.CloseAsync();
+            var reopened = await CatalogueFixture.OpenAsync(_root);
+            Assert.Equal(2, reopened.Nodes.RootCollection.Children.Single().Images.Count);
+            Assert.Equal(new[] { "a.png", "a.png", "b.png" }, reopened.Folder(folder).Images.Select(x => x.GetFileName()).OrderBy(x => x));
             reopened.Dispose();
         }
 

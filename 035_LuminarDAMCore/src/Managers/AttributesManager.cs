@@ -1,17 +1,20 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Common.Infrastructure.Common.Extensions;
 using Common.Files.Helpers;
 using Common.Infrastructure.Mediators;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models;
+using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Infrastructure.Enums;
 
 namespace Luminar.DAM.Core.Managers
 {
     /// <summary>
     /// Handles the attributes commands of the menus, shortcuts and panels: rating, flag, colour
-    /// label, trash and the file's folder, for the gallery's selected images (the current image
+    /// label, trash, virtual copies, lost edits and the file's folder, for the gallery's selected images (the current image
     /// when none is selected), in the current catalogue.
     /// </summary>
     public class AttributesManager
@@ -34,6 +37,9 @@ namespace Luminar.DAM.Core.Managers
             commands.RecoverFromTrash.ActionExecute = () => _mainContainer.Current?.ImagesManager.SetImagesTrashedAttribute(GetImages(), false, true);
             commands.DeleteFromTrash.ActionExecute = () => _mainContainer.Current?.ImagesManager.RemoveImagesFromCatalogImmediately(GetImages().Where(x => x.IsTrashed).ToList());
             commands.ShowInExplorer.ActionExecute = ShowInExplorer;
+            commands.CreateVirtualCopyCommand.ActionExecute = () => _mainContainer.Current?.ImagesManager.CreateVirtualCopiesAsync(GetImages()).DontAwaitLogError();
+            commands.DeleteFromLostEdits.ActionExecute = () => _mainContainer.Current?.LostEditsManger.RemoveImages(GetImages());
+            commands.LocateImageWithNewFolder.ActionExecute = LocateImageWithNewFolder;
         }
 
         private List<IDAMImageModel> GetImages()
@@ -45,6 +51,22 @@ namespace Luminar.DAM.Core.Managers
             }
 
             return images;
+        }
+
+        /// <summary>
+        /// Asks where the selected image's folder went and points the folder there.
+        /// </summary>
+        private void LocateImageWithNewFolder()
+        {
+            string path = _galleryManager.CurrentSelectedModel?.GetImagePath();
+            if (path != null && _mainContainer.Current?.NodeManager is NodeManager nodeManager)
+            {
+                FolderNodeModel folder = nodeManager.FindFolder(Path.GetDirectoryName(path));
+                if (folder != null)
+                {
+                    _mainContainer.Current.FolderImporter.LocateFolderWithDialog(folder);
+                }
+            }
         }
 
         private void ShowInExplorer()

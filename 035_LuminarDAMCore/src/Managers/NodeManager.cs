@@ -285,7 +285,7 @@ namespace Luminar.DAM.Core.Managers
                 return folder;
             }
             DBPathWrapper dbPath = _dbManager.GetOrAddPath(volume.GetPathWithoutVolume(fullPath), volume.RootName, refFolder.DBFolder.Id);
-            FolderNodeModel nearest = GetFolders(refFolder).Where(x => IsInside(fullPath, x.Path)).OrderByDescending(x => x.Path.Length).First();
+            FolderNodeModel nearest = GetFolders(refFolder).Prepend(refFolder).Where(x => IsInside(fullPath, x.Path)).OrderByDescending(x => x.Path.Length).First();
             FolderNodeModel subFolder = CreateFolderNode(dbPath, refFolder.DBFolder, nearest);
             FolderAdded?.Invoke(subFolder);
             return subFolder;

@@ -65,6 +65,11 @@ namespace Luminar.DAM.Core.Interfaces.Managers
 
         Task EmptyTrashAsync();
 
+        /// <summary>
+        /// A new image of the catalogue for each image given, over the same file.
+        /// </summary>
+        Task<List<IDAMImageModel>> CreateVirtualCopiesAsync(List<IDAMImageModel> images);
+
         Task SetImagesRatingAttribute(List<IDAMImageModel> images, int rating, bool addToHistory);
 
         event Action VirtualCopyCreationStarted;

@@ -1,12 +1,16 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.Files.Helpers;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Mediators;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Documents;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Helpers;
+using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Managers;
 using Common.Infrastructure.ApplicationEnvironment;
@@ -48,6 +52,15 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.NodeCommands.AddRefFolder.ActionExecute = parent => _container.Current?.FolderImporter.AddNewFolderWithDialog(parent);
             mediator.NodeCommands.AddRefFolderByPath.ActionExecute = path => _container.Current?.FolderImporter.AddNewRefFolder(path, null);
             mediator.NodeCommands.LocateFolder.ActionExecute = folder => _container.Current?.FolderImporter.LocateFolderWithDialog(folder);
+            mediator.NodeCommands.CreateCollection.ActionExecute = images => CreateCollectionAsync(images ?? GetSelectedImages()).DontAwaitLogError();
+            mediator.NodeCommands.CreateCollection.FunctionCanExecute = _ => _container.Current?.NodeManager != null;
+            mediator.NodeCommands.RemoveFromCollection.ActionExecute = images =>
+                (_container.Current?.NodeManager.CurrentNode as CollectionNodeModel)?.UnbindImagesFromNode(GetImagesOrSelected(images));
+            mediator.NodeCommands.RemoveFromOpenedImages.ActionExecute = RemoveFromOpenedImages;
+            mediator.NodeCommands.CreateSubFolder.ActionExecute = CreateSubFolder;
+            mediator.NodeCommands.CreateSubFolder.FunctionCanExecute = () => GetCurrentFolder() is { IsAccessible: true };
+            mediator.NodeCommands.GoToFolder.ActionExecute = GoToFolder;
+            mediator.NodeCommands.GoToDayNode.ActionExecute = GoToDayNode;
             mediator.DamFilesCommands.OpenCatalogFromHistory.ActionExecute = path => _container.Current.CatalogOperationsManager.OpenCatalogAsync(path).DontAwait();
             // The gallery carries out its moves and selections on the images it shows (GalleryViewModel).
             mediator.GalleryCommands.SelectAll.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectAllImages();
@@ -57,6 +70,96 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.GalleryCommands.NavigateToUpperImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectUpperImage();
             mediator.GalleryCommands.NavigateToLowerImage.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectLowerImage();
             CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands.Open.ActionExecute = OpenSelectedImage;
+        }
+
+        private static List<IDAMImageModel> GetSelectedImages()
+        {
+            GalleryManager gallery = IOContainer.Instance.Resolve<GalleryManager>();
+            List<IDAMImageModel> images = gallery.GetMultiselectedImageModels();
+            if (images.Count == 0 && gallery.CurrentSelectedModel != null)
+            {
+                images.Add(gallery.CurrentSelectedModel);
+            }
+            return images;
+        }
+
+        private static List<IDAMImageModel> GetImagesOrSelected(List<IDAMImageModel> images)
+        {
+            return images is { Count: > 0 } ? images : GetSelectedImages();
+        }
+
+        /// <summary>
+        /// A new album among the first albums, holding the images given.
+        /// </summary>
+        private async Task CreateCollectionAsync(List<IDAMImageModel> images)
+        {
+            CollectionNodeModel album = _container.Current?.NodeManager.RootCollection.CreateChildCollection("Album");
+            if (album != null)
+            {
+                await album.BindImagesToNodeAsync(images).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// The images leave the opened images' node; they stay in the catalogue.
+        /// </summary>
+        private void RemoveFromOpenedImages(List<IDAMImageModel> images)
+        {
+            if (_container.Current?.NodeManager.CurrentNode is SmartFilterModel
+                { SmartFilterType: DefaultSmartFiltersEnum.OpenedImages or DefaultSmartFiltersEnum.SingleImagesEdits } node)
+            {
+                node.RemoveImagesFromNode(GetImagesOrSelected(images));
+            }
+        }
+
+        private FolderNodeModel GetCurrentFolder()
+        {
+            return _container.Current?.NodeManager?.CurrentNode as FolderNodeModel;
+        }
+
+        /// <summary>
+        /// A new folder on disk inside the selected folder, named apart from the folders there,
+        /// added to the catalogue.
+        /// </summary>
+        private void CreateSubFolder()
+        {
+            FolderNodeModel parent = GetCurrentFolder();
+            if (parent?.Path == null || _container.Current.NodeManager is not NodeManager nodeManager)
+            {
+                return;
+            }
+            string name = UniqueNamingHelper.GetUniqueName("New Folder", Directory.GetDirectories(parent.Path).Select(Path.GetFileName));
+            string path = Directory.CreateDirectory(Path.Combine(parent.Path, name)).FullName;
+            nodeManager.AddFolder(path, parent);
+        }
+
+        /// <summary>
+        /// Shows the folder of the selected image.
+        /// </summary>
+        private void GoToFolder()
+        {
+            string path = IOContainer.Instance.Resolve<GalleryManager>().CurrentSelectedModel?.GetImagePath();
+            if (path != null && _container.Current?.NodeManager is NodeManager nodeManager)
+            {
+                nodeManager.NodeNavigator.SetCurrentNode(nodeManager.FindFolder(Path.GetDirectoryName(path)));
+            }
+        }
+
+        /// <summary>
+        /// Shows the images of the catalogue captured on the selected image's day.
+        /// </summary>
+        private void GoToDayNode()
+        {
+            IDAMImageModel image = IOContainer.Instance.Resolve<GalleryManager>().CurrentSelectedModel;
+            LuminarContainer catalogue = _container.Current;
+            if (image == null || catalogue?.NodeManager == null)
+            {
+                return;
+            }
+            var day = new CalendarNodeModel(CalendarNodeModelType.Day, image.ImageAttributesModel.GetImageDateTime(), null, catalogue.NodeManager,
+                catalogue.ContainerEventManager);
+            day.AddChildImageModels(catalogue.Storage.ImageCache.GetAll().Where(x => !x.IsRemoved));
+            catalogue.NodeManager.NodeNavigator.SetCurrentNode(day);
         }
 
         private void OpenSelectedImage()

@@ -45,6 +45,18 @@ public partial class LibraryView : UserControl, IView
     }
 
     /// <summary>
+    /// Images dragged from the gallery go to the node they are dropped on.
+    /// </summary>
+    private void OnNodeDrop(object sender, DragEventArgs e)
+    {
+        if (sender is FrameworkElement { DataContext: NodeViewModel node } && node.ItemsDroppedCommand.CanExecute(e.Data))
+        {
+            node.ItemsDroppedCommand.Execute(e.Data);
+            e.Handled = true;
+        }
+    }
+
+    /// <summary>
     /// Enter renames the node to the text typed; Escape leaves the name as it was.
     /// </summary>
     private void OnRenameKeyDown(object sender, KeyEventArgs e)

@@ -67,6 +67,14 @@ namespace Luminar.DAM.Gallery.Behaviors
             set => SetValue(ImagesListToDropProperty, value);
         }
 
+        public static bool GetAllowDragByThisElement(DependencyObject element) => (bool)element.GetValue(AllowDragByThisElementProperty);
+
+        public static void SetAllowDragByThisElement(DependencyObject element, bool value) => element.SetValue(AllowDragByThisElementProperty, value);
+
+        public static IEnumerable<IDAMImageModel> GetImagesListToDrop(DependencyObject element) => (IEnumerable<IDAMImageModel>)element.GetValue(ImagesListToDropProperty);
+
+        public static void SetImagesListToDrop(DependencyObject element, IEnumerable<IDAMImageModel> value) => element.SetValue(ImagesListToDropProperty, value);
+
         protected override void OnAttached()
         {
             base.OnAttached();

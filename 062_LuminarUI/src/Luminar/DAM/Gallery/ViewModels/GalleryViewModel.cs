@@ -68,6 +68,7 @@ namespace Luminar.DAM.Gallery.ViewModels
         private readonly IInstrumentCollapser _instrumentCollapser;
         private readonly MainContainer _mainContainer;
         private readonly GalleryModel _model;
+        private IEnumerable<IDAMImageModel> _draggedImages;
 
         private PreferredItemViewTypeEnum _preferredItemViewType;
         private List<GalleryImagesRowViewModel> _imagesRows;
@@ -511,6 +512,25 @@ namespace Luminar.DAM.Gallery.ViewModels
             if (lastImage != null)
             {
                 _model.SelectImage(lastImage, null);
+            }
+        }
+
+        /// <summary>
+        /// The images a drag from the gallery carries: the selected ones (the current image when none
+        /// is), read again each time the drag or its drop asks.
+        /// </summary>
+        public IEnumerable<IDAMImageModel> DraggedImages => _draggedImages ??= EnumerateDraggedImages();
+
+        private IEnumerable<IDAMImageModel> EnumerateDraggedImages()
+        {
+            List<IDAMImageModel> images = _model?.GetSelectedImageModels() ?? new List<IDAMImageModel>();
+            if (images.Count == 0 && _model?.GetSelectedImageModel() is { } current)
+            {
+                images.Add(current);
+            }
+            foreach (IDAMImageModel image in images)
+            {
+                yield return image;
             }
         }
 

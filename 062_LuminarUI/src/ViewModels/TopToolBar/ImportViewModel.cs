@@ -73,6 +73,11 @@ namespace Luminar.UI.ViewModels.TopToolBar
         public DelegateCommand AddSampleImagesCommand { get; private set; }
 
         /// <summary>
+        /// Opens the import dialog for the catalogue's folders.
+        /// </summary>
+        public DelegateCommand ImportImagesCommand { get; private set; }
+
+        /// <summary>
         /// Order matters: the commands must exist before InitMenuCollection passes them into the
         /// menu items, or the items would hold null commands.
         /// </summary>
@@ -82,6 +87,8 @@ namespace Luminar.UI.ViewModels.TopToolBar
 
             OpenImagesCommand = _damMediatorContainer.DamFilesCommands.OpenImages.ToDelegateCommand();
             AddSampleImagesCommand = _damMediatorContainer.NodeCommands.AddRefFolderByPath.ToDelegateCommand(_sampleImagesPath);
+            ImportImagesCommand = new DelegateCommand(() => _damMediatorContainer.NodeCommands.ImportImages.Execute(null),
+                _damMediatorContainer.NodeCommands.ImportImages.CanExecute);
 
             // Starts enabled, because the model is only read when it raises MenuEnabledChanged.
             IsMenuEnabled = true;
@@ -108,6 +115,7 @@ namespace Luminar.UI.ViewModels.TopToolBar
 
             ImportMenuItemsCollection.Add(_addRefFolderMenuItem);
             ImportMenuItemsCollection.Add(_editSingleImageMenuItem);
+            ImportMenuItemsCollection.Add(new ImportMenuItem(TranslatorExtension.Translate("Import Images"), ImportImagesCommand, null, null));
         }
 
         /// <summary>
@@ -120,6 +128,7 @@ namespace Luminar.UI.ViewModels.TopToolBar
 
             OpenImagesCommand.RaiseCanExecuteChanged();
             AddReferencedFolderCommand.RaiseCanExecuteChanged();
+            ImportImagesCommand.RaiseCanExecuteChanged();
         }
 
         private void AddReferencedFolderCommandExecute()

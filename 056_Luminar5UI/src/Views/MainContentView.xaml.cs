@@ -26,6 +26,14 @@ namespace Luminar5.UI.Views
             ChangeFocus();
         }
 
+        /// <summary>
+        /// A click on the catalogue's tabs opens the catalogue of the tab now selected.
+        /// </summary>
+        private void OnLibraryTabClicked(object sender, MouseButtonEventArgs e)
+        {
+            (DataContext as MainContentViewModel)?.LibraryTabChangedCommand.Execute();
+        }
+
         private void ChangeFocus()
         {
             var request = new TraversalRequest(FocusNavigationDirection.Next);

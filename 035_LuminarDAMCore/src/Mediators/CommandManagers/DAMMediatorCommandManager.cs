@@ -62,6 +62,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.NodeCommands.GoToFolder.ActionExecute = GoToFolder;
             mediator.NodeCommands.GoToDayNode.ActionExecute = GoToDayNode;
             mediator.DamFilesCommands.OpenCatalogFromHistory.ActionExecute = path => _container.Current.CatalogOperationsManager.OpenCatalogAsync(path).DontAwait();
+            // The signed-in user's cloud catalogue, opened beside the local one.
+            mediator.DamFilesCommands.OpenCloudCatalog.ActionExecute = _ => _container.LoadCloudCatalogAsync().DontAwaitLogError();
             // The gallery carries out its moves and selections on the images it shows (GalleryViewModel).
             mediator.GalleryCommands.SelectAll.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectAllImages();
             mediator.GalleryCommands.DeselectAll.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().DeselectAllImages();

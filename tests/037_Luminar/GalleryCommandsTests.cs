@@ -135,10 +135,12 @@ namespace Tests.LuminarGallery
         }
 
         [Fact]
-        public async Task CopiedEdits_ArePastedOntoTwoImages_AndKeptInTheCatalogue()
+        public async Task CopiedEdits_ArePastedOntoTwoImages_KeptInTheCatalogue_AndTheOpenImageIsReloaded()
         {
             var (catalogue, images, main, gallery, commands) = await OpenAsync(_root);
-            var adjustments = new AdjustmentManager(main, gallery);
+            var composers = new Mock<IImageComposerCreator>();
+            composers.Setup(x => x.IsImageLoaded(images[1])).Returns(true);
+            var adjustments = new AdjustmentManager(main, gallery, composers.Object);
             var edited = await catalogue.DB.CreateImageStateAsync("edits.state", "{exposure:1}", "h1", Guid.NewGuid().ToString(), false, "7", "", 1, null);
             images[0].AddStates(edited.ToSingleItemList());
             images[0].SetCurrentState(new ImageStateArgs(edited, false, true));
@@ -158,6 +160,9 @@ namespace Tests.LuminarGallery
                 Assert.Equal(image.CurrentState.Guid, (await catalogue.DB.GetCurrentImageStateAsync(image)).Guid);
             }
             Assert.Equal("7", adjustments.MiplStateVersion);
+            // The image open in the editor is opened again with the pasted edits.
+            composers.Verify(x => x.CreateImageComposer(images[1], It.IsAny<Luminar.DAM.Infrastructure.Interfaces.IDAMCatalogPathsProvider>(), It.IsAny<Common.Core.Interfaces.ICacheManager>(),
+                It.IsAny<System.Threading.CancellationToken>(), true), Times.Once);
             await catalogue.CloseAsync();
         }
 

@@ -10,6 +10,7 @@ using Common.Infrastructure.Mediators.CommandManagers;
 using DBCoreWinWrapper;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.EventArgs;
+using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models;
@@ -25,14 +26,16 @@ namespace Luminar.DAM.Core.Managers
     {
         private readonly MainContainer _mainContainer;
         private readonly GalleryManager _galleryManager;
+        private readonly IImageComposerCreator _composerCreator;
 
         private IDBImageStateWrapper _copiedState;
         private IDAMImageModel _copiedFrom;
 
-        public AdjustmentManager(MainContainer mainContainer, GalleryManager galleryManager)
+        public AdjustmentManager(MainContainer mainContainer, GalleryManager galleryManager, IImageComposerCreator composerCreator)
         {
             _mainContainer = mainContainer;
             _galleryManager = galleryManager;
+            _composerCreator = composerCreator;
 
             GalleryCommandManager commands = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().GalleryCommands;
             commands.CopyAdjustment.ActionExecute = CopyAdjustmentFromSelectedImage;
@@ -107,10 +110,17 @@ namespace Luminar.DAM.Core.Managers
             Common.Infrastructure.Logics.EventContainer.EventInstance.EventAggregator.GetEvent<DAMEvents.AdjustmentReset>().Publish();
         }
 
+        /// <summary>
+        /// The image open in the editor, when it is among the images given, is opened again with its
+        /// new current state.
+        /// </summary>
         public Task CurrentImageUpdateAsync(IList<IDAMImageModel> images)
         {
-            if (images.Contains(_galleryManager.CurrentSelectedModel))
+            IDAMImageModel open = images.FirstOrDefault(x => _composerCreator?.IsImageLoaded(x) == true);
+            if (open != null)
             {
+                LuminarContainer catalogue = _mainContainer.Current;
+                _composerCreator.CreateImageComposer(open, catalogue.CatalogPathsProvider, catalogue.CacheManager, CancellationToken.None, true);
                 CurrentImageStateUpdated?.Invoke();
             }
             return Task.CompletedTask;

@@ -222,6 +222,9 @@ namespace Luminar.UI.ViewModels.BottomPanel
             _eventAggregator.GetEvent<NavigationToModuleRightPanelEvent>().Subscribe(OnRightPanelModuleChanged, ThreadOption.UIThread);
             _eventAggregator.GetEvent<NavigationToModuleEvent>().Subscribe(OnNavigationModeleChanged, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FilmStripVisibilityChanged>().Subscribe(OnFilmStripVisibilityChanged, ThreadOption.UIThread);
+            // The image's buttons follow the selected image and its edits.
+            _eventAggregator.GetEvent<Luminar.DAM.Core.DAMEvents.SelectedImageModelChanged>().Subscribe(_ => RaiseImageCommandsCanExecute(), ThreadOption.UIThread, true);
+            _eventAggregator.GetEvent<Luminar.DAM.Core.DAMEvents.AdjustmentReset>().Subscribe(RaiseImageCommandsCanExecute, ThreadOption.UIThread, true);
             _settingsToolbarEnableModel.ImageQuickCompareCanExecuteAction += RaiseImageQuickCompareCanExecute;
             _settingsToolbarEnableModel.SplitCompareCanExecuteAction += RaiseSplitCompareCanExecute;
             _settingsToolbarEnableModel.ViewModuleChanged += OnModuleChanged;
@@ -469,6 +472,12 @@ namespace Luminar.UI.ViewModels.BottomPanel
             IsOnboardingVisible = isOnboardingView;
             // Onboarding also changes which toolbar buttons the enable model allows.
             _settingsToolbarEnableModel.SetEnabledForOnboarding(isOnboardingView);
+        }
+
+        private void RaiseImageCommandsCanExecute()
+        {
+            RevertToOriginalNewCommand.RaiseCanExecuteChanged();
+            CreateVirtualCopyCommand.RaiseCanExecuteChanged();
         }
 
         private void RaiseImageQuickCompareCanExecute()

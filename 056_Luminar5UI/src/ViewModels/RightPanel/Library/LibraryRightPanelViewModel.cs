@@ -69,6 +69,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
         private readonly IDAMSettings _settings;
         private readonly IApplicationInfo _applicationInfo;
         private DelegateCommand _pickCommand;
+        private DelegateCommand _copyAdjustmentCommand;
+        private DelegateCommand _pasteAdjustmentCommand;
         private DelegateCommand _showFreemiumUpgradeCommand;
         private DelegateCommand _showUpgradeCommand;
         private DelegateCommand _closeFreemiumUpgradeCommand;
@@ -134,8 +136,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
         /// </summary>
         public bool IsVideo => _mainContainer.SelectedModel?.IsVideo ?? false;
 
-        public DelegateCommand CopyAdjustmentCommand => _galleryCommands.CopyAdjustment.ToDelegateCommand();
-        public DelegateCommand PasteAdjustmentCommand => _galleryCommands.PasteAdjustment.ToDelegateCommand();
+        public DelegateCommand CopyAdjustmentCommand => _copyAdjustmentCommand ??= _galleryCommands.CopyAdjustment.ToDelegateCommand();
+        public DelegateCommand PasteAdjustmentCommand => _pasteAdjustmentCommand ??= _galleryCommands.PasteAdjustment.ToDelegateCommand();
 
         /// <summary>
         /// Created lazily and cached, so the RaiseCanExecuteChanged calls act on the same instance

@@ -66,6 +66,21 @@ namespace Tests.Luminar5UI
         }
 
         [Fact]
+        public async Task AnImportedImage_WhoseFileNamesNoCamera_ShowsNoCameraAndNoLens()
+        {
+            var catalogue = await Tests.LuminarDAMCore.CatalogueFixture.OpenAsync(_root);
+            var folder = catalogue.MakeFolder("Plain", "a.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+            var info = new ExifInfoViewModel(_events, Mock.Of<IPluginManager>());
+
+            _events.GetEvent<SelectedImageModelChanged>().Publish(new SelectedImageChangedParameters(catalogue.Image(Path.Combine(folder, "a.png")), null));
+
+            Assert.Equal(("a.png", "64 x 64px"), (info.FileName, info.FileDimensions));
+            Assert.Equal(("Camera: No Data", "Lens: No Data"), (info.CameraFullName, info.LensFullName));
+            catalogue.Dispose();
+        }
+
+        [Fact]
         public async Task PluginModeAndMissingShotValues_ShowTheHostNameAndDashes()
         {
             var image = await AddImageAsync(10, new DBExivImgAttribWrapper { CameraName = "", CameraModel = "", LensMaker = "", LensPrettyName = "", EV = -999f });

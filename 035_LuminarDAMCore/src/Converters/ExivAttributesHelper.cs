@@ -42,7 +42,11 @@ namespace Luminar.DAM.Core.Converters
             attributes.FocalLength = metadata.FocalLength;
             attributes.MinFocalLength = metadata.MinFocalLength;
             attributes.MaxFocalLength = metadata.MaxFocalLength;
-            attributes.CameraModel = metadata.CameraModel;
+            // The names read from the file stand as read; one the file does not hold is empty.
+            attributes.CameraName = metadata.CameraName ?? string.Empty;
+            attributes.CameraModel = metadata.CameraModel ?? string.Empty;
+            attributes.LensMaker ??= string.Empty;
+            attributes.LensPrettyName ??= string.Empty;
             attributes.Rating = metadata.Rating;
             attributes.IsFullFilled = true;
         }

@@ -142,6 +142,25 @@ namespace Tests.LuminarDAMCore
         }
 
         [Fact]
+        public async Task AVideo_ComesIntoTheCatalogueAsAVideo_AndOpensInTheVideoView()
+        {
+            var (catalogue, gallery, _) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Clips", "a.png");
+            File.WriteAllBytes(Path.Combine(folder, "clip.mp4"), new byte[64]);
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+
+            var video = catalogue.Image(Path.Combine(folder, "clip.mp4"));
+            Assert.True(video.IsVideo);
+            Assert.False(catalogue.Image(Path.Combine(folder, "a.png")).IsVideo);
+            gallery.SelectImage(video);
+            _files.Open.Execute();
+            _navigation.Verify(x => x.NavigateToModuleAsync(NavigationToViewEnum.ExportOnlyVideo), Times.Once);
+            _composers.Verify(x => x.CreateImageComposer(It.IsAny<IDAMImageModel>(), It.IsAny<IDAMCatalogPathsProvider>(), It.IsAny<Common.Core.Interfaces.ICacheManager>(),
+                It.IsAny<CancellationToken>(), It.IsAny<bool>()), Times.Never);
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
         public async Task DraggedImageFiles_AreOpenedIntoTheCatalogue_WithTheirFolder_AndTheFirstIsSelected()
         {
             var (catalogue, gallery, commands) = await OpenAsync();

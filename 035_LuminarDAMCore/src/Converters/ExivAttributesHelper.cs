@@ -16,7 +16,9 @@ namespace Luminar.DAM.Core.Converters
         /// </summary>
         public static ImageMetadata GetImageMetadataDTO(IExifLoader exifLoader, FileInfo fileInfo)
         {
-            ExifDataWrapper metadata = exifLoader.ReadMetadata(fileInfo.FullName, false);
+            // The image engine reads no video: a video's size and length are read after its import.
+            ExifDataWrapper metadata = exifLoader.ReadMetadata(fileInfo.FullName, false)
+                ?? (VideoFileTypes.CheckFileName(fileInfo.Name) ? new ExifDataWrapper() : null);
             return metadata == null ? null : new ImageMetadata(fileInfo, metadata.Width, metadata.Height, ConvertMiplExifToDbExivAttributes(metadata, fileInfo));
         }
 

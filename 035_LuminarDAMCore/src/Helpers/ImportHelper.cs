@@ -3,8 +3,8 @@ using DBCoreWinWrapper;
 namespace Luminar.DAM.Core.Helpers
 {
     /// <summary>
-    /// Which files the catalogue takes in: images the engine can read, of at least 50 by 50
-    /// pixels.
+    /// Which files the catalogue takes in: videos, and images the engine can read, of at least 50
+    /// by 50 pixels.
     /// </summary>
     public static class ImportHelper
     {
@@ -12,7 +12,8 @@ namespace Luminar.DAM.Core.Helpers
 
         public static bool IsFileSupported(ImageMetadata metadata)
         {
-            return metadata != null && IsFileSupported(metadata.Width, metadata.Height);
+            // A video's size is read after its import.
+            return metadata != null && (Common.Files.Helpers.VideoFileTypes.CheckFileName(metadata.FileInfo?.Name) || IsFileSupported(metadata.Width, metadata.Height));
         }
 
         public static bool IsFileSupported(int width, int height)

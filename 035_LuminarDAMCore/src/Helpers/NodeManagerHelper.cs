@@ -23,7 +23,7 @@ namespace Luminar.DAM.Core.Helpers
                 return new List<FileInfo>();
             }
             return new DirectoryInfo(folderPath).EnumerateFiles()
-                .Where(x => ImageFileTypes.CheckFileName(x.Name) && !blackListManager.IsInBlackList(x.FullName))
+                .Where(x => (ImageFileTypes.CheckFileName(x.Name) || VideoFileTypes.CheckFileName(x.Name)) && !blackListManager.IsInBlackList(x.FullName))
                 .ToList();
         }
 

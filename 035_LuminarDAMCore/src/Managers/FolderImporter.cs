@@ -114,7 +114,7 @@ namespace Luminar.DAM.Core.Managers
             await ImportAsync(async token =>
             {
                 SearchOption searchOption = includeSubfolders ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
-                foreach (string file in Directory.EnumerateFiles(sourcePath, "*", searchOption).Where(ImageFileTypes.CheckFileName))
+                foreach (string file in Directory.EnumerateFiles(sourcePath, "*", searchOption).Where(x => ImageFileTypes.CheckFileName(x) || VideoFileTypes.CheckFileName(x)))
                 {
                     token.ThrowIfCancellationRequested();
                     string destinationFolder = GetDestinationFolder(sourcePath, file, folderModel.Path, organizeType);

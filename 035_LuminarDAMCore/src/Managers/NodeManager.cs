@@ -329,7 +329,7 @@ namespace Luminar.DAM.Core.Managers
                 FolderNodeModel parent = GetNearestFolder(directory) ?? updateParams.RefFolder;
                 ImportFolderAsync(directory, parent, true, CancellationToken.None).DontAwaitLogError();
             }
-            foreach (IGrouping<string, FileInfo> directoryFiles in added.Where(x => File.Exists(x) && Common.Files.Helpers.ImageFileTypes.CheckFileName(x) && !_blackListManager.IsInBlackList(x))
+            foreach (IGrouping<string, FileInfo> directoryFiles in added.Where(x => File.Exists(x) && (Common.Files.Helpers.ImageFileTypes.CheckFileName(x) || Common.Files.Helpers.VideoFileTypes.CheckFileName(x)) && !_blackListManager.IsInBlackList(x))
                          .Select(x => new FileInfo(x)).GroupBy(x => x.DirectoryName))
             {
                 FolderNodeModel folder = FindFolder(directoryFiles.Key) ?? AddFolder(directoryFiles.Key, GetNearestFolder(directoryFiles.Key) ?? updateParams.RefFolder);

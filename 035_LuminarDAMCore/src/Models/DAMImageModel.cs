@@ -59,9 +59,9 @@ namespace Luminar.DAM.Core.Models
         public bool IsRaw => DBImage.ExivAttributes?.IsRaw ?? false;
 
         /// <summary>
-        /// A video is known by the duration read from its file.
+        /// A video is known by its file's extension, or by the duration read from its file.
         /// </summary>
-        public bool IsVideo => VideoDuration > TimeSpan.Zero;
+        public bool IsVideo => VideoDuration > TimeSpan.Zero || Common.Files.Helpers.VideoFileTypes.CheckFileName(GetFileName());
 
         public double AspectRatio => Width > 0 && Height > 0 ? (double)Width / Height : 1;
 

@@ -82,7 +82,7 @@ namespace Luminar.DAM.Core.Models
         public (List<FileInfo>, ImportErrorType) GetFilteredImagePaths(IEnumerable<string> paths)
         {
             List<FileInfo> files = paths.OrEmptyIfNull().Where(File.Exists).Select(x => new FileInfo(x)).ToList();
-            List<FileInfo> images = files.Where(x => ImageFileTypes.CheckFileName(x.Name) && !IsInBlackList(x.FullName)).ToList();
+            List<FileInfo> images = files.Where(x => (ImageFileTypes.CheckFileName(x.Name) || VideoFileTypes.CheckFileName(x.Name)) && !IsInBlackList(x.FullName)).ToList();
             return (images, images.Count == files.Count ? ImportErrorType.NoError : ImportErrorType.NotSupported);
         }
 

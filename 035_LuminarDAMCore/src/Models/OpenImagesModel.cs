@@ -100,5 +100,13 @@ namespace Luminar.DAM.Core.Models
         {
             _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.Develop).DontAwait();
         }
+
+        /// <summary>
+        /// Plays the selected video.
+        /// </summary>
+        public void NavigateToVideo()
+        {
+            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.ExportOnlyVideo).DontAwait();
+        }
     }
 }

@@ -22,7 +22,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// Handles the catalogue's undo and redo (its operation history) and its file commands: images
     /// chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
     /// the gallery's moves and selection commands, which the gallery carries out through GalleryManager;
-    /// the file command Open, which opens the gallery's selected image in the editor; and the folder
+    /// the file command Open, which opens the gallery's selected image in the editor (a video in the
+    /// video view); the node commands; and the folder
     /// commands, which add a folder (chosen, given or dragged in) to the current catalogue through its
     /// folder importer, or find a missing one again.
     /// </summary>
@@ -164,9 +165,16 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             catalogue.NodeManager.NodeNavigator.SetCurrentNode(day);
         }
 
+        /// <summary>
+        /// A selected video is played; an image is opened in the editor.
+        /// </summary>
         private void OpenSelectedImage()
         {
-            if (_loader.LoadSelectedImage())
+            if (IOContainer.Instance.Resolve<GalleryManager>().CurrentSelectedModel is { IsVideo: true })
+            {
+                _openImagesModel.NavigateToVideo();
+            }
+            else if (_loader.LoadSelectedImage())
             {
                 _openImagesModel.NavigateToDevelop();
             }

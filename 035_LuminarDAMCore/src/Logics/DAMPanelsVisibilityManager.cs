@@ -69,11 +69,11 @@ namespace Luminar.DAM.Core.Logics
         }
 
         /// <summary>
-        /// While any panel shows, all are hidden; else all are shown again.
+        /// While all the panels show, they are hidden; else they are all shown.
         /// </summary>
         private void PanelsVisibilityChange()
         {
-            bool isVisible = !(_isFilmStripVisible || _isRightPanelVisible);
+            bool isVisible = !(_isFilmStripVisible && _isRightPanelVisible);
             if (_isRightPanelVisible != isVisible)
             {
                 _panelsVisibilityCommands.RightPanelVisibilityChange.Execute();

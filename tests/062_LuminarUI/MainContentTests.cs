@@ -18,6 +18,7 @@ using Luminar5.UI.Models;
 using Luminar5.UI.Models.Factories;
 using Luminar5.UI.ViewModels;
 using Moq;
+using Prism.Events;
 using Unity;
 using Xunit;
 
@@ -32,7 +33,8 @@ namespace Tests.LuminarUI
         [Fact]
         public void AfterInit_TheGalleryIsTheStrip()
         {
-            var events = EventContainer.EventInstance.EventAggregator;
+            // Its own aggregator: the navigation model keeps its subscriptions alive.
+            var events = new EventAggregator();
             IOContainer.Instance = new UnityContainer()
                 .RegisterInstance<ICommonCommandMediatorContainer>(new LuminarCommandMediatorContainer(null))
                 .RegisterInstance<IDAMCommandMediatorContainer>(new DAMCommandMediatorContainer());

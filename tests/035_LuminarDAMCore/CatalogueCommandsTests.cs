@@ -135,6 +135,52 @@ namespace Tests.LuminarDAMCore
         }
 
         [Fact]
+        public async Task SelectedImages_BecomeAnAlbum_AndAVirtualCopy_AndTheSelectedFolderGetsASubfolder()
+        {
+            var (catalogue, gallery, commands) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Trip", "a.png", "b.png");
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+            var images = new[] { "a.png", "b.png" }.Select(x => catalogue.Image(Path.Combine(folder, x))).ToList();
+            _ = new AttributesManager(new Main(catalogue), gallery);
+            gallery.AddImagesToMultiselectedCollection(images);
+
+            commands.NodeCommands.CreateCollection.Execute(null);
+            gallery.ClearMultiselectedModels();
+            gallery.SelectImage(images[0]);
+            commands.AttributesCommands.CreateVirtualCopyCommand.Execute();
+            catalogue.Nodes.NodeNavigator.SetCurrentNode(catalogue.Folder(folder));
+            commands.NodeCommands.CreateSubFolder.Execute();
+
+            Assert.NotNull(catalogue.Folder(Path.Combine(folder, "New Folder")));
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Folder(folder).Images.Count() == 3);
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Nodes.RootCollection.Children.SingleOrDefault()?.Images.Count == 2);
+            await catalogue.CloseAsync();
+            var reopened = await CatalogueFixture.OpenAsync(_root);
+            Assert.Equal(2, reopened.Nodes.RootCollection.Children.Single().Images.Count);
+            Assert.Equal(new[] { "a.png", "a.png", "b.png" }, reopened.Folder(folder).Images.Select(x => x.GetFileName()).OrderBy(x => x));
+            reopened.Dispose();
+        }
+
+        [Fact]
+        public async Task AVideo_ComesIntoTheCatalogueAsAVideo_AndOpensInTheVideoView()
+        {
+            var (catalogue, gallery, _) = await OpenAsync();
+            var folder = catalogue.MakeFolder("Clips", "a.png");
+            File.WriteAllBytes(Path.Combine(folder, "clip.mp4"), new byte[64]);
+            await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
+
+            var video = catalogue.Image(Path.Combine(folder, "clip.mp4"));
+            Assert.True(video.IsVideo);
+            Assert.False(catalogue.Image(Path.Combine(folder, "a.png")).IsVideo);
+            gallery.SelectImage(video);
+            _files.Open.Execute();
+            _navigation.Verify(x => x.NavigateToModuleAsync(NavigationToViewEnum.ExportOnlyVideo), Times.Once);
+            _composers.Verify(x => x.CreateImageComposer(It.IsAny<IDAMImageModel>(), It.IsAny<IDAMCatalogPathsProvider>(), It.IsAny<Common.Core.Interfaces.ICacheManager>(),
+                It.IsAny<CancellationToken>(), It.IsAny<bool>()), Times.Never);
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
         public async Task DraggedImageFiles_AreOpenedIntoTheCatalogue_WithTheirFolder_AndTheFirstIsSelected()
         {
             var (catalogue, gallery, commands) = await OpenAsync();

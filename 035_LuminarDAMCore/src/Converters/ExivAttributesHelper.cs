@@ -16,7 +16,9 @@ namespace Luminar.DAM.Core.Converters
         /// </summary>
         public static ImageMetadata GetImageMetadataDTO(IExifLoader exifLoader, FileInfo fileInfo)
         {
-            ExifDataWrapper metadata = exifLoader.ReadMetadata(fileInfo.FullName, false);
+            // The image engine reads no video: a video's size and length are read after its import.
+            ExifDataWrapper metadata = exifLoader.ReadMetadata(fileInfo.FullName, false)
+                ?? (VideoFileTypes.CheckFileName(fileInfo.Name) ? new ExifDataWrapper() : null);
             return metadata == null ? null : new ImageMetadata(fileInfo, metadata.Width, metadata.Height, ConvertMiplExifToDbExivAttributes(metadata, fileInfo));
         }
 
@@ -42,7 +44,11 @@ namespace Luminar.DAM.Core.Converters
             attributes.FocalLength = metadata.FocalLength;
             attributes.MinFocalLength = metadata.MinFocalLength;
             attributes.MaxFocalLength = metadata.MaxFocalLength;
-            attributes.CameraModel = metadata.CameraModel;
+            // The names read from the file stand as read; one the file does not hold is empty.
+            attributes.CameraName = metadata.CameraName ?? string.Empty;
+            attributes.CameraModel = metadata.CameraModel ?? string.Empty;
+            attributes.LensMaker ??= string.Empty;
+            attributes.LensPrettyName ??= string.Empty;
             attributes.Rating = metadata.Rating;
             attributes.IsFullFilled = true;
         }

@@ -285,7 +285,7 @@ namespace Luminar.DAM.Core.Managers
                 return folder;
             }
             DBPathWrapper dbPath = _dbManager.GetOrAddPath(volume.GetPathWithoutVolume(fullPath), volume.RootName, refFolder.DBFolder.Id);
-            FolderNodeModel nearest = GetFolders(refFolder).Where(x => IsInside(fullPath, x.Path)).OrderByDescending(x => x.Path.Length).First();
+            FolderNodeModel nearest = GetFolders(refFolder).Prepend(refFolder).Where(x => IsInside(fullPath, x.Path)).OrderByDescending(x => x.Path.Length).First();
             FolderNodeModel subFolder = CreateFolderNode(dbPath, refFolder.DBFolder, nearest);
             FolderAdded?.Invoke(subFolder);
             return subFolder;
@@ -329,7 +329,7 @@ namespace Luminar.DAM.Core.Managers
                 FolderNodeModel parent = GetNearestFolder(directory) ?? updateParams.RefFolder;
                 ImportFolderAsync(directory, parent, true, CancellationToken.None).DontAwaitLogError();
             }
-            foreach (IGrouping<string, FileInfo> directoryFiles in added.Where(x => File.Exists(x) && Common.Files.Helpers.ImageFileTypes.CheckFileName(x) && !_blackListManager.IsInBlackList(x))
+            foreach (IGrouping<string, FileInfo> directoryFiles in added.Where(x => File.Exists(x) && (Common.Files.Helpers.ImageFileTypes.CheckFileName(x) || Common.Files.Helpers.VideoFileTypes.CheckFileName(x)) && !_blackListManager.IsInBlackList(x))
                          .Select(x => new FileInfo(x)).GroupBy(x => x.DirectoryName))
             {
                 FolderNodeModel folder = FindFolder(directoryFiles.Key) ?? AddFolder(directoryFiles.Key, GetNearestFolder(directoryFiles.Key) ?? updateParams.RefFolder);

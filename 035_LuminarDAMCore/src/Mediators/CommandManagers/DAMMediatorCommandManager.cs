@@ -19,6 +19,9 @@ using Luminar.DAM.Core.Interfaces.Managers;
 using Prism.Events;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Documents;
+using Luminar.DAM.Core.Enums;
+using Luminar.DAM.Core.Helpers;
+using Luminar.DAM.Core.Models.Nodes;
 using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Managers;
 using Common.Infrastructure.ApplicationEnvironment;
@@ -32,7 +35,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// the catalogue its operation history and the selected images' states. Also its file commands:
     /// images chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
     /// the gallery's moves and selection commands, which the gallery carries out through GalleryManager;
-    /// the file command Open, which opens the gallery's selected image in the editor; and the folder
+    /// the file command Open, which opens the gallery's selected image in the editor (a video in the
+    /// video view); the node commands; and the folder
     /// commands, which add a folder (chosen, given or dragged in) to the current catalogue through its
     /// folder importer, or find a missing one again.
     /// </summary>
@@ -87,7 +91,18 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             mediator.NodeCommands.AddRefFolder.ActionExecute = parent => _container.Current?.FolderImporter.AddNewFolderWithDialog(parent);
             mediator.NodeCommands.AddRefFolderByPath.ActionExecute = path => _container.Current?.FolderImporter.AddNewRefFolder(path, null);
             mediator.NodeCommands.LocateFolder.ActionExecute = folder => _container.Current?.FolderImporter.LocateFolderWithDialog(folder);
+            mediator.NodeCommands.CreateCollection.ActionExecute = images => CreateCollectionAsync(images ?? GetSelectedImages()).DontAwaitLogError();
+            mediator.NodeCommands.CreateCollection.FunctionCanExecute = _ => _container.Current?.NodeManager != null;
+            mediator.NodeCommands.RemoveFromCollection.ActionExecute = images =>
+                (_container.Current?.NodeManager.CurrentNode as CollectionNodeModel)?.UnbindImagesFromNode(GetImagesOrSelected(images));
+            mediator.NodeCommands.RemoveFromOpenedImages.ActionExecute = RemoveFromOpenedImages;
+            mediator.NodeCommands.CreateSubFolder.ActionExecute = CreateSubFolder;
+            mediator.NodeCommands.CreateSubFolder.FunctionCanExecute = () => GetCurrentFolder() is { IsAccessible: true };
+            mediator.NodeCommands.GoToFolder.ActionExecute = GoToFolder;
+            mediator.NodeCommands.GoToDayNode.ActionExecute = GoToDayNode;
             mediator.DamFilesCommands.OpenCatalogFromHistory.ActionExecute = path => _container.Current.CatalogOperationsManager.OpenCatalogAsync(path).DontAwait();
+            // The signed-in user's cloud catalogue, opened beside the local one.
+            mediator.DamFilesCommands.OpenCloudCatalog.ActionExecute = _ => _container.LoadCloudCatalogAsync().DontAwaitLogError();
             // The gallery carries out its moves and selections on the images it shows (GalleryViewModel).
             mediator.GalleryCommands.SelectAll.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().SelectAllImages();
             mediator.GalleryCommands.DeselectAll.ActionExecute = () => IOContainer.Instance.Resolve<GalleryManager>().DeselectAllImages();
@@ -113,14 +128,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             IImageComposer composer = GetEditedComposer();
             if (composer == null)
             {
-                GalleryManager gallery = IOContainer.Instance.Resolve<GalleryManager>();
-                List<IDAMImageModel> images = gallery.GetMultiselectedImageModels();
-                if (images.Count == 0 && gallery.CurrentSelectedModel != null)
-                {
-                    images.Add(gallery.CurrentSelectedModel);
-                }
-
-                turnInCatalogue(images).DontAwait();
+                turnInCatalogue(GetSelectedImages()).DontAwait();
                 return;
             }
 
@@ -155,9 +163,106 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             return crop;
         }
 
+        private static List<IDAMImageModel> GetSelectedImages()
+        {
+            GalleryManager gallery = IOContainer.Instance.Resolve<GalleryManager>();
+            List<IDAMImageModel> images = gallery.GetMultiselectedImageModels();
+            if (images.Count == 0 && gallery.CurrentSelectedModel != null)
+            {
+                images.Add(gallery.CurrentSelectedModel);
+            }
+            return images;
+        }
+
+        private static List<IDAMImageModel> GetImagesOrSelected(List<IDAMImageModel> images)
+        {
+            return images is { Count: > 0 } ? images : GetSelectedImages();
+        }
+
+        /// <summary>
+        /// A new album among the first albums, holding the images given.
+        /// </summary>
+        private async Task CreateCollectionAsync(List<IDAMImageModel> images)
+        {
+            CollectionNodeModel album = _container.Current?.NodeManager.RootCollection.CreateChildCollection("Album");
+            if (album != null)
+            {
+                await album.BindImagesToNodeAsync(images).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// The images leave the opened images' node; they stay in the catalogue.
+        /// </summary>
+        private void RemoveFromOpenedImages(List<IDAMImageModel> images)
+        {
+            if (_container.Current?.NodeManager.CurrentNode is SmartFilterModel
+                { SmartFilterType: DefaultSmartFiltersEnum.OpenedImages or DefaultSmartFiltersEnum.SingleImagesEdits } node)
+            {
+                node.RemoveImagesFromNode(GetImagesOrSelected(images));
+            }
+        }
+
+        private FolderNodeModel GetCurrentFolder()
+        {
+            return _container.Current?.NodeManager?.CurrentNode as FolderNodeModel;
+        }
+
+        /// <summary>
+        /// A new folder on disk inside the selected folder, named apart from the folders there,
+        /// added to the catalogue.
+        /// </summary>
+        private void CreateSubFolder()
+        {
+            FolderNodeModel parent = GetCurrentFolder();
+            if (parent?.Path == null || _container.Current.NodeManager is not NodeManager nodeManager)
+            {
+                return;
+            }
+            string name = UniqueNamingHelper.GetUniqueName("New Folder", Directory.GetDirectories(parent.Path).Select(Path.GetFileName));
+            string path = Directory.CreateDirectory(Path.Combine(parent.Path, name)).FullName;
+            nodeManager.AddFolder(path, parent);
+        }
+
+        /// <summary>
+        /// Shows the folder of the selected image.
+        /// </summary>
+        private void GoToFolder()
+        {
+            string path = IOContainer.Instance.Resolve<GalleryManager>().CurrentSelectedModel?.GetImagePath();
+            if (path != null && _container.Current?.NodeManager is NodeManager nodeManager)
+            {
+                nodeManager.NodeNavigator.SetCurrentNode(nodeManager.FindFolder(Path.GetDirectoryName(path)));
+            }
+        }
+
+        /// <summary>
+        /// Shows the images of the catalogue captured on the selected image's day.
+        /// </summary>
+        private void GoToDayNode()
+        {
+            IDAMImageModel image = IOContainer.Instance.Resolve<GalleryManager>().CurrentSelectedModel;
+            LuminarContainer catalogue = _container.Current;
+            if (image == null || catalogue?.NodeManager == null)
+            {
+                return;
+            }
+            var day = new CalendarNodeModel(CalendarNodeModelType.Day, image.ImageAttributesModel.GetImageDateTime(), null, catalogue.NodeManager,
+                catalogue.ContainerEventManager);
+            day.AddChildImageModels(catalogue.Storage.ImageCache.GetAll().Where(x => !x.IsRemoved));
+            catalogue.NodeManager.NodeNavigator.SetCurrentNode(day);
+        }
+
+        /// <summary>
+        /// A selected video is played; an image is opened in the editor.
+        /// </summary>
         private void OpenSelectedImage()
         {
-            if (_loader.LoadSelectedImage())
+            if (IOContainer.Instance.Resolve<GalleryManager>().CurrentSelectedModel is { IsVideo: true })
+            {
+                _openImagesModel.NavigateToVideo();
+            }
+            else if (_loader.LoadSelectedImage())
             {
                 _openImagesModel.NavigateToDevelop();
             }

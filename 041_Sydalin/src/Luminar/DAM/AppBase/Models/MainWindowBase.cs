@@ -4,6 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using Common.Infrastructure.Logics;
 using Common.UI.Helpers;
 using Luminar.DAM.AppBase.Interfaces;
 using Luminar.DAM.AppBase.ViewModels;
@@ -112,8 +113,9 @@ public abstract class MainWindowBase : Window
     /// <summary>
     /// The view model's shortcuts see the keys before the focused element does (the arrows move in
     /// the gallery; space, backslash and Alt); the keys above run their commands, those without Ctrl
-    /// only while no text box has the focus (there they are typed). The commands are bound by name,
-    /// since the shortcuts replace them when they are set up.
+    /// only while no text box has the focus (there they are typed), and none while the licence holds
+    /// the program at its licence screens. The commands are bound by name, since the shortcuts replace
+    /// them when they are set up.
     /// </summary>
     private void AttachShortcuts()
     {
@@ -145,7 +147,8 @@ public abstract class MainWindowBase : Window
 
         public override bool Matches(object targetElement, InputEventArgs inputEventArgs) =>
             inputEventArgs is KeyEventArgs e && e.Key == _key && Keyboard.Modifiers == _modifiers &&
-            (_modifiers.HasFlag(ModifierKeys.Control) || Keyboard.FocusedElement is not TextBoxBase);
+            (_modifiers.HasFlag(ModifierKeys.Control) || Keyboard.FocusedElement is not TextBoxBase) &&
+            !NavigationManager.Instance.IsLockedByLicense;
     }
 
     private void OnSourceInitialized(object sender, EventArgs e)

@@ -14,6 +14,7 @@ using Common.ImageProcessing.Factories;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.DataModels.Export.Enums;
+using Common.Infrastructure.Interfaces;
 using MiplWrapper;
 using Moq;
 using Tests.LuminarDAMCore;
@@ -63,10 +64,13 @@ namespace Tests.CommonBatchProcessing
             CatalogueFixture.WritePng(files[1], 30, 40);
             var composers = files.ToDictionary(file => file, _ => Composer());
             var factory = new Mock<IComposerFactory>();
+            // The paid tools this licence does not unlock stay locked in the composer and the preset.
+            IReadOnlyList<string> locked = new[] { "DenoiseAI" };
             factory.Setup(x => x.CreateComposerOnlyForExport(It.IsAny<string>(), null, It.IsAny<StateSettings>(), null,
-                    It.IsAny<IEnumerable<string>>(), true, It.IsAny<string>()))
+                    locked, true, It.IsAny<string>()))
                 .Returns<string, string, StateSettings, string, IEnumerable<string>, bool, string>((file, _, _, _, _, _, _) => composers[file].Object);
-            IOContainer.Instance = new UnityContainer().RegisterInstance(factory.Object);
+            IOContainer.Instance = new UnityContainer().RegisterInstance(factory.Object)
+                .RegisterInstance(Mock.Of<ILockedToolsHelper>(x => x.GetNotSupportedTools() == locked));
             string preset = Path.Combine(_folder, "Presets", "warm.lmp");
             var data = new BatchData
             {
@@ -92,7 +96,7 @@ namespace Tests.CommonBatchProcessing
             foreach (var composer in composers.Values)
             {
                 composer.Verify(x => x.ApplyWhitePreset(It.Is<PresetSettings>(p => p.Path == preset && p.DirectoryName == Path.GetDirectoryName(preset) && p.Amount == 0.5f),
-                    It.IsAny<IEnumerable<string>>()), Times.Once);
+                    locked), Times.Once);
                 composer.Verify(x => x.Dispose(), Times.Once);
             }
             composers[files[0]].Verify(x => x.GenerateDataForExport(new IntSize(20, 15), false, false, null, SharpenTypes.Medium));

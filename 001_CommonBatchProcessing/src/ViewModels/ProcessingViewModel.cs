@@ -14,6 +14,7 @@ using Common.ImageProcessing.Base;
 using Common.ImageProcessing.Factories;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces;
 using Prism.Commands;
 using Unity;
 
@@ -30,6 +31,7 @@ namespace Common.BatchProcessing.ViewModels
         private readonly CommonWrapper _wrapper = new CommonWrapper();
         private readonly ImageExporter _exporter = new ImageExporter(null, new ImageWriterWrapper());
         private readonly IComposerFactory _composerFactory;
+        private readonly ILockedToolsHelper _lockedToolsHelper;
         private BatchData _data;
         private CancellationTokenSource _cancellation;
         private volatile bool _isClosed;
@@ -45,6 +47,7 @@ namespace Common.BatchProcessing.ViewModels
             Height = 437;
             _data = data;
             _composerFactory = IOContainer.Instance.Resolve<IComposerFactory>();
+            _lockedToolsHelper = IOContainer.Instance.Resolve<ILockedToolsHelper>();
             CancelCommand = new DelegateCommand(() => _cancellation?.Cancel());
         }
 
@@ -135,22 +138,24 @@ namespace Common.BatchProcessing.ViewModels
         }
 
         /// <summary>
-        /// Renders the image through the engine's composer and writes it in the chosen format.
+        /// Renders the image through the engine's composer and writes it in the chosen format; the
+        /// paid tools that this licence does not unlock stay locked.
         /// </summary>
         private void ProcessFile(string file, CancellationToken token)
         {
             var settings = _data.Settings;
             var size = settings.ResizeSettings.GetSize(_wrapper.GetImageSize(file));
+            var lockedTools = _lockedToolsHelper.GetNotSupportedTools();
 
             IExportImageInfo rendered;
             using (IComposer composer = _composerFactory.CreateComposerOnlyForExport(file, null, new StateSettings(null, null), null,
-                       Array.Empty<string>(), true, Guid.NewGuid().ToString()))
+                       lockedTools, true, Guid.NewGuid().ToString()))
             {
                 if (_data.Preset != null)
                 {
                     var presetPath = _data.Preset.PresetFilePath;
                     composer.ApplyWhitePreset(new PresetSettings(presetPath, Path.GetDirectoryName(presetPath), (float)_data.Preset.Amount),
-                        Array.Empty<string>());
+                        lockedTools);
                 }
 
                 var render = new TaskCompletionSource<IExportImageInfo>(TaskCreationOptions.RunContinuationsAsynchronously);

@@ -112,7 +112,8 @@ public abstract class MainWindowBase : Window
 
     /// <summary>
     /// The view model's shortcuts see the keys before the focused element does (the arrows move in
-    /// the gallery; space, backslash and Alt); the keys above run their commands, those without Ctrl
+    /// the gallery; space, backslash and Alt), but for while the licence holds the program; the keys
+    /// above run their commands, those without Ctrl
     /// only while no text box has the focus (there they are typed), and none while the licence holds
     /// the program at its licence screens. The commands are bound by name, since the shortcuts replace
     /// them when they are set up.
@@ -124,8 +125,8 @@ public abstract class MainWindowBase : Window
             return;
         }
 
-        PreviewKeyDown += (_, e) => shortcuts.LastKeyDownChangedCommand?.Execute(e);
-        PreviewKeyUp += (_, e) => shortcuts.LastKeyUpChangedCommand?.Execute(e);
+        PreviewKeyDown += (_, e) => { if (!NavigationManager.Instance.IsLockedByLicense) shortcuts.LastKeyDownChangedCommand?.Execute(e); };
+        PreviewKeyUp += (_, e) => { if (!NavigationManager.Instance.IsLockedByLicense) shortcuts.LastKeyUpChangedCommand?.Execute(e); };
         foreach (var (key, modifiers, command) in ShortcutKeys)
         {
             var binding = new InputBinding(ApplicationCommands.NotACommand, new ShortcutGesture(key, modifiers));

@@ -6,6 +6,7 @@ using Prism.Ioc;
 using Common.Infrastructure;
 using Common.Infrastructure.DataModels;
 using Common.Infrastructure.Events;
+using Common.Infrastructure.Events.LicenseEvents;
 using Common.Infrastructure.Events.UIEvents;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
@@ -67,6 +68,11 @@ namespace Luminar.DAM.ViewModels
         /// before touching any command, because the commands are null while it is false.
         /// </summary>
         private bool _isInitialized = false;
+
+        /// <summary>
+        /// Set once the shortcuts are asked for, so that they come back when the licence lets go.
+        /// </summary>
+        private bool _isRequested;
 
         /// <summary>
         /// The layout's key bindings that InitShortcuts put on the main window.
@@ -173,6 +179,8 @@ namespace Luminar.DAM.ViewModels
             // rebuilds them.
             _eventAggregator.GetEvent<ShowProgress>().Subscribe(OnShowProgress);
             _eventAggregator.GetEvent<HideProgress>().Subscribe(OnHideProgress);
+            // While the licence holds the program at its licence screens, its keys are held too.
+            _eventAggregator.GetEvent<LicenseLockChanged>().Subscribe(OnLicenseLockChanged, ThreadOption.UIThread);
 
             var damCommandManager = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>();
 
@@ -223,10 +231,14 @@ namespace Luminar.DAM.ViewModels
         /// <summary>
         /// Each call creates new command instances. The flag is set and change notifications are
         /// raised only after every property is assigned, so bindings never pick up a partly built
-        /// set.
+        /// set. While the licence holds the program, the shortcuts wait for its release.
         /// </summary>
         public void InitShortcuts()
         {
+            _isRequested = true;
+            if (NavigationManager.Instance.IsLockedByLicense)
+                return;
+
             // A rating of 0 means unrated; 1 to 5 are star counts.
             SetUnrated      = _attributeCommands.SetRating.ToDelegateCommand(0);
             SetOneStar      = _attributeCommands.SetRating.ToDelegateCommand(1);
@@ -386,6 +398,14 @@ namespace Luminar.DAM.ViewModels
             _localizableKeyBindings = keyBindings;
             if (keyBindings != null)
                 mainWindow.InputBindings.AddRange(keyBindings);
+        }
+
+        private void OnLicenseLockChanged(bool isLocked)
+        {
+            if (isLocked)
+                BlockShortcuts();
+            else if (_isRequested && !_isInitialized)
+                InitShortcuts();
         }
 
         private void OnShowProgress(ProgressInfo obj)

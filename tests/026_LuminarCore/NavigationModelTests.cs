@@ -19,5 +19,23 @@ namespace Tests.LuminarCore
             Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Erase));
             Assert.False(erase.CanExecute());
         }
+
+        [Fact]
+        public void CloneKeyAndPanel_OpenTheModeTheFactoryShowsAsCloneStamp()
+        {
+            // The S key's command, then the clone panel's module, as its instrument navigates.
+            NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Crop);
+            var clone = new LuminarCloneNStampNavigationModel();
+            clone.Execute();
+
+            Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.CloneStamp));
+            // The brush keys test the clone view under their name.
+            Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.ColorAndSkinView));
+
+            NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Crop);
+            NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.CloneStampInstrument);
+            Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.CloneStamp));
+            Assert.False(clone.CanExecute());
+        }
     }
 }

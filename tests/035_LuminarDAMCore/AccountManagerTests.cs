@@ -64,6 +64,27 @@ namespace Tests.LuminarDAMCore
         }
 
         [Fact]
+        public void SignOut_FromTheAccountMenu_SignsOutThroughTheManager_AndShowsSignIn()
+        {
+            // A licence client that has a user to sign out (the stand-in has none).
+            var licence = new Mock<ILicenseChecker>();
+            licence.Setup(l => l.TryLogOutAsync()).ReturnsAsync(true);
+            var cloud = Mock.Of<ICloudDownloadManager>(c =>
+                c.TryStopCloudImportWithDialog(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()));
+            _ = new AccountManager(new Mock<INavigationModel>().Object, new Mock<IDialogCreator>().Object,
+                EventInstance.EventAggregator, Mock.Of<ISpecialWebHelper>(w => w.IsNetworkAvailable()), licence.Object,
+                new EvderiaAPIHelper(), cloud, new Mock<IAccountNavigationModel>().Object);
+            var signOut = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands.AccountSignOut;
+
+            Assert.True(signOut.CanExecute());
+            signOut.Execute();
+
+            licence.Verify(l => l.TryLogOutAsync());
+            Assert.Equal(new[] { NavigationToAccountViewEnum.Initial }, _views);
+            Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Login));
+        }
+
+        [Fact]
         public void WaitingForAnExternalLogin_EndsUnsuccessful_WhenCancelled()
         {
             var waiting = _manager.WaitForExternalLogin();

@@ -350,9 +350,11 @@ namespace Common.Infrastructure.Enums
         BrushMask,
         BrushMasking,
         CloneMask,
-        CloneStamp,
-        CloneStampInstrument,
-        CloneStampTool,
+        // The clone and stamp view under the later editor's names: one value with Clone, so the
+        // panel's tool, the S key and the brush keys reach the view the factory shows.
+        CloneStamp = Clone,
+        CloneStampInstrument = Clone,
+        CloneStampTool = CloneMask + 3,
         ColorMixerView,
         ConnectingToImageEditorView,
         ConnectingToSiblingEditorView,

@@ -70,6 +70,9 @@ namespace Luminar.DAM.Core.Managers
             _accountNavigationModel = accountNavigationModel;
 
             _fileCommands = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().FilesCommands;
+            // Sign Out of the account menu and the account settings runs here.
+            _fileCommands.AccountSignOut.ActionExecute = () => SignOut().DontAwait();
+            _fileCommands.AccountSignOut.FunctionCanExecute = GetCanSignOut;
 
             _cmdDispatcher = new HttpCommandDispatcher();
             // External logins arrive through the dispatcher and are handled by LoginByToken.

@@ -27,6 +27,7 @@ using System.Windows.Controls;
 using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.Interfaces.Instruments;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Interfaces.Plugin;
@@ -282,9 +283,12 @@ namespace Luminar.DAM.ViewModels
 
             BatchProcessingCommand  = _batchCommandManager.ShowBatch.ToDelegateCommand();
 
-            BrushModeCommand        = _toolsCommandManager.Brush.ToDelegateCommand();
+            // The brush and radial keys choose that mask for the tool open in the editor, as the
+            // tool's Masks tab does, while an image is open there.
+            var maskNavigator = IOContainer.Instance.Resolve<IMaskNavigator>();
+            BrushModeCommand        = new DelegateCommand(() => maskNavigator.SelectMaskMode(NavigationToViewEnum.Brush), IsImageOpen);
             CropCommand             = _toolsCommandManager.Crop.ToDelegateCommand();
-            RadialModeCommand       = _toolsCommandManager.Radial.ToDelegateCommand();
+            RadialModeCommand       = new DelegateCommand(() => maskNavigator.SelectMaskMode(NavigationToViewEnum.RadialMask), IsImageOpen);
             TransformCommand        = _toolsCommandManager.Transform.ToDelegateCommand();
             CloneCommand            = _toolsCommandManager.CloneNStamp.ToDelegateCommand();
             EraseCommand            = _toolsCommandManager.Erase.ToDelegateCommand();
@@ -517,6 +521,8 @@ namespace Luminar.DAM.ViewModels
                     break;
             }
         }
+
+        private bool IsImageOpen() => _composerStorage?.CurrentImageComposer != null;
 
         private bool BrushCommandsCanExecute()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
+using Common.Core.Events.DocumentEvents;
 using Common.Core.Interfaces;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.Extensions;
@@ -201,7 +202,8 @@ namespace Luminar5.UI.Models
                 _licenseChecker.LockNavigation();
             }
 
-            _dispatcher.Invoke(() => NavigateToModuleAsync(mode).DontAwaitLogError());
+            NavigationToViewEnum previousMode = NavigationManager.Instance.GetPreviousModule();
+            _dispatcher.Invoke(() => NavigateToModuleAsync(mode, previousMode).DontAwaitLogError());
         }
 
         /// <summary>
@@ -219,9 +221,10 @@ namespace Luminar5.UI.Models
         /// <summary>
         /// The new view is made first, the old one is left, the new one entered and shown, and
         /// the panels follow the module. A module that has no view of its own keeps the current
-        /// view.
+        /// view. Editing is enabled when the editor is entered at the start or from a licence
+        /// screen, as the older navigation did; moves between the editor and its tools leave it.
         /// </summary>
-        private async Task NavigateToModuleAsync(NavigationToViewEnum mode)
+        private async Task NavigateToModuleAsync(NavigationToViewEnum mode, NavigationToViewEnum previousMode)
         {
             if (NavigationStarted != null)
             {
@@ -238,6 +241,12 @@ namespace Luminar5.UI.Models
             }
 
             _panelsVisibilityManager.OnNavigateToModule(mode);
+
+            if (mode is NavigationToViewEnum.Develop or NavigationToViewEnum.SingleImageEdit
+                && (previousMode == NavigationToViewEnum.None || NavigationManager.IsLicenseModule(previousMode)))
+            {
+                _eventAggregator.GetEvent<EditingEnabledChanged>().Publish(true);
+            }
         }
 
         /// <summary>

@@ -117,6 +117,12 @@ public abstract class BaseMainContentModel
     [Dependency]
     public Mediators.CommandManagers.MaskMediatorCommandManager MaskCommandManager { get; set; }
 
+    /// <summary>
+    /// Made with the main content, so the account's Sign Out is bound from the start.
+    /// </summary>
+    [Dependency]
+    public Common.Infrastructure.Interfaces.IAccountManager AccountManager { get; set; }
+
     [Dependency]
     public IUpdateDialog UpdateDialog { get; init; }
 

@@ -58,8 +58,10 @@ public abstract class MainWindowBase : Window
 
     /// <summary>
     /// The shortcuts' commands on the main window's keys: the gestures the menus print beside their
-    /// items, and the usual keys of a Windows editor for the rest. The keys that differ between
-    /// keyboard layouts (brackets) are put on the window by the shortcuts themselves.
+    /// items, and the usual keys of a Windows editor for the rest; a command that this editor
+    /// handles nowhere (the filters catalogue, full screen, the older editor's transform) has no
+    /// key. The keys that differ between keyboard layouts (brackets) are put on the window by the
+    /// shortcuts themselves.
     /// </summary>
     private static readonly (Key Key, ModifierKeys Modifiers, string Command)[] ShortcutKeys =
     {
@@ -96,18 +98,15 @@ public abstract class MainWindowBase : Window
         (Key.B, ModifierKeys.None, nameof(ShortcutsViewModel.BrushModeCommand)),
         (Key.C, ModifierKeys.None, nameof(ShortcutsViewModel.CropCommand)),
         (Key.G, ModifierKeys.None, nameof(ShortcutsViewModel.RadialModeCommand)),
-        (Key.T, ModifierKeys.Control, nameof(ShortcutsViewModel.TransformCommand)),
         (Key.S, ModifierKeys.None, nameof(ShortcutsViewModel.CloneCommand)),
         (Key.E, ModifierKeys.None, nameof(ShortcutsViewModel.EraseCommand)),
         (Key.I, ModifierKeys.Control, nameof(ShortcutsViewModel.InvertMaskCommand)),
         (Key.J, ModifierKeys.None, nameof(ShortcutsViewModel.ShowClippingCommand)),
         (Key.I, ModifierKeys.None, nameof(ShortcutsViewModel.ImageInfoCommand)),
         (Key.F5, ModifierKeys.None, nameof(ShortcutsViewModel.LibraryCommand)),
-        (Key.F6, ModifierKeys.None, nameof(ShortcutsViewModel.FiltersCatalogCommand)),
         (Key.F7, ModifierKeys.None, nameof(ShortcutsViewModel.EditCommand)),
         (Key.Tab, ModifierKeys.None, nameof(ShortcutsViewModel.ChangePanelsVisibilityCommand)),
-        (Key.Y, ModifierKeys.None, nameof(ShortcutsViewModel.CompareCommand)),
-        (Key.F11, ModifierKeys.None, nameof(ShortcutsViewModel.FullScreenCommand)),
+        (Key.Y, ModifierKeys.None, nameof(ShortcutsViewModel.QuickCompareCommand)),
     };
 
     /// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for the engine wrapper's composer (part of the image engine's wrapper, not rebuilt): the
 // histogram of what it renders, the top image layer cut to the crop, counted per channel from its
-// pixels; and the part of the image that the crop cuts.
+// pixels; the part of the image that the crop cuts; and the colour of a layer's pixel that is picked.
 using System;
 using System.Drawing;
 using System.IO;
@@ -56,16 +56,10 @@ namespace MiplWrapper
                 return;
             }
 
-            MiplImageData image;
-            using (var reader = new MiplImageReader(new ResultFactory(), null))
+            MiplImageData image = ReadImageData(top.ImagePath);
+            if (image == null)
             {
-                var result = reader.OpenImage(top.ImagePath, -1).GetData();
-                if (result.LoadResult != MiplReaderErrorCode.IR_OK)
-                {
-                    return;
-                }
-
-                using (result.Image) image = result.Image.GetImageData();
+                return;
             }
 
             _histogramSource = source;
@@ -85,6 +79,38 @@ namespace MiplWrapper
             }
 
             RaiseHistogramChanged(histogram);
+        }
+
+        /// <summary>
+        /// The colour of the layer's image at the point, from its pixels; not valid off the image or
+        /// while the layer's image can't be read.
+        /// </summary>
+        public override SelectedPixel GetColorForPickedPoint(string layerId, IntPoint point)
+        {
+            MiplLayer layer = _layers.FirstOrDefault(l => l.Id == layerId);
+            MiplImageData image = layer == null ? null : ReadImageData(layer.ImagePath);
+            if (image == null || point.X < 0 || point.Y < 0 || point.X >= image.Width || point.Y >= image.Height)
+            {
+                return default;
+            }
+
+            int i = (point.Y * image.Width + point.X) * 4;
+            return new SelectedPixel { Color = new PixelRGBFloat(image.Pixels[i + 2] / 255f, image.Pixels[i + 1] / 255f, image.Pixels[i] / 255f), IsValid = true };
+        }
+
+        /// <summary>
+        /// The image's 8-bit BGRA pixels; null when it can't be read.
+        /// </summary>
+        private static MiplImageData ReadImageData(string path)
+        {
+            using var reader = new MiplImageReader(new ResultFactory(), null);
+            var result = reader.OpenImage(path, -1).GetData();
+            if (result.LoadResult != MiplReaderErrorCode.IR_OK)
+            {
+                return null;
+            }
+
+            using (result.Image) return result.Image.GetImageData();
         }
     }
 }

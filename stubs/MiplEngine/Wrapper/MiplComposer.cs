@@ -260,9 +260,9 @@ namespace MiplWrapper
         public override void ResetLuminosityMask() => _api.ResetLuminosityMask();
         public override void InitLuminosityMasking() => Answer(() => RaiseLuminosityMaskingInitialized(true));
         public override void InitColorSelection() => Answer(() => RaiseColorSelectionMaskingInitialized(true));
-        public override void SetColorSelectionColor(PixelRGBFloat color, bool applyToPreview) { }
+        public PixelRGBFloat ColorSelectionColor { get; private set; }
+        public override void SetColorSelectionColor(PixelRGBFloat color, bool applyToPreview) => ColorSelectionColor = color;
         public override void SetColorSelectionRange(float range, bool applyToPreview) => _api.SetColorSelectionRange(range, applyToPreview);
-        public override SelectedPixel GetColorForPickedPoint(string layerId, IntPoint point) => default;
         public override void ResetColorSelection() => _api.ResetColorSelection();
         public override void BeginCompareBlindMode() => _api.BeginCompareBlindMode();
         public override void FinishCompareBlindMode() => _api.FinishCompareBlindMode();

@@ -77,6 +77,7 @@ namespace Common.GLImageView.ViewModels
             _imageModel = new GLImageModel(renderManager);
             _zoomImageViewModel = new ZoomImageViewModel(renderManager);
             _compareVisibilityViewModel = new CompareVisibilityViewModel(renderManager);
+            BrushViewModel = new BrushViewModel(renderManager);
 
             Init();
         }
@@ -331,6 +332,11 @@ namespace Common.GLImageView.ViewModels
 
         public BackgroundColorList BackgroundColorList { get; private set; }
 
+        /// <summary>
+        /// Turns the mouse's drags over the image into the strokes of the loaded settings.
+        /// </summary>
+        public BrushViewModel BrushViewModel { get; }
+
         public DelegateCommand<MouseButtonEventArgs> ShowPopupCommand
         {
             get { return _showPopupCommand ?? (_showPopupCommand = new DelegateCommand<MouseButtonEventArgs>(OnShowPopup)); }
@@ -406,6 +412,8 @@ namespace Common.GLImageView.ViewModels
 
             _compareVisibilityViewModel.LoadControlSettings(controlSettings);
 
+            BrushViewModel.LoadControlSettings(controlSettings);
+
             _imageModel.LoadModel();
         }
 
@@ -421,6 +429,9 @@ namespace Common.GLImageView.ViewModels
             _zoomImageViewModel.ResetControlSettings();
 
             _compareVisibilityViewModel.ResetControlSettings();
+
+            BrushViewModel.ResetControlSettings();
+            ControlSettings = null;
 
             ClearMaskTrigger = !ClearMaskTrigger;
 

@@ -4,6 +4,7 @@ using Common.Core.Commands;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.ImageView;
 using Common.GLImageView.ViewModels;
+using Common.Infrastructure.Enums;
 using Luminar.PreviewImage.ViewModels;
 using SharpGL.WPF;
 using System.Windows.Controls.Primitives;
@@ -23,12 +24,32 @@ namespace Common.GLImageView.Views
             GlImageControl.SetRenderManager(renderManager);
             ViewGrid.SizeChanged += OnViewSizeChanged;
             ViewGrid.MouseWheel += (sender, e) => Zoom?.MouseWheelCommand.Execute(e);
-            ViewGrid.MouseLeftButtonDown += (sender, e) => Zoom?.MouseLeftButtonDownCommand.Execute(e);
-            ViewGrid.MouseLeftButtonUp += (sender, e) => Zoom?.MouseLeftButtonUpCommand.Execute(e);
-            ViewGrid.MouseMove += (sender, e) => Zoom?.MouseMoveCommand.Execute(e);
+            // While the tool's settings draw (the mask brush, erase, clone and stamp), the left
+            // button's drags are its strokes (none begins on a double click); else they move the
+            // zoomed image.
+            ViewGrid.MouseLeftButtonDown += (sender, e) =>
+            {
+                if (Brush is { } brush) brush.StartBrush(Zoom.ZoomMode, e, NavigationToViewEnum.None);
+                else Zoom?.MouseLeftButtonDownCommand.Execute(e);
+            };
+            ViewGrid.MouseLeftButtonUp += (sender, e) =>
+            {
+                if (Brush is { } brush) brush.StopBrush(Zoom.ZoomMode, e);
+                else Zoom?.MouseLeftButtonUpCommand.Execute(e);
+            };
+            ViewGrid.MouseMove += (sender, e) =>
+            {
+                if (Brush is { } brush) brush.MoveMouse(Zoom.ZoomPosition, e);
+                else Zoom?.MouseMoveCommand.Execute(e);
+            };
+            renderManager.ImagesGridSizeChanged += size => Dispatcher.Invoke(() => OnPartImageSizeChanged(size));
         }
 
-        private ZoomImageViewModel Zoom => (DataContext as GLImageViewModel)?.ZoomImageViewModel as ZoomImageViewModel;
+        private GLImageViewModel Model => DataContext as GLImageViewModel;
+
+        private ZoomImageViewModel Zoom => Model?.ZoomImageViewModel as ZoomImageViewModel;
+
+        private BrushViewModel Brush => Model?.ControlSettings?.StartDraw != null ? Model.BrushViewModel : null;
 
         /// <summary>
         /// The zoom view model fits the image into the size the view has.
@@ -51,8 +72,8 @@ namespace Common.GLImageView.Views
         public IImageViewModel ViewModel => DataContext as IImageViewModel;
 
         /// <summary>
-        /// Width of the image viewbox, written from the part image size so bindings can size
-        /// overlays to the drawn image.
+        /// Width of the image viewbox, written from the size of the images grid (the shown image)
+        /// so bindings can size overlays to the drawn image.
         /// </summary>
         public static readonly DependencyProperty ImageViewboxWidthProperty =
             DependencyProperty.Register("ImageViewboxWidth", typeof(double), typeof(GLImageView), new PropertyMetadata(default(double)));
@@ -74,7 +95,7 @@ namespace Common.GLImageView.Views
             DependencyProperty.Register("IsMaskVisible", typeof(bool), typeof(GLImageView), new PropertyMetadata(default(bool)));
 
         /// <summary>
-        /// Copies a part image size into both viewbox properties; width and height are set one
+        /// Copies the shown image's size into both viewbox properties; width and height are set one
         /// after the other, so a listener may briefly see the new width with the old height.
         /// </summary>
         private void OnPartImageSizeChanged(Size size)

@@ -11,23 +11,35 @@ namespace Common.UserControls.Controls
     /// <summary>
     /// The on-image handle of a linear gradient: a line through the centre at the rotation (in
     /// degrees), with a blend line on each side at the blend distance (a fraction of the control
-    /// height). The centre is a fraction of the control size and is moved by dragging. While
-    /// dragging, GradientChangedCommand gets true at most once per preview interval; on release it
-    /// gets false.
+    /// height). The centre is a fraction of the control size. Dragging the handle on the line turns
+    /// it, dragging the handle on a blend line sets the blend, and dragging elsewhere moves the
+    /// centre. While dragging, GradientChangedCommand gets true at most once per preview interval;
+    /// on release it gets false.
     /// </summary>
     public class SetOrientationGradientTool : Control
     {
+        private const double HandleRadius = 5;
+        private const double HandleHitDistance = 8;
+        private const double RotateHandleOffset = 40;
+
+        private enum DragMode
+        {
+            Move,
+            Rotate,
+            Blend
+        }
+
         public static readonly DependencyProperty CenterPointProperty =
             DependencyProperty.Register("CenterPoint", typeof(Point), typeof(SetOrientationGradientTool),
                 new FrameworkPropertyMetadata(new Point(0.5, 0.5), FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty RotationProperty =
             DependencyProperty.Register("Rotation", typeof(double), typeof(SetOrientationGradientTool),
-                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.AffectsRender));
+                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty BlendDistanceProperty =
             DependencyProperty.Register("BlendDistance", typeof(double), typeof(SetOrientationGradientTool),
-                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.AffectsRender));
+                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty GradientChangedCommandProperty =
             DependencyProperty.Register("GradientChangedCommand", typeof(ICommand), typeof(SetOrientationGradientTool));
@@ -37,6 +49,7 @@ namespace Common.UserControls.Controls
 
         private readonly DispatcherTimer _previewUpdateTimer;
         private bool _isPreviewUpdateNeeded;
+        private DragMode _dragMode;
         private Point _lastMousePosition;
 
         public Point CenterPoint
@@ -77,29 +90,42 @@ namespace Common.UserControls.Controls
             base.OnRender(drawingContext);
             drawingContext.DrawRectangle(Background, null, new Rect(RenderSize));
 
-            var center = new Point(CenterPoint.X * ActualWidth, CenterPoint.Y * ActualHeight);
-            var angle = Rotation * Math.PI / 180;
+            var center = Center;
             // Long enough to cross the whole control at any angle.
-            var length = ActualWidth + ActualHeight;
-            var along = new Vector(Math.Cos(angle), Math.Sin(angle)) * length;
-            var across = new Vector(-Math.Sin(angle), Math.Cos(angle)) * (BlendDistance * ActualHeight);
+            var along = Along * (ActualWidth + ActualHeight);
+            var across = Across * (BlendDistance * ActualHeight);
 
             drawingContext.DrawLine(LinePen, center - along, center + along);
             drawingContext.DrawLine(BlendPen, center - across - along, center - across + along);
             drawingContext.DrawLine(BlendPen, center + across - along, center + across + along);
             drawingContext.DrawEllipse(null, LinePen, center, 6, 6);
+            drawingContext.DrawEllipse(Brushes.White, null, center + Along * RotateHandleOffset, HandleRadius, HandleRadius);
+            drawingContext.DrawEllipse(Brushes.White, null, center + across, HandleRadius, HandleRadius);
         }
+
+        private Point Center => new Point(CenterPoint.X * ActualWidth, CenterPoint.Y * ActualHeight);
+
+        /// <summary>
+        /// The line's direction, and the direction across it, as unit vectors.
+        /// </summary>
+        private Vector Along => new Vector(Math.Cos(Rotation * Math.PI / 180), Math.Sin(Rotation * Math.PI / 180));
+
+        private Vector Across => new Vector(-Along.Y, Along.X);
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
             _lastMousePosition = e.GetPosition(this);
+            _dragMode = (Center + Along * RotateHandleOffset - _lastMousePosition).Length <= HandleHitDistance ? DragMode.Rotate
+                : (Center + Across * (BlendDistance * ActualHeight) - _lastMousePosition).Length <= HandleHitDistance ? DragMode.Blend
+                : DragMode.Move;
             CaptureMouse();
             e.Handled = true;
         }
 
         /// <summary>
-        /// Moves the centre by the mouse's move since the last event.
+        /// Turns the line towards the mouse, sets the blend to the mouse's distance from the line, or
+        /// moves the centre by the mouse's move since the last event.
         /// </summary>
         protected override void OnMouseMove(MouseEventArgs e)
         {
@@ -111,7 +137,19 @@ namespace Common.UserControls.Controls
             var position = e.GetPosition(this);
             var delta = position - _lastMousePosition;
             _lastMousePosition = position;
-            CenterPoint = new Point(CenterPoint.X + delta.X / ActualWidth, CenterPoint.Y + delta.Y / ActualHeight);
+            var fromCenter = position - Center;
+            switch (_dragMode)
+            {
+                case DragMode.Rotate:
+                    Rotation = Math.Atan2(fromCenter.Y, fromCenter.X) * 180 / Math.PI;
+                    break;
+                case DragMode.Blend:
+                    BlendDistance = Math.Abs(fromCenter * Across) / ActualHeight;
+                    break;
+                default:
+                    CenterPoint = new Point(CenterPoint.X + delta.X / ActualWidth, CenterPoint.Y + delta.Y / ActualHeight);
+                    break;
+            }
 
             _isPreviewUpdateNeeded = true;
             _previewUpdateTimer.Start();

@@ -11,13 +11,15 @@ using Prism.Commands;
 namespace Common.LinearGradient.ViewModels
 {
     /// <summary>
-    /// The linear gradient mask mode over the image view: the gradient handle, as large as the
-    /// shown image, places the gradient; a drag previews it and the release applies it.
+    /// The linear gradient mask mode over the image view: the gradient tool, as large as the
+    /// shown image, places the gradient's line, turns it and sets its blend with its handles; a
+    /// drag previews it and the release applies it.
     /// </summary>
     public class LinearGradientViewModel : ObservableItem, INavigateAwareExtended
     {
         /// <summary>
-        /// The blend on each side of the gradient's line, a fraction of the image's height.
+        /// The blend on each side of the gradient's line, a fraction of the image's height, until
+        /// the tool's handle sets another.
         /// </summary>
         public const double DefaultBlendDistance = 0.25;
 
@@ -25,6 +27,8 @@ namespace Common.LinearGradient.ViewModels
         private readonly LinearGradientSettingsViewModel _settingsViewModel;
         private readonly IImageViewModel _imageViewModel;
         private Point _centerPoint = new Point(0.5, 0.5);
+        private double _rotation;
+        private double _blendDistance = DefaultBlendDistance;
         private double _imageControlWidth;
         private double _imageControlHeight;
         private DelegateCommand<bool?> _gradientChangedCommand;
@@ -45,9 +49,20 @@ namespace Common.LinearGradient.ViewModels
             set => SetProperty(ref _centerPoint, value);
         }
 
-        public double Rotation => 0;
+        /// <summary>
+        /// The line's turn, in degrees.
+        /// </summary>
+        public double Rotation
+        {
+            get => _rotation;
+            set => SetProperty(ref _rotation, value);
+        }
 
-        public double BlendDistance => DefaultBlendDistance;
+        public double BlendDistance
+        {
+            get => _blendDistance;
+            set => SetProperty(ref _blendDistance, value);
+        }
 
         public double ImageControlWidth
         {

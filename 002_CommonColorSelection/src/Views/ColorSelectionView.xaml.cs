@@ -12,6 +12,7 @@ public partial class ColorSelectionView
     {
         InitializeComponent();
         LoadDataContext(imageView, eventAggregator);
+        BrushGrid.MouseLeftButtonDown += (sender, e) => ((ColorSelectionViewModel)DataContext).PointSelectedCommand.Execute(e);
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ namespace Common.Luminosity.Views
         {
             InitializeComponent();
             LoadDataContext(imageView);
+            BrushGrid.MouseLeftButtonDown += (sender, e) => ((LuminosityViewModel)DataContext).PointSelectedCommand.Execute(e);
         }
 
         #region Private methods

@@ -13,6 +13,21 @@ public partial class SmartObjectMaskingView : UserControl
     {
         InitializeComponent();
         LoadDataContext(imageView);
+        var viewModel = (SmartObjectMaskingViewModel)DataContext;
+        BrushGrid.MouseLeftButtonDown += (sender, e) => Run(viewModel.PointSelectedCommand, e);
+        BrushGrid.MouseMove += (sender, e) => Run(viewModel.PreviewCommand, e);
+        BrushGrid.MouseLeave += (sender, e) => viewModel.CancelPreviewCommand.Execute();
+    }
+
+    /// <summary>
+    /// Not while the command refuses (Space held).
+    /// </summary>
+    private static void Run<T>(Prism.Commands.DelegateCommand<T> command, T args)
+    {
+        if (command.CanExecute(args))
+        {
+            command.Execute(args);
+        }
     }
 
     /// <summary>

@@ -42,7 +42,7 @@ namespace Common.GLImageView.Views
                 if (Brush is { } brush) brush.MoveMouse(Zoom.ZoomPosition, e);
                 else Zoom?.MouseMoveCommand.Execute(e);
             };
-            renderManager.ImagesGridSizeChanged += size => Dispatcher.Invoke(() => OnPartImageSizeChanged(size));
+            renderManager.ImagesGridSizeChanged += size => Dispatcher.BeginInvoke(new System.Action(() => OnPartImageSizeChanged(size)));
         }
 
         private GLImageViewModel Model => DataContext as GLImageViewModel;

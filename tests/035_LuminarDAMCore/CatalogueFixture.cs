@@ -15,6 +15,7 @@ using Common.Web.Interfaces;
 using Common.Web.Licensing;
 using Luminar.Core.Storages;
 using Luminar.DAM.Core;
+using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Helpers;
 using Luminar.DAM.Core.Interfaces;
@@ -28,6 +29,7 @@ using Luminar.DAM.Core.Storages;
 using Luminar.DAM.Infrastructure.Common;
 using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar4.Core.Providers;
+using Luminar5.UI.Models.Search;
 using Moq;
 using StbImageWriteSharp;
 using Unity;
@@ -36,16 +38,29 @@ namespace Tests.LuminarDAMCore
 {
     /// <summary>
     /// A catalogue in a folder of its own, with its managers joined as the catalogue's container
-    /// joins them (the container itself needs the WPF dispatcher): its store, images, folders,
-    /// albums, shortcuts, imports, metadata and backups.
+    /// joins them (the container's own start needs the WPF dispatcher): its store, images, folders,
+    /// albums, shortcuts, imports, metadata, backups and, where asked, its smart search; the
+    /// container holds them and is the main container's current catalogue.
     /// </summary>
     internal sealed class CatalogueFixture : IDisposable
     {
         private readonly TaskManager _taskManager = new TaskManager();
 
-        private CatalogueFixture(string root)
+        private sealed class FixtureMain : MainContainer
+        {
+            public FixtureMain() : base(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>())
+            {
+            }
+
+            public void Open(LuminarContainer container) => Current = container;
+        }
+
+        private CatalogueFixture(string root, bool smartSearch)
         {
             Root = root;
+            Container = new LuminarContainer(Main, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+                null, null, null, null, null, null);
+            Events = new ContainerEventManager(Container);
             Paths = new L4PathsProvider(root);
             var mediator = new EventMediatorContainer();
             mediator.RegisterEventGroup(typeof(ImageModelEventsGroup), new ImageModelEventsGroup());
@@ -64,8 +79,14 @@ namespace Tests.LuminarDAMCore
             BlackList = new FilePathsModel(Paths);
             Backup = new BackupManager(DB, Paths, CatalogPaths, new FileSystem(), mediator);
             var pathManager = new PathManager(Storage, DB, null);
+            if (smartSearch)
+            {
+                settings.SmartSearchEnabled = true;
+                IOContainer.Instance.RegisterInstance<IDAMCommandMediatorContainer>(new DAMCommandMediatorContainer());
+                SmartSearch = new SmartSearchManager(settings, EventContainer.EventInstance.EventAggregator, Extensions, CatalogPaths, DB);
+            }
             Images = new ImagesManager(DB, Storage, Events, previewManager, null, pathManager, _taskManager, Operations, Backup, BlackList, CatalogPaths,
-                imageLoader, null, mediator, EventContainer.EventInstance.EventAggregator, null, null, null);
+                imageLoader, null, mediator, EventContainer.EventInstance.EventAggregator, null, SmartSearch, null);
             var videos = new VideoAttributesManager(Mock.Of<IVideoFilesHelper>(), DB, Images, new ExifLoader(), mediator, BlackList, null);
             Updating = new ImageUpdatingManager(DB, Images, videos, new ExifLoader(), mediator, null, BlackList);
             Import = new ImportManager(DB, Storage, new LuminarStorage(), Operations, previewManager, BlackList, Images, Backup, Paths, new ExifLoader(), imageLoader);
@@ -76,7 +97,29 @@ namespace Tests.LuminarDAMCore
                 new ImportForQuickEditsManager(Tutorials.Object), Mock.Of<ISmartFilterNameConverter>(), null, null, navigator, null, mediator, new RawJpgPairManager(), Updating,
                 Mock.Of<ILicenseChecker>(), EventContainer.EventInstance.EventAggregator, new GalleryManager(), null, null, videos, Mock.Of<IExtensionsManager>());
             Importer = new FolderImporter(Nodes, Images, Updating, fileSystemManager, Storage, _taskManager, null, null);
+            foreach (var (name, value) in new (string, object)[] { (nameof(LuminarContainer.DBManager), DB), (nameof(LuminarContainer.Storage), Storage),
+                         (nameof(LuminarContainer.ImagesManager), Images), (nameof(LuminarContainer.NodeManager), Nodes), (nameof(LuminarContainer.NodeNavigator), navigator),
+                         (nameof(LuminarContainer.ContainerEventManager), Events),
+                         (nameof(LuminarContainer.SmartSearchManager), SmartSearch), (nameof(LuminarContainer.LostEditsManger), new LostEditsManger(Main)) })
+            {
+                typeof(LuminarContainer).GetProperty(name).SetValue(Container, value);
+            }
+            ((FixtureMain)Main).Open(Container);
         }
+
+        /// <summary>
+        /// The main container, whose current catalogue this is.
+        /// </summary>
+        public MainContainer Main { get; } = new FixtureMain();
+
+        public LuminarContainer Container { get; }
+
+        /// <summary>
+        /// The extensions the smart search is offered: its own.
+        /// </summary>
+        public IExtensionsManager Extensions { get; } = Mock.Of<IExtensionsManager>(x => x.IsSmartSearchAvailable);
+
+        public SmartSearchManager SmartSearch { get; }
 
         public string Root { get; }
 
@@ -97,7 +140,7 @@ namespace Tests.LuminarDAMCore
 
         public DAMStorage Storage { get; } = new DAMStorage();
 
-        public ContainerEventManager Events { get; } = new ContainerEventManager(null);
+        public ContainerEventManager Events { get; }
 
         public FilePathsModel BlackList { get; }
 
@@ -116,9 +159,9 @@ namespace Tests.LuminarDAMCore
         /// <summary>
         /// Opens the catalogue in root (making it when there is none) and builds its tree.
         /// </summary>
-        public static async Task<CatalogueFixture> OpenAsync(string root, Action<CatalogueFixture> beforeTree = null)
+        public static async Task<CatalogueFixture> OpenAsync(string root, Action<CatalogueFixture> beforeTree = null, bool smartSearch = false)
         {
-            var fixture = new CatalogueFixture(root);
+            var fixture = new CatalogueFixture(root, smartSearch);
             beforeTree?.Invoke(fixture);
             var result = await fixture.DB.LoadCatalogAsync(fixture.CatalogPath, PreviewNameGenerator.GetPreviewDbFilePath(fixture.CatalogPath));
             if (result.IsCatalogOpened)
@@ -176,6 +219,7 @@ namespace Tests.LuminarDAMCore
 
         public void Dispose()
         {
+            SmartSearch?.Dispose();
             Updating.StopUpdate();
             _taskManager.Stop();
             DB.CloseDBContext();

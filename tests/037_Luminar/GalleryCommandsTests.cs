@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Extensions;
@@ -10,6 +12,7 @@ using Common.Infrastructure.Interfaces.Plugin;
 using Common.Infrastructure.Mediators;
 using Common.Web.Licensing;
 using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Documents;
 using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.EventArgs;
 using Luminar.DAM.Core.Interfaces;
@@ -134,13 +137,59 @@ namespace Tests.LuminarGallery
             await catalogue.CloseAsync();
         }
 
+        /// <summary>
+        /// The program's UI thread: what is posted or sent to it runs on it, one at a time, as the
+        /// dispatcher runs it.
+        /// </summary>
+        private sealed class UiThread : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+            private readonly Thread _thread;
+
+            public UiThread()
+            {
+                _thread = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (var action in _queue.GetConsumingEnumerable())
+                    {
+                        action();
+                    }
+                }) { IsBackground = true };
+                _thread.Start();
+            }
+
+            public bool IsCurrent => Thread.CurrentThread == _thread;
+
+            public override void Post(SendOrPostCallback callback, object state) => _queue.Add(() => callback(state));
+
+            public override void Send(SendOrPostCallback callback, object state)
+            {
+                if (IsCurrent)
+                {
+                    callback(state);
+                    return;
+                }
+                using var done = new ManualResetEventSlim();
+                _queue.Add(() => { callback(state); done.Set(); });
+                done.Wait();
+            }
+        }
+
         [Fact]
-        public async Task CopiedEdits_ArePastedOntoTwoImages_KeptInTheCatalogue_AndTheOpenImageIsReloaded()
+        public async Task CopiedEdits_ArePastedOntoTwoImages_KeptInTheCatalogue_AndTheOpenImageIsReloadedOnTheUiThread()
         {
             var (catalogue, images, main, gallery, commands) = await OpenAsync(_root);
+            var ui = new UiThread();
+            var reloadedOnUi = new TaskCompletionSource<bool>();
             var composers = new Mock<IImageComposerCreator>();
             composers.Setup(x => x.IsImageLoaded(images[1])).Returns(true);
-            var adjustments = new AdjustmentManager(main, gallery, composers.Object);
+            // The editor's composer is built as the program builds it: it hands its histogram to
+            // the UI thread and waits for it there.
+            composers.Setup(x => x.CreateImageComposer(images[1], It.IsAny<Luminar.DAM.Infrastructure.Interfaces.IDAMCatalogPathsProvider>(),
+                    It.IsAny<Common.Core.Interfaces.ICacheManager>(), It.IsAny<CancellationToken>(), true))
+                .Callback(() => ui.Send(_ => reloadedOnUi.TrySetResult(ui.IsCurrent), null));
+            var adjustments = new AdjustmentManager(main, gallery, composers.Object, new DAMLoader(main, composers.Object, gallery));
             var edited = await catalogue.DB.CreateImageStateAsync("edits.state", "{exposure:1}", "h1", Guid.NewGuid().ToString(), false, "7", "", 1, null);
             images[0].AddStates(edited.ToSingleItemList());
             images[0].SetCurrentState(new ImageStateArgs(edited, false, true));
@@ -150,8 +199,11 @@ namespace Tests.LuminarGallery
             commands.GalleryCommands.CopyAdjustment.Execute();
             gallery.AddImagesToMultiselectedCollection(images);
             Assert.True(commands.GalleryCommands.PasteAdjustment.CanExecute());
-            commands.GalleryCommands.PasteAdjustment.Execute();
+            var returned = new TaskCompletionSource();
+            ui.Post(_ => { commands.GalleryCommands.PasteAdjustment.Execute(); returned.SetResult(); }, null);
 
+            Assert.True(returned.Task.Wait(TimeSpan.FromSeconds(5)), "The paste holds the UI thread.");
+            Assert.True(await reloadedOnUi.Task.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.Same(edited, images[0].CurrentState);
             foreach (var image in images.Skip(1))
             {
@@ -160,9 +212,6 @@ namespace Tests.LuminarGallery
                 Assert.Equal(image.CurrentState.Guid, (await catalogue.DB.GetCurrentImageStateAsync(image)).Guid);
             }
             Assert.Equal("7", adjustments.MiplStateVersion);
-            // The image open in the editor is opened again with the pasted edits.
-            composers.Verify(x => x.CreateImageComposer(images[1], It.IsAny<Luminar.DAM.Infrastructure.Interfaces.IDAMCatalogPathsProvider>(), It.IsAny<Common.Core.Interfaces.ICacheManager>(),
-                It.IsAny<System.Threading.CancellationToken>(), true), Times.Once);
             await catalogue.CloseAsync();
         }
 

@@ -1,25 +1,24 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Common.Infrastructure.Interfaces.Plugin;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Web.Interfaces;
-using Common.Web.Licensing;
-using Luminar.DAM.Core.Containers;
-using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Core.Settings;
 using Luminar.DAM.Search.ViewModels;
-using MiplWrapper;
+using Luminar5.UI.Models.Search;
 using Moq;
 using Prism.Events;
 using Tests.LuminarDAMCore;
+using Unity;
 using Xunit;
 
 namespace Tests.LuminarUI
 {
     /// <summary>
-    /// The smart search box over a catalogue made in the test: the search's engine is not here, so
-    /// its answer is the test's own, and the extension is available only where the test says so.
+    /// The smart search box over a catalogue made in the test, whose smart search indexes the images
+    /// imported into it (the engine's stand-in knows an image by its file's and folder's names); the
+    /// search runs only where the extension is available.
     /// </summary>
     public class SearchTests : System.IDisposable
     {
@@ -27,31 +26,19 @@ namespace Tests.LuminarUI
 
         public void Dispose() => Directory.Delete(_root, true);
 
-        private sealed class Main : MainContainer
-        {
-            public Main(CatalogueFixture catalogue) : base(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>())
-            {
-                var container = new LuminarContainer(this, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
-                    null, null, null, null, null, null);
-                foreach (var (name, value) in new (string, object)[] { (nameof(LuminarContainer.NodeManager), catalogue.Nodes),
-                             (nameof(LuminarContainer.Storage), catalogue.Storage), (nameof(LuminarContainer.ContainerEventManager), catalogue.Events) })
-                {
-                    typeof(LuminarContainer).GetProperty(name).SetValue(container, value);
-                }
-                Current = container;
-            }
-        }
-
         [Fact]
-        public async Task ASearch_ShowsTheMatchingImagesInTheGallery_OnlyWhileTheExtensionIsAvailable()
+        public async Task ASearch_FindsAnImportedImageByItsName_InTheCataloguesIndex_AndShowsItInTheGallery()
         {
-            var catalogue = await CatalogueFixture.OpenAsync(_root);
-            var folder = catalogue.MakeFolder("Beach", "a.png", "b.png");
+            var catalogue = await CatalogueFixture.OpenAsync(_root, smartSearch: true);
+            catalogue.SmartSearch.StartSmartSearchInit();
+            var folder = catalogue.MakeFolder("Trip", "sea.png", "forest.png");
             await catalogue.Importer.AddSilentNewFolderAsync(folder, catalogue.Nodes.RootFolder);
-            var b = catalogue.Image(Path.Combine(folder, "b.png"));
-            var engine = Mock.Of<ISmartSearchModel>(x => x.Search("sea") == new List<MiplSearchableImage> { new MiplSearchableImage { Id = b.Guid } });
+            var sea = catalogue.Image(Path.Combine(folder, "sea.png"));
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.Storage.ImageCache.GetAll().All(x => x.SmartSearchIndexedVersion == catalogue.SmartSearch.SmartSearchVersion));
+            var aggregator = new EventAggregator();
             var extensions = new Mock<IExtensionsManager>();
-            var search = new SearchViewModel(new SearchManager(new Main(catalogue)), engine, extensions.Object, null, new EventAggregator()) { SearchText = "sea" };
+            var smartSearch = new SmartSearchModel(IOContainer.Instance.Resolve<IDAMSettings>(), aggregator, extensions.Object, catalogue.Main);
+            var search = new SearchViewModel(new SearchManager(catalogue.Main), smartSearch, extensions.Object, null, aggregator) { SearchText = "sea" };
             Assert.False(search.SearchCommand.CanExecute());
 
             extensions.Setup(x => x.IsSmartSearchAvailable).Returns(true);
@@ -59,7 +46,7 @@ namespace Tests.LuminarUI
             await search.SearchAsync();
 
             Assert.Equal("Search", catalogue.Nodes.CurrentNode.Title);
-            Assert.Equal(new[] { b }, catalogue.Nodes.CurrentNode.Images.ToArray());
+            Assert.Equal(new[] { sea }, catalogue.Nodes.CurrentNode.Images.ToArray());
             catalogue.Dispose();
         }
     }

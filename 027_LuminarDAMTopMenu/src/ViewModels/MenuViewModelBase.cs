@@ -28,6 +28,15 @@ namespace Luminar.DAM.TopMenu.ViewModels
         protected ILicenseChecker LicenseChecker { get; }
 
         /// <summary>
+        /// Every item asks again whether it can run; the view calls this when a menu opens, since
+        /// the shared commands (the gallery's selection, the catalogue's history) report no change.
+        /// </summary>
+        public virtual void RefreshCommands()
+        {
+            RaiseCommandsCanExecute();
+        }
+
+        /// <summary>
         /// Tells the menu's commands to ask again whether they can run.
         /// </summary>
         protected virtual void RaiseCommandsCanExecute()

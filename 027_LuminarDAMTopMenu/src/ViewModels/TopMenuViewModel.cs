@@ -156,12 +156,13 @@ namespace Luminar.DAM.TopMenu.ViewModels
         public DelegateCommand AboutCommand { get; }
 
         /// <summary>
-        /// Every item asks again whether it can run; the view calls this when a menu opens, since
-        /// the shared commands (the gallery's selection, the catalogue's history) report no change.
+        /// The file and account menus' items, which this menu shows, ask again too.
         /// </summary>
-        public void RefreshCommands()
+        public override void RefreshCommands()
         {
-            RaiseCommandsCanExecute();
+            base.RefreshCommands();
+            FileMenuViewModel.RefreshCommands();
+            AccountMenuViewModel.RefreshCommands();
         }
 
         protected override void RaiseCommandsCanExecute()

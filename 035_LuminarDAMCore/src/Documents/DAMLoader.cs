@@ -92,6 +92,14 @@ public class DAMLoader
         return model != null && model.States.Count > 0 && SetStatesAndReload(model, model.States.Take(1).ToList());
     }
 
+    /// <summary>
+    /// Opens the image again with its current state, after its edits were changed elsewhere.
+    /// </summary>
+    public void Reload(IDAMImageModel model)
+    {
+        Load(model, true);
+    }
+
     private bool SetStatesAndReload(IDAMImageModel model, List<IDBImageStateWrapper> states)
     {
         var currentIndex = states.Count - 1;

@@ -12,5 +12,10 @@ namespace Luminar.DAM.Core.Interfaces
         /// Takes the images, and their edits, out of the catalogue.
         /// </summary>
         void RemoveImages(List<IDAMImageModel> images);
+
+        /// <summary>
+        /// Takes every image of the Lost Edits shortcut out of the catalogue.
+        /// </summary>
+        void RemoveAllImages();
     }
 }

@@ -9,6 +9,7 @@ using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.CommandManagers;
 using DBCoreWinWrapper;
 using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Documents;
 using Luminar.DAM.Core.EventArgs;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces.Managers;
@@ -20,22 +21,26 @@ namespace Luminar.DAM.Core.Managers
     /// <summary>
     /// Copy, paste, sync and reset of the edits (the current history state) between the gallery's
     /// images, in the current catalogue; handles the gallery commands of the same names. A pasted
-    /// state is a new state of the target image, made current and written to the catalogue.
+    /// state is a new state of the target image, made current and written to the catalogue. The
+    /// commands return at once: what follows the catalogue's writes comes back to the caller's (the
+    /// UI) thread, where the loader that opens images opens the editor's image again.
     /// </summary>
     public class AdjustmentManager : IAdjustmentManager
     {
         private readonly MainContainer _mainContainer;
         private readonly GalleryManager _galleryManager;
         private readonly IImageComposerCreator _composerCreator;
+        private readonly DAMLoader _loader;
 
         private IDBImageStateWrapper _copiedState;
         private IDAMImageModel _copiedFrom;
 
-        public AdjustmentManager(MainContainer mainContainer, GalleryManager galleryManager, IImageComposerCreator composerCreator)
+        public AdjustmentManager(MainContainer mainContainer, GalleryManager galleryManager, IImageComposerCreator composerCreator, DAMLoader loader)
         {
             _mainContainer = mainContainer;
             _galleryManager = galleryManager;
             _composerCreator = composerCreator;
+            _loader = loader;
 
             GalleryCommandManager commands = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().GalleryCommands;
             commands.CopyAdjustment.ActionExecute = CopyAdjustmentFromSelectedImage;
@@ -74,7 +79,7 @@ namespace Luminar.DAM.Core.Managers
         {
             if (_copiedState != null)
             {
-                AddStatesToImagesAsync(GetTargets(_copiedFrom).ToDictionary(x => x, _ => _copiedState), token).Wait(token);
+                AddStatesToImagesAsync(GetTargets(_copiedFrom).ToDictionary(x => x, _ => _copiedState), token).DontAwaitLogError();
             }
         }
 
@@ -86,7 +91,7 @@ namespace Luminar.DAM.Core.Managers
             IDAMImageModel source = _galleryManager.CurrentSelectedModel;
             if (source?.CurrentState != null)
             {
-                AddStatesToImagesAsync(GetTargets(source).ToDictionary(x => x, _ => source.CurrentState), token).Wait(token);
+                AddStatesToImagesAsync(GetTargets(source).ToDictionary(x => x, _ => source.CurrentState), token).DontAwaitLogError();
             }
         }
 
@@ -103,10 +108,10 @@ namespace Luminar.DAM.Core.Managers
                 image.SetCurrentState(new ImageStateArgs(original, false, true));
                 if (original != null)
                 {
-                    await _mainContainer.Current.DBManager.SetImageStatesAsync(image, image.States, image.States.IndexOf(original)).ConfigureAwait(false);
+                    await _mainContainer.Current.DBManager.SetImageStatesAsync(image, image.States, image.States.IndexOf(original));
                 }
             }
-            await CurrentImageUpdateAsync(images).ConfigureAwait(false);
+            await CurrentImageUpdateAsync(images);
             Common.Infrastructure.Logics.EventContainer.EventInstance.EventAggregator.GetEvent<DAMEvents.AdjustmentReset>().Publish();
         }
 
@@ -119,8 +124,7 @@ namespace Luminar.DAM.Core.Managers
             IDAMImageModel open = images.FirstOrDefault(x => _composerCreator?.IsImageLoaded(x) == true);
             if (open != null)
             {
-                LuminarContainer catalogue = _mainContainer.Current;
-                _composerCreator.CreateImageComposer(open, catalogue.CatalogPathsProvider, catalogue.CacheManager, CancellationToken.None, true);
+                _loader.Reload(open);
                 CurrentImageStateUpdated?.Invoke();
             }
             return Task.CompletedTask;
@@ -136,13 +140,13 @@ namespace Luminar.DAM.Core.Managers
                 cancellationToken.ThrowIfCancellationRequested();
                 IDBImageStateWrapper source = pair.Value;
                 IDBImageStateWrapper state = await _mainContainer.Current.DBManager.CreateImageStateAsync(source.Name, source.Data, source.Hash, Guid.NewGuid().ToString(),
-                    false, source.StateVersion, source.CropInfo, source.ImageOrientation, null).ConfigureAwait(false);
+                    false, source.StateVersion, source.CropInfo, source.ImageOrientation, null);
                 IDAMImageModel image = pair.Key;
                 image.AddStates(state.ToSingleItemList());
                 image.SetCurrentState(new ImageStateArgs(state, false, true));
-                await _mainContainer.Current.DBManager.SetImageStatesAsync(image, image.States, image.States.Count - 1).ConfigureAwait(false);
+                await _mainContainer.Current.DBManager.SetImageStatesAsync(image, image.States, image.States.Count - 1);
             }
-            await CurrentImageUpdateAsync(imagesStates.Keys.ToList()).ConfigureAwait(false);
+            await CurrentImageUpdateAsync(imagesStates.Keys.ToList());
         }
 
         /// <summary>

@@ -48,6 +48,7 @@ namespace Luminar.DAM.Core.Managers
         private readonly ImageModelEventsGroup _imageModelEvents;
         private readonly IWindowBackgroundChanger _windowBackgroundChanger;
         private readonly IPreviewLoader _previewLoader;
+        private readonly ISmartSearchManager _smartSearchManager;
         private int _importIndex;
 
         public ImagesManager(IDBManager dbManager, DAMStorage storage, ContainerEventManager containerEventManager, IPreviewManager previewManager,
@@ -67,6 +68,7 @@ namespace Luminar.DAM.Core.Managers
             _imageModelEvents = mediatorContainer?.GetEvents<ImageModelEventsGroup>();
             _windowBackgroundChanger = windowBackgroundChanger;
             _previewLoader = previewLoader;
+            _smartSearchManager = smartSearchManager;
         }
 
         /// <summary>
@@ -245,6 +247,7 @@ namespace Luminar.DAM.Core.Managers
             if (added.Count > 0)
             {
                 _imageModelEvents?.NewImagesAdded.Push(added);
+                _smartSearchManager?.AddImages(added);
                 _containerEventManager?.RaiseImportIndexIncremented(_importIndex);
             }
         }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
 using Common.Infrastructure.Common.Extensions;
 using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Enums;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Models;
 
@@ -21,6 +23,13 @@ namespace Luminar.DAM.Core.Managers
         public void RemoveImages(List<IDAMImageModel> images)
         {
             _mainContainer.CurrentNodeContainer?.ImagesManager.RemoveImagesFromCatalogImmediately(images).DontAwaitLogError();
+        }
+
+        public void RemoveAllImages()
+        {
+            LuminarContainer catalogue = _mainContainer.CurrentNodeContainer;
+            List<IDAMImageModel> images = catalogue?.NodeManager.GetSmartFilterModel(DefaultSmartFiltersEnum.LostEdits).Images.ToList();
+            catalogue?.ImagesManager.RemoveImagesFromCatalogImmediately(images).DontAwaitLogError();
         }
     }
 }

@@ -126,7 +126,7 @@ namespace Luminar.DAM.Core.Managers
         public async Task InitNodesAsync(bool isCloud)
         {
             CancellationToken token = _loadFoldersTokenSource.Token;
-            CreateSmartFilters(isCloud);
+            CreateSmartFilters();
             Dictionary<long, FolderNodeModel> folders = CreateFolders();
             RootNodesInitialized?.Invoke();
 
@@ -171,7 +171,7 @@ namespace Luminar.DAM.Core.Managers
             _loadFoldersTokenSource = new CancellationTokenSource();
         }
 
-        private void CreateSmartFilters(bool isCloud)
+        private void CreateSmartFilters()
         {
             AddSmartFilter(DefaultSmartFiltersEnum.AllPhotos, "All Photos");
             AddSmartFilter(DefaultSmartFiltersEnum.Picked, "Favorites");
@@ -181,10 +181,9 @@ namespace Luminar.DAM.Core.Managers
             AddSmartFilter(DefaultSmartFiltersEnum.LostEdits, "Lost Edits");
             AddSmartFilter(DefaultSmartFiltersEnum.Trash, "Trash");
             AddSmartFilter(DefaultSmartFiltersEnum.Tutorial, "Tutorial");
-            if (isCloud)
-            {
-                AddSmartFilter(DefaultSmartFiltersEnum.LuminarMobile, "Luminar Mobile");
-            }
+            // The local tree's phone node takes no images: the library shows the cloud catalogue's
+            // node in its place.
+            AddSmartFilter(DefaultSmartFiltersEnum.LuminarMobile, "Luminar Mobile");
         }
 
         private void AddSmartFilter(DefaultSmartFiltersEnum type, string name)

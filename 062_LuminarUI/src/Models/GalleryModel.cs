@@ -199,6 +199,14 @@ public class GalleryModel : IDisposable
         return _mainContainer.Current?.ImagesManager.EmptyTrashAsync() ?? Task.CompletedTask;
     }
 
+    /// <summary>
+    /// Takes every image of the Lost Edits shortcut out of the open catalogue.
+    /// </summary>
+    public void EmptyLostEdits()
+    {
+        _mainContainer.Current?.LostEditsManger.RemoveAllImages();
+    }
+
     public void SetRawPairFilterOption(RawJpgPairDisplayOptions rawJpgPairDisplayOption,
         GalleryImagesCollection galleryImages)
     {

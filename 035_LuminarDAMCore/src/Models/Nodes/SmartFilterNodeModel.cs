@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using DBCoreWinWrapper;
 using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Managers;
@@ -28,6 +30,15 @@ namespace Luminar.DAM.Core.Models.Nodes
         protected override bool CanAddImage(IDAMImageModel imageModel)
         {
             return IsTrash ? imageModel != null && !imageModel.IsRemoved && imageModel.IsTrashed : base.CanAddImage(imageModel);
+        }
+
+        /// <summary>
+        /// Images dropped on the trash are moved to the trash, as its command moves them; a drop on
+        /// another shortcut does nothing.
+        /// </summary>
+        public override Task BindImagesToNodeAsync(List<IDAMImageModel> images)
+        {
+            return IsTrash ? ContainerEventManager.LuminarContainer.ImagesManager.SetImagesTrashedAttribute(images, true, true) : Task.CompletedTask;
         }
     }
 }

@@ -214,8 +214,7 @@ public class SmartSearchWrapper
     {
         List<MiplSearchableImage> results = [];
         Stopwatch stopwatchSearch = new Stopwatch();
-        // _performanceLogger is created only in Init or StartIndexationPerformanceLog, so it must
-        // exist before Search is called.
+        _performanceLogger ??= LoggersFactory.CreatePerformanceLogger();
         _performanceLogger.WriteLogStart("Search", false);
         WaitForInit();
         if (IsInit)

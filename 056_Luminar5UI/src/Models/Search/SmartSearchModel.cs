@@ -300,9 +300,12 @@ namespace Luminar5.UI.Models.Search
             });
         }
 
+        /// <summary>
+        /// Searches the index that the current catalogue builds (its smart search manager).
+        /// </summary>
         public List<MiplSearchableImage> Search(string prompt)
         {
-            return _smartSearch.Search(prompt);
+            return _mainContainer.Current?.SmartSearchManager?.Search(prompt) ?? new List<MiplSearchableImage>();
         }
 
         private void OnNewImageAdded()

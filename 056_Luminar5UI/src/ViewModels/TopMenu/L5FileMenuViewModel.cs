@@ -98,6 +98,7 @@ namespace Luminar5.UI.ViewModels.TopMenu
         {
             _purchasedTemplatesLoader = purchasedTemplatesLoader;
             _licenseChecker = licenseChecker;
+            CreateNewAlbumHeader = defaultAlbumButtonHeader;
             // The handler is attached here and never detached in this class, so the checker keeps
             // this view model alive.
             _licenseChecker.IsLiteVersionChanged += OnIsLiteVersionChanged;

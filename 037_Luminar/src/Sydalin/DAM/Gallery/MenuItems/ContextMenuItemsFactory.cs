@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Managers;
 using Common.Infrastructure.MenuItems;
 using Luminar.DAM.Core.Enums;
@@ -15,13 +16,13 @@ namespace Luminar.DAM.Gallery.MenuItems
 {
     /// <summary>
     /// Builds the right-click menu for the selected image, choosing items by the kind of the
-    /// current catalog node.
+    /// current catalog node (of the catalogue open when the menu is asked for).
     /// </summary>
     public class ContextMenuItemsFactory : IContextMenuItemsFactory
     {
         #region Private fields
 
-        private readonly INodeManager _nodeManager;
+        private readonly MainContainer _mainContainer;
         private readonly GalleryManager _galleryManager;
         private readonly IImageMenuItemsProvider _menuProvider;
 
@@ -29,9 +30,9 @@ namespace Luminar.DAM.Gallery.MenuItems
 
         #region Constructor
 
-        public ContextMenuItemsFactory(INodeManager nodeManager, GalleryManager galleryManager, IImageMenuItemsProvider menuProvider)
+        public ContextMenuItemsFactory(MainContainer mainContainer, GalleryManager galleryManager, IImageMenuItemsProvider menuProvider)
         {
-            _nodeManager = nodeManager.OrThrowIfNull(nameof(nodeManager));
+            _mainContainer = mainContainer.OrThrowIfNull(nameof(mainContainer));
             _galleryManager = galleryManager.OrThrowIfNull(nameof(galleryManager));
             _menuProvider = menuProvider.OrThrowIfNull(nameof(menuProvider));
         }
@@ -42,7 +43,7 @@ namespace Luminar.DAM.Gallery.MenuItems
 
         public List<ICommonMenuItem> GetContextMenuItems()
         {
-            var node = _nodeManager.CurrentNode;
+            var node = _mainContainer.Current?.NodeManager?.CurrentNode;
 
             var result = new List<ICommonMenuItem>();
 

@@ -484,9 +484,12 @@ namespace Luminar.DAM.Gallery.ViewModels
             _model.EmptyTrashAsync().DontAwaitLogError();
         }
 
+        /// <summary>
+        /// Empties the whole Lost Edits list, as Empty Trash empties the trash.
+        /// </summary>
         private void EmptyLostEditsExecute()
         {
-            CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>().AttributesCommands.DeleteFromLostEdits.Execute();
+            _model.EmptyLostEdits();
         }
 
         private void UnsubscribeNodeEvents(CatalogNodeModel nodeModel)

@@ -350,9 +350,11 @@ namespace Common.Infrastructure.Enums
         BrushMask,
         BrushMasking,
         CloneMask,
-        CloneStamp,
-        CloneStampInstrument,
-        CloneStampTool,
+        // The clone and stamp tool's panel, the S key and the factory's clone view name one
+        // module: the clone view's. Its brush's control keeps its own number.
+        CloneStamp = Clone,
+        CloneStampInstrument = Clone,
+        CloneStampTool = CloneMask + 3,
         ColorMixerView,
         ConnectingToImageEditorView,
         ConnectingToSiblingEditorView,

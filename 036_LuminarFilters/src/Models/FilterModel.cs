@@ -32,7 +32,9 @@ namespace Luminar.Filters.Models
     /// The model of one tool of the tools panel. It holds the tool's filter (its effects' values)
     /// and an effect model for each effect; a control's move is sent to the current edit as a
     /// preview, its release is stored in the edit with one history step. Expanding the tool reads
-    /// the values of the edit the tool works on, collapsing finishes that edit.
+    /// the values of the edit the tool works on, collapsing finishes that edit and lets go of it,
+    /// so the next tool opened makes its own. The tool's hooks see the values as they come:
+    /// SetDTO once the edit's values are read, UpdateEffect for each value stored or reset.
     /// </summary>
     public class FilterModel : BaseInstrumentModel, IFilterModel
     {
@@ -305,7 +307,7 @@ namespace Luminar.Filters.Models
         }
 
         /// <summary>
-        /// The mask is hidden and the edit the tool worked on is finished.
+        /// The mask is hidden and the edit the tool worked on is finished and let go.
         /// </summary>
         public virtual void StartCollapse()
         {
@@ -317,6 +319,7 @@ namespace Luminar.Filters.Models
             }
 
             _editsManager.FinishCurrentEdit();
+            _editsManager.CleanCurrentEdit();
         }
 
         public virtual void OnFinishedCollapse()
@@ -348,7 +351,7 @@ namespace Luminar.Filters.Models
                 }
             }
 
-            RaiseFilterUpdated();
+            SetDTO(_filter);
         }
 
         public override void OnEditUpdated()
@@ -427,9 +430,9 @@ namespace Luminar.Filters.Models
 
             _editsManager.SetEffectParameters(GetToolDescription(), parameters, oldParameters, false);
             ChangeFilterState();
-            RaiseFilterUpdated();
             foreach (var effect in effects.Keys)
             {
+                UpdateEffect(effect);
                 RaiseUserChange(effect.ParamName);
             }
         }
@@ -698,7 +701,7 @@ namespace Luminar.Filters.Models
         {
             effect.ChangeState();
             ChangeFilterState();
-            RaiseFilterUpdated();
+            UpdateEffect(effect);
         }
 
         private void ChangeFilterState()
@@ -711,6 +714,7 @@ namespace Luminar.Filters.Models
             foreach (var effect in _effects)
             {
                 effect.Reset();
+                UpdateEffect(effect.EffectData);
             }
         }
 

@@ -20,9 +20,9 @@ using Luminar.Filters.Models;
 namespace Luminar.Filters.ViewModels.Filters
 {
     /// <summary>
-    /// Dodge-and-burn panel. While it is expanded, a nonzero Amount switches the filter-masking
-    /// view to this filter's mask mode. Leaving the view, changing tab or loading a document
-    /// collapses it.
+    /// Dodge-and-burn panel. Expanding it enters the filter-masking module, where a nonzero Amount
+    /// opens this filter's mask mode, its brush over the image; collapsing it leaves that brush
+    /// for the editor. Leaving the view, changing tab or loading a document collapses it.
     /// </summary>
     public class DodgeAndBurnFilterViewModel : FilterViewModel
     {
@@ -75,6 +75,7 @@ namespace Luminar.Filters.ViewModels.Filters
         protected override void ExpandFinished()
         {
             base.ExpandFinished();
+            NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.FilterMasking);
             EnableMasking();
             _documentStateReporter.NewLoadStarted += OnDocumentLoadStarted;
             _rightPanelStateReporter.CurrentViewChanged += OnCurrentViewChanged;
@@ -83,7 +84,7 @@ namespace Luminar.Filters.ViewModels.Filters
             _amountEffect.ValueChanged += OnEffectValueChanged;
         }
 
-        protected override Task FinishCollapseAsync()
+        protected override async Task FinishCollapseAsync()
         {
             // Each handler removed here was added in ExpandFinished. If one is left subscribed, a
             // collapsed panel would keep navigating to its mask mode.
@@ -93,7 +94,12 @@ namespace Luminar.Filters.ViewModels.Filters
             _model.FilterUpdated -= OnFilterUpdated;
             _amountEffect.ValueChanged -= OnEffectValueChanged;
 
-            return base.FinishCollapseAsync();
+            if (NavigationManager.IsCurrentModule(MaskMode))
+            {
+                await NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Develop);
+            }
+
+            await base.FinishCollapseAsync();
         }
 
         protected override void EnableMasking()

@@ -90,10 +90,16 @@ namespace MiplWrapper
 
         public override ImgMetadata GetMetadata(string layerId) => default;
 
+        /// <summary>
+        /// Starts a merge of two layers or more; the engine asks for its finish once the call has
+        /// returned (MergeLayerFinishRequested).
+        /// </summary>
         public override bool MergeLayers(List<string> layerIds)
         {
             _layersToMerge = layerIds?.Where(id => Find(id) != null).ToList();
-            return _layersToMerge?.Count > 1;
+            if (!(_layersToMerge?.Count > 1)) return false;
+            Answer(RaiseMergeLayerFinished);
+            return true;
         }
 
         /// <summary>
@@ -105,7 +111,6 @@ namespace MiplWrapper
             MiplLayer kept = _layers.First(layer => _layersToMerge.Contains(layer.Id));
             _layers.RemoveAll(layer => layer != kept && _layersToMerge.Contains(layer.Id));
             _layersToMerge = null;
-            RaiseMergeLayerFinished();
             return kept.Id;
         }
 

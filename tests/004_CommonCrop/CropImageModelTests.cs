@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Common.Core.Controllers;
 using Common.Core.DataModels;
 using Common.Core.Managers.Layers;
+using Common.Core.Models.History;
 using Common.Crop.Models;
 using Common.ImageProcessing.Factories;
 using Common.ImageProcessing.Primitives;
@@ -15,6 +16,7 @@ using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Logics;
 using Luminar5.Core.Extensions;
 using Moq;
+using Prism.Events;
 using Tests.LuminarDAMCore;
 using Unity;
 using Xunit;
@@ -68,10 +70,11 @@ namespace Tests.CommonCrop
 
         /// <summary>
         /// This version hands the crop view no document: the crop made on it is set on the
-        /// composer's image (here the stand-in engine's, through the composer's crop members).
+        /// composer's image (here the stand-in engine's, through the composer's crop members), as a
+        /// step of the image's history that undo (Ctrl+Z) takes back.
         /// </summary>
         [Fact]
-        public async Task WithoutADocument_TheCropMadeBecomesTheComposersCrop()
+        public async Task WithoutADocument_TheCropMadeBecomesTheComposersCrop_AsAStepUndoTakesBack()
         {
             var root = Directory.CreateTempSubdirectory("crop-tests").FullName;
             var image = Path.Combine(root, "photo.png");
@@ -95,9 +98,16 @@ namespace Tests.CommonCrop
             var crop = engine.GetCropDescription();
             Assert.Equal((new IntSize(20, 10), new IntPoint(15, 10), new IntPoint(5, 5), 3d), (crop.CropSize, crop.CropCenter, crop.CropLocation, crop.CropAngle));
             Assert.True(model.IsCropChanged());
+
+            await model.ImageOperations.Undo();
+            Assert.Equal((new IntSize(40, 30), 0d), (engine.GetCropDescription().CropSize, engine.GetCropDescription().CropAngle));
+            Assert.False(model.IsCropChanged());
             Directory.Delete(root, true);
         }
 
-        private static CropImageModel NewModel() => new CropImageModel(new UIController(), new LayersManager(null, null, null, null));
+        private static CropImageModel NewModel() => new CropImageModel(new UIController(), new LayersManager(null, null, null, null))
+        {
+            ImageOperations = new ImageOperationManager(new EventAggregator())
+        };
     }
 }

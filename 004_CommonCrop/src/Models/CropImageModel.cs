@@ -2,6 +2,7 @@ using Common.Core;
 using Common.Core.DataModels;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Instruments;
+using Common.Core.Models.History;
 using Common.Core.Models.Instruments.Settings;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
@@ -112,6 +113,13 @@ namespace Common.Crop.Models
         /// </summary>
         [Dependency]
         public IDescriptionInfoProvider DescriptionInfoProvider { get; set; }
+
+        /// <summary>
+        /// The edited image's history, in which a crop set on the composer is one step; the
+        /// container sets it on the crop panels' model.
+        /// </summary>
+        [Dependency]
+        public IImageOperationManager ImageOperations { get; set; }
 
         public FilterType FilterType => FilterType.Crop;
 
@@ -325,11 +333,21 @@ namespace Common.Crop.Models
             return crop != null && !crop.IsDefault() && crop.IsCropAdjustmentChanged(composer.GetImageSize());
         }
 
+        /// <summary>
+        /// The crop is set on the image as one step of its history, which undo takes back.
+        /// </summary>
         private void SetImageCrop(IImageComposer composer, ImageCropAdjustment crop)
         {
-            composer.SetCropDescription(crop);
+            var before = composer.GetFinalCropDescription();
+            Task SetCrop(Common.ImageProcessing.Primitives.ICropAdjustment value)
+            {
+                composer.SetCropDescription(value);
+                UpdateIsCropChanged?.Invoke();
+                return Task.CompletedTask;
+            }
+
+            ImageOperations.RecordAction(() => SetCrop(crop), () => SetCrop(before));
             CropChanged?.Invoke(crop);
-            UpdateIsCropChanged?.Invoke();
         }
 
         /// <summary>

@@ -472,6 +472,16 @@ namespace Common.Crop.ViewModels
 			set => _model.ImageComposerStorage = value;
 		}
 
+		/// <summary>
+		/// The edited image's history, handed to the view's own crop model.
+		/// </summary>
+		[Dependency]
+		public Core.Models.History.IImageOperationManager ImageOperations
+		{
+			get => _model.ImageOperations;
+			set => _model.ImageOperations = value;
+		}
+
 		public void InitDefaultSettings()
 		{
 			_model.InitDefaultSettings();

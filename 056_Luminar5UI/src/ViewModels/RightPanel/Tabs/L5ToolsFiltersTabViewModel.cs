@@ -84,6 +84,12 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 
 	public InstrumentViewModel CropFilter => _cropFilter ?? (_cropFilter = GetCropFilter());
 
+	/// <summary>
+	/// The crop tool's view while it stands in the group of no name (not a favourite); the tools
+	/// page shows it above the layer tool.
+	/// </summary>
+	public IFilterView CropFilterView => GetOrCreateFirstGroupFilterModel().Filters.FirstOrDefault(view => view.Data.FilterType == FilterType.Crop);
+
 	public L5ToolsFiltersTabViewModel(IHistogramManager histogramManager, IFiltersDTOFactory filtersDTOFactory, IFiltersFactory filtersFactory, IFilterViewFactory filterViewFactory, IFilterIconsColorProvider filterIconsColorProvider, IToolsFiltersTabStateReporter toolsFiltersTabStateReporter, IRightPanelStateReporter rightPanelStateReporter, IInstrumentCollapser instrumentCollapser, IImageComposerStorage composerStorage, List<IExtendedGroupInfo> buttonInfoItems, ICommonSettings commonSettings, IFiltersAvailabilityProvider filtersAvailabilityProvider, IDispatcher dispatcher, IEventAggregator eventAggregator, ILicenseChecker licenseChecker, IDescriptionInfoProvider descriptionInfoProvider, string name)
 		: base(histogramManager, composerStorage, dispatcher, rightPanelStateReporter, commonSettings, toolsFiltersTabStateReporter, eventAggregator, name)
 	{
@@ -366,9 +372,8 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 					list.Add(((FilterInfo)item).Identifier);
 				}
 			}
-			// Key is Hint, while RemoveFromFavoritesAsync looks it up by GroupIdentifier and
-			// matches groups by TypeName; these must hold the same string for a tool to return
-			// home.
+			// Key is Hint, the group's TypeName: a removed favourite goes home to the group whose
+			// list holds it.
 			_originalList.Add(buttonInfoItem.Hint, list);
 		}
 	}
@@ -393,7 +398,7 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 		{
 			_favoriteGroup = GetFavoriteGroup();
 		}
-		foreach (FiltersGroupViewModel filterGroup in base.FilterGroups)
+		foreach (FiltersGroupViewModel filterGroup in GetAllGroups())
 		{
 			IFilterView filterView = filterGroup.Filters.FirstOrDefault((IFilterView x) => x.Data.FilterType == filterType);
 			if (filterView != null)
@@ -414,8 +419,11 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 		IFilterView filter = _favoriteGroup.Filters.FirstOrDefault((IFilterView x) => x.Data.FilterType == filterType);
 		if (filter != null)
 		{
-			FiltersGroupViewModel filtersGroupViewModel = base.FilterGroups.FirstOrDefault((FiltersGroupViewModel x) => x.TypeName == filter.Data.GroupIdentifier);
-			if (filtersGroupViewModel != null && _originalList.TryGetValue(filter.Data.GroupIdentifier, out var value))
+			// The tool goes home to the group whose layout lists it (its view in the favourites
+			// group names that group as its own).
+			List<FilterType> value = _originalList.Values.FirstOrDefault(list => list.Contains(filterType));
+			FiltersGroupViewModel filtersGroupViewModel = GetAllGroups().FirstOrDefault((FiltersGroupViewModel x) => _originalList.TryGetValue(x.TypeName, out var list) && list == value);
+			if (filtersGroupViewModel != null)
 			{
 				// Original index of the tool in its home group, for example 3. The search starts
 				// from the tool just before it, 2, and if the tool is first, from -1.
@@ -444,8 +452,14 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 			// Moves the filter's init data along with the view. A null source passes null on.
 			destination.AddFilterDataToInitList(source?.RemoveFilterDataFromInitList(oldFilterView.Data.FilterType), newPosition);
 			_filtersFactory.ReplaceFilterView(newFilterView);
+			RaisePropertyChanged(nameof(CropFilterView));
 		}
 	}
+
+	/// <summary>
+	/// The tab's groups and the group of no name, which the tools page shows above them.
+	/// </summary>
+	private IEnumerable<FiltersGroupViewModel> GetAllGroups() => base.FilterGroups.Append(GetOrCreateFirstGroupFilterModel());
 
 	/// <summary>
 	/// Walks back through the original order until it finds a predecessor still in the group, and
@@ -484,7 +498,7 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 
 	private void UnsubscribeFavorites()
 	{
-		foreach (FiltersGroupViewModel filterGroup in base.FilterGroups)
+		foreach (FiltersGroupViewModel filterGroup in GetAllGroups())
 		{
 			foreach (IFilterView filter in filterGroup.Filters)
 			{
@@ -516,7 +530,7 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 	private void SubscribeFavorites()
 	{
 		IReadOnlyList<string> favoriteTools = _commonSettings.GetFavoriteTools();
-		foreach (FiltersGroupViewModel filterGroup in base.FilterGroups)
+		foreach (FiltersGroupViewModel filterGroup in GetAllGroups())
 		{
 			foreach (IFilterView filter in filterGroup.Filters)
 			{

@@ -103,15 +103,17 @@ namespace MiplWrapper
         }
 
         /// <summary>
-        /// The layers to merge become the lowest of them, which keeps its edits.
+        /// The merge is a new layer over the highest of the merged ones, which stay (the image
+        /// composer undoes a merge by removing it): the top one's image, as nothing is rendered.
         /// </summary>
         public override string FinalizeMergeLayers()
         {
             if (!(_layersToMerge?.Count > 1)) return null;
-            MiplLayer kept = _layers.First(layer => _layersToMerge.Contains(layer.Id));
-            _layers.RemoveAll(layer => layer != kept && _layersToMerge.Contains(layer.Id));
+            int top = _layers.FindLastIndex(layer => _layersToMerge.Contains(layer.Id));
+            var merged = new MiplLayer(this, _layers[top].ImagePath, _layers[top].Size, 1, null, ScaleMode.Center);
+            _layers.Insert(top + 1, merged);
             _layersToMerge = null;
-            return kept.Id;
+            return merged.Id;
         }
 
         public override void BeginEditLayerProperties(string layerId) => _mode = "LayerProperties";

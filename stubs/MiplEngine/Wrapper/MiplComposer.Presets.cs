@@ -1,7 +1,8 @@
 // Stand-in for the engine wrapper's preset writer (part of the image engine's wrapper, not rebuilt):
 // it writes the edits the composer keeps as a preset file, in its own folder under the folder it is
-// given, and reports the preset written.
+// given, and reports the preset written; of a preset applied it keeps the uuid its file names.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -15,6 +16,24 @@ namespace MiplWrapper
         // The names under which the program reads a template: a folder "<uuid>.lmpt" holding "preset.lmp".
         private const string TemplateFolderExtension = ".lmpt";
         private const string PresetFileName = "preset.lmp";
+
+        // The uuid of each preset applied, read from its file, which the preset info gives back
+        // with the preset of the state restored.
+        private readonly Dictionary<PresetSettings, string> _presetUuids = new();
+
+        private void KeepPresetUuid(PresetSettings settings)
+        {
+            if (!File.Exists(settings.Path))
+            {
+                return;
+            }
+
+            using JsonDocument preset = JsonDocument.Parse(File.ReadAllText(settings.Path));
+            if (preset.RootElement.TryGetProperty("uuid", out JsonElement uuid))
+            {
+                _presetUuids[settings] = uuid.GetString();
+            }
+        }
 
         /// <summary>
         /// Writes the preset (its name and uuid, and each layer's edits with their effect values) and

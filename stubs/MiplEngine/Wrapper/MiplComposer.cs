@@ -177,11 +177,12 @@ namespace MiplWrapper
         {
             RaisePresetApplyingStatusChanged((int)ProcessingStatusEnum.Start);
             _preset = settings;
+            KeepPresetUuid(settings);
             RaisePresetApplyingStatusChanged((int)ProcessingStatusEnum.Finish);
         }
 
         public override PresetInfo GetPresetInfo() =>
-            _preset == null ? default : new PresetInfo(Path.GetFileNameWithoutExtension(_preset.Path), null, _preset.DirectoryName, _preset.Amount);
+            _preset == null ? default : new PresetInfo(Path.GetFileNameWithoutExtension(_preset.Path), _presetUuids.GetValueOrDefault(_preset), _preset.DirectoryName, _preset.Amount);
 
         public override bool HasOnlyPresetChanges() => _preset != null && _layers.All(layer => layer.GetEdits().Count == 0);
         public override IReadOnlyCollection<ExtendedLayerInfo> GetLayersInfo() => _layers.Select((layer, index) =>

@@ -1,7 +1,7 @@
 // Stand-in for the engine's panorama stitching (part of the image engine, not rebuilt): it finds
 // no overlaps and warps nothing. The photos, scaled to the lowest one's height, are set side by
-// side in the order given; a crop cuts the result. Projection, shift and rotation are kept and
-// change nothing.
+// side in the order given; a crop cuts the result, and a render request is answered with the
+// whole of it as the underlay. Projection, shift and rotation are kept and change nothing.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -151,7 +151,20 @@ namespace MiplWrapper
         public override IntSize GetCanvasSize() =>
             _stitching.Status == TaskStatus.RanToCompletion ? new IntSize(_stitching.Result.Width, _stitching.Result.Height) : IntSize.Empty;
 
-        public override void SetContext(ImageContext imageContext) { }
+        /// <summary>
+        /// The render request: once the panorama is stitched, it is answered after the call has
+        /// returned with the whole panorama, fitted into the context's size, as the underlay.
+        /// </summary>
+        public override void SetContext(ImageContext imageContext)
+        {
+            if (_stitching.Status == TaskStatus.RanToCompletion)
+            {
+                var image = _stitching.Result;
+                Task.Run(() => RaiseUnderlayDataChanged(new CreatedImageInfo(Fit(image, imageContext.Size)),
+                    new IntRect(0, 0, image.Width, image.Height)));
+            }
+        }
+
         public override void SetColorProfile(string profile) { }
         public override void ResetAlignmentAdjustments() { _shift = default; _rotation = 0; }
         public override void StartSetup() { }

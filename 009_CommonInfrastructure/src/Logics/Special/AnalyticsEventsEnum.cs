@@ -286,6 +286,7 @@ namespace Common.Infrastructure.Logics.Special
         VisitMarketplaceShop_from_Templates_Panel = 5610,
         Tutorial_MyCollection_RestorePresetsFromInstallationDirectory = 5611,
         Button_Exec_RightTemplatesBuyTemplatesSelected = 5612,
+        MyCollection = 5614,
         Global_ShowContextualMenu = 640,
         Menu_AddFolderAsNavigator = 641,
         Global_ImagesSorted = 642,

@@ -2,10 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Luminar.Filters.Tabs.Buttons;
 using Luminar5.Core.Templates;
+using Luminar5.Core.Templates.PurchasedTemplates;
 using Luminar5.UI.ViewModels.RightPanel.Templates;
 using Luminar5.UI.ViewModels.RightPanel.Templates.Buttons;
 using Luminar5.UI.ViewModels.RightPanel.Templates.Factories;
 using Luminar5.UI.ViewModels.RightPanel.Templates.Interfaces;
+using Luminar5.UI.ViewModels.RightPanel.Templates.Navigation;
+using Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections;
 using Luminar5.UI.RightPanel.Templates.Interfaces;
 
 namespace Luminar5.UI.RightPanel.Templates
@@ -18,22 +21,29 @@ namespace Luminar5.UI.RightPanel.Templates
     {
         private readonly ITemplatesViewModelsFactory _viewModelsFactory;
         private readonly ITemplatesManager _templatesManager;
+        private readonly ITemplatesTabNavigator _tabNavigator;
+        private readonly IPurchasedTemplatesLoader _purchasedTemplatesLoader;
 
         public TemplatesButtonsFactory(ITemplatesViewModelsFactory viewModelsFactory,
-                                       ITemplatesManager templatesManager)
+                                       ITemplatesManager templatesManager,
+                                       ITemplatesTabNavigator tabNavigator,
+                                       IPurchasedTemplatesLoader purchasedTemplatesLoader)
         {
             _viewModelsFactory = viewModelsFactory;
             _templatesManager = templatesManager;
+            _tabNavigator = tabNavigator;
+            _purchasedTemplatesLoader = purchasedTemplatesLoader;
         }
 
         /// <summary>
-        /// Always returns a list holding exactly one button, the templates tab.
+        /// Returns the templates tab, the default one, and the user collections' tab.
         /// </summary>
         public List<ITabButton<ITemplatesTabViewModel>> CrateTabButtons()
         {
             return new List<ITabButton<ITemplatesTabViewModel>>
                    {
-                       CreateTemplatesButton()
+                       CreateTemplatesButton(),
+                       new UserCollectionTabButtonViewModel(new UserCollectionTabViewModel(_viewModelsFactory, _tabNavigator, _purchasedTemplatesLoader))
                    };
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Common.Core.Interfaces;
+using Common.Core.Models.History;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.Navigation;
@@ -191,7 +192,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
         /// The enable model and the image settings model are created here and owned by this
         /// instance. The command managers come from the shared mediator container.
         /// </summary>
-        public ImageSettingsViewModel(IEventAggregator eventAggregator, IRenderManager renderManager, ISettingsButtonsStateManager settingsButtonsStateManager, INavigationManager navigationManager, IPluginHelper pluginHelper, ILicenseChecker licenseChecker, IImageComposerStorage imageComposerStorage, MainContainer mainContainer, ITemplatesCreator templatesCreator, IDispatcher dispatcher)
+        public ImageSettingsViewModel(IEventAggregator eventAggregator, IRenderManager renderManager, ISettingsButtonsStateManager settingsButtonsStateManager, INavigationManager navigationManager, IPluginHelper pluginHelper, ILicenseChecker licenseChecker, IImageComposerStorage imageComposerStorage, MainContainer mainContainer, ITemplatesCreator templatesCreator, IDispatcher dispatcher, IImageOperationManager imageOperationManager)
         {
             _mainContainer = mainContainer;
             _eventAggregator = eventAggregator;
@@ -208,6 +209,9 @@ namespace Luminar.UI.ViewModels.BottomPanel
             _zoomDevelopMenuValuesViewModel = new ZoomMenuValuesViewModel();
             
             licenseChecker.IsLiteVersionChanged += OnIsLiteVersionChanged;
+            // An edit, its undo and its redo change what Revert and Save as Preset can do.
+            imageOperationManager.StepRecorded += _ => RaiseImageCommandsCanExecute();
+            imageOperationManager.ImageHistoryStepChanged += RaiseImageCommandsCanExecute;
             IsPluginMode = pluginHelper.IsPluginMode;
             Init();
         }
@@ -279,6 +283,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
             RaiseImageQuickCompareCanExecute();
             RaiseSplitCompareCanExecute();
             RaisePropertyChanged(nameof(IsZoomMenuEnabled));
+            RaiseImageCommandsCanExecute();
         }
 
         private void OnComposerLoading()
@@ -478,6 +483,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
         {
             RevertToOriginalNewCommand.RaiseCanExecuteChanged();
             CreateVirtualCopyCommand.RaiseCanExecuteChanged();
+            SaveAsPresetCommand.RaiseCanExecuteChanged();
         }
 
         private void RaiseImageQuickCompareCanExecute()

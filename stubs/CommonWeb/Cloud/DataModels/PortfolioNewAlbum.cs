@@ -7,5 +7,6 @@ namespace Common.Web.Cloud.DataModels
     /// </summary>
     public class PortfolioNewAlbum
     {
+        public string AlbumId { get; set; }
     }
 }

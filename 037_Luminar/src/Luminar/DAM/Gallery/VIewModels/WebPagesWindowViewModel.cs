@@ -12,6 +12,7 @@ using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Managers;
+using Common.Infrastructure.Logics.Loggers;
 using Common.Localizer.Helpers;
 using Common.MVVM;
 using Common.Web.Helpers;
@@ -151,15 +152,40 @@ public class WebPagesWindowViewModel : ObservableItem
         Name = name;
         var publishViewModel = new PublishWebPageViewModel(_images ?? new List<IDAMImageModel>(), _previewManager,
             _uploadQueuedTasksQueue, _exportQueuedTasksQueue, _navigationManager, _settings, _dispatcher, _eventAggregator, name);
-        // Publishing uploads the photos left on the page, in the page's order, to a new page.
+        // Publishing makes the new page's album under its title and uploads the photos left on the
+        // page, in the page's order, into it.
         publishViewModel.StartUploading += () =>
         {
             Name = publishViewModel.PageTitle;
-            StartUpload(publishViewModel.Images.Select(x => x.Image).ToList(), isExistingSpace: false);
+            CreateAlbumAndUploadAsync(publishViewModel.Images.Select(x => x.Image).ToList()).DontAwaitLogError();
         };
         publishViewModel.RaiseClosing += () => CloseRequested?.Invoke();
         PublishViewModel = publishViewModel;
         CurrentPage = WebPageKind.Info;
+    }
+
+    /// <summary>
+    /// The album is made in the user's portfolio, with the user as its author, before the upload
+    /// into it starts; when the portfolio refuses, the window says so and closes.
+    /// </summary>
+    private async Task CreateAlbumAndUploadAsync(List<IDAMImageModel> images)
+    {
+        try
+        {
+            var album = await _mainContainer.Current.PortfolioManager.CreateNewAlbumAsync(Name, _licenseChecker.GetUserName());
+            _albumId = album.AlbumId;
+        }
+        catch (Exception ex)
+        {
+            Log.Error("Error creating the web page's portfolio album", ex);
+            _dialogCreator.CustomMessageBox.ShowDialog(new MessageBoxInfo("Photos weren't published".Translate(),
+                "The Space could not be created.".Translate(), CustomMessageBoxButton.None));
+            CloseRequested?.Invoke();
+            return;
+        }
+
+        RaisePropertyChanged(nameof(AlbumId));
+        StartUpload(images, isExistingSpace: false);
     }
 
     public void ShowUploadingWebPage() => StartUpload(_images ?? new List<IDAMImageModel>(), isExistingSpace: true);

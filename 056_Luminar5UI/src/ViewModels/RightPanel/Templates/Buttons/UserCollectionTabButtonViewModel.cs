@@ -1,7 +1,7 @@
 using Common.Infrastructure.Logics.Special;
 using Common.Localizer.Helpers;
 using Common.Web.Helpers;
-using Luminar.RightPanel.Tabs.Buttons;
+using Luminar.Filters.Tabs.Buttons;
 using Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Templates.Buttons
@@ -11,7 +11,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.Buttons
     /// <summary>
     /// Translated on every read, so the text follows the current language.
     /// </summary>
-    public override string ToolTipText => "My Collection".Translate();
+    public override string TabButtonName => "My Collection".Translate();
 
     public UserCollectionTabButtonViewModel(UserCollectionTabViewModel tabViewModel)
       : base(tabViewModel)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Interfaces.Plugin;
 using Luminar.DAM.Core.Extensions.Modules;
@@ -14,7 +15,7 @@ namespace Tests.Luminar5UI
 {
     /// <summary>
     /// The panorama's checks of the photos it is given, and a panorama of two photos stitched by the
-    /// engine and handed on by the panorama model.
+    /// engine, rendered for its projection step and handed on by the panorama model.
     /// </summary>
     public class PanoramaTests : System.IDisposable
     {
@@ -52,9 +53,21 @@ namespace Tests.Luminar5UI
         }
 
         [Fact]
-        public void TwoPhotos_AreStitchedSideBySide_AndHandedToThePlugin()
+        public async Task TwoPhotos_AreStitchedSideBySide_RenderedForTheProjection_AndHandedToThePlugin()
         {
             using var panorama = new MiplComposerFactory().CreatePanorama(new[] { Photo("left.png", 64, 64), Photo("right.png", 96, 32) }, null, null);
+            var loaded = new TaskCompletionSource<IntRect>();
+            panorama.PanoramaLoaded += (_, rect) => loaded.TrySetResult(rect);
+            var underlay = new TaskCompletionSource<(ICommonImageInfo Image, IntRect Rect)>();
+            panorama.UnderlayDataChanged += (image, rect) => underlay.TrySetResult((image, rect));
+            var canvas = await loaded.Task.WaitAsync(System.TimeSpan.FromSeconds(5));
+
+            // The projection step waits for the first render of the context that the composer
+            // storage sets once the canvas is known (PanoramaComposer.RaiseUpdateComposer).
+            panorama.SetContext(new ImageContext(new IntSize(64, 16), canvas));
+            var rendered = await underlay.Task.WaitAsync(System.TimeSpan.FromSeconds(5));
+            Assert.Equal((new IntRect(0, 0, 128, 32), new IntSize(64, 16)), (rendered.Rect, rendered.Image.Size));
+
             IExportImageInfo stitched = null;
             panorama.ExportRequested += image => stitched = image;
             panorama.GeneratePanorama(null, default, null);

@@ -58,6 +58,8 @@ namespace Luminar.Filters.ViewModels.Filters
         protected override void ExpandFinished()
         {
             base.ExpandFinished();
+            // The tool's brush opens from its masking module, which the tools panel does not enter.
+            NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Filters);
             EnableMasking();
             // Handlers are added here and removed in FinishCollapseAsync. Each expand must be
             // paired with a collapse, or the handlers are added twice.
@@ -75,7 +77,7 @@ namespace Luminar.Filters.ViewModels.Filters
             await NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Masking);
         }
 
-        protected override Task FinishCollapseAsync()
+        protected override async Task FinishCollapseAsync()
         {
             // Unsubscribes from everything ExpandFinished subscribed to, so a collapsed filter no
             // longer reacts.
@@ -85,7 +87,12 @@ namespace Luminar.Filters.ViewModels.Filters
             _model.FilterUpdated -= OnFilterUpdated;
             _amountEffect.ValueChanged -= OnEffectValueChanged;
 
-            return base.FinishCollapseAsync();
+            if (NavigationManager.IsCurrentModule(MaskMode))
+            {
+                await NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Develop);
+            }
+
+            await base.FinishCollapseAsync();
         }
 
         protected override void EnableMasking()

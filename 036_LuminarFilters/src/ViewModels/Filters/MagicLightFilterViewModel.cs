@@ -82,6 +82,8 @@ namespace Luminar.Filters.ViewModels.Filters
         protected override void ExpandFinished()
         {
             base.ExpandFinished();
+            // The tool's brush opens from its masking module, which the tools panel does not enter.
+            _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.FilterMasking);
             EnableMasking();
             _rightPanelStateReporter.CurrentViewChanged += OnCurrentViewChanged;
             _toolsFiltersTabStateNotifier.TabChanged += OnCurrentTabChanged;
@@ -93,7 +95,7 @@ namespace Luminar.Filters.ViewModels.Filters
                 _eventAggregator.GetEvent<FilterMaskingTabUnloaded>().Subscribe(OnMaskingUnloaded);
         }
 
-        protected override Task FinishCollapseAsync()
+        protected override async Task FinishCollapseAsync()
         {
             _rightPanelStateReporter.CurrentViewChanged -= OnCurrentViewChanged;
             _toolsFiltersTabStateNotifier.TabChanged -= OnCurrentTabChanged;
@@ -101,7 +103,12 @@ namespace Luminar.Filters.ViewModels.Filters
             _filterModel.FilterUpdated -= OnFilterUpdated;
             _amountEffect.ValueChanged -= OnEffectValueChanged;
 
-            return base.FinishCollapseAsync();
+            if (_navigationManager.IsCurrentModule(MaskMode))
+            {
+                await _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.Develop);
+            }
+
+            await base.FinishCollapseAsync();
         }
 
         protected override void EnableMasking()

@@ -52,6 +52,8 @@ namespace Luminar.Filters.ViewModels.Filters
         protected override void ExpandFinished()
         {
             base.ExpandFinished();
+            // The tool's brush opens from its masking module, which the tools panel does not enter.
+            NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Filters);
             // Masking is enabled as soon as the expand finishes, then again on every amount or
             // filter change through the handlers below.
             EnableMasking();
@@ -74,14 +76,19 @@ namespace Luminar.Filters.ViewModels.Filters
         }
 
         /// <exclude />
-        protected override Task FinishCollapseAsync()
+        protected override async Task FinishCollapseAsync()
         {
             _documentStateReporter.NewLoadStarted -= OnDocumentLoadStarted;
             _rightPanelStateReporter.CurrentViewChanged -= OnCurrentViewChanged;
             _toolsFiltersTabStateNotifier.TabChanged -= OnTabStateChanged;
             _model.FilterUpdated -= OnFilterUpdated;
             _amountEffect.ValueChanged -= OnEffectValueChanged;
-            return base.FinishCollapseAsync();
+            if (NavigationManager.IsCurrentModule(MaskMode))
+            {
+                await NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Develop);
+            }
+
+            await base.FinishCollapseAsync();
         }
 
         /// <exclude />

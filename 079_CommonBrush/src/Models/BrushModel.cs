@@ -51,15 +51,36 @@ namespace Common.Brush.Models
 
         public BrushModeEnum SelectedBrushMode { get; private set; } = BrushModeEnum.Add;
 
-        /// <summary>
-        /// The composer draws with the brush to add and erases to subtract.
-        /// </summary>
         public void SetBrushMode(BrushModeEnum brushMode)
         {
             SelectedBrushMode = brushMode;
-            _imageComposerStorage.CurrentImageComposer?.SetBrushMode(
-                brushMode == BrushModeEnum.Add ? BrushModesEnum.Brush : BrushModesEnum.Erase);
+            _imageComposerStorage.CurrentImageComposer?.SetBrushMode(ToComposerMode(brushMode));
             BrushModeChanged?.Invoke(brushMode, true);
+        }
+
+        /// <summary>
+        /// The composer's mode for each of the brush's, among those the engine wrapper converts (a
+        /// normal brush, erasing, dodge and burn's subtracting, revealing): adding, drawing,
+        /// lightening and bokeh's focus paint; subtracting and the panels' Remove (dodge and burn's
+        /// Erase) erase; the panels' Erase (dodge and burn's Darken) and bokeh's Defocus subtract;
+        /// Restore reveals.
+        /// </summary>
+        private static BrushModesEnum ToComposerMode(BrushModeEnum brushMode)
+        {
+            switch (brushMode)
+            {
+                case BrushModeEnum.Subtract:
+                case BrushModeEnum.Remove:
+                    return BrushModesEnum.Erase;
+                case BrushModeEnum.Erase:
+                case BrushModeEnum.Darken:
+                case BrushModeEnum.Defocus:
+                    return BrushModesEnum.EraseDodgeNBurn;
+                case BrushModeEnum.Restore:
+                    return BrushModesEnum.ExtendedBrush;
+                default:
+                    return BrushModesEnum.Brush;
+            }
         }
 
         public void ChangeBrushMode()

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Common.Brush.Models;
+using Common.Brush.ViewModels;
 using Common.Core.Controllers;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Instruments;
@@ -47,7 +49,7 @@ namespace Tests.Luminar5UI
         public void TheBrushTab_PaintsThePaintMask_InThePaintMaskModule_AndShowsAShownMask()
         {
             _brush.IsMaskVisible = true;
-            var tab = new BrushTabViewModel(null, _navigation.Object, _composers, _tools);
+            var tab = new BrushTabViewModel(new PaintBrushSettingsViewModel(new BrushModel(null, null, null, null, _composers, null, null, null)), _navigation.Object, _composers, _tools);
 
             tab.OnNavigateTo();
 
@@ -72,7 +74,7 @@ namespace Tests.Luminar5UI
             Assert.Equal(nameof(MaskingType.Radial), radial.TypeName);
             _composer.Verify(c => c.SetShowMask(It.IsAny<bool>()), Times.Never);
 
-            var noTool = new BrushTabViewModel(null, _navigation.Object, _composers, Mock.Of<ICurrentInstrumentStorage>());
+            var noTool = new BrushTabViewModel(new PaintBrushSettingsViewModel(new BrushModel(null, null, null, null, _composers, null, null, null)), _navigation.Object, _composers, Mock.Of<ICurrentInstrumentStorage>());
             noTool.OnNavigateTo();
             Assert.Equal(MaskingType.Radial, _brush.MaskingButtonType);
             _composer.Verify(c => c.SetShowMask(It.IsAny<bool>()), Times.Never);

@@ -1,10 +1,15 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Common.Brush.Models;
 using Common.Brush.ViewModels;
+using Common.Core.Interfaces.Instruments;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
+using Common.Infrastructure.Interfaces.Managers;
 using Luminar.Filters.ViewModels.BaseEffects;
+using Luminar5.UI.ViewModels.RightPanel.Masking.Tabs;
 using Moq;
 using Xunit;
 
@@ -49,6 +54,28 @@ namespace Tests.CommonBrush
             Stroke();
 
             Assert.Equal(new[] { BrushModesEnum.Brush, BrushModesEnum.EraseDodgeNBurn, BrushModesEnum.Erase }, _strokes);
+        }
+
+        /// <summary>
+        /// The masks' brush tab opens adding, whatever a tool's panel left the brush in, and its
+        /// Subtract erases.
+        /// </summary>
+        [Fact]
+        public void TheMaskBrushTab_OpensInAdd_AndSubtractErases()
+        {
+            var settings = new PaintBrushSettingsViewModel(_model);
+            var tab = new BrushTabViewModel(settings, Mock.Of<INavigationManager>(n => n.NavigateToModuleAsync(It.IsAny<NavigationToViewEnum>()) == Task.CompletedTask),
+                _composers, Mock.Of<ICurrentInstrumentStorage>());
+            new DodgeBurnMaskFilterItemViewModel(settings).SecondButtonCommand.Execute();
+
+            tab.OnNavigateTo();
+            Assert.True(settings.IsAddMode);
+            Stroke();
+            settings.SubtractModeCommand.Execute();
+            Assert.True(settings.IsSubtractMode);
+            Stroke();
+
+            Assert.Equal(new[] { BrushModesEnum.Brush, BrushModesEnum.Erase }, _strokes);
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Common.Core.Interfaces.Brush;
 using Common.UI.ViewModels.BrushSettings;
 using MiplWrapper;
+using Prism.Commands;
 
 namespace Common.Brush.ViewModels
 {
@@ -20,6 +21,7 @@ namespace Common.Brush.ViewModels
             : base(brushModel)
         {
             _brushModel = brushModel;
+            _brushModel.BrushModeChanged += OnBrushModeChanged;
         }
 
         public bool IsMaskTab
@@ -34,9 +36,30 @@ namespace Common.Brush.ViewModels
             private set => SetProperty(ref _selectedOption, value);
         }
 
+        public bool IsAddMode => _brushModel.SelectedBrushMode == BrushModeEnum.Add;
+
+        public bool IsSubtractMode => _brushModel.SelectedBrushMode == BrushModeEnum.Subtract;
+
+        private DelegateCommand _addModeCommand;
+
+        /// <summary>
+        /// The mask brush tab's choice between adding to the mask and subtracting from it.
+        /// </summary>
+        public DelegateCommand AddModeCommand => _addModeCommand ??= new DelegateCommand(() => SetBrushMode(BrushModeEnum.Add));
+
+        private DelegateCommand _subtractModeCommand;
+
+        public DelegateCommand SubtractModeCommand => _subtractModeCommand ??= new DelegateCommand(() => SetBrushMode(BrushModeEnum.Subtract));
+
         public void SetBrushMode(BrushModeEnum brushMode)
         {
             _brushModel.SetBrushMode(brushMode);
+        }
+
+        private void OnBrushModeChanged(BrushModeEnum brushMode, bool updateCursor)
+        {
+            RaisePropertyChanged(nameof(IsAddMode));
+            RaisePropertyChanged(nameof(IsSubtractMode));
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.Interfaces.Managers;
+using MiplWrapper;
 
 namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
 {
@@ -26,8 +27,13 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
             _navigationManager = navigationManager;
         }
 
+        /// <summary>
+        /// The brush adds to the mask each time the tab opens, whatever mode a tool's brush panel
+        /// left it in.
+        /// </summary>
         public override void OnNavigateTo()
         {
+            PaintSettingsViewModel.SetBrushMode(BrushModeEnum.Add);
             // The navigation is started and not awaited, so base.OnNavigateTo runs before the
             // module switch finishes.
             _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.PaintMask);

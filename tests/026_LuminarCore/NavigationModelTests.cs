@@ -23,7 +23,7 @@ namespace Tests.LuminarCore
         [Fact]
         public void CloneKeyAndPanel_OpenTheModeTheFactoryShowsAsCloneStamp()
         {
-            // The S key's command, then the clone panel's module, as its instrument navigates.
+            // The older editor's clone command, then the clone panel's module, as its instrument navigates.
             NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Crop);
             var clone = new LuminarCloneNStampNavigationModel();
             clone.Execute();

@@ -124,6 +124,11 @@ namespace Common.Crop.Models
         public FilterType FilterType => FilterType.Crop;
 
         /// <summary>
+        /// The crop is no paid tool: neither the licence nor the extensions lock it.
+        /// </summary>
+        public bool IsFilterTypeInLockedTools => false;
+
+        /// <summary>
         /// The crop works on no edit and paints no mask.
         /// </summary>
         public string EditId => string.Empty;

@@ -12,6 +12,12 @@ namespace Common.Core.Interfaces.Instruments
     {
         FilterType FilterType { get; }
 
+        /// <summary>
+        /// The tool is among the locked tools: those the licence or the installed extensions leave
+        /// unavailable.
+        /// </summary>
+        bool IsFilterTypeInLockedTools { get; }
+
         void SendAnalyticsEvent(AnalyticsEventsEnum analyticsEvent, object additionalData = null);
 
         /// <summary>

@@ -37,6 +37,8 @@ namespace Common.Core.Models.Instruments
         /// </summary>
         public bool IsLocked => _filtersAvailabilityProvider?.NotSupportedFilters?.Contains(FilterType) == true;
 
+        public bool IsFilterTypeInLockedTools => IsLocked;
+
         public IInstrumentBrushSettings BrushSettings => Settings;
 
         protected IEventAggregator EventAggregator { get; }

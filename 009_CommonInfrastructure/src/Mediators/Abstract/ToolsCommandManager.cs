@@ -34,5 +34,11 @@ namespace Common.Infrastructure.Mediators.Abstract
         public CommandMediator GenSwap { get; } = new CommandMediator();
         public CommandMediator GenExpand { get; } = new CommandMediator();
 
+        /// <summary>
+        /// Ending the crop and choosing the AI mask, which 035's tools command manager sets.
+        /// </summary>
+        public CommandMediator FinishCrop { get; } = new CommandMediator();
+        public CommandMediator AiMasking { get; } = new CommandMediator();
+
     }
 }

@@ -36,8 +36,7 @@ namespace Luminar.Core.Logics.Modes
         }
 
         /// <summary>
-        /// Leaves the container null, so the brush, gradient and radial models built afterwards
-        /// receive a null container.
+        /// Leaves the container null.
         /// </summary>
         internal LuminarToolsCommandManager()
         {
@@ -49,47 +48,46 @@ namespace Luminar.Core.Logics.Modes
 
         public override CommandMediator Brush
         {
-            // Brush, gradient and radial models need the container, so they capture whatever
-            // _container holds at first access; a later container is not seen by an instance
-            // already cached.
-            get => _brush ?? (_brush = new LuminarBrushNavigationModel(_container));
+            // The tools' keys and commands are plain mediators, which 035's tools command manager
+            // fills at start (it expands the tool's panel and chooses its mask); so are crop, move,
+            // gradient, radial, clone and stamp and erase below.
+            get => _brush ?? (_brush = new CommandMediator());
             protected set => _brush = value;
         }
 
         public override CommandMediator Crop
         {
-            // Crop and move models take no container and can be built without one.
-            get => _crop ?? (_crop = new CropNavigationModel());
+            get => _crop ?? (_crop = new CommandMediator());
             protected set => _crop = value;
         }
 
         public override CommandMediator Move
         {
-            get => _move ?? (_move = new MoveNavigationModel());
+            get => _move ?? (_move = new CommandMediator());
             protected set => _move = value;
         }
 
         public override CommandMediator Gradient
         {
-            get => _gradient ?? (_gradient = new LuminarGradientNavigationModel(_container));
+            get => _gradient ?? (_gradient = new CommandMediator());
             protected set => _gradient = value;
         }
 
         public override CommandMediator Radial
         {
-            get => _radial ?? (_radial = new LuminarRadialNavigationModel(_container));
+            get => _radial ?? (_radial = new CommandMediator());
             protected set => _radial = value;
         }
 
         public override CommandMediator CloneNStamp
         {
-            get => _cloneNStamp ?? (_cloneNStamp = new LuminarCloneNStampNavigationModel());
+            get => _cloneNStamp ?? (_cloneNStamp = new CommandMediator());
             protected set => _cloneNStamp = value;
         }
 
         public override CommandMediator Erase
         {
-            get => _erase ?? (_erase = new LuminarEraseNavigationModel());
+            get => _erase ?? (_erase = new CommandMediator());
             protected set => _erase = value;
         }
 

@@ -16,7 +16,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// Binds the shared tool commands (brush, crop, masks, move, erase, clone) to navigation and
     /// instrument state for the current image.
     /// </summary>
-    internal class ToolsMediatorCommandManager
+    public class ToolsMediatorCommandManager
     {
         private readonly GalleryManager _galleryManager;
         private readonly IPluginHelper _pluginHelper;
@@ -108,21 +108,22 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             var canNavigate = false;
             switch (currentModule)
             {
-                case NavigationToViewEnum.Main:
-                case NavigationToViewEnum.MainTones:
-                case NavigationToViewEnum.MainMasks:
+                case NavigationToViewEnum.Develop:
+                case NavigationToViewEnum.SingleImageEdit:
+                case NavigationToViewEnum.Editor:
+                case NavigationToViewEnum.Masking:
                 case NavigationToViewEnum.GradientMask:
                 case NavigationToViewEnum.RadialMask:
                 case NavigationToViewEnum.Brush:
-                case NavigationToViewEnum.AiMasking:
+                case NavigationToViewEnum.MaskAI:
                 case NavigationToViewEnum.Crop:
                 case NavigationToViewEnum.Move:
                 case NavigationToViewEnum.Composition:
                 case NavigationToViewEnum.Erase:
                 case NavigationToViewEnum.CloneAndStamp:
-                case NavigationToViewEnum.Batch:
-                case NavigationToViewEnum.BackgroundReplacement:
-                case NavigationToViewEnum.Watermarks:
+                case NavigationToViewEnum.BatchProcessing:
+                case NavigationToViewEnum.RemoveBackground:
+                case NavigationToViewEnum.Watermarking:
                 case NavigationToViewEnum.Export:
                     // Comparing with false makes a null selected model count as "cannot navigate".
                     canNavigate = _galleryManager.CurrentSelectedModel?.IsTrashed == false;
@@ -160,12 +161,12 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
 
         private void AiMaskingExecute()
         {
-            _maskNavigator.SelectMaskMode(NavigationToViewEnum.AiMasking);
+            _maskNavigator.SelectMaskMode(NavigationToViewEnum.MaskAI);
         }
 
         private bool AiMaskingCanExecute()
         {
-            return CanNavigateToModule(NavigationToViewEnum.AiMasking) &&
+            return CanNavigateToModule(NavigationToViewEnum.MaskAI) &&
                    _instrumentStorage.CurrentInstrument?.IsFilterTypeInLockedTools == false;
         }
 
@@ -198,7 +199,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             // Crop is disabled inside the Photoshop plugin and is only offered while the right
             // panel is in tools mode.
             return CanNavigateToModule(NavigationToViewEnum.Crop) && !_pluginHelper.IsPhotoshopPlugin() &&
-                   _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.Tools);
+                   _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.Develop);
         }
 
         private void FinishCropExecute()
@@ -233,7 +234,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
         private bool CloneNStampCanExecute()
         {
             return CanNavigateToModule(NavigationToViewEnum.CloneAndStamp) &&
-                   _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.Tools);
+                   _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.Develop);
         }
 
         private void EraseExecute()
@@ -244,7 +245,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
         private bool EraseCanExecute()
         {
             return CanNavigateToModule(NavigationToViewEnum.Erase) &&
-                   _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.Tools);
+                   _rightPanelNavigationModel.IsCurrentMode(NavigationToViewRightPanelEnum.Develop);
         }
     }
 }

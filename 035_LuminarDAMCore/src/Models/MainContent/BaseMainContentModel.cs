@@ -117,6 +117,9 @@ public abstract class BaseMainContentModel
     [Dependency]
     public Mediators.CommandManagers.MaskMediatorCommandManager MaskCommandManager { get; set; }
 
+    [Dependency]
+    public Mediators.CommandManagers.ToolsMediatorCommandManager ToolsCommandManager { get; set; }
+
     /// <summary>
     /// Made with the main content, so the account's Sign Out is bound from the start.
     /// </summary>

@@ -92,7 +92,7 @@ public class L5EraseModel : BaseStrokesModel
         INavigationManager navigationManager, IImageComposerStorage imageComposerStorage,
         IFiltersAvailabilityProvider filtersAvailabilityProvider, EraseHistoryManager eraseHistoryManager,
         IEventAggregator eventAggregator, IDescriptionInfoProvider descriptionInfoProvider) :
-        base(FilterType.Brush, filtersAvailabilityProvider, eventAggregator, descriptionInfoProvider)
+        base(FilterType.Erase, filtersAvailabilityProvider, eventAggregator, descriptionInfoProvider)
     {
         _renderManager = renderManager.OrThrowIfNull(nameof(renderManager));
         // Uses the shared EventContainer aggregator, not the injected one.

@@ -27,7 +27,6 @@ using System.Windows.Controls;
 using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.ImageProcessing;
-using Common.Infrastructure.Interfaces.Instruments;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Interfaces.Plugin;
@@ -283,12 +282,9 @@ namespace Luminar.DAM.ViewModels
 
             BatchProcessingCommand  = _batchCommandManager.ShowBatch.ToDelegateCommand();
 
-            // The brush and radial keys choose that mask for the tool open in the editor, as the
-            // tool's Masks tab does, while an image is open there.
-            var maskNavigator = IOContainer.Instance.Resolve<IMaskNavigator>();
-            BrushModeCommand        = new DelegateCommand(() => maskNavigator.SelectMaskMode(NavigationToViewEnum.Brush), IsImageOpen);
+            BrushModeCommand        = _toolsCommandManager.Brush.ToDelegateCommand();
             CropCommand             = _toolsCommandManager.Crop.ToDelegateCommand();
-            RadialModeCommand       = new DelegateCommand(() => maskNavigator.SelectMaskMode(NavigationToViewEnum.RadialMask), IsImageOpen);
+            RadialModeCommand       = _toolsCommandManager.Radial.ToDelegateCommand();
             TransformCommand        = _toolsCommandManager.Transform.ToDelegateCommand();
             CloneCommand            = _toolsCommandManager.CloneNStamp.ToDelegateCommand();
             EraseCommand            = _toolsCommandManager.Erase.ToDelegateCommand();
@@ -521,8 +517,6 @@ namespace Luminar.DAM.ViewModels
                     break;
             }
         }
-
-        private bool IsImageOpen() => _composerStorage?.CurrentImageComposer != null;
 
         private bool BrushCommandsCanExecute()
         {

@@ -8,6 +8,7 @@ using Common.Core.Managers;
 using Common.Core.MiplModels;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
+using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Plugin;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
@@ -94,7 +95,7 @@ namespace Tests.LuminarDAMCore
             var ignorePaths = new IgnorePathsProvider();
             var fileSystemManager = new FileSystemManager(ignorePaths, _taskManager);
             Nodes = new NodeManager(null, false, Events, DB, Storage, fileSystemManager, pathManager, _taskManager, BlackList, Images, Backup, ignorePaths, Import,
-                new ImportForQuickEditsManager(Tutorials.Object), Mock.Of<ISmartFilterNameConverter>(), null, null, navigator, null, mediator, new RawJpgPairManager(), Updating,
+                new ImportForQuickEditsManager(Tutorials.Object), Mock.Of<ISmartFilterNameConverter>(), null, null, navigator, Dialogs.Object, mediator, new RawJpgPairManager(), Updating,
                 Mock.Of<ILicenseChecker>(), EventContainer.EventInstance.EventAggregator, new GalleryManager(), null, null, videos, Mock.Of<IExtensionsManager>());
             Importer = new FolderImporter(Nodes, Images, Updating, fileSystemManager, Storage, _taskManager, null, null);
             foreach (var (name, value) in new (string, object)[] { (nameof(LuminarContainer.DBManager), DB), (nameof(LuminarContainer.Storage), Storage),
@@ -120,6 +121,11 @@ namespace Tests.LuminarDAMCore
         public IExtensionsManager Extensions { get; } = Mock.Of<IExtensionsManager>(x => x.IsSmartSearchAvailable);
 
         public SmartSearchManager SmartSearch { get; }
+
+        /// <summary>
+        /// The dialogs the catalogue's errors are shown in.
+        /// </summary>
+        public Mock<IDialogCreator> Dialogs { get; } = new Mock<IDialogCreator> { DefaultValue = DefaultValue.Mock };
 
         public string Root { get; }
 

@@ -1,16 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Abstractions;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Core.Interfaces;
+using Common.Files.FileSystem;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
 using Common.Infrastructure.Interfaces.Models;
+using Common.Localizer.Helpers;
 using Common.Web.Interfaces;
 using Common.Web.Licensing;
 using DBCoreWinWrapper;
@@ -51,6 +54,7 @@ namespace Luminar.DAM.Core.Managers
         private readonly IFilePathsModel _blackListManager;
         private readonly IgnorePathsProvider _ignorePathsProvider;
         private readonly NodeNavigator _nodeNavigator;
+        private readonly IDialogCreator _dialogCreator;
         private readonly Dictionary<long, SmartFilterModel> _smartFilters = new Dictionary<long, SmartFilterModel>();
         private CancellationTokenSource _loadFoldersTokenSource = new CancellationTokenSource();
 
@@ -77,6 +81,7 @@ namespace Luminar.DAM.Core.Managers
             _blackListManager = blackListManager;
             _ignorePathsProvider = ignorePathsProvider;
             _nodeNavigator = nodeNavigator;
+            _dialogCreator = dialogCreator;
             ImportForQuickEditsManager = importForQuickEditsManager;
             FavoriteShortcutsManager = new FavoriteShortcutsManager(dbManager);
 
@@ -357,6 +362,34 @@ namespace Luminar.DAM.Core.Managers
             image.GetPath().FolderPathModel = destination.FolderPathModel;
             _storage.ImageCache.TryAdd(image);
             destination.AddChildImageModels(image);
+        }
+
+        /// <summary>
+        /// Images dropped on a folder: each file moves into the folder and the catalogue's images of
+        /// it (virtual copies too) follow it. A file that cannot be moved stays with its images, and
+        /// the files left are named in an error.
+        /// </summary>
+        public void MoveImagesToFolder(IEnumerable<IDAMImageModel> images, FolderNodeModel destination)
+        {
+            FileSystem fileSystem = new FileSystem();
+            List<string> failed = new List<string>();
+            foreach (string path in images.Where(x => x.PathId != destination.Id).Select(x => x.GetImagePath()).Distinct(StringComparer.OrdinalIgnoreCase).ToList())
+            {
+                if (!fileSystem.FileInfo.New(path).TryMoveTo(fileSystem.DirectoryInfo.New(destination.Path)))
+                {
+                    failed.Add(Path.GetFileName(path));
+                    continue;
+                }
+                foreach (IDAMImageModel image in _storage.ImageCache.GetAll().Where(x => string.Equals(x.GetImagePath(), path, StringComparison.OrdinalIgnoreCase)))
+                {
+                    MoveImage(image, destination);
+                }
+            }
+            if (failed.Count > 0)
+            {
+                _dialogCreator.MessageBox.ShowError(TranslatorExtension.Translate("Error"),
+                    string.Format(TranslatorExtension.Translate("The files {0} could not be moved to {1}."), string.Join(", ", failed), destination.Path));
+            }
         }
 
         private FolderNodeModel GetNearestFolder(string path)

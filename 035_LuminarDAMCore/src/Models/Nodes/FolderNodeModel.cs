@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
@@ -46,6 +47,15 @@ namespace Luminar.DAM.Core.Models.Nodes
         public override NodeTypeEnum NodeType => NodeTypeEnum.FolderNode;
 
         public bool IsAccessible => FolderPathModel?.IsAccessible ?? false;
+
+        /// <summary>
+        /// Images dropped on the folder move into it, their files and catalogue rows with them.
+        /// </summary>
+        public override Task BindImagesToNodeAsync(List<IDAMImageModel> images)
+        {
+            ((NodeManager)NodeManager).MoveImagesToFolder(images, this);
+            return Task.CompletedTask;
+        }
 
         /// <summary>
         /// A folder is renamed on disk, then in the catalogue.

@@ -216,6 +216,36 @@ namespace Tests.LuminarGallery
         }
 
         [Fact]
+        public async Task ResetInTheImageMenu_IsAskedAgain_OnceAPasteOntoAnUneditedImageIsWritten()
+        {
+            var (catalogue, images, main, gallery, _) = await OpenAsync(_root);
+            var composers = new Mock<IImageComposerCreator>();
+            _ = new AdjustmentManager(main, gallery, composers.Object, new DAMLoader(main, composers.Object, gallery));
+            var menu = new ImageMenuCommandsProvider(IOContainer.Instance.Resolve<Common.Infrastructure.Interfaces.IEventMediatorContainer>(), null, gallery);
+            var edited = await catalogue.DB.CreateImageStateAsync("edits.state", "{exposure:1}", "h1", Guid.NewGuid().ToString(), false, "7", "", 1, null);
+            images[0].AddStates(edited.ToSingleItemList());
+            images[0].SetCurrentState(new ImageStateArgs(edited, false, true));
+            gallery.SelectImage(images[0]);
+            menu.CopyAdjustmentCommand.Execute();
+            gallery.AddImagesToMultiselectedCollection(new[] { images[1] });
+            Assert.False(menu.ResetAdjustmentCommand.CanExecute());
+            var enabled = new TaskCompletionSource();
+            menu.ResetAdjustmentCommand.CanExecuteChanged += (_, _) =>
+            {
+                if (menu.ResetAdjustmentCommand.CanExecute())
+                {
+                    enabled.TrySetResult();
+                }
+            };
+
+            menu.PasteAdjustmentCommand.Execute();
+
+            await enabled.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(images[1].CurrentState.Guid, (await catalogue.DB.GetCurrentImageStateAsync(images[1])).Guid);
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
         public async Task PublishMenuCommand_OpensANewWebPage_WithTheSelectedImages()
         {
             var (catalogue, images, _, gallery, _) = await OpenAsync(_root);

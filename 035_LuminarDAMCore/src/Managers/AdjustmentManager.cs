@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Extensions;
+using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Mediators;
 using Common.Infrastructure.Mediators.CommandManagers;
 using DBCoreWinWrapper;
@@ -15,6 +17,7 @@ using Luminar.DAM.Core.Interfaces;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Mediators;
 using Luminar.DAM.Core.Models;
+using Unity;
 
 namespace Luminar.DAM.Core.Managers
 {
@@ -131,10 +134,12 @@ namespace Luminar.DAM.Core.Managers
         }
 
         /// <summary>
-        /// Each image gets a copy of its state as a new state, made current.
+        /// Each image gets a copy of its state as a new state, made current. Once written, the
+        /// images that were unedited are told as edited for the first time.
         /// </summary>
         public async Task AddStatesToImagesAsync(Dictionary<IDAMImageModel, IDBImageStateWrapper> imagesStates, CancellationToken cancellationToken)
         {
+            List<IDAMImageModel> firstEdited = imagesStates.Keys.Where(x => x.IsOriginalState).ToList();
             foreach (KeyValuePair<IDAMImageModel, IDBImageStateWrapper> pair in imagesStates)
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -146,6 +151,8 @@ namespace Luminar.DAM.Core.Managers
                 image.SetCurrentState(new ImageStateArgs(state, false, true));
                 await _mainContainer.Current.DBManager.SetImageStatesAsync(image, image.States, image.States.Count - 1);
             }
+            ImageModelEventsGroup events = IOContainer.Instance.Resolve<IEventMediatorContainer>().GetEvents<ImageModelEventsGroup>();
+            firstEdited.ForEach(x => events.ImageFirstlyChanged.Push(x));
             await CurrentImageUpdateAsync(imagesStates.Keys.ToList());
         }
 

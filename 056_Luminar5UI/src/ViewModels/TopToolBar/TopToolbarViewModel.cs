@@ -309,6 +309,15 @@ public class TopToolbarViewModel : TopToolbarViewModelBase
         ExportViewModel?.UpdateCommandsCanExecute();
     }
 
+    /// <summary>
+    /// Opened without a click (the lessons' Export step), the popup is readied as a click readies it.
+    /// </summary>
+    public override void ShowExportPopup()
+    {
+        base.ShowExportPopup();
+        ExportPopupCheckedExecute();
+    }
+
     #endregion Ctor
 
     #region Private Methods

@@ -624,6 +624,9 @@ namespace Luminar.UI.ViewModels.TopToolBar
             // other code that assigns these functions would override this.
             _mediatorContainer.PanelsVisibilityCommands.PanelsVisibilityChange.FunctionCanExecute = PanelsVisibilityChangeCanExecute;
             _mediatorContainer.PanelsVisibilityCommands.RightPanelVisibilityChange.FunctionCanExecute = AdjustersCommandCanExecute;
+            // The lessons' Export step opens the export popup, while the Export button is enabled.
+            _panelsVisibilityCommands.ShowExport.ActionExecute = ShowExportPopup;
+            _panelsVisibilityCommands.ShowExport.FunctionCanExecute = () => IsExportButtonEnabled;
 
             _damMediatorContainer = CommandMediatorContainer.Instance.GetMediator<IDAMCommandMediatorContainer>();
             // This uses a UI-thread delivery and a strong reference (keepSubscriberReferenceAlive

@@ -103,7 +103,10 @@ namespace Luminar.Filters.ViewModels.Filters
             _filterModel.FilterUpdated -= OnFilterUpdated;
             _amountEffect.ValueChanged -= OnEffectValueChanged;
 
-            if (_navigationManager.IsCurrentModule(MaskMode))
+            // Closed from any module it moves to (its brush's, or one with no view of its own, which
+            // leaves the brush shown), the tool returns to Develop.
+            if (_navigationManager.IsCurrentModule(MaskMode) || _navigationManager.IsCurrentModule(NavigationToViewEnum.FilterMasking) ||
+                _navigationManager.IsCurrentModule(NavigationToViewEnum.LocalAdjustmentMasking))
             {
                 await _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.Develop);
             }

@@ -83,7 +83,10 @@ namespace Luminar.Filters.ViewModels.Filters
             _toolsFiltersTabStateNotifier.TabChanged -= OnTabStateChanged;
             _model.FilterUpdated -= OnFilterUpdated;
             _amountEffect.ValueChanged -= OnEffectValueChanged;
-            if (NavigationManager.IsCurrentModule(MaskMode))
+            // Closed from any module it moves to (its brush's, or one with no view of its own, which
+            // leaves the brush shown), the tool returns to Develop.
+            if (NavigationManager.IsCurrentModule(MaskMode) || NavigationManager.IsCurrentModule(NavigationToViewEnum.Filters) ||
+                NavigationManager.IsCurrentModule(NavigationToViewEnum.Masking))
             {
                 await NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Develop);
             }

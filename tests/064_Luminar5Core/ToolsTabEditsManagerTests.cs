@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Common.Core.DTO;
 using Common.Core.Interfaces.Filters;
+using Common.ImageProcessing.Base;
 using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Factories;
 using Common.ImageProcessing.Primitives;
@@ -25,7 +26,8 @@ namespace Tests.Luminar5Core
     /// image composer wraps it; the composer itself subscribes to WPF events when it is made, so its
     /// calls on the layer are given as it makes them): a tool's first stored value makes the edit,
     /// the tool reads its values back, and a reset discards it; a preview makes none, and an edit
-    /// the history removes is dropped and comes back with its resurrection.
+    /// the history removes is dropped and comes back with its resurrection; a tool closed as the
+    /// filter model closes it (its edit finished and let go) leaves the next tool its own edit.
     /// </summary>
     public class ToolsTabEditsManagerTests : IDisposable
     {
@@ -33,6 +35,7 @@ namespace Tests.Luminar5Core
         private readonly string _root = Directory.CreateTempSubdirectory("edits-tests").FullName;
         private readonly Mock<IImageComposerStorage> _storage = new();
         private readonly Mock<IImageComposer> _composer = new();
+        private readonly IComposer _engine;
         private readonly LayerModel _layer;
         private readonly ToolsTabEditsManager _manager;
 
@@ -40,12 +43,18 @@ namespace Tests.Luminar5Core
         {
             var image = Path.Combine(_root, "photo.png");
             CatalogueFixture.WritePng(image, 5, 4);
-            var engine = new UnityContainer().RegisterMipl().Resolve<IComposerFactory>()
+            _engine = new UnityContainer().RegisterMipl().Resolve<IComposerFactory>()
                 .CreateComposer(image, _root, new StateSettings(_root, ""), "", Array.Empty<string>(), false, "guid");
-            _layer = new LayerModel(Assert.Single(engine.GetLayersInfo()), Mock.Of<IProcessingStatusReporter>());
+            _layer = new LayerModel(Assert.Single(_engine.GetLayersInfo()), Mock.Of<IProcessingStatusReporter>());
 
             _composer.SetupGet(x => x.CurrentLayer).Returns(_layer);
-            _composer.Setup(x => x.CreateEdit(It.IsAny<ToolDescription>())).Returns<ToolDescription>(tool => _layer.CreateEdit(tool));
+            // The image composer resets the edit collection first when the layer's edits are discarded.
+            _composer.Setup(x => x.CreateEdit(It.IsAny<ToolDescription>())).Returns<ToolDescription>(tool =>
+            {
+                if (_layer.IsDiscardedEdits()) _layer.ResetEditCollection();
+                return _layer.CreateEdit(tool);
+            });
+            _composer.Setup(x => x.FinishCurrentEdit(_layer.Id)).Callback(() => _engine.FinishCurrentEdit(_layer.Id));
             _composer.Setup(x => x.SetEffectParameter(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<float>(), It.IsAny<float>(), It.IsAny<bool>()))
                 .Callback<string, string, float, float, bool>((effect, param, value, _, _) => _layer.SetEffectParameter(effect, param, value, null));
             _composer.Setup(x => x.ResetCurrentEdit(_layer.Id)).Callback(() => _layer.ResetCurrentEdit(false));
@@ -103,6 +112,25 @@ namespace Tests.Luminar5Core
 
             _storage.Raise(x => x.EditResurrect += null, editId);
             Assert.Equal(_layer.GetCurrentEdit().Id, _manager.GetEditId());
+        }
+
+        [Fact]
+        public void AToolsPreviewAfterAnotherToolClosed_LandsInItsOwnEdit_AndAnUntouchedDodgeAndBurnIsUnchanged()
+        {
+            // Dodge and burn's first stroke stores its untouched Amount, 100, in the edit it makes.
+            _manager.SetEffectParameter(new ToolDescription(new[] { "DodgeBurn" }, "DodgeBurn"), "DodgeBurn", "Amount", 100, 100, false);
+            var dodgeAndBurn = _manager.GetEditId();
+            Assert.True(_manager.GetCurrentEditHasDefaultParameters());
+            _manager.FinishCurrentEdit();
+            _manager.CleanCurrentEdit();
+
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.3f, 0f, true);
+            Assert.Equal(new[] { "DodgeBurn" }, _layer.GetEditParameters(dodgeAndBurn).Keys);
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0.3f, false);
+
+            Assert.Equal(2, _layer.GetEdits().Length);
+            Assert.Equal(100, _layer.GetEditParameters(dodgeAndBurn)["DodgeBurn"].Single().GetValue());
+            Assert.Equal(0.5f, _layer.GetEditParameters(_manager.GetEditId())["Exposure"].Single().GetValue());
         }
     }
 }

@@ -177,7 +177,7 @@ namespace MiplWrapper
             RaiseStateReseted();
         }
 
-        public override void FinishCurrentEdit(string layerId) { }
+        public override void FinishCurrentEdit(string layerId) => Find(layerId)?.FinishCurrentEdit();
         public override void GetImageDetection(string layerId) => Answer(() => RaiseImageDetectionChanged(default));
 
         public override void ApplyWhitePreset(PresetSettings settings, IEnumerable<string> lockedTools)

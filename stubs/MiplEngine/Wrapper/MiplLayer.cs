@@ -1,6 +1,6 @@
 // Stand-in for the engine wrapper's layer and edits (part of the image engine's wrapper, not rebuilt):
 // it keeps what is set on a layer (opacity, blend mode, transform, its edits and their effect
-// parameters) and gives it back; nothing is rendered.
+// parameters, each with its effect's own default) and gives it back; nothing is rendered.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,14 +13,14 @@ using Common.ImageProcessing.Primitives;
 namespace MiplWrapper
 {
     /// <summary>
-    /// An effect parameter as the engine gives it back.
+    /// An effect parameter as the engine gives it back, with its effect's default value.
     /// </summary>
-    public sealed class MiplEditParameter(string name, float value, object optionalData) : IParameter
+    public sealed class MiplEditParameter(string name, float value, object optionalData, float defaultValue) : IParameter
     {
         public string GetName() => name;
         public float GetValue() => value;
         public object GetOptionalData() => optionalData;
-        public float GetDefaultValue() => 0;
+        public float GetDefaultValue() => defaultValue;
     }
 
     /// <summary>
@@ -110,6 +110,9 @@ namespace MiplWrapper
         public override IEdit CreateEdit(ToolDescription toolDescription)
         {
             var edit = new MiplEdit(toolDescription.ToolName, toolDescription.EffectIds);
+            // The values set since the current edit was finished are the new edit's.
+            if (_current != null && !_edits.Contains(_current))
+                foreach (var effect in _current.Effects) edit.Effects[effect.Key] = effect.Value;
             _edits.Add(edit);
             SetCurrent(edit);
             RaiseAddEditStatusChanged((int)ProcessingStatusEnum.Finish, toolDescription.ToolName);
@@ -120,6 +123,18 @@ namespace MiplWrapper
         {
             _edits.ForEach(e => e.IsCurrent = e == edit);
             _current = edit;
+        }
+
+        /// <summary>
+        /// Ends the current edit: none of the layer's edits is current, and the values set from now
+        /// on go to a new edit that is none of them, under the ended edit's tool name (so the layer's
+        /// edits don't count as discarded), until an edit is made or chosen.
+        /// </summary>
+        internal void FinishCurrentEdit()
+        {
+            string toolName = _current?.Name ?? string.Empty;
+            SetCurrent(null);
+            _current = new MiplEdit(toolName, null);
         }
 
         public override void Disable() => IsEnabled = false;
@@ -230,7 +245,7 @@ namespace MiplWrapper
             if (_current == null) return;
             if (!_current.Effects.TryGetValue(effectName, out var parameters))
                 _current.Effects[effectName] = parameters = new Dictionary<string, MiplEditParameter>();
-            parameters[paramName] = new MiplEditParameter(paramName, value, optionalData);
+            parameters[paramName] = new MiplEditParameter(paramName, value, optionalData, mipl.EffectDefaults.Get(effectName, paramName));
             RaiseToolProcessingStatusChanged((int)ProcessingStatusEnum.Finish, _current.Name);
         }
 

@@ -27,16 +27,19 @@ namespace Tests.Luminar5Core
     /// calls on the layer are given as it makes them): a tool's first stored value makes the edit,
     /// the tool reads its values back, and a reset discards it; a preview makes none, and an edit
     /// the history removes is dropped and comes back with its resurrection; a tool closed as the
-    /// filter model closes it (its edit finished and let go) leaves the next tool its own edit.
+    /// filter model closes it (its edit finished and let go) leaves the next tool its own edit; the
+    /// layer's edits stay on it after an erase edit and after a preset undone, as a value set while
+    /// a tool stayed open across the undo does.
     /// </summary>
     public class ToolsTabEditsManagerTests : IDisposable
     {
         private static readonly ToolDescription Light = new(new[] { "Exposure" }, "Light");
+        private static readonly ToolDescription Details = new(new[] { "Details" }, "Details");
         private readonly string _root = Directory.CreateTempSubdirectory("edits-tests").FullName;
         private readonly Mock<IImageComposerStorage> _storage = new();
         private readonly Mock<IImageComposer> _composer = new();
         private readonly IComposer _engine;
-        private readonly LayerModel _layer;
+        private LayerModel _layer;
         private readonly ToolsTabEditsManager _manager;
 
         public ToolsTabEditsManagerTests()
@@ -47,7 +50,7 @@ namespace Tests.Luminar5Core
                 .CreateComposer(image, _root, new StateSettings(_root, ""), "", Array.Empty<string>(), false, "guid");
             _layer = new LayerModel(Assert.Single(_engine.GetLayersInfo()), Mock.Of<IProcessingStatusReporter>());
 
-            _composer.SetupGet(x => x.CurrentLayer).Returns(_layer);
+            _composer.SetupGet(x => x.CurrentLayer).Returns(() => _layer);
             // The image composer resets the edit collection first when the layer's edits are discarded.
             _composer.Setup(x => x.CreateEdit(It.IsAny<ToolDescription>())).Returns<ToolDescription>(tool =>
             {
@@ -131,6 +134,65 @@ namespace Tests.Luminar5Core
             Assert.Equal(2, _layer.GetEdits().Length);
             Assert.Equal(100, _layer.GetEditParameters(dodgeAndBurn)["DodgeBurn"].Single().GetValue());
             Assert.Equal(0.5f, _layer.GetEditParameters(_manager.GetEditId())["Exposure"].Single().GetValue());
+
+            // A stroke is a change.
+            _engine.BeginDrawingForEdit(dodgeAndBurn, _layer.Id);
+            _engine.StartStroke();
+            _engine.Stroke(new Offset(1, 1), new RoundBrushSettings());
+            _engine.FinishStroke();
+            Assert.False(_layer.GetEdits().Single(edit => edit.Id == dodgeAndBurn).IsReseted);
+        }
+
+        [Fact]
+        public void AToolsEditStaysOnTheLayer_AfterAnEraseEdit()
+        {
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, false);
+            var light = _manager.GetEditId();
+            Close(_manager);
+            // The erase tool makes its edit through its own edits manager, as the filters factory gives it one.
+            var erase = new ToolsTabEditsManager(Mock.Of<IFiltersDTOFactory>(), _storage.Object);
+            erase.CreateEditIfNeed(new ToolDescription(new[] { "ERASE" }, "ERASE"));
+            Close(erase);
+
+            _manager.SetEffectParameter(Details, "Details", "Amount", 0.2f, 0f, false);
+
+            Assert.Equal(new[] { FilterType.Light, FilterType.FeatheringBrush, FilterType.Details }, _layer.GetEdits().Select(edit => edit.FilterType));
+            Assert.Equal(light, _layer.GetEdits()[0].Id);
+        }
+
+        [Fact]
+        public void TheLayersEditsStayAfterAPresetIsUndone_AndAValueSetWhileAToolStayedOpenGoesToItsNextEdit()
+        {
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, false);
+            var light = _manager.GetEditId();
+            Close(_manager);
+            _manager.SetEffectParameter(Details, "Details", "Amount", 0.2f, 0f, false);
+
+            // As the image composer applies a preset and undoes it: the states stored around it, the
+            // one before restored, its layers made again and the current edit finished each time.
+            var before = _engine.StoreState();
+            _engine.ApplyWhitePreset(new PresetSettings(Path.Combine(_root, "look.lmp"), _root, 1), Array.Empty<string>());
+            _engine.FinishCurrentEdit(_layer.Id);
+            _engine.RestoreState(before);
+            _layer = new LayerModel(Assert.Single(_engine.GetLayersInfo()), Mock.Of<IProcessingStatusReporter>());
+            _engine.FinishCurrentEdit(_layer.Id);
+
+            _manager.SetEffectParameter(Details, "Details", "Amount", 0.4f, 0.2f, false);
+            Close(_manager);
+            _manager.SetEffectParameter(Details, "Details", "Radius", 0.6f, 0f, false);
+
+            Assert.Equal(3, _layer.GetEdits().Length);
+            Assert.Equal(light, _layer.GetEdits()[0].Id);
+            Assert.Equal(0.4f, _layer.GetEditParameters(_manager.GetEditId())["Details"].Single(p => p.GetName() == "Amount").GetValue());
+        }
+
+        /// <summary>
+        /// A tool closed as the filter model closes it: its edit finished and let go.
+        /// </summary>
+        private static void Close(ToolsTabEditsManager manager)
+        {
+            manager.FinishCurrentEdit();
+            manager.CleanCurrentEdit();
         }
     }
 }

@@ -14,6 +14,8 @@ namespace Luminar5.Core.Layers
     {
         private const string RawDevelopEdit = "DefaultEffectsRAW";
         private const string RawDenoiseEdit = "DenoiseAIRaw";
+        private const string EraseEdit = "ERASE";
+        private const string CloneEdit = "CLONE";
         private readonly IEdit _edit;
 
         private FilterType _filterType;
@@ -55,8 +57,8 @@ namespace Luminar5.Core.Layers
             FilterType result;
 
 
-            // The two raw edit names are mapped explicitly. All other names go through
-            // ToFilterType.
+            // The two raw edit names and the erase and clone tools' edit names are mapped
+            // explicitly. All other names go through ToFilterType.
             switch (name)
             {
                 case RawDevelopEdit:
@@ -64,6 +66,12 @@ namespace Luminar5.Core.Layers
                     break;
                 case RawDenoiseEdit:
                     result = FilterType.DenoiseAi;
+                    break;
+                case EraseEdit:
+                    result = FilterType.FeatheringBrush;
+                    break;
+                case CloneEdit:
+                    result = FilterType.ParagonCloneStamp;
                     break;
                 default:
                     result = name.ToFilterType();

@@ -41,7 +41,8 @@ namespace MiplWrapper
         public string Name { get; }
         public bool IsCurrent { get; internal set; }
         public bool HasMask { get; internal set; }
-        public bool IsReseted => Effects.Values.All(parameters => parameters.Values.All(p => p.GetValue() == p.GetDefaultValue()));
+        // Strokes and masks are changes too.
+        public bool IsReseted => !HasMask && Effects.Values.All(parameters => parameters.Values.All(p => p.GetValue() == p.GetDefaultValue()));
         public bool IsLocked { get; internal set; }
         public bool IsEnabled { get; internal set; } = true;
         public IReadOnlyCollection<PrettyName> PrettyNames => Effects.Keys.Select(effect => new PrettyName(effect, Name)).ToList();
@@ -102,7 +103,9 @@ namespace MiplWrapper
             var copy = (MiplLayer)MemberwiseClone();
             copy._id = keepId ? _id : Guid.NewGuid().ToString();
             copy._edits = _edits.Select(edit => edit.Copy(keepId)).ToList();
-            copy._current = copy._edits.FirstOrDefault(edit => edit.IsCurrent);
+            // What was current stays current, an edit outside the list (the values set since the last finish) too.
+            int current = _edits.IndexOf(_current);
+            copy._current = current >= 0 ? copy._edits[current] : _current?.Copy(keepId);
             CopyMasksTo(copy);
             return copy;
         }
@@ -128,10 +131,12 @@ namespace MiplWrapper
         /// <summary>
         /// Ends the current edit: none of the layer's edits is current, and the values set from now
         /// on go to a new edit that is none of them, under the ended edit's tool name (so the layer's
-        /// edits don't count as discarded), until an edit is made or chosen.
+        /// edits don't count as discarded), until an edit is made or chosen. Such an edit is already
+        /// ended: it keeps its values for the next edit made.
         /// </summary>
         internal void FinishCurrentEdit()
         {
+            if (_current != null && !_edits.Contains(_current)) return;
             string toolName = _current?.Name ?? string.Empty;
             SetCurrent(null);
             _current = new MiplEdit(toolName, null);

@@ -27,9 +27,10 @@ namespace Tests.Luminar5Core
     /// calls on the layer are given as it makes them): a tool's first stored value makes the edit,
     /// the tool reads its values back, and a reset discards it; a preview makes none, and an edit
     /// the history removes is dropped and comes back with its resurrection; a tool closed as the
-    /// filter model closes it (its edit finished and let go) leaves the next tool its own edit; the
-    /// layer's edits stay on it after an erase edit and after a preset undone, as a value set while
-    /// a tool stayed open across the undo does.
+    /// filter model closes it (its edit finished and let go) leaves the next tool its own edit, with
+    /// none of another tool's unreleased preview; the layer's edits stay on it after an erase edit,
+    /// after another tool's edit is undone, and after a preset undone, as a value set while a tool
+    /// stayed open across the undo does.
     /// </summary>
     public class ToolsTabEditsManagerTests : IDisposable
     {
@@ -118,7 +119,7 @@ namespace Tests.Luminar5Core
         }
 
         [Fact]
-        public void AToolsPreviewAfterAnotherToolClosed_LandsInItsOwnEdit_AndAnUntouchedDodgeAndBurnIsUnchanged()
+        public void AToolsPreviewAfterAnotherToolClosed_LandsInItsOwnEditWithoutAnotherToolsPreview_AndAnUntouchedDodgeAndBurnIsUnchanged()
         {
             // Dodge and burn's first stroke stores its untouched Amount, 100, in the edit it makes.
             _manager.SetEffectParameter(new ToolDescription(new[] { "DodgeBurn" }, "DodgeBurn"), "DodgeBurn", "Amount", 100, 100, false);
@@ -126,6 +127,9 @@ namespace Tests.Luminar5Core
             Assert.True(_manager.GetCurrentEditHasDefaultParameters());
             _manager.FinishCurrentEdit();
             _manager.CleanCurrentEdit();
+            // Details' preview with no release, and Details closed.
+            _manager.SetEffectParameter(Details, "Details", "Amount", 0.2f, 0f, true);
+            Close(_manager);
 
             _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.3f, 0f, true);
             Assert.Equal(new[] { "DodgeBurn" }, _layer.GetEditParameters(dodgeAndBurn).Keys);
@@ -133,7 +137,7 @@ namespace Tests.Luminar5Core
 
             Assert.Equal(2, _layer.GetEdits().Length);
             Assert.Equal(100, _layer.GetEditParameters(dodgeAndBurn)["DodgeBurn"].Single().GetValue());
-            Assert.Equal(0.5f, _layer.GetEditParameters(_manager.GetEditId())["Exposure"].Single().GetValue());
+            Assert.Equal(0.5f, Assert.Single(_layer.GetEditParameters(_manager.GetEditId())).Value.Single().GetValue());
 
             // A stroke is a change.
             _engine.BeginDrawingForEdit(dodgeAndBurn, _layer.Id);
@@ -158,6 +162,26 @@ namespace Tests.Luminar5Core
 
             Assert.Equal(new[] { FilterType.Light, FilterType.FeatheringBrush, FilterType.Details }, _layer.GetEdits().Select(edit => edit.FilterType));
             Assert.Equal(light, _layer.GetEdits()[0].Id);
+        }
+
+        [Fact]
+        public void AToolsEditStaysLive_AfterAnotherToolsFirstChangeIsUndone()
+        {
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, false);
+            var light = _manager.GetEditId();
+            Close(_manager);
+            _manager.SetEffectParameter(Details, "Details", "Amount", 0.2f, 0f, false);
+
+            // As the image composer undoes the edit's creation.
+            var details = _manager.GetEditId();
+            _layer.SetCurrentEdit(_layer.GetEdits().Single(edit => edit.Id == details));
+            _layer.RemoveCurrentEdit();
+            _storage.Raise(x => x.EditRemoved += null, details);
+            Assert.False(_layer.IsDiscardedEdits());
+
+            _manager.SetEffectParameter(Details, "Details", "Amount", 0.4f, 0.2f, false);
+
+            Assert.Equal(new[] { light, _manager.GetEditId() }, _layer.GetEdits().Select(edit => edit.Id));
         }
 
         [Fact]

@@ -193,7 +193,7 @@ namespace MiplWrapper
 
         public override bool HasOnlyPresetChanges() => _preset != null && _layers.All(layer => layer.GetEdits().Count == 0);
         public override IReadOnlyCollection<ExtendedLayerInfo> GetLayersInfo() => _layers.Select((layer, index) =>
-            new ExtendedLayerInfo { Layer = layer, ImagePath = layer.ImagePath, IsEnable = layer.IsEnabled, IsBaseLayer = index == 0 }).ToList();
+            new ExtendedLayerInfo { Layer = layer, ImagePath = layer.ImagePath, IsEnable = layer.IsEnabled, IsBaseLayer = index == 0, HasMask = !layer.Mask.IsEmpty }).ToList();
 
         public override void MoveLayers(int sourceIdx, int destinationId)
         {

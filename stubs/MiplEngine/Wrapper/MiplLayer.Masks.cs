@@ -121,7 +121,14 @@ namespace MiplWrapper
             copy.Stamps = Stamps.ToList();
         }
 
-        internal void AddStamp(MiplStamp stamp) => Stamps = Stamps.Append(stamp).ToList();
+        /// <summary>
+        /// A stamp, and an erase below, is the current edit's result too: the parameter the tool reads back is set.
+        /// </summary>
+        internal void AddStamp(MiplStamp stamp)
+        {
+            Stamps = Stamps.Append(stamp).ToList();
+            SetCurrentEditEffectParameter("CLONE", "CLONE_GEOMETRY", 1, null);
+        }
 
         public override void BeginEraseModeOnLayer() => InEraseMode = true;
 
@@ -133,12 +140,14 @@ namespace MiplWrapper
         public override void EraseWires()
         {
             AddErased("Wires", new MiplMask());
+            SetCurrentEditEffectParameter("ERASE", "ERASE_WIRES", 1, null);
             _composer.Answer(() => RaiseEraseWiresRequested(ImageInpaintStatuses.Ok));
         }
 
         public override void EraseDust()
         {
             AddErased("Dust", new MiplMask());
+            SetCurrentEditEffectParameter("ERASE", "ERASE_DUST", 1, null);
             _composer.Answer(() => RaiseEraseDustRequested(ImageInpaintStatuses.Ok));
         }
 
@@ -148,6 +157,7 @@ namespace MiplWrapper
         public override void EraseMasked()
         {
             AddErased("Masked", EraseMask);
+            SetCurrentEditEffectParameter("ERASE", "ERASE_MASKED", 1, null);
             EraseMask = new MiplMask();
             _composer.Answer(() => RaiseEraseMaskedRequested(ImageInpaintStatuses.Ok));
         }

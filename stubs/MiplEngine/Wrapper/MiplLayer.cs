@@ -66,7 +66,7 @@ namespace MiplWrapper
     public sealed partial class MiplLayer : BaseLayer
     {
         private readonly MiplComposer _composer;
-        private readonly Dictionary<string, List<MiplEdit>> _storedEdits = new();
+        private readonly Dictionary<string, (List<MiplEdit> Edits, MiplEdit Current)> _storedEdits = new();
         private readonly Dictionary<string, MiplEdit> _removedEdits = new();
         private readonly Dictionary<string, MiplLayer> _storedProperties = new();
         private List<MiplEdit> _edits = new();
@@ -102,20 +102,25 @@ namespace MiplWrapper
         {
             var copy = (MiplLayer)MemberwiseClone();
             copy._id = keepId ? _id : Guid.NewGuid().ToString();
-            copy._edits = _edits.Select(edit => edit.Copy(keepId)).ToList();
-            // What was current stays current, an edit outside the list (the values set since the last finish) too.
-            int current = _edits.IndexOf(_current);
-            copy._current = current >= 0 ? copy._edits[current] : _current?.Copy(keepId);
+            (copy._edits, copy._current) = CopyEdits(_edits, _current, keepId);
             CopyMasksTo(copy);
             return copy;
+        }
+
+        // What was current stays current, an edit outside the list (the values set since the last finish) too.
+        private static (List<MiplEdit> Edits, MiplEdit Current) CopyEdits(List<MiplEdit> edits, MiplEdit current, bool keepId)
+        {
+            var copies = edits.Select(edit => edit.Copy(keepId)).ToList();
+            int index = edits.IndexOf(current);
+            return (copies, index >= 0 ? copies[index] : current?.Copy(keepId));
         }
 
         public override IEdit CreateEdit(ToolDescription toolDescription)
         {
             var edit = new MiplEdit(toolDescription.ToolName, toolDescription.EffectIds);
-            // The values set since the current edit was finished are the new edit's.
+            // The values set since the current edit was finished are the new edit's, those of its own effects.
             if (_current != null && !_edits.Contains(_current))
-                foreach (var effect in _current.Effects) edit.Effects[effect.Key] = effect.Value;
+                foreach (var effect in _current.Effects.Where(effect => edit.Effects.ContainsKey(effect.Key))) edit.Effects[effect.Key] = effect.Value;
             _edits.Add(edit);
             SetCurrent(edit);
             RaiseAddEditStatusChanged((int)ProcessingStatusEnum.Finish, toolDescription.ToolName);
@@ -172,7 +177,8 @@ namespace MiplWrapper
             if (_current == null) return;
             _removedEdits[_current.Id] = _current;
             _edits.Remove(_current);
-            _current = null;
+            // The other edits stay live: the current edit is an ended one, as a finish leaves it.
+            _current = new MiplEdit(_current.Name, null);
         }
 
         public override void ResetCurrentEdit() { foreach (var parameters in _current?.Effects.Values ?? Enumerable.Empty<Dictionary<string, MiplEditParameter>>()) parameters.Clear(); }
@@ -190,14 +196,13 @@ namespace MiplWrapper
         public override void RestoreEditCollection(string editCollectionId)
         {
             if (editCollectionId == null || !_storedEdits.TryGetValue(editCollectionId, out var edits)) return;
-            _edits = edits.Select(edit => edit.Copy(true)).ToList();
-            _current = _edits.FirstOrDefault(edit => edit.IsCurrent);
+            (_edits, _current) = CopyEdits(edits.Edits, edits.Current, true);
         }
 
         public override string StoreEditCollection()
         {
             string id = Guid.NewGuid().ToString();
-            _storedEdits[id] = _edits.Select(edit => edit.Copy(true)).ToList();
+            _storedEdits[id] = CopyEdits(_edits, _current, true);
             return id;
         }
 

@@ -14,7 +14,8 @@ namespace Tests.CommonCore
 {
     /// <summary>
     /// The mask tools' history steps: each step restores the edit as the step before stored it, a
-    /// painting tool's strokes go to the local history, and an undo or redo starts anew.
+    /// painting tool's strokes go to the local history, and after an undo or redo the next step
+    /// starts from the state it reached.
     /// </summary>
     public class BrushHistoryManagerTests
     {
@@ -30,7 +31,7 @@ namespace Tests.CommonCore
             var layer = new Mock<ILayerModel>();
             layer.Setup(l => l.StoreCurrentEdit()).Returns(() => "state" + ++stored);
             _composer.Setup(c => c.CurrentLayer).Returns(layer.Object);
-            _composer.Setup(c => c.RecordRestoreEdit(It.IsAny<string>())).Callback<string>(_restored.Add);
+            _composer.Setup(c => c.RecordRestoreEdit(It.IsAny<string>(), It.IsAny<System.Action<bool>>())).Callback<string, System.Action<bool>>((id, _) => _restored.Add(id));
             var storage = Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == _composer.Object);
             _manager = new BrushHistoryManager(storage, _localHistory.Object, _aggregator);
         }
@@ -49,7 +50,7 @@ namespace Tests.CommonCore
         }
 
         [Fact]
-        public void AnUndoOrRedoIsToldOnAndTheNextStepStartsAnew()
+        public void AnUndoOrRedoIsToldOnAndTheNextStepStartsFromTheStateItReached()
         {
             var changed = 0;
             _manager.ImageHistoryStepChanged += () => changed++;
@@ -61,7 +62,7 @@ namespace Tests.CommonCore
             _manager.AddOperation(MaskingType.SmartObject);
 
             Assert.Equal(1, changed);
-            Assert.Equal(new string[] { null, null }, _restored);
+            Assert.Equal(new string[] { null, "state2" }, _restored);
         }
 
         [Fact]

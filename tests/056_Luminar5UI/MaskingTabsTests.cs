@@ -135,7 +135,7 @@ namespace Tests.Luminar5UI
 
             sky.Command.Execute(true);
             _composer.Verify(c => c.AddObjectMask(AIMaskingObject.Sky), Times.Once);
-            _composer.Verify(c => c.RecordRestoreEdit(It.IsAny<string>()), Times.Once);
+            _composer.Verify(c => c.RecordRestoreEdit(It.IsAny<string>(), It.IsAny<Action<bool>>()), Times.Once);
             Assert.True(sky.IsChecked);
             Assert.False(water.IsChecked);
 

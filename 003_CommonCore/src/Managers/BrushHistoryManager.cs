@@ -38,16 +38,8 @@ namespace Common.Core.Managers
 
         public void AddOperation(MaskingType maskingType)
         {
-            var composer = _composerStorage.CurrentImageComposer;
-            if (composer?.CurrentLayer == null)
-            {
-                return;
-            }
-
-            // Undoing the step restores the edit stored by the step before; without one, undo
-            // restores nothing.
-            composer.RecordRestoreEdit(_editStateId);
-            _editStateId = composer.CurrentLayer.StoreCurrentEdit();
+            FollowCurrentEdit();
+            AddOperation(MaskingStep());
         }
 
         /// <summary>
@@ -56,6 +48,7 @@ namespace Common.Core.Managers
         public void AddMaskingObjectOperation(MaskingType maskingType, AIMaskingObject maskingObject)
         {
             FollowCurrentEdit();
+            var objectsBefore = MaskingStep();
             if (!_maskingObjects.TryGetValue(maskingType, out List<AIMaskingObject> objects))
             {
                 _maskingObjects[maskingType] = objects = new List<AIMaskingObject>();
@@ -64,17 +57,18 @@ namespace Common.Core.Managers
             {
                 objects.Add(maskingObject);
             }
-            AddMaskingStep(maskingType);
+            AddMaskingStep(objectsBefore);
         }
 
         public void AddRemoveMaskingObjectOperation(MaskingType maskingType, AIMaskingObject maskingObject)
         {
             FollowCurrentEdit();
+            var objectsBefore = MaskingStep();
             if (_maskingObjects.TryGetValue(maskingType, out List<AIMaskingObject> objects))
             {
                 objects.Remove(maskingObject);
             }
-            AddMaskingStep(maskingType);
+            AddMaskingStep(objectsBefore);
         }
 
         public void StartLocalHistory()
@@ -102,18 +96,53 @@ namespace Common.Core.Managers
             }
         }
 
-        private void AddMaskingStep(MaskingType maskingType)
+        private IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> MaskingStep()
         {
-            AddOperation(maskingType);
-            var step = _maskingObjects.ToDictionary(x => x.Key, x => (IReadOnlyList<AIMaskingObject>)x.Value.ToList());
+            return _maskingObjects.ToDictionary(x => x.Key, x => (IReadOnlyList<AIMaskingObject>)x.Value.ToList());
+        }
+
+        private void AddOperation(IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> objectsBefore)
+        {
+            var composer = _composerStorage.CurrentImageComposer;
+            if (composer?.CurrentLayer == null)
+            {
+                return;
+            }
+
+            // Undoing the step restores the edit stored by the step before (without one, undo
+            // restores nothing) and the found objects the mask had before it; redoing brings back
+            // the ones it has now.
+            var objectsAfter = MaskingStep();
+            string editKey = _maskingEditKey;
+            composer.RecordRestoreEdit(_editStateId, redone => ReachMaskingStep(redone ? objectsAfter : objectsBefore, editKey));
+            _editStateId = composer.CurrentLayer.StoreCurrentEdit();
+        }
+
+        private void AddMaskingStep(IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> objectsBefore)
+        {
+            AddOperation(objectsBefore);
+            LocalHistoryStepChanged?.Invoke(new MaskingLocalHistoryStepEventArgs(MaskingStep()));
+        }
+
+        private void ReachMaskingStep(IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> step, string editKey)
+        {
+            _maskingEditKey = editKey;
+            _maskingObjects.Clear();
+            foreach (var objects in step)
+            {
+                _maskingObjects[objects.Key] = objects.Value.ToList();
+            }
             LocalHistoryStepChanged?.Invoke(new MaskingLocalHistoryStepEventArgs(step));
         }
 
+        /// <summary>
+        /// After an undo or redo the next step restores the edit as the step reached left it.
+        /// </summary>
         private void OnStepChanging(bool isChanging)
         {
             if (!isChanging)
             {
-                _editStateId = null;
+                _editStateId = _composerStorage.CurrentImageComposer?.CurrentLayer?.StoreCurrentEdit();
                 ImageHistoryStepChanged?.Invoke();
             }
         }

@@ -987,7 +987,7 @@ namespace Luminar5.Core.ImageProcessing
             _historyService.RecordAction(Undo, Redo);
         }
 
-        public void RecordRestoreEdit(string oldEditStateId)
+        public void RecordRestoreEdit(string oldEditStateId, Action<bool> stepReached = null)
         {
             var isEditCreated = _historyService.IsEditCreated;
             var layerId = CurrentLayer?.Id;
@@ -997,14 +997,16 @@ namespace Luminar5.Core.ImageProcessing
             {
                 // The post-change snapshot is stored now so redo restores exactly this state.
                 var newStateId = CurrentLayer?.StoreCurrentEdit();
-                Task Redo()
+                async Task Redo()
                 {
-                    return RestoreEditAsync(layerId, editId, newStateId, false);
+                    await RestoreEditAsync(layerId, editId, newStateId, false);
+                    stepReached?.Invoke(true);
                 }
 
-                Task Undo()
+                async Task Undo()
                 {
-                    return RestoreEditAsync(layerId, editId, oldEditStateId, isEditCreated);
+                    await RestoreEditAsync(layerId, editId, oldEditStateId, isEditCreated);
+                    stepReached?.Invoke(false);
                 }
 
                 _historyService.RecordActionWithoutExecute(Redo, Undo);

@@ -9,11 +9,13 @@ namespace Common.Core.Models.History
     /// <summary>
     /// The steps of the edited image's history. A step keeps its actions with the ones that revert
     /// them; a transaction gathers the actions added to it into the next step that is recorded.
-    /// Undo reverts the last step and Redo does it again; a new step drops the steps undone.
+    /// Undo reverts the last step and Redo does it again, each told before and after as the
+    /// document's move to a step is; a new step drops the steps undone.
     /// </summary>
     public class ImageOperationManager : IImageOperationManager
     {
         private readonly object _sync = new object();
+        private readonly IEventAggregator _eventAggregator;
         private readonly Stack<List<(Func<Task> Redo, Func<Task> Undo)>> _steps = new Stack<List<(Func<Task> Redo, Func<Task> Undo)>>();
         private readonly Stack<List<(Func<Task> Redo, Func<Task> Undo)>> _undoneSteps = new Stack<List<(Func<Task> Redo, Func<Task> Undo)>>();
         private List<(Func<Task> Redo, Func<Task> Undo)> _transaction;
@@ -21,6 +23,7 @@ namespace Common.Core.Models.History
 
         public ImageOperationManager(IEventAggregator eventAggregator)
         {
+            _eventAggregator = eventAggregator;
             eventAggregator.GetEvent<StepChanging>().Subscribe(OnStepChanging, ThreadOption.PublisherThread, true);
         }
 
@@ -118,12 +121,13 @@ namespace Common.Core.Models.History
                 _undoneSteps.Push(step);
             }
 
+            _eventAggregator.GetEvent<StepChanging>().Publish(true);
             for (int i = step.Count - 1; i >= 0; i--)
             {
                 if (step[i].Undo != null) await step[i].Undo();
             }
 
-            ImageHistoryStepChanged?.Invoke();
+            _eventAggregator.GetEvent<StepChanging>().Publish(false);
         }
 
         public async Task Redo()
@@ -135,12 +139,13 @@ namespace Common.Core.Models.History
                 _steps.Push(step);
             }
 
+            _eventAggregator.GetEvent<StepChanging>().Publish(true);
             foreach (var action in step)
             {
                 if (action.Redo != null) await action.Redo();
             }
 
-            ImageHistoryStepChanged?.Invoke();
+            _eventAggregator.GetEvent<StepChanging>().Publish(false);
         }
 
         private void OnStepChanging(bool isChanging)

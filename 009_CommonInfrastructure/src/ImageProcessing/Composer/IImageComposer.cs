@@ -348,9 +348,10 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         int DumpState(bool isNeedSave = false);
 
         /// <summary>
-        /// Records a step that returns the current edit to the state stored before.
+        /// Records a step that returns the current edit to the state stored before; stepReached
+        /// is told once a redo (true) or an undo (false) of the step has restored its state.
         /// </summary>
-        void RecordRestoreEdit(string oldEditStateId);
+        void RecordRestoreEdit(string oldEditStateId, Action<bool> stepReached = null);
 
         /// <summary>
         /// The white balance that makes the picked point neutral.

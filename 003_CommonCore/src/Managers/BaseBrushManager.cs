@@ -1,13 +1,15 @@
 using System.Collections.Generic;
 using Common.Core.Interfaces.Brush;
+using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 
 namespace Common.Core.Managers
 {
     /// <summary>
-    /// Starts and ends drawing into the mask of the current image's current edit: the composer is
-    /// told which edit's mask the mask tools paint.
+    /// Starts and ends drawing into the mask of the current image's current edit, or in the Layers
+    /// tool (which has no edit) the current layer's own mask: the composer is told which mask the
+    /// mask tools paint.
     /// </summary>
     public class BaseBrushManager : IBrushManager
     {
@@ -22,28 +24,39 @@ namespace Common.Core.Managers
         };
 
         private readonly IImageComposerStorage _imageComposerStorage;
-        private string _editId;
+        private readonly ICurrentInstrumentStorage _instrumentStorage;
+        private string _maskId;
 
-        public BaseBrushManager(IImageComposerStorage imageComposerStorage)
+        public BaseBrushManager(IImageComposerStorage imageComposerStorage, ICurrentInstrumentStorage instrumentStorage = null)
         {
             _imageComposerStorage = imageComposerStorage;
+            _instrumentStorage = instrumentStorage;
         }
 
         /// <summary>
-        /// Nothing while the current layer has no current edit, or while its mask is drawn into already.
+        /// Nothing while there is no such mask (no current layer, or no current edit), or while it is
+        /// drawn into already.
         /// </summary>
         public void BeginBrush()
         {
             var composer = _imageComposerStorage.CurrentImageComposer;
             var layer = composer?.CurrentLayer;
-            var editId = layer?.GetCurrentEdit()?.Id;
-            if (string.IsNullOrEmpty(editId) || (composer.IsDrawingActive && editId == _editId))
+            var isLayerMask = _instrumentStorage?.CurrentInstrument?.FilterType == FilterType.Layers;
+            var maskId = isLayerMask ? layer?.Id : layer?.GetCurrentEdit()?.Id;
+            if (string.IsNullOrEmpty(maskId) || (composer.IsDrawingActive && maskId == _maskId))
             {
                 return;
             }
 
-            _editId = editId;
-            composer.BeginDrawingForEdit(editId, layer.Id);
+            _maskId = maskId;
+            if (isLayerMask)
+            {
+                composer.BeginDrawingForLayer(maskId);
+            }
+            else
+            {
+                composer.BeginDrawingForEdit(maskId, layer.Id);
+            }
         }
 
         public void FinishBrush(NavigationToViewEnum destinationMode)

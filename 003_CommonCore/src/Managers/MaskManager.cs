@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Common.Core.DataModels;
 using Common.Core.Events.DocumentEvents;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.Instruments;
 using Common.Core.Operations;
 using Common.Core.Operations.Mask;
 using Common.Infrastructure.Logics;
@@ -9,6 +10,7 @@ using Common.Infrastructure.Models.FlipRotate;
 using Common.Core.Processing.RenderSettings;
 using Prism.Events;
 using Common.Core.Models.Image;
+using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 
@@ -26,45 +28,57 @@ namespace Common.Core.Managers
         private MaskSettingsHelper _maskSettingsHelper;
 
         private readonly IImageComposerStorage _composerStorage;
+        private readonly ICurrentInstrumentStorage _instrumentStorage;
+        private readonly IUIController _uiController;
 
         /// <summary>
-        /// The current editor's form: the mask actions go to the open image's current edit.
+        /// The current editor's form: the mask actions go to the open image's current edit, or in
+        /// the Layers tool (which has no edit) to the current layer's own mask; the tools hear that
+        /// the mask changed.
         /// </summary>
-        public MaskManager(IImageComposerStorage composerStorage)
+        public MaskManager(IImageComposerStorage composerStorage, ICurrentInstrumentStorage instrumentStorage = null, IUIController uiController = null)
         {
             _composerStorage = composerStorage;
+            _instrumentStorage = instrumentStorage;
+            _uiController = uiController;
         }
 
-        public void ClearMask() => OnCurrentEditMask(composer => composer.ClearMask());
+        public void ClearMask() => OnCurrentMask(composer => composer.ClearMask());
 
-        public void InvertMask() => OnCurrentEditMask(composer => composer.InvertMask());
+        public void InvertMask() => OnCurrentMask(composer => composer.InvertMask());
 
-        public void FillMask() => OnCurrentEditMask(composer => composer.FillMask());
+        public void FillMask() => OnCurrentMask(composer => composer.FillMask());
 
         /// <summary>
-        /// While a mask tool draws, its mask is acted on; otherwise the current edit's mask is drawn
-        /// into for the action only.
+        /// While a mask tool draws, its mask is acted on; otherwise the current edit's mask, or the
+        /// Layers tool's layer mask, is drawn into for the action only.
         /// </summary>
-        private void OnCurrentEditMask(System.Action<IImageComposer> action)
+        private void OnCurrentMask(System.Action<IImageComposer> action)
         {
             var composer = _composerStorage.CurrentImageComposer;
             var layer = composer?.CurrentLayer;
-            var editId = layer?.GetCurrentEdit()?.Id;
+            var isLayerMask = _instrumentStorage?.CurrentInstrument?.FilterType == FilterType.Layers;
+            var maskId = isLayerMask ? layer?.Id : layer?.GetCurrentEdit()?.Id;
             if (composer == null)
             {
                 return;
             }
 
-            var isDrawingBegun = !composer.IsDrawingActive && !string.IsNullOrEmpty(editId);
-            if (isDrawingBegun)
+            var isDrawingBegun = !composer.IsDrawingActive && !string.IsNullOrEmpty(maskId);
+            if (isDrawingBegun && isLayerMask)
             {
-                composer.BeginDrawingForEdit(editId, layer.Id);
+                composer.BeginDrawingForLayer(maskId);
+            }
+            else if (isDrawingBegun)
+            {
+                composer.BeginDrawingForEdit(maskId, layer.Id);
             }
             action(composer);
             if (isDrawingBegun)
             {
                 composer.FinishDrawing();
             }
+            _uiController?.RaiseFilterMaskChanged();
         }
 
         public void SetShowMask(bool isShow) => _composerStorage.CurrentImageComposer?.SetShowMask(isShow);

@@ -28,6 +28,7 @@ namespace Common.RadialGradient.Models
         private readonly ICurrentInstrumentStorage _instrumentStorage;
         private readonly IBrushManager _brushManager;
         private readonly IBrushHistoryManager _brushHistoryManager;
+        private readonly IUIController _uiController;
         private GradientSetting _setting;
         private bool _isMaskInverted;
         private bool _isStrokeStarted;
@@ -43,13 +44,15 @@ namespace Common.RadialGradient.Models
         public event Action<Size> ImageSizeChanged;
 
         public RadialGradientModel(IRenderManager renderManager, IImageComposerStorage composerStorage,
-            ICurrentInstrumentStorage instrumentStorage, IBrushManager brushManager, IBrushHistoryManager brushHistoryManager)
+            ICurrentInstrumentStorage instrumentStorage, IBrushManager brushManager, IBrushHistoryManager brushHistoryManager,
+            IUIController uiController = null)
         {
             _renderManager = renderManager;
             _composerStorage = composerStorage;
             _instrumentStorage = instrumentStorage;
             _brushManager = brushManager;
             _brushHistoryManager = brushHistoryManager;
+            _uiController = uiController;
         }
 
         /// <summary>
@@ -180,10 +183,17 @@ namespace Common.RadialGradient.Models
 
         public void PasteMask(uint idLayout) => _composerStorage.CurrentImageComposer?.PasteMask();
 
+        /// <summary>
+        /// The tools hear that a gradient kept (not a preview) changed the mask.
+        /// </summary>
         private void Append(IImageComposer composer, bool isPreview)
         {
             composer.AppendRadialGradient(_setting.Center, _setting.Rotation, _setting.InnerRadius, _setting.OuterRadius,
                 _setting.AspectRatio, _isMaskInverted, isPreview);
+            if (!isPreview)
+            {
+                _uiController?.RaiseFilterMaskChanged();
+            }
         }
 
         /// <summary>

@@ -21,23 +21,26 @@ namespace Common.LinearGradient.Models
         private readonly ICurrentInstrumentStorage _instrumentStorage;
         private readonly IBrushHistoryManager _brushHistoryManager;
         private readonly IBrushManager _brushManager;
+        private readonly IUIController _uiController;
         private bool _isStrokeStarted;
         private bool _isGradientChanged;
 
         public LinearGradientModel(IRenderManager renderManager, IImageComposerStorage composerStorage,
-            ICurrentInstrumentStorage instrumentStorage, IBrushHistoryManager brushHistoryManager, IBrushManager brushManager)
+            ICurrentInstrumentStorage instrumentStorage, IBrushHistoryManager brushHistoryManager, IBrushManager brushManager,
+            IUIController uiController = null)
             : base(renderManager)
         {
             _composerStorage = composerStorage;
             _instrumentStorage = instrumentStorage;
             _brushHistoryManager = brushHistoryManager;
             _brushManager = brushManager;
+            _uiController = uiController;
         }
 
         /// <summary>
         /// The centre is a fraction of the image and the blend a fraction of its height, as the
         /// gradient handle gives them; the composer gets them in image pixels, the rotation in
-        /// degrees. A preview is shown but not kept.
+        /// degrees. A preview is shown but not kept; the tools hear that a kept one changed the mask.
         /// </summary>
         public void ApplyGradient(Point center, double rotation, double blend, bool isPreview)
         {
@@ -59,6 +62,10 @@ namespace Common.LinearGradient.Models
             composer.AppendGradient((float)(blend * size.Height), new Offset(center.X * size.Width, center.Y * size.Height),
                 (float)rotation, isPreview, false);
             _isGradientChanged |= !isPreview;
+            if (!isPreview)
+            {
+                _uiController?.RaiseFilterMaskChanged();
+            }
         }
 
         /// <summary>

@@ -225,12 +225,16 @@ namespace MiplWrapper
         }
 
         public override void RemoveInactiveEdits() => _edits.RemoveAll(edit => !edit.IsEnabled);
-        public override void ResetLayerProperties() { Opacity = 1; Transform = null; FlippedHorizontally = FlippedVertically = false; }
+        public override void ResetLayerProperties() { Opacity = 1; Transform = null; FlippedHorizontally = FlippedVertically = false; Mask = new MiplMask(); }
 
+        /// <summary>
+        /// The layer's own mask is kept as a copy: it is painted in place.
+        /// </summary>
         public override string StoreLayerProperties()
         {
             string id = Guid.NewGuid().ToString();
-            _storedProperties[id] = (MiplLayer)MemberwiseClone();
+            MiplLayer stored = _storedProperties[id] = (MiplLayer)MemberwiseClone();
+            stored.Mask = Mask.Copy();
             return id;
         }
 
@@ -238,7 +242,7 @@ namespace MiplWrapper
         {
             if (storedLayerPropertiesId == null || !_storedProperties.TryGetValue(storedLayerPropertiesId, out MiplLayer stored)) return;
             Opacity = stored.Opacity; BlendMode = stored.BlendMode; ScaleMode = stored.ScaleMode; Transform = stored.Transform;
-            FlippedHorizontally = stored.FlippedHorizontally; FlippedVertically = stored.FlippedVertically;
+            FlippedHorizontally = stored.FlippedHorizontally; FlippedVertically = stored.FlippedVertically; Mask = stored.Mask.Copy();
         }
 
         public override void SetAutoScale(ScaleMode scaleMode) => ScaleMode = scaleMode;

@@ -187,6 +187,11 @@ namespace Common.Infrastructure.ImageProcessing.Composer
         void AppendRadialGradient(Offset point, float rotation, float innerRadius, float outerRadius, float aspectRatio, bool invert, bool applyToPreview);
 
         /// <summary>
+        /// Drawing into the layer's own mask, from the begin to the finish.
+        /// </summary>
+        void BeginDrawingForLayer(string layerId);
+
+        /// <summary>
         /// Drawing into the mask of an edit of a layer, from the begin to the finish.
         /// </summary>
         void BeginDrawingForEdit(string editId, string layerId);

@@ -28,9 +28,9 @@ namespace Tests.Luminar5Core
     /// the tool reads its values back, and a reset discards it; a preview makes none, and an edit
     /// the history removes is dropped and comes back with its resurrection; a tool closed as the
     /// filter model closes it (its edit finished and let go) leaves the next tool its own edit, with
-    /// none of another tool's unreleased preview; the layer's edits stay on it after an erase edit,
-    /// after another tool's edit is undone, and after a preset undone, as a value set while a tool
-    /// stayed open across the undo does.
+    /// none of another tool's unreleased preview; a reset erase edit reads as not done; the layer's
+    /// edits stay on it after an erase edit, after another tool's edit is undone, and after a preset
+    /// undone, as a value set while a tool stayed open across the undo does.
     /// </summary>
     public class ToolsTabEditsManagerTests : IDisposable
     {
@@ -92,7 +92,7 @@ namespace Tests.Luminar5Core
             _manager.ResetCurrentEdit(Light, true);
 
             Assert.Null(_manager.GetEditId());
-            Assert.Empty(_layer.GetEditParameters(edit.Id).SelectMany(x => x.Value));
+            Assert.All(_layer.GetEditParameters(edit.Id).SelectMany(x => x.Value), p => Assert.Equal(p.GetDefaultValue(), p.GetValue()));
             _composer.Verify(x => x.DumpState(false));
         }
 
@@ -148,14 +148,19 @@ namespace Tests.Luminar5Core
         }
 
         [Fact]
-        public void AToolsEditStaysOnTheLayer_AfterAnEraseEdit()
+        public void AToolsEditStaysOnTheLayer_AfterAnEraseEdit_WhichAResetLeavesNotDone()
         {
             _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, false);
             var light = _manager.GetEditId();
             Close(_manager);
             // The erase tool makes its edit through its own edits manager, as the filters factory gives it one.
             var erase = new ToolsTabEditsManager(Mock.Of<IFiltersDTOFactory>(), _storage.Object);
-            erase.CreateEditIfNeed(new ToolDescription(new[] { "ERASE" }, "ERASE"));
+            var eraseTool = new ToolDescription(new[] { "ERASE" }, "ERASE");
+            erase.CreateEditIfNeed(eraseTool);
+            erase.Erase();
+            // The erase tool's Reset, as it asks the image composer; the panel then reads the erase as not done.
+            _composer.Object.ResetCurrentEdit(_layer.Id);
+            Assert.Equal(0, erase.GetModeCurrentEdit(eraseTool)["ERASE"].Single(p => p.GetName() == "ERASE_MASKED").GetValue());
             Close(erase);
 
             _manager.SetEffectParameter(Details, "Details", "Amount", 0.2f, 0f, false);

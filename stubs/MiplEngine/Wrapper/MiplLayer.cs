@@ -181,7 +181,13 @@ namespace MiplWrapper
             _current = new MiplEdit(_current.Name, null);
         }
 
-        public override void ResetCurrentEdit() { foreach (var parameters in _current?.Effects.Values ?? Enumerable.Empty<Dictionary<string, MiplEditParameter>>()) parameters.Clear(); }
+        // Each parameter stays, at its effect's default.
+        public override void ResetCurrentEdit()
+        {
+            foreach (var parameters in _current?.Effects.Values ?? Enumerable.Empty<Dictionary<string, MiplEditParameter>>())
+                foreach (MiplEditParameter p in parameters.Values.ToList())
+                    parameters[p.GetName()] = new MiplEditParameter(p.GetName(), p.GetDefaultValue(), null, p.GetDefaultValue());
+        }
 
         public override string StoreCurrentEdit()
         {
@@ -211,7 +217,9 @@ namespace MiplWrapper
             if (editId == null || !_removedEdits.TryGetValue(editId, out MiplEdit stored)) return Task.FromResult(false);
             MiplEdit edit = stored.Copy(true);
             int index = _edits.FindIndex(e => e.Id == edit.Id);
-            if (index >= 0) _edits[index] = edit; else _edits.Add(edit);
+            // An edit that was none of the layer's when stored (an ended one: only a listed edit is
+            // ever current) comes back as the current ended edit, not as a row.
+            if (index >= 0) _edits[index] = edit; else if (edit.IsCurrent) _edits.Add(edit);
             SetCurrent(edit);
             RaiseCurrentEditStatusChanged((int)ProcessingStatusEnum.Finish);
             return Task.FromResult(true);

@@ -4,7 +4,7 @@ namespace Common.Infrastructure.Events.EventArgs
 {
     /// <summary>
     /// The layer that was current and the one that is now; whether the open tool is to follow the
-    /// change.
+    /// change (it does unless told otherwise, as when the layers are made again).
     /// </summary>
     public class CurrentLayerChangedEventArgs
     {
@@ -12,6 +12,6 @@ namespace Common.Infrastructure.Events.EventArgs
 
         public ILayerModel CurrentLayer { get; set; }
 
-        public bool IsNeedToolManipulation { get; set; }
+        public bool IsNeedToolManipulation { get; set; } = true;
     }
 }

@@ -28,7 +28,9 @@ using Luminar.DAM.Core.Models.MainContent;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces;
 using Common.Settings.Application;
+using Common.Core.Managers;
 using Common.Core.Models.History;
+using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Factories;
 using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Events.Navigation;
@@ -58,6 +60,9 @@ namespace Tests.LuminarDAMCore
         private readonly ImageCommandManager _images = new LuminarImageCommandManager(new EditorContainer());
         private readonly ImageOperationManager _history = new ImageOperationManager(new EventAggregator());
         private readonly Mock<IImageComposerStorage> _composerStorage = new Mock<IImageComposerStorage>();
+        private readonly EraseHistoryManager _eraseHistory;
+
+        public CatalogueCommandsTests() => _eraseHistory = new EraseHistoryManager(_composerStorage.Object, new EventAggregator());
 
         public void Dispose() => Directory.Delete(_root, true);
 
@@ -103,7 +108,9 @@ namespace Tests.LuminarDAMCore
                 .RegisterInstance(Mock.Of<ICommonCommandMediatorContainer>(x => x.FilesCommands == _files && x.ImageCommands == _images));
             var main = new Main(catalogue);
             _ = new DAMMediatorCommandManager(main, new OpenImagesModel(main, gallery, _navigation.Object, Mock.Of<IDialogCreator>()), Mock.Of<IDialogCreator>(),
-                new DAMLoader(main, _composers.Object, gallery), _history, _composerStorage.Object, new FlipRotateImageManager(main));
+                new DAMLoader(main, _composers.Object, gallery), _history, _composerStorage.Object, new Luminar.DAM.Core.Managers.FlipRotateImageManager(main), _eraseHistory,
+                new CloneHistoryManager(_composerStorage.Object, new EventAggregator()), new LuminosityHistoryManager(), new ColorMaskHistoryManager(),
+                new CropHistoryManager(), new LocalOperationManager());
             return (catalogue, gallery, commands);
         }
 
@@ -247,6 +254,8 @@ namespace Tests.LuminarDAMCore
             var composer = new Mock<IImageComposer>();
             composer.Setup(x => x.GetFinalCropDescription()).Returns(engine.GetCropDescription);
             composer.Setup(x => x.SetCropDescription(It.IsAny<ICropAdjustment>())).Callback<ICropAdjustment>(engine.SetCropDescription);
+            composer.Setup(x => x.StoreErase()).Returns(engine.StoreErase);
+            composer.Setup(x => x.RestoreErase(It.IsAny<string>())).Callback<string>(engine.RestoreErase);
             _composerStorage.Setup(x => x.CurrentImageComposer).Returns(composer.Object);
             ShowPanel(NavigationToViewRightPanelEnum.Edit);
             return engine;
@@ -275,6 +284,29 @@ namespace Tests.LuminarDAMCore
             Assert.True(commands.DamHistoryCommands.Redo.CanExecute());
             ShowPanel(NavigationToViewRightPanelEnum.Library);
             Assert.False(commands.DamHistoryCommands.Undo.CanExecute());
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
+        public async Task InTheEditor_UndoTakesBackTheEraseToolsStep_ThenWithTheToolsHistoryEmptyTheTurn()
+        {
+            var (catalogue, _, commands) = await OpenAsync();
+            var engine = OpenInEditor(Path.Combine(catalogue.MakeFolder("Erase", "a.png"), "a.png"));
+            var layer = Assert.IsType<MiplLayer>(Assert.Single(engine.Layers));
+            _images.RotateRight.Execute();
+            layer.CreateEdit(new ToolDescription(new[] { "ERASE" }, "FeatheringBrush"));
+            layer.BeginEraseModeOnLayer();
+            _eraseHistory.StartLocalHistory();
+            layer.EraseDust();
+            _eraseHistory.AddEraseOperationToUndoRedo();
+            Assert.False(layer.GetCurrentEditHasDefaultParameters());
+
+            commands.DamHistoryCommands.Undo.Execute();
+            Assert.Empty(layer.Erased);
+            Assert.True(layer.GetCurrentEditHasDefaultParameters());
+            Assert.Equal(90.0, engine.GetCropDescription().CropAngle);
+            commands.DamHistoryCommands.Undo.Execute();
+            Assert.Equal(0.0, engine.GetCropDescription().CropAngle);
             await catalogue.CloseAsync();
         }
 

@@ -13,6 +13,7 @@ namespace Tests.LuminarDAMCore
     public class GenEraseHistoryTests
     {
         private readonly Mock<IGenEraseProcessor> _processor = new Mock<IGenEraseProcessor>();
+        private readonly Mock<IGenerativeProcessorCreator> _creator = new Mock<IGenerativeProcessorCreator>();
         private readonly Mock<ILocalOperationManager> _localHistory = new Mock<ILocalOperationManager>();
         private readonly List<(IRevertibleOperation<GenEraseHistoryInfo, IImageComposer> Operation, IMemento State)> _steps = new();
         private readonly List<bool> _maskChanges = new List<bool>();
@@ -20,11 +21,10 @@ namespace Tests.LuminarDAMCore
 
         public GenEraseHistoryTests()
         {
-            var creator = new Mock<IGenerativeProcessorCreator>();
-            creator.Setup(c => c.CurrentProcessor).Returns(_processor.Object);
+            _creator.Setup(c => c.CurrentProcessor).Returns(_processor.Object);
             _localHistory.Setup(h => h.AddOperation(It.IsAny<IRevertibleOperation<GenEraseHistoryInfo, IImageComposer>>(), It.IsAny<IMemento>()))
                 .Callback<IRevertibleOperation<GenEraseHistoryInfo, IImageComposer>, IMemento>((o, s) => _steps.Add((o, s)));
-            _manager = new GenEraseHistoryManager(creator.Object, _localHistory.Object);
+            _manager = new GenEraseHistoryManager(_creator.Object, _localHistory.Object);
             _manager.MaskChanged += _maskChanges.Add;
         }
 
@@ -34,21 +34,30 @@ namespace Tests.LuminarDAMCore
             _processor.SetupSequence(p => p.StoreMask()).Returns("mask1").Returns("mask2");
             _processor.Setup(p => p.StoreState()).Returns("state2");
 
-            _manager.StartLocalHistory(10);
-            _manager.AddEraseOperationToUndoRedo();
+            var localHistory = new LocalOperationManager();
+            var manager = new GenEraseHistoryManager(_creator.Object, localHistory);
+            manager.MaskChanged += _maskChanges.Add;
+            var undoneAndRedone = 0;
+            localHistory.UndoRedoExecuted += () => undoneAndRedone++;
 
-            _localHistory.Verify(h => h.StartLocalHistory(10));
-            var (operation, state) = Assert.Single(_steps);
-            var target = (IStatefullObject)operation.GetTarget();
+            manager.StartLocalHistory(10);
+            manager.AddEraseOperationToUndoRedo();
+            manager.SetIsBusy(true);
+            localHistory.Undo();
+            _processor.Verify(p => p.RestoreMask(It.IsAny<string>()), Times.Never);
+            manager.SetIsBusy(false);
 
-            var redo = target.SetState(state);
+            localHistory.Undo();
             _processor.Verify(p => p.RestoreMask("mask1"));
             _processor.Verify(p => p.RestoreState(It.IsAny<string>()), Times.Never);
+            Assert.False(localHistory.CanUndo);
 
-            target.SetState(redo);
+            localHistory.Redo();
             _processor.Verify(p => p.RestoreMask("mask2"));
             _processor.Verify(p => p.RestoreState("state2"));
             Assert.Equal(new[] { false, false, true }, _maskChanges);
+            Assert.Equal(2, undoneAndRedone);
+            Assert.True(localHistory.CanUndo);
         }
 
         [Fact]

@@ -14,6 +14,13 @@ namespace Common.Core.Interfaces
 
         bool IsBusy { get; set; }
 
+        /// <summary>
+        /// True while the history is started and has a step to undo.
+        /// </summary>
+        bool CanUndo { get; }
+
+        bool CanRedo { get; }
+
         void StartLocalHistory(int? sizeLocalHistory = default);
 
         void FinishLocalHistory();
@@ -21,5 +28,13 @@ namespace Common.Core.Interfaces
         void AddOperation<D, M>(IRevertibleOperation<D, M> operation, IMemento memento);
 
         void Clear();
+
+        /// <summary>
+        /// Sets the last step's state on its target, keeping the state it replaced for the redo;
+        /// refused while busy.
+        /// </summary>
+        void Undo();
+
+        void Redo();
     }
 }

@@ -13,6 +13,13 @@ namespace Common.Core.Managers
         private readonly Stack<(Action Redo, Action Undo)> _redoSteps = new Stack<(Action, Action)>();
         private bool _isStarted;
 
+        /// <summary>
+        /// True while the history is started and has a step to undo.
+        /// </summary>
+        public bool CanUndo => _isStarted && _undoSteps.Count > 0;
+
+        public bool CanRedo => _isStarted && _redoSteps.Count > 0;
+
         public void StartHistory()
         {
             _isStarted = true;

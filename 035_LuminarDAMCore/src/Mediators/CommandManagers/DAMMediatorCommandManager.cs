@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Common.Core.Managers;
 using Common.Core.Models.History;
 using Common.Files.Helpers;
 using Common.ImageProcessing.Primitives;
@@ -30,7 +31,9 @@ using Unity;
 namespace Luminar.DAM.Core.Mediators.CommandManagers
 {
     /// <summary>
-    /// Handles undo and redo and the image commands' turns and flips: in the editor (an image open
+    /// Handles undo and redo and the image commands' turns and flips: while a tool's own history
+    /// (erase, clone and stamp, luminosity, colour range, crop, the generative tools') is started and
+    /// has a step to undo (redo), undo (redo) steps that history; otherwise in the editor (an image open
     /// and the right panel not the library's) the edited image's steps and the composer's crop, in
     /// the catalogue its operation history and the selected images' states. Also its file commands:
     /// images chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
@@ -50,10 +53,14 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
         private readonly IImageOperationManager _imageOperations;
         private readonly IImageComposerStorage _composerStorage;
         private readonly IFlipRotateImageManager _flipRotateImageManager;
+        private readonly ActionHistoryManager[] _toolHistories;
+        private readonly Common.Core.Interfaces.ILocalOperationManager _localOperations;
         private bool _isLibraryShown = true;
 
         public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator, DAMLoader loader,
-            IImageOperationManager imageOperations, IImageComposerStorage composerStorage, IFlipRotateImageManager flipRotateImageManager)
+            IImageOperationManager imageOperations, IImageComposerStorage composerStorage, IFlipRotateImageManager flipRotateImageManager,
+            EraseHistoryManager eraseHistory, CloneHistoryManager cloneHistory, LuminosityHistoryManager luminosityHistory,
+            ColorMaskHistoryManager colorMaskHistory, CropHistoryManager cropHistory, Common.Core.Interfaces.ILocalOperationManager localOperations)
         {
             _container = container;
             _openImagesModel = openImagesModel;
@@ -62,6 +69,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _imageOperations = imageOperations;
             _composerStorage = composerStorage;
             _flipRotateImageManager = flipRotateImageManager;
+            _toolHistories = new ActionHistoryManager[] { eraseHistory, cloneHistory, luminosityHistory, colorMaskHistory, cropHistory };
+            _localOperations = localOperations;
             EventContainer.EventInstance.EventAggregator.GetEvent<NavigationToModuleRightPanelEvent>()
                 .Subscribe(panel => _isLibraryShown = panel == NavigationToViewRightPanelEnum.Library, ThreadOption.PublisherThread, true);
 
@@ -69,18 +78,22 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _nodeCommands = mediator.NodeCommands;
             mediator.DamHistoryCommands.Undo.ActionExecute = () =>
             {
-                if (GetEditedComposer() != null) _imageOperations.Undo().DontAwait();
+                if (_localOperations.CanUndo) _localOperations.Undo();
+                else if (_toolHistories.FirstOrDefault(history => history.CanUndo) is { } toolHistory) toolHistory.Undo();
+                else if (GetEditedComposer() != null) _imageOperations.Undo().DontAwait();
                 else _container.Current.OperationManager.Undo();
             };
-            mediator.DamHistoryCommands.Undo.FunctionCanExecute = () =>
-                GetEditedComposer() != null ? _imageOperations.CanUndo() : _container.Current?.OperationManager?.CanUndo() == true;
+            mediator.DamHistoryCommands.Undo.FunctionCanExecute = () => _localOperations.CanUndo || _toolHistories.Any(history => history.CanUndo) ||
+                (GetEditedComposer() != null ? _imageOperations.CanUndo() : _container.Current?.OperationManager?.CanUndo() == true);
             mediator.DamHistoryCommands.Redo.ActionExecute = () =>
             {
-                if (GetEditedComposer() != null) _imageOperations.Redo().DontAwait();
+                if (_localOperations.CanRedo) _localOperations.Redo();
+                else if (_toolHistories.FirstOrDefault(history => history.CanRedo) is { } toolHistory) toolHistory.Redo();
+                else if (GetEditedComposer() != null) _imageOperations.Redo().DontAwait();
                 else _container.Current.OperationManager.Redo();
             };
-            mediator.DamHistoryCommands.Redo.FunctionCanExecute = () =>
-                GetEditedComposer() != null ? _imageOperations.CanRedo() : _container.Current?.OperationManager?.CanRedo() == true;
+            mediator.DamHistoryCommands.Redo.FunctionCanExecute = () => _localOperations.CanRedo || _toolHistories.Any(history => history.CanRedo) ||
+                (GetEditedComposer() != null ? _imageOperations.CanRedo() : _container.Current?.OperationManager?.CanRedo() == true);
             ImageCommandManager imageCommands = CommandMediatorContainer.Instance.GetMediator<ICommonCommandMediatorContainer>().ImageCommands;
             imageCommands.RotateLeft.ActionExecute = () => Turn(crop => TurnCrop(crop, -1), _flipRotateImageManager.RotateLeft);
             imageCommands.RotateRight.ActionExecute = () => Turn(crop => TurnCrop(crop, 1), _flipRotateImageManager.RotateRight);

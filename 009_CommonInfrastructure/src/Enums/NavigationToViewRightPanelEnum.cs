@@ -30,8 +30,10 @@ namespace Common.Infrastructure.Enums
         DevelopPanel = Develop,
         EditPanel = Edit,
         SuggestedTemplates = 19,
-        Layers,
-        LeftPanel,
+        // The layers show beside the edit panel (the left panel's layers view is given for Develop),
+        // so the Layers mode is the edit panel's.
+        Layers = Develop,
+        LeftPanel = 21,
         SmartEditing = 23
     }
 }

@@ -110,7 +110,7 @@ namespace Tests.LuminarDAMCore
             _ = new DAMMediatorCommandManager(main, new OpenImagesModel(main, gallery, _navigation.Object, Mock.Of<IDialogCreator>()), Mock.Of<IDialogCreator>(),
                 new DAMLoader(main, _composers.Object, gallery), _history, _composerStorage.Object, new Luminar.DAM.Core.Managers.FlipRotateImageManager(main), _eraseHistory,
                 new CloneHistoryManager(_composerStorage.Object, new EventAggregator()), new LuminosityHistoryManager(), new ColorMaskHistoryManager(),
-                new CropHistoryManager(), new LocalOperationManager());
+                new LocalOperationManager());
             return (catalogue, gallery, commands);
         }
 

@@ -32,10 +32,11 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
 {
     /// <summary>
     /// Handles undo and redo and the image commands' turns and flips: while a tool's own history
-    /// (erase, clone and stamp, luminosity, colour range, crop, the generative tools') is started and
+    /// (erase, clone and stamp, luminosity, colour range, the generative tools') is started and
     /// has a step to undo (redo), undo (redo) steps that history; otherwise in the editor (an image open
     /// and the right panel not the library's) the edited image's steps and the composer's crop, in
-    /// the catalogue its operation history and the selected images' states. Also its file commands:
+    /// the catalogue its operation history and the selected images' states. After an undo of the
+    /// image's (the catalogue's) history, redo steps that history first while it can redo. Also its file commands:
     /// images chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
     /// the gallery's moves and selection commands, which the gallery carries out through GalleryManager;
     /// the file command Open, which opens the gallery's selected image in the editor (a video in the
@@ -56,11 +57,12 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
         private readonly ActionHistoryManager[] _toolHistories;
         private readonly Common.Core.Interfaces.ILocalOperationManager _localOperations;
         private bool _isLibraryShown = true;
+        private bool _isHistoryUndoneLast;
 
         public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator, DAMLoader loader,
             IImageOperationManager imageOperations, IImageComposerStorage composerStorage, IFlipRotateImageManager flipRotateImageManager,
             EraseHistoryManager eraseHistory, CloneHistoryManager cloneHistory, LuminosityHistoryManager luminosityHistory,
-            ColorMaskHistoryManager colorMaskHistory, CropHistoryManager cropHistory, Common.Core.Interfaces.ILocalOperationManager localOperations)
+            ColorMaskHistoryManager colorMaskHistory, Common.Core.Interfaces.ILocalOperationManager localOperations)
         {
             _container = container;
             _openImagesModel = openImagesModel;
@@ -69,7 +71,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _imageOperations = imageOperations;
             _composerStorage = composerStorage;
             _flipRotateImageManager = flipRotateImageManager;
-            _toolHistories = new ActionHistoryManager[] { eraseHistory, cloneHistory, luminosityHistory, colorMaskHistory, cropHistory };
+            _toolHistories = new ActionHistoryManager[] { eraseHistory, cloneHistory, luminosityHistory, colorMaskHistory };
             _localOperations = localOperations;
             EventContainer.EventInstance.EventAggregator.GetEvent<NavigationToModuleRightPanelEvent>()
                 .Subscribe(panel => _isLibraryShown = panel == NavigationToViewRightPanelEnum.Library, ThreadOption.PublisherThread, true);
@@ -78,6 +80,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _nodeCommands = mediator.NodeCommands;
             mediator.DamHistoryCommands.Undo.ActionExecute = () =>
             {
+                _isHistoryUndoneLast = !_localOperations.CanUndo && !_toolHistories.Any(history => history.CanUndo);
                 if (_localOperations.CanUndo) _localOperations.Undo();
                 else if (_toolHistories.FirstOrDefault(history => history.CanUndo) is { } toolHistory) toolHistory.Undo();
                 else if (GetEditedComposer() != null) _imageOperations.Undo().DontAwait();
@@ -87,8 +90,9 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
                 (GetEditedComposer() != null ? _imageOperations.CanUndo() : _container.Current?.OperationManager?.CanUndo() == true);
             mediator.DamHistoryCommands.Redo.ActionExecute = () =>
             {
-                if (_localOperations.CanRedo) _localOperations.Redo();
-                else if (_toolHistories.FirstOrDefault(history => history.CanRedo) is { } toolHistory) toolHistory.Redo();
+                bool isHistoryFirst = _isHistoryUndoneLast && (GetEditedComposer() != null ? _imageOperations.CanRedo() : _container.Current?.OperationManager?.CanRedo() == true);
+                if (!isHistoryFirst && _localOperations.CanRedo) _localOperations.Redo();
+                else if (!isHistoryFirst && _toolHistories.FirstOrDefault(history => history.CanRedo) is { } toolHistory) toolHistory.Redo();
                 else if (GetEditedComposer() != null) _imageOperations.Redo().DontAwait();
                 else _container.Current.OperationManager.Redo();
             };

@@ -256,6 +256,8 @@ namespace Tests.LuminarDAMCore
             composer.Setup(x => x.SetCropDescription(It.IsAny<ICropAdjustment>())).Callback<ICropAdjustment>(engine.SetCropDescription);
             composer.Setup(x => x.StoreErase()).Returns(engine.StoreErase);
             composer.Setup(x => x.RestoreErase(It.IsAny<string>())).Callback<string>(engine.RestoreErase);
+            composer.Setup(x => x.RecordEditAction(It.IsAny<Func<Task>>(), It.IsAny<Func<Task>>()))
+                .Callback<Func<Task>, Func<Task>>((redo, undo) => _history.RecordAction(redo, undo));
             _composerStorage.Setup(x => x.CurrentImageComposer).Returns(composer.Object);
             ShowPanel(NavigationToViewRightPanelEnum.Edit);
             return engine;
@@ -301,6 +303,18 @@ namespace Tests.LuminarDAMCore
             _eraseHistory.AddEraseOperationToUndoRedo();
             Assert.False(layer.GetCurrentEditHasDefaultParameters());
 
+            commands.DamHistoryCommands.Undo.Execute();
+            Assert.Empty(layer.Erased);
+            Assert.True(layer.GetCurrentEditHasDefaultParameters());
+            Assert.Equal(90.0, engine.GetCropDescription().CropAngle);
+
+            // Erased again, the tool closes: its visit is one step before the turn.
+            layer.EraseDust();
+            _eraseHistory.AddEraseOperationToUndoRedo();
+            _eraseHistory.AddVisitOperation();
+            layer.FinishEraseMode();
+            _eraseHistory.FinishLocalHistory();
+            Assert.Single(layer.Erased);
             commands.DamHistoryCommands.Undo.Execute();
             Assert.Empty(layer.Erased);
             Assert.True(layer.GetCurrentEditHasDefaultParameters());

@@ -1,6 +1,8 @@
 using System;
+using System.Threading.Tasks;
 using Common.Core.Events.HistoryEvents;
 using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 using Prism.Events;
 
 namespace Common.Core.Managers
@@ -14,6 +16,7 @@ namespace Common.Core.Managers
     {
         private readonly IImageComposerStorage _composerStorage;
         private CloneHistoryInfo _currentHistoryInfo;
+        private string _openedCloneId;
 
         public CloneHistoryManager(IImageComposerStorage composerStorage, IEventAggregator eventAggregator)
         {
@@ -39,12 +42,30 @@ namespace Common.Core.Managers
         public bool IsHistoryEmpty => _currentHistoryInfo == null;
 
         /// <summary>
-        /// Starts an empty history. The composer keeps the stamps it stores; the list keeps every
-        /// step recorded until it is finished.
+        /// Starts an empty history and keeps the stamps the image has now. The composer keeps the
+        /// stamps it stores; the list keeps every step recorded until it is finished.
         /// </summary>
         public void StartLocalHistory(int sizeLocalHistory)
         {
             BeginLocalHistoryWithoutSteps();
+            _openedCloneId = _composerStorage.CurrentImageComposer?.StoreCloneAndStamp();
+        }
+
+        /// <summary>
+        /// The tool's visit, once started, becomes one step of the image's history, which takes in the
+        /// edit made for it: its undo sets the stamps and their result back to what the tool started
+        /// with, its redo brings the visit's result back.
+        /// </summary>
+        public void AddVisitOperation()
+        {
+            IImageComposer composer = _composerStorage.CurrentImageComposer;
+            if (_openedCloneId is { } openedCloneId)
+            {
+                _openedCloneId = null;
+                string cloneId = composer?.StoreCloneAndStamp();
+                // RecordEditAction does its first action now and on redo, its second on undo.
+                composer?.RecordEditAction(() => RestoreVisit(composer, cloneId), () => RestoreVisit(composer, openedCloneId));
+            }
         }
 
         /// <summary>
@@ -61,6 +82,7 @@ namespace Common.Core.Managers
         {
             Clear();
             _currentHistoryInfo = null;
+            _openedCloneId = null;
         }
 
         public void AddOperationToUndoRedo(CloneHistoryInfo historyInfo)
@@ -80,6 +102,13 @@ namespace Common.Core.Managers
             LocalHistoryStepChanged?.Invoke(new CloneAndStampHistoryStepEventArgs(historyInfo.ClonePoint, historyInfo.StampPoint));
         }
 
+        private static Task RestoreVisit(IImageComposer composer, string cloneId)
+        {
+            composer.RestoreCloneAndStamp(cloneId);
+            composer.DumpState();
+            return Task.CompletedTask;
+        }
+
         private void OnStepChanging(bool isChanging)
         {
             if (isChanging)
@@ -89,6 +118,11 @@ namespace Common.Core.Managers
             else
             {
                 ImageHistoryStepChanged?.Invoke();
+                // An open visit goes on from the stamps the image's step left.
+                if (_openedCloneId != null)
+                {
+                    _openedCloneId = _composerStorage.CurrentImageComposer?.StoreCloneAndStamp();
+                }
             }
         }
     }

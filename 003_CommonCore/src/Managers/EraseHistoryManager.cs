@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Common.Core.Events.HistoryEvents;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
@@ -15,6 +16,7 @@ namespace Common.Core.Managers
         private readonly IImageComposerStorage _composerStorage;
         private string _maskId;
         private string _eraseId;
+        private string _openedEraseId;
 
         public EraseHistoryManager(IImageComposerStorage composerStorage, IEventAggregator eventAggregator)
         {
@@ -39,14 +41,32 @@ namespace Common.Core.Managers
             Clear();
             StartHistory();
             _maskId = Composer?.StoreMask();
-            _eraseId = Composer?.StoreErase();
+            _eraseId = _openedEraseId = Composer?.StoreErase();
+        }
+
+        /// <summary>
+        /// When the tool has erased since it opened (or since this was last called), its visit becomes
+        /// one step of the image's history, which takes in the edit made for it: its undo sets the
+        /// erasures and their result back to what the tool opened with, its redo brings the visit's
+        /// result back.
+        /// </summary>
+        public void AddVisitOperation()
+        {
+            IImageComposer composer = Composer;
+            string openedEraseId = _openedEraseId, eraseId = _eraseId;
+            if (eraseId != openedEraseId)
+            {
+                _openedEraseId = eraseId;
+                // RecordEditAction does its first action now and on redo, its second on undo.
+                composer?.RecordEditAction(() => RestoreVisit(composer, eraseId), () => RestoreVisit(composer, openedEraseId));
+            }
         }
 
         public void FinishLocalHistory()
         {
             Clear();
             _maskId = null;
-            _eraseId = null;
+            _eraseId = _openedEraseId = null;
         }
 
         /// <summary>
@@ -91,6 +111,13 @@ namespace Common.Core.Managers
             }
         }
 
+        private static Task RestoreVisit(IImageComposer composer, string eraseId)
+        {
+            composer.RestoreErase(eraseId);
+            composer.DumpState();
+            return Task.CompletedTask;
+        }
+
         private void OnStepChanging(bool isChanging)
         {
             if (isChanging)
@@ -100,6 +127,11 @@ namespace Common.Core.Managers
             else
             {
                 ImageHistoryStepChanged?.Invoke();
+                // An open visit goes on from the erasures the image's step left.
+                if (_openedEraseId != null)
+                {
+                    _eraseId = _openedEraseId = Composer?.StoreErase();
+                }
             }
         }
     }

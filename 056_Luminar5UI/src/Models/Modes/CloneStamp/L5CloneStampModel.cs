@@ -360,6 +360,8 @@ namespace Luminar5.UI.Models.Modes.CloneStamp
             // not finished.
             if (_isInited && imageComposer != null)
             {
+                // The visit becomes one step of the image's history.
+                _cloneHistoryManager.AddVisitOperation();
                 imageComposer.FinishCloneAndStampMode();
 
                 imageComposer.DumpState(false);
@@ -371,6 +373,7 @@ namespace Luminar5.UI.Models.Modes.CloneStamp
 
         public void RemoveEdit()
         {
+            _cloneHistoryManager.AddVisitOperation();
             _composer.CurrentImageComposer?.RemoveCurrentEdit();
             _composer.CurrentImageComposer?.DumpState(false);
 

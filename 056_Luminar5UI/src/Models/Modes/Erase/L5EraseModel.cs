@@ -152,6 +152,8 @@ public class L5EraseModel : BaseStrokesModel
         if (_currentLayer != null)
         {
             _renderManager.ScaleChanged -= OnScaleChanged;
+            // The visit becomes one step of the image's history.
+            _eraseHistoryManager.AddVisitOperation();
 
             var edit = _imageComposerStorage.CurrentImageComposer?.CurrentLayer
                 ?.GetEdits()?.FirstOrDefault(edit => edit.IsCurrent);
@@ -334,6 +336,7 @@ public class L5EraseModel : BaseStrokesModel
 
     internal void RemoveEdit()
     {
+        _eraseHistoryManager.AddVisitOperation();
         _imageComposerStorage.CurrentImageComposer?.RemoveCurrentEdit();
         _imageComposerStorage.CurrentImageComposer?.DumpState(false);
         _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.DevelopBase);

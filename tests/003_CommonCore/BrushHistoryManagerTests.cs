@@ -6,6 +6,7 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.ImageProcessing.Layers;
+using Common.Infrastructure.ImageProcessing.Layers.Edits;
 using Moq;
 using Prism.Events;
 using Xunit;
@@ -14,23 +15,23 @@ namespace Tests.CommonCore
 {
     /// <summary>
     /// The mask tools' history steps: each step restores the edit as the step before stored it, a
-    /// painting tool's strokes go to the local history, and after an undo or redo the next step
-    /// starts from the state it reached.
+    /// painting tool's strokes go to the local history, after an undo or redo the next step starts
+    /// from the state it reached, and drawing into another edit's mask starts from that edit.
     /// </summary>
     public class BrushHistoryManagerTests
     {
         private readonly EventAggregator _aggregator = new EventAggregator();
         private readonly Mock<IImageComposer> _composer = new Mock<IImageComposer>();
         private readonly Mock<ILocalOperationManager> _localHistory = new Mock<ILocalOperationManager>();
+        private readonly Mock<ILayerModel> _layer = new Mock<ILayerModel>();
         private readonly List<string> _restored = new List<string>();
         private BrushHistoryManager _manager;
 
         public BrushHistoryManagerTests()
         {
             var stored = 0;
-            var layer = new Mock<ILayerModel>();
-            layer.Setup(l => l.StoreCurrentEdit()).Returns(() => "state" + ++stored);
-            _composer.Setup(c => c.CurrentLayer).Returns(layer.Object);
+            _layer.Setup(l => l.StoreCurrentEdit()).Returns(() => "state" + ++stored);
+            _composer.Setup(c => c.CurrentLayer).Returns(_layer.Object);
             _composer.Setup(c => c.RecordRestoreEdit(It.IsAny<string>(), It.IsAny<System.Action<bool>>())).Callback<string, System.Action<bool>>((id, _) => _restored.Add(id));
             var storage = Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == _composer.Object);
             _manager = new BrushHistoryManager(storage, _localHistory.Object, _aggregator);
@@ -63,6 +64,23 @@ namespace Tests.CommonCore
 
             Assert.Equal(1, changed);
             Assert.Equal(new string[] { null, "state2" }, _restored);
+        }
+
+        [Fact]
+        public void AFirstStrokeInAnEditIsUndoneToThatEditAsItWas_NotToAnotherEditsState()
+        {
+            _layer.Setup(l => l.Id).Returns("layer");
+            _layer.Setup(l => l.GetCurrentEdit()).Returns(Mock.Of<IEditModel>(e => e.Id == "develop"));
+            _manager.StartLocalHistory();
+            _layer.Setup(l => l.GetCurrentEdit()).Returns(Mock.Of<IEditModel>(e => e.Id == "edit"));
+            var brush = new BaseBrushManager(Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == _composer.Object), null, _manager);
+
+            brush.BeginBrush();
+            _manager.AddOperation(MaskingType.Paint);
+
+            // state1 is the other edit's; the stroke's undo restores the edit as drawing began.
+            _composer.Verify(c => c.BeginDrawingForEdit("edit", "layer"), Times.Once);
+            Assert.Equal(new[] { "state2" }, _restored);
         }
 
         [Fact]

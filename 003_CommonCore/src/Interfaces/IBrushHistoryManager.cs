@@ -24,6 +24,12 @@ namespace Common.Core.Interfaces
         void AddRemoveMaskingObjectOperation(MaskingType maskingType, AIMaskingObject maskingObject);
 
         /// <summary>
+        /// Keeps the mask drawn into as it is now, which the next step's undo returns to: the current
+        /// edit, or in the Layers tool the current layer's own mask.
+        /// </summary>
+        void KeepCurrentMask();
+
+        /// <summary>
         /// Starts the local history of a painting tool: its strokes are undone one by one while it
         /// is open.
         /// </summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Common.Core.Interfaces;
 using Common.Core.Interfaces.Brush;
 using Common.Core.Interfaces.Instruments;
 using Common.Infrastructure.Enums;
@@ -9,7 +10,8 @@ namespace Common.Core.Managers
     /// <summary>
     /// Starts and ends drawing into the mask of the current image's current edit, or in the Layers
     /// tool (which has no edit) the current layer's own mask: the composer is told which mask the
-    /// mask tools paint.
+    /// mask tools paint. The brush history keeps a mask as drawing into it begins, when it is not
+    /// the one drawn into before.
     /// </summary>
     public class BaseBrushManager : IBrushManager
     {
@@ -25,12 +27,15 @@ namespace Common.Core.Managers
 
         private readonly IImageComposerStorage _imageComposerStorage;
         private readonly ICurrentInstrumentStorage _instrumentStorage;
+        private readonly IBrushHistoryManager _brushHistoryManager;
         private string _maskId;
 
-        public BaseBrushManager(IImageComposerStorage imageComposerStorage, ICurrentInstrumentStorage instrumentStorage = null)
+        public BaseBrushManager(IImageComposerStorage imageComposerStorage, ICurrentInstrumentStorage instrumentStorage = null,
+            IBrushHistoryManager brushHistoryManager = null)
         {
             _imageComposerStorage = imageComposerStorage;
             _instrumentStorage = instrumentStorage;
+            _brushHistoryManager = brushHistoryManager;
         }
 
         /// <summary>
@@ -48,6 +53,7 @@ namespace Common.Core.Managers
                 return;
             }
 
+            var isOtherMask = maskId != _maskId;
             _maskId = maskId;
             if (isLayerMask)
             {
@@ -56,6 +62,10 @@ namespace Common.Core.Managers
             else
             {
                 composer.BeginDrawingForEdit(maskId, layer.Id);
+            }
+            if (isOtherMask)
+            {
+                _brushHistoryManager?.KeepCurrentMask();
             }
         }
 

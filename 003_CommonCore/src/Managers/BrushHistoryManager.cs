@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.ImageProcessing.Primitives;
 using Common.Core.Events.HistoryEvents;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.Instruments;
+using Common.Core.Models.History;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
+using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.ImageProcessing.Layers;
 using Prism.Events;
 
@@ -13,22 +17,29 @@ namespace Common.Core.Managers
 {
     /// <summary>
     /// The document history of mask drawing: each step restores the current edit, mask included,
-    /// as the step before left it; a painting tool's strokes go to the local history while it is open.
+    /// as the step before (or the start of drawing into its mask) left it, or in the Layers tool the
+    /// layer's own mask; a painting tool's strokes go to the local history while it is open.
     /// </summary>
     public class BrushHistoryManager : IBrushHistoryManager
     {
         private readonly IImageComposerStorage _composerStorage;
         private readonly ILocalOperationManager _localOperationManager;
+        private readonly ICurrentInstrumentStorage _instrumentStorage;
+        private readonly IImageOperationManager _imageOperations;
         private string _editStateId;
+        // The mask whose state _editStateId holds (MaskKey).
+        private string _editStateMaskKey;
         // The found objects each tool has in the mask of the edit they were added to.
         private readonly Dictionary<MaskingType, List<AIMaskingObject>> _maskingObjects = new Dictionary<MaskingType, List<AIMaskingObject>>();
         private string _maskingEditKey;
 
         public BrushHistoryManager(IImageComposerStorage composerStorage, ILocalOperationManager localOperationManager,
-            IEventAggregator eventAggregator)
+            IEventAggregator eventAggregator, ICurrentInstrumentStorage instrumentStorage = null, IImageOperationManager imageOperations = null)
         {
             _composerStorage = composerStorage;
             _localOperationManager = localOperationManager;
+            _instrumentStorage = instrumentStorage;
+            _imageOperations = imageOperations;
             eventAggregator.GetEvent<StepChanging>().Subscribe(OnStepChanging, ThreadOption.PublisherThread, true);
         }
 
@@ -71,9 +82,16 @@ namespace Common.Core.Managers
             AddMaskingStep(objectsBefore);
         }
 
+        public void KeepCurrentMask()
+        {
+            var composer = _composerStorage.CurrentImageComposer;
+            _editStateMaskKey = MaskKey(composer?.CurrentLayer);
+            _editStateId = IsLayerMask ? composer?.StoreMask() : composer?.CurrentLayer?.StoreCurrentEdit();
+        }
+
         public void StartLocalHistory()
         {
-            _editStateId = _composerStorage.CurrentImageComposer?.CurrentLayer?.StoreCurrentEdit();
+            KeepCurrentMask();
             _localOperationManager.StartLocalHistory();
         }
 
@@ -96,6 +114,13 @@ namespace Common.Core.Managers
             }
         }
 
+        private bool IsLayerMask => _instrumentStorage?.CurrentInstrument?.FilterType == FilterType.Layers;
+
+        /// <summary>
+        /// The mask drawn into: the layer's own in the Layers tool, else its current edit's.
+        /// </summary>
+        private string MaskKey(ILayerModel layer) => IsLayerMask ? layer?.Id : layer?.Id + "/" + layer?.GetCurrentEdit()?.Id;
+
         private IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> MaskingStep()
         {
             return _maskingObjects.ToDictionary(x => x.Key, x => (IReadOnlyList<AIMaskingObject>)x.Value.ToList());
@@ -109,13 +134,40 @@ namespace Common.Core.Managers
                 return;
             }
 
-            // Undoing the step restores the edit stored by the step before (without one, undo
-            // restores nothing) and the found objects the mask had before it; redoing brings back
-            // the ones it has now.
+            // Undoing the step restores the edit (the layer's mask) stored from this mask by the step
+            // before or when drawing into it began (without one, undo restores nothing) and the found
+            // objects the mask had before it; redoing brings back the ones it has now.
             var objectsAfter = MaskingStep();
             string editKey = _maskingEditKey;
-            composer.RecordRestoreEdit(_editStateId, redone => ReachMaskingStep(redone ? objectsAfter : objectsBefore, editKey));
-            _editStateId = composer.CurrentLayer.StoreCurrentEdit();
+            string maskKey = MaskKey(composer.CurrentLayer);
+            string stateBefore = maskKey == _editStateMaskKey ? _editStateId : null;
+            Action<bool> stepReached = redone => ReachMaskingStep(redone ? objectsAfter : objectsBefore, editKey);
+            if (IsLayerMask)
+            {
+                string maskAfter = composer.StoreMask();
+                _imageOperations?.RecordActionWithoutExecute(() => RestoreLayerMask(composer, maskAfter, maskKey, () => stepReached(true)),
+                    () => RestoreLayerMask(composer, stateBefore, maskKey, () => stepReached(false)));
+            }
+            else
+            {
+                composer.RecordRestoreEdit(stateBefore, stepReached);
+            }
+            KeepCurrentMask();
+        }
+
+        /// <summary>
+        /// The next step's undo returns to the layer's mask restored.
+        /// </summary>
+        private Task RestoreLayerMask(IImageComposer composer, string maskId, string maskKey, Action stepReached)
+        {
+            if (!string.IsNullOrEmpty(maskId))
+            {
+                composer.RestoreMask(maskId);
+            }
+            _editStateId = maskId;
+            _editStateMaskKey = maskKey;
+            stepReached();
+            return Task.CompletedTask;
         }
 
         private void AddMaskingStep(IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> objectsBefore)
@@ -136,13 +188,17 @@ namespace Common.Core.Managers
         }
 
         /// <summary>
-        /// After an undo or redo the next step restores the edit as the step reached left it.
+        /// After an undo or redo the next step restores the edit as the step reached left it (in the
+        /// Layers tool a layer mask step's undo or redo keeps the mask it restored).
         /// </summary>
         private void OnStepChanging(bool isChanging)
         {
             if (!isChanging)
             {
-                _editStateId = _composerStorage.CurrentImageComposer?.CurrentLayer?.StoreCurrentEdit();
+                if (!IsLayerMask)
+                {
+                    KeepCurrentMask();
+                }
                 ImageHistoryStepChanged?.Invoke();
             }
         }

@@ -14,6 +14,11 @@ namespace Common.Core.Managers
         private bool _isStarted;
 
         /// <summary>
+        /// Raised when a step is kept.
+        /// </summary>
+        public event Action StepRecorded;
+
+        /// <summary>
         /// True while the history is started and has a step to undo.
         /// </summary>
         public bool CanUndo => _isStarted && _undoSteps.Count > 0;
@@ -44,6 +49,7 @@ namespace Common.Core.Managers
 
             _undoSteps.Push((redoAction, undoAction));
             _redoSteps.Clear();
+            StepRecorded?.Invoke();
         }
 
         public void Undo()

@@ -17,6 +17,7 @@ namespace Common.Core.Managers
         private readonly IImageComposerStorage _composerStorage;
         private CloneHistoryInfo _currentHistoryInfo;
         private string _openedCloneId;
+        private bool _isStamped;
 
         public CloneHistoryManager(IImageComposerStorage composerStorage, IEventAggregator eventAggregator)
         {
@@ -49,17 +50,18 @@ namespace Common.Core.Managers
         {
             BeginLocalHistoryWithoutSteps();
             _openedCloneId = _composerStorage.CurrentImageComposer?.StoreCloneAndStamp();
+            _isStamped = false;
         }
 
         /// <summary>
-        /// The tool's visit, once started, becomes one step of the image's history, which takes in the
-        /// edit made for it: its undo sets the stamps and their result back to what the tool started
-        /// with, its redo brings the visit's result back.
+        /// When the tool has stamped since its visit started (or restarted), the visit becomes one step
+        /// of the image's history, which takes in the edit made for it: its undo sets the stamps and
+        /// their result back to what the tool started with, its redo brings the visit's result back.
         /// </summary>
         public void AddVisitOperation()
         {
             IImageComposer composer = _composerStorage.CurrentImageComposer;
-            if (_openedCloneId is { } openedCloneId)
+            if (_openedCloneId is { } openedCloneId && _isStamped)
             {
                 _openedCloneId = null;
                 string cloneId = composer?.StoreCloneAndStamp();
@@ -91,6 +93,7 @@ namespace Common.Core.Managers
             _currentHistoryInfo = historyInfo;
             if (previous != null)
             {
+                _isStamped = true;
                 RecordActionWithoutExecute(() => Restore(historyInfo), () => Restore(previous));
             }
         }
@@ -122,6 +125,7 @@ namespace Common.Core.Managers
                 if (_openedCloneId != null)
                 {
                     _openedCloneId = _composerStorage.CurrentImageComposer?.StoreCloneAndStamp();
+                    _isStamped = false;
                 }
             }
         }

@@ -2,8 +2,8 @@
 // mask painter. It keeps what a mask is given (strokes, linear and radial gradients, fills, inverts
 // and clears) in the mask drawn into (a layer's, an edit's, an edit's effect mask, or the erase
 // tool's while a layer is in erase mode), the clone tool's points and stamps, and stores and
-// restores masks, stamps and erase results (with the result parameter they set on the current
-// edit) by id. Nothing is drawn.
+// restores masks, stamps and erase results (with the result parameter they set on the edit current
+// when stored, which a restore sets back on that edit) by id. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,9 +22,9 @@ namespace MiplWrapper
 
         private sealed record StoredMask(MaskTarget Target, MiplMask Mask);
 
-        private sealed record StoredStamps(string LayerId, IReadOnlyList<MiplStamp> Stamps, float[] Results);
+        private sealed record StoredStamps(string LayerId, string EditId, IReadOnlyList<MiplStamp> Stamps, float[] Results);
 
-        private sealed record StoredErase(string LayerId, IReadOnlyList<MiplErased> Erased, float[] Results);
+        private sealed record StoredErase(string LayerId, string EditId, IReadOnlyList<MiplErased> Erased, float[] Results);
 
         // The result parameters that an erase or a stamp sets on the current edit (MiplLayer.Masks.cs).
         private static readonly string[] EraseResults = { "ERASE_MASKED", "ERASE_DUST", "ERASE_WIRES" };
@@ -216,12 +216,13 @@ namespace MiplWrapper
         }
 
         /// <summary>
-        /// The stamps of the layer cloned on, with the result they set on its current edit.
+        /// The stamps of the layer cloned on, with the result they set on its current edit, which a
+        /// restore sets back on that edit while it is the layer's.
         /// </summary>
         public override string StoreCloneAndStamp()
         {
             MiplLayer layer = Find(_cloneLayerId);
-            return Store(new StoredStamps(_cloneLayerId, layer?.Stamps ?? Array.Empty<MiplStamp>(), ReadResults(layer, "CLONE", CloneResults)));
+            return Store(new StoredStamps(_cloneLayerId, layer?.GetCurrentEdit().Id, layer?.Stamps ?? Array.Empty<MiplStamp>(), ReadResults(layer, "CLONE", CloneResults)));
         }
 
         public override void RestoreCloneAndStamp(string cloneId)
@@ -229,17 +230,18 @@ namespace MiplWrapper
             if (cloneId != null && _stored.TryGetValue(cloneId, out object stored) && stored is StoredStamps stamps && Find(stamps.LayerId) is { } layer)
             {
                 layer.Stamps = stamps.Stamps;
-                SetResults(layer, "CLONE", CloneResults, stamps.Results);
+                SetResults(layer, stamps.EditId, "CLONE", CloneResults, stamps.Results);
             }
         }
 
         /// <summary>
-        /// What the layer in erase mode has erased, with the result it set on its current edit.
+        /// What the layer in erase mode has erased, with the result it set on its current edit, which a
+        /// restore sets back on that edit while it is the layer's.
         /// </summary>
         public override string StoreErase()
         {
             MiplLayer layer = _layers.FirstOrDefault(l => l.InEraseMode);
-            return Store(new StoredErase(layer?.Id, layer?.Erased ?? Array.Empty<MiplErased>(), ReadResults(layer, "ERASE", EraseResults)));
+            return Store(new StoredErase(layer?.Id, layer?.GetCurrentEdit().Id, layer?.Erased ?? Array.Empty<MiplErased>(), ReadResults(layer, "ERASE", EraseResults)));
         }
 
         public override void RestoreErase(string eraseId)
@@ -247,7 +249,7 @@ namespace MiplWrapper
             if (eraseId != null && _stored.TryGetValue(eraseId, out object stored) && stored is StoredErase erase && Find(erase.LayerId) is { } layer)
             {
                 layer.Erased = erase.Erased;
-                SetResults(layer, "ERASE", EraseResults, erase.Results);
+                SetResults(layer, erase.EditId, "ERASE", EraseResults, erase.Results);
             }
         }
 
@@ -257,10 +259,10 @@ namespace MiplWrapper
             return names.Select(name => parameters?.FirstOrDefault(p => p.GetName() == name)?.GetValue() ?? mipl.EffectDefaults.Get(effect, name)).ToArray();
         }
 
-        private static void SetResults(MiplLayer layer, string effect, string[] names, float[] values)
+        private static void SetResults(MiplLayer layer, string editId, string effect, string[] names, float[] values)
         {
             for (int i = 0; i < names.Length; i++)
-                layer.SetCurrentEditEffectParameter(effect, names[i], values[i], null);
+                layer.SetEditEffectParameter(layer.FindEdit(editId), effect, names[i], values[i], null);
         }
     }
 }

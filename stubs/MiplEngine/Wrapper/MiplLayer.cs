@@ -262,13 +262,16 @@ namespace MiplWrapper
             RaiseCurrentEditStatusChanged((int)ProcessingStatusEnum.Finish);
         }
 
-        public override void SetCurrentEditEffectParameter(string effectName, string paramName, float value, object optionalData)
+        public override void SetCurrentEditEffectParameter(string effectName, string paramName, float value, object optionalData) =>
+            SetEditEffectParameter(_current, effectName, paramName, value, optionalData);
+
+        internal void SetEditEffectParameter(MiplEdit edit, string effectName, string paramName, float value, object optionalData)
         {
-            if (_current == null) return;
-            if (!_current.Effects.TryGetValue(effectName, out var parameters))
-                _current.Effects[effectName] = parameters = new Dictionary<string, MiplEditParameter>();
+            if (edit == null) return;
+            if (!edit.Effects.TryGetValue(effectName, out var parameters))
+                edit.Effects[effectName] = parameters = new Dictionary<string, MiplEditParameter>();
             parameters[paramName] = new MiplEditParameter(paramName, value, optionalData, mipl.EffectDefaults.Get(effectName, paramName));
-            RaiseToolProcessingStatusChanged((int)ProcessingStatusEnum.Finish, _current.Name);
+            RaiseToolProcessingStatusChanged((int)ProcessingStatusEnum.Finish, edit.Name);
         }
 
         public override void SetCurrentEditEffectParameters(List<Tuple<string, string, float>> parameters)

@@ -46,6 +46,11 @@ namespace Common.Core.Models.History
 
         void Clear();
 
+        /// <summary>
+        /// Drops the steps undone, as a new step does.
+        /// </summary>
+        void DropUndoneSteps();
+
         bool CanUndo();
 
         bool CanRedo();

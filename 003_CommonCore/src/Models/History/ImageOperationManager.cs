@@ -96,6 +96,14 @@ namespace Common.Core.Models.History
             }
         }
 
+        public void DropUndoneSteps()
+        {
+            lock (_sync)
+            {
+                _undoneSteps.Clear();
+            }
+        }
+
         public bool CanUndo()
         {
             lock (_sync)

@@ -73,6 +73,9 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _flipRotateImageManager = flipRotateImageManager;
             _toolHistories = new ActionHistoryManager[] { eraseHistory, cloneHistory, luminosityHistory, colorMaskHistory };
             _localOperations = localOperations;
+            // New work in a tool's own history drops the image's undone steps, as a new image step does.
+            Array.ForEach(_toolHistories, history => history.StepRecorded += _imageOperations.DropUndoneSteps);
+            _localOperations.StepRecorded += _imageOperations.DropUndoneSteps;
             EventContainer.EventInstance.EventAggregator.GetEvent<NavigationToModuleRightPanelEvent>()
                 .Subscribe(panel => _isLibraryShown = panel == NavigationToViewRightPanelEnum.Library, ThreadOption.PublisherThread, true);
 

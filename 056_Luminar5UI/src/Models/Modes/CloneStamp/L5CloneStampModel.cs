@@ -295,6 +295,8 @@ namespace Luminar5.UI.Models.Modes.CloneStamp
 
         public void Reset()
         {
+            // The visit so far becomes one step of the image's history, as Remove edit does.
+            _cloneHistoryManager.AddVisitOperation();
             // No null check here, unlike the calls below, so Reset throws when there is no current
             // composer.
             _composer.CurrentImageComposer.FinishCloneAndStampMode();

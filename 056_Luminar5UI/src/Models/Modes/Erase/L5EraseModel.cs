@@ -289,8 +289,10 @@ public class L5EraseModel : BaseStrokesModel
 
     public async Task ResetAsync()
     {
-        // Local history is ended before the reset and started again after it, so the reset is not
-        // recorded as a step.
+        // The visit so far becomes one step of the image's history, as Remove edit does; local
+        // history is ended before the reset and started again after it, so the reset is not recorded
+        // as a step of the tool's own history.
+        _eraseHistoryManager.AddVisitOperation();
         _eraseHistoryManager.FinishLocalHistory();
 
         _imageComposerStorage.CurrentImageComposer?

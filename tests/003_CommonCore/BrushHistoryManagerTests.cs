@@ -16,7 +16,7 @@ namespace Tests.CommonCore
     /// <summary>
     /// The mask tools' history steps: each step restores the edit as the step before stored it, a
     /// painting tool's strokes go to the local history, after an undo or redo the next step starts
-    /// from the state it reached, and drawing into another edit's mask starts from that edit.
+    /// from the state it reached, and each stroke's undo returns to the edit as that stroke began.
     /// </summary>
     public class BrushHistoryManagerTests
     {
@@ -81,6 +81,29 @@ namespace Tests.CommonCore
             // state1 is the other edit's; the stroke's undo restores the edit as drawing began.
             _composer.Verify(c => c.BeginDrawingForEdit("edit", "layer"), Times.Once);
             Assert.Equal(new[] { "state2" }, _restored);
+        }
+
+        [Fact]
+        public void AChangeToTheEditBetweenTwoStrokesStaysAfterTheSecondStrokesUndo()
+        {
+            var edit = "unpainted";
+            var drawing = false;
+            _layer.Setup(l => l.Id).Returns("layer");
+            _layer.Setup(l => l.GetCurrentEdit()).Returns(Mock.Of<IEditModel>(e => e.Id == "edit"));
+            _layer.Setup(l => l.StoreCurrentEdit()).Returns(() => edit);
+            _composer.Setup(c => c.IsDrawingActive).Returns(() => drawing);
+            _composer.Setup(c => c.BeginDrawingForEdit("edit", "layer")).Callback(() => drawing = true);
+            var brush = new BaseBrushManager(Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == _composer.Object), null, _manager);
+
+            brush.BeginBrush();
+            edit = "first stroke";
+            _manager.AddOperation(MaskingType.Paint);
+            edit = "first stroke, exposure raised";
+            brush.BeginBrush();
+            edit = "second stroke";
+            _manager.AddOperation(MaskingType.Paint);
+
+            Assert.Equal(new[] { "unpainted", "first stroke, exposure raised" }, _restored);
         }
 
         [Fact]

@@ -24,6 +24,18 @@ namespace Common.Core.Interfaces
         void AddRemoveMaskingObjectOperation(MaskingType maskingType, AIMaskingObject maskingObject);
 
         /// <summary>
+        /// Whether a gradient drawn into the mask kept waits for its step: set by the gradient's mode
+        /// as it keeps one, unset as it takes it back.
+        /// </summary>
+        bool HasPendingOperation { get; set; }
+
+        /// <summary>
+        /// Adds the waiting gradient's step, if any, for the mask it was drawn into: as its mode is
+        /// left, and first on an undo or redo.
+        /// </summary>
+        void AddPendingOperation();
+
+        /// <summary>
         /// Keeps the mask drawn into as it is now, which the next step's undo returns to: the current
         /// edit, or in the Layers tool the current layer's own mask.
         /// </summary>

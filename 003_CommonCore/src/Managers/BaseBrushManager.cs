@@ -10,8 +10,8 @@ namespace Common.Core.Managers
     /// <summary>
     /// Starts and ends drawing into the mask of the current image's current edit, or in the Layers
     /// tool (which has no edit) the current layer's own mask: the composer is told which mask the
-    /// mask tools paint. The brush history keeps a mask as drawing into it begins, when it is not
-    /// the one drawn into before.
+    /// mask tools paint. The brush history keeps the mask each time drawing into it begins (a
+    /// stroke, a gradient, a mask tool's visit), so that step's undo returns to it.
     /// </summary>
     public class BaseBrushManager : IBrushManager
     {
@@ -39,8 +39,8 @@ namespace Common.Core.Managers
         }
 
         /// <summary>
-        /// Nothing while there is no such mask (no current layer, or no current edit), or while it is
-        /// drawn into already.
+        /// Nothing while there is no such mask (no current layer, or no current edit); drawing is
+        /// begun unless it goes on into that mask already.
         /// </summary>
         public void BeginBrush()
         {
@@ -48,25 +48,24 @@ namespace Common.Core.Managers
             var layer = composer?.CurrentLayer;
             var isLayerMask = _instrumentStorage?.CurrentInstrument?.FilterType == FilterType.Layers;
             var maskId = isLayerMask ? layer?.Id : layer?.GetCurrentEdit()?.Id;
-            if (string.IsNullOrEmpty(maskId) || (composer.IsDrawingActive && maskId == _maskId))
+            if (string.IsNullOrEmpty(maskId))
             {
                 return;
             }
 
-            var isOtherMask = maskId != _maskId;
-            _maskId = maskId;
-            if (isLayerMask)
+            if (!composer.IsDrawingActive || maskId != _maskId)
             {
-                composer.BeginDrawingForLayer(maskId);
+                _maskId = maskId;
+                if (isLayerMask)
+                {
+                    composer.BeginDrawingForLayer(maskId);
+                }
+                else
+                {
+                    composer.BeginDrawingForEdit(maskId, layer.Id);
+                }
             }
-            else
-            {
-                composer.BeginDrawingForEdit(maskId, layer.Id);
-            }
-            if (isOtherMask)
-            {
-                _brushHistoryManager?.KeepCurrentMask();
-            }
+            _brushHistoryManager?.KeepCurrentMask();
         }
 
         public void FinishBrush(NavigationToViewEnum destinationMode)

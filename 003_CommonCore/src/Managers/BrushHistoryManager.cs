@@ -17,8 +17,10 @@ namespace Common.Core.Managers
 {
     /// <summary>
     /// The document history of mask drawing: each step restores the current edit, mask included,
-    /// as the step before (or the start of drawing into its mask) left it, or in the Layers tool the
-    /// layer's own mask; a painting tool's strokes go to the local history while it is open.
+    /// as it was when drawing into its mask began (or as the step before left it), or in the Layers
+    /// tool the layer's own mask; a gradient waits as the step of the mask it was drawn into until
+    /// its mode is left or an undo or redo comes; a painting tool's strokes go to the local history
+    /// while it is open.
     /// </summary>
     public class BrushHistoryManager : IBrushHistoryManager
     {
@@ -27,8 +29,9 @@ namespace Common.Core.Managers
         private readonly ICurrentInstrumentStorage _instrumentStorage;
         private readonly IImageOperationManager _imageOperations;
         private string _editStateId;
-        // The mask whose state _editStateId holds (MaskKey).
+        // The mask whose state _editStateId holds (MaskKey), and whether it is a layer's own.
         private string _editStateMaskKey;
+        private bool _isEditStateLayerMask;
         // The found objects each tool has in the mask of the edit they were added to.
         private readonly Dictionary<MaskingType, List<AIMaskingObject>> _maskingObjects = new Dictionary<MaskingType, List<AIMaskingObject>>();
         private string _maskingEditKey;
@@ -47,10 +50,22 @@ namespace Common.Core.Managers
 
         public event Action<LocalHistoryStepEventArgs> LocalHistoryStepChanged;
 
+        public bool HasPendingOperation { get; set; }
+
         public void AddOperation(MaskingType maskingType)
         {
             FollowCurrentEdit();
             AddOperation(MaskingStep());
+        }
+
+        public void AddPendingOperation()
+        {
+            if (HasPendingOperation)
+            {
+                HasPendingOperation = false;
+                FollowCurrentEdit();
+                AddOperation(MaskingStep(), true);
+            }
         }
 
         /// <summary>
@@ -86,6 +101,7 @@ namespace Common.Core.Managers
         {
             var composer = _composerStorage.CurrentImageComposer;
             _editStateMaskKey = MaskKey(composer?.CurrentLayer);
+            _isEditStateLayerMask = IsLayerMask;
             _editStateId = IsLayerMask ? composer?.StoreMask() : composer?.CurrentLayer?.StoreCurrentEdit();
         }
 
@@ -126,7 +142,7 @@ namespace Common.Core.Managers
             return _maskingObjects.ToDictionary(x => x.Key, x => (IReadOnlyList<AIMaskingObject>)x.Value.ToList());
         }
 
-        private void AddOperation(IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> objectsBefore)
+        private void AddOperation(IReadOnlyDictionary<MaskingType, IReadOnlyList<AIMaskingObject>> objectsBefore, bool isKeptMask = false)
         {
             var composer = _composerStorage.CurrentImageComposer;
             if (composer?.CurrentLayer == null)
@@ -136,13 +152,16 @@ namespace Common.Core.Managers
 
             // Undoing the step restores the edit (the layer's mask) stored from this mask by the step
             // before or when drawing into it began (without one, undo restores nothing) and the found
-            // objects the mask had before it; redoing brings back the ones it has now.
+            // objects the mask had before it; redoing brings back the ones it has now. A waiting
+            // gradient's step is of the mask kept as it began when that is a layer's own, though the
+            // Layers tool has closed or another layer is current since.
             var objectsAfter = MaskingStep();
             string editKey = _maskingEditKey;
-            string maskKey = MaskKey(composer.CurrentLayer);
+            bool isLayerMask = isKeptMask ? _isEditStateLayerMask : IsLayerMask;
+            string maskKey = isKeptMask && isLayerMask ? _editStateMaskKey : MaskKey(composer.CurrentLayer);
             string stateBefore = maskKey == _editStateMaskKey ? _editStateId : null;
             Action<bool> stepReached = redone => ReachMaskingStep(redone ? objectsAfter : objectsBefore, editKey);
-            if (IsLayerMask)
+            if (isLayerMask)
             {
                 string maskAfter = composer.StoreMask();
                 _imageOperations?.RecordActionWithoutExecute(() => RestoreLayerMask(composer, maskAfter, maskKey, () => stepReached(true)),
@@ -156,16 +175,18 @@ namespace Common.Core.Managers
         }
 
         /// <summary>
-        /// The next step's undo returns to the layer's mask restored.
+        /// The image's state is written out; the next step's undo returns to the layer's mask restored.
         /// </summary>
         private Task RestoreLayerMask(IImageComposer composer, string maskId, string maskKey, Action stepReached)
         {
             if (!string.IsNullOrEmpty(maskId))
             {
                 composer.RestoreMask(maskId);
+                composer.DumpState();
             }
             _editStateId = maskId;
             _editStateMaskKey = maskKey;
+            _isEditStateLayerMask = true;
             stepReached();
             return Task.CompletedTask;
         }

@@ -18,8 +18,9 @@ namespace Common.RadialGradient.Models
     /// The radial gradient mask tool over the open image's composer, one for the whole run (the
     /// injection model registers it as a single instance). The gradient is drawn into the current
     /// tool's mask in one stroke, from the first gradient applied until the tool is left or the
-    /// layer changes, which makes one history step unless it was cancelled. Moves are previewed or
-    /// applied. Also forwards the mask commands of the toolbar, the image size and the part image.
+    /// layer changes; a gradient applied waits as one history step of that mask, added then or first
+    /// on an undo or redo, unless it was cancelled. Moves are previewed or applied. Also forwards
+    /// the mask commands of the toolbar, the image size and the part image.
     /// </summary>
     public class RadialGradientModel : IRadialModel
     {
@@ -33,11 +34,6 @@ namespace Common.RadialGradient.Models
         private bool _isMaskInverted;
         private bool _isStrokeStarted;
         private string _storedMaskId;
-
-        /// <summary>
-        /// Whether the mask holds a gradient not yet recorded in the history.
-        /// </summary>
-        private bool _isGradientChanged;
 
         public event Action CurrentLayoutChanged;
         public event Action<ImageVary> PartImageCurrentChanged;
@@ -98,14 +94,15 @@ namespace Common.RadialGradient.Models
 
         /// <summary>
         /// False when the control is set up again: the mask no longer holds the last gradient (the
-        /// layer changed or the mask was cleared), so there is nothing left to record.
+        /// layer changed or the mask was cleared), so there is nothing left to record; a gradient
+        /// waits for its step from its apply on.
         /// </summary>
         public void SetGradientChanged(bool isChanged)
         {
-            _isGradientChanged = isChanged;
             if (!isChanged)
             {
                 _setting = null;
+                _brushHistoryManager?.HasPendingOperation = false;
             }
         }
 
@@ -133,7 +130,6 @@ namespace Common.RadialGradient.Models
             var size = composer.GetImageSize();
             _setting = new GradientSetting(new Offset(centerPoint.X * size.Width, centerPoint.Y * size.Height),
                 (float)(angleRadians * 180 / Math.PI), innerRadius * size.Height, outerRadius * size.Height, axesAspectRatio);
-            _isGradientChanged = true;
             Append(composer, isPreview == true);
         }
 
@@ -184,7 +180,7 @@ namespace Common.RadialGradient.Models
         public void PasteMask(uint idLayout) => _composerStorage.CurrentImageComposer?.PasteMask();
 
         /// <summary>
-        /// The tools hear that a gradient kept (not a preview) changed the mask.
+        /// A gradient kept (not a preview) waits for its step; the tools hear that it changed the mask.
         /// </summary>
         private void Append(IImageComposer composer, bool isPreview)
         {
@@ -192,12 +188,13 @@ namespace Common.RadialGradient.Models
                 _setting.AspectRatio, _isMaskInverted, isPreview);
             if (!isPreview)
             {
+                _brushHistoryManager?.HasPendingOperation = true;
                 _uiController?.RaiseFilterMaskChanged();
             }
         }
 
         /// <summary>
-        /// The stroke is finished; only a gradient drawn since the last step is recorded.
+        /// The stroke is finished; only a gradient kept since the last step is recorded.
         /// </summary>
         private void SaveGradient()
         {
@@ -207,15 +204,13 @@ namespace Common.RadialGradient.Models
                 _isStrokeStarted = false;
             }
 
-            if (_isGradientChanged && _setting != null)
-            {
-                _brushHistoryManager?.AddOperation(MaskingType.Radial);
-            }
+            _brushHistoryManager?.AddPendingOperation();
             SetGradientChanged(false);
         }
 
         /// <summary>
-        /// The gradient of the previous layer is recorded before the brush moves to the new one.
+        /// The gradient drawn is recorded (in the Layers tool as a step of the previous layer's mask)
+        /// before the brush moves to the new layer.
         /// </summary>
         private void OnCurrentLayerChanged(CurrentLayerChangedEventArgs args)
         {

@@ -13,7 +13,8 @@ namespace Common.LinearGradient.Models
     /// <summary>
     /// The linear gradient mask tool, one for the whole run (the injection model registers it as a
     /// single instance). The gradient is drawn into the current tool's mask in one stroke, from
-    /// the first gradient applied until the tool is left, which makes one history step.
+    /// the first gradient applied until the tool is left; a gradient kept waits as one history step
+    /// of that mask, added as the tool is left or first on an undo or redo.
     /// </summary>
     public class LinearGradientModel : BaseBrushModel
     {
@@ -23,7 +24,6 @@ namespace Common.LinearGradient.Models
         private readonly IBrushManager _brushManager;
         private readonly IUIController _uiController;
         private bool _isStrokeStarted;
-        private bool _isGradientChanged;
 
         public LinearGradientModel(IRenderManager renderManager, IImageComposerStorage composerStorage,
             ICurrentInstrumentStorage instrumentStorage, IBrushHistoryManager brushHistoryManager, IBrushManager brushManager,
@@ -61,9 +61,9 @@ namespace Common.LinearGradient.Models
             var size = composer.GetImageSize();
             composer.AppendGradient((float)(blend * size.Height), new Offset(center.X * size.Width, center.Y * size.Height),
                 (float)rotation, isPreview, false);
-            _isGradientChanged |= !isPreview;
             if (!isPreview)
             {
+                _brushHistoryManager.HasPendingOperation = true;
                 _uiController?.RaiseFilterMaskChanged();
             }
         }
@@ -85,13 +85,8 @@ namespace Common.LinearGradient.Models
                 _composerStorage.CurrentImageComposer?.FinishStroke();
             }
 
-            if (_isGradientChanged)
-            {
-                _brushHistoryManager.AddOperation(MaskingType.LinearGradient);
-            }
-
+            _brushHistoryManager.AddPendingOperation();
             _isStrokeStarted = false;
-            _isGradientChanged = false;
             _brushManager?.FinishBrush(destinationMode);
             base.OnNavigateFrom(destinationMode);
         }

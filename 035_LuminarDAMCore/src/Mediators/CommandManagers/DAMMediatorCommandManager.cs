@@ -36,7 +36,8 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
     /// has a step to undo (redo), undo (redo) steps that history; otherwise in the editor (an image open
     /// and the right panel not the library's) the edited image's steps and the composer's crop, in
     /// the catalogue its operation history and the selected images' states. After an undo of the
-    /// image's (the catalogue's) history, redo steps that history first while it can redo. Also its file commands:
+    /// image's (the catalogue's) history, redo steps that history first while it can redo. A mask
+    /// gradient still waiting for its step is added to the image's history before either. Also its file commands:
     /// images chosen in the open dialog or dragged in are opened, and a catalogue from the history is opened;
     /// the gallery's moves and selection commands, which the gallery carries out through GalleryManager;
     /// the file command Open, which opens the gallery's selected image in the editor (a video in the
@@ -56,13 +57,15 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
         private readonly IFlipRotateImageManager _flipRotateImageManager;
         private readonly ActionHistoryManager[] _toolHistories;
         private readonly Common.Core.Interfaces.ILocalOperationManager _localOperations;
+        private readonly Common.Core.Interfaces.IBrushHistoryManager _brushHistory;
         private bool _isLibraryShown = true;
         private bool _isHistoryUndoneLast;
 
         public DAMMediatorCommandManager(MainContainer container, OpenImagesModel openImagesModel, IDialogCreator dialogCreator, DAMLoader loader,
             IImageOperationManager imageOperations, IImageComposerStorage composerStorage, IFlipRotateImageManager flipRotateImageManager,
             EraseHistoryManager eraseHistory, CloneHistoryManager cloneHistory, LuminosityHistoryManager luminosityHistory,
-            ColorMaskHistoryManager colorMaskHistory, Common.Core.Interfaces.ILocalOperationManager localOperations)
+            ColorMaskHistoryManager colorMaskHistory, Common.Core.Interfaces.ILocalOperationManager localOperations,
+            Common.Core.Interfaces.IBrushHistoryManager brushHistory = null)
         {
             _container = container;
             _openImagesModel = openImagesModel;
@@ -73,6 +76,7 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _flipRotateImageManager = flipRotateImageManager;
             _toolHistories = new ActionHistoryManager[] { eraseHistory, cloneHistory, luminosityHistory, colorMaskHistory };
             _localOperations = localOperations;
+            _brushHistory = brushHistory;
             EventContainer.EventInstance.EventAggregator.GetEvent<NavigationToModuleRightPanelEvent>()
                 .Subscribe(panel => _isLibraryShown = panel == NavigationToViewRightPanelEnum.Library, ThreadOption.PublisherThread, true);
 
@@ -80,16 +84,19 @@ namespace Luminar.DAM.Core.Mediators.CommandManagers
             _nodeCommands = mediator.NodeCommands;
             mediator.DamHistoryCommands.Undo.ActionExecute = () =>
             {
+                _brushHistory?.AddPendingOperation();
                 _isHistoryUndoneLast = !_localOperations.CanUndo && !_toolHistories.Any(history => history.CanUndo);
                 if (_localOperations.CanUndo) _localOperations.Undo();
                 else if (_toolHistories.FirstOrDefault(history => history.CanUndo) is { } toolHistory) toolHistory.Undo();
                 else if (GetEditedComposer() != null) _imageOperations.Undo().DontAwait();
                 else _container.Current.OperationManager.Undo();
             };
-            mediator.DamHistoryCommands.Undo.FunctionCanExecute = () => _localOperations.CanUndo || _toolHistories.Any(history => history.CanUndo) ||
+            mediator.DamHistoryCommands.Undo.FunctionCanExecute = () => _brushHistory?.HasPendingOperation == true ||
+                _localOperations.CanUndo || _toolHistories.Any(history => history.CanUndo) ||
                 (GetEditedComposer() != null ? _imageOperations.CanUndo() : _container.Current?.OperationManager?.CanUndo() == true);
             mediator.DamHistoryCommands.Redo.ActionExecute = () =>
             {
+                _brushHistory?.AddPendingOperation();
                 bool isHistoryFirst = _isHistoryUndoneLast && (GetEditedComposer() != null ? _imageOperations.CanRedo() : _container.Current?.OperationManager?.CanRedo() == true);
                 if (!isHistoryFirst && _localOperations.CanRedo) _localOperations.Redo();
                 else if (!isHistoryFirst && _toolHistories.FirstOrDefault(history => history.CanRedo) is { } toolHistory) toolHistory.Redo();

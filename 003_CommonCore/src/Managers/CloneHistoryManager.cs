@@ -54,9 +54,10 @@ namespace Common.Core.Managers
         }
 
         /// <summary>
-        /// When the tool has stamped since its visit started (or restarted), the visit becomes one step
-        /// of the image's history, which takes in the edit made for it: its undo sets the stamps and
-        /// their result back to what the tool started with, its redo brings the visit's result back.
+        /// When the tool's stamps changed since its visit started (or restarted), by a stamp or by this
+        /// history's undo or redo, the visit becomes one step of the image's history, which takes in
+        /// the edit made for it: its undo sets the stamps and their result back to what the tool
+        /// started with, its redo brings the visit's result back.
         /// </summary>
         public void AddVisitOperation()
         {
@@ -101,6 +102,7 @@ namespace Common.Core.Managers
         private void Restore(CloneHistoryInfo historyInfo)
         {
             _currentHistoryInfo = historyInfo;
+            _isStamped = true;
             _composerStorage.CurrentImageComposer?.RestoreCloneAndStamp(historyInfo.CloneAndStampId);
             LocalHistoryStepChanged?.Invoke(new CloneAndStampHistoryStepEventArgs(historyInfo.ClonePoint, historyInfo.StampPoint));
         }

@@ -17,10 +17,12 @@ namespace Common.RadialGradient.Models
     /// <summary>
     /// The radial gradient mask tool over the open image's composer, one for the whole run (the
     /// injection model registers it as a single instance). The gradient is drawn into the current
-    /// tool's mask in one stroke, from the first gradient applied until the tool is left or the
-    /// layer changes; a gradient applied waits as one history step of that mask, added then or first
-    /// on an undo or redo, unless it was cancelled. Moves are previewed or applied. Also forwards
-    /// the mask commands of the toolbar, the image size and the part image.
+    /// tool's mask in one stroke, from the first gradient applied until the tool is left, the layer
+    /// changes or an undo or redo comes (which may remove the tool's edit, so the next gradient
+    /// prepares it again); a gradient applied waits as one history step of that mask, added as the
+    /// tool is left or the layer changes or first on an undo or redo, unless it was cancelled.
+    /// Moves are previewed or applied. Also forwards the mask commands of the toolbar, the image
+    /// size and the part image.
     /// </summary>
     public class RadialGradientModel : IRadialModel
     {
@@ -49,6 +51,7 @@ namespace Common.RadialGradient.Models
             _brushManager = brushManager;
             _brushHistoryManager = brushHistoryManager;
             _uiController = uiController;
+            _brushHistoryManager?.ImageHistoryStepChanged += SaveGradient;
         }
 
         /// <summary>

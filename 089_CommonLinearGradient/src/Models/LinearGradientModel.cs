@@ -13,8 +13,9 @@ namespace Common.LinearGradient.Models
     /// <summary>
     /// The linear gradient mask tool, one for the whole run (the injection model registers it as a
     /// single instance). The gradient is drawn into the current tool's mask in one stroke, from
-    /// the first gradient applied until the tool is left; a gradient kept waits as one history step
-    /// of that mask, added as the tool is left or first on an undo or redo.
+    /// the first gradient applied until the tool is left or an undo or redo comes (which may remove
+    /// the tool's edit, so the next gradient prepares it again); a gradient kept waits as one
+    /// history step of that mask, added as the tool is left or first on an undo or redo.
     /// </summary>
     public class LinearGradientModel : BaseBrushModel
     {
@@ -35,6 +36,7 @@ namespace Common.LinearGradient.Models
             _brushHistoryManager = brushHistoryManager;
             _brushManager = brushManager;
             _uiController = uiController;
+            _brushHistoryManager.ImageHistoryStepChanged += SaveGradient;
         }
 
         /// <summary>
@@ -80,15 +82,23 @@ namespace Common.LinearGradient.Models
 
         public override void OnNavigateFrom(NavigationToViewEnum destinationMode)
         {
+            SaveGradient();
+            _brushManager?.FinishBrush(destinationMode);
+            base.OnNavigateFrom(destinationMode);
+        }
+
+        /// <summary>
+        /// The stroke is finished; only a gradient kept since the last step is recorded.
+        /// </summary>
+        private void SaveGradient()
+        {
             if (_isStrokeStarted)
             {
                 _composerStorage.CurrentImageComposer?.FinishStroke();
+                _isStrokeStarted = false;
             }
 
             _brushHistoryManager.AddPendingOperation();
-            _isStrokeStarted = false;
-            _brushManager?.FinishBrush(destinationMode);
-            base.OnNavigateFrom(destinationMode);
         }
     }
 }

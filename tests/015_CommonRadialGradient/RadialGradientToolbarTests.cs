@@ -39,7 +39,7 @@ namespace Tests.CommonRadialGradient
             mediators.SetupGet(m => m.ModesCommands).Returns(_modes.Object);
             mediators.SetupGet(m => m.MaskCommands).Returns(masks.Object);
             IOContainer.Instance = new UnityContainer().RegisterInstance(mediators.Object);
-            _toolbar = new ToolBarViewModel(new RadialGradientModel(null, Mock.Of<IImageComposerStorage>(), null, null, null));
+            _toolbar = new ToolBarViewModel(new RadialGradientModel(null, Mock.Of<IImageComposerStorage>(), null, null, Mock.Of<IBrushHistoryManager>()));
         }
 
         [Fact]

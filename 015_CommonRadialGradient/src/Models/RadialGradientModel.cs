@@ -51,7 +51,7 @@ namespace Common.RadialGradient.Models
             _brushManager = brushManager;
             _brushHistoryManager = brushHistoryManager;
             _uiController = uiController;
-            _brushHistoryManager?.ImageHistoryStepChanged += SaveGradient;
+            _brushHistoryManager.ImageHistoryStepChanged += SaveGradient;
         }
 
         /// <summary>

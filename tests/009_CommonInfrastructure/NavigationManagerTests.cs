@@ -35,6 +35,27 @@ namespace Tests.CommonInfrastructure
         }
 
         [Fact]
+        public void ExitBrushModeAsync_LeavesTheBrushMode_AlsoAfterTheLayersToolFilledTheMask()
+        {
+            var module = NavigationManager.Instance.GetCurrentModule();
+            try
+            {
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Brush);
+                // The Layers tool's Fill goes to Modify while the mask stays open.
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Modify);
+                Assert.True(NavigationManager.Instance.IsInExtendedToolsMode());
+
+                NavigationManager.Instance.ExitBrushModeAsync();
+
+                Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Develop));
+            }
+            finally
+            {
+                NavigationManager.Instance.NavigateToModule(module);
+            }
+        }
+
+        [Fact]
         public void WhileTheLicenceIsRefused_AnEditingModeIsRefused_AndTheSignInScreenStays()
         {
             var shown = new List<NavigationToViewEnum>();

@@ -61,10 +61,13 @@ namespace Common.Infrastructure.Logics
         }
 
         /// <summary>
-        /// Whether the mode is one of the three mask modes.
+        /// Whether the mode is one of the mask modes, the mask tools' views: brush, gradients,
+        /// luminosity, colour range, smart selection and the mask actions.
         /// </summary>
         public bool IsMaskMode(NavigationToViewEnum mode) =>
-            mode == NavigationToViewEnum.Brush || mode == NavigationToViewEnum.GradientMask || mode == NavigationToViewEnum.RadialMask;
+            mode == NavigationToViewEnum.Brush || mode == NavigationToViewEnum.GradientMask || mode == NavigationToViewEnum.RadialMask
+            || mode is NavigationToViewEnum.LuminosityMask or NavigationToViewEnum.ColorSelection or NavigationToViewEnum.SmartObjectMaskingSettingsView
+                or NavigationToViewEnum.MaskActions or NavigationToViewEnum.MaskingSettings;
 
         public void NavigateToMode(NavigationToViewEnum navigationToViewEnum)
         {

@@ -115,8 +115,12 @@ namespace Common.Infrastructure.Logics
                 if (IsLockedByLicense && !IsLicenseModule(module))
                     return;
 
-                _previousModule = _currentModule;
-                _currentModule = module;
+                // A module used while staying in a mask mode leaves that mode current.
+                if (!IsKeptInMaskMode(module) || !IsInMaskMode())
+                {
+                    _previousModule = _currentModule;
+                    _currentModule = module;
+                }
             }
 
             _eventAggregator.GetEvent<NavigationToModuleEvent>().Publish(module);
@@ -166,9 +170,23 @@ namespace Common.Infrastructure.Logics
                                      || _currentModule == NavigationToViewEnum.RetouchMask;
 
         /// <summary>
-        /// Leaves a mask brush module for the module shown before it; elsewhere does nothing.
+        /// A mask brush module or a mask mode (MaskModesManager.IsMaskMode).
         /// </summary>
-        public Task ExitBrushModeAsync() => IsBrushMode() ? NavigateToPreviousModuleAsync() : Task.CompletedTask;
+        private bool IsInMaskMode() => IsBrushMode() || MaskModesManager.Instance.IsMaskMode(_currentModule);
+
+        /// <summary>
+        /// The modules used while staying in a mask mode, which keep it and its view: the Layers
+        /// tool's mask actions (Modify), a tool's adjustments, the processing tips and the masking
+        /// panel's lists.
+        /// </summary>
+        public static bool IsKeptInMaskMode(NavigationToViewEnum module) => module is NavigationToViewEnum.Modify
+            or NavigationToViewEnum.AdjustmentView or NavigationToViewEnum.NavigateProcessingTip or NavigationToViewEnum.NavigateHideTip
+            or NavigationToViewEnum.MaskingViewSettings or NavigationToViewEnum.MaskingTabs;
+
+        /// <summary>
+        /// Leaves a mask mode for the editor (Develop); elsewhere does nothing.
+        /// </summary>
+        public Task ExitBrushModeAsync() => IsInMaskMode() ? NavigateToModuleAsync(NavigationToViewEnum.Develop) : Task.CompletedTask;
 
         /// <summary>
         /// The tool modules, which work on the image in place of the editor's panels.
@@ -178,10 +196,11 @@ namespace Common.Infrastructure.Logics
             or NavigationToViewEnum.ObjectEraser or NavigationToViewEnum.GenerativeSwap || IsInExtendedToolsMode();
 
         /// <summary>
-        /// The masking modules a filter opens over its panel; collapsing the filter leaves them.
+        /// The masking modules a filter opens over its panel, the mask modes among them; collapsing
+        /// the filter leaves them.
         /// </summary>
         public bool IsInExtendedToolsMode() => _currentModule is NavigationToViewEnum.Masking or NavigationToViewEnum.FilterMasking
             or NavigationToViewEnum.LocalAdjustmentMasking or NavigationToViewEnum.MaskActions
-            or NavigationToViewEnum.SmartObjectMaskingSettingsView or NavigationToViewEnum.ColorSelection || IsBrushMode();
+            or NavigationToViewEnum.SmartObjectMaskingSettingsView or NavigationToViewEnum.ColorSelection || IsInMaskMode();
     }
 }

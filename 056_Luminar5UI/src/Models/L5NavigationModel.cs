@@ -39,6 +39,7 @@ namespace Luminar5.UI.Models
         private readonly EvderiaAPIHelper _evderiaAPIHelper;
 
         private FrameworkElement _currentView;
+        private NavigationToViewEnum _currentViewMode;
         private object _currentStripeViewModel;
         private bool _isAppClosing;
 
@@ -221,7 +222,9 @@ namespace Luminar5.UI.Models
         /// <summary>
         /// The new view is made first, the old one is left, the new one entered and shown, and
         /// the panels follow the module. A module that has no view of its own keeps the current
-        /// view. Editing is enabled when the editor is entered at the start or from a licence
+        /// view, but leaves a mask mode's view or erase's for the editor's image view unless it is
+        /// used while staying in the mask (NavigationManager.IsKeptInMaskMode); the view left hears
+        /// the module. Editing is enabled when the editor is entered at the start or from a licence
         /// screen, as the older navigation did; moves between the editor and its tools leave it.
         /// </summary>
         private async Task NavigateToModuleAsync(NavigationToViewEnum mode, NavigationToViewEnum previousMode)
@@ -231,12 +234,15 @@ namespace Luminar5.UI.Models
                 await NavigationStarted.Invoke(mode).KeepContext();
             }
 
-            FrameworkElement view = _navigationFactory.GetImageModeView(mode);
+            FrameworkElement view = _navigationFactory.GetImageModeView(mode)
+                ?? ((MaskModesManager.Instance.IsMaskMode(_currentViewMode) || _currentViewMode == NavigationToViewEnum.Erase)
+                    && !NavigationManager.IsKeptInMaskMode(mode) ? _navigationFactory.GetImageModeView(NavigationToViewEnum.Develop) : null);
             if (view != null && view != _currentView)
             {
                 await CallOnNavigateFromAsync(_currentView, mode).KeepContext();
                 CallOnNavigateTo(view);
                 _currentView = view;
+                _currentViewMode = mode;
                 CurrentViewChanged?.Invoke(view);
             }
 

@@ -1,7 +1,7 @@
 // Part of the stand-in for the engine wrapper's composer (the image engine is not rebuilt): the
 // mask painter. It keeps what a mask is given (strokes, linear and radial gradients, fills, inverts
 // and clears) in the mask drawn into (a layer's, an edit's, an edit's effect mask, or the erase
-// tool's while a layer is in erase mode), the clone tool's points and stamps, and stores and
+// tool's of the layer in erase mode), the clone tool's points and stamps, and stores and
 // restores masks, stamps and erase results (with the result parameter they set on the edit current
 // when stored, which a restore sets back on that edit) by id. Nothing is drawn.
 using System;
@@ -33,6 +33,10 @@ namespace MiplWrapper
         private static readonly MaskTarget NoTarget = new(null, null, null, false);
 
         private MaskTarget _drawing;
+        // The layer that began erase mode last, until it finishes it, and whether it did so after the
+        // drawing begun last.
+        private string _erasingLayerId;
+        private bool _isErasingLast;
         private MiplMask _looseMask = new();
         private List<MiplStrokePoint> _strokePoints;
         private object _strokeGradient;
@@ -50,6 +54,18 @@ namespace MiplWrapper
         {
             _mode = "Drawing";
             _drawing = target;
+            _isErasingLast = false;
+        }
+
+        internal void BeginErasing(string layerId)
+        {
+            _erasingLayerId = layerId;
+            _isErasingLast = true;
+        }
+
+        internal void FinishErasing(string layerId)
+        {
+            if (_erasingLayerId == layerId) _erasingLayerId = null;
         }
 
         public override void FinishDrawing()
@@ -99,11 +115,12 @@ namespace MiplWrapper
             return id;
         }
 
-        private MaskTarget CurrentTarget()
-        {
-            MiplLayer erasing = _layers.FirstOrDefault(layer => layer.InEraseMode);
-            return erasing != null ? new MaskTarget(erasing.Id, null, null, true) : _drawing ?? NoTarget;
-        }
+        /// <summary>
+        /// The erase mask of the layer in erase mode, unless drawing begun since it began is on: a
+        /// layer left in erase mode takes no mask drawn later.
+        /// </summary>
+        private MaskTarget CurrentTarget() =>
+            _erasingLayerId != null && (_isErasingLast || _drawing == null) ? new MaskTarget(_erasingLayerId, null, null, true) : _drawing ?? NoTarget;
 
         /// <summary>
         /// Null when the layer or edit is gone.
@@ -240,7 +257,7 @@ namespace MiplWrapper
         /// </summary>
         public override string StoreErase()
         {
-            MiplLayer layer = _layers.FirstOrDefault(l => l.InEraseMode);
+            MiplLayer layer = Find(_erasingLayerId);
             return Store(new StoredErase(layer?.Id, layer?.GetCurrentEdit().Id, layer?.Erased ?? Array.Empty<MiplErased>(), ReadResults(layer, "ERASE", EraseResults)));
         }
 

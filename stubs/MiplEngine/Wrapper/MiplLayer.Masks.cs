@@ -95,8 +95,6 @@ namespace MiplWrapper
 
     public sealed partial class MiplLayer
     {
-        internal bool InEraseMode { get; private set; }
-
         /// <summary>
         /// The layer's own mask.
         /// </summary>
@@ -130,9 +128,9 @@ namespace MiplWrapper
             SetCurrentEditEffectParameter("CLONE", "CLONE_GEOMETRY", 1, null);
         }
 
-        public override void BeginEraseModeOnLayer() => InEraseMode = true;
+        public override void BeginEraseModeOnLayer() => _composer.BeginErasing(Id);
 
-        public override void FinishEraseMode() => InEraseMode = false;
+        public override void FinishEraseMode() => _composer.FinishErasing(Id);
 
         /// <summary>
         /// The engine loads no ML framework: the wires and dust are noted as removed, nothing is found.

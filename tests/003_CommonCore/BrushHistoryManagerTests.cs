@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Common.Core.Events.HistoryEvents;
 using Common.Core.Interfaces;
+using Common.Core.Interfaces.Instruments;
 using Common.Core.Managers;
+using Common.Core.Models.History;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
@@ -104,6 +108,30 @@ namespace Tests.CommonCore
             _manager.AddOperation(MaskingType.Paint);
 
             Assert.Equal(new[] { "unpainted", "first stroke, exposure raised" }, _restored);
+        }
+
+        [Fact]
+        public void ALuminosityVisitLeftAsTheLayersToolCloses_IsUndoneOnTheLayersMask()
+        {
+            var instruments = new Mock<ICurrentInstrumentStorage>();
+            instruments.Setup(s => s.CurrentInstrument).Returns(Mock.Of<IInstrumentModel>(t => t.FilterType == FilterType.Layers));
+            var operations = new Mock<IImageOperationManager>();
+            Func<Task> undo = null;
+            operations.Setup(o => o.RecordActionWithoutExecute(It.IsAny<Func<Task>>(), It.IsAny<Func<Task>>(), null))
+                .Callback<Func<Task>, Func<Task>, string>((_, u, _) => undo = u);
+            _layer.Setup(l => l.Id).Returns("layer");
+            _composer.SetupSequence(c => c.StoreMask()).Returns("unmasked").Returns("luminosity");
+            var manager = new BrushHistoryManager(Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == _composer.Object),
+                _localHistory.Object, _aggregator, instruments.Object, operations.Object);
+
+            manager.KeepCurrentMask();
+            // The tool is let go as it closes, before its luminosity view is left.
+            instruments.Setup(s => s.CurrentInstrument).Returns((IInstrumentModel)null);
+            manager.AddOperation(MaskingType.Luminosity);
+            undo();
+
+            _composer.Verify(c => c.RestoreMask("unmasked"));
+            Assert.Empty(_restored);
         }
 
         [Fact]

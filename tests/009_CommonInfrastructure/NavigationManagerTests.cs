@@ -40,14 +40,23 @@ namespace Tests.CommonInfrastructure
             var module = NavigationManager.Instance.GetCurrentModule();
             try
             {
+                // Dodge and burn's brush opens from the filter-masking module; another mask mode
+                // is chosen, and the Layers tool's Fill goes to Modify while the mask stays open.
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.FilterMasking);
                 NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Brush);
-                // The Layers tool's Fill goes to Modify while the mask stays open.
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.GradientMask);
                 NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Modify);
                 Assert.True(NavigationManager.Instance.IsInExtendedToolsMode());
 
                 NavigationManager.Instance.ExitBrushModeAsync();
+                Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.FilterMasking));
 
-                Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Develop));
+                // From the masking panel's list, the mask mode is left for the editor.
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.MaskingTabs);
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.LuminosityMask);
+                NavigationManager.Instance.ExitBrushModeAsync();
+
+                Assert.True(NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Editor));
             }
             finally
             {

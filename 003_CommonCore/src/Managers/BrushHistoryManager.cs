@@ -52,10 +52,14 @@ namespace Common.Core.Managers
 
         public bool HasPendingOperation { get; set; }
 
+        /// <summary>
+        /// A luminosity or colour range visit, recorded as its view is left, is a step of the mask
+        /// kept as it began, as a waiting gradient is.
+        /// </summary>
         public void AddOperation(MaskingType maskingType)
         {
             FollowCurrentEdit();
-            AddOperation(MaskingStep());
+            AddOperation(MaskingStep(), maskingType is MaskingType.Luminosity or MaskingType.ColorSelection);
         }
 
         public void AddPendingOperation()
@@ -153,8 +157,8 @@ namespace Common.Core.Managers
             // Undoing the step restores the edit (the layer's mask) stored from this mask by the step
             // before or when drawing into it began (without one, undo restores nothing) and the found
             // objects the mask had before it; redoing brings back the ones it has now. A waiting
-            // gradient's step is of the mask kept as it began when that is a layer's own, though the
-            // Layers tool has closed or another layer is current since.
+            // gradient's or a visit's step is of the mask kept as it began when that is a layer's own,
+            // though the Layers tool has closed or another layer is current since.
             var objectsAfter = MaskingStep();
             string editKey = _maskingEditKey;
             bool isLayerMask = isKeptMask ? _isEditStateLayerMask : IsLayerMask;

@@ -24,6 +24,8 @@ namespace Common.Infrastructure.Logics
         // Static, so the instance the container makes and Instance record one module.
         private static NavigationToViewEnum _currentModule;
         private static NavigationToViewEnum _previousModule;
+        // The module shown before the mask modes were entered, which ExitBrushModeAsync goes back to.
+        private static NavigationToViewEnum _moduleBeforeMaskMode;
 
         // Set while the licence holds the program: it tells whether the licence now lets the
         // program be used. Static, so every instance keeps one lock.
@@ -118,6 +120,11 @@ namespace Common.Infrastructure.Logics
                 // A module used while staying in a mask mode leaves that mode current.
                 if (!IsKeptInMaskMode(module) || !IsInMaskMode())
                 {
+                    if (!IsInMaskMode())
+                    {
+                        _moduleBeforeMaskMode = _currentModule;
+                    }
+
                     _previousModule = _currentModule;
                     _currentModule = module;
                 }
@@ -184,9 +191,13 @@ namespace Common.Infrastructure.Logics
             or NavigationToViewEnum.MaskingViewSettings or NavigationToViewEnum.MaskingTabs;
 
         /// <summary>
-        /// Leaves a mask mode for the editor (Develop); elsewhere does nothing.
+        /// Leaves a mask mode for the module shown before the mask modes were entered (the
+        /// filter-masking module of dodge and burn, say), or for the editor (Editor, which a tool's
+        /// collapse leaves masking for) when that module is one used while staying in the mask
+        /// (the masking panel's lists); elsewhere does nothing.
         /// </summary>
-        public Task ExitBrushModeAsync() => IsInMaskMode() ? NavigateToModuleAsync(NavigationToViewEnum.Develop) : Task.CompletedTask;
+        public Task ExitBrushModeAsync() => !IsInMaskMode() ? Task.CompletedTask
+            : NavigateToModuleAsync(IsKeptInMaskMode(_moduleBeforeMaskMode) ? NavigationToViewEnum.Editor : _moduleBeforeMaskMode);
 
         /// <summary>
         /// The tool modules, which work on the image in place of the editor's panels.

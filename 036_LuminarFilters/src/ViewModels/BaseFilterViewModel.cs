@@ -155,8 +155,8 @@ namespace Luminar.Filters.ViewModels
             IsResetInProgress = true;
             try
             {
-                GetModel().Delete();
                 OnAdjustmentReset();
+                GetModel().Delete();
             }
             finally
             {
@@ -172,7 +172,7 @@ namespace Luminar.Filters.ViewModels
         }
 
         /// <summary>
-        /// Called after the filter's adjustments were reset.
+        /// Called as the filter's adjustments are reset, before the reset changes its edit.
         /// </summary>
         protected virtual void OnAdjustmentReset()
         {

@@ -209,10 +209,15 @@ namespace Luminar.Filters.ViewModels
             _filterModel.StartExpand();
         }
 
+        /// <summary>
+        /// A mask mode is left before the tool's edit is finished, so the step its view records as
+        /// it is left (a waiting gradient, a luminosity or colour range visit) is that edit's.
+        /// </summary>
         protected override void StartCollapse()
         {
             base.StartCollapse();
 
+            NavigationManager.ExitBrushModeAsync();
             _filterModel.StartCollapse();
         }
 

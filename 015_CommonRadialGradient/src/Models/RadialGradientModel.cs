@@ -18,11 +18,12 @@ namespace Common.RadialGradient.Models
     /// The radial gradient mask tool over the open image's composer, one for the whole run (the
     /// injection model registers it as a single instance). The gradient is drawn into the current
     /// tool's mask in one stroke, from the first gradient applied until the tool is left, the layer
-    /// changes or an undo or redo comes (which may remove the tool's edit, so the next gradient
-    /// prepares it again); a gradient applied waits as one history step of that mask, added as the
-    /// tool is left or the layer changes or first on an undo or redo, unless it was cancelled.
-    /// Moves are previewed or applied. Also forwards the mask commands of the toolbar, the image
-    /// size and the part image.
+    /// changes or an undo or redo leaves another mask to draw into (it removed the tool's edit, say),
+    /// so the next gradient prepares the tool's edit again; after any other undo or redo the next
+    /// gradient or Invert changes the one shown. A gradient applied waits as one history step of that
+    /// mask, added as the tool is left or the layer changes or first on an undo or redo, unless it
+    /// was cancelled. Moves are previewed or applied. Also forwards the mask commands of the
+    /// toolbar, the image size and the part image.
     /// </summary>
     public class RadialGradientModel : IRadialModel
     {
@@ -35,6 +36,7 @@ namespace Common.RadialGradient.Models
         private GradientSetting _setting;
         private bool _isMaskInverted;
         private bool _isStrokeStarted;
+        private string _strokeMaskId;
         private string _storedMaskId;
 
         public event Action CurrentLayoutChanged;
@@ -51,7 +53,6 @@ namespace Common.RadialGradient.Models
             _brushManager = brushManager;
             _brushHistoryManager = brushHistoryManager;
             _uiController = uiController;
-            _brushHistoryManager.ImageHistoryStepChanged += SaveGradient;
         }
 
         /// <summary>
@@ -121,6 +122,7 @@ namespace Common.RadialGradient.Models
                 return;
             }
 
+            EndStrokeIfMaskLost();
             if (!_isStrokeStarted)
             {
                 _instrumentStorage?.CurrentInstrument?.PrepareModelForEditMask();
@@ -128,6 +130,7 @@ namespace Common.RadialGradient.Models
                 _storedMaskId = composer.StoreMask();
                 composer.StartStroke();
                 _isStrokeStarted = true;
+                _strokeMaskId = MaskId;
             }
 
             var size = composer.GetImageSize();
@@ -143,6 +146,7 @@ namespace Common.RadialGradient.Models
         {
             _isMaskInverted = isInverted;
             var composer = _composerStorage.CurrentImageComposer;
+            EndStrokeIfMaskLost();
             if (composer == null || _setting == null)
             {
                 return;
@@ -193,6 +197,25 @@ namespace Common.RadialGradient.Models
             {
                 _brushHistoryManager?.HasPendingOperation = true;
                 _uiController?.RaiseFilterMaskChanged();
+            }
+        }
+
+        /// <summary>
+        /// The mask to draw into, as BaseBrushManager.BeginBrush names it: the layer's own in the
+        /// Layers tool, else the current edit's.
+        /// </summary>
+        private string MaskId => _instrumentStorage?.CurrentInstrument?.FilterType == FilterType.Layers
+            ? _composerStorage.CurrentImageComposer?.CurrentLayer?.Id
+            : _composerStorage.CurrentImageComposer?.CurrentLayer?.GetCurrentEdit()?.Id;
+
+        /// <summary>
+        /// An undo or redo that took away the mask drawn into (the tool's edit) ends the stroke.
+        /// </summary>
+        private void EndStrokeIfMaskLost()
+        {
+            if (_isStrokeStarted && MaskId != _strokeMaskId)
+            {
+                SaveGradient();
             }
         }
 

@@ -13,9 +13,10 @@ namespace Common.LinearGradient.Models
     /// <summary>
     /// The linear gradient mask tool, one for the whole run (the injection model registers it as a
     /// single instance). The gradient is drawn into the current tool's mask in one stroke, from
-    /// the first gradient applied until the tool is left or an undo or redo comes (which may remove
-    /// the tool's edit, so the next gradient prepares it again); a gradient kept waits as one
-    /// history step of that mask, added as the tool is left or first on an undo or redo.
+    /// the first gradient applied until the tool is left or an undo or redo leaves another mask to
+    /// draw into (it removed the tool's edit, say), so the next gradient prepares the tool's edit
+    /// again; after any other undo or redo the next gradient moves the one shown. A gradient kept
+    /// waits as one history step of that mask, added as the tool is left or first on an undo or redo.
     /// </summary>
     public class LinearGradientModel : BaseBrushModel
     {
@@ -25,6 +26,7 @@ namespace Common.LinearGradient.Models
         private readonly IBrushManager _brushManager;
         private readonly IUIController _uiController;
         private bool _isStrokeStarted;
+        private string _strokeMaskId;
 
         public LinearGradientModel(IRenderManager renderManager, IImageComposerStorage composerStorage,
             ICurrentInstrumentStorage instrumentStorage, IBrushHistoryManager brushHistoryManager, IBrushManager brushManager,
@@ -36,7 +38,6 @@ namespace Common.LinearGradient.Models
             _brushHistoryManager = brushHistoryManager;
             _brushManager = brushManager;
             _uiController = uiController;
-            _brushHistoryManager.ImageHistoryStepChanged += SaveGradient;
         }
 
         /// <summary>
@@ -52,12 +53,19 @@ namespace Common.LinearGradient.Models
                 return;
             }
 
+            // An undo or redo that took away the mask drawn into (the tool's edit) ends the stroke.
+            if (_isStrokeStarted && MaskId != _strokeMaskId)
+            {
+                SaveGradient();
+            }
+
             if (!_isStrokeStarted)
             {
                 _instrumentStorage?.CurrentInstrument?.PrepareModelForEditMask();
                 _brushManager?.BeginBrush();
                 composer.StartStroke();
                 _isStrokeStarted = true;
+                _strokeMaskId = MaskId;
             }
 
             var size = composer.GetImageSize();
@@ -86,6 +94,14 @@ namespace Common.LinearGradient.Models
             _brushManager?.FinishBrush(destinationMode);
             base.OnNavigateFrom(destinationMode);
         }
+
+        /// <summary>
+        /// The mask to draw into, as BaseBrushManager.BeginBrush names it: the layer's own in the
+        /// Layers tool, else the current edit's.
+        /// </summary>
+        private string MaskId => _instrumentStorage?.CurrentInstrument?.FilterType == FilterType.Layers
+            ? _composerStorage.CurrentImageComposer?.CurrentLayer?.Id
+            : _composerStorage.CurrentImageComposer?.CurrentLayer?.GetCurrentEdit()?.Id;
 
         /// <summary>
         /// The stroke is finished; only a gradient kept since the last step is recorded.

@@ -29,6 +29,7 @@ using Common.Infrastructure.EventsArgs;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Logics;
+using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.MacAppStore;
 using Common.Settings;
@@ -210,14 +211,18 @@ namespace Luminar.Filters.ViewModels
         }
 
         /// <summary>
-        /// A mask mode is left before the tool's edit is finished, so the step its view records as
-        /// it is left (a waiting gradient, a luminosity or colour range visit) is that edit's.
+        /// A mask mode is left for Editor, where the collapse leaves masking, before the tool's edit
+        /// is finished, so the step its view records as it is left (a waiting gradient, a luminosity
+        /// or colour range visit) is that edit's, and drawing into it ends.
         /// </summary>
         protected override void StartCollapse()
         {
             base.StartCollapse();
 
-            NavigationManager.ExitBrushModeAsync();
+            if (MaskModesManager.Instance.IsMaskMode(NavigationManager.GetCurrentModule()))
+            {
+                NavigationManager.NavigateToModuleAsync(NavigationToViewEnum.Editor);
+            }
             _filterModel.StartCollapse();
         }
 

@@ -29,7 +29,6 @@ using Common.Infrastructure.EventsArgs;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Logics;
-using Common.Infrastructure.Logics;
 using Common.Infrastructure.Logics.Special;
 using Common.MacAppStore;
 using Common.Settings;

@@ -188,9 +188,15 @@ namespace Common.RadialGradient.Models
 
         /// <summary>
         /// A gradient kept (not a preview) waits for its step; the tools hear that it changed the mask.
+        /// A kept stroke's new step undoes to the mask drawn into as it stands (an undo may have left
+        /// another layer's mask kept), as BeginBrush keeps it for a new stroke.
         /// </summary>
         private void Append(IImageComposer composer, bool isPreview)
         {
+            if (!isPreview && _brushHistoryManager?.HasPendingOperation == false)
+            {
+                _brushHistoryManager.KeepCurrentMask();
+            }
             composer.AppendRadialGradient(_setting.Center, _setting.Rotation, _setting.InnerRadius, _setting.OuterRadius,
                 _setting.AspectRatio, _isMaskInverted, isPreview);
             if (!isPreview)

@@ -68,6 +68,13 @@ namespace Common.LinearGradient.Models
                 _strokeMaskId = MaskId;
             }
 
+            // A kept stroke's new step undoes to the mask drawn into as it stands (an undo may have
+            // left another layer's mask kept), as BeginBrush keeps it for a new stroke.
+            if (!isPreview && !_brushHistoryManager.HasPendingOperation)
+            {
+                _brushHistoryManager.KeepCurrentMask();
+            }
+
             var size = composer.GetImageSize();
             composer.AppendGradient((float)(blend * size.Height), new Offset(center.X * size.Width, center.Y * size.Height),
                 (float)rotation, isPreview, false);

@@ -9,6 +9,7 @@ using Common.ImageProcessing.Base;
 using Common.ImageProcessing.Base.Edits;
 using Common.ImageProcessing.Factories;
 using Common.ImageProcessing.Primitives;
+using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.ImageProcessing.Layers;
@@ -63,34 +64,54 @@ namespace Tests.CommonCore
         }
 
         [Fact]
-        public void InTheLayersTool_AFillGoesToTheLayersOwnMask_RaisesMaskChanged_AndTheLayersInfoSaysHasMask()
+        public void InTheLayersTool_AFillGoesToTheLayersOwnMask_AlsoAfterALuminosityVisitLeftForMasking_RaisesMaskChanged()
         {
             var image = Path.Combine(_root, "photo.png");
             CatalogueFixture.WritePng(image, 8, 6);
             var engine = (MiplComposer)new UnityContainer().RegisterMipl().Resolve<IComposerFactory>()
                 .CreateComposer(image, _root, new StateSettings(_root, ""), "", Array.Empty<string>(), false, "guid");
             var layer = new LayerModel(Assert.Single(engine.GetLayersInfo()), Mock.Of<IProcessingStatusReporter>());
+            var drawing = false;
             var composer = new Mock<IImageComposer>();
             composer.SetupGet(c => c.CurrentLayer).Returns(layer);
-            composer.Setup(c => c.BeginDrawingForLayer(It.IsAny<string>())).Callback<string>(engine.BeginDrawingForLayer);
-            composer.Setup(c => c.BeginDrawingForEdit(It.IsAny<string>(), It.IsAny<string>())).Callback<string, string>(engine.BeginDrawingForEdit);
-            composer.Setup(c => c.FinishDrawing()).Callback(engine.FinishDrawing);
+            composer.SetupGet(c => c.IsDrawingActive).Returns(() => drawing);
+            composer.Setup(c => c.BeginDrawingForLayer(It.IsAny<string>())).Callback<string>(id => { drawing = true; engine.BeginDrawingForLayer(id); });
+            composer.Setup(c => c.BeginDrawingForEdit(It.IsAny<string>(), It.IsAny<string>()))
+                .Callback<string, string>((editId, layerId) => { drawing = true; engine.BeginDrawingForEdit(editId, layerId); });
+            composer.Setup(c => c.FinishDrawing()).Callback(() => { drawing = false; engine.FinishDrawing(); });
             composer.Setup(c => c.FillMask()).Returns(engine.FillMask);
+            var storage = Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == composer.Object);
             var tools = new Mock<ICurrentInstrumentStorage>();
             var manager = new UnityContainer()
-                .RegisterInstance(Mock.Of<IImageComposerStorage>(s => s.CurrentImageComposer == composer.Object))
+                .RegisterInstance(storage)
                 .RegisterInstance(tools.Object)
                 .RegisterSingleton<IUIController, UIController>()
                 .RegisterSingleton<IMaskManager, MaskManager>()
                 .Resolve<IMaskManager>();
             var tool = new LayerInstrumentModel(manager, Mock.Of<INavigationManager>(), null, null, null);
-            tools.SetupGet(t => t.CurrentInstrument).Returns(tool);
             layer.CreateEdit(new ToolDescription(new[] { "Exposure" }, "Light"));
             var maskChanges = 0;
             Action onMaskChanged = () => maskChanges++;
             var maskChanged = EventContainer.EventInstance.EventAggregator.GetEvent<MaskChanged>();
             maskChanged.SynchronizationContext = null;
             maskChanged.Subscribe(onMaskChanged, ThreadOption.PublisherThread, false);
+            var module = NavigationManager.Instance.GetCurrentModule();
+            try
+            {
+                // A tool's luminosity tab enters Masking first, its visit draws into the tool's edit,
+                // and Back leaves the mode for Masking (the view left hears it); then the tool closes.
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Masking);
+                NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.LuminosityMask);
+                var brush = new BaseBrushManager(storage, tools.Object);
+                brush.BeginBrush();
+                NavigationManager.Instance.ExitBrushModeAsync();
+                brush.FinishBrush(NavigationManager.Instance.GetCurrentModule());
+            }
+            finally
+            {
+                NavigationManager.Instance.NavigateToModule(module);
+            }
+            tools.SetupGet(t => t.CurrentInstrument).Returns(tool);
 
             tool.FillLayerMask();
 

@@ -16,13 +16,15 @@ namespace Common.Core.Managers
     public class BaseBrushManager : IBrushManager
     {
         /// <summary>
-        /// The mask tools' views, between which drawing goes on into the same mask.
+        /// The mask tools' views, between which drawing goes on into the same mask. Masking is not
+        /// one: a mask mode entered from it (a luminosity, colour range or smart selection tab's, a
+        /// brush opened there) is left for it by ExitBrushModeAsync, which ends drawing.
         /// </summary>
         private static readonly HashSet<NavigationToViewEnum> MaskViews = new HashSet<NavigationToViewEnum>
         {
             NavigationToViewEnum.Brush, NavigationToViewEnum.GradientMask, NavigationToViewEnum.RadialMask,
             NavigationToViewEnum.LuminosityMask, NavigationToViewEnum.ColorSelection, NavigationToViewEnum.SmartObjectMaskingSettingsView,
-            NavigationToViewEnum.MaskActions, NavigationToViewEnum.MaskingSettings, NavigationToViewEnum.Masking, NavigationToViewEnum.MaskingViewSettings
+            NavigationToViewEnum.MaskActions, NavigationToViewEnum.MaskingSettings, NavigationToViewEnum.MaskingViewSettings
         };
 
         private readonly IImageComposerStorage _imageComposerStorage;

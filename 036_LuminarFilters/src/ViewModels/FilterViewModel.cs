@@ -259,7 +259,7 @@ namespace Luminar.Filters.ViewModels
 
             SetCurrentBrushSettings();
 
-            if (NavigationManager.IsInExtendedToolsMode())
+            if (NavigationManager.IsInExtendedToolsMode() || NavigationManager.IsCurrentModule(NavigationToViewEnum.FilterWithMask))
             {
                 // Leaving the extended tools mode must finish before the collapse hooks and the
                 // FilterCollapsed event run.

@@ -17,8 +17,8 @@ namespace Common.Core.Managers
     {
         /// <summary>
         /// The mask tools' views, between which drawing goes on into the same mask. Masking is not
-        /// one: a mask mode entered from it (a luminosity, colour range or smart selection tab's, a
-        /// brush opened there) is left for it by ExitBrushModeAsync, which ends drawing.
+        /// one, so a mask mode that ExitBrushModeAsync leaves for it (a luminosity, colour range or
+        /// smart selection tab's, a brush opened there) ends drawing as its view is left.
         /// </summary>
         private static readonly HashSet<NavigationToViewEnum> MaskViews = new HashSet<NavigationToViewEnum>
         {

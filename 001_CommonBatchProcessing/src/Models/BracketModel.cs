@@ -55,8 +55,8 @@ namespace Common.BatchProcessing.Models
 
         /// <summary>
         /// Automatic add accepts a shot only if it fits the bracket: same size, extension, program,
-        /// focal length and orientation as its time neighbour, a different exposure, and taken soon
-        /// enough after it.
+        /// focal length and orientation as its time neighbour, a different exposure, and taken close
+        /// enough in time to it.
         /// </summary>
         public bool Add(ObservableCollection<PreviewViewModel> collection, HDRPreviewViewModel preview)
         {
@@ -135,7 +135,7 @@ namespace Common.BatchProcessing.Models
             // Allowed gap is 15 s plus the whole seconds of exposure. For example, a 2.5 s
             // exposure allows 17 s plus a 2000 ms part.
             var time = new TimeSpan(0, 0, 0, (int)(15 + Math.Floor(preview.ExifData.ExposureTime.GetValueOrDefault())), (int)(Math.Truncate(preview.ExifData.ExposureTime.GetValueOrDefault()) * 1000));
-            if (preview.Timestamp - last.Timestamp > time)
+            if (preview.Timestamp - last.Timestamp > time || last.Timestamp - preview.Timestamp > time)
             {
                 return false;
             }

@@ -128,7 +128,7 @@ public class ColorSelectionViewModel : ObservableItem, INavigateAwareExtended
     {
         if (_pickerViewModel is null)
         {
-            _pickerViewModel = new PickerViewModel(PickerModel, _eventAggregator, PopupHorizontalShift, PopupVerticalShift);
+            PickerViewModel = new PickerViewModel(PickerModel, _eventAggregator, PopupHorizontalShift, PopupVerticalShift);
         }
 
         // Every handler added here is removed in OnNavigateFrom; keep the two lists matching, or

@@ -48,12 +48,12 @@ namespace Common.Core.DataModels
             if (this.Contains(newElement))
                 this.Remove(newElement);
 
-            // If the list is full, the last element is removed before insertion, which can shift a
-            // target index equal to Count out of range.
+            // If the list is full, the last element is removed before insertion; a target index past
+            // the shortened list is clamped to its end.
             if (this.Count == maxCapacity)
                 this.RemoveAt(this.Count - 1);
 
-            base.Insert(index, newElement);
+            base.Insert(Math.Min(index, this.Count), newElement);
         }
 
         public new void InsertRange(Int32 index, IEnumerable<T> elementList)

@@ -138,7 +138,7 @@ namespace Common.Core.Managers
             }
 
             fullPathResource = ResourcesCollection.CreateNewCachePath(Path.GetExtension(pathToFile));
-            AddCacheToResourcesCollection(fullPathResource, Path.GetFileName(fullPathResource));
+            AddCacheToResourcesCollection(pathToFile, Path.GetFileName(fullPathResource));
             File.Copy(pathToFile, fullPathResource);
             File.SetAttributes(fullPathResource, FileAttributes.Normal);
             return fullPathResource;
@@ -150,8 +150,8 @@ namespace Common.Core.Managers
         }
 
         /// <summary>
-        /// This returns the resource file name, not the full path. Unlike AddImageFileToCache, the
-        /// key is the source path, and an existing entry is returned without checking that its file
+        /// This returns the resource file name, not the full path. Like AddImageFileToCache, the
+        /// key is the source path, but an existing entry is returned without checking that its file
         /// still exists.
         /// </summary>
         public string AddBracketToCache(string pathToFile)

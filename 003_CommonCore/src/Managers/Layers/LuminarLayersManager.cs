@@ -42,10 +42,19 @@ namespace Common.Core.Managers.Layers
             MiplImageData middleImage, bool isNewDocument, CancellationToken cancellationToken)
         {
             BeginUpdate();
-            var baseLayer = LoadImage(document, cacheNameImageFile, layerName, middleImage, cancellationToken);
-            // The document's own token is checked here, not the passed one, so closing the
-            // document stops loading even if the caller's token is still live.
-            document.CancellationToken.ThrowIfCancellationRequested();
+            ILayer baseLayer;
+            try
+            {
+                baseLayer = LoadImage(document, cacheNameImageFile, layerName, middleImage, cancellationToken);
+                // The document's own token is checked here, not the passed one, so closing the
+                // document stops loading even if the caller's token is still live.
+                document.CancellationToken.ThrowIfCancellationRequested();
+            }
+            catch
+            {
+                EndUpdate(document);
+                throw;
+            }
             await EndUpdateWaitRenderAsync(document, cancellationToken);
             document.CancellationToken.ThrowIfCancellationRequested();
             return baseLayer;
@@ -186,6 +195,7 @@ namespace Common.Core.Managers.Layers
 
             Task.Factory.StartNew(() =>
             {
+                var updateOpen = false;
                 try
                 {
                     document.CancellationToken.ThrowIfCancellationRequested();
@@ -195,6 +205,7 @@ namespace Common.Core.Managers.Layers
                     var oldLoadState = (ImageLoadState)document.Original.GetLoadState();
 
                     BeginUpdate();
+                    updateOpen = true;
                     document.CancellationToken.ThrowIfCancellationRequested();
                     // Filters are reset against the base layer only while the load state is not
                     // yet a valid initial one; otherwise only the render step runs.
@@ -222,12 +233,15 @@ namespace Common.Core.Managers.Layers
                     document.CancellationToken.ThrowIfCancellationRequested();
                     // Blocks this worker thread until the render finishes; this is acceptable here
                     // because the work is already off the caller's thread.
+                    updateOpen = false;
                     _ = EndUpdateWaitRenderAsync(document, cancellationToken).Result;
                     document.CancellationToken.ThrowIfCancellationRequested();
                     document.ImageStorage.ImageState.SetImageLoadState(oldLoadState);
                 }
                 catch (OperationCanceledException)
                 {
+                    if (updateOpen)
+                        EndUpdate(document);
                     return;
                 }
             }, cancellationToken);

@@ -105,9 +105,11 @@ namespace Common.Core.Models.Document
                                     {
                                         valueToReplace = FindHistoryResourceNameByPath(dictEntry, cacheManager);
 
-                                        // Here the value is assigned even when the lookup returned
-                                        // empty, which clears the stored path.
-                                        stringNode.Value = valueToReplace;
+                                        // The stored path is kept when the lookup returned empty.
+                                        if (!string.IsNullOrEmpty(valueToReplace))
+                                        {
+                                            stringNode.Value = valueToReplace;
+                                        }
 
                                         break;
                                     }

@@ -153,6 +153,10 @@ namespace Common.Core.Models.History
                 {
                     maskArray = document.CacheManager.GetMaskFromResources(guid, cancellationToken);
                 }
+                else
+                {
+                    return;
+                }
 
                 ((Layer)layer).SetMaskStateFromHistory(guid);
             }

@@ -42,8 +42,8 @@ namespace Common.Core.Models.History
 		}
 
 		/// <summary>
-		/// An error result returns straight away, so the loading state set below is never closed on
-		/// that path. When the step file is missing, the history service's default step is used
+		/// An error result or a cancellation closes the loading state set below before leaving.
+		/// When the step file is missing, the history service's default step is used
 		/// instead.
 		/// </summary>
 		public async Task<DocumentErrorsEnum> SetStep<T>(T document, IDeserializeSpecific<T> deserializeSpecific,
@@ -58,41 +58,61 @@ namespace Common.Core.Models.History
 				x => (x.TransformMatrix, x.ImageMappingMode));
 			SetDocumentToLoadingState(document);
 
-			DocumentErrorsEnum result;
-			if (System.IO.File.Exists(pathToStep))
+			bool orientationChanged;
+			bool cropChanged;
+			bool transformChanged;
+			try
 			{
+				DocumentErrorsEnum result;
+				if (System.IO.File.Exists(pathToStep))
+				{
+					cancellationToken.ThrowIfCancellationRequested();
+					result = _setHistoryStepModel.SetStep(document, deserializeSpecific, pathToStep, cancellationToken);
+				}
+				else
+				{
+					cancellationToken.ThrowIfCancellationRequested();
+					result = _setHistoryStepModel.SetStep(document, deserializeSpecific, document.HistoryService.DefaultStep,
+						cancellationToken);
+				}
+
+				if (result != DocumentErrorsEnum.None)
+				{
+					await LeaveLoadingState(document);
+					return result;
+				}
+
 				cancellationToken.ThrowIfCancellationRequested();
-				result = _setHistoryStepModel.SetStep(document, deserializeSpecific, pathToStep, cancellationToken);
-			}
-			else
-			{
-				cancellationToken.ThrowIfCancellationRequested();
-				result = _setHistoryStepModel.SetStep(document, deserializeSpecific, document.HistoryService.DefaultStep,
+				orientationChanged =
+					SetImageOrientation(document, _setHistoryStepModel.Result.ImageOrientation);
+				// The stored crop is first rescaled from the preferred crop image size to the current
+				// image size. Orientation is applied before this, so the size read here already
+				// reflects the restored orientation.
+				cropChanged = await SetCropDescription(document,
+
+					CropHelper.ChangeCropCanvasSize(_setHistoryStepModel.Result.CropAdjustment,
+						_setHistoryStepModel.Result.PreferredCropImageSize,
+						document.ImageStorage.ImageInfo.ImageSize),
 					cancellationToken);
-			}
 
-			if (result != DocumentErrorsEnum.None)
+
+				transformChanged = CheckImageTransform(layers, document.Layers);
+			}
+			catch (OperationCanceledException)
 			{
-				return result;
+				await LeaveLoadingState(document);
+				throw;
 			}
 
-			cancellationToken.ThrowIfCancellationRequested();
-			var orientationChanged =
-				SetImageOrientation(document, _setHistoryStepModel.Result.ImageOrientation);
-			// The stored crop is first rescaled from the preferred crop image size to the current
-			// image size. Orientation is applied before this, so the size read here already
-			// reflects the restored orientation.
-			var cropChanged = await SetCropDescription(document,
-
-				CropHelper.ChangeCropCanvasSize(_setHistoryStepModel.Result.CropAdjustment,
-					_setHistoryStepModel.Result.PreferredCropImageSize,
-					document.ImageStorage.ImageInfo.ImageSize),
-				cancellationToken);
-
-
-			var transformChanged = CheckImageTransform(layers, document.Layers);
 			await SetDocumentToNormalState(document, orientationChanged, cropChanged, transformChanged);
 			return DocumentErrorsEnum.None;
+		}
+
+		private async Task LeaveLoadingState<T>(T document)
+			where T : IImageDocument
+		{
+			_uiController.StopHistoryStepChange();
+			await _layersManager.ForceRenderCurrentStateWaitRenderAsync(document, document.CancellationToken);
 		}
 
 		/// <summary>

@@ -341,13 +341,13 @@ namespace Common.Core.Models.History
 			CancellationToken cancellationToken)
 			where T : IImageDocument
 		{
-			if (currentFilters == null && historyFilters == null)
+			if (currentFilters == null || historyFilters == null)
 			{
 				return;
 			}
 
 			// Sub-filters are paired by index, so both lists are expected to be the same length.
-			for (var i = 0; i < currentFilters.Count; i++)
+			for (var i = 0; i < Math.Min(currentFilters.Count, historyFilters.Count); i++)
 			{
 				CheckFilterState(document, layerID, historyFilters[i], currentFilters[i], true, cancellationToken);
 			}

@@ -201,6 +201,8 @@ namespace Common.Core.Models.HistoryStep
         private void SetFilterValues(DictionaryNode filterNode, FilterDTO filter)
         {
             // Keys are applied in the dictionary's order; unknown keys are ignored.
+            if (filterNode == null)
+                return;
             foreach (var node in filterNode)
             {
                 switch (node.Key)

@@ -39,7 +39,7 @@ namespace Common.Core.Models.Image
                 }
                 //Reading Data
                 var decoder = new JpegBitmapDecoder(new Uri(path), BitmapCreateOptions.None,
-                    BitmapCacheOption.Default);
+                    BitmapCacheOption.OnLoad);
                 // Only the first frame is used. JPEG holds a single frame.
                 var bitmapFrame = decoder.Frames[0];
                 var converter = new ColorContextConverter();

@@ -80,7 +80,10 @@ namespace Common.Core.Models.Presets
             var dictionary = new DictionaryNode();
             ListResources.ForEach(x =>
             {
-                dictionary.Add(x.Item1, new StringNode(x.Item2));
+                if (!dictionary.ContainsKey(x.Item1))
+                {
+                    dictionary.Add(x.Item1, new StringNode(x.Item2));
+                }
             });
 
             return dictionary;

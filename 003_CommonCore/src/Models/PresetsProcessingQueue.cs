@@ -98,10 +98,12 @@ namespace Common.Core.Models
             if (processingQueue.TryDequeue(out var data))
             {
                 _processing = true;
-                // A cancelled item starts another pass, and that pass does not stop this one from
-                // continuing.
+                // A cancelled item starts another pass, and this one ends without rendering it.
                 if (data.Document.CancellationToken.IsCancellationRequested)
+                {
                     RunQueueAsync(processingQueue);
+                    return;
+                }
 
                 var updateModel = new PresetUpdateModel(_filtersInfo);
 
@@ -114,6 +116,7 @@ namespace Common.Core.Models
                     if (bitmap == null || data.Document.CancellationToken.IsCancellationRequested)
                     {
                         RunQueueAsync(processingQueue);
+                        return;
                     }
                     else
                     {
@@ -123,14 +126,16 @@ namespace Common.Core.Models
                 catch (OperationCanceledException)
                 {
                     RunQueueAsync(processingQueue);
+                    return;
                 }
             }
 
-            // Re-entry keeps draining until the queue is empty, and each pass clears the flag when
-            // it ends.
+            // Re-entry keeps draining until the queue is empty, and only the pass that finds it
+            // empty clears the flag.
             if (!processingQueue.IsEmpty)
             {
                 RunQueueAsync(processingQueue);
+                return;
             }
             _processing = false;
         }

@@ -26,15 +26,15 @@ namespace Common.Core.Models.Zoom
 
         public Size GetFitToScreenGridSize(Size parentGridSize)
         {
-            // Only the case where both sides are zero returns Empty; a single zero side still
-            // gives a negative height.
+            // Only the case where both sides are zero returns Empty; the height is never
+            // allowed below zero.
             if (parentGridSize.Width == 0 && parentGridSize.Height == 0)
             {
                 return Size.Empty;
             }
             // Works in device pixels. Example: 800x600 at DPI scale 1.5 gives 1200x820.
             var gridWidth = parentGridSize.Width * _imageStateInfo.DpiScale - _fitToScreenHorizontalMargin;
-            var gridHeight = parentGridSize.Height * _imageStateInfo.DpiScale - 2 * _fitToScreenVerticalMargin;
+            var gridHeight = Math.Max(0, parentGridSize.Height * _imageStateInfo.DpiScale - 2 * _fitToScreenVerticalMargin);
             
             return new Size(gridWidth, gridHeight);
         }

@@ -27,8 +27,11 @@ namespace Common.Core.Operations
 			if (continuationResult != null)
 			{
 				// When a continuation exists, its result is returned and this result is attached
-				// to it as the part result.
-				continuationResult.PartResult = result;
+				// at the end of its part result chain.
+				var tail = continuationResult;
+				while (tail.PartResult != null)
+					tail = tail.PartResult;
+				tail.PartResult = result;
 				return continuationResult;
 			}
 

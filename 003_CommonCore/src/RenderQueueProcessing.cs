@@ -191,9 +191,16 @@ namespace Common.Core
 
                 foreach (var oper in opersToDo)
                 {
-                    // An exception stops the rest of this batch; those operations are already
-                    // cleared from the queue and are not retried.
-                    oper.Execute(ProcessingManager);
+                    // An exception other than a cancellation stops the rest of this batch; those
+                    // operations are already cleared from the queue and are not retried.
+                    try
+                    {
+                        oper.Execute(ProcessingManager);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        // Операция отменена - пропускаем ее и продолжаем с остальными
+                    }
                 }
             }
             catch (OperationCanceledException)

@@ -264,14 +264,20 @@ namespace Common.Core.Services
             IMiplImage resultImage = await _layersManager.GetStampLayersResultAsync(document);
             string imageUid = document.CacheManager.AddMiplImageToCache(resultImage);
             // BeginUpdate and EndUpdate bracket removal and insertion so they are applied as one
-            // change; an exception in between skips EndUpdate.
+            // change; EndUpdate runs even when an exception occurs in between.
             _layersManager.BeginUpdate();
-            // The returned id is the layer after which the merged layer is inserted.
-            uint mergedLayerId = _layersManager.RemoveLayers(document, onlyVisible);
-            // The name is picked from the layers left after removal, so it may reuse a name that
-            // was just removed.
-            _layersManager.AddImageLayerAfterLayer(document, new AddImageLayerParameters(resultImage, GetMergedLayerName(document), imageUid, mergedLayerId), cancellationToken);
-            _layersManager.EndUpdate(document);
+            try
+            {
+                // The returned id is the layer after which the merged layer is inserted.
+                uint mergedLayerId = _layersManager.RemoveLayers(document, onlyVisible);
+                // The name is picked from the layers left after removal, so it may reuse a name that
+                // was just removed.
+                _layersManager.AddImageLayerAfterLayer(document, new AddImageLayerParameters(resultImage, GetMergedLayerName(document), imageUid, mergedLayerId), cancellationToken);
+            }
+            finally
+            {
+                _layersManager.EndUpdate(document);
+            }
             string historyStep = string.Format(TranslatorExtension.Translate("{0}: Added Merged Layer "), document.CurrentLayer.Name);
             _historyService.AddStep(historyStep, cancellationToken);
         }

@@ -66,9 +66,8 @@ namespace Common.Core.Services
                     return;
                 }
 
-                // Dereferences presetData, so a null preset throws here before the null check that
-                // follows the update.
-                var isPresetAllreadySet = CheckIsPresetAllreadySet(presetData, layer);
+                // A null preset is never treated as already set, so it still reaches the update below.
+                var isPresetAllreadySet = presetData != null && CheckIsPresetAllreadySet(presetData, layer);
                 if (isPresetAllreadySet)
                 {
                     return;

@@ -247,7 +247,12 @@ namespace Common.Core.Services
                 directoryVariable = Path.GetFileNameWithoutExtension(directoryVariable);
                 foreach (var file in directoryFiles)
                 {
-                    LoadPresetFromFile(file, directoryVariable, idGroup);
+                    var isComposite = string.Equals(Path.GetFileName(Path.GetDirectoryName(file)), _contentPresetDirectory.TrimEnd('\\'), StringComparison.OrdinalIgnoreCase);
+                    var preset = LoadPreset(file, directoryVariable, idGroup, isComposite);
+                    if (preset != null)
+                    {
+                        AddPreset((int)_numGenerator.GetNextID(), (FiltersGroupDTO)preset);
+                    }
                 }
             }
         }
@@ -656,9 +661,9 @@ namespace Common.Core.Services
 
             try
             {
-                // OpenOrCreate does not truncate, so when an existing file is longer, its old
-                // bytes remain after the new content.
-                using (var output = File.Open(filePath, FileMode.OpenOrCreate))
+                // Create truncates any existing file, so no old bytes remain after the new
+                // content.
+                using (var output = File.Open(filePath, FileMode.Create))
                 {
                     PList.Save(dict, output, PListFormat.Xml);
                 }
@@ -738,7 +743,7 @@ namespace Common.Core.Services
                 return true;
             }
 
-            return filesPath.Any(path => Path.GetFileNameWithoutExtension(path).Equals(fileName));
+            return filesPath.Any(path => Path.GetFileNameWithoutExtension(path).Equals(fileName, StringComparison.OrdinalIgnoreCase));
         }
 
         #endregion Internal

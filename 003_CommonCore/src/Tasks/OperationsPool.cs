@@ -144,11 +144,10 @@ namespace Common.Core.Tasks
             // invalid index.
             var bottomLimit = priority < 0 ? 0 : _priorities.IndexOf(priority);
 
-            if (useFreeThreadsWithHigherPriorities)
+            if (useFreeThreadsWithHigherPriorities || priority == -1)
             {
-                // The loop stops one short of the count, so the last (highest) priority queue is
-                // never scanned on this path.
-                for (var i = bottomLimit; i < _prioritiesCount - 1; i++)
+                // The loop scans every queue from the requested priority up to the highest one.
+                for (var i = bottomLimit; i < _prioritiesCount; i++)
                 {
                     if (!_queues[_priorities[i]].TryDequeue(out operation))
                         continue;
@@ -165,8 +164,7 @@ namespace Common.Core.Tasks
             }
             else
             {
-                // With the default priority of -1 this path looks up key -1, which exists only if
-                // -1 was among the pool's priorities.
+                // The default priority of -1 is handled above by scanning all queues.
                 if (_queues[priority].TryDequeue(out operation))
                 {
                     if (!string.IsNullOrEmpty(operation.Id))

@@ -176,7 +176,8 @@ namespace Common.Core.Tasks
 
         private void IdleTimerTick()
         {
-            StopExecution();
+            _idleTimer.Stop();
+            _stopThreadTokenSource?.Cancel();
         }
     }
 }

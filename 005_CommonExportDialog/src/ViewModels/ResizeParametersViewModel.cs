@@ -70,11 +70,14 @@ namespace Common.ExportDialog.ViewModels
       get => _edgeSize;
       set
       {
-        // Unlike Width and Height, this setter has no guard, so zero or negative values are passed
-        // to the size calculation.
+        // Zero or negative values are stored but not passed to the size calculation, so the last
+        // valid size is kept.
         _edgeSize = value;
 
-        CalculateImageSize();
+        if (value > 0)
+        {
+          CalculateImageSize();
+        }
 
         RaisePropertyChanged(() => EdgeSize);
       }

@@ -84,7 +84,10 @@ namespace Common.Filters.Behaviors
 
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
-            _gridActualHeight = AssociatedObject.ActualHeight;
+            if (AssociatedObject.ActualHeight > 0)
+            {
+                _gridActualHeight = AssociatedObject.ActualHeight;
+            }
 
             if (!IsShowFilterDetails)
             {

@@ -129,12 +129,12 @@ namespace Common.Filters.Behaviors
                 return;
             }
 
-            if (!(sender is ListBoxItemsReorderBehavior reorderBehavior))
+            if (!(sender is ListBoxItemsReorderBehavior reorderBehavior) || reorderBehavior.AssociatedObject == null)
             {
                 return;
             }
 
-            // The handler is added only when the value becomes true and is never removed.
+            // The handler is added when the value becomes true, or on attach if it was set earlier, and is never removed.
             reorderBehavior.AssociatedObject.MouseMove += DraggingElementPreviewMouseMove;
         }
 
@@ -154,6 +154,7 @@ namespace Common.Filters.Behaviors
             pathData.AllowDrop = true;
             // Drops are handled on the containing ListBoxItem, so the drop target's DataContext
             // becomes the destination.
+            parent.Drop -= Parent_Drop;
             parent.Drop += Parent_Drop;
         }
 
@@ -235,6 +236,10 @@ namespace Common.Filters.Behaviors
         {
             base.OnAttached();
             AssociatedObject.Loaded += DraggingElementLoaded;
+            if (GetAllowDragByThisElement(this))
+            {
+                AssociatedObject.MouseMove += DraggingElementPreviewMouseMove;
+            }
         }
 
         private void InitDrag(ListBox parent, MouseEventArgs e)
@@ -305,6 +310,7 @@ namespace Common.Filters.Behaviors
             listBox.PreviewDragOver -= ListDragOver;
             listBox.Drop -= EndDrop;
             _dragAdorner.RemoveSelf();
+            _drag = false;
         }
 
         private void EndDrop(object sender, DragEventArgs e)

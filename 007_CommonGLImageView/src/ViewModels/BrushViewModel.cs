@@ -79,6 +79,10 @@ namespace Common.GLImageView.ViewModels
                 {
                     _brushModel.RaiseStartDraw(args.ManipulationOrigin);
                 }
+                else
+                {
+                    _zoomElement = null;
+                }
             }
         }
 
@@ -99,7 +103,7 @@ namespace Common.GLImageView.ViewModels
 
             // A zero-size image element means layout has not run yet, and positions taken against
             // it would carry no meaning.
-            if (_zoomElement == null || _zoomElement.ActualHeight == 0 || _zoomElement.ActualWidth == 0) { return; }
+            if (_zoomElement == null || _zoomElement.ActualHeight == 0 || _zoomElement.ActualWidth == 0) { _zoomElement = null; return; }
 
             // The mouse is captured so the matching button-up and moves still arrive when the
             // pointer leaves the control mid-stroke.
@@ -107,6 +111,10 @@ namespace Common.GLImageView.ViewModels
             {
                 var imagePoint = args.GetPosition(_zoomElement);
                 _brushModel.RaiseStartDraw(imagePoint);
+            }
+            else
+            {
+                _zoomElement = null;
             }
         }
 

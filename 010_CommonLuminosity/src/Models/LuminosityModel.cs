@@ -175,6 +175,7 @@ namespace Common.Luminosity.Models
                     BeginMasking();
                     _composerStorage.CurrentImageComposer?.AppendLuminosity(settings, false); 
                     Changed?.Invoke(settings);
+                    _previousLuminositySettings = settings;
                     ResetEnabledChanged?.Invoke(true);
                 };
 
@@ -201,6 +202,7 @@ namespace Common.Luminosity.Models
 
                     ResetEnabledChanged?.Invoke(!isInitialState);
                     Changed?.Invoke(undoSettings);
+                    _previousLuminositySettings = undoSettings;
                 };
 
                 // The mask was already appended above, so it is recorded without running. Redo
@@ -246,6 +248,7 @@ namespace Common.Luminosity.Models
 
                 _uiController.RaiseFilterMaskChanged();
                 Changed?.Invoke(undoSettings);
+                _previousLuminositySettings = undoSettings;
                 ResetEnabledChanged?.Invoke(_isMaskingStarted);
             };
 

@@ -88,7 +88,7 @@ namespace Common.MVVM.Extensions
 			        {
 				        newValue = cnvFrom.ConvertFrom(Value);
 			        }
-			        else if (sourceType.IsSubclassOf(targetType))
+			        else if (targetType.IsAssignableFrom(sourceType))
 			        {
 				        newValue = Value;
 			        }
@@ -101,7 +101,7 @@ namespace Common.MVVM.Extensions
 	        }
 
 	        //set parent property
-	        pi.SetValue(bindingExpression.DataItem, newValue);
+	        pi.SetValue(dataContext, newValue);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Common.MVVM.Extensions
                 | BindingFlags.NonPublic
                 | BindingFlags.InvokeMethod;
             
-            PropertyInfo propertyInfo = target?.GetType()
+            PropertyInfo propertyInfo = PropertyName == null ? null : target?.GetType()
                 .GetProperty(PropertyName, bindFlags);
             
             // A null target, or a name with no matching property, is ignored silently.

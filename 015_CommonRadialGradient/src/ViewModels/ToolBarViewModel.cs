@@ -232,6 +232,7 @@ namespace Common.RadialGradient.ViewModels
             // inversion shows at once.
             if (_isMaskVisible)
             {
+                _gradientModel.StopReceiveMask();
                 _gradientModel.StartReceiveMask();
             }
         }

@@ -519,6 +519,7 @@ namespace Common.Transform.ViewModels
     public async void OnNavigateTo(IImageDocument document)
     {
       _document = document;
+      IsTransformReady = false;
       ControlSettings = CreateControlSettings(document);
       _model.NavigateTo(_document);
       ViewboxSize = _model.ViewboxSize;

@@ -102,9 +102,9 @@ internal static class ScaleInfoCalculator
     {
         var ratio = GetRatio(width, height);
         var deltaX = ratio * horizontalChange;
-        // The horizontal change is fed into the vertical formula, so dragging left by 10 on a 100
-        // tall frame scales by 1.1.
-        var scale = GetTopScaleInfo(height, deltaX).ScaleY;
+        // The horizontal change is fed into the horizontal formula, so dragging left by 10 on a 100
+        // wide frame scales by 1.1.
+        var scale = GetLeftScaleInfo(width, deltaX).ScaleX;
         return new ScaleInfo(scale, scale, width, height);
     }
     private static ScaleInfo GetTopScaleInfo(double height, double verticalChange)

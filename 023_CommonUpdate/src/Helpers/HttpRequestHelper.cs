@@ -78,7 +78,7 @@ namespace Common.Update.Helpers
 
             using (HttpWebResponse response = GetResponse(_versionInfo.InstallerUrl, "HEAD"))
             {
-                return Math.Round(response.ContentLength / 1000000d, 2);
+                return response == null ? 0 : Math.Round(response.ContentLength / 1000000d, 2);
             }
         }
 
@@ -91,6 +91,12 @@ namespace Common.Update.Helpers
 
             using (HttpWebResponse response = GetResponse(_versionInfo.InstallerUrl, "GET"))
             {
+                if (response == null)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+
                 _size = GetSize();
                 LoadingStarted?.Invoke(_size);
 
@@ -102,6 +108,7 @@ namespace Common.Update.Helpers
 
                         if (responseStream == null)
                         {
+                            e.Cancel = true;
                             return;
                         }
 
@@ -132,7 +139,7 @@ namespace Common.Update.Helpers
 
         private void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            bool isLoaded = File.Exists(GetDownloadPath());
+            bool isLoaded = !e.Cancelled && e.Error == null && File.Exists(GetDownloadPath());
             LoadingFinished.Invoke(isLoaded);
         }
 

@@ -990,7 +990,7 @@ internal unsafe partial class Module1
 			case 258:
 			case 1460:
 			case 10060:
-				return 60;
+				return 138;
 
 			case 142:
 			case 170:

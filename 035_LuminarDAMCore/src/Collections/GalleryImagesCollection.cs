@@ -409,9 +409,9 @@ namespace Luminar.DAM.Core.Collections
 
 		public void SetCurrentItemByIndex(int itemIndex)
 		{
-			// An index equal to Count maps to the last item. Other out-of-range values fall back
-			// to SetCurrentFirstItem.
-			if (itemIndex == Count)
+			// An index equal to a non-zero Count maps to the last item. Other out-of-range values
+			// fall back to SetCurrentFirstItem.
+			if (itemIndex == Count && Count > 0)
 			{
 				var lastIndex = itemIndex - 1;
 				SetCurrentItem(this[lastIndex]);

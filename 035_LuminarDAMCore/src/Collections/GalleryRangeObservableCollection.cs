@@ -113,12 +113,22 @@ public class GalleryRangeObservableCollection<T> : ObservableCollection<T>, IRes
         _suppressNotification = true;
         // Items are trimmed from the end until there is room for one more, so after the insert the
         // count is at most maxItemsCount.
+        var trimmed = false;
         while (Count >= maxItemsCount)
+        {
             RemoveAt(Count - 1);
+            trimmed = true;
+        }
 
         _suppressNotification = false;
 
-        // Only this insert raises an event; the trimming above stays silent.
-        Insert(index, item);
+        // Any trimming above is reported as one Reset that keeps the scroll offset; the insert raises its own event.
+        if (trimmed)
+        {
+            _pendingResetType = ResetGalleryType.FullPreserveOffset;
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        Insert(index > Count ? Count : index, item);
     }
 }

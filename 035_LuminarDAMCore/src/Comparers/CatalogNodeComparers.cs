@@ -25,12 +25,21 @@ public class CatalogNodeComparers : IComparer<CatalogNodeModel>
 
     public int CompareByCreationDate(CatalogNodeModel x, CatalogNodeModel y)
     {
-        // Only a pair of folders is compared by date. Any other pair yields -1.
-        int result = -1;
+        // Only a pair of folders is compared by date. Folders sort before other nodes, and two
+        // non-folder nodes are equal.
+        int result = 0;
 
         if (x is FolderNodeModel folderX && y is FolderNodeModel folderY)
         {
             result = DateTime.Compare(folderX.CreationDate, folderY.CreationDate);
+        }
+        else if (x is FolderNodeModel)
+        {
+            result = -1;
+        }
+        else if (y is FolderNodeModel)
+        {
+            result = 1;
         }
 
         return result;

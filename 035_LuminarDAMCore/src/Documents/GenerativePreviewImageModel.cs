@@ -48,13 +48,19 @@ public class GenerativePreviewImageModel
 
     private async Task RequestPreviewAsync()
     {
-        if (_imageModel != null)
+        var imageModel = _imageModel;
+        if (imageModel != null)
         {
             // The memory cache is tried before the disk cache; either may return a smaller size
             // than Large.
-            var previewDataModel = await _previewManager.GetEqualOrLesserPreviewFromMemoryCacheAsync(_imageModel, PreviewSizeEnum.Large);
+            var previewDataModel = await _previewManager.GetEqualOrLesserPreviewFromMemoryCacheAsync(imageModel, PreviewSizeEnum.Large);
 
-            previewDataModel ??= await _previewManager.GetEqualOrLesserPreviewFromDiskCacheAsync(_imageModel, PreviewSizeEnum.Large);
+            previewDataModel ??= await _previewManager.GetEqualOrLesserPreviewFromDiskCacheAsync(imageModel, PreviewSizeEnum.Large);
+
+            if (!ReferenceEquals(imageModel, _imageModel))
+            {
+                return;
+            }
 
             // A missing preview still reaches UpdatePreview, which then sends render args with no
             // image.

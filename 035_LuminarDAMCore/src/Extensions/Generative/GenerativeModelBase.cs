@@ -61,8 +61,9 @@ public abstract class GenerativeModelBase : BaseExtensionModel
     {
         if (_processorCreator.CurrentProcessor != null)
         {
-            // The handler is added on every call and never removed here, so repeated exports on
-            // the same processor would run OnExportRequested more than once.
+            // The handler is removed before it is added, so repeated exports on the same
+            // processor run OnExportRequested only once.
+            _processorCreator.CurrentProcessor.ExportRequested -= OnExportRequested;
             _processorCreator.CurrentProcessor.ExportRequested += OnExportRequested;
             _processorCreator.CurrentProcessor.GenerateDataForExport();
         }

@@ -460,11 +460,11 @@ namespace Luminar.DAM.Core.GuidedTutorial
         }
 
         /// <summary>
-        /// This returns a null Task, not a completed one, so awaiting the result throws.
+        /// This returns a completed Task whose result is null.
         /// </summary>
         public Task<IMemento<DBImageStateDTO>> SetStateAsync(IMemento<DBImageStateDTO> state)
         {
-            return null;
+            return Task.FromResult<IMemento<DBImageStateDTO>>(null);
         }
 
         public void SetTutorialId(int tutorialId)
@@ -530,11 +530,11 @@ namespace Luminar.DAM.Core.GuidedTutorial
         }
 
         /// <summary>
-        /// This also returns a null Task. Use GetVirtualCopiesCountAsync, which completes with 0.
+        /// This returns a completed Task with an empty list. GetVirtualCopiesCountAsync completes with 0.
         /// </summary>
         public Task<List<IDBImageWrapper>> GetDBVirtualCopiesForImageAsync()
         {
-            return null;
+            return Task.FromResult(new List<IDBImageWrapper>());
         }
 
         /// <inheritdoc />

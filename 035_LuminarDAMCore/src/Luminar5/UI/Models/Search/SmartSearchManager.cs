@@ -363,9 +363,9 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
 
     private void OnNewImageAdded()
     {
-        // Workers are only started when none are running; live workers pick up the new keys from
-        // the shared queue.
-        if (!IsAlive)
+        // Workers are started when none are running or when this call clears a finish that they
+        // already raised; otherwise live workers pick up the new keys from the shared queue.
+        if (!IsAlive || Interlocked.CompareExchange(ref _indexationFinishedFlag, 0, 1) == 1)
         {
             StartWorkerTasks();
         }
@@ -401,7 +401,7 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
                 if (IsIndexationComplete())
                 {
                     TryRaiseIndexationFinishOnce();
-                    return;
+                    if (ShouldExitAfterFinish()) return;
                 }
                 continue;
             }
@@ -411,7 +411,7 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
                 if (IsIndexationComplete())
                 {
                     TryRaiseIndexationFinishOnce();
-                    return;
+                    if (ShouldExitAfterFinish()) return;
                 }
 
                 await Task.Delay(_idleNotInitTimeout, token).ConfigureAwait(false);
@@ -457,7 +457,7 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
             if (IsIndexationComplete())
             {
                 TryRaiseIndexationFinishOnce();
-                return;
+                if (ShouldExitAfterFinish()) return;
             }
         }
 
@@ -475,6 +475,14 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
         {
             Interlocked.Decrement(ref _activeProcessors);
         }
+    }
+
+    private bool ShouldExitAfterFinish()
+    {
+        // A key queued after the finish flag was set is handled by whoever clears the flag first:
+        // this worker, or OnNewImageAdded by starting new workers.
+        return _indexationKeys.IsEmpty ||
+               Interlocked.CompareExchange(ref _indexationFinishedFlag, 0, 1) != 1;
     }
 
     private bool IsIndexationComplete()
@@ -538,6 +546,13 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
         }
 
         cts?.Dispose();
+
+        // Workers cancelled while waiting on the delay or the pause gate end without raising the
+        // finish, so it is raised here once they are stopped.
+        if (IsIndexing)
+        {
+            TryRaiseIndexationFinishOnce();
+        }
     }
 
     private void SetIndexedImagesAttributes(IEnumerable<IDAMImageModel> images, int indexed)

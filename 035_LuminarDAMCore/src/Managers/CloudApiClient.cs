@@ -202,8 +202,8 @@ public class CloudApiClient : ICloudApi
 		}
 
 		/// <summary>
-		/// Returns null when the cached file does not exist or the presign call fails, and nothing
-		/// is uploaded in either case.
+		/// Returns null when the cached file does not exist, the presign call fails or the upload
+		/// fails, so a resource that did not reach the cloud is never reported as uploaded.
 		/// </summary>
 		public async Task<ResourcePresignResponse> UploadResourceAsync(string resource, IDAMCatalogPathsProvider catalogPathsProvider,
 			CancellationToken cancellationToken = default)
@@ -228,6 +228,7 @@ public class CloudApiClient : ICloudApi
 			catch (Exception ex)
 			{
 				Log.Error($"Upload failed for resource {resource}: {ex.Message}");
+				cloudResource = null;
 			}
 
 			return cloudResource;

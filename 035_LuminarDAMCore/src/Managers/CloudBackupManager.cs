@@ -91,16 +91,20 @@ public class CloudBackupManager : IBackupManager
     private void DeleteDanglingResources()
     {
         // Only the file name is kept from the stored path, and the existence check and delete act
-        // on that name.
+        // on that name inside the cache resources folder.
         List<DBResourceWrapper> danglingResources = _dbManager.GetCloudSyncDanglingResources();
         if (danglingResources.HasItems())
         {
             foreach (DBResourceWrapper danglingResource in danglingResources)
             {
                 var filename = Path.GetFileName(danglingResource.Path);
-                if (filename is not null && _fileSystemApi.File.Exists(filename))
+                if (filename is not null)
                 {
-                    _fileSystemApi.File.Delete(filename);
+                    string filePath = Path.Combine(_catalogPathsProvider.GetCacheResourcesFolderPath(), filename);
+                    if (_fileSystemApi.File.Exists(filePath))
+                    {
+                        _fileSystemApi.File.Delete(filePath);
+                    }
                 }
             }
         }

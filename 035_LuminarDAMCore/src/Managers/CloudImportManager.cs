@@ -111,9 +111,10 @@ namespace Luminar.DAM.Core.Managers
                 // single batch call.
                 if (imagesWithStates.HasItems())
                 {
-                    // When GetDbManager returns null, the conditional call yields a null task, and
-                    // awaiting it throws.
-                    await GetDbManager()?.SetImagesStatesAsync(imagesWithStates);
+                    // The states are stored only when the database manager is available.
+                    var dbManager = GetDbManager();
+                    if (dbManager != null)
+                        await dbManager.SetImagesStatesAsync(imagesWithStates);
                 }
                 _mainContainer?.Cloud?.NodeManager?.NodeNavigator?.AddModelsToLuminarMobileNode(imageModels);
                 // Not awaited, so the refresh can still be running when this method returns.

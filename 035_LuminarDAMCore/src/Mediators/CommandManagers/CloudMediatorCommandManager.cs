@@ -253,9 +253,9 @@ public class CloudMediatorCommandManager
 
 
     /// <summary>
-    /// Returns true when no message is needed, or when the user picks Yes in the partial case. The
-    /// all-unsupported box has only an OK button, so it always stops the import. In the partial
-    /// case, "Skip Unsupported" (No) also returns false, so the import stops there too.
+    /// Returns true when no message is needed, or when the user picks "Skip Unsupported" (No) in the
+    /// partial case. The all-unsupported box has only an OK button, so it always stops the import.
+    /// In the partial case, "Check for Updates" (Yes) returns false, so the import stops there.
     /// </summary>
     private bool CheckStatesVersion(IEnumerable<IDAMImageModel> selectedImages)
     {
@@ -289,7 +289,7 @@ public class CloudMediatorCommandManager
         }
 
         return messageBoxInfo == null
-               || _dialogCreator.CustomMessageBox.ShowDialog(messageBoxInfo) == DialogResult.Yes;
+               || _dialogCreator.CustomMessageBox.ShowDialog(messageBoxInfo) == DialogResult.No;
     }
 
     private void CheckForUpdatesCommandExecute()

@@ -58,6 +58,11 @@ namespace Luminar.DAM.Core.Models.Import.ImportActions
         /// Триггер наличия директории импорта
         /// </summary>
         private bool _isImportDirectoryAdded;
+
+        /// <summary>
+        /// Задача добавления папок импорта
+        /// </summary>
+        private Task _importFoldersTask = Task.CompletedTask;
         private readonly IDeviceModel _deviceModel;
 
         #endregion
@@ -140,7 +145,8 @@ namespace Luminar.DAM.Core.Models.Import.ImportActions
             _lockedPaths = new List<string>();
             _isImportDirectoryAdded = false;
 
-            AddImportFolders(path).DontAwait();
+            _importFoldersTask = AddImportFolders(path);
+            _importFoldersTask.DontAwait();
         }
 
         /// <summary>
@@ -204,6 +210,11 @@ namespace Luminar.DAM.Core.Models.Import.ImportActions
         {
             if (!string.IsNullOrEmpty(filePath))
             {
+                if (!_isImportDirectoryAdded)
+                {
+                    await _importFoldersTask.FreeContext();
+                }
+
                 string imagesFolderName = Path.GetDirectoryName(filePath);
 
                 // Files whose directory has no folder node in the tree are skipped without any

@@ -27,6 +27,8 @@ namespace Luminar.DAM.Core.Models.Metadata
     private List<FolderNodeModel> _allFolders;
     private int countAddImages = FirstIterCountImages;
     private object _lockList = new object();
+    private Action<IEnumerable<AddNewImageArgs>, IEnumerable<FolderNodeModel>> _startedImportAction;
+    private Action<IEnumerable<FolderNodeModel>> _startedImportFinished;
 
     /// <summary>
     /// Occurs on after import.
@@ -107,8 +109,13 @@ namespace Luminar.DAM.Core.Models.Metadata
     /// <param name="importFinished">The action to call after the import finish.</param>
     public void StartImport(Action<IEnumerable<AddNewImageArgs>, IEnumerable<FolderNodeModel>> importAction, Action<IEnumerable<FolderNodeModel>> importFinished)
     {
+      ImportAcion -= _startedImportAction;
+      ImportFinished -= _startedImportFinished;
+      _startedImportAction = importAction;
+      _startedImportFinished = importFinished;
       ImportAcion += importAction;
       ImportFinished += importFinished;
+      countAddImages = FirstIterCountImages;
       IsRunning = true;
       _allFolders = new List<FolderNodeModel>(_folders);
       _ = Task.Factory.StartNew(UpdateImagesEvents,

@@ -26,6 +26,7 @@ namespace Luminar.DAM.Core.Models.Metadata
     private readonly MetadataModel _exivUpdateModel;
     private Action _finishLowPriorityAction;
     private Action _finishHighPriorityAction;
+    private volatile Task _workerTask;
     public int _previousImageUpdateExifCountCheck;
     public int _previousImageRemovedCountCheck;
 
@@ -102,20 +103,21 @@ namespace Luminar.DAM.Core.Models.Metadata
     private void InitTask()
     {
       IsRunning = true;
-      _ = Task.Factory.StartNew(UpdateImagesEvents,
+      Task task = new Task(UpdateImagesEvents,
         CancellationToken.None,
-        TaskCreationOptions.LongRunning,
-        TaskScheduler.Default);
+        TaskCreationOptions.LongRunning);
+      _workerTask = task;
+      task.Start(TaskScheduler.Default);
     }
 
     private void UpdateImagesEvents()
     {
-      while (IsRunning)
+      while (IsRunning && Task.CurrentId == _workerTask?.Id)
       {
         _ = _resetEvent.Wait(_idleSpinTimeout);
         _resetEvent.Reset();
 
-        if (IsRunning)
+        if (IsRunning && Task.CurrentId == _workerTask?.Id)
         {
           try
           {

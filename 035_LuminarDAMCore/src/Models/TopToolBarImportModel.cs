@@ -59,6 +59,9 @@ namespace Luminar.DAM.Core.Models
             // The menu defaults to enabled on every navigation, and only the listed modules turn
             // it off.
             IsMenuEnabled = true;
+            IsImportImagesEnabled = true;
+            IsOpenImagesEnabled = true;
+            IsAddReferencedFolderEnabled = true;
             // The decision is based on the module reported by NavigationManager.
             switch (NavigationManager.Instance.GetCurrentModule())
             {

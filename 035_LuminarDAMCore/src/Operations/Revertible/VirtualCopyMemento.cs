@@ -21,9 +21,9 @@ namespace Luminar.DAM.Core.Operations.Revertible
 
         public List<IDAMImageModel> GetData()
         {
-            // Returns the copies once set, else the sources, so callers get whichever list the
-            // current state refers to.
-            return CreatedCopies ?? SourceImages;
+            // A Created memento gives its copies once set, else the sources; a Source memento gives
+            // the sources and keeps its copies only for a later redo.
+            return State == VirtualCopyState.Source ? SourceImages : CreatedCopies ?? SourceImages;
         }
 
         public void SetData(List<IDAMImageModel> data)

@@ -30,10 +30,11 @@ namespace Luminar.DAM.Core.Operations.Revertible
                         });
 
                     case VirtualCopyState.Created:
-                        // The returned memento keeps the sources and drops the copies, so GetData
-                        // falls back to the source images.
+                        // The returned memento keeps the sources and carries the created copies
+                        // forward so a later redo shows the same copies.
                         return Task.FromResult((IMemento) new VirtualCopyMemento(virtualCopyMemento.SourceImages)
                         {
+                            CreatedCopies = virtualCopyMemento.CreatedCopies,
                             State = VirtualCopyState.Source
                         });
                 }

@@ -25,7 +25,7 @@ public abstract class SyncServiceBase : IDisposable
     protected abstract string ServiceName { get; }
     protected abstract Task SyncAsync(CancellationToken cancellationToken);
 
-    public bool IsServiceStarted => _loopTask != null && !_loopTask.IsCompleted;
+    public bool IsServiceStarted => _loopTask != null && !_loopTask.IsCompleted && _cancellationTokenSource is { IsCancellationRequested: false };
 
     protected SyncServiceBase(IInternetConnectionMonitor connectionMonitor, DevicePowerNotificationListener devicePowerNotificationListener)
     {
@@ -42,7 +42,7 @@ public abstract class SyncServiceBase : IDisposable
         lock (_syncLock)
         {
             // Do not accidentally clean up cancellationtokenSource and restart the same sync cycle twice
-            if (_loopTask != null && !_loopTask.IsCompleted)
+            if (IsServiceStarted)
             {
                 Log.CloudInfo($"{ServiceName} is already running, skipping StartSyncing.");
                 return;
@@ -50,8 +50,8 @@ public abstract class SyncServiceBase : IDisposable
 
             Log.CloudInfo($"Starting {ServiceName}...");
 
-            // A previous loop has finished by this point; its source is cancelled and disposed so
-            // only the new loop's token stays live.
+            // A previous loop has finished or been cancelled by this point; its source is cancelled
+            // and disposed so only the new loop's token stays live.
             _cancellationTokenSource?.Cancel();
             _cancellationTokenSource?.Dispose();
             _cancellationTokenSource = new CancellationTokenSource();
@@ -95,8 +95,8 @@ public abstract class SyncServiceBase : IDisposable
     {
         if (isAwake)
         {
-            // A wake while the loop still runs hits the early return in StartSyncing, so no second
-            // loop starts.
+            // A wake while the loop still runs uncancelled hits the early return in StartSyncing, so
+            // no second loop starts.
             StartSyncing();
         }
         else

@@ -113,11 +113,12 @@ namespace Luminar.Filters.Controls
         }
 
         /// <summary>
-        /// Earlier layout passes are skipped because the canvas has no size. Here Distance is
-        /// written back from the current height.
+        /// Earlier layout passes are skipped because the canvas has no size. Here the height is
+        /// rebuilt from Distance, and Distance is written back from that height.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            _ellipseHeight = (FixedCenterY - (PixelYFromNormalized(Distance) + _arrowTopOffset)) * 2.0;
             UpdateLayoutPositions(syncProperties: true);
             UpdateMaskOpacity();
         }

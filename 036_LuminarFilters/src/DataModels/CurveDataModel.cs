@@ -140,9 +140,8 @@ namespace Luminar.Filters.DataModels
                 return -1;
             }
 
-            // Both X and Y have a floor of 0.025, so a dragged knot never reaches 0 even though
-            // the defaults sit at 0.
-            const double minimum = 0.025d;
+            // Both X and Y have a floor of Minimum, the same value the defaults sit at.
+            const double minimum = Minimum;
             
             point.X = Math.Max(minimum, Math.Min(point.X, Maximum));
             point.Y = Math.Max(minimum, Math.Min(point.Y, Maximum));

@@ -511,6 +511,11 @@ namespace Luminar.Filters.Models.Factories
                     (
                         new Filters.BlacksWhites(parent, filter, document)
                     );
+                case FilterTypes.SkyEnhancer:
+                    return new VMSkyEnhancer
+                    (
+                        new FMSkyEnhancer(parent, filter, document)
+                    );
             }
             throw new System.NotImplementedException();
         }

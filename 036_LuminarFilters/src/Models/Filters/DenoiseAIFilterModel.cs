@@ -129,8 +129,11 @@ namespace Luminar.Filters.Models.Filters
         public override void StartCollapse()
         {
             base.StartCollapse();
-            // This assumes StartExpand found a level item. If it found none, _level is null here.
-            _level.ParamRenderStarted -= OnRenderStarted;
+            // If StartExpand found no level item, _level is null here and nothing is removed.
+            if (_level != null)
+            {
+                _level.ParamRenderStarted -= OnRenderStarted;
+            }
             if (_currentLayer != null)
             {
                 _currentLayer.ParamRenderFinished -= OnRenderFinished;
@@ -232,7 +235,7 @@ namespace Luminar.Filters.Models.Filters
             {
                 // Going back from the masking tab brings the processing tip back if a level render
                 // is still running.
-                if (_level.Values.Any(x => x.IsInProgress))
+                if (_level != null && _level.Values.Any(x => x.IsInProgress))
                 {
                     _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.NavigateProcessingTip);
                 }

@@ -255,8 +255,8 @@ namespace Luminar.Filters.Models.Filters
 
         private void OnMaskingUnloaded()
         {
-            // This assumes a current layer exists whenever the filter is expanded.
-            if (IsFilterExpand && _currentLayer.EffectRenderInProgress && IsFilterEffectsChanged())
+            // Nothing happens when the filter is expanded without a current layer.
+            if (IsFilterExpand && _currentLayer is not null && _currentLayer.EffectRenderInProgress && IsFilterEffectsChanged())
             {
                 _ = _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.DeblurAIButton);
             }

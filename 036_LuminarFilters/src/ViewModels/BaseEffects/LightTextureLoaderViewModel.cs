@@ -165,6 +165,11 @@ public class LightTextureLoaderViewModel : BaseFilterItem, IResettableFilterItem
         }
         else
         {
+            foreach (var menutItem in TextureMenuItems.OrEmptyIfNull())
+            {
+                menutItem.IsChecked = false;
+            }
+
             SelectNoneTexture();
         }
     }
@@ -284,6 +289,7 @@ public class LightTextureLoaderViewModel : BaseFilterItem, IResettableFilterItem
 
     private void NotifyValueChanged()
     {
+        _textureFile = _model.Value;
         RaisePropertyChanged(nameof(TextureFile));
         UpdateControls();
     }
@@ -321,11 +327,11 @@ public class LightTextureLoaderViewModel : BaseFilterItem, IResettableFilterItem
     {
         // Reverts only if a preview happened and it differs from the committed file, re-applying
         // the committed value.
-        if (!string.IsNullOrEmpty(_previewTextureFile) && _previewTextureFile != TextureFile)
+        if (_previewTextureFile != null && _previewTextureFile != TextureFile)
         {
             _model.PreviewUpdateValue(_model.Value);
             _model.UpdateValue(_model.Value, false, false);
-            _previewTextureFile = string.Empty;
+            _previewTextureFile = null;
         }
     }
 

@@ -117,8 +117,8 @@ public class TripleButtonViewModel : BaseEffectViewModel
     protected override void UpdateValueCommandExecute(double? update)
     {
         _performanceLogger?.WriteLogStart(Model?.GetParentFilterName(), true);
-        // Casting update.Value runs before the HasValue check, so a null update throws here.
-        var intValue = (int)update.Value;
+        // A null update maps to index 0, which selects no button.
+        var intValue = (int)update.GetValueOrDefault();
         //Нулевой элемент - пустой, поэтому не обрабатывается
         if (intValue > 0 && intValue < Values.Count)
         {

@@ -381,9 +381,10 @@ namespace Luminar.Filters.ViewModels
             // start without it.
             OnCurrentFilterChanged(selectedFilter);
 
-            // Only the preset command is re-queried here; reset and delete commands keep their
-            // last CanExecute state until something else raises it.
+            // The preset, reset and delete commands are re-queried here.
             ShowCreateNewPresetWindowCommand.RaiseCanExecuteChanged();
+            ResetAllFiltersCommand.RaiseCanExecuteChanged();
+            DeleteAllFiltersCommand.RaiseCanExecuteChanged();
         }
 
         private void OnReinitFiltersGroup(IFiltersGroupDTO filtersGroup)
@@ -525,7 +526,11 @@ namespace Luminar.Filters.ViewModels
                 return;
             }
 
-            filterViewModel.GetModel().SetDTO(filter);
+            if (filterViewModel.GetModel().GetDTO()?.ID == filter.ID)
+            {
+                filterViewModel.GetModel().SetDTO(filter);
+            }
+
             filterViewModel.UpdateFilter();
         }
 

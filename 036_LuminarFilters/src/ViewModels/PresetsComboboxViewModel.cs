@@ -237,9 +237,9 @@ namespace Luminar.Filters.ViewModels
                 }
 
                 _filterModel.SetEffectParameters(changedEffects, prevChangedEffects);
-                // The raw name is replaced by the translated caption here; the next value change
-                // sets it back through UpdateCurrentPresetName.
-                CurrentPreset.OriginalName = presetName;
+                // The raw preset name is stored here; the next value change syncs it again
+                // through UpdateCurrentPresetName.
+                CurrentPreset.OriginalName = presetId;
                 
                 RaisePropertyChanged(nameof(CurrentPreset));
                 RaisePropertyChanged(nameof(CurrentPresetIndex));

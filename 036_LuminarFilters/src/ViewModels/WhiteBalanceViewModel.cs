@@ -95,6 +95,7 @@ namespace Luminar.Filters.ViewModels
         {
             // If the RAW "Temperature" effect is missing, the panel stays enabled.
             IsEnabled = _filterModel.GetEffect("Temperature", "MIPLRawDevelopEffect")?.IsEnabled ?? true;
+            CheckVisibilityElements();
         }
 
         public override void CheckVisibilityElements()

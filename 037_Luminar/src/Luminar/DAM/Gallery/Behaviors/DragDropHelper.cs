@@ -255,7 +255,7 @@ namespace Luminar.DAM.Gallery.Behaviors
 
             // Clears all per-drag state, whether the command ran or not, so the next drag starts
             // fresh.
-            ClearInsertLines(_lastTarget);
+            ClearInsertLines(_lastLineShownElement);
             RemoveAdorner();
             _draggedData = null;
             _lastTarget = null;
@@ -264,6 +264,10 @@ namespace Luminar.DAM.Gallery.Behaviors
 
         private static void OnDragLeave(object sender, DragEventArgs e)
         {
+            if (sender is UIElement leaveElement && new Rect(leaveElement.RenderSize).Contains(e.GetPosition(leaveElement)))
+            {
+                return;
+            }
             if (_lastTarget != null)
             {
                 _lastTarget = null;
@@ -314,7 +318,8 @@ namespace Luminar.DAM.Gallery.Behaviors
             {
                 element = VisualTreeHelper.GetParent(element);
             }
-            return (element as FrameworkElement)?.DataContext;
+            var data = (element as FrameworkElement)?.DataContext;
+            return ReferenceEquals(data, (container as FrameworkElement)?.DataContext) ? null : data;
         }
 
         private static void RemoveAdorner()

@@ -131,6 +131,11 @@ namespace Luminar.DAM.Gallery.Behaviors
             if (e.LeftButton != MouseButtonState.Pressed)
             {
                 _countMouseMovements = 0;
+                if (sender is UIElement releasedElement &&
+                    Interaction.GetBehaviors(releasedElement).FirstOrDefault(b => b is MoveImagesToNodeBehavior) is MoveImagesToNodeBehavior releasedBehavior)
+                {
+                    releasedBehavior._drag = false;
+                }
                 return;
             }
 
@@ -176,8 +181,8 @@ namespace Luminar.DAM.Gallery.Behaviors
 
         private void InitDrag(Window parent, MouseEventArgs e)
         {
-            // _drag is never cleared here, so the start point is taken only on the first gesture
-            // this instance sees.
+            // _drag is cleared when the button is up or the drop ends, so the start point is taken
+            // once per gesture.
             if (e.LeftButton != MouseButtonState.Pressed || _drag)
             {
                 return;
@@ -190,9 +195,8 @@ namespace Luminar.DAM.Gallery.Behaviors
 
         private void BeginDrag(object sender, MouseEventArgs e)
         {
-            // _selectedImageModels stays null until ImagesListToDrop changes, and Any() throws on
-            // null.
-            if (e.LeftButton != MouseButtonState.Pressed || _selectedImageModels.Any() == false)
+            // _selectedImageModels stays null until ImagesListToDrop changes; null counts as empty.
+            if (e.LeftButton != MouseButtonState.Pressed || _selectedImageModels?.Any() != true)
             {
                 return;
             }
@@ -235,6 +239,8 @@ namespace Luminar.DAM.Gallery.Behaviors
             // DoDragDrop blocks until the drop ends, so the handler and adorner below are removed
             // only after that.
             DragDrop.DoDragDrop(senderPresenter, dataObject, DragDropEffects.Move);
+
+            _drag = false;
 
             parent.PreviewDragOver -= ListDragOver;
 

@@ -218,7 +218,7 @@ namespace Luminar.DAM.Gallery.Collections
         public void SetCurrentItemByIndex(int itemIndex)
         {
             // An index equal to Count selects the last image.
-            if (itemIndex == Count)
+            if (itemIndex == Count && Count > 0)
             {
                 int ind = itemIndex - 1;
                 SetCurrentItem(this[ind]);

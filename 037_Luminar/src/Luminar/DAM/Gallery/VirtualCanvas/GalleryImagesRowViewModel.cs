@@ -29,9 +29,9 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
         public GalleryImageViewModel GetImageAtOffset(double horizontalOffset)
         {
             // Returns the last image starting at or before the offset, which is the one under it
-            // when Images run left to right. An offset left of every image falls back to the last
-            // image. An empty row throws from Last().
-            return Images.LastOrDefault(image => image.HorizontalOffset <= horizontalOffset) ?? Images.Last();
+            // when Images run left to right. An offset left of every image falls back to the first
+            // image. An empty row throws from First().
+            return Images.LastOrDefault(image => image.HorizontalOffset <= horizontalOffset) ?? Images.First();
         }
 
         public GalleryImageViewModel GetFirstImageAfterOffset(double horizontalOffset)

@@ -141,6 +141,7 @@ internal sealed class GalleryRenderQueue : IDisposable
                     await ProcessDeltaAsync(op, token).ConfigureAwait(false);
                 }
                 catch (OperationCanceledException) { }
+                catch (Exception) { }
             }
             if (!await _channel.Reader.WaitToReadAsync(stopToken).ConfigureAwait(false))
                 break;
@@ -163,14 +164,16 @@ internal sealed class GalleryRenderQueue : IDisposable
             await _model.ProcessReplaceAsync(state.Args, token).ConfigureAwait(false);
         }
         catch (OperationCanceledException) { }
+        catch (Exception) { }
     }
 
     private void DrainToLatestReplaceState()
     {
-        while (_channel.Reader.TryRead(out var op))
+        while (_channel.Reader.TryPeek(out var op))
         {
-            if (op.Type != GalleryRenderType.Replace)
-                continue;
+            if (op.Type != GalleryRenderType.Replace && op.Generation == CurrentGeneration)
+                break;
+            _channel.Reader.TryRead(out _);
         }
     }
 

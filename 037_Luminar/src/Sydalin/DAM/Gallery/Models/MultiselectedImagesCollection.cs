@@ -102,9 +102,10 @@ namespace Luminar.DAM.Gallery.Models
                 {
                     image.SetIsMultiSelected(false);
                 }
+                var removedImages = _multiselectedImages.ToList();
                 _multiselectedImages.Clear();
                 _galleryManager.ClearMultiselectedModels();
-                RaiseCollectionChanged(NotifyCollectionChangedAction.Remove);
+                RaiseCollectionChanged(NotifyCollectionChangedAction.Remove, (IList)removedImages);
             }
             // The indexes are cleared even when the set is empty, since AddRange can leave the two
             // out of step.

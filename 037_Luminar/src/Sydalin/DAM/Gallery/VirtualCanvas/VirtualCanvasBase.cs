@@ -440,7 +440,7 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
         private Rect GetVisibleRect()
         {
             var left = Math.Max(this.HorizontalOffset - this._viewport.Width / 4, 0);
-            var top = Math.Max(this.VerticalOffset - this._viewport.Width / 4, 0);
+            var top = Math.Max(this.VerticalOffset - this._viewport.Height / 4, 0);
             var width = Math.Min(this._viewport.Width + this._viewport.Width / 2, this.ExtentWidth);
             var height = Math.Min(this._viewport.Height + this._viewport.Height / 2, this.ExtentHeight);
 

@@ -35,11 +35,12 @@ namespace LuminarNeo
                     StandardOutputEncoding=Encoding.UTF8
                 };
                 var process = Process.Start(processStartInfo);
+                var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
                 using (var writer = File.CreateText(InstructionsFileName))
                 {
-                    writer.Write(process.StandardOutput.ReadToEnd());
+                    writer.Write(output);
                     returnValue = process.ExitCode;
                 }
             }

@@ -186,7 +186,33 @@ public class AiAssistantModel
         userChatMessage = _chatHistoryStorage.AddMessageToHistory(imageModel.Guid, promptText);
         // The token is also passed to Task.Run, so a request cancelled before it starts never
         // runs.
-        _ = Task.Run(() => ProcessAssistantResponseAsync(promptText, imageModel, token), token);
+        _ = Task.Run(async () =>
+        {
+            try
+            {
+                await ProcessAssistantResponseAsync(promptText, imageModel, token);
+            }
+            catch (OperationCanceledException) when (token.IsCancellationRequested)
+            {
+            }
+            catch (Exception ex)
+            {
+                Log.Error("AiAssistant request error for image " + imageModel.Guid + "\n" + ex);
+                var errorMessageViewModel = _chatHistoryStorage.AddMessageToHistory(imageModel.Guid, new AiAssistantAnswerDataModel
+                {
+                    Message = ex.Message,
+                    IsError = true,
+                    ImageGuid = imageModel.Guid,
+                    HasFeedback = false,
+                    ToolRecommendation = new List<ToolRecommendationModel>(),
+                    Presets = new List<ViewModels.Templates.AssistantTemplateViewModel>()
+                });
+                if (!token.IsCancellationRequested)
+                {
+                    AiAssistantResponseReceived?.Invoke(errorMessageViewModel);
+                }
+            }
+        }, token);
 
         return true;
     }

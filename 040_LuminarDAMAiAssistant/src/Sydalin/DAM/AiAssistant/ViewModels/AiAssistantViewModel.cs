@@ -735,6 +735,7 @@ namespace Luminar.DAM.AiAssistant.ViewModels
             // and reloads the history for the new image.
             SetVisibility(false);
             ResetChat();
+            _lastOpenedChatGuid = null;
             IsWaitingResponse = false;
             HideError();
             ResetFeedback();

@@ -40,6 +40,7 @@ public class AssistantTemplateViewModel : ObservableItem
     private readonly IDAMImageModel _imageModel;
     private readonly IPreviewManager _previewManager;
     private readonly IDispatcher _dispatcher;
+    private readonly IImageComposerStorage _composerStorage;
     public string ImageGuid { get; }
     public INewTemplateModel Model { get; }
 
@@ -70,8 +71,8 @@ public class AssistantTemplateViewModel : ObservableItem
     {
         _previewManager = previewManager;
         _dispatcher = dispatcher;
-        // Subscribed for the lifetime of the composer storage; nothing here unsubscribes.
-        composerStorage.PresetApplyingStatusChanged += OnPresetApplyingStatusChanged;
+        // Subscribed only while this look is applying; see OnSelectionChanged.
+        _composerStorage = composerStorage;
         
         ImageGuid = imageModel.Guid;
         _imageModel = imageModel;
@@ -91,6 +92,9 @@ public class AssistantTemplateViewModel : ObservableItem
         // Selecting starts the applying state; it is cleared when the composer reports Finished
         // for this model's guid.
         IsApplying = IsSelected;
+        _composerStorage.PresetApplyingStatusChanged -= OnPresetApplyingStatusChanged;
+        if (IsApplying)
+            _composerStorage.PresetApplyingStatusChanged += OnPresetApplyingStatusChanged;
     }
 
     /// <summary>
@@ -150,7 +154,10 @@ public class AssistantTemplateViewModel : ObservableItem
     private void OnPresetApplyingStatusChanged(ProcessingStatusEnum status, string guid)
     {
         if (status == ProcessingStatusEnum.Finished && string.Equals(Model.Guid, guid, StringComparison.OrdinalIgnoreCase))
+        {
             IsApplying = false;
+            _composerStorage.PresetApplyingStatusChanged -= OnPresetApplyingStatusChanged;
+        }
     }
 
     /// <summary>

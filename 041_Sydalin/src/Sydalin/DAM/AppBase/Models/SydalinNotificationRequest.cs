@@ -59,10 +59,10 @@ public class SydalinNotificationRequest : ISchedulingRequest
             var start = item.Start - now;
 
             var startTime = DateTime.Now.AddSeconds(start);
-            // End is also measured from now and is added to startTime. For example, with now=1000,
-            // Start=1100 and End=1200, the start is 100 seconds away and the end is 300 seconds
+            // End is also measured from now. For example, with now=1000,
+            // Start=1100 and End=1200, the start is 100 seconds away and the end is 200 seconds
             // away.
-            var endTime = startTime.AddSeconds(item.End - now);
+            var endTime = DateTime.Now.AddSeconds(item.End - now);
             // Items whose computed end time has already passed are skipped. Items that are still
             // active are sent even when their start time is in the past.
             if (endTime > DateTime.Now)

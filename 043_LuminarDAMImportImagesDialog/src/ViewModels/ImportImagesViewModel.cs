@@ -197,8 +197,8 @@ namespace Luminar.DAM.ImportImagesDialog.ViewModels
             _folderImporter.AddNewFolderAsync(FolderPath, nodeModel, SelectedImportImageActionType, SelectedOrganizeFoldersType, IsIncludeSubfolders).DontAwait();
         }
         /// <summary>
-        /// Import is enabled only once a non-empty source path has been chosen.
+        /// Import is enabled only once a non-empty source path has been chosen and a target folder is selected.
         /// </summary>
-        private bool ExportCommandCanExecute(Window window) => !FolderPath.IsNullOrEmpty();
+        private bool ExportCommandCanExecute(Window window) => !FolderPath.IsNullOrEmpty() && SelectedFolder != null;
     }
 }

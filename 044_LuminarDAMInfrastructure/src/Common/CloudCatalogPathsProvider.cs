@@ -34,11 +34,10 @@ public class CloudCatalogPathsProvider : DAMCatalogPathsProvider
                              userId);
             catalogPath = pathsProvider.CreateDefaultDBCatalogFilePath(catalogFolderPath);
 
-            // The directory is created from the current catalog path, not from the returned path,
-            // and only when a current catalog is set.
-            if (!string.IsNullOrEmpty(CurrentCatalogFilePath))
+            // The directory is created from the returned path, so the catalog file can be created there.
+            if (!string.IsNullOrEmpty(catalogPath))
             {
-                FileSystemHelper.CreateDirectoryIfNotExists(Path.GetDirectoryName(CurrentCatalogFilePath));
+                FileSystemHelper.CreateDirectoryIfNotExists(Path.GetDirectoryName(catalogPath));
             }
         }
 

@@ -133,6 +133,7 @@ namespace Luminar.DAM.TopToolBar.Models
         private void OnSelectedFolderModelChanged(CatalogNodeModel nodeModel)
         {
             UpdateParentLocation(nodeModel);
+            UpdateLocationsList();
         }
 
         private void OnNavigatedToModule(NavigationToViewEnum currentView)

@@ -51,12 +51,15 @@ namespace Luminar.DAM.TopToolBar.Models
         }
 
 		/// <summary>
-		/// Only IsMenuEnabled is restored on each navigation. The three item flags stay false once
-		/// an edit view has cleared them.
+		/// All flags are restored on each navigation, then cleared again when an edit view is
+		/// active.
 		/// </summary>
 		private void OnNavigationToModule(NavigationToViewEnum view)
 		{
 			IsMenuEnabled = true;
+			IsImportImagesEnabled = true;
+			IsOpenImagesEnabled = true;
+			IsAddReferencedFolderEnabled = true;
 
 			// Reads the current module from NavigationManager rather than from the event argument.
 			var viewName = NavigationManager.Instance.GetCurrentModule();

@@ -245,7 +245,7 @@ namespace Luminar.FiltersPanel.ViewModels
                 }
             }
 
-            foreach (Category category in SelectedCategories)
+            foreach (Category category in _categories)
             {
                 // A category is hidden when none of its filters match. Layer instances are shared,
                 // so a layer's visibility also applies in every other category that holds it.

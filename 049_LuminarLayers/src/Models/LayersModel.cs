@@ -324,8 +324,8 @@ namespace Luminar.Layers.Models
         }
 
         /// <summary>
-        /// The early return skips RaiseHideProgress, so with no document the progress indicator
-        /// stays shown.
+        /// The progress indicator is hidden on every path, including the early return with no
+        /// document.
         /// </summary>
         public async Task AddLuminosityMaskToLayerAsync(uint layerId)
         {
@@ -341,8 +341,10 @@ namespace Luminar.Layers.Models
                 await _layersService.SetLuminosityMaskAsync(_document, layerId, _document.CancellationToken);
             }
             catch (OperationCanceledException) { }
-
-            RaiseHideProgress();
+            finally
+            {
+                RaiseHideProgress();
+            }
         }
 
         /// <summary>
@@ -355,7 +357,7 @@ namespace Luminar.Layers.Models
 
             try
             {
-                // Returning here leaves the progress shown, as in the luminosity mask method.
+                // Returning here still hides the progress, as in the luminosity mask method.
                 if (_document == null || _layersService == null)
                 {
                     return;
@@ -363,8 +365,10 @@ namespace Luminar.Layers.Models
                 await _layersService.MergeLayersAsync(_document, false, _document.CancellationToken);
             }
             catch (OperationCanceledException) { }
-
-            RaiseHideProgress();
+            finally
+            {
+                RaiseHideProgress();
+            }
         }
 
         public async void MergeVisibleLayers()
@@ -380,8 +384,10 @@ namespace Luminar.Layers.Models
                 await _layersService.MergeLayersAsync(_document, true, _document.CancellationToken);
             }
             catch (OperationCanceledException) { }
-
-            RaiseHideProgress();
+            finally
+            {
+                RaiseHideProgress();
+            }
         }
 
         /// <summary>
@@ -626,13 +632,18 @@ namespace Luminar.Layers.Models
 
             try
             {
-                // The null-conditional gives a null Task when there is no service, and awaiting it
-                // throws NullReferenceException; a null document throws before that.
-                await _layersService?.StampLayers(_document, _document.CancellationToken);
+                // Nothing is stamped when there is no document or no service.
+                if (_document == null || _layersService == null)
+                {
+                    return;
+                }
+                await _layersService.StampLayers(_document, _document.CancellationToken);
             }
             catch (OperationCanceledException) { }
-
-            RaiseHideProgress();
+            finally
+            {
+                RaiseHideProgress();
+            }
         }
 
         /// <summary>

@@ -444,10 +444,10 @@ namespace Luminar.Layers.ViewModels
 
         private void OnImageMappingModeChanged(ImageMappingModes mode)
         {
-            // This event carries no layer ID, so every layer view model takes the new mode. The
-            // checkmark is then recomputed from the layer's own stored mode, not from this
-            // argument.
-            ImageMapping = mode;
+            // This event carries no layer ID, so every layer view model rereads its own layer's
+            // mode. The checkmark is then recomputed from the layer's own stored mode, not from
+            // this argument.
+            ImageMapping = _layer.ImageMappingMode;
 
             UpdateSelectionImageMapping();
         }
@@ -461,6 +461,7 @@ namespace Luminar.Layers.ViewModels
 
             // The checkmark is taken from _layer.BlendMode, so the layer must already hold the new
             // mode when the event arrives.
+            BlendMode = _layer.BlendMode;
             UpdateSelectionBlendMode();
         }
 

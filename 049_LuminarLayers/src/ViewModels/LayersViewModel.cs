@@ -940,6 +940,7 @@ namespace Luminar.Layers.ViewModels
                 }
                 else
                 {
+                    CurrentLayer = layer;
                     _layersModel.SetCurrentLayout(CurrentLayer.ID);
                 }
 
@@ -1059,11 +1060,11 @@ namespace Luminar.Layers.ViewModels
         {
             if (CurrentLayer != null)
             {
-                // The label reflects the state the layer is in: a layer already hidden reads "Hide
+                // The label names the action the item performs: a layer already hidden reads "Show
                 // Layer".
                 _showHideLayerMenuItem.Name = CurrentLayer.LayerEnabled == LayerEnabledEnum.Hide
-                    ? TranslatorExtension.Translate("Hide Layer")
-                    : TranslatorExtension.Translate("Show Layer");
+                    ? TranslatorExtension.Translate("Show Layer")
+                    : TranslatorExtension.Translate("Hide Layer");
             }
         }
 

@@ -51,11 +51,12 @@ namespace Luminar.PreviewImage.Models
             // point.
             _mousePosition = args.GetPosition(currentControl);
 
-            // A double click navigates away even when the image can be panned; the pan checks
-            // below still run.
+            // A double click navigates away even when the image can be panned; no pan starts
+            // after it.
             if (args.ClickCount == 2)
             {
                 NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.CurrentView);
+                return;
             }
 
             // Panning only applies when zoomed in; in fit mode the whole image is already on

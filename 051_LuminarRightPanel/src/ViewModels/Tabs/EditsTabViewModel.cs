@@ -204,8 +204,8 @@ namespace Luminar.RightPanel.ViewModels.Tabs
         private void InitViewModel()
         {
             // CreateEdits returns an empty list or a sequence; GetEditsModels may yield null, and
-            // only then does foreach see null.
-            var editsFilterViews = CreateEdits()?.ToList();
+            // then an empty list is used instead.
+            var editsFilterViews = CreateEdits()?.ToList() ?? new List<IEditFilterView>();
             foreach (var tool in editsFilterViews)
                 tool.Data.AnimationFinished += ValidateCurrentEdit;
             RawEdits.AddRange(editsFilterViews.Where(x => x.IsEditRaw));
@@ -298,6 +298,7 @@ namespace Luminar.RightPanel.ViewModels.Tabs
             var currentLayer = _imageComposerStorage.CurrentImageComposer?.CurrentLayer;
             if (currentLayer != null)
             {
+                UnsubscribeFromLayerEvents(currentLayer);
                 SubscribeToLayerEvents(currentLayer);
                 currentLayer.RaiseEditsChanged();
             }
@@ -350,7 +351,7 @@ namespace Luminar.RightPanel.ViewModels.Tabs
 
         private void OnEditsChanged(IEnumerable<IEditModel> editModels)
         {
-            EditsChanged?.Invoke(editModels.Any());
+            EditsChanged?.Invoke(editModels?.Any() ?? false);
             RaisePropertyChanged(nameof(HasAnyEdits));
             RaisePropertyChanged(nameof(HasAnyActiveEdits));
 

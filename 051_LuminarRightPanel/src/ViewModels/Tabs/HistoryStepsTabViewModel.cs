@@ -125,7 +125,7 @@ namespace Luminar.RightPanel.ViewModels.Tabs
 
         private bool ResetHistoryCommandCanExecute()
         {
-            return HistoryStepsList != null && SelectedHistoryStep != HistoryStepsList[HistoryStepsList.Count - 1];
+            return HistoryStepsList != null && HistoryStepsList.Count > 0 && SelectedHistoryStep != HistoryStepsList[HistoryStepsList.Count - 1];
         }
 
         private void HistoryStepCommandExecute()
@@ -144,7 +144,7 @@ namespace Luminar.RightPanel.ViewModels.Tabs
 
         private bool UndoCommandCanExecute()
         {
-            if (HistoryStepsList != null && SelectedHistoryStep != null && 
+            if (HistoryStepsList != null && HistoryStepsList.Count > 0 && SelectedHistoryStep != null && 
                 SelectedHistoryStep != HistoryStepsList[HistoryStepsList.Count - 1] &&
                 _historyStepsModel.CanExecuteUndoRedoHistory())
             {
@@ -155,7 +155,7 @@ namespace Luminar.RightPanel.ViewModels.Tabs
 
         private bool RedoCommandCanExecute()
         {
-            if (HistoryStepsList != null && SelectedHistoryStep != null && SelectedHistoryStep != HistoryStepsList[0] &&
+            if (HistoryStepsList != null && HistoryStepsList.Count > 0 && SelectedHistoryStep != null && SelectedHistoryStep != HistoryStepsList[0] &&
                 _historyStepsModel.CanExecuteUndoRedoHistory())
             {
                 return true;

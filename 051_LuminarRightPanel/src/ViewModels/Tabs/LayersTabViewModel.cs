@@ -98,12 +98,13 @@ namespace Luminar.RightPanel.ViewModels.Tabs
         }
 
         /// <summary>
-        /// Manipulation is blocked while only a preview is loaded. The command is not re-queried
-        /// here, so the new value takes effect on the next tool mode change.
+        /// Manipulation is blocked while only a preview is loaded. The command is re-queried
+        /// here, so the new value takes effect at once.
         /// </summary>
         private void OnImageLoadStateChanged()
         {
             _isManipulationEnabled = !_toolsModesModel.IsPreviewLoadState;
+            TransformToolsModeCommand.RaiseCanExecuteChanged();
         }
 
         /// <summary>

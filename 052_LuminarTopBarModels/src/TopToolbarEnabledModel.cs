@@ -320,9 +320,9 @@ public class TopToolbarEnabledModel
 
 	private void RaiseDevelopButtonEnabledChanged()
 	{
-		// Guards only against a null Current. NodeNavigator is dereferenced without a null check,
-		// unlike in GetIsCurrentNodeTrash, where a null navigator yields false.
-		bool isCurrentNodeTrash = (_mainContainer.Current != null && _mainContainer.Current.NodeManager.NodeNavigator.IsCurrentNodeTrash);
+		// Guards against a null Current. As in GetIsCurrentNodeTrash, a null navigator yields
+		// false.
+		bool isCurrentNodeTrash = (_mainContainer.Current != null && _mainContainer.Current.NodeManager.NodeNavigator?.IsCurrentNodeTrash == true);
 		bool isDevelopButtonEnabled = _topBarButtonsState.IsRightPanelModuleChangeEnabled && !isCurrentNodeTrash;
 		DevelopButtonEnabledChanged?.Invoke(isDevelopButtonEnabled);
 	}

@@ -381,9 +381,9 @@ namespace Luminar4.MainContent.Mediators
                                               NavigationToViewEnum.Editor, NavigationToViewEnum.DualView, 
                                           NavigationToViewEnum.Overlays);
             // Only true when the root folder exists and has at least one child; a null root or
-            // null children list yields false through the == true comparison. Current is
-            // dereferenced without a check, so this assumes a catalog is loaded.
-            return _mainContainer.Current.NodeManager.RootFolder?.Children?.HasItems() == true &&
+            // null children list yields false through the == true comparison, as does a null
+            // Current when no catalog is loaded.
+            return _mainContainer.Current?.NodeManager.RootFolder?.Children?.HasItems() == true &&
                    !_panelsVisibilityManager.IsSearchVisible && isValidCanCommandModule;
         }
 

@@ -61,10 +61,12 @@ namespace Luminar5.EducationCenter.ViewModels
         //Need for load develop with cvs file
         private void OnDevelopCreated()
         {
-            // Hooks and at once unhooks so the executor registers this step's action with the
-            // newly created develop.
+            // Hooks so the executor registers this step's action with the newly created develop,
+            // then unhooks again unless the step was already hooked.
+            var wasHooked = _isHook;
             HookElement();
-            UnHookElement();
+            if (!wasHooked)
+                UnHookElement();
         }
 
         private readonly IHintExecutor _hintExecutor;

@@ -59,10 +59,12 @@ namespace Luminar5.EducationCenter.ViewModels
         //Need for load develop with mask from file
         private void OnDevelopCreated()
         {
-            // Hooks and at once unhooks so a develop loaded with a mask registers this step's
-            // action.
+            // Hooks, and unhooks again unless already hooked, so a develop loaded with a mask
+            // registers this step's action.
+            var wasHooked = _isHook;
             HookElement();
-            UnHookElement();
+            if (!wasHooked)
+                UnHookElement();
         }
 
         private readonly IHintExecutor _hintExecutor;

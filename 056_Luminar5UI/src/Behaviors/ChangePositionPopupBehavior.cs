@@ -222,7 +222,7 @@ public class ChangePositionPopupBehavior : Behavior<Popup>
             Point iconCenter = _currentElement!.PointToScreen(new());
 
             // Centers the popup horizontally over the element.
-            double x = iconCenter.X - (AssociatedObject.Width - _currentElement.ActualWidth) / 2;
+            double x = iconCenter.X - (AssociatedObject.Width - _currentElement.ActualWidth) * monitorDpiScalingFactor / 2;
 
             // If the popup would extend past the main window's right edge, it is pulled back to
             // end 5 pixels inside.
@@ -281,6 +281,8 @@ public class ChangePositionPopupBehavior : Behavior<Popup>
         storyboard.Completed += (sender, args) =>
         {
             storyboard.Children.Remove(animation);
+            AssociatedObject.SetCurrentValue(Popup.HorizontalOffsetProperty, newPopupPosition.X);
+            AssociatedObject.BeginAnimation(Popup.HorizontalOffsetProperty, null);
             SetPopupPosition();
         };
 

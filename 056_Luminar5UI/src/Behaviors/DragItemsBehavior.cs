@@ -56,21 +56,35 @@ public class DragItemsBehavior : Microsoft.Xaml.Behaviors.Behavior<FrameworkElem
 
     private static void AllowDragPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        // Only the change to true wires the handlers; setting it back to false leaves them
-        // attached, and setting true twice subscribes the handlers twice.
+        // The change to true wires the handlers once; setting it back to false detaches them.
         if (!(bool)e.NewValue)
+        {
+            if (d is FrameworkElement oldElement)
+            {
+                oldElement.Loaded -= OnLoaded;
+                oldElement.PreviewMouseDown -= OnMouseDown;
+                oldElement.Drop -= OnDrop;
+                SetDragItemsBehavior(oldElement, null);
+            }
             return;
+        }
 
         if (d is FrameworkElement element)
         {
+            element.Loaded -= OnLoaded;
+            element.PreviewMouseDown -= OnMouseDown;
+            element.Drop -= OnDrop;
+
             var dragItemsBehavior = new DragItemsBehavior();
             SetDragItemsBehavior(element, dragItemsBehavior);
 
             // The command can't be resolved yet because the element may not be in the visual tree;
-            // it is looked up on Loaded instead.
+            // it is looked up on Loaded instead, or now if the element has already loaded.
             element.Loaded += OnLoaded;
             element.PreviewMouseDown += OnMouseDown;
             element.Drop += OnDrop;
+            if (element.IsLoaded)
+                OnLoaded(element, new RoutedEventArgs());
         }
     }
 

@@ -33,12 +33,28 @@ public class ElementPositionBehavior : Behavior<FrameworkElement>
 
     public static readonly DependencyProperty AnchorElementProperty =
         DependencyProperty.Register("AnchorElement", typeof(FrameworkElement), typeof(ElementPositionBehavior),
-            new PropertyMetadata(default(PropertyChangedCallback)));
+            new PropertyMetadata(default(FrameworkElement), OnAnchorChange));
 
     public FrameworkElement AnchorElement
     {
         get => (FrameworkElement)GetValue(AnchorElementProperty);
         set => SetValue(AnchorElementProperty, value);
+    }
+
+    private static void OnAnchorChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        if (d is ElementPositionBehavior { AssociatedObject: not null } behavior)
+        {
+            if (e.OldValue is FrameworkElement oldAnchor)
+            {
+                oldAnchor.SizeChanged -= behavior.OnSizeChanged;
+            }
+            if (e.NewValue is FrameworkElement newAnchor)
+            {
+                newAnchor.SizeChanged += behavior.OnSizeChanged;
+            }
+            behavior.CalculatePosition();
+        }
     }
 
     private static void OnOffsetChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -55,8 +71,8 @@ public class ElementPositionBehavior : Behavior<FrameworkElement>
     {
         base.OnAttached();
         AssociatedObject.SizeChanged += OnSizeChanged;
-        // The anchor is read once here, so only the anchor present at attach time has its size
-        // changes followed.
+        // The anchor present at attach time is followed here; later anchors are followed by
+        // OnAnchorChange.
         if (AnchorElement != null)
         {
             AnchorElement.SizeChanged += OnSizeChanged;

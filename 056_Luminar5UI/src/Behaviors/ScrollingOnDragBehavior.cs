@@ -45,7 +45,10 @@ namespace Luminar5.UI.Behaviors
 		{
 			AssociatedObject.PreviewDragOver -= ListDragOver;
 			AssociatedObject.PreviewDragLeave -= ListDragLeave;
+			AssociatedObject.Loaded -= OnAssociatedObjectLoaded;
+			AssociatedObject.Unloaded -= OnAssociatedObjectUnloaded;
 			DragDropHelper.DragCompleted -= OnDragCompleted;
+			DragDropHelper.Drag -= OnDrag;
 			base.OnDetaching();
 		}
 

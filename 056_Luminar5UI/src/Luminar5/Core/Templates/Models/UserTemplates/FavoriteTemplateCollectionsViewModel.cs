@@ -41,7 +41,7 @@ namespace Luminar5.Core.Templates.Models.UserTemplates
             // Matches by Guid, so a new model instance for the same collection is still found.
             var item = Children.FirstOrDefault(x => x.TemplateCollectionModel.Guid == template.Guid);
 
-            if (item is not null && !template.IsFavorite)
+            if (item is not null && template.IsFavorite)
             {
                 // Carries over the old favourite order and writes the new view model into the same
                 // slot, so the item keeps its position in the list.
@@ -55,8 +55,8 @@ namespace Luminar5.Core.Templates.Models.UserTemplates
 
         private void OnTemplateCollectionDeleted(INewTemplateCollectionModel model)
         {
-            // Matches by reference, so only the exact model instance held by the child is removed.
-            var item = Children.FirstOrDefault(x => (object)x.TemplateCollectionModel == model);
+            // Matches by Guid, so a new model instance for the same collection is still removed.
+            var item = Children.FirstOrDefault(x => x.TemplateCollectionModel.Guid == model.Guid);
             if (item is not null)
             {
                 Children.Remove(item);

@@ -463,9 +463,8 @@ namespace Luminar5.UI.Models.Modes.CloneStamp
             var currentEdit = currentLayer?.GetCurrentEdit();
             var currentModule = _navigationManager.GetCurrentModule();
             // Resumes clone mode only if the step kept the same layer and edit and the user is
-            // still in CloneStamp. currentEdit is dereferenced without a check once the layer
-            // matches.
-            if (currentLayer != null && currentLayer.Id == _lastLayerId &&
+            // still in CloneStamp. A layer with no current edit is not resumed.
+            if (currentLayer != null && currentLayer.Id == _lastLayerId && currentEdit != null &&
                 currentEdit.Id == _lastEditId && currentModule == NavigationToViewEnum.CloneStamp)
             {
                 _composer.CurrentImageComposer.BeginCloneAndStampModeOnLayer(currentLayer.Id);

@@ -69,9 +69,9 @@ public class EraseControlsModel
         var size = _helper.IncreaseBrushSize(BrushSize, _sizeDelta);
 
         SetSize(size);
-        // The null-forgiving call throws if no listener is attached, unlike the checked call in
+        // The checked call does nothing if no listener is attached, like the call in
         // SetSize.
-        BrushSizeChanged!(size);
+        BrushSizeChanged?.Invoke(size);
     }
 
     public void DescreaseBrushSize()
@@ -79,7 +79,7 @@ public class EraseControlsModel
         var size = _helper.DecreaseBrushSize(BrushSize, _sizeDelta);
 
         SetSize(size);
-        BrushSizeChanged!(size);
+        BrushSizeChanged?.Invoke(size);
     }
 
     /// <summary>
@@ -107,7 +107,7 @@ public class EraseControlsModel
         var size = _helper.ChangeBrushSize(BrushSize, delta);
         SetSize(size);
 
-        BrushSizeChanged!(size);
+        BrushSizeChanged?.Invoke(size);
     }
 
     private void SetBrushMode(BrushModesEnum brushMode) =>

@@ -123,6 +123,7 @@ public class L5EraseModel : BaseStrokesModel
 
         if (layer == null)
         {
+            _currentLayer = null;
             return;
         }
 

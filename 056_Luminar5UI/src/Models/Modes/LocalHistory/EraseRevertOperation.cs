@@ -27,7 +27,7 @@ namespace Luminar5.UI.Models.Modes.LocalHistory
         {
             // Rendering stays off during the reset and replay, and is resumed only after the tiled
             // data is loaded.
-            manager.DisableRenderAsync().DontAwait();
+            await manager.DisableRenderAsync().FreeContext();
 
             await manager.ResetBrushAsync().FreeContext();
 

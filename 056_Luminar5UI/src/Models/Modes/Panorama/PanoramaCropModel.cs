@@ -180,9 +180,8 @@ namespace Luminar5.UI.Models.Modes.Panorama
         private void OnModified()
         {
             IsModified = IsCropRecentlyChanged();
-            // The notification always passes true, even when IsModified has been recomputed as
-            // false.
-            ModifiedChanged?.Invoke(true);
+            // The notification passes the recomputed IsModified value.
+            ModifiedChanged?.Invoke(IsModified);
         }
 
         private void OnCropApplied()
@@ -332,6 +331,7 @@ namespace Luminar5.UI.Models.Modes.Panorama
             IsModified = false;
             _eventAggregator.GetEvent<SplitCompareEnabled>().Publish(true);
             _eventAggregator.GetEvent<ZoomEnabled>().Publish(true);
+            _eventAggregator.GetEvent<QuickCompareEnabled>().Publish(true);
 
             if (_flipRotateSubscription != null)
             {

@@ -93,7 +93,7 @@ namespace Luminar5.UI.Models.Search
 
         public void PauseIndexation()
         {
-            // Pause and resume are ignored while no indexing run is active, which keeps the waiter
+            // Pause is ignored while no indexing run is active, which keeps the waiter
             // count from building up between runs.
             if (IsIndexing)
             {
@@ -108,7 +108,7 @@ namespace Luminar5.UI.Models.Search
 
         public void StartIndexation()
         {
-            if (IsIndexing)
+            if (IsIndexing || !_waiterList.IsEmpty)
             {
                 _waiterList.TryDequeue(out var result);
 
@@ -464,6 +464,12 @@ namespace Luminar5.UI.Models.Search
         public virtual void StopAndTerminate()
         {
             _stopThreadTokenSource?.Cancel();
+
+            if (IsIndexing)
+            {
+                _newImagesCount = 0;
+                RaiseIndexationFinish();
+            }
         }
 
         private void SetIndexedImagesAttributes(IEnumerable<IDAMImageModel> images, int indexed, CancellationToken token)

@@ -31,6 +31,7 @@ namespace Luminar5.UI
             _clip = await MediaClip.CreateFromFileAsync(file);
             _composition = new MediaComposition();
             _composition.Clips.Add(_clip);
+            _cache.Clear();
         }
 
         public TimeSpan GetVideoDuration()
@@ -51,7 +52,7 @@ namespace Luminar5.UI
             if (prop is not null && prop.FrameRate?.Denominator != 0)
             {
                 // For example, 30/1 gives 30, so 2.5 s maps to frame 75.
-                var framerate = prop.FrameRate.Numerator / prop.FrameRate.Denominator;
+                var framerate = (double)prop.FrameRate.Numerator / prop.FrameRate.Denominator;
                 return (int)Math.Round(time.TotalMilliseconds / 1000 * framerate);
             }
             

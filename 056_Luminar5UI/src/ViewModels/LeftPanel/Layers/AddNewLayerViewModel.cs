@@ -106,28 +106,29 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
         {
             // Changes are ignored while the panel is not shown, because OnNavigateTo will reload
             // everything.
-            if (Categories == null)
+            var categories = Categories;
+            if (categories == null)
             {
                 return;
             }
 
             // Categories are matched by overlay type. The first match is replaced in place so that
             // it keeps its position.
-            var categoryViewModel = Categories.FirstOrDefault(x => x.CategoryModel.OverlayType == type);
+            var categoryViewModel = categories.FirstOrDefault(x => x.CategoryModel.OverlayType == type);
             if (categoryViewModel != null)
             {
                 // The index is taken now, before dispatch. If the list changes in the meantime,
                 // the replacement goes in at the old position.
-                var index = Categories.IndexOf(categoryViewModel);
+                var index = categories.IndexOf(categoryViewModel);
                 BaseOverlayCategoryViewModel category = CreateOverlayCategory(categoryModel);
-                _dispatcher.BeginInvoke(() => { Categories[index] = category; });
+                _dispatcher.BeginInvoke(() => { if (Categories == categories) categories[index] = category; });
             }
             else
             {
                 BaseOverlayCategoryViewModel category = CreateOverlayCategory(categoryModel);
                 // A new category is appended at the end rather than in sorted position. The list
                 // is only sorted again on the next OnNavigateTo.
-                _dispatcher.BeginInvoke(() => { Categories.Add(category); });
+                _dispatcher.BeginInvoke(() => { if (Categories == categories) categories.Add(category); });
             }
         }
 

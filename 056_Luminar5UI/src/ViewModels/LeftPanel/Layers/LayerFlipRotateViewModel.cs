@@ -63,8 +63,8 @@ public class LayerFlipRotateViewModel : BaseFilterItem
     /// </summary>
     public void FlipHorizontalCommandExecute()
     {
-        // CurrentImageComposer is dereferenced without a null check, unlike CurrentLayer.
-        var layer = _composerStorage?.CurrentImageComposer.CurrentLayer;
+        // Both CurrentImageComposer and CurrentLayer may be null.
+        var layer = _composerStorage?.CurrentImageComposer?.CurrentLayer;
         if (layer != null)
         {
             // A flip reverses itself, so the same function is recorded for both do and undo;
@@ -84,7 +84,7 @@ public class LayerFlipRotateViewModel : BaseFilterItem
     /// </summary>
     public void FlipVerticalCommandExecute()
     {
-        var layer = _composerStorage?.CurrentImageComposer.CurrentLayer;
+        var layer = _composerStorage?.CurrentImageComposer?.CurrentLayer;
         if (layer != null)
         {
             var doFunc = () =>

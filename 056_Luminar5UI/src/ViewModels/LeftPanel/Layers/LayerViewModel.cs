@@ -64,8 +64,7 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
       {
          get
          {
-            // Built once and cached. The Remove entry depends on which layer was current at the
-            // moment the menu was first opened.
+            // Built once and cached. The Remove entry depends on this row's own layer.
             return this._contextMenuItems ?? (this._contextMenuItems = this._layerModel != null
                   ? this.GetContextMenuItems()
                   : new ObservableCollection<ICommonMenuItem>());
@@ -256,9 +255,9 @@ namespace Luminar5.UI.ViewModels.LeftPanel.Layers
             this._availabilityMenuItem,
          };
 
-         // Checks the composer's current layer, not this row's own layer. If there is no composer
-         // or no current layer, Remove is offered.
-         if (!this._composerStorage.CurrentImageComposer?.CurrentLayer?.IsBaseLayer ?? true)
+         // Checks this row's own layer, so the cached menu does not depend on which layer is
+         // current. Remove is offered for every layer except the base layer.
+         if (!this._layerModel.IsBaseLayer)
          {
             contextMenuItems.Add(new SelectableMenuItem(TranslatorExtension.Translate("Remove Layer"), this._removeLayerCommand));
          }

@@ -104,14 +104,18 @@ applicationInfo);
             // Subscribed on every navigate-to and removed on navigate-from, so a new load resets
             // the tab only while this panel is shown.
             _documentStateReporter.NewLoadStarted += OnNewLoadStarted;
+            if (!_eventAggregator.GetEvent<LayerAdded>().Contains(_newLayerSubscription))
+            {
+                _newLayerSubscription = _eventAggregator.GetEvent<LayerAdded>().Subscribe(OnLayerAdded);
+            }
             base.OnNavigateTo();
             SetDefaultTab();
         }
 
         public override void OnNavigateFrom()
         {
-            // The LayerAdded subscription is made once in the constructor but removed here, so
-            // after the first navigate-from, adding a layer no longer resets the tab.
+            // The LayerAdded subscription is removed here and restored on navigate-to, so adding
+            // a layer resets the tab only while this panel is shown.
             _eventAggregator.GetEvent<LayerAdded>().Unsubscribe(_newLayerSubscription);
             _documentStateReporter.NewLoadStarted -= OnNewLoadStarted;
             base.OnNavigateFrom();
@@ -174,6 +178,7 @@ applicationInfo);
             if (CurrentTab != null && CurrentTab != tab)
             {
                 BackStack.Push(CurrentTab);
+                _previousTab = CurrentTab;
                 CurrentTab.OnNavigateFrom();
             }
 
@@ -188,7 +193,7 @@ applicationInfo);
         {
             // Back requests from the navigator go through Navigate, which pushes the current tab,
             // unlike BackCommandExecute, which pops.
-            _layersTabNavigator.Navigate(_previousTab);
+            _layersTabNavigator.Navigate(_previousTab ?? _layersTabViewModel);
         }
 
         private bool IsDefaultTab(BaseLayersTabContent tab) => tab == _layersTabViewModel;

@@ -172,14 +172,18 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments.CloneStamp
         }
         
         /// <summary>
-        /// Null, or a repeat of an active compare, always ends compare mode. That early exit does
-        /// not call EnableCurrentEdit. Otherwise true hides the current edit and false shows it
-        /// again.
+        /// Null, or a repeat of an active compare, always ends compare mode. That early exit shows
+        /// the current edit again if compare was active. Otherwise true hides the current edit and
+        /// false shows it again.
         /// </summary>
         protected override void QuickCompareCommandExecute(bool? isQuickCompare)
         {
             if (isQuickCompare == null || (IsQuickCompare && IsQuickCompare == isQuickCompare))
             {
+                if (IsQuickCompare)
+                {
+                    _editsManager.EnableCurrentEdit();
+                }
                 IsQuickCompare = false;
                 return;
             }

@@ -396,9 +396,14 @@ namespace Luminar5.UI.ViewModels.RightPanel.Instruments.Erase
         protected override void QuickCompareCommandExecute(bool? isQuickCompare)
         {
             // A null value, or a repeated true while already comparing, turns the compare off
-            // without touching the edit's enabled state.
+            // and enables the edit again if comparing had disabled it.
             if (isQuickCompare is null || (IsQuickCompare && IsQuickCompare == isQuickCompare))
             {
+                if (IsQuickCompare)
+                {
+                    _editsManager.EnableCurrentEdit();
+                }
+
                 IsQuickCompare = false;
 
                 return;

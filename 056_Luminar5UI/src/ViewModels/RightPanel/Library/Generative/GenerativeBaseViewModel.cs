@@ -307,11 +307,18 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
                 // The result is applied as a square of the request size, cast down to int. For
                 // example, 1023.7 becomes 1023 by 1023.
                 var targetSize = new IntSize((int)request.Size, (int)request.Size);
+                var processorGuid = _processorStorage.CurrentProcessor?.ProcessorGuid;
                 var isFinished = (await DownloadAsync(response, tempFileName)).isFinished;
 
                 if (!isFinished)
                 {
                     CleanupTempFile();
+                    return;
+                }
+
+                if (processorGuid != _processorStorage.CurrentProcessor?.ProcessorGuid)
+                {
+                    FileSystemHelper.DeleteFileIfExists(tempFileName);
                     return;
                 }
 

@@ -215,8 +215,9 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
             // the new one begins.
             _processorLoadingCancellationToken?.Cancel();
             _processorLoadingCancellationToken = new CancellationTokenSource();
+            var loadingToken = _processorLoadingCancellationToken.Token;
 
-            Task.Run(() => _processorStorage.CreateGenExpandProcessor(image, _eventAggregator, _processorLoadingCancellationToken.Token));
+            Task.Run(() => _processorStorage.CreateGenExpandProcessor(image, _eventAggregator, loadingToken));
         }
 
         protected override void OnGeneratedResponseApplied(GenerativeData data)

@@ -322,8 +322,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
         }
 
         /// <summary>
-        /// The branch uses the Space state at release time, so releasing Space before the mouse
-        /// button sends the release to the brush rather than to the move.
+        /// The release goes to the move when Space is held or a move is in progress, otherwise to
+        /// the brush.
         /// </summary>
         private void MouseLeftButtonUpCommandExecute(MouseButtonEventArgs args)
         {
@@ -334,7 +334,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
 
             _isMousePressed = false;
             UpdateCursor();
-            if (IsSpacePressed)
+            if (IsSpacePressed || _moveViewModel.IsImageMoving)
             {
                 _moveViewModel.StopMove(ImageStateInfo.ZoomMode, args);
             }

@@ -198,9 +198,9 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
                 return;
             }
 
-            // The reference item can be null when the selected name is not found in
-            // ImagesNameList; the path calls below then throw.
-            var referenceItem = GetReferenceItem();
+            // When the selected name is not found in ImagesNameList, the first item is used as
+            // the reference.
+            var referenceItem = GetReferenceItem() ?? Items[0];
             // The merge runs off the UI thread; on success OperationInProgress stays true, and
             // only the failure branch clears it and re-enables the commands.
             var isSuccess = await Task.Run(() =>

@@ -489,6 +489,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
         private void OnPhotoRestorationAvailabilityChanged()
         {
             RaisePropertyChanged(nameof(IsPhotoRestorationAvailable));
+            RaisePropertyChanged(nameof(IsEnhancementToolsAvailable));
             PhotoRestorationToolViewModel.UpdateIsDiscovered();
             _commonSettings.AddCollapsedExtension(PhotoRestorationToolViewModel.ExtensionName);
             PhotoRestorationToolViewModel.SetIsCollapsed(_collapsedExtensions);
@@ -520,12 +521,13 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
         }
 
         /// <summary>
-        /// Upscale does not call UpdateNonGenerativeProperties, so IsEnhancementToolsAvailable is
-        /// not re-announced on this path.
+        /// Upscale also calls UpdateNonGenerativeProperties, so IsEnhancementToolsAvailable is
+        /// re-announced on this path.
         /// </summary>
         private void ActivateUpscale()
         {
             RaisePropertyChanged(nameof(IsUpscaleInstalled));
+            UpdateNonGenerativeProperties();
 
             UpscaleToolViewModel.UpdateIsDiscovered();
             _commonSettings.AddCollapsedExtension(UpscaleToolViewModel.ExtensionName);

@@ -242,9 +242,9 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama
         private void RemoveAllItems()
         {
             IsApplying = false;
-            // OperationInProgress stays true after a successful stitch. Adding and removing are
-            // blocked until something else clears it.
-            OperationInProgress = true;
+            // OperationInProgress is cleared after a successful stitch. Adding and removing are
+            // allowed again.
+            OperationInProgress = false;
             ApplyExtension.RaiseCanExecuteChanged();
             RemoveAllImagesCommand.RaiseCanExecuteChanged();
             SetIsDiscovered();

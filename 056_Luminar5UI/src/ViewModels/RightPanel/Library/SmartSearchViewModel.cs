@@ -99,8 +99,10 @@ public class SmartSearchViewModel : ObservableItem
     /// </summary>
     private void InitSmartSearch()
     {
+        var smartSearch = _mainContainer.Current?.SmartSearchManager;
+        if (ReferenceEquals(smartSearch, _smartSearch)) return;
         _smartSearch?.Dispose();
-        _smartSearch = _mainContainer.Current?.SmartSearchManager;
+        _smartSearch = smartSearch;
         if (_smartSearch != null)
         {
             _smartSearch.IndexationProgress += UpdateTotalIndexationUI;
@@ -173,7 +175,7 @@ public class SmartSearchViewModel : ObservableItem
     {
         lock (_locker)
         {
-            return _mainContainer.Current.NodeManager?.GetSmartFilterModel(smartFiltersEnum)?.GetAllVisibleNodeImages()
+            return _mainContainer.Current?.NodeManager?.GetSmartFilterModel(smartFiltersEnum)?.GetAllVisibleNodeImages()
                 ?.ToList();
         }
     }

@@ -199,8 +199,9 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
         public override void Unload()
         {
             base.Unload();
+            bool wasRefinementsExpanded = IsRefinementsExpanded;
             CleanPreviousResults();
-            if (PaintSettingsViewModel?.SelectedOption != null)
+            if (wasRefinementsExpanded && PaintSettingsViewModel?.SelectedOption != null)
             {
                 PaintSettingsViewModel.SelectedOption.Softness = _previousSoftness;
             }

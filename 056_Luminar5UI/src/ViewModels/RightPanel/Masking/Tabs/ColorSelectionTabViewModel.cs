@@ -84,6 +84,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
             // Cleared before subscribing and initialising, so no range is sent until a new pixel
             // is picked.
             IsColorSelected = false;
+            _brushHistoryManager.ImageHistoryStepChanged -= OnImageHistoryStepChanged;
             _brushHistoryManager.ImageHistoryStepChanged += OnImageHistoryStepChanged;
             base.OnNavigateTo();
             InitColorSelection();
@@ -102,6 +103,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
         public override void OnNavigateFrom()
         {
             UnsubscribeFromEvents();
+            _brushHistoryManager.ImageHistoryStepChanged -= OnImageHistoryStepChanged;
             base.OnNavigateFrom();
         }
 
@@ -122,9 +124,13 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
             if (_composerStorage.CurrentImageComposer != null)
             {
                 _composerStorage.CurrentImageComposer.InitColorSelection();
+                _composerStorage.CurrentImageComposer.ColorSelctionMaskInitialized -= OnColorSelectionMaskInitialized;
                 _composerStorage.CurrentImageComposer.ColorSelctionMaskInitialized += OnColorSelectionMaskInitialized;
+                Model.ColorSelectionChanged -= OnColorSelectionChanged;
                 Model.ColorSelectionChanged += OnColorSelectionChanged;
+                Model.ColorSelectionRangeChanged -= OnColorRangeSelectionChanged;
                 Model.ColorSelectionRangeChanged += OnColorRangeSelectionChanged;
+                Model.ResetEnabledChanged -= OnResetEnabledChanged;
                 Model.ResetEnabledChanged += OnResetEnabledChanged;
                 _isInProgress = true;
                 RaisePropertyChanged(nameof(IsInProgress));
@@ -133,8 +139,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
 
         /// <summary>
         /// After an undo or redo step, the model is re-prepared and selection is initialised again.
-        /// This re-subscribes the model events, so the unsubscribe in OnNavigateFrom must cover
-        /// them.
+        /// InitColorSelection removes each handler before adding it, so the model events stay
+        /// attached once.
         /// </summary>
         private void OnImageHistoryStepChanged() 
         {

@@ -152,11 +152,10 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
                 _composerStorage.CurrentImageComposer.LuminosityMaskInitialized += OnLuminosityMaskInitialized;
                 _composerStorage.CurrentImageComposer.InitLuminosityMasking();
 
-                // This writes the backing fields directly and raises no change notifications, so
-                // bound sliders keep their old positions until OnMaskChanged or Reset sets the
-                // properties.
-                _lowerFalloff = _luminanceRangeStart = Minimum;
-                _upperFalloff = _luminanceRangeEnd = Maximum;
+                // This sets the properties with change notifications, so bound sliders show the
+                // reset positions until OnMaskChanged or Reset sets the properties.
+                LowerFalloff = LuminanceRangeStart = Minimum;
+                UpperFalloff = LuminanceRangeEnd = Maximum;
                 
                 RaisePropertyChanged(nameof(IsInProgress));
             }

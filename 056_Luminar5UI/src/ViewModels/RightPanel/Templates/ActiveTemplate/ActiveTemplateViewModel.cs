@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Common.Infrastructure.ApplicationEnvironment;
@@ -66,6 +67,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.ActiveTemplate
         private bool _isFavoriteEnabled;
         private DelegateCommandBase _saveCommand;
         private DelegateCommandBase _editCommand;
+        private int _updateVersion;
 
         public ICommand FavoriteCommand => _favoriteCommand ?? (_favoriteCommand = new DelegateCommand<object>(OnSetFavorite));
 
@@ -291,18 +293,23 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.ActiveTemplate
             // Model is captured once so all reads in this refresh come from the same template,
             // even if the selection changes mid-way.
             var template = Model;
+            int version = Interlocked.Increment(ref _updateVersion);
             if (template != null)
             {
                 string name = await ActiveTemplateModel.GetHeaderNameAsync().FreeContext();
+                if (IsStale(version)) return;
                 Name = name;
 
                 int amount = await template.GetCurrentLayerAmountAsync().FreeContext();
+                if (IsStale(version)) return;
                 Amount = amount;
 
                 IImageControl image = await ActiveTemplateModel.GetImageAsync().FreeContext();
+                if (IsStale(version)) return;
                 Image = image;
 
                 bool isChanged = await template.GetIsChangedAsync().FreeContext();
+                if (IsStale(version)) return;
 
                 IsFavorite = template.IsFavorite;
                 // A template with unsaved changes cannot be favourited until the changes are saved
@@ -310,6 +317,11 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.ActiveTemplate
                 IsFavoriteEnabled = !isChanged;
 
                 IReadOnlyCollection<ICommonMenuItem> menuItems = await CreateMenuItemsAsync(template).FreeContext();
+                if (IsStale(version))
+                {
+                    menuItems.ForEachNullSafe(x => x.Dispose());
+                    return;
+                }
                 ContextMenuItems = menuItems;
             }
             else
@@ -361,12 +373,14 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.ActiveTemplate
 
         /// <summary>
         /// Fire-and-forget. Failures in the refresh are logged, not thrown to the caller, and
-        /// overlapping calls can finish in any order.
+        /// overlapping calls can finish in any order; only the latest one applies its results.
         /// </summary>
         protected void UpdateUI()
         {
             _dispatcher.InvokeAsync(() => UpdateUIAsync().DontAwait(ErrorHandlersFactory.GetLogErrorHandler()));
         }
+
+        private bool IsStale(int version) => version != Volatile.Read(ref _updateVersion);
 
         /// <summary>
         /// The parameter comes from the view; anything other than a boolean is ignored.

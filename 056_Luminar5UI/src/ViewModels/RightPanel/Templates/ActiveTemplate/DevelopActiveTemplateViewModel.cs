@@ -55,7 +55,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.ActiveTemplate
             bool isButtonEnabled = IsEnabled;
             if (isButtonEnabled)
             {
-                isButtonEnabled = await Model.GetIsChangedAsync().FreeContext();
+                isButtonEnabled = await Model.GetIsChangedAsync().KeepContext();
             }
 
             IsButtonEnabled = isButtonEnabled;

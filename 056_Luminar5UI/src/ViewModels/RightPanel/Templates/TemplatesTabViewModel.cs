@@ -244,8 +244,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
         {
             foreach (var template in collection)
             {
-                // Throws if this fires before OnNavigateTo has set MarketplaceArrivals.
-                if (MarketplaceArrivals.Any(x => x.Name == template.Name))
+                // Skipped if this fires before OnNavigateTo has set MarketplaceArrivals.
+                if (MarketplaceArrivals?.Any(x => x.Name == template.Name) == true)
                 {
                     await UpdateMarketplaceArrivals();
                     break;

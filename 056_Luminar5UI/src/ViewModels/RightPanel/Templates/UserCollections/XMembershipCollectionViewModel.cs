@@ -80,8 +80,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
             _onlineUrls = onlineUrls;
             _dialogCreator = dialogCreator;
 
-            // Collections are loaded at construction; OnNavigateTo adds them again only while
-            // Children is empty.
+            // Collections are loaded at construction; OnNavigateTo adds only those not already in
+            // Children.
             IEnumerable<XMembershipTemplateCollectionViewModel> collections =
                   GetTemplateCollections().Select(CreateChild);
 
@@ -95,13 +95,15 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
             _templateNotifier.XMembershipCategoryLoaded += OnXMembershipCategoryLoaded;
             _templateNotifier.TemplateCollectionDeleted += OnTemplateCollectionDeleted;
 
-            IEnumerable<XMembershipTemplateCollectionViewModel> collections = GetTemplateCollections().Select(CreateChild);
+            IEnumerable<XMembershipTemplateCollectionViewModel> collections = GetTemplateCollections()
+                .Where(m => Children.All(x => x.TemplateCollectionModel != m)).Select(CreateChild).ToList();
 
-            // Guards against a second copy of every collection when navigating back to a tab that
-            // is already filled.
-            if (!Children.Any())
+            // Only collections not already shown are added, so navigating back to a tab that is
+            // already filled adds no second copy.
+            if (collections.Any())
             {
                 Children.AddRange(collections);
+                SortChildren();
             }
 
             base.OnNavigateTo();

@@ -287,7 +287,7 @@ public class UpscaleViewModel : BaseExtensionsViewModel<IExtensionItem>
                 items.Remove(item);
                 items.Add(CreateItemViewModel(imageModel));
                 imageGuids.Add(imageModel.DBImage.Guid);
-                OperationInProgress = true;
+                OperationInProgress = false;
                 ApplyExtension.RaiseCanExecuteChanged();
                 Analytics.Send(AnalyticsEventsEnum.UpscaleImageAdded, imageGuids);
                 Items = items;

@@ -212,11 +212,11 @@ namespace Luminar5.UI.ViewModels.TopToolBar
 
 			SubscribeContainerEvents();
 
-			// These values stand until the first storage or progress update replaces them; with
-			// the limit still 0 any positive usage shows the warning.
-			UsedGb = 99.5;
-			ProgressTotal = 8;
-			ProgressCurrent = 2;
+			// These values stand until the first storage or progress update replaces them; no
+			// usage shows no warning while the limit is still 0.
+			UsedGb = 0;
+			ProgressTotal = 0;
+			ProgressCurrent = 0;
 			IsInternetConnectionAvailable = connectionMonitor.IsConnected;
 		}
 

@@ -176,6 +176,12 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
             if (e.NewValue is ObservableCollection<IFocusStackingItem> newSource)
             {
+                if (e.OldValue != null)
+                {
+                    _operationQueue.Clear();
+                    Reset();
+                }
+
                 InitialAddItemsAsync(newSource);
                 newSource.CollectionChanged += OnSourceCollectionChanged;
             }
@@ -266,7 +272,10 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
         private async Task InitialAddItemsAsync(ObservableCollection<IFocusStackingItem> items)
         {
-            if (Status != Status.Default)
+            while (Status != Status.Default)
+                await Task.Delay(DefaultDuration.TimeSpan);
+
+            if (items != ItemsSource)
                 return;
 
             Status = Status.Queuing;

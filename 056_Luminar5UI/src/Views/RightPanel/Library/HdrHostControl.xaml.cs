@@ -268,6 +268,7 @@ namespace Luminar5.UI.Views.RightPanel.Library
                 var operation = _operationQueue.Dequeue();
 
                 int actionIndex;
+                Lazy<HdrItemControl> removedLazyItemControl = null;
 
                 if (operation.Key == NotifyCollectionChangedAction.Add)
                 {
@@ -275,6 +276,11 @@ namespace Luminar5.UI.Views.RightPanel.Library
                 }
                 else
                 {
+                    if (operation.Value.Index >= 0 && operation.Value.Index < _itemControls.Count)
+                    {
+                        removedLazyItemControl = _itemControls[operation.Value.Index];
+                    }
+
                     actionIndex = RemoveItem(operation.Value.Index);
                     
                     Analytics.Send(AnalyticsEventsEnum.SkyEdit_Hdr_Item_Remove, operation.Value.Item.ImageModel.Guid);
@@ -295,9 +301,9 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
                 // For a removal the canvas child is taken out only after the wait above, so a
                 // visible item can play its exit before it disappears.
-                if (operation.Key == NotifyCollectionChangedAction.Remove)
+                if (operation.Key == NotifyCollectionChangedAction.Remove && removedLazyItemControl != null && removedLazyItemControl.IsValueCreated)
                 {
-                    ChildrenHost.Children.RemoveAt(actionIndex);
+                    ChildrenHost.Children.Remove(removedLazyItemControl.Value);
                 }
             }
 
@@ -541,17 +547,25 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
             DisableArrows();
 
-            foreach (var lazyItemControl in _itemControls.Where(i => i.IsValueCreated).Select(i => i.Value))
+            var exitingControls = _itemControls.Where(i => i.IsValueCreated).Select(i => i.Value).ToList();
+
+            foreach (var lazyItemControl in exitingControls)
             {
                 lazyItemControl.Removing -= ItemControl_Removing;
 
                 lazyItemControl.GoToExit();
             }
 
-            // Waits for the exit animations before the canvas is cleared.
+            // Item state is dropped right away, so a source assigned during the exit delay starts
+            // from an empty strip.
+            _itemControls.Clear();
+            _scrollOffset = 0;
+            _firstItemControl = null;
+
+            // Waits for the exit animations before the exiting controls leave the canvas.
             await Task.Delay(DefaultDuration.TimeSpan);
 
-            Reset();
+            exitingControls.ForEach(c => ChildrenHost.Children.Remove(c));
 
             Status = Status.Default;
         }
@@ -597,6 +611,11 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
             Status = Status.Default;
 
+            if (_operationQueue.Count != 0)
+            {
+                DequeueOperationsAsync().DontAwait();
+            }
+
             Analytics.Send(AnalyticsEventsEnum.SkyEdit_Hdr_ArrowLeft, null);
         }
 
@@ -630,6 +649,11 @@ namespace Luminar5.UI.Views.RightPanel.Library
             await Task.Delay(DefaultDuration.TimeSpan);
             
             Status = Status.Default;
+
+            if (_operationQueue.Count != 0)
+            {
+                DequeueOperationsAsync().DontAwait();
+            }
 
             Analytics.Send(AnalyticsEventsEnum.SkyEdit_Hdr_ArrowRight, null);
         }

@@ -22,6 +22,7 @@ public partial class HdrItemControl
 
     private DoubleAnimation _shiftPumpyAnimation;
     private DoubleAnimation _shiftAnimation;
+    private double _targetX;
 
     public HdrItemControl(IBracketExtensionItem model)
     {
@@ -31,6 +32,7 @@ public partial class HdrItemControl
         IsLeftHidden = true;
         IsRightHidden = true;
         InitializeComponent();
+        _targetX = Translate.X;
         InitAnimations();
     }
 
@@ -53,12 +55,13 @@ public partial class HdrItemControl
         // the animated value would keep overriding it.
         Translate.BeginAnimation(TranslateTransform.XProperty, null);
         Translate.X = offset;
+        _targetX = offset;
         TryExit(offset);
     }
 
     internal void ShiftLeftPumpy()
     {
-        var to = Translate.X - HdrHostControl.ItemWidth;
+        var to = _targetX -= HdrHostControl.ItemWidth;
         _shiftPumpyAnimation.To = to;
         _shiftPumpyAnimation.Duration = HdrHostControl.DefaultDuration.TimeSpan;
         Translate.BeginAnimation(TranslateTransform.XProperty, _shiftPumpyAnimation);
@@ -69,7 +72,7 @@ public partial class HdrItemControl
 
     internal void ShiftLeft()
     {
-        var to = Translate.X - HdrHostControl.ItemWidth;
+        var to = _targetX -= HdrHostControl.ItemWidth;
         _shiftAnimation.To = to;
         _shiftAnimation.Duration = HdrHostControl.DefaultDuration.TimeSpan;
         Translate.BeginAnimation(TranslateTransform.XProperty, _shiftAnimation);
@@ -78,7 +81,7 @@ public partial class HdrItemControl
 
     internal void ShiftRightPumpy()
     {
-        var to = Translate.X + HdrHostControl.ItemWidth;
+        var to = _targetX += HdrHostControl.ItemWidth;
         _shiftPumpyAnimation.To = to;
         _shiftPumpyAnimation.Duration = HdrHostControl.DefaultDuration.TimeSpan;
         Translate.BeginAnimation(TranslateTransform.XProperty, _shiftPumpyAnimation);
@@ -87,7 +90,7 @@ public partial class HdrItemControl
 
     internal void ShiftRight()
     {
-        var to = Translate.X + HdrHostControl.ItemWidth;
+        var to = _targetX += HdrHostControl.ItemWidth;
         _shiftAnimation.To = to;
         _shiftAnimation.Duration = HdrHostControl.DefaultDuration.TimeSpan;
         Translate.BeginAnimation(TranslateTransform.XProperty, _shiftAnimation);

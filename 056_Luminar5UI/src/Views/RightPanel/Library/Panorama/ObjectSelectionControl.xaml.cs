@@ -108,12 +108,14 @@ public partial class ObjectSelectionControl : UserControl
 
     /// <summary>
     /// Any resize of the control throws away the current box and centres a 150x150 one, e.g. a
-    /// 800x600 container puts it at (325, 225). The grid's Width/Height are not reset here, only
+    /// 800x600 container puts it at (325, 225). The grid's Width/Height are reset along with
     /// SelectionSize.
     /// </summary>
     private void OnSizeChanged(object sender, SizeChangedEventArgs e)
     {
         SelectionSize = new Size(_defaultSelectionSize, _defaultSelectionSize);
+        SelectionGrid.Width = _defaultSelectionSize;
+        SelectionGrid.Height = _defaultSelectionSize;
         var posX = (ContainerSize.Width - _defaultSelectionSize) / 2;
         var posY = (ContainerSize.Height - _defaultSelectionSize) / 2;
         SelectedPointX = posX;

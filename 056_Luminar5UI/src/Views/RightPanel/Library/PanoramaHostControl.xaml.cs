@@ -311,7 +311,23 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
         private async Task InitialAddItemsAsync(List<IBracketExtensionItem> items)
         {
-            if (Status != Status.Default) return;
+            if (Status != Status.Default)
+            {
+                // Another operation is running: the items go ahead of any later change in the
+                // queue and are drained once the status is back at Default.
+                foreach (var item in items)
+                {
+                    _operationQueue.Enqueue(new KeyValuePair<NotifyCollectionChangedAction, IBracketExtensionItem>(NotifyCollectionChangedAction.Add, item));
+                }
+
+                while (Status != Status.Default)
+                {
+                    await Task.Delay(DefaultDuration.TimeSpan);
+                }
+
+                await DequeueOperationsAsync();
+                return;
+            }
 
             Status = Status.Queuing;
 

@@ -16,6 +16,8 @@ public partial class PanoramaItemControl : UserControl
 
 	private DoubleAnimation _shiftAnimation;
 
+	private double? _targetX;
+
 	public event Action<PanoramaItemControl>? Removing;
 
 	public IBracketExtensionItem Model { get; }
@@ -68,9 +70,9 @@ public partial class PanoramaItemControl : UserControl
 
 	internal void ShiftLeftPumpy()
 	{
-		// Each shift moves exactly one card width from the current X, which may be mid-animation,
-		// so a rapid second shift starts from wherever the card is at that moment.
-		double num = Translate.X - PanoramaHostControl.ItemWidth;
+		// Each shift moves exactly one card width from the last target X, so a rapid second shift
+		// stays on the item grid even while the previous animation is still running.
+		double num = (_targetX ?? Translate.X) - PanoramaHostControl.ItemWidth;
 		_shiftPumpyAnimation.To = num;
 		_shiftPumpyAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftPumpyAnimation);
@@ -79,7 +81,7 @@ public partial class PanoramaItemControl : UserControl
 
 	internal void ShiftLeft()
 	{
-		double num = Translate.X - PanoramaHostControl.ItemWidth;
+		double num = (_targetX ?? Translate.X) - PanoramaHostControl.ItemWidth;
 		_shiftAnimation.To = num;
 		_shiftAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftAnimation);
@@ -88,7 +90,7 @@ public partial class PanoramaItemControl : UserControl
 
 	internal void ShiftRightPumpy()
 	{
-		double num = Translate.X + PanoramaHostControl.ItemWidth;
+		double num = (_targetX ?? Translate.X) + PanoramaHostControl.ItemWidth;
 		_shiftPumpyAnimation.To = num;
 		_shiftPumpyAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftPumpyAnimation);
@@ -97,7 +99,7 @@ public partial class PanoramaItemControl : UserControl
 
 	internal void ShiftRight()
 	{
-		double num = Translate.X + PanoramaHostControl.ItemWidth;
+		double num = (_targetX ?? Translate.X) + PanoramaHostControl.ItemWidth;
 		_shiftAnimation.To = num;
 		_shiftAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftAnimation);
@@ -129,6 +131,7 @@ public partial class PanoramaItemControl : UserControl
 	/// </summary>
 	private void TryExit(double translateTo)
 	{
+		_targetX = translateTo;
 		// Entering first resets both hidden flags, so at most one flag ends up true and a card
 		// that moves back into range shows again.
 		GoToEnter();

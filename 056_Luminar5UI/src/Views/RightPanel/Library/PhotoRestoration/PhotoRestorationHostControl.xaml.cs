@@ -222,8 +222,9 @@ namespace Luminar5.UI.Views.RightPanel.Library.PhotoRestoration
             }
             Status = Status.Queuing;
 
-            // Throws on an empty collection; only the first item gets a card.
-            var item = items.First();
+            // Every item gets a card; a copy is iterated so changes made meanwhile are queued.
+            foreach (var item in items.ToList())
+            {
             var control = new PhotoRestorationItemControl(item);
 
 
@@ -235,10 +236,11 @@ namespace Luminar5.UI.Views.RightPanel.Library.PhotoRestoration
             if (_itemControls.Count > 0)
             {
                 DefaultDuration = DefaultDuration.TimeSpan * LongAnimationAccelerationRatio;
-                _itemControls[0].GoToEnterPumpy();
+                control.GoToEnterPumpy();
                 // Status stays Queuing for the whole animation, so removals made meanwhile wait in
                 // the queue.
                 await Task.Delay(DefaultDuration.TimeSpan);
+            }
             }
             Status = Status.Default;
 

@@ -47,7 +47,7 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 				typeof(UpscaleHostControl),
 				new FrameworkPropertyMetadata(
 					null,
-					FrameworkPropertyMetadataOptions.AffectsRender,
+					FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
 					(s, e) => ((UpscaleHostControl)s).OnItemsSourceChanged(e)));
 
 		public bool OperationsAllowed
@@ -183,6 +183,14 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 					UpscaleItemControl control = RemoveItem(operation.Value);
 					ChildrenHost.Children.Remove(control);
 				}
+				else if (operation.Key == NotifyCollectionChangedAction.Add)
+				{
+					var control = new UpscaleItemControl(operation.Value);
+					control.Removing += ItemControl_Removing;
+					_itemControls.Add(control);
+					ChildrenHost.Children.Add(control);
+					control.GoToEnterPumpy();
+				}
 			}
 
 			ResetDefaultDuration();
@@ -203,8 +211,10 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 			}
 
 			Status = Status.Queuing;
-			// Only the first item gets a control; First throws if the collection is empty.
-			var control = new UpscaleItemControl(items.First());
+			// Each item in a snapshot of the collection gets a control.
+			foreach (IExtensionItem item in items.ToList())
+			{
+			var control = new UpscaleItemControl(item);
 			control.Removing += ItemControl_Removing;
 			_itemControls.Add(control);
 			ChildrenHost.Children.Add(control);
@@ -213,8 +223,9 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 				// Each initial add shortens the shared duration by 2 percent, e.g. 350 ms becomes
 				// 343 ms, until ResetDefaultDuration restores it.
 				DefaultDuration = DefaultDuration.TimeSpan * LongAnimationAccelerationRatio;
-				_itemControls[0].GoToEnterPumpy();
+				control.GoToEnterPumpy();
 				await Task.Delay(DefaultDuration.TimeSpan);
+			}
 			}
 			Status = Status.Default;
 			DequeueOperations();
@@ -237,7 +248,8 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 			control.Removing -= ItemControl_Removing;
 			if (_itemControls.Count == 0)
 			{
-				// Clearing ItemsSource after the last control unsubscribes from the collection.
+				// Clearing ItemsSource after the last control unsubscribes from the collection; the
+				// two-way binding passes the null on, so the next collection set is bound again.
 				ItemsSource = null;
 			}
 

@@ -62,8 +62,11 @@ namespace Luminar5.UI.Views.RightPanel.Library
 		/// </summary>
 		private void TryExit(double translateTo)
 		{
+			IsLeftHidden = translateTo < 0;
+			IsRightHidden = translateTo > 0;
 			GoToEnter();
-			GoToExit();
+			if (IsLeftHidden || IsRightHidden)
+				GoToExit();
 		}
 
 		/// <summary>

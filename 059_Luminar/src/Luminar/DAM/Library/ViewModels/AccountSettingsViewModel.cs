@@ -223,6 +223,16 @@ public class AccountSettingsViewModel : ObservableItem, IDisposable
         {
             var items = new List<ICommonMenuItem>(_staticMenuItems);
 
+            if (IsShowReferralButton())
+            {
+                // The referral entry goes right after "Merge Accounts", before the first separator.
+                items.Insert(3, new SelectableMenuItem
+                {
+                    Name = "Referral Program".Translate(),
+                    Command = ReferralProgramCommand
+                });
+            }
+
             if (IsShowUpgradeButton())
             {
                 // The upgrade entry and its separator go at the top, so "Upgrade Plan" is always

@@ -292,12 +292,9 @@ public abstract class LibraryViewModelBase: ObservableItem
 
         _refRootFolderViewModel = CreateRootFolderViewModel(_model.RootFolder);
         RootItemsCollection.Add(_refRootFolderViewModel);
-        // The albums node is added to the collection a second time here.
-        RootItemsCollection.Add(_rootCollectionNodeViewModel);
 
-        // Set to true unconditionally after every rebuild, overriding the value from
-        // CheckIsOnlySampleImagesInCatalog.
-        IsOnlySampleImagesInCatalog = true;
+        // Refreshed after every rebuild from CheckIsOnlySampleImagesInCatalog.
+        CheckIsOnlySampleImagesInCatalog();
     }
 
     protected void CheckIsOnlySampleImagesInCatalog()

@@ -247,6 +247,9 @@ public class CanvasContentDragBehavior : Behavior<FrameworkElement>
         var currentLeft = Canvas.GetLeft(AssociatedObject);
         var currentTop = Canvas.GetTop(AssociatedObject);
 
+        if (double.IsNaN(currentLeft)) currentLeft = 0;
+        if (double.IsNaN(currentTop)) currentTop = 0;
+
         // Fetch effective bottom offset from behavior (0 if hidden, ExpandedBottomOffset if shown)
         var effectiveBottomOffset = Math.Max(SafeMargin,
             _positionBehavior?.EffectiveBottomOffset ?? 0);
@@ -276,6 +279,7 @@ public class CanvasContentDragBehavior : Behavior<FrameworkElement>
             animX.Completed += (_, _) =>
             {
                 Canvas.SetLeft(AssociatedObject, targetLeft);
+                AssociatedObject.BeginAnimation(Canvas.LeftProperty, null);
                 // The final value is written before the held animation would be replaced, and the
                 // position is then reported. When both axes animate, SavePosition runs twice, once
                 // per axis.
@@ -298,6 +302,7 @@ public class CanvasContentDragBehavior : Behavior<FrameworkElement>
             animY.Completed += (_, _) =>
             {
                 Canvas.SetTop(AssociatedObject, targetTop);
+                AssociatedObject.BeginAnimation(Canvas.TopProperty, null);
                 SavePosition();
             };
             AssociatedObject.BeginAnimation(Canvas.TopProperty, animY);

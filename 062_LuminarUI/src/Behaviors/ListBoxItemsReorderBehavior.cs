@@ -238,7 +238,8 @@ namespace Luminar.UI.Behaviors
                 // Cursor is in an empty area below the list, use the last item
                 ClearInsertionAdorner();
                 // When the list is empty, index -1 yields no container and no marker is shown.
-                // _insertIndex keeps its last value here.
+                // _insertIndex is set to the end of the list here.
+                _insertIndex = AssociatedObject.Items.Count;
                 var lastItem = AssociatedObject.ItemContainerGenerator.ContainerFromIndex(AssociatedObject.Items.Count - 1) as ListBoxItem;
                 if (lastItem is not null)
                 {

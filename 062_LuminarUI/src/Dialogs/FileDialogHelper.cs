@@ -160,7 +160,7 @@ namespace Luminar.UI.Dialogs
 			{
 				// The combined "all supported" entry comes first so it is the dialog's default
 				// filter, followed by the image and video filters.
-				filters.Insert(0, $"{OpenFileDialogConsts.AllSupportExtensionsText}|{extensions}");
+				filters.Insert(0, $"{OpenFileDialogConsts.AllSupportExtensionsText}|{extensions}|");
 				filters.Append($"{ImageFileTypes.GetExtensionFilterForOpenFileDialog()}|{VideoFileTypes.GetVideoExtensionFilterForOpenFileDialog()}");
 			}
 

@@ -48,12 +48,17 @@ public class IndexedDictionary<TKey, TValue>
             }
         }
 
-        // The setter only replaces values in the dictionary. A new key set this way is not added
-        // to the order, so Count, GetByIndex and GetAllKeys will not see it.
+        // The setter replaces existing values in place. A new key set this way is appended
+        // to the order, so Count, GetByIndex and GetAllKeys will see it.
         set
         {
             lock (_locker)
             {
+                if (!_dictionary.ContainsKey(key))
+                {
+                    _orderedKeys.Add(key);
+                }
+
                 _dictionary[key] = value;
             }
         }

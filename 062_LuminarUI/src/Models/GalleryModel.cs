@@ -582,8 +582,10 @@ public class GalleryModel : IDisposable
         {
             if (imageModel == null) continue;
             var newVm = CreateImageViewModel(imageModel, addedArgs.LuminarContainer);
-            _images.TryAdd(imageModel, newVm);
-            addedViewModels.Add((newVm, -1));
+            if (_images.TryAdd(imageModel, newVm))
+                addedViewModels.Add((newVm, -1));
+            else
+                newVm.Dispose();
         }
 
         if (!token.IsCancellationRequested)

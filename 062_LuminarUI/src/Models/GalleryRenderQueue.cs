@@ -54,11 +54,14 @@ internal sealed class GalleryRenderQueue : IDisposable
 
     public void EnqueueReplace(GalleryImagesUpdatedArgs args)
     {
-        int gen = NextGeneration();
-        // The state is published before the channel write, so the worker never dequeues a replace
-        // whose state is not yet visible.
-        Interlocked.Exchange(ref _latestReplaceState, new ReplaceState { Gen = gen, Args = args });
-        _channel.Writer.TryWrite(GalleryRenderOperation.ForReplace(args, gen));
+        lock (_genLock)
+        {
+            int gen = NextGeneration();
+            // The state is published before the channel write, so the worker never dequeues a replace
+            // whose state is not yet visible.
+            Interlocked.Exchange(ref _latestReplaceState, new ReplaceState { Gen = gen, Args = args });
+            _channel.Writer.TryWrite(GalleryRenderOperation.ForReplace(args, gen));
+        }
     }
 
     private int NextGeneration()
@@ -122,14 +125,26 @@ internal sealed class GalleryRenderQueue : IDisposable
 
     private async Task ProcessReplaceCoalescedAsync()
     {
-        // Draining discards queued adds and older replaces, keeping only removes. The drain runs
-        // before the replace so that items removed in the meantime are applied after the rebuild
+        // Draining discards older replaces and stale deltas, keeping removes and current-generation
+        // deltas. The drain runs before the replace so that these are applied after the rebuild
         // and not lost.
         var pendingRemoves = DrainToLatestReplaceState();
         await ProcessLatestReplaceAsync().ConfigureAwait(false);
         foreach (var remove in pendingRemoves)
         {
-            await ProcessStaleRemoveAsync(remove).ConfigureAwait(false);
+            if (remove.Generation != CurrentGeneration)
+            {
+                if (remove.Type == GalleryRenderType.Remove)
+                    await ProcessStaleRemoveAsync(remove).ConfigureAwait(false);
+            }
+            else
+            {
+                try
+                {
+                    await ProcessDeltaAsync(remove, GetGenerationToken()).ConfigureAwait(false);
+                }
+                catch (OperationCanceledException) { }
+            }
         }
     }
 
@@ -170,7 +185,8 @@ internal sealed class GalleryRenderQueue : IDisposable
         var removes = new List<GalleryRenderOperation>();
         while (_channel.Reader.TryRead(out var op))
         {
-            if (op.Type == GalleryRenderType.Remove)
+            if (op.Type == GalleryRenderType.Remove
+                || (op.Type != GalleryRenderType.Replace && op.Generation == CurrentGeneration))
             {
                 removes.Add(op);
             }

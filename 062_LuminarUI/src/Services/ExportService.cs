@@ -189,7 +189,7 @@ public class ExportService : IExportService, IExportDialog
                     // Multi select export
                     string ext = GetFileExtension(exportParameters.FileFormat);
                     var s = Path.ChangeExtension(provider.ExportFileName, ext);
-                    path = Path.Combine(baseExportPath, s);
+                    path = Path.Combine(baseExportPath ?? exportParameters.ExportFileDirectoryPath, s);
                 }
 
                 // The shared parameters object is mutated per image, so every field set here and
@@ -393,17 +393,12 @@ public class ExportService : IExportService, IExportDialog
     {
         if (composer == null) return ExportImageResultEnum.RenderFailed;
 
-        var extension = parameters.FileFormat.ToString();
-        // DNG output uses the enum name as the extension, e.g. "photo.jpg" becomes "photo.Dng",
-        // unlike GetFileExtension which lowercases.
-        var exportFilePath = Path.ChangeExtension(parameters.ExportFilePath, extension);
         var dngExportStatusTcs = new TaskCompletionSource<bool>();
 
         void ComposerExportDngStatusHandler(bool status, string performanceLog)
         {
-            // A failing status is ignored here; only success completes the wait.
-            if (status)
-                dngExportStatusTcs.TrySetResult(true);
+            // The reported status completes the wait, whether it succeeded or failed.
+            dngExportStatusTcs.TrySetResult(status);
 
             if (!string.IsNullOrEmpty(performanceLog))
             {
@@ -421,11 +416,17 @@ public class ExportService : IExportService, IExportDialog
 
                 // The DNG write receives the whole token source, not just the token, and runs on a
                 // worker thread so the UI thread stays responsive.
-                await Task.Run(() => composer.ExportCurrentImageToDNG(exportFilePath, parameters.Rating, _cts));
+                await Task.Run(() => composer.ExportCurrentImageToDNG(parameters.ExportFilePath, parameters.Rating, _cts));
 
-                // The handler only completes this source on a true status, so a false status
-                // leaves the await pending until the composer reports success.
-                await dngExportStatusTcs.Task;
+                // The wait ends when the composer reports a status or when cancellation is requested.
+                bool dngSaved;
+                using (_cts.Token.Register(() => dngExportStatusTcs.TrySetResult(false)))
+                {
+                    dngSaved = await dngExportStatusTcs.Task;
+                }
+
+                if (!dngSaved)
+                    return _cts.IsCancellationRequested ? ExportImageResultEnum.UserCancel : ExportImageResultEnum.SystemFailed;
 
                 swSave.Stop();
                 long saveTime = swSave.ElapsedMilliseconds;
@@ -734,6 +735,8 @@ public class ExportService : IExportService, IExportDialog
         {
             return false;
         }
+        // DNG output uses the enum name as the extension, e.g. "photo.jpg" becomes "photo.Dng",
+        // unlike GetFileExtension which lowercases.
         var dngExtension = parameters.FileFormat.ToString();
         var exportFilePath = Path.ChangeExtension(parameters.ExportFilePath, dngExtension);
 

@@ -126,7 +126,7 @@ namespace Luminar.UI.ViewModels.Account
         {
             IsTopBarVisible = true;
             WebViewModel = new Common.WebBrowser.ViewModels.WebViewModel(WebBrowserSettings, _specialWebHelper, _connectionMonitor, _dispatcher);
-            // Each rebuild subscribes a new WebViewModel; the disposed one keeps its handlers.
+            // Each rebuild subscribes a new WebViewModel.
             WebViewModel.CanGoBackUpdated += OnCanGoBackUpdated;
             WebViewModel.NavigateBackRequested += OnNavigateBack;
             NavigateToInitialUrl();
@@ -138,6 +138,9 @@ namespace Luminar.UI.ViewModels.Account
             // initial URL.
             _cefHelper.DeleteAllCookies();
             WebViewModel.SetNavigationSetting(true);
+            WebViewModel.CanGoBackUpdated -= OnCanGoBackUpdated;
+            WebViewModel.NavigateBackRequested -= OnNavigateBack;
+            WebViewModel.DisposeBrowser();
             InitWebViewModel();
         }
 

@@ -71,5 +71,13 @@ namespace Tests.CommonBatchProcessing
             Assert.False(bracket.Add(images, late));
             Assert.Single(images);
         }
+
+        [Fact]
+        public void Add_RefusesAShot_TakenLongBeforeTheBracket()
+        {
+            var images = new ObservableCollection<PreviewViewModel> { Shot("a.cr2", 40) };
+            Assert.False(new BracketModel().Add(images, Shot("b.cr2", 10, exposure: 0.04)));
+            Assert.Single(images);
+        }
     }
 }

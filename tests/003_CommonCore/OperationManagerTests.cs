@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Common.Core.Interfaces;
 using Common.Core.Managers;
 using Common.Core.Operations;
@@ -87,6 +88,17 @@ namespace Tests.CommonCore
             Assert.Equal(("1", "2"), (first.Value, second.Value));
             _manager.Redo();
             Assert.Equal(("x", "y"), (first.Value, second.Value));
+        }
+
+        [Fact]
+        public void ThreeChainedOperations_AreAllUndone()
+        {
+            var texts = new[] { new Text { Value = "1" }, new Text { Value = "2" }, new Text { Value = "3" } };
+
+            _manager.Execute(Set(texts[0], "x").ContinueWith(Set(texts[1], "y")).ContinueWith(Set(texts[2], "z")) as IRevertibleOperation<string, List<string>>);
+            _manager.Undo();
+
+            Assert.Equal(new[] { "1", "2", "3" }, texts.Select(text => text.Value));
         }
 
         [Fact]

@@ -94,6 +94,26 @@ namespace Tests.CommonCore
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => refused.WaitAsync(Wait));
         }
 
+        [Fact]
+        public async Task ACancelledOperation_LeavesTheRestOfItsBatchToRun()
+        {
+            var started = new ManualResetEventSlim();
+            var gate = new ManualResetEventSlim();
+            _processing.EnqueueOperation(new PauseOperation<bool>(_ => { started.Set(); return gate.Wait(Wait); }));
+            Assert.True(started.Wait(Wait));
+            _processing.EnqueueOperation(new CancelledOperation());
+            var after = _processing.EnqueueOperationAsync(new PauseOperation<int>(_ => 1));
+
+            gate.Set();
+
+            Assert.Equal(1, await after.WaitAsync(Wait));
+        }
+
+        private sealed class CancelledOperation : ProcessingOperation
+        {
+            public override void Execute(IProcessingExtended processingManager) => throw new OperationCanceledException();
+        }
+
         private sealed class PauseOperationThatThrows : ProcessingOperation
         {
             public override void Execute(IProcessingExtended processingManager) => throw new InvalidOperationException();

@@ -13,8 +13,8 @@ namespace Common.Filters.Behaviors
     public class ExtraFilterBehavior : Behavior<Grid>
     {
         /// <summary>
-        /// Captured once on Loaded. It stays zero if the grid was never loaded or was loaded with
-        /// no height.
+        /// Captured on Loaded. It stays zero if the grid was never loaded with a height; a later
+        /// load with no height keeps the earlier value.
         /// </summary>
         private double _gridActualHeight;
 
@@ -37,7 +37,10 @@ namespace Common.Filters.Behaviors
 
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
-            _gridActualHeight = AssociatedObject.ActualHeight;
+            if (AssociatedObject.ActualHeight > 0)
+            {
+                _gridActualHeight = AssociatedObject.ActualHeight;
+            }
         }
 
         private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -131,7 +131,10 @@ namespace Luminar.Filters.Models.Filters
 
             // In the RAW case the finish handler stays attached, so a render that outlives the
             // collapse still re-enables the items.
-            _level.ParamRenderStarted -= OnRenderStarted;
+            if (_level != null)
+            {
+                _level.ParamRenderStarted -= OnRenderStarted;
+            }
             if (!IsFilterRaw && _currentLayer != null)
             {
                 _currentLayer.ParamRenderFinished -= OnRenderFinished;
@@ -205,7 +208,7 @@ namespace Luminar.Filters.Models.Filters
         {
             // If the masking tab closes while a render is still running, the comparison view is
             // shown again.
-            if (IsFilterExpand && _level.Values.Any(x => x.IsInProgress))
+            if (IsFilterExpand && _level != null && _level.Values.Any(x => x.IsInProgress))
             {
                 _navigationManager.NavigateToModuleAsync(NavigationToViewEnum.FiltersComparingView);
             }

@@ -128,6 +128,23 @@ namespace Tests.CommonUpdate
             Assert.Equal(installer, File.ReadAllBytes(path));
         }
 
+        [Fact]
+        public void Load_ReportsAFailure_WhenTheInstallerIsMissing_ThoughAnOldDownloadIsThere()
+        {
+            ServeVersion("3.0.0.0");
+            var requestHelper = new HttpRequestHelper();
+            Assert.True(Check(requestHelper));
+            File.WriteAllText(Path.Combine(_settingsFolder, _onlineUrls.UpdateInstaller), "old");
+
+            var loadModel = new LoadUpdateModel(requestHelper);
+            var loaded = new TaskCompletionSource<bool>();
+            loadModel.UpdateLoaded += isSuccess => loaded.TrySetResult(isSuccess);
+            requestHelper.DownloadApplicationAsync();
+
+            Assert.True(loaded.Task.Wait(Timeout));
+            Assert.False(loaded.Task.Result);
+        }
+
         public void Dispose()
         {
             _server.Dispose();

@@ -26,7 +26,7 @@ namespace Tests.LuminarDAMCore
         }
 
         [Fact]
-        public void Insert_WithMaximum_TrimsTheEndSilently()
+        public void Insert_WithMaximum_ReportsTheTrimmedEnd()
         {
             var collection = new GalleryRangeObservableCollection<int> { 1, 2, 3 };
             var actions = new List<NotifyCollectionChangedAction>();
@@ -35,7 +35,7 @@ namespace Tests.LuminarDAMCore
             collection.Insert(0, 9, 3);
 
             Assert.Equal(new[] { 9, 1, 2 }, collection);
-            Assert.Equal(new[] { NotifyCollectionChangedAction.Add }, actions);
+            Assert.Equal(new[] { NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Add }, actions);
         }
     }
 }

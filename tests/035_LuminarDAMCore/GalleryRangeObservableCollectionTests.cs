@@ -37,5 +37,15 @@ namespace Tests.LuminarDAMCore
             Assert.Equal(new[] { 9, 1, 2 }, collection);
             Assert.Equal(new[] { NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Add }, actions);
         }
+
+        [Fact]
+        public void Insert_AtTheEndOfAFullCollection_AddsTheItemLast()
+        {
+            var collection = new GalleryRangeObservableCollection<int> { 1, 2, 3 };
+
+            collection.Insert(3, 9, 3);
+
+            Assert.Equal(new[] { 1, 2, 9 }, collection);
+        }
     }
 }

@@ -37,7 +37,8 @@ namespace Tests.Sydalin
                 Result = new List<PushNotificationItem>
                 {
                     new PushNotificationItem { Title = "soon", Text = "a", Start = now + 100, End = now + 200 },
-                    new PushNotificationItem { Title = "ended", Text = "b", Start = now - 500, End = now + 100 },
+                    new PushNotificationItem { Title = "started", Text = "b", Start = now - 500, End = now + 100 },
+                    new PushNotificationItem { Title = "ended", Text = "c", Start = now - 500, End = now - 100 },
                     null
                 }
             });
@@ -46,6 +47,7 @@ namespace Tests.Sydalin
 
             Assert.InRange(interval.Value, 595, 600);
             _notifications.Verify(n => n.SendDeferredNotification("soon", "a", It.IsAny<DateTime>()), Times.Once);
+            _notifications.Verify(n => n.SendDeferredNotification("started", "b", It.IsAny<DateTime>()), Times.Once);
             _notifications.Verify(n => n.SendDeferredNotification("ended", It.IsAny<string>(), It.IsAny<DateTime>()), Times.Never);
         }
 

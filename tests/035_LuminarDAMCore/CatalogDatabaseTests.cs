@@ -38,6 +38,7 @@ namespace Tests.LuminarDAMCore
             var appInfo = new Mock<IApplicationInfo>();
             appInfo.Setup(x => x.AppVersion).Returns(new Version(appMajorVersion, 0));
             _catalogPaths.Setup(x => x.GetCacheFolderPath()).Returns(_root);
+            _catalogPaths.Setup(x => x.GetCacheResourcesFolderPath()).Returns(Path.Combine(_root, "Resources"));
             return new DBManager(new DBContext(false, _catalogPaths.Object, null, null, null, appInfo.Object, null, _tracker));
         }
 
@@ -138,10 +139,12 @@ namespace Tests.LuminarDAMCore
             await manager.SetLastSyncAtAsync(CloudSyncType.States, 42);
             Assert.Equal(42, await manager.GetLastSyncAtAsync(CloudSyncType.States));
             File.WriteAllText(Path.Combine(_root, "state-1"), "{}");
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_root, "Resources")).FullName, "mask.bin"), "mask");
 
             new CloudBackupManager(manager, _catalogPaths.Object, new FileSystem()).BackupResources();
 
             Assert.False(File.Exists(Path.Combine(_root, "state-1")));
+            Assert.False(File.Exists(Path.Combine(_root, "Resources", "mask.bin")));
             Assert.Empty(manager.GetCloudSyncDanglingImageStates());
             Assert.Null(await manager.GetImageStateByCloudIdAsync("s1"));
             Assert.Empty(manager.GetCloudSyncDanglingResources());

@@ -212,6 +212,20 @@ namespace Tests.LuminarDAMCore
         }
 
         [Fact]
+        public async Task StoppingSmartSearch_WhileItWaitsForItsModels_EndsTheIndexation()
+        {
+            var catalogue = await CatalogueFixture.OpenAsync(_root, smartSearch: true);
+            await catalogue.Importer.AddSilentNewFolderAsync(catalogue.MakeFolder("Trip", "sea.png"), catalogue.Nodes.RootFolder);
+            await CatalogueFixture.WaitUntilAsync(() => catalogue.SmartSearch.IsIndexing);
+
+            var stopped = catalogue.SmartSearch.StopAndWaitIndexationAsync();
+
+            Assert.Same(stopped, await Task.WhenAny(stopped, Task.Delay(TimeSpan.FromSeconds(10))));
+            Assert.False(catalogue.SmartSearch.IsIndexing);
+            await catalogue.CloseAsync();
+        }
+
+        [Fact]
         public async Task MovedFilesAndFolders_AreFoundAgain()
         {
             var catalogue = await CatalogueFixture.OpenAsync(_root);

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -31,6 +32,30 @@ namespace Tests.LuminarDAMCore
             Assert.Empty(manager.Albums);
             Assert.False(changed);
             Assert.True(service.TryEnterSync());
+        }
+
+        [Fact]
+        public void AWakeWhileTheStoppedCycleStillEnds_StartsSyncingAgain()
+        {
+            var entered = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var license = new Mock<ILicenseChecker>();
+            license.Setup(x => x.GetIsEcosystemAvailable()).Returns(() => { entered.Set(); release.Wait(); return false; });
+            var connection = new Mock<IInternetConnectionMonitor>();
+            connection.Setup(x => x.IsConnected).Returns(true);
+            var power = (DevicePowerNotificationListener)RuntimeHelpers.GetUninitializedObject(typeof(DevicePowerNotificationListener));
+            var service = new PortfolioSyncService(new PortfolioManager(new PortfolioApiClient(new PortfolioAlbumService(), new PortfolioImageService(), new PortfolioUserService())),
+                connection.Object, license.Object, Mock.Of<IExtensionsManager>(), power);
+            service.StartSyncing();
+            Assert.True(entered.Wait(TimeSpan.FromSeconds(10)));
+
+            service.StopSyncing();
+            service.StartSyncing();
+            release.Set();
+
+            Assert.True(service.IsServiceStarted);
+            connection.VerifyAdd(x => x.ConnectionStatusChanged += It.IsAny<Action<bool>>(), Times.Exactly(2));
+            service.Dispose();
         }
     }
 }

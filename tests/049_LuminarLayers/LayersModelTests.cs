@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Common.Core.DataModels.Parameters;
 using Common.Core.Events.DocumentEvents;
 using Common.Core.Interfaces;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events.FiltersCommandEvents;
+using Common.Infrastructure.Events.UIEvents;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Luminar.Layers.Models;
@@ -61,6 +63,22 @@ namespace Tests.LuminarLayers
             Assert.False(layersCommands.AddStamped.CanExecute());
             aggregator.GetEvent<DeleteAll>().Unsubscribe(onDeleteAll);
             GC.KeepAlive(model);
+        }
+
+        [Fact]
+        public async Task LuminosityMask_WithNoDocument_HidesTheProgressItShowed()
+        {
+            _ = new EditorTestDocument();
+            var hideProgress = EventContainer.EventInstance.EventAggregator.GetEvent<HideProgress>();
+            var hidden = 0;
+            Action onHide = () => hidden++;
+            hideProgress.Subscribe(onHide);
+            var model = new LayersModel();
+
+            await model.AddLuminosityMaskToLayerAsync(1);
+
+            Assert.Equal(1, hidden);
+            hideProgress.Unsubscribe(onHide);
         }
     }
 }

@@ -57,6 +57,7 @@ namespace Tests.Luminar4MainContent
         }
 
         private readonly LuminarCommandMediatorContainer _commands = new LuminarCommandMediatorContainer(new EditorContainer());
+        private readonly DAMCommandMediatorContainer _damCommands = new DAMCommandMediatorContainer();
         private readonly Mock<IExportDialog> _export = new Mock<IExportDialog>();
         private readonly GalleryManager _gallery = new GalleryManager();
         private readonly Mock<IDAMSettings> _settings = new Mock<IDAMSettings>();
@@ -73,7 +74,7 @@ namespace Tests.Luminar4MainContent
 
         private void CreateManager(IPluginManager pluginManager = null)
         {
-            IOContainer.Instance = new UnityContainer().RegisterInstance<IDAMCommandMediatorContainer>(new DAMCommandMediatorContainer())
+            IOContainer.Instance = new UnityContainer().RegisterInstance<IDAMCommandMediatorContainer>(_damCommands)
                 .RegisterInstance<ICommonCommandMediatorContainer>(_commands);
             var lockEdits = new ExportLockEditsModel(_settings.Object, _lockedTools.Object, _lockedToolsDialog.Object, Mock.Of<IStateManager>());
             _ = new DialogMediatorCommandManager(new MainContainer(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>()),
@@ -124,6 +125,13 @@ namespace Tests.Luminar4MainContent
             _commands.FilesCommands.ExportWithPreviousParameters.Execute();
             _lockedToolsDialog.Verify(x => x.Show(It.IsAny<LockedToolsDialogType>(), It.IsAny<Action>(), It.IsAny<ToolType>(), null), Times.Exactly(2));
             VerifyExported(Times.Exactly(2));
+        }
+
+        [Fact]
+        public void ImportImages_WithNoCatalogueLoaded_IsUnavailable()
+        {
+            CreateManager();
+            Assert.False(_damCommands.NodeCommands.ImportImages.CanExecute());
         }
 
         [Fact]

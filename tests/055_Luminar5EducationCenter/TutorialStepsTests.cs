@@ -89,5 +89,20 @@ namespace Tests.EducationCenter
             Assert.Empty(_hooked);
             Assert.Equal(0, done[0]);
         }
+
+        [Fact]
+        public void HookedFilterAndMaskSteps_StayHookedOnANewDevelop_AndComplete()
+        {
+            var done = Hook(new FilterStep(FilterType.ProContrast, _executor.Object), new MaskStep(FilterType.ProContrast, _executor.Object));
+
+            _executor.Raise(e => e.DevelopCreated += null);
+            foreach (var action in _hooked.ToArray())
+            {
+                action.EffectParameterChanged("Amount");
+                action.MaskChanged();
+            }
+
+            Assert.Equal(new[] { 1, 1 }, done);
+        }
     }
 }

@@ -61,7 +61,7 @@ namespace Luminar5.UI.Views.RightPanel.Library.PhotoRestoration
         public static readonly DependencyProperty ItemsSourceProperty
             = DependencyProperty.Register("ItemsSource",
                 typeof(ObservableCollection<IExtensionItem>), typeof(PhotoRestorationHostControl),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits, (s, e) =>
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (s, e) =>
                 {
                     ((PhotoRestorationHostControl)s).OnItemsSourceChanged(e);
                 }));
@@ -266,7 +266,8 @@ namespace Luminar5.UI.Views.RightPanel.Library.PhotoRestoration
 
             if (_itemControls.Count == 0)
             {
-                // Dropping the last card also drops the source collection and its subscription.
+                // Dropping the last card also drops the source collection and its subscription;
+                // the two-way binding passes the null on, so the next collection set is bound again.
                 ItemsSource = null;
             }
 

@@ -13,6 +13,7 @@ namespace Luminar5.UI.Views.RightPanel.Library
     {
         private DoubleAnimation _shiftPumpyAnimation;
         private DoubleAnimation _shiftAnimation;
+        private double? _targetX;
 
         public IFocusStackingItem Model { get; }
         public bool IsLeftHidden { get; private set; }
@@ -69,9 +70,9 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
         internal void ShiftLeftPumpy()
         {
-            // Relative to the current X, which mid-animation is the animated value, so rapid
-            // repeated shifts start from where the item is drawn.
-            var moveTo = Translate.X - FocusStackingHostControl.ItemWidth;
+            // Relative to the last target X, so a rapid second shift stays on the item grid even
+            // while the previous animation is still running.
+            var moveTo = (_targetX ?? Translate.X) - FocusStackingHostControl.ItemWidth;
 
             _shiftPumpyAnimation.To = moveTo;
             _shiftPumpyAnimation.Duration = FocusStackingHostControl.DefaultDuration.TimeSpan;
@@ -83,7 +84,7 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
         internal void ShiftLeft()
         {
-            var moveTo = Translate.X - FocusStackingHostControl.ItemWidth;
+            var moveTo = (_targetX ?? Translate.X) - FocusStackingHostControl.ItemWidth;
 
             _shiftAnimation.To = moveTo;
             _shiftAnimation.Duration = FocusStackingHostControl.DefaultDuration.TimeSpan;
@@ -109,7 +110,7 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
         internal void ShiftRightPumpy()
         {
-            var moveTo = Translate.X + FocusStackingHostControl.ItemWidth;
+            var moveTo = (_targetX ?? Translate.X) + FocusStackingHostControl.ItemWidth;
 
             _shiftPumpyAnimation.To = moveTo;
             _shiftPumpyAnimation.Duration = FocusStackingHostControl.DefaultDuration.TimeSpan;
@@ -121,7 +122,7 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
         internal void ShiftRight()
         {
-            var moveTo = Translate.X + FocusStackingHostControl.ItemWidth;
+            var moveTo = (_targetX ?? Translate.X) + FocusStackingHostControl.ItemWidth;
 
             _shiftAnimation.To = moveTo;
             _shiftAnimation.Duration = FocusStackingHostControl.DefaultDuration.TimeSpan;
@@ -155,6 +156,7 @@ namespace Luminar5.UI.Views.RightPanel.Library
 
         private void TryExit(double translateTo)
         {
+            _targetX = translateTo;
             // Every move first re-enters, so an item that slides back into view shows again and
             // clears neither flag; only the side it leaves by gets set.
             GoToEnter();

@@ -56,13 +56,16 @@ namespace Luminar5.UI.Views.RightPanel.Library.PhotoRestoration
         }
 
         /// <summary>
-        /// The translateTo argument is not used; the card is put into EnterState and then straight
-        /// into ExitState.
+        /// The card passes through EnterState, and goes on to ExitState only when the offset moves
+        /// it off its slot.
         /// </summary>
         private void TryExit(double translateTo)
         {
+            IsLeftHidden = translateTo < 0;
+            IsRightHidden = translateTo > 0;
             GoToEnter();
-            GoToExit();
+            if (IsLeftHidden || IsRightHidden)
+                GoToExit();
         }
 
         private void OnRemoveClick(object sender, RoutedEventArgs e)

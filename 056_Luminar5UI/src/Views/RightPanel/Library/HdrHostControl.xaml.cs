@@ -344,6 +344,21 @@ namespace Luminar5.UI.Views.RightPanel.Library
         {
             if (Status != Status.Default)
             {
+                // Another operation is running: the items go ahead of any later change in the
+                // queue and are drained once the status is back at Default.
+                foreach (var item in items)
+                {
+                    _operationQueue.Enqueue(new KeyValuePair<NotifyCollectionChangedAction, (int, IBracketExtensionItem)>(
+                        NotifyCollectionChangedAction.Add, (-1, item)
+                    ));
+                }
+
+                while (Status != Status.Default)
+                {
+                    await Task.Delay(DefaultDuration.TimeSpan);
+                }
+
+                await DequeueOperationsAsync();
                 return;
             }
 

@@ -5,6 +5,9 @@ using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Web.Cloud.Interfaces;
+using Common.Infrastructure.Interfaces.Plugin;
+using Common.Web.Licensing;
+using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces.Managers;
 using Luminar.DAM.Core.Managers;
 using Luminar.DAM.Core.Models.Nodes;
@@ -37,6 +40,21 @@ namespace Tests.Luminar5UI
             var phone = Assert.IsType<LuminarMobileNodeModel>(catalogue.Nodes.CurrentNode);
             Assert.Contains(phone, catalogue.Nodes.RootFavorites.Children);
             catalogue.Dispose();
+        }
+
+        /// <summary>
+        /// The storage warning is hidden until the cloud reports use past 90% of the plan.
+        /// </summary>
+        [Fact]
+        public void TheStorageWarning_StaysHiddenAtStart_AndShowsPastNinetyPercent()
+        {
+            var sizes = new Mock<ICloudSizeNotifier>();
+            var popup = new CloudImportViewModel(new MainContainer(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>()), Mock.Of<IInternetConnectionMonitor>(),
+                Mock.Of<ICloudDownloadManager>(), Mock.Of<IRightPanelStateReporter>(), new EventAggregator(), new GalleryManager(), Mock.Of<INavigationManager>(), sizes.Object);
+            Assert.False(popup.IsCloudThresholdWarningVisible);
+
+            sizes.Raise(x => x.StorageSizeUpdateReceived += null, 200.0, 185.0);
+            Assert.True(popup.IsCloudThresholdWarningVisible);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
+using Common.Infrastructure.Logics.Loggers;
 using Luminar.DAM.Core.EventArgs;
 using Luminar.UI.Enums;
 using Luminar.DAM.Gallery.Enums;
@@ -119,6 +120,7 @@ internal sealed class GalleryRenderQueue : IDisposable
                     await ProcessDeltaAsync(op, token).ConfigureAwait(false);
                 }
                 catch (OperationCanceledException) { }
+                catch (Exception ex) { Log.Error(ex); }
             }
         }
     }
@@ -144,6 +146,7 @@ internal sealed class GalleryRenderQueue : IDisposable
                     await ProcessDeltaAsync(remove, GetGenerationToken()).ConfigureAwait(false);
                 }
                 catch (OperationCanceledException) { }
+                catch (Exception ex) { Log.Error(ex); }
             }
         }
     }
@@ -161,6 +164,7 @@ internal sealed class GalleryRenderQueue : IDisposable
             await _model.ProcessReplaceAsync(replaceState.Args, token).ConfigureAwait(false);
         }
         catch (OperationCanceledException) { }
+        catch (Exception ex) { Log.Error(ex); }
     }
 
     private async Task ProcessStaleRemoveAsync(GalleryRenderOperation operation)
@@ -178,6 +182,7 @@ internal sealed class GalleryRenderQueue : IDisposable
             await _model.ProcessRemoveAsync(filteredArgs, _cts.Token).ConfigureAwait(false);
         }
         catch (OperationCanceledException) { }
+        catch (Exception ex) { Log.Error(ex); }
     }
 
     private List<GalleryRenderOperation> DrainToLatestReplaceState()

@@ -28,11 +28,11 @@ namespace Luminar.DAM.Gallery.ViewModels
 
     public IGalleryImageViewModel GetImageAtOffset(double horizontalOffset)
     {
-      // Falls back to the last image when the offset lies before every image; throws if the row
+      // Falls back to the first image when the offset lies before every image; throws if the row
       // has no images.
       return
         Images.LastOrDefault(image => image.HorizontalOffset <= horizontalOffset) ??
-        Images.Last();
+        Images.First();
     }
 
     public IGalleryImageViewModel GetFirstImageAfterOffset(double horizontalOffset)

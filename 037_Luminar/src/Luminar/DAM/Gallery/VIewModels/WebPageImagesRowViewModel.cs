@@ -33,8 +33,8 @@ namespace Luminar.DAM.Gallery.VIewModels
         public WebPagesImageViewModel? GetImageAtOffset(double horizontalOffset)
         {
             // Picks the image whose start is at or left of the offset; an offset left of every
-            // image falls back to the last one. Throws on an empty row.
-            return Images.LastOrDefault(image => image.HorizontalOffset <= horizontalOffset) ?? Images.Last();
+            // image falls back to the first one. Throws on an empty row.
+            return Images.LastOrDefault(image => image.HorizontalOffset <= horizontalOffset) ?? Images.First();
         }
 
         public WebPagesImageViewModel? GetFirstImageAfterOffset(double horizontalOffset)

@@ -521,7 +521,7 @@ public class GalleryModel : IDisposable
         }
 
         imagesToAdd.Sort((x, y) => x.Index.CompareTo(y.Index));
-        foreach (var tuple in imagesToAdd)
+        foreach (var tuple in imagesToAdd.ToList())
         {
             var imageViewModel = tuple.ViewModel;
             var adjustedIndex = tuple.Index;
@@ -529,6 +529,11 @@ public class GalleryModel : IDisposable
             if (damModelInCache != null && !_images.ContainsKey(damModelInCache) &&
                 _images.TryInsert(adjustedIndex, damModelInCache, imageViewModel))
                 isAdded = true;
+            else
+            {
+                imagesToAdd.Remove(tuple);
+                imageViewModel?.Dispose();
+            }
         }
 
         // The virtual-copy markers are recomputed only when something was actually inserted, since

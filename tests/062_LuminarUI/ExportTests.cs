@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,15 +13,25 @@ using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.DataModels.Export.Enums;
 using Common.Infrastructure.Enums.Dialogs;
+using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Interfaces.Dialogs;
+using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Plugin;
+using Common.Web.Licensing;
+using Luminar.DAM.Core.Containers;
+using Luminar.DAM.Core.Interfaces;
+using Luminar.DAM.Core.Interfaces.Managers;
+using Luminar.DAM.Core.Models;
+using Luminar.DAM.Infrastructure.Interfaces;
 using Luminar.UI.DataModels;
+using Luminar.UI.Interfaces;
 using Luminar.UI.Managers;
 using Luminar.UI.Services;
 using MiplWrapper;
 using Moq;
+using Prism.Events;
 using Xunit;
 
 namespace Tests.LuminarUI
@@ -93,6 +104,45 @@ namespace Tests.LuminarUI
 
             Assert.False(data.IsSaved);
             Assert.False(File.Exists(parameters.ExportFilePath));
+        }
+
+        private sealed class Catalogues : MainContainer
+        {
+            public Catalogues() : base(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>()) =>
+                Current = new LuminarContainer(this, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+                    null, null, null, null, null, null, null);
+        }
+
+        [Fact]
+        public async Task PluginDngExportOfTwoImages_WritesEachToItsCheckedPath_AndEndsThoughTheSavesFail()
+        {
+            var catalogues = new Catalogues();
+            typeof(LuminarContainer).GetProperty(nameof(LuminarContainer.ImageUpdatingManager)).SetValue(catalogues.Current, Mock.Of<IImageImportingManager>());
+            var info = Rendered(8, 8);
+            var composer = new Mock<IImageComposer>();
+            composer.Setup(x => x.GenerateDataForExport(It.IsAny<IntSize>(), It.IsAny<bool>(), It.IsAny<bool>(), It.IsAny<CancellationTokenSource>(), It.IsAny<SharpenTypes>()))
+                .Raises(x => x.ExportRequested += null, info);
+            composer.Setup(x => x.ExportCurrentImageToDNG(It.IsAny<string>(), It.IsAny<int>(), It.IsAny<CancellationTokenSource>()))
+                .Raises(x => x.ExportStatusRequested += null, false, string.Empty);
+            var composers = new Mock<IImageComposerCreator>();
+            composers.SetReturnsDefault(composer.Object);
+            var dng = FileFormats.Dng.ToString();
+            File.WriteAllText(Path.Combine(_root, "a." + dng), "old");
+            File.WriteAllText(Path.Combine(_root, "b." + dng), "old");
+            var dialog = Mock.Of<IFileOverwriteDialog>(x => x.ShowDialog(It.IsAny<string>(), true) == (FileOverwriteEnum.NotOverwrite | FileOverwriteEnum.ApplyToAll));
+            var service = new ExportService(Mock.Of<IPluginManager>(x => x.IsPluginMode), Mock.Of<IPluginHelper>(),
+                new PathValidator(Mock.Of<IDialogCreator>(x => x.FileOverwriteDialog == dialog)),
+                new ExportImageService(Mock.Of<IApplicationInfo>(), new ImageWriterWrapper(), Mock.Of<IPluginManager>()), catalogues,
+                Mock.Of<IDAMPathsProvider>(), new EventAggregator(), composers.Object, Mock.Of<IImageComposerStorage>(), Mock.Of<INavigationManager>(),
+                Mock.Of<IDialogCreator>(), Mock.Of<IApplicationInfo>(), Mock.Of<IWatermarkService>());
+            var images = new[] { "a", "b" }.Select(name => Mock.Of<IDAMImageModel>(x => x.Guid == name && x.GetFileName() == name + ".png")).ToList();
+
+            var export = service.ExportSelectedImagesAsync(ExportParametersType.Parameters,
+                new ExportParameters { FileFormat = FileFormats.Dng, ExportFileDirectoryPath = _root }, images);
+
+            Assert.True(await Task.WhenAny(export, Task.Delay(20000)) == export);
+            composer.Verify(x => x.ExportCurrentImageToDNG(Path.Combine(_root, "a (1)." + dng), 0, It.IsAny<CancellationTokenSource>()), Times.Once);
+            composer.Verify(x => x.ExportCurrentImageToDNG(Path.Combine(_root, "b (1)." + dng), 0, It.IsAny<CancellationTokenSource>()), Times.Once);
         }
 
         [Fact]

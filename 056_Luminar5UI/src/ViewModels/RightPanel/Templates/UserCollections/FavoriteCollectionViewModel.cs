@@ -371,7 +371,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
             // Deleting a collection also removes its presets from the favourites list. Those
             // removed child view models are not disposed, and tab states are not refreshed.
             RemoveChildren(model);
-            var viewModel = Collections.FirstOrDefault(x => x.TemplateCollectionModel == model);
+            var viewModel = Collections.FirstOrDefault(x => x.TemplateCollectionModel.Guid == model.Guid);
             if (viewModel != null)
             {
                 Collections.Remove(viewModel);

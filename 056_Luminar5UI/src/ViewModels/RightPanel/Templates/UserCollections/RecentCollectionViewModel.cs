@@ -123,9 +123,9 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 
 		private void OnTemplateCollectionDeleted(INewTemplateCollectionModel model)
 		{
-			// Match is by model reference; a deleted model that was never shown is ignored, and
-			// the removed view model is not disposed here.
-			var view = Children.FirstOrDefault(x => x.TemplateCollectionModel == model);
+			// Match is by Guid; a deleted model that was never shown is ignored, and the removed
+			// view model is not disposed here.
+			var view = Children.FirstOrDefault(x => x.TemplateCollectionModel.Guid == model.Guid);
 			if (view != null)
 				Children.Remove(view);
 		}

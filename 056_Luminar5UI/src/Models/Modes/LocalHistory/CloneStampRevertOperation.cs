@@ -63,7 +63,7 @@ namespace Luminar5.UI.Models.Modes.LocalHistory
             // without returning to the captured context.
             await Task.CompletedTask.FreeContext();
 
-            Manager.DisableRenderAsync().DontAwait();
+            await Manager.DisableRenderAsync().FreeContext();
 
             Manager.ResetBrush();
         }

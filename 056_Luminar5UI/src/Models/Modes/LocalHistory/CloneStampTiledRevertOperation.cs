@@ -22,7 +22,7 @@ namespace Luminar5.UI.Models.Modes.LocalHistory
         /// </summary>
         protected override async Task ResetImageDataAsync(System.Guid tiledState)
         {
-            Manager.DisableRenderAsync().DontAwait();
+            await Manager.DisableRenderAsync().FreeContext();
 
             await ResetCloneStampAsync().FreeContext();
 

@@ -150,10 +150,11 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
             // starts, so only the newest image can finish loading.
             _currentCancellationToken?.Cancel();
             _currentCancellationToken = new CancellationTokenSource();
+            var loadingToken = _currentCancellationToken.Token;
 
             // The processor is built off the UI thread; the result comes back through
             // OnProcessorLoaded.
-            _ = Task.Run(() =>  _processorStorage.CreateGenEraseProcessor(image, _eventAggregator, _currentCancellationToken.Token));
+            _ = Task.Run(() =>  _processorStorage.CreateGenEraseProcessor(image, _eventAggregator, loadingToken));
         }
 
        

@@ -344,10 +344,14 @@ namespace Luminar.Filters.ViewModels
 
         protected override void QuickCompareCommandExecute(bool? isQuickCompare)
         {
-            // A null value, or repeating the value that is already on, switches compare off
-            // without calling the model, so pressing compare twice toggles it back.
+            // A null value, or repeating the value that is already on, switches compare off and
+            // shows the edit again, so pressing compare twice toggles it back.
             if (isQuickCompare == null || (IsQuickCompare && IsQuickCompare == isQuickCompare.Value))
             {
+                if (IsQuickCompare)
+                {
+                    GetModel().QuickCompareOff();
+                }
                 IsQuickCompare = false;
                 return;
             }

@@ -2,8 +2,14 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Events;
+using Common.Infrastructure.Interfaces.Plugin;
 using Common.Web.Interfaces;
+using Common.Web.Licensing;
+using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Managers;
+using Luminar.DAM.Core.Mediators;
+using Luminar.DAM.Core.Models;
 using Luminar.DAM.Core.Settings;
 using Luminar.DAM.Search.ViewModels;
 using Luminar5.UI.Models.Search;
@@ -48,6 +54,22 @@ namespace Tests.LuminarUI
             Assert.Equal("Search", catalogue.Nodes.CurrentNode.Title);
             Assert.Equal(new[] { sea }, catalogue.Nodes.CurrentNode.Images.ToArray());
             catalogue.Dispose();
+        }
+
+        [Fact]
+        public void TurningSmartSearchOff_WhileImagesWaitToBeIndexed_EndsTheIndexingRun()
+        {
+            IOContainer.Instance = new UnityContainer().RegisterInstance<IDAMCommandMediatorContainer>(new DAMCommandMediatorContainer());
+            var aggregator = new EventAggregator();
+            var smartSearch = new SmartSearchModel(Mock.Of<IDAMSettings>(x => x.SmartSearchEnabled), aggregator,
+                Mock.Of<IExtensionsManager>(x => x.IsSmartSearchAvailable), new MainContainer(Mock.Of<ILicenseChecker>(), Mock.Of<IPluginHelper>()));
+            smartSearch.AddImage(Mock.Of<IDAMImageModel>(x => x.Guid == "sea"));
+            Assert.True(smartSearch.IsIndexing);
+
+            aggregator.GetEvent<SmartSearchOptionChangedEvent>().Publish(false);
+
+            Assert.False(smartSearch.IsIndexing);
+            smartSearch.Dispose();
         }
     }
 }

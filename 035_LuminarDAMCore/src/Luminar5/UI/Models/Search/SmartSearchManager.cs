@@ -115,8 +115,8 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
     }
 
     /// <summary>
-    /// The pause and resume apply only while IsIndexing is true, so the action runs either way and
-    /// indexing resumes even when it throws.
+    /// The pause applies only while IsIndexing is true; the resume always releases it, also when the
+    /// run finished meanwhile. The action runs either way, and indexing resumes even when it throws.
     /// </summary>
     public void ExecuteWithPausedIndexation(Action action)
     {
@@ -142,10 +142,7 @@ public class SmartSearchManager : ISmartSearchManager, IDisposable
 
     private void ContinueIndexation()
     {
-        if (IsIndexing)
-        {
-            _pauseGate.Resume();
-        }
+        _pauseGate.Resume();
     }
 
     public async Task StopAndWaitIndexationAsync()

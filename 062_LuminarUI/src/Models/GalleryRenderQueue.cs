@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
+using Common.Infrastructure.Logics.Loggers;
 using Luminar.DAM.Core.EventArgs;
 using Luminar.UI.Enums;
 using Luminar.DAM.Gallery.Enums;
@@ -54,11 +55,14 @@ internal sealed class GalleryRenderQueue : IDisposable
 
     public void EnqueueReplace(GalleryImagesUpdatedArgs args)
     {
-        int gen = NextGeneration();
-        // The state is published before the channel write, so the worker never dequeues a replace
-        // whose state is not yet visible.
-        Interlocked.Exchange(ref _latestReplaceState, new ReplaceState { Gen = gen, Args = args });
-        _channel.Writer.TryWrite(GalleryRenderOperation.ForReplace(args, gen));
+        lock (_genLock)
+        {
+            int gen = NextGeneration();
+            // The state is published before the channel write, so the worker never dequeues a replace
+            // whose state is not yet visible.
+            Interlocked.Exchange(ref _latestReplaceState, new ReplaceState { Gen = gen, Args = args });
+            _channel.Writer.TryWrite(GalleryRenderOperation.ForReplace(args, gen));
+        }
     }
 
     private int NextGeneration()
@@ -116,20 +120,34 @@ internal sealed class GalleryRenderQueue : IDisposable
                     await ProcessDeltaAsync(op, token).ConfigureAwait(false);
                 }
                 catch (OperationCanceledException) { }
+                catch (Exception ex) { Log.Error(ex); }
             }
         }
     }
 
     private async Task ProcessReplaceCoalescedAsync()
     {
-        // Draining discards queued adds and older replaces, keeping only removes. The drain runs
-        // before the replace so that items removed in the meantime are applied after the rebuild
+        // Draining discards older replaces and stale deltas, keeping removes and current-generation
+        // deltas. The drain runs before the replace so that these are applied after the rebuild
         // and not lost.
         var pendingRemoves = DrainToLatestReplaceState();
         await ProcessLatestReplaceAsync().ConfigureAwait(false);
         foreach (var remove in pendingRemoves)
         {
-            await ProcessStaleRemoveAsync(remove).ConfigureAwait(false);
+            if (remove.Generation != CurrentGeneration)
+            {
+                if (remove.Type == GalleryRenderType.Remove)
+                    await ProcessStaleRemoveAsync(remove).ConfigureAwait(false);
+            }
+            else
+            {
+                try
+                {
+                    await ProcessDeltaAsync(remove, GetGenerationToken()).ConfigureAwait(false);
+                }
+                catch (OperationCanceledException) { }
+                catch (Exception ex) { Log.Error(ex); }
+            }
         }
     }
 
@@ -146,6 +164,7 @@ internal sealed class GalleryRenderQueue : IDisposable
             await _model.ProcessReplaceAsync(replaceState.Args, token).ConfigureAwait(false);
         }
         catch (OperationCanceledException) { }
+        catch (Exception ex) { Log.Error(ex); }
     }
 
     private async Task ProcessStaleRemoveAsync(GalleryRenderOperation operation)
@@ -163,6 +182,7 @@ internal sealed class GalleryRenderQueue : IDisposable
             await _model.ProcessRemoveAsync(filteredArgs, _cts.Token).ConfigureAwait(false);
         }
         catch (OperationCanceledException) { }
+        catch (Exception ex) { Log.Error(ex); }
     }
 
     private List<GalleryRenderOperation> DrainToLatestReplaceState()
@@ -170,7 +190,8 @@ internal sealed class GalleryRenderQueue : IDisposable
         var removes = new List<GalleryRenderOperation>();
         while (_channel.Reader.TryRead(out var op))
         {
-            if (op.Type == GalleryRenderType.Remove)
+            if (op.Type == GalleryRenderType.Remove
+                || (op.Type != GalleryRenderType.Replace && op.Generation == CurrentGeneration))
             {
                 removes.Add(op);
             }

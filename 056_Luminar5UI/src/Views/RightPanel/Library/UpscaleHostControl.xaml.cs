@@ -214,18 +214,18 @@ namespace Luminar5.UI.Views.RightPanel.Library;
 			// Each item in a snapshot of the collection gets a control.
 			foreach (IExtensionItem item in items.ToList())
 			{
-			var control = new UpscaleItemControl(item);
-			control.Removing += ItemControl_Removing;
-			_itemControls.Add(control);
-			ChildrenHost.Children.Add(control);
-			if (_itemControls.Count > 0)
-			{
-				// Each initial add shortens the shared duration by 2 percent, e.g. 350 ms becomes
-				// 343 ms, until ResetDefaultDuration restores it.
-				DefaultDuration = DefaultDuration.TimeSpan * LongAnimationAccelerationRatio;
-				control.GoToEnterPumpy();
-				await Task.Delay(DefaultDuration.TimeSpan);
-			}
+				var control = new UpscaleItemControl(item);
+				control.Removing += ItemControl_Removing;
+				_itemControls.Add(control);
+				ChildrenHost.Children.Add(control);
+				if (_itemControls.Count > 0)
+				{
+					// Each initial add shortens the shared duration by 2 percent, e.g. 350 ms becomes
+					// 343 ms, until ResetDefaultDuration restores it.
+					DefaultDuration = DefaultDuration.TimeSpan * LongAnimationAccelerationRatio;
+					control.GoToEnterPumpy();
+					await Task.Delay(DefaultDuration.TimeSpan);
+				}
 			}
 			Status = Status.Default;
 			DequeueOperations();

@@ -694,7 +694,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
         
         private void UnsubscribeContainerEvents()
         {
-            if (_mainContainer.Current != null)
+            if (_mainContainer.Current?.NodeManager != null)
             {
                 _mainContainer.Current.NodeManager.NodeNavigator.CurrentNodeChanged -= OnCurrentNodeChanged;
             }
@@ -702,7 +702,7 @@ namespace Luminar.UI.ViewModels.BottomPanel
 
         private void SubscribeContainerEvents()
         {
-            if (_mainContainer.Current != null)
+            if (_mainContainer.Current?.NodeManager != null)
             {
                 _mainContainer.Current.NodeManager.NodeNavigator.CurrentNodeChanged += OnCurrentNodeChanged;
             }

@@ -173,6 +173,7 @@ namespace Luminar.UI.ViewModels.Dialogs
 
         public void Show(MessageBoxInfo info)
         {
+            ResetDialog();
             Caption = info.Caption;
             Content = info.Text;
             Information = info.Info;
@@ -196,8 +197,8 @@ namespace Luminar.UI.ViewModels.Dialogs
             _cancelCommand = info.CancelCommand;
             _linkCommand = info.LinkCommand;
 
-            // SetButtonVisibility only switches buttons on, so buttons shown earlier stay visible
-            // if this instance is reused, since ResetDialog runs only in the constructor.
+            // SetButtonVisibility only switches buttons on; ResetDialog above has hidden buttons
+            // shown earlier if this instance is reused.
             SetButtonVisibility(info.Buttons);
             SetButtonText(info.OkButtonText, info.YesButtonText, info.NoButtonText, info.CancelButtonText);
         }

@@ -807,7 +807,7 @@ namespace Luminar.UI.ViewModels.Dialogs.Export.ExportModules
       private IEnumerable<string> GetCategories()
          => _allImages
             .Select(image => image.Category)
-            .Where(category => string.Equals(category, "Custom", StringComparison.Ordinal))
+            .Where(category => !string.IsNullOrEmpty(category))
             .Distinct(StringComparer.Ordinal)
             .OrderBy(category => category, new ResourceCategoryComparer());
 

@@ -248,7 +248,7 @@ public class ResizeParametersViewModel : ObservableItem
     {
         // The derived width is capped at 15000.
         int width = Math.Min(Convert.ToInt32(height * _ratio), MaxEdgeSize);
-        int value = _width == MaxEdgeSize ? Convert.ToInt32(_width / _ratio) : height;
+        int value = width == MaxEdgeSize ? Convert.ToInt32(width / _ratio) : height;
         return new Size(width, value);
     }
 
@@ -256,7 +256,7 @@ public class ResizeParametersViewModel : ObservableItem
     {
         int height = Math.Min(Convert.ToInt32(width / _ratio), MaxEdgeSize);
         return new Size(
-            _height == MaxEdgeSize ? Convert.ToInt32(_height * _ratio) : width, 
+            height == MaxEdgeSize ? Convert.ToInt32(height * _ratio) : width, 
             height);
     }
 

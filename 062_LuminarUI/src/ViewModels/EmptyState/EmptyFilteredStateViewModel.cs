@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.Linq;
 using Luminar.DAM.Core.Containers;
 using Luminar.DAM.Core.Interfaces.Gallery;
 using Luminar.DAM.Core.Models.Filtering;
@@ -81,8 +82,8 @@ public class EmptyFilteredStateViewModel : BaseEmptyStateViewModel
     {
         var attributesFilter = currentNode.ImagesFilter?.GetFilterSettings().AttributesFilter;
         return attributesFilter.HasItems() && 
-               !attributesFilter.ContainsKey(FilterTypeEnum.RawJpgPair) && 
-               !attributesFilter.ContainsKey(FilterTypeEnum.SortType);
+               attributesFilter.Keys.Any(key => key != FilterTypeEnum.RawJpgPair && 
+                                                key != FilterTypeEnum.SortType);
     }
 
     /// <summary>

@@ -581,7 +581,7 @@ namespace Luminar.UI.ViewModels.MainContent
                     break;
             }
             // Any right panel switch ends a version onboarding that is in progress.
-            if (VersionOnboardingViewModel.IsInProgress)
+            if (VersionOnboardingViewModel != null && VersionOnboardingViewModel.IsInProgress)
             {
                 _eventAggregator.GetEvent<HideVersionOnboarding>().Publish();
             }

@@ -141,7 +141,7 @@ namespace Luminar.UI.ViewModels.VersionOnboarding
 
         /// <summary>
         /// Rebuilds the page list for the current major.minor version on every user change. Init
-        /// also subscribes to the events again on each call.
+        /// also renews the event subscriptions on each call.
         /// </summary>
         private void OnUserChanged(string obj)
         {
@@ -173,6 +173,9 @@ namespace Luminar.UI.ViewModels.VersionOnboarding
 
         private void Init()
         {
+            _eventAggregator.GetEvent<ShowVersionOnboarding>().Unsubscribe(StartOnboarding);
+            _eventAggregator.GetEvent<HideVersionOnboarding>().Unsubscribe(Close);
+            _eventAggregator.GetEvent<GoNextVersionOnboarding>().Unsubscribe(OnNextCommandExecute);
             _eventAggregator.GetEvent<ShowVersionOnboarding>().Subscribe(StartOnboarding, ThreadOption.UIThread);
             _eventAggregator.GetEvent<HideVersionOnboarding>().Subscribe(Close, ThreadOption.UIThread);
             _eventAggregator.GetEvent<GoNextVersionOnboarding>().Subscribe(OnNextCommandExecute, ThreadOption.UIThread);

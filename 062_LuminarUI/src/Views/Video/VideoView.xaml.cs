@@ -12,6 +12,7 @@ namespace Luminar.UI.Views.Video
     public partial class VideoView : UserControl
     {
         private readonly DispatcherTimer _timer = new DispatcherTimer();
+        private bool _updatingFromTimer;
 
         public static readonly DependencyProperty IsPlayingProperty =
             DependencyProperty.Register("IsPlaying", typeof(bool), typeof(VideoView), new PropertyMetadata(true));
@@ -27,11 +28,13 @@ namespace Luminar.UI.Views.Video
             InitializeComponent();
             DataContext = dataContext;
 
-            // Every 100 ms the seek slider follows the playback position; the timer is never
-            // stopped in this class.
+            // Every 100 ms the seek slider follows the playback position; the timer runs while
+            // the view is loaded.
             _timer.Interval = TimeSpan.FromMilliseconds(100);
             _timer.Tick += OnTimerTick;
             _timer.Start();
+            Loaded += (s, e) => _timer.Start();
+            Unloaded += (s, e) => _timer.Stop();
 
             // 1 is the maximum volume for a WPF media element.
             player.Volume = 1;
@@ -66,9 +69,16 @@ namespace Luminar.UI.Views.Video
 
         private void OnTimerTick(object? sender, EventArgs e)
         {
-            // Setting the slider raises SliderValueChanged, which writes the same position back to
-            // the player and refreshes the time text.
-            sliderSeek.Value = player.Position.TotalSeconds;
+            // Setting the slider raises SliderValueChanged, which refreshes the time text.
+            _updatingFromTimer = true;
+            try
+            {
+                sliderSeek.Value = player.Position.TotalSeconds;
+            }
+            finally
+            {
+                _updatingFromTimer = false;
+            }
         }
 
         private void Play_Click(object sender, RoutedEventArgs e)
@@ -97,7 +107,10 @@ namespace Luminar.UI.Views.Video
 
         private void SliderValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            player.Position = TimeSpan.FromSeconds(sliderSeek.Value);
+            if (!_updatingFromTimer)
+            {
+                player.Position = TimeSpan.FromSeconds(sliderSeek.Value);
+            }
             // Formatted as hours:minutes:seconds, e.g. 75 seconds shows as 00:01:15.
             currentPosition.Text = player.Position.ToString(@"hh\:mm\:ss", CultureInfo.CurrentCulture);
         }

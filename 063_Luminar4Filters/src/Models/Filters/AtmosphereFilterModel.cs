@@ -487,7 +487,7 @@ namespace Luminar4.Filters.Models.Filters
     private void OnStartGenerateDepthMask()
     {
       // The pending flag pairs each Started notice with exactly one Completed; repeated starts and
-      // finishes are ignored. Finishing comes from mask generation or from collapse, whichever
+      // finishes are ignored. Finishing comes from mask generation, collapse or dispose, whichever
       // happens first.
       if (_isDepthMaskPending)
         return;
@@ -506,6 +506,8 @@ namespace Luminar4.Filters.Models.Filters
     /// <inheritdoc />
     public override void Dispose()
     {
+      // Close any pending depth-mask status so no Started notice outlives the filter.
+      OnFinishGenerateDepthMask();
       // Unsubscribe before disposing the depth control.
       Unsubscribe();
       // Only the depth control is disposed here; the position and preset controls are just let go.

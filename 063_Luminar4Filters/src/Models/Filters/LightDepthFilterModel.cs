@@ -192,6 +192,7 @@ namespace Luminar4.Filters.Models.Filters
         private void OnAmountValueChanged()
         {
             _depthMask.Amount = _amount.Value;
+            UpdateTintColor();
         }
 
         private void OnMiddleValueChanged()
@@ -228,6 +229,7 @@ namespace Luminar4.Filters.Models.Filters
             // The LUT is static, so every instance shares the one built from the first slider
             // brush seen.
             _warmthLut ??= BuildWarmthLut(_warmth.SliderBackground as LinearGradientBrush);
+            if (_warmthLut is null) return;
 
             // This maps Temperature2 to a LUT index. For example, -100 maps to 0, 0 to 100, and
             // 37.6 rounds to 38, giving index 138.

@@ -28,7 +28,7 @@ namespace Luminar5.Core.Effects.JsonConverters.Base
             return new JsonSerializerSettings
             {
                 ContractResolver = new DefaultContractResolver<T>(derivedClassConverters),
-                TypeNameHandling = TypeNameHandling.Objects,
+                TypeNameHandling = TypeNameHandling.None,
             };
         }
 

@@ -961,7 +961,7 @@ namespace Luminar5.Core.ImageProcessing
             var oldEditStateId = CurrentLayer?.StoreCurrentEdit();
             CurrentLayer?.ResetCurrentEdit(false);
             RecordRestoreEdit(oldEditStateId);
-            _historyNavigator.EditUpdated(oldEditStateId);
+            _historyNavigator.EditUpdated(CurrentLayer?.GetCurrentEdit()?.Id);
         }
 
         public void RecordEditAction(Func<Task> undo, Func<Task> redo)

@@ -79,7 +79,8 @@ namespace Luminar5.Core.ImageProcessing
                     {
                         Log.Error($"Error occured during presets preview generation", e);
                     }
-                }, token).ContinueWith(task => { presetPreviewGenerator.GenerationFinished(); });
+                }, token).ContinueWith(task => { presetPreviewGenerator.GenerationFinished(); },
+                    TaskContinuationOptions.NotOnCanceled);
             }
         }
 
@@ -97,7 +98,16 @@ namespace Luminar5.Core.ImageProcessing
                 _initTaskSource = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
                 _composerStorage.ComposerInit += OnComposerInit;
 
-                return _initTaskSource.Task;
+                var initTask = _initTaskSource.Task;
+                // The composer may have finished init before the handler was attached.
+                if (_composerStorage.CurrentImageComposer != null)
+                {
+                    _composerStorage.ComposerInit -= OnComposerInit;
+                    _initTaskSource.TrySetResult(true);
+                    _initTaskSource = null;
+                }
+
+                return initTask;
             }
         }
 
@@ -110,7 +120,13 @@ namespace Luminar5.Core.ImageProcessing
         {
             if (_composerStorage.CurrentImageComposer == null)
             {
-                var success = await WaitForComposerInitAsync();
+                var initTask = WaitForComposerInitAsync();
+                if (initTask != await Task.WhenAny(initTask, Task.Delay(Timeout.Infinite, token)))
+                {
+                    return;
+                }
+
+                var success = await initTask;
                 if (!success)
                 {
                     return;

@@ -532,11 +532,10 @@ public class LayerModel : ILayerModel
 
     private void OnToolProcessingStatusChanged(ProcessingType type, ProcessingStatusEnum status, string toolName)
     {
-        // Any Tool status counts as rendering, whatever its value; Edit counts only while
-        // Processing. Every status change with no render in progress raises ParamRenderFinished,
-        // so it may fire more than once.
-        EffectRenderInProgress = type == ProcessingType.Tool ||
-                                 (status == ProcessingStatusEnum.Processing && type == ProcessingType.Edit);
+        // Tool and Edit count as rendering only while Processing. Every status change with no
+        // render in progress raises ParamRenderFinished, so it may fire more than once.
+        EffectRenderInProgress = status == ProcessingStatusEnum.Processing &&
+                                 (type == ProcessingType.Tool || type == ProcessingType.Edit);
         
         if (!EffectRenderInProgress)
         {

@@ -346,6 +346,11 @@ namespace Luminar5.Core.Migration
         private static void RenameLegacyDirectory(string directoryPath, string name)
         {
             var newDirectoryPath = Path.Combine(Directory.GetParent(directoryPath).FullName, name);
+            if (string.Equals(directoryPath, newDirectoryPath, StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+
             // A collision keeps the existing folder and deletes the one just produced.
             if (!Directory.Exists(newDirectoryPath))
             {

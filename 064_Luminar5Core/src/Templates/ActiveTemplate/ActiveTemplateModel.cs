@@ -93,10 +93,10 @@ namespace Luminar5.Core.Templates.ActiveTemplate
         public async Task<IImageControl> GetImageAsync()
         {
             var template = GetCurrentTemplate();
-            var isChanged = await template.GetIsChangedAsync().FreeContext();
+            var isChanged = template == null || await template.GetIsChangedAsync().FreeContext();
             // Only unedited built-in templates use their stored preview; user templates and edited
             // ones render from the current document.
-            if (template.TemplateType != TemplateType.User && !isChanged)
+            if (!isChanged && template.TemplateType != TemplateType.User)
             {
                 return await template.LazyImage.GetAsync().FreeContext();
             }

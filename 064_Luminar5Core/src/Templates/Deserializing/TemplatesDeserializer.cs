@@ -125,6 +125,7 @@ namespace Luminar5.Core.Templates.Deserializing
             // listed templates come first in config order.
             var templates = await directoryInfo.EnumerateDirectories(_templatePattern)
                                 .ToAsyncEnumerable(dir => GetTemplateAsync(dir, lookup))
+                                .Where(x => x != null)
                                 .OrderBy(x => x, _comparer)
                                 .ToListAsync().FreeContext();
 

@@ -52,6 +52,7 @@ namespace Luminar5.Core.Templates.Models
         private readonly IRightPanelNavigationModel _rightPanelNavigationModel;
         private readonly IDispatcher _dispatcher;
         private readonly IPresetPreviewComposerCreator _presetPreviewComposerCreater;
+        private readonly ITemplateImageCreator _templateImageCreator;
 
         private bool _disposed;
 
@@ -183,6 +184,7 @@ namespace Luminar5.Core.Templates.Models
             TemplateType = templateType;
 
             extensionsManager.UpdateAssetsLocks += OnUpdateAssetsLocks;
+            _templateImageCreator = templateImageCreator;
             templateImageCreator.CachedCleared += OnCacheCleared;
         }
 
@@ -539,6 +541,9 @@ namespace Luminar5.Core.Templates.Models
             if (disposing)
             {
                 SelectionChanged = null;
+
+                _extensionsManager.UpdateAssetsLocks -= OnUpdateAssetsLocks;
+                _templateImageCreator.CachedCleared -= OnCacheCleared;
 
                 _presetItemModel.Dispose();
                 _presetItemModel = null;

@@ -163,11 +163,14 @@ namespace Luminar5.Core.Templates
         {
             // Clearing the preset on the layer stops the next update from finding the deleted
             // template again through the layer's stored id.
-            if (_selectedTemplateModel == deletedTemplate)
+            lock (_sync)
             {
-                _selectedTemplateModel = null;
-                ClearPresetAsync().DontAwaitLogError();
-                UpdateSelectedTemplateAsync().DontAwaitLogError();
+                if (_selectedTemplateModel == deletedTemplate)
+                {
+                    SetSelected(null);
+                    ClearPresetAsync().DontAwaitLogError();
+                    UpdateSelectedTemplateAsync().DontAwaitLogError();
+                }
             }
         }
 

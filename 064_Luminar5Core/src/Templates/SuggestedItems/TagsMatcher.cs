@@ -37,10 +37,11 @@ namespace Luminar5.Core.Templates.SuggestedItems
             {
                 foreach (var collection in category.Children)
                 {
-                    // Collection tags and category tags are merged; a tag in both throws on
-                    // ToDictionary as a duplicate key.
+                    // Collection tags and category tags are merged; a tag in both is counted
+                    // once.
                     var foundTags = collection.Tags.OrEmptyIfNull()
                         .Concat(category.Tags.OrEmptyIfNull())
+                        .Distinct()
                         .Where(x => _classifications.ContainsKey(x))
                         .ToDictionary(tag => tag, tag => _classifications[tag]);
 

@@ -88,6 +88,19 @@ namespace Tests.Luminar5Core
         }
 
         [Fact]
+        public void OldPresetNamedByItsOwnUuidIsKept()
+        {
+            var uuid = Guid.NewGuid().ToString();
+            WriteOldPreset(uuid, uuid);
+
+            _migrator.MigrateResources();
+
+            var preset = Path.Combine(_paths.GetLegacyTemplatesFolderPath(), uuid + ".tpl", "preset.lmp");
+            Assert.True(File.Exists(preset));
+            Assert.Equal(uuid, JObject.Parse(File.ReadAllText(preset)).Value<string>("name"));
+        }
+
+        [Fact]
         public void LaterLaunchesCarryNothingOver()
         {
             WriteOldPreset("Warm", Guid.NewGuid().ToString());

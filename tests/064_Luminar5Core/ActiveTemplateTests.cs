@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Abstractions;
 using System.Threading.Tasks;
@@ -33,7 +34,8 @@ namespace Tests.Luminar5Core
     /// <summary>
     /// A template selected through the notifier becomes the selected template of the storage that
     /// the active template card reads: it is marked selected, and an edited one is headed with its
-    /// name and the "edited" mark; a second selection deselects the first. Saving the selected
+    /// name and the "edited" mark; a second selection deselects the first, and deleting the
+    /// selected template deselects it and tells the listeners. Saving the selected
     /// template as new has the composer write the edits as a preset into a user template folder;
     /// the template read back from it takes the current picture, joins the stored templates and is
     /// selected.
@@ -59,6 +61,26 @@ namespace Tests.Luminar5Core
             Assert.False(first.Object.IsSelected);
             Assert.Same(second.Object, storage.GetSelectedTemplate());
             Assert.Equal("Mist", await model.GetHeaderNameAsync());
+        }
+
+        [Fact]
+        public void DeletingTheSelectedTemplate_DeselectsIt_AndTellsTheListeners()
+        {
+            var notifier = new TemplateNotifier();
+            var storage = new SelectedTemplateStorage(Mock.Of<IDocumentStateReporter>(), Mock.Of<ITemplatesProvider>(),
+                new EventAggregator(), Mock.Of<INewTemplateModelFactory>(), Mock.Of<ITemplateImageCreator>(), notifier);
+            var template = Template("Sunset", false);
+            notifier.RaiseSelectionChanged(template.Object);
+            var changes = new List<TemplateChangedEventArgs>();
+            storage.SelectedTemplateChanged += changes.Add;
+
+            notifier.RaiseDeleted(template.Object);
+
+            Assert.Null(storage.GetSelectedTemplate());
+            Assert.False(template.Object.IsSelected);
+            var change = Assert.Single(changes);
+            Assert.Same(template.Object, change.OldTemplate);
+            Assert.Null(change.NewTemplate);
         }
 
         [Fact]

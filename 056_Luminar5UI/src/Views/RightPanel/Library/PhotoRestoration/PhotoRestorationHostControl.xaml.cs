@@ -225,22 +225,22 @@ namespace Luminar5.UI.Views.RightPanel.Library.PhotoRestoration
             // Every item gets a card; a copy is iterated so changes made meanwhile are queued.
             foreach (var item in items.ToList())
             {
-            var control = new PhotoRestorationItemControl(item);
+                var control = new PhotoRestorationItemControl(item);
 
 
-            control.Removing += ItemControl_Removing;
-            _itemControls.Add(control);
+                control.Removing += ItemControl_Removing;
+                _itemControls.Add(control);
 
-            ChildrenHost.Children.Add(control);
-            // Always true here, since a control was just added.
-            if (_itemControls.Count > 0)
-            {
-                DefaultDuration = DefaultDuration.TimeSpan * LongAnimationAccelerationRatio;
-                control.GoToEnterPumpy();
-                // Status stays Queuing for the whole animation, so removals made meanwhile wait in
-                // the queue.
-                await Task.Delay(DefaultDuration.TimeSpan);
-            }
+                ChildrenHost.Children.Add(control);
+                // Always true here, since a control was just added.
+                if (_itemControls.Count > 0)
+                {
+                    DefaultDuration = DefaultDuration.TimeSpan * LongAnimationAccelerationRatio;
+                    control.GoToEnterPumpy();
+                    // Status stays Queuing for the whole animation, so removals made meanwhile wait in
+                    // the queue.
+                    await Task.Delay(DefaultDuration.TimeSpan);
+                }
             }
             Status = Status.Default;
 

@@ -1,144 +1,173 @@
-using Microsoft.Win32;
+using Common.Infrastructure.Enums;
+using Common.Infrastructure.Helpers;
+using Common.Notifications;
+using Common.Settings.Application;
+using Luminar.DAM.AppBase.Models;
+using Luminar.DAM.AppBase.Notifications;
+using Luminar.DAM.Infrastructure.Common;
+using Luminar5.Core.Extensions;
+using Luminar5.UI.Extensions;
+using LuminarNeo.Splash;
+using LuminarNeo.ViewModels;
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Interop;
+using Unity;
 
 namespace LuminarNeo
 {
-    internal class Program
+    public partial class App : ApplicationBase
     {
-        [STAThread]
-        public static void Main()
+        private const int AnimationDuration = 3000;
+
+        private SplashScreenWindow _splashScreenWindow;
+        private bool _isClosedByUser = true;
+        private MainWindowViewModel _mainViewModel;
+        private Stopwatch _watch = new Stopwatch();
+
+        private const string DamMutexName = "{e6ed9f2d-261a-4e32-990c-b67310bd7317}";
+
+        #region Overridden Methods
+
+        protected override IUnityContainer GetUnityContainer(InjectionModelContext context)
         {
-            if (ElevatedCommandConsumer.IsRequested)
-            {
-                ElevatedCommandConsumer.Execute();
-
-                return;
-            }
-
-            var vcVersion = GetVCVersion();
-            var vcReDistVersion = GetRedistVCVersion();
-
-            if (vcVersion == null || vcVersion < vcReDistVersion)
-            {
-                InstallVCRedist();
-            }
-
-            CoreCompatibilityPreferences.EnableMultiMonitorDisplayClipping = true;
-
-            AppContext.SetSwitch("Switch.System.Windows.Media.GraphicsIgnoreDwmFlushErrors", true);
-
-            var app = new App();
-
-            app.InitializeComponent();
-            app.Run();
+            IUnityContainer unityContainerRegister = new UnityContainer();
+            unityContainerRegister.RegisterMipl();
+            unityContainerRegister.RegisterAllTypes(context);
+            return unityContainerRegister;
         }
 
-        private static Version GetVCVersion()
+        protected override void OnStartup(object sender, StartupEventArgs e)
         {
-            Version version = null;
-            string vcKeyPath = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ?
-                               @"SOFTWARE\Microsoft\VisualStudio\14.0\VC\Runtimes\arm64" :
-                               @"SOFTWARE\Microsoft\VisualStudio\14.0\VC\Runtimes\x64";
+            NotificationHelper.Register<MainContent.LuminarNotificationActivator>("Evderia.LuminarNeo");
+            base.OnStartup(sender, e);
+        }
 
-            using var vcKey = Registry.LocalMachine.OpenSubKey(vcKeyPath);
+        protected override MainWindowBase CreateMainWindow()
+        {
+            _mainViewModel = new MainWindowViewModel();
+            return new MainWindow(_mainViewModel, WindowHelper);
+        }
 
-            if (vcKey != null)
+        protected override void OnMainWindowShown()
+        {
+            IntPtr mainWindowHandle = new WindowInteropHelper(MainWindow).Handle;
+            // The splash belongs to the splash thread, so its owner must be set through that
+            // thread's dispatcher. Send priority runs it ahead of pending work there.
+            _splashScreenWindow.Dispatcher.Invoke(() =>
             {
-                var getVersionResult = vcKey.GetValue("Version");
-                int checkInstall = (int)(vcKey.GetValue("Installed") ?? 0);
+                new WindowInteropHelper(_splashScreenWindow).Owner = mainWindowHandle;
+            }, priority: System.Windows.Threading.DispatcherPriority.Send);
+        }
 
-                if (getVersionResult != null && checkInstall == 1 &&
-                    Version.TryParse(getVersionResult.ToString().TrimStart('v'), out Version ver))
+        protected override string GetMutexName()
+        {
+            return DamMutexName;
+        }
 
+        protected override ApplicationIDEnum GetApplicationID()
+        {
+            return ApplicationIDEnum.LuminarNeo;
+        }
+
+        protected override string GetSentryLink()
+        {
+            if (AppPackageHelper.IsRunningAsPackagedProcess())
+            {
+                return "https://YOUR_PACKAGED_SENTRY_KEY@o0.ingest.sentry.io/0";
+            }
+            else
+            {
+                return "https://YOUR_SENTRY_KEY@o0.ingest.sentry.io/0";
+            }
+        }
+
+        protected override DAMPathsProvider GetPathsProvider(string applicationName)
+        {
+            return new Luminar5.Core.Providers.L5PathsProvider(applicationName);
+        }
+
+        protected override Task ShowSplashWindowAsync()
+        {
+            var tcs = new TaskCompletionSource<bool>();
+
+            // The splash gets its own STA thread and Dispatcher loop, so it keeps animating while
+            // the main thread builds the container and main window. WPF windows need an STA
+            // thread.
+            var w = new Thread(() =>
+             {
+                 _splashScreenWindow = new SplashScreenWindow();
+                 _splashScreenWindow.ContentRendered += (s, e) =>
+                 {
+                     // Startup continues once the splash has first rendered, not when it closes.
+                     tcs.SetResult(true);
+                 };
+                 _splashScreenWindow.Closed += OnSplashWindowClosed;
+
+                 _splashScreenWindow.Show();
+
+                 // The minimum display time is measured from here, after Show.
+                 _watch.Start();
+
+                 // Start the Dispatcher Processing
+                 System.Windows.Threading.Dispatcher.Run();
+             });
+            w.SetApartmentState(ApartmentState.STA);
+            w.Start();
+
+            return tcs.Task;
+        }
+
+        protected override void CloseSplashScreen(bool isMainWindowShowed)
+        {
+            // This is marshalled to the splash thread because that thread owns the window. It does
+            // nothing if no splash was ever created.
+            _splashScreenWindow?.Dispatcher?.BeginInvoke(new Action(async () =>
+            {
+                _watch.Stop();
+                // This keeps the splash up for at least AnimationDuration. For example, 1200 ms
+                // elapsed gives an 1800 ms wait; past 3000 ms there is no wait.
+                var delay = AnimationDuration - (int)_watch.Elapsed.TotalMilliseconds;
+
+                if (delay > 0)
                 {
-                    version = ver;
+                    await Task.Delay(delay);
                 }
-            }
 
-            return version;
-        }
-
-        private static Version GetRedistVCVersion()
-        {
-            Version version = null;
-            string vcReDistVersionName = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ? "VC_redist.arm64.exe" : "VC_redist.x64.exe";
-            string fileLocation = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, vcReDistVersionName);
-
-            if (File.Exists(fileLocation))
-            {
-                version = new Version(FileVersionInfo.GetVersionInfo(fileLocation).ProductVersion);
-            }
-
-            return version;
-        }
-
-        private static void InstallVCRedist()
-        {
-            string vcReDist = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ? "VC_redist.arm64.exe" : "VC_redist.x64.exe";
-            var process = Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, vcReDist), "/q");
-
-            process.WaitForExit();
-        }
-    }
-
-    internal static class ElevatedCommandConsumer
-    {
-        private const string ArgumentName = "-exec";
-
-        private static string InstructionsFileName { get; }
-
-        static ElevatedCommandConsumer()
-        {
-            var args = Environment.GetCommandLineArgs();
-            var index = Array.IndexOf(args, ArgumentName);
-            IsRequested = index >= 0 && args.Length > index + 1;
-
-            if (IsRequested)
-                InstructionsFileName = Path.Combine(Path.GetTempPath(), args[index + 1] + ".tmp");
-        }
-
-        public static bool IsRequested { get; private set; }
-
-        public static void Execute()
-        {
-            var result = 0;
-
-            var instructionsExecutable = InstructionsFileName + ".bat";
-
-            try
-            {
-                File.Copy(InstructionsFileName, instructionsExecutable, true);
-                var startInfo = new ProcessStartInfo(instructionsExecutable) { CreateNoWindow = true, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 };
-                var process = Process.Start(startInfo);
-                var output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-
-                using (var writer = File.CreateText(InstructionsFileName))
+                _isClosedByUser = false;
+                _splashScreenWindow?.Close();
+                _splashScreenWindow = null;
+                if (isMainWindowShowed)
                 {
-                    writer.Write(output);
-                    result = process.ExitCode;
+                    _mainViewModel?.LoadingFinished();
                 }
-            }
-            catch (Exception ex)
-            {
-                result = 1;
-                var extraData = "\n" + new string('-', 100) + "\n" + "\n" + "Exception was thrown:" + "\n" + "\n";
-                File.AppendAllText(InstructionsFileName, extraData + ex);
-            }
-            finally
-            {
-                try
-                {
-                    File.Delete(instructionsExecutable);
-                }
-                catch { }
-            }
+            }));
 
-            Environment.Exit(result);
+            if (isMainWindowShowed)
+            {
+                CheckCriticalErrors();
+                CheckInstallerError();
+
+                var hardwareConfiguration = _hardwareHelper.GetHardwareConfiguration();
+                _mainViewModel?.SendTechStartupAnalytics(_watch.Elapsed.TotalSeconds, AppVersion, hardwareConfiguration);
+            }
         }
+
+        /// <summary>
+        /// This runs on the splash thread, so Shutdown is invoked on the application's own
+        /// dispatcher.
+        /// </summary>
+        private void OnSplashWindowClosed(object sender, EventArgs e)
+        {
+            if (_isClosedByUser)
+            {
+                System.Windows.Application.Current?.Dispatcher?.Invoke(Shutdown);
+            }
+        }
+
+        #endregion Overridden Methods
     }
 }

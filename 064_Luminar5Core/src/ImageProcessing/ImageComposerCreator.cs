@@ -360,7 +360,6 @@ namespace Luminar5.Core.ImageProcessing
                 await presetGenerator.DisposeComposerAsync();
             }
 
-            // [Redmine #55223]
             // Is need for prevent data race ImageComposer.SetCurrentImageState with ShutDown
             // IImageComposer.IsComposerInProgress
             TimeSpan timeLimit = TimeSpan.FromMinutes(3);
@@ -375,7 +374,7 @@ namespace Luminar5.Core.ImageProcessing
             // When the render was already force-shut-down in CancelRenderComposer, a second
             // ShutDown is skipped. Only the cancel path (low-res preview already received) reaches
             // ShutDown here.
-            if (!isForce) // redmine #62050
+            if (!isForce)
                 imageComposer.ShutDown();
             imageComposer.Dispose();
             // Listeners are told about the cleanup only after Dispose, and they receive the
@@ -540,7 +539,7 @@ namespace Luminar5.Core.ImageProcessing
             // and be parked for disposal while still current.
             if(CurrentImageComposer != null && CurrentImageComposer.Equals(composer))
             {
-                return; // [Redmine #55333] [Bug Editor] Luminar AI crashes after Apply quick preset in Edit tab, no crash in Edit Catalog
+                return;
             }
 
             UnsubscribeCurrentComposer();
@@ -607,7 +606,7 @@ namespace Luminar5.Core.ImageProcessing
             // later disposals shut the engine down.
             _dispatcher.Invoke(() =>
             {
-                ImageDataChanged?.Invoke(args); // [Redmine #58837] fix for AI error process window positions
+                ImageDataChanged?.Invoke(args);
             });
             LowImageDataChanged?.Invoke(args);
         }
@@ -662,7 +661,7 @@ namespace Luminar5.Core.ImageProcessing
             {
                 _dispatcher.Invoke(() =>
                 {
-                    ImageZoomDataChanged?.Invoke(args); // [Redmine #57452] Transition between equal images with brush tool applied giving error message (pipeline 425617)
+                    ImageZoomDataChanged?.Invoke(args);
                 });
             }
         }

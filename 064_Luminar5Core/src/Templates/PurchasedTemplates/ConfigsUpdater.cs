@@ -41,21 +41,21 @@ public class ConfigsUpdater
 		{
 			if (_fileSystem.File.Exists(_categoriesConfigFilePath))
 			{
-				CategoriesConfig.CategoriesRootConfig obj = JsonConvert.DeserializeObject<CategoriesConfig.CategoriesRootConfig>(await _fileSystem.File.ReadAllTextAsync(_categoriesConfigFilePath).FreeContext());
+				CategoriesConfig.CategoriesRootConfig rootConfig = JsonConvert.DeserializeObject<CategoriesConfig.CategoriesRootConfig>(await _fileSystem.File.ReadAllTextAsync(_categoriesConfigFilePath).FreeContext());
 				// Categories match by identifier ignoring case; a match only gains the new
 				// collections, and duplicates are not filtered out.
-				CategoriesConfig.CategoryConfig categoryConfig2 = obj.Categories.FirstOrDefault((CategoriesConfig.CategoryConfig x) => x.Identifier.Equals(categoryConfig.Identifier, StringComparison.OrdinalIgnoreCase));
-				if (categoryConfig2 != null)
+				CategoriesConfig.CategoryConfig existingCategory = rootConfig.Categories.FirstOrDefault((CategoriesConfig.CategoryConfig x) => x.Identifier.Equals(categoryConfig.Identifier, StringComparison.OrdinalIgnoreCase));
+				if (existingCategory != null)
 				{
-					categoryConfig2.Collections.AddRange(categoryConfig.Collections);
+					existingCategory.Collections.AddRange(categoryConfig.Collections);
 				}
 				else
 				{
-					obj.Categories.Add(categoryConfig);
+					rootConfig.Categories.Add(categoryConfig);
 				}
 				// The whole file is rewritten, so concurrent callers can overwrite each other's
 				// additions.
-				string contents = JsonConvert.SerializeObject(obj, Formatting.Indented);
+				string contents = JsonConvert.SerializeObject(rootConfig, Formatting.Indented);
 				await _fileSystem.File.WriteAllTextAsync(_categoriesConfigFilePath, contents).FreeContext();
 				return true;
 			}
@@ -71,33 +71,33 @@ public class ConfigsUpdater
 	public bool AddNewImageResources(IDirectoryInfo directoryInfo, string guid)
 	{
 		// Expects the image at config/Resources/<guid>.jpg inside the installed pack.
-		IFileInfo file = directoryInfo.GetChildDir("config").GetChildDir("Resources").GetFile(guid + ".jpg");
+		IFileInfo file = directoryInfo.GetChildDir(ConfigDirName).GetChildDir(ResourcesDirName).GetFile(guid + ".jpg");
 		if (file == null || !file.Exists)
 		{
 			Log.Warning("LoadPurchasedTemplates. Could not find resource image " + file?.FullName + " for category " + guid);
 			return false;
 		}
-		IDirectoryInfo directoryInfo2 = _purchasedTemplatesDir.CreateSubdirectory("config").CreateSubdirectory("Resources");
+		IDirectoryInfo resourcesDir = _purchasedTemplatesDir.CreateSubdirectory(ConfigDirName).CreateSubdirectory(ResourcesDirName);
 		// An image already in the shared resources folder counts as success, and the pack's copy
 		// is left where it is.
-		if (directoryInfo2.GetFile(guid + ".jpg") != null)
+		if (resourcesDir.GetFile(guid + ".jpg") != null)
 		{
-			Log.Info("LoadPurchasedTemplates. Image " + guid + ".jpg already exist in " + directoryInfo2.FullName);
+			Log.Info("LoadPurchasedTemplates. Image " + guid + ".jpg already exist in " + resourcesDir.FullName);
 			return true;
 		}
-		bool flag = file.TryMoveTo(directoryInfo2);
-		if (!flag)
+		bool isMoved = file.TryMoveTo(resourcesDir);
+		if (!isMoved)
 		{
 			Log.Warning("LoadPurchasedTemplates. Could not add category " + guid + " image");
 		}
-		return flag;
+		return isMoved;
 	}
 
 	public async Task<PurchasedConfig?> GetPurchasedConfig(IDirectoryInfo directory)
 	{
 		PurchasedConfig purchasedConfig = null;
 		// Returns null when config/config.json is missing or has no text.
-		IFileInfo file = directory.GetChildDir("config").GetFile("config.json");
+		IFileInfo file = directory.GetChildDir(ConfigDirName).GetFile(ConfigFileName);
 		if (file != null && file.Exists)
 		{
 			string text = await file.ReadAllTextAsync().FreeContext();

@@ -158,9 +158,9 @@ public class GenerativeProcessor : IGenerativeProcessor
         ExportRequested?.Invoke(image);
     }
 
-    private void OnStateRestored(OutState obj)
+    private void OnStateRestored(OutState state)
     {
-        StateRestored?.Invoke(obj);
+        StateRestored?.Invoke(state);
     }
 
     /// <summary>

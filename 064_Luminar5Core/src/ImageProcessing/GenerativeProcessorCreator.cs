@@ -225,9 +225,9 @@ namespace Luminar5.Core.ImageProcessing
 		}
 
 		//----------------------------------------------------------------------------------------
-		private void RaiseStateRestored(OutState obj)
+		private void RaiseStateRestored(OutState state)
 		{
-			StateRestored?.Invoke(obj);
+			StateRestored?.Invoke(state);
 		}
 
 		//----------------------------------------------------------------------------------------

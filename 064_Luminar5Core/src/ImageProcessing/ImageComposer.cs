@@ -416,9 +416,9 @@ namespace Luminar5.Core.ImageProcessing
 
         public bool IsCurrentLayerDiscardedEdits() => CurrentLayer != null && CurrentLayer.IsDiscardedEdits() && !IsOriginalImageState;
 
-        private void OnExportRequested(IExportImageInfo obj)
+        private void OnExportRequested(IExportImageInfo exportImageInfo)
         {
-            ExportRequested?.Invoke(obj);
+            ExportRequested?.Invoke(exportImageInfo);
         }
 
         private void OnExportLogReceived(string logData)
@@ -436,9 +436,9 @@ namespace Luminar5.Core.ImageProcessing
             _composer.ExportCurrentImageToDNG(path, rating, tokenSource);
         }
 
-        private void OnColorPickerImageDataChanged(ICommonImageInfo obj)
+        private void OnColorPickerImageDataChanged(ICommonImageInfo imageInfo)
         {
-            ColorPickerImageDataChanged?.Invoke(obj);
+            ColorPickerImageDataChanged?.Invoke(imageInfo);
         }
 
         public bool MergeLayers(List<string> layerIds)

@@ -118,9 +118,9 @@ namespace Luminar5.Core.ImageProcessing
              PanoramaLoaded?.Invoke(isLoaded, rect);
         }
 
-        private void OnExportRequested(IExportImageInfo obj)
+        private void OnExportRequested(IExportImageInfo exportImageInfo)
         {
-            ExportRequested?.Invoke(obj);
+            ExportRequested?.Invoke(exportImageInfo);
         }
 
         private void OnColorProfileChanged(string profile)

@@ -267,8 +267,8 @@ namespace Luminar4.Filters.Models.Filters
             {
                 // The float light number is formatted into the name, so a value of 2 gives
                 // "Amount_2".
-                EffectModel lightAmomentModel = GetEffect($"Amount_{_order.Value[0]}");
-                if (lightAmomentModel is not null && !lightAmomentModel.IsValueChanged)
+                EffectModel lightAmountModel = GetEffect($"Amount_{_order.Value[0]}");
+                if (lightAmountModel is not null && !lightAmountModel.IsValueChanged)
                 {
                     canBlocked = false;
                 }
@@ -324,12 +324,12 @@ namespace Luminar4.Filters.Models.Filters
                     // The texture loader goes first in each light's switch items.
                     enablingSwitch?.Items?.Insert(0, imageTexturePickerSwitchViewModel);
                     
-                    var itemsGaleon = enablingSwitch?.Items?.OfType<BaseEffectViewModel>().ToList();
+                    var effectItems = enablingSwitch?.Items?.OfType<BaseEffectViewModel>().ToList();
 
-                    if (itemsGaleon != null)
+                    if (effectItems != null)
                     {
-                        var angleVV = itemsGaleon.FirstOrDefault(x => x.Caption.Contains("TextureAngleV"));
-                        var angleHV = itemsGaleon.FirstOrDefault(x => x.Caption.Contains("TextureAngleH"));
+                        var angleVV = effectItems.FirstOrDefault(x => x.Caption.Contains("TextureAngleV"));
+                        var angleHV = effectItems.FirstOrDefault(x => x.Caption.Contains("TextureAngleH"));
 
                         // The two texture angle sliders are swapped for a single position control,
                         // and that only happens when both are present.
@@ -337,10 +337,10 @@ namespace Luminar4.Filters.Models.Filters
                         {
                             enablingSwitch.Items?.Remove(angleVV);
                             enablingSwitch.Items?.Remove(angleHV);
-                            var temp = new TexturePositionViewModel(angleHV.Model as EffectModel, angleVV.Model as EffectModel);
+                            var texturePosition = new TexturePositionViewModel(angleHV.Model as EffectModel, angleVV.Model as EffectModel);
                             //Reset current position 
-                            temp.SetCurrentPosition();
-                            enablingSwitch.Items?.Add(temp);
+                            texturePosition.SetCurrentPosition();
+                            enablingSwitch.Items?.Add(texturePosition);
                         }
                     }
                 }

@@ -27,10 +27,9 @@ namespace Luminar5.Core.Effects.EffectsDescription
             {
                 TypeNameHandling = TypeNameHandling.Auto,
             };
-            var p = JsonConvert.DeserializeObject
+            return JsonConvert.DeserializeObject
                 <Dictionary<string, DescriptionInfo>>
                 (_provider.GetDescriptionJson(), settings);
-            return p;
         }
     }
 }

@@ -97,7 +97,7 @@ namespace LuminarNeo
             // The splash gets its own STA thread and Dispatcher loop, so it keeps animating while
             // the main thread builds the container and main window. WPF windows need an STA
             // thread.
-            var w = new Thread(() =>
+            var splashThread = new Thread(() =>
              {
                  _splashScreenWindow = new SplashScreenWindow();
                  _splashScreenWindow.ContentRendered += (s, e) =>
@@ -115,8 +115,8 @@ namespace LuminarNeo
                  // Start the Dispatcher Processing
                  System.Windows.Threading.Dispatcher.Run();
              });
-            w.SetApartmentState(ApartmentState.STA);
-            w.Start();
+            splashThread.SetApartmentState(ApartmentState.STA);
+            splashThread.Start();
 
             return tcs.Task;
         }

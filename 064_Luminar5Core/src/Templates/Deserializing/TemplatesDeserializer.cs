@@ -137,9 +137,9 @@ namespace Luminar5.Core.Templates.Deserializing
             }
 
             var bigImage = await _imagesProvider.GetTemplateCollectionBigImageAsync(directoryInfo).FreeContext();
-            var i = await _imagesProvider.GetTemplateCollectionSmallImageAsync(directoryInfo).FreeContext();
+            var smallImage = await _imagesProvider.GetTemplateCollectionSmallImageAsync(directoryInfo).FreeContext();
 
-            return _templateStorage.CreateCollection(templates, directoryInfo, config, bigImage, i, order);
+            return _templateStorage.CreateCollection(templates, directoryInfo, config, bigImage, smallImage, order);
         }
 
         /// <summary>

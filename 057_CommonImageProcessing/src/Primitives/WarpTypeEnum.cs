@@ -1,8 +1,7 @@
 namespace Common.ImageProcessing.Primitives;
 
 /// <summary>
-/// The used members and their names stand as written; numbers follow declaration order, so Plane is
-/// the default value.
+/// Numbers follow declaration order, so Plane is the default value.
 /// </summary>
 public enum WarpTypeEnum
 {

@@ -134,8 +134,7 @@ namespace Common.Core.Managers
         /// </summary>
         public bool ChangeOperationSubPriority(string operationKey, SubPriorityEnum newSubPriority)
         {
-            var action =  _operationsPool.ChangeSubPriority(operationKey, (float) newSubPriority);
-            return action;
+            return _operationsPool.ChangeSubPriority(operationKey, (float) newSubPriority);
         }
         #endregion
 

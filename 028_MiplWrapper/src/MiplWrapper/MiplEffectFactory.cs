@@ -13,9 +13,7 @@ namespace MiplWrapper
         {
           if (effect == null)
           {
-            List<IMiplParameter> result0;
-            result0 = null;
-            return result0;
+            return null;
           }
           List<IMiplParameter> parameters = effect.GetParameters();
           System.GC.KeepAlive(this);
@@ -33,9 +31,7 @@ namespace MiplWrapper
             System.GC.KeepAlive(this);
             return parameters;
           }
-          List<IMiplParameter> result0;
-          result0 = null;
-          return result0;
+          return null;
         }
 
         /// <summary>

@@ -126,9 +126,7 @@ namespace MiplWrapper
           MiplEffect effect = GetEffect(idEffect);
           if (effect == null)
           {
-            bool result0;
-            result0 = false;
-            return result0;
+            return false;
           }
           return RemoveEffect(effect);
         }
@@ -208,9 +206,7 @@ namespace MiplWrapper
           // Null, not an empty list, means the effect id is unknown; callers must check for it.
           if (effect == null)
           {
-            List<IMiplParameter> result0;
-            result0 = null;
-            return result0;
+            return null;
           }
           List<IMiplParameter> parameters = effect.GetParameters();
           System.GC.KeepAlive(this);
@@ -242,9 +238,7 @@ namespace MiplWrapper
           MiplEffect effect = GetEffect(idEffect);
           if (effect == null)
           {
-            object result0;
-            result0 = null;
-            return result0;
+            return null;
           }
           object optionalData = effect.GetOptionalData(nameParameter);
           System.GC.KeepAlive(this);
@@ -256,9 +250,7 @@ namespace MiplWrapper
           MiplEffect effect = GetEffect(idEffect);
           if (effect == null)
           {
-            List<IMiplParameter> result0;
-            result0 = null;
-            return result0;
+            return null;
           }
           List<IMiplParameter> suggestedParameters = effect.GetSuggestedParameters();
           System.GC.KeepAlive(this);
@@ -267,9 +259,7 @@ namespace MiplWrapper
 
         public virtual uint GetId()
         {
-          uint result0;
-          result0 = _id;
-          return result0;
+          return _id;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

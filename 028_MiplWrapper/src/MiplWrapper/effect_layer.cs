@@ -99,9 +99,7 @@ namespace MiplWrapper
 
         public virtual uint GetId()
         {
-          uint result0;
-          result0 = _id;
-          return result0;
+          return _id;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -20,8 +20,7 @@ namespace MiplWrapper
           {
             // Each access builds a new value, and because equality compares the code, == with it
             // still works.
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_OK);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_OK);
           }
         }
 
@@ -29,8 +28,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_FORMAT);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_FORMAT);
           }
         }
 
@@ -38,8 +36,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FILE_NOT_EXIST);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FILE_NOT_EXIST);
           }
         }
 
@@ -47,8 +44,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_IMAGE_SIZE);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_IMAGE_SIZE);
           }
         }
 
@@ -69,8 +65,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FALSE);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FALSE);
           }
         }
 
@@ -80,15 +75,12 @@ namespace MiplWrapper
         /// </summary>
         public static implicit operator MiplReaderErrorCode(mipl.ImageReaderErrorCode code)
         {
-          MiplReaderErrorCode result0 = new MiplReaderErrorCode(code);
-          return result0;
+          return new MiplReaderErrorCode(code);
         }
 
         public static implicit operator mipl.ImageReaderErrorCode(MiplReaderErrorCode code)
         {
-          mipl.ImageReaderErrorCode result0;
-          result0 = code._code;
-          return result0;
+          return code._code;
         }
 
         /// <summary>

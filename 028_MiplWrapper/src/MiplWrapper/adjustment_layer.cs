@@ -35,7 +35,7 @@ namespace MiplWrapper
             {
               // The shared pointer is released only when one exists, so a handle with no pointer
               // still clears its state below.
-              Module1.aeru(local, 1);
+              Module1.DeleteAdjustmentLayerHolder(local, 1);
             }
             // Zeroing the handle makes a repeated release a no-op, because IsInvalid is true
             // afterwards.
@@ -95,7 +95,7 @@ namespace MiplWrapper
         {
           // The result is a raw pointer into native memory owned by this handle; it stays usable
           // only while the handle is alive and not released.
-          mipl.AdjustmentLayer* __result0 = Module1.aesg((NativeLayouts.SizedBlock05*)this.pPtr);
+          mipl.AdjustmentLayer* __result0 = Module1.GetAdjustmentLayer((NativeLayouts.SizedBlock05*)this.pPtr);
           // Without this the handle could be finalized right after the call, freeing the memory
           // behind the pointer being returned.
           System.GC.KeepAlive(this);
@@ -268,21 +268,21 @@ namespace MiplWrapper
           bool result0;
           // The same native accessors serve image and adjustment layers through the shared
           // BaseLayer pointer.
-          result0 = Module1.akfw((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          result0 = Module1.GetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
 
         unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool flag)
         {
-          Module1.akfx((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), flag);
+          Module1.SetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), flag);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual uint GetLevel()
         {
           uint result0;
-          result0 = (uint)Module1.akfy((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          result0 = (uint)Module1.GetLayerLevel((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
@@ -290,35 +290,35 @@ namespace MiplWrapper
         unsafe public virtual float GetOpacity()
         {
           float result0;
-          result0 = Module1.akfz((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          result0 = Module1.GetLayerOpacity((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
 
         unsafe public virtual void SetOpacity(float opacity)
         {
-          Module1.akga((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), opacity);
+          Module1.SetLayerOpacity((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), opacity);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual float GetEffectAmount()
         {
           float result0;
-          result0 = Module1.akgd((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          result0 = Module1.GetLayerEffectAmount((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
 
         unsafe public virtual void SetEffectAmount(float amount)
         {
-          Module1.akgc((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), amount);
+          Module1.SetLayerEffectAmount((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), amount);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual MiplBlendMode GetBlendMode()
         {
           MiplBlendMode result0;
-          result0 = (MiplBlendMode)Module1.akfp((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          result0 = (MiplBlendMode)Module1.GetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
@@ -327,7 +327,7 @@ namespace MiplWrapper
         {
           // Cast by numeric value, so both enums must keep matching member values.
           mipl.BlendModeType native0 = (mipl.BlendModeType)blendMode;
-          Module1.akfq((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), native0);
+          Module1.SetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), native0);
           System.GC.KeepAlive(this);
         }
 

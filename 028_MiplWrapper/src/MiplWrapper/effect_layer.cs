@@ -30,7 +30,7 @@ namespace MiplWrapper
             {
               // The pointer is released only when it is non-null; the handle and pressure are
               // cleared either way.
-              Module1.aewq(local, 1);
+              Module1.DeleteImageLayerHolder(local, 1);
             }
             this.handle = System.IntPtr.Zero;
             this.RemoveGCPressure();
@@ -77,7 +77,7 @@ namespace MiplWrapper
         public unsafe mipl.ImageLayer* op_MemberSelection()
         {
           // The returned pointer is valid only while this handle is alive and not yet released.
-          mipl.ImageLayer* __result0 = Module1.aewt((NativeLayouts.SizedBlock38*)this.pPtr);
+          mipl.ImageLayer* __result0 = Module1.GetImageLayer((NativeLayouts.SizedBlock38*)this.pPtr);
           System.GC.KeepAlive(this);
           return __result0;
         }
@@ -106,21 +106,21 @@ namespace MiplWrapper
         unsafe public virtual bool IsEnabled()
         {
           bool result0;
-          result0 = Module1.akfw((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          result0 = Module1.GetLayerEnabled((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
 
         unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool flag)
         {
-          Module1.akfx((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), flag);
+          Module1.SetLayerEnabled((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), flag);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual uint GetLevel()
         {
           uint result0;
-          result0 = (uint)Module1.akfy((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          result0 = (uint)Module1.GetLayerLevel((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
@@ -128,35 +128,35 @@ namespace MiplWrapper
         unsafe public virtual float GetOpacity()
         {
           float result0;
-          result0 = Module1.akfz((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          result0 = Module1.GetLayerOpacity((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
 
         unsafe public virtual void SetOpacity(float opacity)
         {
-          Module1.akga((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), opacity);
+          Module1.SetLayerOpacity((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), opacity);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual float GetEffectAmount()
         {
           float result0;
-          result0 = Module1.akgd((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          result0 = Module1.GetLayerEffectAmount((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
 
         unsafe public virtual void SetEffectAmount(float amount)
         {
-          Module1.akgc((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), amount);
+          Module1.SetLayerEffectAmount((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), amount);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual MiplBlendMode GetBlendMode()
         {
           MiplBlendMode result0;
-          result0 = (MiplBlendMode)Module1.akfp((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          result0 = (MiplBlendMode)Module1.GetLayerBlendMode((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
           return result0;
         }
@@ -165,7 +165,7 @@ namespace MiplWrapper
         {
           // Cast by numeric value, so MiplBlendMode must keep the same values as the native enum.
           mipl.BlendModeType native0 = (mipl.BlendModeType)blendMode;
-          Module1.akfq((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), native0);
+          Module1.SetLayerBlendMode((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), native0);
           System.GC.KeepAlive(this);
         }
 

@@ -241,7 +241,7 @@ namespace MiplWrapper
         {
           MiplImageLoadResult loadResult = new MiplImageLoadResult();
           mipl.Image* image = null;
-          loadResult.LoadResult = Module1.ReadImage(Module1.ajvf(), fileName, (int)id, &image);
+          loadResult.LoadResult = Module1.ReadImage(Module1.GetImageLoader(), fileName, (int)id, &image);
           if (loadResult.LoadResult == MiplReaderErrorCode.IR_OK)
           {
             loadResult.Image = new MiplImage(new NativeMiplImage(image), this._factory, this._helper);
@@ -254,7 +254,7 @@ namespace MiplWrapper
         {
           // id is cast to int, so a value outside the int range wraps and may name a different
           // load.
-          Module1.akhc(Module1.ajvf(), (int)id);
+          Module1.CancelImageLoad(Module1.GetImageLoader(), (int)id);
           System.GC.KeepAlive(this);
           // Returns this reader rather than a status, so a caller cannot tell whether a load with
           // that id existed.
@@ -263,7 +263,7 @@ namespace MiplWrapper
 
         unsafe public virtual IResult<IImageReader> CancelAllTasks()
         {
-          Module1.akhb(Module1.ajvf());
+          Module1.CancelAllImageLoads(Module1.GetImageLoader());
           System.GC.KeepAlive(this);
           return this._factory.CreateResult<IImageReader>().SetResult(this);
         }

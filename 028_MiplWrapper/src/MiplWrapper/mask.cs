@@ -37,7 +37,7 @@ namespace MiplWrapper
             {
               // The pointer is freed only when set; the handle is zeroed regardless, so a second
               // release does nothing.
-              Module1.agpc(local, 1);
+              Module1.DeleteMaskImageHolder(local, 1);
             }
             this.handle = System.IntPtr.Zero;
             this.RemoveGCPressure();
@@ -83,7 +83,7 @@ namespace MiplWrapper
         {
           mipl.MaskImage* result0;
           // The mask pointer stays valid only while this handle is alive.
-          result0 = Module1.aetj((NativeLayouts.SizedBlock51*)this.pPtr);
+          result0 = Module1.GetMaskImage((NativeLayouts.SizedBlock51*)this.pPtr);
           System.GC.KeepAlive(this);
           return result0;
         }

@@ -72,30 +72,30 @@ internal unsafe partial class Module1
     internal static void FinishSetup(Composer* composer) => Engine.State(composer).InSetup = false;
 
     // Image reading.
-    internal static ImageLoader* ajvf() => Engine.Loader;
-    internal static void akhc(ImageLoader* loader, int id) => Engine.CancelLoad(id);
-    internal static void akhb(ImageLoader* loader) => Engine.CancelAllLoads();
+    internal static ImageLoader* GetImageLoader() => Engine.Loader;
+    internal static void CancelImageLoad(ImageLoader* loader, int id) => Engine.CancelLoad(id);
+    internal static void CancelAllImageLoads(ImageLoader* loader) => Engine.CancelAllLoads();
     internal static ImageReaderErrorCode ReadImage(ImageLoader* loader, string path, int id, Image** image) => Engine.ReadImage(path, id, image);
     internal static void DestroyImage(Image* image) => Engine.DestroyImage(image);
     internal static Image* CreateImage(int width, int height, byte[] pixels) => Engine.CreateImage(width, height, pixels);
 
     // Layers: the shared pointers hold the layer's address in their first eight bytes.
-    internal static AdjustmentLayer* aesg(SizedBlock05* holder) => holder == null ? null : *(AdjustmentLayer**)holder;
-    internal static ImageLayer* aewt(SizedBlock38* holder) => holder == null ? null : *(ImageLayer**)holder;
-    internal static MaskImage* aetj(SizedBlock51* holder) => holder == null ? null : *(MaskImage**)holder;
-    internal static void aeru(AdjustmentLayerSharedPtr* holder, int flags) { if ((flags & 1) != 0) NativeMemory.Free(holder); }
-    internal static void aewq(ImageLayerSharedPtr* holder, int flags) { if ((flags & 1) != 0) NativeMemory.Free(holder); }
-    internal static void agpc(MaskImageSharedPtr* holder, int flags) { if ((flags & 1) != 0) NativeMemory.Free(holder); }
+    internal static AdjustmentLayer* GetAdjustmentLayer(SizedBlock05* holder) => holder == null ? null : *(AdjustmentLayer**)holder;
+    internal static ImageLayer* GetImageLayer(SizedBlock38* holder) => holder == null ? null : *(ImageLayer**)holder;
+    internal static MaskImage* GetMaskImage(SizedBlock51* holder) => holder == null ? null : *(MaskImage**)holder;
+    internal static void DeleteAdjustmentLayerHolder(AdjustmentLayerSharedPtr* holder, int flags) { if ((flags & 1) != 0) NativeMemory.Free(holder); }
+    internal static void DeleteImageLayerHolder(ImageLayerSharedPtr* holder, int flags) { if ((flags & 1) != 0) NativeMemory.Free(holder); }
+    internal static void DeleteMaskImageHolder(MaskImageSharedPtr* holder, int flags) { if ((flags & 1) != 0) NativeMemory.Free(holder); }
     internal static void DeleteNativeBuffer(NativeBuffer* buffer, uint flags) { if ((flags & 1) != 0) NativeMemory.Free(buffer); }
-    internal static bool akfw(mipl.BaseLayer* layer) => layer->Enabled;
-    internal static void akfx(mipl.BaseLayer* layer, bool enabled) => layer->Enabled = enabled;
-    internal static int akfy(mipl.BaseLayer* layer) => layer->Level;
-    internal static float akfz(mipl.BaseLayer* layer) => layer->Opacity;
-    internal static void akga(mipl.BaseLayer* layer, float opacity) => layer->Opacity = opacity;
-    internal static float akgd(mipl.BaseLayer* layer) => layer->EffectAmount;
-    internal static void akgc(mipl.BaseLayer* layer, float amount) => layer->EffectAmount = amount;
-    internal static BlendModeType akfp(mipl.BaseLayer* layer) => layer->BlendMode;
-    internal static void akfq(mipl.BaseLayer* layer, BlendModeType mode) => layer->BlendMode = mode;
+    internal static bool GetLayerEnabled(mipl.BaseLayer* layer) => layer->Enabled;
+    internal static void SetLayerEnabled(mipl.BaseLayer* layer, bool enabled) => layer->Enabled = enabled;
+    internal static int GetLayerLevel(mipl.BaseLayer* layer) => layer->Level;
+    internal static float GetLayerOpacity(mipl.BaseLayer* layer) => layer->Opacity;
+    internal static void SetLayerOpacity(mipl.BaseLayer* layer, float opacity) => layer->Opacity = opacity;
+    internal static float GetLayerEffectAmount(mipl.BaseLayer* layer) => layer->EffectAmount;
+    internal static void SetLayerEffectAmount(mipl.BaseLayer* layer, float amount) => layer->EffectAmount = amount;
+    internal static BlendModeType GetLayerBlendMode(mipl.BaseLayer* layer) => layer->BlendMode;
+    internal static void SetLayerBlendMode(mipl.BaseLayer* layer, BlendModeType mode) => layer->BlendMode = mode;
 
     // Memory.
     internal static void* @new(ulong size) => NativeMemory.Alloc((nuint)size);

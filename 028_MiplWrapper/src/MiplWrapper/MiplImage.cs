@@ -18,22 +18,22 @@ namespace MiplWrapper
         {
             // KeepAlive keeps this wrapper, and with it _image, from being finalized before the
             // native call returns.
-            var val1 = MiplImageHelpers.ImageGetLoadState(_image.op_MemberSelection());
+            var loadState = MiplImageHelpers.ImageGetLoadState(_image.op_MemberSelection());
             GC.KeepAlive(this);
             // Values outside the defined enum members pass through the cast unchanged.
-            return (MiplImageLoadStateEnum)val1;
+            return (MiplImageLoadStateEnum)loadState;
         }
         public virtual unsafe int GetWidth()
         {
-            var val2 = MiplImageHelpers.ImageGetWidth(_image.op_MemberSelection());
+            var width = MiplImageHelpers.ImageGetWidth(_image.op_MemberSelection());
             GC.KeepAlive(this);
-            return val2;
+            return width;
         }
         public virtual unsafe int GetHeight()
         {
-            var val3 = MiplImageHelpers.ImageGetHeight(_image.op_MemberSelection());
+            var height = MiplImageHelpers.ImageGetHeight(_image.op_MemberSelection());
             GC.KeepAlive(this);
-            return val3;
+            return height;
         }
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {

@@ -95,11 +95,11 @@ namespace MiplWrapper
         {
           // The result is a raw pointer into native memory owned by this handle; it stays usable
           // only while the handle is alive and not released.
-          mipl.AdjustmentLayer* __result0 = Module1.GetAdjustmentLayer((NativeLayouts.SizedBlock05*)this.pPtr);
+          mipl.AdjustmentLayer* adjustmentLayer = Module1.GetAdjustmentLayer((NativeLayouts.SizedBlock05*)this.pPtr);
           // Without this the handle could be finalized right after the call, freeing the memory
           // behind the pointer being returned.
           System.GC.KeepAlive(this);
-          return __result0;
+          return adjustmentLayer;
         }
     }
 
@@ -155,10 +155,8 @@ namespace MiplWrapper
               return effect;
             }
           }
-          MiplEffect result0;
-          result0 = null;
           System.GC.KeepAlive(this);
-          return result0;
+          return null;
         }
 
         /// <summary>
@@ -265,34 +263,34 @@ namespace MiplWrapper
         [return: MarshalAs(UnmanagedType.U1)]
         unsafe public virtual bool IsEnabled()
         {
-          bool result0;
+          bool enabled;
           // The same native accessors serve image and adjustment layers through the shared
           // BaseLayer pointer.
-          result0 = Module1.GetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          enabled = Module1.GetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return enabled;
         }
 
-        unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool flag)
+        unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool enabled)
         {
-          Module1.SetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), flag);
+          Module1.SetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), enabled);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual uint GetLevel()
         {
-          uint result0;
-          result0 = (uint)Module1.GetLayerLevel((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          uint level;
+          level = (uint)Module1.GetLayerLevel((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return level;
         }
 
         unsafe public virtual float GetOpacity()
         {
-          float result0;
-          result0 = Module1.GetLayerOpacity((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          float opacity;
+          opacity = Module1.GetLayerOpacity((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return opacity;
         }
 
         unsafe public virtual void SetOpacity(float opacity)
@@ -303,10 +301,10 @@ namespace MiplWrapper
 
         unsafe public virtual float GetEffectAmount()
         {
-          float result0;
-          result0 = Module1.GetLayerEffectAmount((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          float amount;
+          amount = Module1.GetLayerEffectAmount((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return amount;
         }
 
         unsafe public virtual void SetEffectAmount(float amount)
@@ -317,17 +315,17 @@ namespace MiplWrapper
 
         unsafe public virtual MiplBlendMode GetBlendMode()
         {
-          MiplBlendMode result0;
-          result0 = (MiplBlendMode)Module1.GetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          MiplBlendMode blendMode;
+          blendMode = (MiplBlendMode)Module1.GetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return blendMode;
         }
 
         unsafe public virtual void SetBlendMode(MiplBlendMode blendMode)
         {
           // Cast by numeric value, so both enums must keep matching member values.
-          mipl.BlendModeType native0 = (mipl.BlendModeType)blendMode;
-          Module1.SetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), native0);
+          mipl.BlendModeType nativeBlendMode = (mipl.BlendModeType)blendMode;
+          Module1.SetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), nativeBlendMode);
           System.GC.KeepAlive(this);
         }
 

@@ -77,9 +77,9 @@ namespace MiplWrapper
         public unsafe mipl.ImageLayer* op_MemberSelection()
         {
           // The returned pointer is valid only while this handle is alive and not yet released.
-          mipl.ImageLayer* __result0 = Module1.GetImageLayer((NativeLayouts.SizedBlock38*)this.pPtr);
+          mipl.ImageLayer* imageLayer = Module1.GetImageLayer((NativeLayouts.SizedBlock38*)this.pPtr);
           System.GC.KeepAlive(this);
-          return __result0;
+          return imageLayer;
         }
     }
 
@@ -105,32 +105,32 @@ namespace MiplWrapper
         [return: MarshalAs(UnmanagedType.U1)]
         unsafe public virtual bool IsEnabled()
         {
-          bool result0;
-          result0 = Module1.GetLayerEnabled((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          bool enabled;
+          enabled = Module1.GetLayerEnabled((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return enabled;
         }
 
-        unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool flag)
+        unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool enabled)
         {
-          Module1.SetLayerEnabled((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), flag);
+          Module1.SetLayerEnabled((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), enabled);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual uint GetLevel()
         {
-          uint result0;
-          result0 = (uint)Module1.GetLayerLevel((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          uint level;
+          level = (uint)Module1.GetLayerLevel((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return level;
         }
 
         unsafe public virtual float GetOpacity()
         {
-          float result0;
-          result0 = Module1.GetLayerOpacity((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          float opacity;
+          opacity = Module1.GetLayerOpacity((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return opacity;
         }
 
         unsafe public virtual void SetOpacity(float opacity)
@@ -141,10 +141,10 @@ namespace MiplWrapper
 
         unsafe public virtual float GetEffectAmount()
         {
-          float result0;
-          result0 = Module1.GetLayerEffectAmount((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          float amount;
+          amount = Module1.GetLayerEffectAmount((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return amount;
         }
 
         unsafe public virtual void SetEffectAmount(float amount)
@@ -155,17 +155,17 @@ namespace MiplWrapper
 
         unsafe public virtual MiplBlendMode GetBlendMode()
         {
-          MiplBlendMode result0;
-          result0 = (MiplBlendMode)Module1.GetLayerBlendMode((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
+          MiplBlendMode blendMode;
+          blendMode = (MiplBlendMode)Module1.GetLayerBlendMode((mipl.BaseLayer*)_imageLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return blendMode;
         }
 
         unsafe public virtual void SetBlendMode(MiplBlendMode blendMode)
         {
           // Cast by numeric value, so MiplBlendMode must keep the same values as the native enum.
-          mipl.BlendModeType native0 = (mipl.BlendModeType)blendMode;
-          Module1.SetLayerBlendMode((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), native0);
+          mipl.BlendModeType nativeBlendMode = (mipl.BlendModeType)blendMode;
+          Module1.SetLayerBlendMode((mipl.BaseLayer*)_imageLayer.op_MemberSelection(), nativeBlendMode);
           System.GC.KeepAlive(this);
         }
 

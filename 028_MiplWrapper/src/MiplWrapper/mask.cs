@@ -81,11 +81,11 @@ namespace MiplWrapper
         [SecurityCritical]
         public unsafe mipl.MaskImage* op_MemberSelection()
         {
-          mipl.MaskImage* result0;
+          mipl.MaskImage* maskImage;
           // The mask pointer stays valid only while this handle is alive.
-          result0 = Module1.GetMaskImage((NativeLayouts.SizedBlock51*)this.pPtr);
+          maskImage = Module1.GetMaskImage((NativeLayouts.SizedBlock51*)this.pPtr);
           System.GC.KeepAlive(this);
-          return result0;
+          return maskImage;
         }
     }
 }

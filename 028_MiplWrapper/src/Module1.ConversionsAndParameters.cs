@@ -1121,7 +1121,7 @@ internal partial class Module1
 		// Requests under 4096 bytes use @new, requests of 4096 bytes or more use yun, and a zero
 		// count allocates nothing and returns a null pointer. Example: 30 elements need 4560 bytes
 		// and take the yun path, while 26 elements need 3952 bytes and take @new.
-		void* result = (void*)((!(num >= 4096L)) ? ((num != 0) ? @new(num) : ((void*)0)) : yun(num));
+		void* result = ((!(num >= 4096L)) ? ((num != 0) ? @new(num) : ((void*)0)) : yun(num));
 		return (ParameterDefinition*)result;
 	}
 
@@ -1220,7 +1220,7 @@ internal partial class Module1
 		if (xiv != 0)
 		{
 			nint ptr = new nint(xiv);
-			return (ValueType)GCHandle.FromIntPtr(ptr);
+			return GCHandle.FromIntPtr(ptr);
 		}
 		return null;
 	}

@@ -51,7 +51,7 @@ internal unsafe partial class Module1
 	internal static unsafe void DeallocateNode(NodeAllocatorBase* _Al, NodeHandle* _Ptr)
 	{
 		// Frees exactly one node, so the pointer must come from a single-node allocation.
-		DeallocateNodes((NodeAllocatorBase*)_Al, (NodeHandle*)_Ptr, 1UL);
+		DeallocateNodes(_Al, _Ptr, 1UL);
 	}
 
 	internal static unsafe void ReleaseNodePointer(NodeHandle** _Obj)
@@ -128,22 +128,22 @@ internal unsafe partial class Module1
 
 	internal static unsafe CharPointerHolder* PassThroughCharHolder(CharPointerHolder* _Arg)
 	{
-		return (CharPointerHolder*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe sbyte* PassThroughCharPtr(sbyte* _Ptr)
 	{
-		return (sbyte*)_Ptr;
+		return _Ptr;
 	}
 
 	internal static unsafe ValueHolder* PassThroughValue(ValueHolder* _Val)
 	{
-		return (ValueHolder*)_Val;
+		return _Val;
 	}
 
 	internal static unsafe AllocatorHolder* PassThroughAllocator(AllocatorHolder* _Val)
 	{
-		return (AllocatorHolder*)_Val;
+		return _Val;
 	}
 
 	internal static unsafe _Facet_base* TakeFacet(FacetHolder* self)
@@ -182,7 +182,7 @@ internal unsafe partial class Module1
 	internal static unsafe FacetHolder* AssignFacet(FacetHolder* self, _Facet_base* _Ptr)
 	{
 		*(long*)self = (long)_Ptr;
-		return (FacetHolder*)self;
+		return self;
 	}
 
 	internal static unsafe sbyte* GetPointerValue(sbyte** _Val)
@@ -192,12 +192,12 @@ internal unsafe partial class Module1
 
 	internal static unsafe sbyte* PassThroughCharArg(sbyte* _Arg)
 	{
-		return (sbyte*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe ByteAllocatorHandle* ReturnSelf(ByteAllocatorHandle* _Val)
 	{
-		return (ByteAllocatorHandle*)_Val;
+		return _Val;
 	}
 
 	internal static unsafe void DestroyCharRange(sbyte* _First, sbyte* _Last, ByteAllocator* _Al)
@@ -224,7 +224,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void* DestroyAndFree(ByteAllocatorHandle* self, uint flags)
 	{
-		TidyStorage((ByteAllocatorHandle*)self);
+		TidyStorage(self);
 		// Bit 0 of flags decides whether the 24-byte block is freed as well. Without that bit the
 		// object is only destroyed in place, because its storage belongs to someone else.
 		if ((flags & 1) != 0)
@@ -263,22 +263,22 @@ internal unsafe partial class Module1
 	internal static unsafe PairHolder* InitPairFromPointer(PairHolder* self, _Zero_then_variadic_args_t tag, _Facet_base** source)
 	{
 		*(long*)self = *(long*)source;
-		return (PairHolder*)self;
+		return self;
 	}
 
 	internal static unsafe sbyte* PassThroughCharValue(sbyte* _Val)
 	{
-		return (sbyte*)_Val;
+		return _Val;
 	}
 
 	internal static unsafe _Facet_base** PassThroughFacetPtr(_Facet_base** _Arg)
 	{
-		return (_Facet_base**)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe sbyte* PassThroughCharArgs(sbyte* _Arg)
 	{
-		return (sbyte*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe void AssignChar(ByteAllocator* allocator, sbyte* _Ptr, sbyte* value)
@@ -314,7 +314,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe IteratorHolder* PassThroughIterator(IteratorHolder* _It)
 	{
-		return (IteratorHolder*)_It;
+		return _It;
 	}
 
 	internal static unsafe bool IteratorsEqual(IteratorHolder* _Left, IteratorHolder* _Right)
@@ -328,27 +328,27 @@ internal unsafe partial class Module1
 
 	internal static unsafe IteratorHolder* PassThroughIteratorArg(IteratorHolder* _Arg)
 	{
-		return (IteratorHolder*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe mipl.Blob* PassThroughBlob(mipl.Blob* _Arg)
 	{
-		return (mipl.Blob*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe mipl.ColorProfile* PassThroughProfile(mipl.ColorProfile* _Val)
 	{
-		return (mipl.ColorProfile*)_Val;
+		return _Val;
 	}
 
 	internal static unsafe void DestroyProfile(mipl.ColorProfile* _Obj)
 	{
-		DestructProfile((mipl.ColorProfile*)_Obj);
+		DestructProfile(_Obj);
 	}
 
 	internal static unsafe void* DestroyAndFreeProfile(mipl.ColorProfile* self, uint flags)
 	{
-		DestructProfile((mipl.ColorProfile*)self);
+		DestructProfile(self);
 		// Same pattern as above for the 80-byte profile: storage is freed only when bit 0 is set.
 		if ((flags & 1) != 0)
 		{
@@ -369,19 +369,19 @@ internal unsafe partial class Module1
 
 	internal static unsafe ByteAllocator* PassThroughByte(ByteAllocator* _Arg)
 	{
-		return (ByteAllocator*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe void AssignProfileBlob(mipl.ColorProfile* _Obj, mipl.Blob* source)
 	{
 		// Builds the profile in place from the blob, so _Obj must point to raw storage with no
 		// live profile in it.
-		ConstructProfile((mipl.ColorProfile*)_Obj, (mipl.Blob*)source);
+		ConstructProfile(_Obj, source);
 	}
 
 	internal static unsafe mipl.ColorProfile* ConstructProfileFromBlob(mipl.ColorProfile* _Location, mipl.Blob* source)
 	{
-		return ConstructProfile((mipl.ColorProfile*)_Location, (mipl.Blob*)source);
+		return ConstructProfile(_Location, source);
 	}
 
 	internal static unsafe void* PlacementNew(ulong size, void* _Where, Anchors.__clr_placement_new_t tag)
@@ -500,7 +500,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void DestroyVector(VectorHolder* self)
 	{
-		DestructVector((VectorHolder*)self);
+		DestructVector(self);
 	}
 
 	internal static unsafe VectorAllocatorBase* AsVectorBase(VectorHolder* self)
@@ -542,7 +542,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe SkHolder* PassThroughSk(SkHolder* _Arg)
 	{
-		return (SkHolder*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe void CopyVectorPointer(VectorPointer** _Obj, VectorPointer** source)
@@ -573,7 +573,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe VectorAllocatorBase* PassThroughVectorAllocator(VectorAllocatorBase* self)
 	{
-		return (VectorAllocatorBase*)self;
+		return self;
 	}
 
 	internal static unsafe mipl.VectorEntry* GetBsrPointer(SizedBlock65* self)
@@ -598,12 +598,12 @@ internal unsafe partial class Module1
 
 	internal static unsafe VectorPointer** PassThroughVectorPtr(VectorPointer** _Val)
 	{
-		return (VectorPointer**)_Val;
+		return _Val;
 	}
 
 	internal static unsafe VectorPointer** PassThroughVectorArg(VectorPointer** _Arg)
 	{
-		return (VectorPointer**)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe VectorPointer** AssignVectorPointer(VectorPointer** _Location, VectorPointer** source)
@@ -618,7 +618,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe mipl.ColorProfile** PassThroughProfilePtr(mipl.ColorProfile** _Arg)
 	{
-		return (mipl.ColorProfile**)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe void CopyVectorPointerValue(VectorPointer** _Obj, VectorPointer** source)
@@ -628,12 +628,12 @@ internal unsafe partial class Module1
 
 	internal static unsafe VectorRange* PassThroughRu(VectorRange* _Val)
 	{
-		return (VectorRange*)_Val;
+		return _Val;
 	}
 
 	internal static unsafe VectorPointer** PassThroughVectorPtrArg(VectorPointer** _Arg)
 	{
-		return (VectorPointer**)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe VectorPointer** StoreVectorPointer(VectorPointer** _Location, VectorPointer** source)
@@ -755,7 +755,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe VlHolder* PassThroughVl(VlHolder* _Arg)
 	{
-		return (VlHolder*)_Arg;
+		return _Arg;
 	}
 
 	internal static unsafe bool IsNullImageProvider(ImageProviderHolder* _Left, void* nullValue)
@@ -1097,7 +1097,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe bool IsEquivalentToCondition(boost.system.error_category* self, boost.system.error_code* code, int condition)
 	{
-		return EquivalentCode(code, condition, (boost.system.error_category*)self);
+		return EquivalentCode(code, condition, self);
 	}
 
 	internal static unsafe boost.asio.detail.noncopyable* PassThroughNoncopyable(boost.asio.detail.noncopyable* self)

@@ -105,26 +105,26 @@ internal partial class Module1
     internal static unsafe void SwapUlongValues(ulong* _Left, ulong* _Right)
     {
         // Plain three-step swap; swapping a slot with itself leaves it unchanged.
-        ulong _Result = (ulong)(*_Left);
-        *_Left = (ulong)(*_Right);
-        *_Right = ((ulong)(_Result));
+        ulong _Result = (*_Left);
+        *_Left = (*_Right);
+        *_Right = ((_Result));
     }
     internal static unsafe void SwapRefCountBasePointers(NativeLayouts._Ref_count_base** _Left, NativeLayouts._Ref_count_base** _Right)
     {
-        NativeLayouts._Ref_count_base* _Result = (NativeLayouts._Ref_count_base*)(*_Left);
-        *_Left = (NativeLayouts._Ref_count_base*)(*_Right);
+        NativeLayouts._Ref_count_base* _Result = (*_Left);
+        *_Left = (*_Right);
         *_Right = (_Result);
     }
     internal static unsafe void SwapRjPointers(NativeLayouts.rj** _Left, NativeLayouts.rj** _Right)
     {
-        NativeLayouts.rj* _Result = (NativeLayouts.rj*)(*_Left);
-        *_Left = (NativeLayouts.rj*)(*_Right);
+        NativeLayouts.rj* _Result = (*_Left);
+        *_Left = (*_Right);
         *_Right = (_Result);
     }
     internal static unsafe void SwapAmiPointers(NativeLayouts.ami** _Left, NativeLayouts.ami** _Right)
     {
-        NativeLayouts.ami* _Result = (NativeLayouts.ami*)(*_Left);
-        *_Left = (NativeLayouts.ami*)(*_Right);
+        NativeLayouts.ami* _Result = (*_Left);
+        *_Left = (*_Right);
         *_Right = (_Result);
     }
     /// <summary>
@@ -189,15 +189,15 @@ internal partial class Module1
     }
     internal static unsafe mipl.AIMaskingObject* ReadObjectAtIterator(mipl.AIMaskingObject** _It)
     {
-        return (mipl.AIMaskingObject*)((*_It));
+        return ((*_It));
     }
     internal static unsafe mipl.AIMaskingObject* ReadObjectAtSentinel(mipl.AIMaskingObject** _Se)
     {
-        return (mipl.AIMaskingObject*)((*_Se));
+        return ((*_Se));
     }
     internal static unsafe mipl.AIMaskingObject* ReadObjectAtValue(mipl.AIMaskingObject** _Val)
     {
-        return (mipl.AIMaskingObject*)((*_Val));
+        return ((*_Val));
     }
     internal static unsafe byte** PassThroughBytePointerPointer(byte** _Arg)
     {
@@ -224,7 +224,7 @@ internal partial class Module1
     }
     internal static unsafe mipl.AIMaskingObject* AllocateObjectsFromCount(NativeLayouts.biu* _Al, ulong* _Count)
     {
-        return (mipl.AIMaskingObject*)(AllocateElements(_Al, ((ulong)((*_Count)))));
+        return (AllocateElements(_Al, (((*_Count)))));
     }
     internal static unsafe void DisposeBkj(NativeLayouts.NativeRecord16* _Self)
     {
@@ -237,77 +237,77 @@ internal partial class Module1
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBkl(NativeLayouts.bkl* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBkm(NativeLayouts.bkm* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBkn(NativeLayouts.bkn* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBko(NativeLayouts.bko* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBkp(NativeLayouts.bkp* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBkq(NativeLayouts.bkq* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBkr(NativeLayouts.bkr* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBks(NativeLayouts.bks* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBkt(NativeLayouts.bkt* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateBku(NativeLayouts.bku* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe mipl.AIMaskingObject* AllocateElements(NativeLayouts.biu* _Al, ulong _Count)
@@ -322,7 +322,7 @@ internal partial class Module1
         {
             // The byte count is Count times 4, so each element takes four bytes; for example 10
             // elements ask for 40 bytes and 1024 elements ask for exactly 4096.
-            ulong _Bytes = (ulong)((_Count * 4UL));
+            ulong _Bytes = ((_Count * 4UL));
             // Requests of 4096 bytes or more go through yun and smaller nonzero requests through
             // @new, so a block must later be released by the path matching its size.
             if (4096UL <= _Bytes)
@@ -333,7 +333,7 @@ internal partial class Module1
             {
                 // The size is recomputed here with the same Count * 4 formula, so it always equals
                 // _Bytes.
-                return ((mipl.AIMaskingObject*)(@new((ulong)((_Count * 4UL)))));
+                return ((mipl.AIMaskingObject*)(@new(((_Count * 4UL)))));
             }
             else
             {
@@ -627,7 +627,7 @@ internal partial class Module1
             // old pointer is never passed to ajuh.
             if ((mipl.aah*)(null) != (_Old_val))
             {
-                ajuh((void*)(_Old_val));
+                ajuh((_Old_val));
             }
         }
         return (_Self);
@@ -638,11 +638,11 @@ internal partial class Module1
     }
     internal static unsafe void DeallocateBmpAah(NativeLayouts.bmp* _Self, mipl.aah* _Ptr)
     {
-        ajuh((void*)(_Ptr));
+        ajuh((_Ptr));
     }
     internal static unsafe void DeallocateBnqAyn(NativeLayouts.bnq* _Self, mipl.ayn* _Ptr)
     {
-        ajuh((void*)(_Ptr));
+        ajuh((_Ptr));
     }
     internal static unsafe NativeLayouts.sz* PassThroughSz(NativeLayouts.sz* _Arg)
     {
@@ -650,15 +650,15 @@ internal partial class Module1
     }
     internal static unsafe void SwapBnaPointers(mipl.bna** _Left, mipl.bna** _Right)
     {
-        mipl.bna* _Result = (mipl.bna*)(*_Left);
-        *_Left = (mipl.bna*)(*_Right);
+        mipl.bna* _Result = (*_Left);
+        *_Left = (*_Right);
         *_Right = (_Result);
         return;
     }
     internal static unsafe void SwapVjPointers(mipl.vj** _Left, mipl.vj** _Right)
     {
-        mipl.vj* _Result = (mipl.vj*)(*_Left);
-        *_Left = (mipl.vj*)(*_Right);
+        mipl.vj* _Result = (*_Left);
+        *_Left = (*_Right);
         *_Right = (_Result);
         return;
     }
@@ -672,7 +672,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe mipl.aah* ReleaseBnjOwnership(NativeLayouts.bnj* _Self)
     {
-        long _Val = (long)((*(long*)_Self));
+        long _Val = ((*(long*)_Self));
         (*(long*)_Self) = 0;
         return (mipl.aah*)(_Val);
     }
@@ -743,7 +743,7 @@ internal partial class Module1
         (*(long*)_Self) = (long)(_Ptr);
         if ((mipl.aah*)(null) != (_Old_value))
         {
-            ajuh((void*)(_Old_value));
+            ajuh((_Old_value));
         }
     }
     internal static unsafe NativeLayouts.bmp* PassThroughBmp(NativeLayouts.bmp* _Arg)
@@ -766,8 +766,8 @@ internal partial class Module1
     }
     internal static unsafe void SwapAahPointers(mipl.aah** _Left, mipl.aah** _Right)
     {
-        mipl.aah* _Result = (mipl.aah*)(*_Left);
-        *_Left = (mipl.aah*)(*_Right);
+        mipl.aah* _Result = (*_Left);
+        *_Left = (*_Right);
         *_Right = (_Result);
         return;
     }
@@ -807,7 +807,7 @@ internal partial class Module1
     internal static unsafe mipl.aah* ExchangeAahPointerPair(mipl.aah** _Val, mipl.aah** _New_val)
     {
         long _Result = (long)(*_Val);
-        *_Val = (mipl.aah*)(*_New_val);
+        *_Val = (*_New_val);
         return (mipl.aah*)(_Result);
     }
     internal static unsafe mipl.aah** PassThroughAahPointer(mipl.aah** _Arg)
@@ -922,15 +922,15 @@ internal partial class Module1
         if (0U != ((_Flags) & 1U))
         {
             // The 16-byte size must match what was allocated for this object.
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
-        return (void*)(_Self);
+        return (_Self);
     }
     internal static unsafe void DeallocateCbb(NativeLayouts.cbb* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void MoveAssignComposer(mipl.Composer* _Obj, mipl.Composer* _Source)
@@ -998,14 +998,14 @@ internal partial class Module1
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe void DeallocateCge(NativeLayouts.cge* _Self, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool _Dealloc)
     {
         if (_Dealloc)
         {
-            delete((void*)_Self, 16UL);
+            delete(_Self, 16UL);
         }
     }
     internal static unsafe mipl.NoAlphaRender.Data* PassThroughNoAlphaData(mipl.NoAlphaRender.Data* _Arg)
@@ -1061,9 +1061,9 @@ internal partial class Module1
         ajwr(_Self);
         if (0U != ((_Flags) & 1U))
         {
-            delete((void*)_Self, 8UL);
+            delete(_Self, 8UL);
         }
-        return (void*)(_Self);
+        return (_Self);
     }
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsSkNull(NativeLayouts.SkHolder* _Left, void* _Null)
@@ -1111,9 +1111,9 @@ internal partial class Module1
         ajwv(_Self);
         if (0U != ((_Flags) & 1U))
         {
-            delete((void*)_Self, 8UL);
+            delete(_Self, 8UL);
         }
-        return (void*)(_Self);
+        return (_Self);
     }
     internal static unsafe mipl.SearchableImage* ReadSearchableImage(NativeLayouts.cua* _Self)
     {
@@ -1129,7 +1129,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe sbyte* ReleaseCubPointer(msclr.interop.details.cub* _Self)
     {
-        long _Ptr = (long)((*(long*)_Self));
+        long _Ptr = ((*(long*)_Self));
         (*(long*)_Self) = 0;
         return (sbyte*)(_Ptr);
     }
@@ -1161,8 +1161,8 @@ internal partial class Module1
         {
             return (_Self);
         }
-        yda(((NativeLayouts.PathBase*)(_Self)));
-        ydc(((NativeLayouts.PathBase*)(_Self)), _Right);
+        yda(((_Self)));
+        ydc(((_Self)), _Right);
         return (_Self);
     }
 }

@@ -321,7 +321,7 @@ namespace Common.Core.DataModels
         public object Clone()
         {
             var newLayer = (Layer) this.MemberwiseClone();
-            newLayer.ImageMask = (BitmapSource) this.ImageMask?.Clone();
+            newLayer.ImageMask = this.ImageMask?.Clone();
             newLayer.FiltersGroup = (FiltersGroupDTO) this.FiltersGroup.Clone();
             newLayer.DevelopParameters = (DevelopParameters) this.DevelopParameters.Clone();
 

@@ -82,7 +82,7 @@ namespace Common.Core.Services
         public void AddFilter(IImageDocument document, IFilterDTO filter, ushort position)
         {
             var layerID = ((IFilterMIPL)filter).Parent.LayerID;
-            ((ICommonLayersManager)_layersManager).AddFilter(document, layerID, filter.Name, null);
+            _layersManager.AddFilter(document, layerID, filter.Name, null);
             var historyStepDescription = string.Format(TranslatorExtension.Translate("{0}: Set Preset"), filter.Name);
             _historyService.AddStep(historyStepDescription, document.CancellationToken);
         }
@@ -294,7 +294,7 @@ namespace Common.Core.Services
         {
             // A history step is added only when the parameter setter reports a change, so
             // repeating the same value adds no step.
-            if (((ICommonLayersManager)_layersManager).SetEffectParameter(document, effect, newValue) && saveToHistory)
+            if (_layersManager.SetEffectParameter(document, effect, newValue) && saveToHistory)
             {
                 SetEffectUpdatedHistoryStep(document, filterName, effect, newValue);
             }
@@ -305,7 +305,7 @@ namespace Common.Core.Services
         /// </summary>
         public void UpdateEffect(IImageDocument document, IEffectDTO effect, double newValue)
         {
-            ((ICommonLayersManager)_layersManager).SetEffectParameter(document, effect, newValue);
+            _layersManager.SetEffectParameter(document, effect, newValue);
         }
 
         private void SetEffectUpdatedHistoryStep(IImageDocument document, string filterName, IEffectDTO effect, double value)

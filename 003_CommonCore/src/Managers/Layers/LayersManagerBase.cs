@@ -1410,7 +1410,7 @@ namespace Common.Core.Managers.Layers
                 layer.FiltersGroup.Filters.Add(filter);
             }
 
-            (layer as Layer).ChangeState();
+            layer.ChangeState();
 
             return filter;
         }
@@ -2457,7 +2457,7 @@ namespace Common.Core.Managers.Layers
             // raw.
             if (effectSource is NormalizedEffectDTO normalizedEffect)
             {
-                InternalSetEffectParameter(document, effectDestination, (IEffectDTO)normalizedEffect, false);
+                InternalSetEffectParameter(document, effectDestination, normalizedEffect, false);
             }
             else
             {

@@ -35,7 +35,7 @@ namespace MiplWrapper
             {
               // The shared pointer is released only when one exists, so a handle with no pointer
               // still clears its state below.
-              Module1.aeru(local, 1);
+              Module1.DeleteAdjustmentLayerHolder(local, 1);
             }
             // Zeroing the handle makes a repeated release a no-op, because IsInvalid is true
             // afterwards.
@@ -95,11 +95,11 @@ namespace MiplWrapper
         {
           // The result is a raw pointer into native memory owned by this handle; it stays usable
           // only while the handle is alive and not released.
-          mipl.AdjustmentLayer* __result0 = Module1.aesg((NativeLayouts.SizedBlock05*)this.pPtr);
+          mipl.AdjustmentLayer* adjustmentLayer = Module1.GetAdjustmentLayer((NativeLayouts.SizedBlock05*)this.pPtr);
           // Without this the handle could be finalized right after the call, freeing the memory
           // behind the pointer being returned.
           System.GC.KeepAlive(this);
-          return __result0;
+          return adjustmentLayer;
         }
     }
 
@@ -126,9 +126,7 @@ namespace MiplWrapper
           MiplEffect effect = GetEffect(idEffect);
           if (effect == null)
           {
-            bool result0;
-            result0 = false;
-            return result0;
+            return false;
           }
           return RemoveEffect(effect);
         }
@@ -157,10 +155,8 @@ namespace MiplWrapper
               return effect;
             }
           }
-          MiplEffect result0;
-          result0 = null;
           System.GC.KeepAlive(this);
-          return result0;
+          return null;
         }
 
         /// <summary>
@@ -208,9 +204,7 @@ namespace MiplWrapper
           // Null, not an empty list, means the effect id is unknown; callers must check for it.
           if (effect == null)
           {
-            List<IMiplParameter> result0;
-            result0 = null;
-            return result0;
+            return null;
           }
           List<IMiplParameter> parameters = effect.GetParameters();
           System.GC.KeepAlive(this);
@@ -242,9 +236,7 @@ namespace MiplWrapper
           MiplEffect effect = GetEffect(idEffect);
           if (effect == null)
           {
-            object result0;
-            result0 = null;
-            return result0;
+            return null;
           }
           object optionalData = effect.GetOptionalData(nameParameter);
           System.GC.KeepAlive(this);
@@ -256,9 +248,7 @@ namespace MiplWrapper
           MiplEffect effect = GetEffect(idEffect);
           if (effect == null)
           {
-            List<IMiplParameter> result0;
-            result0 = null;
-            return result0;
+            return null;
           }
           List<IMiplParameter> suggestedParameters = effect.GetSuggestedParameters();
           System.GC.KeepAlive(this);
@@ -267,77 +257,75 @@ namespace MiplWrapper
 
         public virtual uint GetId()
         {
-          uint result0;
-          result0 = _id;
-          return result0;
+          return _id;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         unsafe public virtual bool IsEnabled()
         {
-          bool result0;
+          bool enabled;
           // The same native accessors serve image and adjustment layers through the shared
           // BaseLayer pointer.
-          result0 = Module1.akfw((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          enabled = Module1.GetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return enabled;
         }
 
-        unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool flag)
+        unsafe public virtual void SetEnabled([MarshalAs(UnmanagedType.U1)] bool enabled)
         {
-          Module1.akfx((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), flag);
+          Module1.SetLayerEnabled((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), enabled);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual uint GetLevel()
         {
-          uint result0;
-          result0 = (uint)Module1.akfy((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          uint level;
+          level = (uint)Module1.GetLayerLevel((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return level;
         }
 
         unsafe public virtual float GetOpacity()
         {
-          float result0;
-          result0 = Module1.akfz((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          float opacity;
+          opacity = Module1.GetLayerOpacity((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return opacity;
         }
 
         unsafe public virtual void SetOpacity(float opacity)
         {
-          Module1.akga((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), opacity);
+          Module1.SetLayerOpacity((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), opacity);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual float GetEffectAmount()
         {
-          float result0;
-          result0 = Module1.akgd((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          float amount;
+          amount = Module1.GetLayerEffectAmount((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return amount;
         }
 
         unsafe public virtual void SetEffectAmount(float amount)
         {
-          Module1.akgc((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), amount);
+          Module1.SetLayerEffectAmount((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), amount);
           System.GC.KeepAlive(this);
         }
 
         unsafe public virtual MiplBlendMode GetBlendMode()
         {
-          MiplBlendMode result0;
-          result0 = (MiplBlendMode)Module1.akfp((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
+          MiplBlendMode blendMode;
+          blendMode = (MiplBlendMode)Module1.GetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection());
           System.GC.KeepAlive(this);
-          return result0;
+          return blendMode;
         }
 
         unsafe public virtual void SetBlendMode(MiplBlendMode blendMode)
         {
           // Cast by numeric value, so both enums must keep matching member values.
-          mipl.BlendModeType native0 = (mipl.BlendModeType)blendMode;
-          Module1.akfq((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), native0);
+          mipl.BlendModeType nativeBlendMode = (mipl.BlendModeType)blendMode;
+          Module1.SetLayerBlendMode((mipl.BaseLayer*)_adjustmentLayer.op_MemberSelection(), nativeBlendMode);
           System.GC.KeepAlive(this);
         }
 

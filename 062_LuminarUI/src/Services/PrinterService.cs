@@ -1044,7 +1044,7 @@ public class PrinterService : IPrinterService
     {
         // Form sizes are in micrometres and converted to 96-DPI units. Example: 210000 gives
         // 210000 / 25400 * 96 ≈ 793.7.
-        return thousandthsOfMillimeter / MicrometersPerInch * 96d;
+        return thousandthsOfMillimeter / MicrometersPerInch * PrintPageLayout.DipsPerInch;
     }
 
     private static PaperSize CreatePaperSize(PaperKind kind, string name, int width, int height)

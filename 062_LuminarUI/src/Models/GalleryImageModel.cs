@@ -333,19 +333,19 @@ public class GalleryImageModel : IGalleryImageModel, IPreviewGalleryImageModel, 
         if (_imageAttributesManager.IsFoldersImporting)
             priority = SubPriorityEnum.HighPriority;
 
-        LinkedListNode<PriorityQueueItem<Action>> token1 =
+        LinkedListNode<PriorityQueueItem<Action>> operationToken =
             GetPreviewLoadOperationToken(neededPreviewSize);
         // Images not in their original state need rendering and use the generating queue. Original
         // images can be served by the common queue.
         if (!DamModel.IsOriginalState)
         {
-            token1 = EnqueueTask(_generatingPreviewTaskProvider, token1, neededPreviewSize, priority, token);
-            SetPreviewLoadOperationToken(neededPreviewSize, token1);
+            operationToken = EnqueueTask(_generatingPreviewTaskProvider, operationToken, neededPreviewSize, priority, token);
+            SetPreviewLoadOperationToken(neededPreviewSize, operationToken);
         }
         else
         {
-            token1 = EnqueueTask(_commonPreviewTaskProvider, token1, neededPreviewSize, priority, token);
-            SetPreviewLoadOperationToken(neededPreviewSize, token1);
+            operationToken = EnqueueTask(_commonPreviewTaskProvider, operationToken, neededPreviewSize, priority, token);
+            SetPreviewLoadOperationToken(neededPreviewSize, operationToken);
         }
     }
 
@@ -361,7 +361,7 @@ public class GalleryImageModel : IGalleryImageModel, IPreviewGalleryImageModel, 
         if (_disposed || token.IsCancellationRequested || model is null) return;
         SubPriorityEnum priority = SubPriorityEnum.LowPriority;
 
-        var operationToken0 = _defaultLoadOperationToken;
+        var operationToken = _defaultLoadOperationToken;
         var isHigherPreviewInCache = _previewManager.IsPreviewInMemoryCache(model, PreviewSizeEnum.SizeImportSmallPreview) ||
                                      _previewManager.IsPreviewInDiskCache(model, PreviewSizeEnum.SizeImportSmallPreview);
         // Lost images, edited images, and images with a small preview already cached start with
@@ -375,21 +375,21 @@ public class GalleryImageModel : IGalleryImageModel, IPreviewGalleryImageModel, 
         // common queue.
         if (!model.IsOriginalState && !_previewManager.IsPreviewInMemoryCache(model, PreviewSizeEnum.SizeImportSmallPreview))
         {
-            operationToken0 = EnqueueTask(_generatingPreviewTaskProvider, 
-                operationToken0,
+            operationToken = EnqueueTask(_generatingPreviewTaskProvider, 
+                operationToken,
                 defaultPreviewSize, 
                 priority, 
                 token);
-            _defaultLoadOperationToken = operationToken0;
+            _defaultLoadOperationToken = operationToken;
         }
         else
         {
-            operationToken0 = EnqueueTask(_commonPreviewTaskProvider,
-                operationToken0,
+            operationToken = EnqueueTask(_commonPreviewTaskProvider,
+                operationToken,
                 defaultPreviewSize,
                 priority,
                 token);
-            _defaultLoadOperationToken = operationToken0;
+            _defaultLoadOperationToken = operationToken;
         }
     }
 

@@ -135,8 +135,8 @@ public class ExportService : IExportService, IExportDialog
         {
             if (infoProviders.Count == 1)
             {
-                IExportInformationProvider s = infoProviders.First();
-                baseExportPath = ShowSaveFileDialog(s, exportParameters);
+                IExportInformationProvider provider = infoProviders.First();
+                baseExportPath = ShowSaveFileDialog(provider, exportParameters);
             }
             else
             {
@@ -153,10 +153,10 @@ public class ExportService : IExportService, IExportDialog
         }
 
         FileFormats format = exportParameters.FileFormat;
-        var e = ExportModeAnalytics.GetWatermarkValue(format, exportParameters.Signature?.IsEnabled ?? false,
+        var watermark = ExportModeAnalytics.GetWatermarkValue(format, exportParameters.Signature?.IsEnabled ?? false,
                                                       exportParameters.Signature?.SignatureType ?? default);
 
-        ExportModeAnalytics.SendStarted(infoProviders.Count, format, e);
+        ExportModeAnalytics.SendStarted(infoProviders.Count, format, watermark);
 
         var batchStopwatch = Stopwatch.StartNew();
         int processedCount = 0;
@@ -188,8 +188,8 @@ public class ExportService : IExportService, IExportDialog
                 {
                     // Multi select export
                     string ext = GetFileExtension(exportParameters.FileFormat);
-                    var s = Path.ChangeExtension(provider.ExportFileName, ext);
-                    path = Path.Combine(baseExportPath ?? exportParameters.ExportFileDirectoryPath, s);
+                    var exportFileName = Path.ChangeExtension(provider.ExportFileName, ext);
+                    path = Path.Combine(baseExportPath ?? exportParameters.ExportFileDirectoryPath, exportFileName);
                 }
 
                 // The shared parameters object is mutated per image, so every field set here and
@@ -549,8 +549,8 @@ public class ExportService : IExportService, IExportDialog
             // it up.
             using (_cts.Token.Register(() => tcs.TrySetCanceled()))
             {
-                var e = await tcs.Task;
-                return (e, metrics, composer);
+                var info = await tcs.Task;
+                return (info, metrics, composer);
             }
         }
         catch (OperationCanceledException)
@@ -610,9 +610,9 @@ public class ExportService : IExportService, IExportDialog
 
         // JPEG also accepts ".jpeg", giving the filter "JPG files (*.jpg; *.jpeg)|*.jpg;*.jpeg".
         var filter = parameters.FileFormat == FileFormats.Jpeg ? "*." + ext + ";*.jpeg" : "*." + ext;
-        var t = $"{ext.ToUpper()} files ({filter.Replace(";", "; ")})|{filter}";
+        var dialogFilter = $"{ext.ToUpper()} files ({filter.Replace(";", "; ")})|{filter}";
 
-        IDialog d = _dialogCreator.CreateSaveFileDialog(t, fileName, string.Empty, false);
+        IDialog d = _dialogCreator.CreateSaveFileDialog(dialogFilter, fileName, string.Empty, false);
         return d.ShowDialog() != true ? null : d.FileName;
     }
 

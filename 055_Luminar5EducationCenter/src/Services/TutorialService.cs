@@ -129,7 +129,7 @@ namespace Luminar5.EducationCenter.Services
             _currentScenario = null;
         }
 
-        private void OnFitToScreenScaleChanged(double obj)
+        private void OnFitToScreenScaleChanged(double scale)
         {
             CalculateScenarioPositions();
         }

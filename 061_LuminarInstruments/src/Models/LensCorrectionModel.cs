@@ -127,7 +127,7 @@ namespace Luminar.Instruments.Models {
             ImageTransformChanged?.Invoke();
         }
 
-        private void OnEffectUpdated(uint arg1, uint filterId, IEffectDTO effectDTO) {
+        private void OnEffectUpdated(uint layerId, uint filterId, IEffectDTO effectDTO) {
             // Ignores updates to other filters in the group; only this filter's effects are copied
             // to the controls.
             if (_filterModel.GetDTO().ID == filterId) {

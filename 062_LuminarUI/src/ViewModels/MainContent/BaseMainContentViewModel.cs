@@ -1081,10 +1081,10 @@ namespace Luminar.UI.ViewModels.MainContent
             CleanFeedbackInfo();
         }
 
-        private void OnShowFeedback((string featureName, string imageName) obj)
+        private void OnShowFeedback((string featureName, string imageName) feedback)
         {
-            _feedbackImageName = obj.imageName;
-            _featureName = obj.featureName;
+            _feedbackImageName = feedback.imageName;
+            _featureName = feedback.featureName;
 
             // Feedback shows at once in Edit. Anywhere else it is held until the next module or
             // right panel change.

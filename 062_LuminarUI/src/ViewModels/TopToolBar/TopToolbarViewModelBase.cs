@@ -669,7 +669,7 @@ namespace Luminar.UI.ViewModels.TopToolBar
             IsSurveyVisible = SettingsProvider.DAMSettings.LaunchNumber > 1 && !SettingsProvider.DAMSettings.IsSurveyCompleted;
         }
 
-        private void OnSelectedImageChanged(SelectedImageChangedParameters obj)
+        private void OnSelectedImageChanged(SelectedImageChangedParameters parameters)
         {
             UpdateButtonsEnabled();
         }

@@ -282,7 +282,8 @@ namespace Common.Infrastructure.Views { }
 namespace Common.Infrastructure.Web.Modules.Trial { }
 namespace Common.MVVM.Views { }
 
-// The gallery set imports these and uses nothing of them.
+// The guided tutorial toolbar and the gallery header, filter-and-sort and empty-state view models
+// import these and use nothing of them.
 namespace Common.Core.Interfaces.Utilities { }
 namespace Luminar.DAM.Core.Commands { }
 namespace Luminar.DAM.Core.Models.Nodes.SmartFilters { }
@@ -294,7 +295,7 @@ namespace Luminar.UI.ViewModels.Trial
     }
 }
 
-// 062's gallery core (GalleryModel, GalleryImageViewModel, GalleryImageAttributesViewModel,
+// The gallery core (GalleryModel, GalleryImageViewModel, GalleryImageAttributesViewModel,
 // AttributesPanelViewModel) and the gallery view model import these and use nothing of them.
 namespace Common.Infrastructure.Interfaces.Editors { }
 namespace Common.Infrastructure.Interfaces.Events { }

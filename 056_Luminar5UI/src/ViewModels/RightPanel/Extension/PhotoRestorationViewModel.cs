@@ -191,9 +191,9 @@ namespace Luminar5.UI.ViewModels.RightPanel.Extension
 
             // IndexOf gives -1 for an unknown name and null when there is no name list. Either
             // case, or an index past the items, yields a null reference item.
-            var referenceImageName = ImagesNameList?.IndexOf(SelectedImage);
-            if (referenceImageName is >= 0 && referenceImageName < sortedItems.Count)
-                referenceItem = sortedItems[(int)referenceImageName];
+            var referenceIndex = ImagesNameList?.IndexOf(SelectedImage);
+            if (referenceIndex is >= 0 && referenceIndex < sortedItems.Count)
+                referenceItem = sortedItems[(int)referenceIndex];
 
             return referenceItem;
         }

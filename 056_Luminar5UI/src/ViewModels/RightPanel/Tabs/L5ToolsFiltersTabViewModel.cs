@@ -312,38 +312,37 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 		IReadOnlyList<string> favoriteTools = _commonSettings.GetFavoriteTools();
 		if (!favoriteTools.IsNullOrEmpty())
 		{
-			List<IItemInfo> list = new List<IItemInfo>();
+			List<IItemInfo> favoriteItems = new List<IItemInfo>();
 			foreach (IExtendedGroupInfo buttonInfoItem in _buttonInfoItems)
 			{
-				List<FilterInfo> list2 = new List<FilterInfo>();
-				foreach (FilterInfo item in buttonInfoItem.Items.Cast<FilterInfo>())
+				List<FilterInfo> groupFavorites = new List<FilterInfo>();
+				foreach (FilterInfo filterInfo in buttonInfoItem.Items.Cast<FilterInfo>())
 				{
-					FilterInfo filterInfo = item;
 					if (filterInfo != null && favoriteTools.Contains(filterInfo.Identifier.ToString()))
 					{
-						list2.Add(filterInfo);
+						groupFavorites.Add(filterInfo);
 					}
 				}
-				foreach (FilterInfo item2 in list2)
+				foreach (FilterInfo favorite in groupFavorites)
 				{
-					list.Add(item2);
-					buttonInfoItem.Items.Remove(item2);
+					favoriteItems.Add(favorite);
+					buttonInfoItem.Items.Remove(favorite);
 				}
 			}
 			// Runs once: the first saved order follows the order in which tools appear in the
 			// groups, and the flag keeps later runs from overwriting the user's order.
 			if (!_commonSettings.IsFavoriteToolsOrdered)
 			{
-				_commonSettings.ReorderFavoriteTools(list.Select((IItemInfo tool) => tool.Identifier.ToString()).ToList());
+				_commonSettings.ReorderFavoriteTools(favoriteItems.Select((IItemInfo tool) => tool.Identifier.ToString()).ToList());
 				_commonSettings.IsFavoriteToolsOrdered = true;
 			}
 			// Sorts by position in the saved list. An identifier missing from that list gets
 			// IndexOf -1 and comes first.
-			foreach (IItemInfo item3 in (from item in list
+			foreach (IItemInfo favoriteItem in (from item in favoriteItems
 				orderby _commonSettings.GetFavoriteTools().ToList().IndexOf(item.Identifier.ToString())
 				select item).ToList())
 			{
-				favorites.Items.Add(item3);
+				favorites.Items.Add(favoriteItem);
 			}
 		}
 		RaisePropertyChanged("FilterGroups");
@@ -421,14 +420,14 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 		{
 			// The tool goes home to the group whose layout lists it (its view in the favourites
 			// group names that group as its own).
-			List<FilterType> value = _originalList.Values.FirstOrDefault(list => list.Contains(filterType));
-			FiltersGroupViewModel filtersGroupViewModel = GetAllGroups().FirstOrDefault((FiltersGroupViewModel x) => _originalList.TryGetValue(x.TypeName, out var list) && list == value);
+			List<FilterType> homeGroupTools = _originalList.Values.FirstOrDefault(list => list.Contains(filterType));
+			FiltersGroupViewModel filtersGroupViewModel = GetAllGroups().FirstOrDefault((FiltersGroupViewModel x) => _originalList.TryGetValue(x.TypeName, out var list) && list == homeGroupTools);
 			if (filtersGroupViewModel != null)
 			{
 				// Original index of the tool in its home group, for example 3. The search starts
 				// from the tool just before it, 2, and if the tool is first, from -1.
-				int num = value.FindIndex((FilterType x) => x == filter.Data.FilterType);
-				int newPosition = FindInsertPosition(filtersGroupViewModel, value, num - 1);
+				int originalIndex = homeGroupTools.FindIndex((FilterType x) => x == filter.Data.FilterType);
+				int newPosition = FindInsertPosition(filtersGroupViewModel, homeGroupTools, originalIndex - 1);
 				// +1 places the tool right after its nearest original predecessor that is still
 				// present. If none remains, -1 + 1 gives position 0.
 				await ReplaceFilterAsync(filter, _favoriteGroup, filtersGroupViewModel, newPosition + 1);

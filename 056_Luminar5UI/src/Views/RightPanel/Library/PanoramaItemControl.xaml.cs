@@ -72,38 +72,38 @@ public partial class PanoramaItemControl : UserControl
 	{
 		// Each shift moves exactly one card width from the last target X, so a rapid second shift
 		// stays on the item grid even while the previous animation is still running.
-		double num = (_targetX ?? Translate.X) - PanoramaHostControl.ItemWidth;
-		_shiftPumpyAnimation.To = num;
+		double targetX = (_targetX ?? Translate.X) - PanoramaHostControl.ItemWidth;
+		_shiftPumpyAnimation.To = targetX;
 		_shiftPumpyAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftPumpyAnimation);
-		TryExit(num);
+		TryExit(targetX);
 	}
 
 	internal void ShiftLeft()
 	{
-		double num = (_targetX ?? Translate.X) - PanoramaHostControl.ItemWidth;
-		_shiftAnimation.To = num;
+		double targetX = (_targetX ?? Translate.X) - PanoramaHostControl.ItemWidth;
+		_shiftAnimation.To = targetX;
 		_shiftAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftAnimation);
-		TryExit(num);
+		TryExit(targetX);
 	}
 
 	internal void ShiftRightPumpy()
 	{
-		double num = (_targetX ?? Translate.X) + PanoramaHostControl.ItemWidth;
-		_shiftPumpyAnimation.To = num;
+		double targetX = (_targetX ?? Translate.X) + PanoramaHostControl.ItemWidth;
+		_shiftPumpyAnimation.To = targetX;
 		_shiftPumpyAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftPumpyAnimation);
-		TryExit(num);
+		TryExit(targetX);
 	}
 
 	internal void ShiftRight()
 	{
-		double num = (_targetX ?? Translate.X) + PanoramaHostControl.ItemWidth;
-		_shiftAnimation.To = num;
+		double targetX = (_targetX ?? Translate.X) + PanoramaHostControl.ItemWidth;
+		_shiftAnimation.To = targetX;
 		_shiftAnimation.Duration = PanoramaHostControl.DefaultDuration.TimeSpan;
 		Translate.BeginAnimation(TranslateTransform.XProperty, _shiftAnimation);
-		TryExit(num);
+		TryExit(targetX);
 	}
 
 	internal void GoToEnterPumpy()

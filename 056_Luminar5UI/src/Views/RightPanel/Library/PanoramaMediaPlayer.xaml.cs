@@ -199,15 +199,15 @@ public partial class PanoramaMediaPlayer : UserControl
 		base.Dispatcher.Invoke(delegate
 		{
 			// Clamping to 1 avoids dividing by zero before the stream reports its real size.
-			uint num = Math.Max(1u, _mfPlayer.PlaybackSession.NaturalVideoWidth);
-			uint num2 = Math.Max(1u, _mfPlayer.PlaybackSession.NaturalVideoHeight);
+			uint videoWidth = Math.Max(1u, _mfPlayer.PlaybackSession.NaturalVideoWidth);
+			uint videoHeight = Math.Max(1u, _mfPlayer.PlaybackSession.NaturalVideoHeight);
 			// The render size follows the control at 1.25 times its size, capped at native resolution
 			// and floored at one tenth. A 4000-pixel-wide video in a 400-wide control renders at 500
 			// pixels.
-			double num3 = base.ActualWidth * 1.25 / (double)num;
-			double num4 = base.ActualHeight * 1.25 / (double)num2;
-			double quality = Math.Clamp(Math.Min(num3, num4), 0.1, 1.0);
-			_d3dImage?.SetPixelSize((int)((double)num * quality), (int)((double)num2 * quality));
+			double widthScale = base.ActualWidth * 1.25 / (double)videoWidth;
+			double heightScale = base.ActualHeight * 1.25 / (double)videoHeight;
+			double quality = Math.Clamp(Math.Min(widthScale, heightScale), 0.1, 1.0);
+			_d3dImage?.SetPixelSize((int)((double)videoWidth * quality), (int)((double)videoHeight * quality));
 			_d3dImage?.Render(delegate(IntPtr ptr)
 			{
 				using IDirect3DSurface frame = MarshalInspectable<IDirect3DSurface>.FromAbi(ptr);

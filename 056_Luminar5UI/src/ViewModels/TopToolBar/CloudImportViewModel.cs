@@ -398,7 +398,7 @@ namespace Luminar5.UI.ViewModels.TopToolBar
 			}
 		}
 
-		private void OnCurrentNodeChanged(CatalogNodeModel obj)
+		private void OnCurrentNodeChanged(CatalogNodeModel node)
 		{
 			if (_mainContainer.IsCurrentNodeLuminarMobile)
 			{

@@ -190,10 +190,10 @@ namespace Luminar5.UI.Models.Modes.Panorama
             ModifiedChanged?.Invoke(false);
         }
 
-        private void OnFlipRotateChanged(FlipRotateInfo obj)
+        private void OnFlipRotateChanged(FlipRotateInfo flipRotateInfo)
         {
             IsModified = IsCropRecentlyChanged();
-            FlipRotateChanged?.Invoke(obj);
+            FlipRotateChanged?.Invoke(flipRotateInfo);
         }
 
         private void OnFlipRotateReseted()

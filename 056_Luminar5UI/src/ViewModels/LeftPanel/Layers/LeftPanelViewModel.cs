@@ -200,7 +200,7 @@ applicationInfo);
 
         public override bool IsBackButtonVisible => !IsDefaultTab(CurrentTab);
 
-        private void OnNewLoadStarted(System.Threading.Tasks.Task<IImageDocument> obj)
+        private void OnNewLoadStarted(System.Threading.Tasks.Task<IImageDocument> loadTask)
         {
             SetDefaultTab();
         }

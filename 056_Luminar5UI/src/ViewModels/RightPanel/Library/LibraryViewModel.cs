@@ -256,12 +256,12 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
 			UpdateLuminarMobileVisibility();
 		}
 
-		private void OnIsLiteVersionChanged(bool obj)
+		private void OnIsLiteVersionChanged(bool isLiteVersion)
 		{
 			UpdateLuminarMobileVisibility();
 		}
 
-		private void OnSmartSearcEnabledChanged(bool obj)
+		private void OnSmartSearcEnabledChanged(bool isEnabled)
 		{
 			RaiseIsNotificationVisibleChanged();
 		}
@@ -272,7 +272,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library
 			RaiseIsNotificationVisibleChanged();
 		}
 
-		private void OnNewImagesAdded(IReadOnlyCollection<IDAMImageModel> obj)
+		private void OnNewImagesAdded(IReadOnlyCollection<IDAMImageModel> images)
 		{
 			CheckIsOnlySampleImagesInCatalog();
 

@@ -116,7 +116,7 @@ public class SmartSearchViewModel : ObservableItem
     /// Smart search init is started only outside plugin mode and only if the manager exists and is
     /// not yet initialized.
     /// </summary>
-    private void OnUserChanged(string obj)
+    private void OnUserChanged(string userName)
     {
         if (!_pluginHelper.IsPluginMode)
         {

@@ -547,7 +547,7 @@ internal class L5ToolsFiltersTabViewModel : ToolsTabViewModel
 		}
 	}
 
-	private void OnUserChanged(string obj)
+	private void OnUserChanged(string userName)
 	{
 		RaisePropertyChanged("IsFreemium");
 		RaisePropertyChanged("IsTutorialPhoto");

@@ -267,20 +267,20 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
 			CachePreviousState();
 		}
 
-		private void OnComposerCleaning(Common.Infrastructure.ImageProcessing.Composer.IImageComposer obj)
+		private void OnComposerCleaning(Common.Infrastructure.ImageProcessing.Composer.IImageComposer composer)
 		{
-			UnsubscribeFromLayerEvents(obj?.CurrentLayer);
+			UnsubscribeFromLayerEvents(composer?.CurrentLayer);
 			// Deferred through the dispatcher so the selection is cleared on the UI thread once
 			// the cleaning callback has returned.
 			_uiDispatcher.BeginInvoke(RemoveCurrentSelection);
 		}
 
-		private void OnCurrentLayerChanged(CurrentLayerChangedEventArgs obj)
+		private void OnCurrentLayerChanged(CurrentLayerChangedEventArgs args)
 		{
 			// Moves the EditRemoved handler from the old layer to the new one, so only the current
 			// layer can clear the selection.
-			UnsubscribeFromLayerEvents(obj.PreviousLayer);
-			SubscribeToLayerEvents(obj.CurrentLayer);
+			UnsubscribeFromLayerEvents(args.PreviousLayer);
+			SubscribeToLayerEvents(args.CurrentLayer);
 		}
 
 		private void OnSelectionChanged(INewTemplateModel model)

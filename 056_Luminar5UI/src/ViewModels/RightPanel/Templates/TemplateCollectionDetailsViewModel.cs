@@ -257,7 +257,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
         /// Does nothing when no user collection is an XMembershipCollectionViewModel or when either
         /// lookup returns null.
         /// </summary>
-        private void OnNavigateToXMembership(object obj)
+        private void OnNavigateToXMembership(object parameter)
         {
             var userCollections = _templatesFactory.GetUserCollections();
             var userCollection = userCollections?.UserCollections?.FirstOrDefault(x => x is XMembershipCollectionViewModel);

@@ -214,7 +214,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
             base.OnNavigateFrom();
         }
 
-        private void OnTemplateCollectionsItemChanged(INewTemplateCollectionModel obj)
+        private void OnTemplateCollectionsItemChanged(INewTemplateCollectionModel templateCollectionModel)
         {
             UpdateUserCollectionsVisibility();
         }
@@ -316,7 +316,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates
             UpdateUserCollectionsVisibility();
         }
 
-        private void OnXMembershipCategoryLoaded(IReadOnlyCollection<INewTemplateCollectionModel> obj)
+        private void OnXMembershipCategoryLoaded(IReadOnlyCollection<INewTemplateCollectionModel> templateCollections)
         {
             InitRecentlyAdded();
             UpdateUserCollectionsVisibility();

@@ -451,7 +451,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Generative
             }
         }
 
-        protected virtual void OnStateRestored(OutState obj)
+        protected virtual void OnStateRestored(OutState state)
         {
             GenerativePanelViewModel.UpdateQuickCompareCommand();
             ApplyExtension.RaiseCanExecuteChanged();

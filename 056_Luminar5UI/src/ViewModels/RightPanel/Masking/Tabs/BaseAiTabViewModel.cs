@@ -164,7 +164,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Masking.Tabs
             UnsubscribeFromEvents();
         }
 
-        private void OnCurrentLayerChanged(CurrentLayerChangedEventArgs obj)
+        private void OnCurrentLayerChanged(CurrentLayerChangedEventArgs args)
         {
             CleanPreviousResults();
         }

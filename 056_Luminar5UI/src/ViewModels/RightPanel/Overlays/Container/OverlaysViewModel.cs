@@ -114,7 +114,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.Container
             return CurrentTab == _overlaysTabViewModel;
         }
 
-        private void NewLoadStarted(Task<IImageDocument>obj)
+        private void NewLoadStarted(Task<IImageDocument>loadTask)
         {
             SetDefaultTab();
         }

@@ -38,7 +38,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.UserOverlays
             composerStorage.ComposerInit += OnComposerInit;
         }
 
-        private void OnComposerInit(bool obj)
+        private void OnComposerInit(bool isRaw)
         {
             RaisePropertyChanged(nameof(IsEnable));
         }

@@ -133,7 +133,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 		/// <summary>
 		/// Single deleted templates need no handling here, since this tab lists collections only.
 		/// </summary>
-		protected override void OnTemplateDeleted(INewTemplateModel obj)
+		protected override void OnTemplateDeleted(INewTemplateModel templateModel)
 		{
 		}
 	}

@@ -96,8 +96,7 @@ namespace Luminar5.UI.Extensions
             // the gallery occupied.
             Point relativePoint = content.TransformToAncestor(_mainGrid)
                 .Transform(new Point(0, 0));
-            TranslateTransform transform = new(relativePoint.X, relativePoint.Y);
-            return transform;
+            return new TranslateTransform(relativePoint.X, relativePoint.Y);
         }
 
         private void ShowAnimation(DependencyObject content)

@@ -177,7 +177,7 @@ namespace Luminar5.UI.Helpers
                     "HEVC" => "9NMZLZ57R3T7",
                     "AV1" or "{31305641-0000-0010-8000-00AA00389B71}" => "9MVZQVXJBQ9V",
                     "VP9" => "9N4D0MSMP0PT",
-                    _ => (string)null,
+                    _ => null,
                 };
                 return codecPackId;
             }

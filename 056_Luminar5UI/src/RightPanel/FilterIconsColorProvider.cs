@@ -19,9 +19,7 @@ namespace Luminar5.UI.RightPanel
         {
             // A single icon takes the upper colour as is; this also avoids dividing by zero in
             // CalcChannel when TotalCount is 1.
-            var color = iconColor.TotalCount == 1 ? (string)iconColor.UpperColor : GetGradientStop(iconColor);
-            
-            return color;
+            return iconColor.TotalCount == 1 ? iconColor.UpperColor : GetGradientStop(iconColor);
         }
 
         /// <summary>

@@ -65,8 +65,7 @@ namespace Luminar5.UI.LayerTransform.Models
         }
         public Point GetImagePosition()
         {
-            Point imagePosition = _renderManager.ImageStorage.ImageState?.ImageStateInfo?.Position ?? default;
-            return imagePosition;
+            return _renderManager.ImageStorage.ImageState?.ImageStateInfo?.Position ?? default;
         }
         private void RaiseImageChanged(ImageStateInfo stateInfo = null)
         {

@@ -499,8 +499,7 @@ namespace Luminar5.UI.Models.Search
             image = null;
             if (_indexationKeys.TryDequeue(out var guid))
             {
-                var result = _indexationMap.TryRemove(guid, out image);
-                return result;
+                return _indexationMap.TryRemove(guid, out image);
             }
             return false;
         }

@@ -204,10 +204,10 @@ public partial class PanoramaMediaPlayer : UserControl
 			// The render size follows the control at 1.25 times its size, capped at native resolution
 			// and floored at one tenth. A 4000-pixel-wide video in a 400-wide control renders at 500
 			// pixels.
-			double widthScale = base.ActualWidth * 1.25 / (double)videoWidth;
-			double heightScale = base.ActualHeight * 1.25 / (double)videoHeight;
+			double widthScale = base.ActualWidth * 1.25 / videoWidth;
+			double heightScale = base.ActualHeight * 1.25 / videoHeight;
 			double quality = Math.Clamp(Math.Min(widthScale, heightScale), 0.1, 1.0);
-			_d3dImage?.SetPixelSize((int)((double)videoWidth * quality), (int)((double)videoHeight * quality));
+			_d3dImage?.SetPixelSize((int)(videoWidth * quality), (int)(videoHeight * quality));
 			_d3dImage?.Render(delegate(IntPtr ptr)
 			{
 				using IDirect3DSurface frame = MarshalInspectable<IDirect3DSurface>.FromAbi(ptr);

@@ -22,8 +22,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.ImageMenuItems
 
         public IOverlayMenuItem CreateMenuItem(OverlayFilterModel filter, ITextureFrame frame)
         {
-            var menuItem = new OverlayMenuItem(_overlaysNavigator, _selectedMenuItemStorage, filter, frame);
-            return menuItem;
+            return new OverlayMenuItem(_overlaysNavigator, _selectedMenuItemStorage, filter, frame);
         }
     }
 }

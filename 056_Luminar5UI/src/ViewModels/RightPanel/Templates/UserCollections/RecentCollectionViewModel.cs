@@ -104,8 +104,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 		protected override bool GetIsTemplatesTabVisible()
 		{
 			// The recent group never shows its own templates tab.
-			var result = false;
-			return result;
+			return false;
 		}
 
 		protected override void SortChildren()

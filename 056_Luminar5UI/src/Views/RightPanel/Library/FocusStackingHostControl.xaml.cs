@@ -73,7 +73,7 @@ namespace Luminar5.UI.Views.RightPanel.Library
             Status = Status.Default;
             // Three slots share the 240-wide canvas, giving 80 per item. The field is static, so
             // every instance shares the last value written here.
-            ItemWidth = ChildrenHost.Width / 3.0;
+            ItemWidth = ChildrenHost.Width / ItemVisibleCount;
         }
 
         private void InitScrollThumbAnimation()

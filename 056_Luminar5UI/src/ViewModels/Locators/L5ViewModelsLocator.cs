@@ -42,7 +42,6 @@ using Common.HorizonControl.ViewModels;
 using Common.Crop.Views;
 using Common.HorizonControl.Views;
 using Common.Core.Interfaces.ImageView;
-// The referral page is 062's refer-a-friend page view model.
 using ReferralViewModel = Luminar.UI.ViewModels.ReferralProgramViewModel;
 
 namespace Luminar5.UI.ViewModels.Locators

@@ -63,7 +63,7 @@ public class GenerativeZoomImageModel {
     /// <summary>
     /// The key state argument is ignored; every space event raises SpacePressedChanged.
     /// </summary>
-    private void OnSpaceKeyEvent(bool b) {
+    private void OnSpaceKeyEvent(bool isPressed) {
         SpacePressedChanged?.Invoke();
     }
 

@@ -82,7 +82,7 @@ namespace Luminar.TopMenu.Models
         /// A changed filter group can change whether any visible filter exists, so every command is
         /// re-queried.
         /// </summary>
-        private void OnFiltersGroupChanged(FiltersGroupChangedParameters obj)
+        private void OnFiltersGroupChanged(FiltersGroupChangedParameters parameters)
         {
             RaaiseCanExecuteCommand();
         }

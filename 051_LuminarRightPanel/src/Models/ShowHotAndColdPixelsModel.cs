@@ -75,7 +75,7 @@ namespace Luminar.RightPanel.Models
             _eventAggregator.GetEvent<Common.Infrastructure.Events.Navigation.NavigationToModuleRightPanelEvent>().Subscribe(OnNavigationToModuleRightPanelChanged, ThreadOption.UIThread);
         }
 
-        private void OnComposerCleaning(IImageComposer obj)
+        private void OnComposerCleaning(IImageComposer composer)
         {
             HideClipping?.Invoke();
         }

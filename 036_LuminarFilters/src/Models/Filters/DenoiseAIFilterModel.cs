@@ -267,7 +267,7 @@ namespace Luminar.Filters.Models.Filters
             ResetItems();
         }
 
-        private void OnComposerInit(bool obj)
+        private void OnComposerInit(bool isRaw)
         {
             ResetItems();
         }

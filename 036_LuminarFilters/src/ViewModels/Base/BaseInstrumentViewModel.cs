@@ -462,7 +462,7 @@ namespace Luminar.Filters.ViewModels.Base
         /// </summary>
         protected abstract void CurrentTabChangedExecute();
 
-        protected virtual void IsUseCommandExecute(bool? obj)
+        protected virtual void IsUseCommandExecute(bool? isUse)
         {
         }
 

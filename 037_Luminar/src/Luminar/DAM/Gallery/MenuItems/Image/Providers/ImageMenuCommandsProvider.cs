@@ -280,13 +280,13 @@ namespace Luminar.DAM.Gallery.MenuItems.Image.Providers
             _attributesCommands.RecoverFromTrash.Execute();
         }
 
-        private void DeleteFromAlbumExecute(ICommonMenuItem obj)
+        private void DeleteFromAlbumExecute(ICommonMenuItem menuItem)
         {
             // Sends an empty list; the clicked menu item is not used.
             _nodeCommands.RemoveFromCollection.Execute(new List<IDAMImageModel>());
         }
 
-        private void RemoveFromOpenedImagesCommandExecute(ICommonMenuItem obj)
+        private void RemoveFromOpenedImagesCommandExecute(ICommonMenuItem menuItem)
         {
             _nodeCommands.RemoveFromOpenedImages.Execute(new List<IDAMImageModel>());
         }

@@ -415,23 +415,23 @@ namespace Luminar.Filters.DataModels
         {
             var rangeBegin = _knots[0];
             var rangeEnd = _knots[_knots.Count - 1];
-            var delta1 = rangeBegin;
-            var delta2 = rangeEnd;
+            var newRangeBegin = rangeBegin;
+            var newRangeEnd = rangeEnd;
 
             if (index == 0)
             {
-                delta1 = relativePoint;
+                newRangeBegin = relativePoint;
             }
             else
             {
-                delta2 = relativePoint;
+                newRangeEnd = relativePoint;
             }
             
             for (var i = 1; i < _knots.Count - 1; i++)
             {
                 var point = _knots[i];
-                point.X = Remap(point.X, rangeBegin.X, rangeEnd.X, delta1.X, delta2.X);
-                point.Y = Remap(point.Y, rangeBegin.Y, rangeEnd.Y, delta1.Y, delta2.Y);
+                point.X = Remap(point.X, rangeBegin.X, rangeEnd.X, newRangeBegin.X, newRangeEnd.X);
+                point.Y = Remap(point.Y, rangeBegin.Y, rangeEnd.Y, newRangeBegin.Y, newRangeEnd.Y);
                 _knots[i] = point;
             }
             

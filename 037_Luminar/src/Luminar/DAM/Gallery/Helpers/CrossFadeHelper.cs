@@ -120,13 +120,13 @@ namespace Luminar.DAM.Gallery.Helpers
 
             // Continuations run asynchronously so Cleanup does not run inside the Completed event.
             var tcs = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            int done = 0; EventHandler done1 = (s, e) =>
+            int done = 0; EventHandler onFadeCompleted = (s, e) =>
             {
                 // Completes only after both animations finish, in either order.
                 if (Interlocked.Increment(ref done) == 2) tcs.TrySetResult(true);
             };
-            fadeIn.Completed += done1;
-            fadeOut.Completed += done1;
+            fadeIn.Completed += onFadeCompleted;
+            fadeOut.Completed += onFadeCompleted;
 
             element.BeginAnimation(UIElement.OpacityProperty, fadeIn);
             adorner.BeginAnimation(UIElement.OpacityProperty, fadeOut);

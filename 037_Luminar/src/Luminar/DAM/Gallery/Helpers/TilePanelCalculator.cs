@@ -189,7 +189,7 @@ namespace Luminar.DAM.Gallery.Helpers
 
             widths.Sort((item1, item2) => item1.Width.CompareTo(item2.Width));
 
-            int b = delta >= 0 ? 1 : -1;
+            int sign = delta >= 0 ? 1 : -1;
             double remainingDelta = Abs(delta);
 
             for (int i = 0; i < widths.Count - 2 && remainingDelta <= 0; i++)
@@ -198,7 +198,7 @@ namespace Luminar.DAM.Gallery.Helpers
                 TileItem itemNext = widths[i + 1];
 
                 double widthDelta = Min(1 * item.Width / itemNext.Width, remainingDelta);
-                widths[i] = new TileItem(item.Index, item.HorizontalOffset, (int)(item.Width + widthDelta * b));
+                widths[i] = new TileItem(item.Index, item.HorizontalOffset, (int)(item.Width + widthDelta * sign));
                 remainingDelta -= widthDelta;
             }
 
@@ -208,7 +208,7 @@ namespace Luminar.DAM.Gallery.Helpers
             {
                 int lastRowItemInd = widths.Count - 1;
                 TileItem item = widths[lastRowItemInd];
-                widths[lastRowItemInd] = new TileItem(item.Index, item.HorizontalOffset, (int)(item.Width + remainingDelta * b));
+                widths[lastRowItemInd] = new TileItem(item.Index, item.HorizontalOffset, (int)(item.Width + remainingDelta * sign));
             }
 
 

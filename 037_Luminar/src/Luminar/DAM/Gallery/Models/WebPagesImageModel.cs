@@ -281,17 +281,17 @@ namespace Luminar.DAM.Gallery.Models
 
             // Size-specific loads use Priority4, while the default load uses Priority2.
             var priority = SubPriorityEnum.Priority4;
-            var token0 = GetPreviewLoadOperationToken(neededPreviewSize);
+            var operationToken = GetPreviewLoadOperationToken(neededPreviewSize);
             // Images not in their original state are loaded through the generating provider.
             if (!DamModel.IsOriginalState)
             {
-                token0 = EnqueueTask(_generatingPreviewTaskProvider, token0, neededPreviewSize, priority, token); // Generating
-                SetPreviewLoadOperationToken(neededPreviewSize, token0);
+                operationToken = EnqueueTask(_generatingPreviewTaskProvider, operationToken, neededPreviewSize, priority, token); // Generating
+                SetPreviewLoadOperationToken(neededPreviewSize, operationToken);
             }
             else
             {
-                token0 = EnqueueTask(_commonPreviewTaskProvider, token0, neededPreviewSize, priority, token); // Original
-                SetPreviewLoadOperationToken(neededPreviewSize, token0);
+                operationToken = EnqueueTask(_commonPreviewTaskProvider, operationToken, neededPreviewSize, priority, token); // Original
+                SetPreviewLoadOperationToken(neededPreviewSize, operationToken);
             }
         }
 

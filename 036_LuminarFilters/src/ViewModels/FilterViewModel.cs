@@ -401,9 +401,7 @@ namespace Luminar.Filters.ViewModels
             // Spaces are removed and "Filter" appended before a case-insensitive enum parse, e.g.
             // "Lens Corrections" becomes "LensCorrectionsFilter"; a null name or no match gives
             // Undefined.
-            var result = Enum.TryParse(NameOriginal?.Replace(" ", string.Empty) + "Filter", true, out DiscoverableFeatures value) ? value : DiscoverableFeatures.Undefined;
-
-            return result; 
+            return Enum.TryParse(NameOriginal?.Replace(" ", string.Empty) + "Filter", true, out DiscoverableFeatures value) ? value : DiscoverableFeatures.Undefined;
         }
 
         public override void Dispose()

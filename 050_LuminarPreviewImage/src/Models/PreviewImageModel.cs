@@ -169,8 +169,7 @@ namespace Luminar.PreviewImage.Models
                 return cropSize;
             }
 
-            var imageSize = new System.Drawing.Size(imageModel.Width, imageModel.Height);
-            return imageSize;
+            return new System.Drawing.Size(imageModel.Width, imageModel.Height);
         }
 
         private void OnUpdateColorContext(BitmapFrame preview)

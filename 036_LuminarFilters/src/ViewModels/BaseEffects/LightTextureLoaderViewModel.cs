@@ -189,8 +189,7 @@ public class LightTextureLoaderViewModel : BaseFilterItem, IResettableFilterItem
             return string.Empty;
         }
 
-        string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(pathToTextureFile);
-        return fileNameWithoutExtension;
+        return System.IO.Path.GetFileNameWithoutExtension(pathToTextureFile);
     }
 
     /// <summary>

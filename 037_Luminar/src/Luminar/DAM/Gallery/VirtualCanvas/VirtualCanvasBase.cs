@@ -444,8 +444,7 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
             var width = Math.Min(this._viewport.Width + this._viewport.Width / 2, this.ExtentWidth);
             var height = Math.Min(this._viewport.Height + this._viewport.Height / 2, this.ExtentHeight);
 
-            var visibleRect = new Rect(left, top, width, height);
-            return visibleRect;
+            return new Rect(left, top, width, height);
         }
 
         /// <summary>

@@ -248,8 +248,7 @@ public class AccountSettingsViewModel : ObservableItem, IDisposable
     {
         var absoluteAddress = ResourceBasePath + imageName;
         var uri = new Uri(absoluteAddress, UriKind.Absolute);
-        var image = new BitmapImage(uri);
-        return image;
+        return new BitmapImage(uri);
     }
 
     /// <summary>

@@ -106,7 +106,7 @@ namespace Luminar.DAM.Gallery.Behaviors
                 throw new System.ArgumentNullException(nameof(_stackPanel));
             }
 
-            // CC-10123: catch clicking on panel only, not on stars
+            // Catch clicking on panel only, not on stars
             _stackPanel.MouseLeftButtonDown += PanelMouseLeftButtonDown;
 
             for (int i = 0; i < _countStars; i++)

@@ -1,5 +1,4 @@
 #nullable enable
-using Common.Core.DataModels;
 using Common.Core.Interfaces;
 using Common.Core.Models;
 using Common.Infrastructure.Enums;
@@ -162,7 +161,6 @@ namespace Luminar.PreviewImage.Models
                 return System.Drawing.Size.Empty;
             }
 
-            _ = new CropAdjustment();
             // A crop sets the displayed size; without one the original width and height are used.
             if (CropHelper.TryGetSize(imageModel.CurrentState?.CropInfo, out System.Drawing.Size cropSize))
             {

@@ -117,31 +117,31 @@ namespace Luminar.DAM.Core.Managers
 						_imagesManager.RaiseNewImagesAdded(imageModelsForFolder);
 					}
 				}
-				IEnumerator<IEnumerable<FileInfo>> enumerator2 = documentFileInfos.ChunkBy(250).GetEnumerator();
+				IEnumerator<IEnumerable<FileInfo>> documentChunks = documentFileInfos.ChunkBy(250).GetEnumerator();
 				try
 				{
-					while (enumerator2.MoveNext())
+					while (documentChunks.MoveNext())
 					{
-						IEnumerable<FileInfo> current3 = enumerator2.Current;
+						IEnumerable<FileInfo> documentChunk = documentChunks.Current;
 						// Cancellation throws between document chunks. GetImageModelsFromDocuments
 						// itself only stops early and returns what it has, and that partial chunk
 						// is still added before the token is checked again.
 						token.ThrowIfCancellationRequested();
-						List<FileInfo> list2 = current3.ToList();
-						if (list2.Count <= 0)
+						List<FileInfo> documentFiles = documentChunk.ToList();
+						if (documentFiles.Count <= 0)
 						{
 							continue;
 						}
-						List<IDAMImageModel> list3 = await GetImageModelsFromDocuments(list2, newFolder, progressReporter, token).ConfigureAwait(continueOnCapturedContext: false);
-						newFolder.AddChildImageModels(list3, updateGallery);
+						List<IDAMImageModel> documentImageModels = await GetImageModelsFromDocuments(documentFiles, newFolder, progressReporter, token).ConfigureAwait(continueOnCapturedContext: false);
+						newFolder.AddChildImageModels(documentImageModels, updateGallery);
 						token.ThrowIfCancellationRequested();
-						_imagesManager.RaiseNewImagesAdded(list3);
+						_imagesManager.RaiseNewImagesAdded(documentImageModels);
 					}
 					return;
 				}
 				finally
 				{
-					enumerator2.Dispose();
+					documentChunks.Dispose();
 				}
 			}
 			progressReporter?.ReportProgress(0);
@@ -171,22 +171,22 @@ namespace Luminar.DAM.Core.Managers
 		{
 			// Files matching a lost cached image are restored by clearing the lost flag. Only the
 			// remaining files are imported as new.
-			List<FileInfo> list = new List<FileInfo>();
-			List<IDAMImageModel> list2 = new List<IDAMImageModel>();
+			List<FileInfo> newFileInfos = new List<FileInfo>();
+			List<IDAMImageModel> lostImages = new List<IDAMImageModel>();
 			foreach (FileInfo fileInfo in validatedFileInfoList)
 			{
 				if (_storage.ImageCache.TryGetLostImageByFileInfo(fileInfo, out IDAMImageModel image))
 				{
-					list2.Add(image);
+					lostImages.Add(image);
 				}
 				else
 				{
-					list.Add(fileInfo);
+					newFileInfos.Add(fileInfo);
 				}
 			}
-			if (list2.HasItems())
+			if (lostImages.HasItems())
 			{
-				_imagesManager.SetImagesLostAttribute(list2, isLost: false);
+				_imagesManager.SetImagesLostAttribute(lostImages, isLost: false);
 			}
 			// The check is on the full validated list, not on the new-file list. If every file was
 			// a restored lost image, an import still starts with an empty list, which then rescans
@@ -195,7 +195,7 @@ namespace Luminar.DAM.Core.Managers
 			{
 				// The import runs without being awaited, so this method returns before the images
 				// are added and any exception is not seen by the caller.
-				AddImagesToFolderAsync(folderModel, cancellationToken, list).DontAwait();
+				AddImagesToFolderAsync(folderModel, cancellationToken, newFileInfos).DontAwait();
 			}
 		}
 
@@ -204,9 +204,9 @@ namespace Luminar.DAM.Core.Managers
 			List<IDAMImageModel> list = new List<IDAMImageModel>();
 			// Every image record the database returns gets a new model, which is put in the shared
 			// cache so later lookups by file resolve to it.
-			List<IDBImageWrapper> list2 = _dbManager.AddImagesToFolder(imageArgsList.ToList(), parentFolder.DBFolder, parentFolder.FolderPathModel.DBPath);
+			List<IDBImageWrapper> dbImages = _dbManager.AddImagesToFolder(imageArgsList.ToList(), parentFolder.DBFolder, parentFolder.FolderPathModel.DBPath);
 			ImageModelEventsGroup events = IOContainer.Instance.Resolve<IEventMediatorContainer>().GetEvents<ImageModelEventsGroup>();
-			foreach (IDBImageWrapper item in list2)
+			foreach (IDBImageWrapper item in dbImages)
 			{
 				// A separate history bridge is made for each image model.
 				ModelStateToDocumentStateBridge historyDataBridge = new ModelStateToDocumentStateBridge(new LuminarDeserializeSpecific(_imageLoader), _storage, _luminarStorage, _previewManager);
@@ -223,8 +223,8 @@ namespace Luminar.DAM.Core.Managers
 			{
 				throw new ArgumentNullException("parentFolder");
 			}
-			List<IDAMImageModel> list = new List<IDAMImageModel>();
-			List<AddNewImageArgs> list2 = new List<AddNewImageArgs>();
+			List<IDAMImageModel> cachedImages = new List<IDAMImageModel>();
+			List<AddNewImageArgs> newImageArgs = new List<AddNewImageArgs>();
 			List<IDAMImageModel> imagesFrom = new List<IDAMImageModel>();
 			foreach (FileInfo fileInfo in fileInfos)
 			{
@@ -235,7 +235,7 @@ namespace Luminar.DAM.Core.Managers
 				if (_storage.ImageCache.TryGetImageByFileInfo(fileInfo, out IDAMImageModel image) && !image.IsLost)
 				{
 					image.DBImage.FileName = fileInfo.Name;
-					list.Add(image);
+					cachedImages.Add(image);
 				}
 				else if (image == null || !image.IsLost)
 				{
@@ -245,15 +245,15 @@ namespace Luminar.DAM.Core.Managers
 						// Catalog entries already in this folder with the same path (compared
 						// case-insensitively) are removed before the file is re-added, so the
 						// catalog does not end up with two entries for one file.
-						List<IDAMImageModel> list3 = (from img in existingImages
+						List<IDAMImageModel> samePathImages = (from img in existingImages
 							where img.GetImagePath().EqualsIgnoreCase(path)
 							select img).ToList();
-						if (list3.HasItems())
+						if (samePathImages.HasItems())
 						{
-							_imagesManager.RemoveImagesFromCatalogImmediately(list3);
+							_imagesManager.RemoveImagesFromCatalogImmediately(samePathImages);
 						}
 						AddNewImageArgs item = _imagesManager.CreateAddImageArgs(fileInfo, parentFolder, parentFolder.FolderPathModel, imageMetadataDTO);
-						list2.Add(item);
+						newImageArgs.Add(item);
 					}
 					else
 					{
@@ -264,21 +264,21 @@ namespace Luminar.DAM.Core.Managers
 				}
 				progressReporter?.ReportProgress(1);
 			}
-			if (list2.HasItems())
+			if (newImageArgs.HasItems())
 			{
-				imagesFrom = AddImagesToFolder(parentFolder, list2);
+				imagesFrom = AddImagesToFolder(parentFolder, newImageArgs);
 			}
-			if (list.HasItems())
+			if (cachedImages.HasItems())
 			{
 				// Reused images are grouped by their current PathId so that each source folder
 				// gives them up in a single move.
-				foreach (IGrouping<long, IDAMImageModel> item2 in (from x in list
+				foreach (IGrouping<long, IDAMImageModel> folderGroup in (from x in cachedImages
 					group x by x.PathId).ToList())
 				{
-					List<IDAMImageModel> images = item2.ToList();
+					List<IDAMImageModel> images = folderGroup.ToList();
 					// If the source folder cannot be found, result is null and ChangeImagesFolder
 					// only attaches the images to the destination.
-					NodeManagerHelper.TryGetDirectory(item2.Key, _storage, out FolderNodeModel result);
+					NodeManagerHelper.TryGetDirectory(folderGroup.Key, _storage, out FolderNodeModel result);
 					ChangeImagesFolder(images, result, parentFolder);
 				}
 			}

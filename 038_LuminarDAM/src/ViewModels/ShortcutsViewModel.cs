@@ -408,7 +408,7 @@ namespace Luminar.DAM.ViewModels
                 InitShortcuts();
         }
 
-        private void OnShowProgress(ProgressInfo obj)
+        private void OnShowProgress(ProgressInfo progressInfo)
         {
             BlockShortcuts();
         }

@@ -38,7 +38,7 @@ namespace Luminar.DAM.ImportImagesDialog.ViewModels
 
         private DelegateCommand _selectFolderCommand;
         private DelegateCommand<Window> _cancelCommand;
-        private DelegateCommand<Window> _exportCommand;        
+        private DelegateCommand<Window> _importCommand;        
 
         public string FolderPath
         {
@@ -129,7 +129,7 @@ namespace Luminar.DAM.ImportImagesDialog.ViewModels
         /// </summary>
         public DelegateCommand SelectFolderCommand => _selectFolderCommand ?? (_selectFolderCommand = new DelegateCommand(SelectFolderCommandExecute));
         public DelegateCommand<Window> CancelCommand => _cancelCommand ?? (_cancelCommand = new DelegateCommand<Window>(CancelCommandExecute));
-        public DelegateCommand<Window> ImportCommand => _exportCommand ?? (_exportCommand = new DelegateCommand<Window>(ImportCommandExecute, ExportCommandCanExecute));
+        public DelegateCommand<Window> ImportCommand => _importCommand ?? (_importCommand = new DelegateCommand<Window>(ImportCommandExecute, ImportCommandCanExecute));
 
         /// <summary>
         /// The order of nodeItemsList is the order of the target combo box. A null importer or
@@ -199,6 +199,6 @@ namespace Luminar.DAM.ImportImagesDialog.ViewModels
         /// <summary>
         /// Import is enabled only once a non-empty source path has been chosen and a target folder is selected.
         /// </summary>
-        private bool ExportCommandCanExecute(Window window) => !FolderPath.IsNullOrEmpty() && SelectedFolder != null;
+        private bool ImportCommandCanExecute(Window window) => !FolderPath.IsNullOrEmpty() && SelectedFolder != null;
     }
 }

@@ -770,8 +770,7 @@ namespace Luminar.DAM.ViewModels
             bool isKeyboardTextbox = keyboardFocusedElement is TextBox;
             bool isKeyboardMenuItem = keyboardFocusedElement is MenuItem;
 
-            bool handled = isTextBox || isMenuItem || isKeyboardTextbox || isKeyboardMenuItem;
-            return handled;
+            return isTextBox || isMenuItem || isKeyboardTextbox || isKeyboardMenuItem;
         }
     }
 }

@@ -17,8 +17,7 @@ namespace Luminar.DAM.Core.Operations.Images
 
         public override List<IDBImageWrapper> Execute(DBContext context)
         {
-            var copies = context.CreateVirtualsCopies(_images);
-            return copies;
+            return context.CreateVirtualsCopies(_images);
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Luminar.DAM.Core.Managers
 				// Files are processed in chunks of 250, so the gallery and listeners get updates
 				// per chunk instead of one burst at the end. With 600 files the chunks hold 250,
 				// 250 and 100.
-				foreach (IEnumerable<FileInfo> item in imageFileInfos.ChunkBy(250))
+				foreach (IEnumerable<FileInfo> item in imageFileInfos.ChunkBy(CountItemsByIteration))
 				{
 					List<FileInfo> list = item.ToList();
 					if (list.Count > 0)
@@ -117,7 +117,7 @@ namespace Luminar.DAM.Core.Managers
 						_imagesManager.RaiseNewImagesAdded(imageModelsForFolder);
 					}
 				}
-				IEnumerator<IEnumerable<FileInfo>> documentChunks = documentFileInfos.ChunkBy(250).GetEnumerator();
+				IEnumerator<IEnumerable<FileInfo>> documentChunks = documentFileInfos.ChunkBy(CountItemsByIteration).GetEnumerator();
 				try
 				{
 					while (documentChunks.MoveNext())

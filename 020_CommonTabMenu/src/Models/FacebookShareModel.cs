@@ -12,7 +12,7 @@ namespace Common.TabMenu.Models
     public class FacebookShareModel
     {
         /// <summary>
-        /// The program's Facebook application; the first commit does not hold its ID, so it is set here.
+        /// The program's Facebook application ID, left empty.
         /// </summary>
         private const string AppId = "";
         private const string RedirectUri = "https://www.facebook.com/connect/login_success.html";

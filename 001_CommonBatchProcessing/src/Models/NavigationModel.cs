@@ -77,13 +77,13 @@ namespace Common.BatchProcessing.Models
         /// </summary>
         public bool CanShowBatch()
         {
-            bool flag = !PluginManager.Instance.IsPluginMode && ApplicationHelper.Instance.IsEnabled(PermissionEnum.FEATURE_BATCH);
+            bool canShow = !PluginManager.Instance.IsPluginMode && ApplicationHelper.Instance.IsEnabled(PermissionEnum.FEATURE_BATCH);
             NavigationToViewEnum currentModule = NavigationManager.Instance.GetCurrentModule();
             if (currentModule == NavigationToViewEnum.ImageAdjustmentModule || currentModule == NavigationToViewEnum.RawDevelopModule || currentModule == NavigationToViewEnum.ExportModule || currentModule == NavigationToViewEnum.ColorGradingModule || currentModule == NavigationToViewEnum.SlideShowModule || currentModule == NavigationToViewEnum.FilmModule)
             {
-                flag = false;
+                canShow = false;
             }
-            return flag;
+            return canShow;
         }
 
         /// <summary>

@@ -487,9 +487,9 @@ namespace Common.Crop.Models
             CropAngleManipulationChanged?.Invoke(isActive);
         }
 
-        private void FlipRotateChangedEvent(FlipRotateInfo obj)
+        private void FlipRotateChangedEvent(FlipRotateInfo flipRotateInfo)
         {
-            FlipRotateChanged?.Invoke(obj);
+            FlipRotateChanged?.Invoke(flipRotateInfo);
         }
 
         /// <summary>

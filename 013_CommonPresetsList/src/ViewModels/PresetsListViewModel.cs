@@ -360,9 +360,9 @@ namespace Common.PresetsList.ViewModels
             await _model.ChangeDocumentAsync(GetModels(PresetItems));
         }
 
-        private void OnImageLoadStateChanged(ImageLoadState obj)
+        private void OnImageLoadStateChanged(ImageLoadState state)
         {
-            if (obj.IsValidInitialState)
+            if (state.IsValidInitialState)
             {
                 RequestToUpdatePreview(_model, GetModels(PresetItems));
             }

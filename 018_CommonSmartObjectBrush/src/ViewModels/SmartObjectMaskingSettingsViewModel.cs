@@ -125,7 +125,7 @@ public class SmartObjectMaskingSettingsViewModel : BaseBrushSettingsViewModel
     /// The new scale needs a fresh mask only while the mask is shown. A hidden mask is not fetched
     /// again.
     /// </summary>
-    private void OnScaleChanged(double obj)
+    private void OnScaleChanged(double scale)
     {
         if (IsMaskVisible) 
         {

@@ -205,7 +205,7 @@ namespace Common.GLImageView.ViewModels
         {
             if (mainGrid == null) { return null; }
 
-            return UIHelper.FindChild<System.Windows.Controls.Image>(mainGrid.Parent as System.Windows.Controls.Grid) as FrameworkElement;
+            return UIHelper.FindChild<System.Windows.Controls.Image>(mainGrid.Parent as System.Windows.Controls.Grid);
         }
 
         #endregion

@@ -91,7 +91,7 @@ public partial class SmartObjectMaskingViewModel : ObservableItem, INavigateAwar
         // Control settings are loaded before the model and the settings activate, so the cursor
         // and zoom mode are in place when the tool starts.
         _imageViewModel.LoadControlSettings(CreateControlSettings());
-        ((INavigateAwareExtended)_smartObjectMaskingModel).OnNavigateTo();
+        _smartObjectMaskingModel.OnNavigateTo();
         _settingsViewModel.OnNavigateTo();
     }
 
@@ -101,7 +101,7 @@ public partial class SmartObjectMaskingViewModel : ObservableItem, INavigateAwar
     /// </summary>
     public void OnNavigateFrom(Common.Infrastructure.Enums.NavigationToViewEnum destinationMode)
     {
-        ((INavigateAwareExtended)_smartObjectMaskingModel).OnNavigateFrom(destinationMode);
+        _smartObjectMaskingModel.OnNavigateFrom(destinationMode);
         _settingsViewModel.OnNavigateFrom();
         _imageViewModel.ResetControlSettings();
         _settingsViewModel.MaskVisibilityChanged -= OnMaskVisibilityChanged;

@@ -22,9 +22,9 @@ namespace Common.BlurPopup.Converters
                 return 0d;
 
              FrameworkElement fwLinkedUIElement = 
-                (FrameworkElement)UIHelper.FindChild(Application.Current.MainWindow, info.UIElementName);
+                UIHelper.FindChild(Application.Current.MainWindow, info.UIElementName);
              FrameworkElement fwMainView = 
-                (FrameworkElement)UIHelper.FindChild(Application.Current.MainWindow, "MainGrid");
+                UIHelper.FindChild(Application.Current.MainWindow, "MainGrid");
 
             // If either element is missing, 0 is returned, which puts the popup at the Popup's own
             // origin.

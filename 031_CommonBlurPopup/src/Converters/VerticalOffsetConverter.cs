@@ -21,9 +21,9 @@ namespace Common.BlurPopup.Converters
                 return 0d;
 
             FrameworkElement fwLinkedUIElement =
-                (FrameworkElement)UIHelper.FindChild(Application.Current.MainWindow, info.UIElementName);
+                UIHelper.FindChild(Application.Current.MainWindow, info.UIElementName);
             FrameworkElement fwMainView =
-                (FrameworkElement)UIHelper.FindChild(Application.Current.MainWindow, "MainGrid");
+                UIHelper.FindChild(Application.Current.MainWindow, "MainGrid");
 
             if (fwMainView == null || fwLinkedUIElement == null)
                 return 0d;

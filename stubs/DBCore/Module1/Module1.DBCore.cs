@@ -205,7 +205,7 @@ internal unsafe partial class Module1
     /// Appends an (image, value) pair to a select's results, sharing the image, and returns the
     /// new pair. The buffer grows by half when full.
     /// </summary>
-    internal static unsafe std.wr* lcj(std.wq* _This, std.pn* param_0, std.nw* param_1)
+    internal static unsafe std.wr* lcj(std.wq* _This, std.pn* image, std.nw* value)
     {
         if (_This->_Mylast == _This->_Myend)
         {
@@ -222,9 +222,9 @@ internal unsafe partial class Module1
             _This->_Myend = buffer + capacity;
         }
         std.wr* pair = _This->_Mylast++;
-        pair->_First = *param_0;
-        Incref(param_0->_Rep);
-        pair->_Second = *param_1;
+        pair->_First = *image;
+        Incref(image->_Rep);
+        pair->_Second = *value;
         return pair;
     }
 

@@ -137,7 +137,7 @@ internal unsafe partial class Module1
     internal static void ajtu(aad* target, float x, float y) { ((float*)target)[0] = x; ((float*)target)[1] = y; }
     internal static void ajtv(aae* target, int x, int y) { ((int*)target)[0] = x; ((int*)target)[1] = y; }
     internal static void ajtw(im* target, int width, int height) { ((int*)target)[0] = width; ((int*)target)[1] = height; }
-    internal static rj* ajuj(rj* target, bool flag) { *(bool*)target = flag; return target; }
+    internal static rj* ajuj(rj* target, bool value) { *(bool*)target = value; return target; }
     internal static void agpl(yv* target, byte* value) => *(byte*)target = *value;
     internal static void ahog(vp* target, vp* source) => *(long*)target = *(long*)source;
     internal static void ajlj(ui* target, ui* source) => *(long*)target = *(long*)source;
@@ -170,7 +170,7 @@ internal unsafe partial class Module1
     internal static int ungetc(byte value, _iobuf* file) => -1;
 
     // The managed handle behind the handle scope.
-    internal static void ajrc(object value) => xiv = (long)GCHandle.ToIntPtr(GCHandle.Alloc(value));
+    internal static void ajrc(object value) => xiv = GCHandle.ToIntPtr(GCHandle.Alloc(value));
     internal static object ajrd() => xiv == 0 ? null : GCHandle.FromIntPtr((nint)xiv).Target;
     internal static void ajre() { if (xiv != 0) GCHandle.FromIntPtr((nint)xiv).Free(); xiv = 0; }
 

@@ -20,8 +20,7 @@ namespace MiplWrapper
           {
             // Each access builds a new value, and because equality compares the code, == with it
             // still works.
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_OK);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_OK);
           }
         }
 
@@ -29,8 +28,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_FORMAT);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_FORMAT);
           }
         }
 
@@ -38,8 +36,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FILE_NOT_EXIST);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FILE_NOT_EXIST);
           }
         }
 
@@ -47,8 +44,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_IMAGE_SIZE);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_NOT_SUPPORTED_IMAGE_SIZE);
           }
         }
 
@@ -69,8 +65,7 @@ namespace MiplWrapper
         {
           get
           {
-            MiplReaderErrorCode code = new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FALSE);
-            return code;
+            return new MiplReaderErrorCode(mipl.ImageReaderErrorCode.IR_FALSE);
           }
         }
 
@@ -80,15 +75,12 @@ namespace MiplWrapper
         /// </summary>
         public static implicit operator MiplReaderErrorCode(mipl.ImageReaderErrorCode code)
         {
-          MiplReaderErrorCode result0 = new MiplReaderErrorCode(code);
-          return result0;
+          return new MiplReaderErrorCode(code);
         }
 
         public static implicit operator mipl.ImageReaderErrorCode(MiplReaderErrorCode code)
         {
-          mipl.ImageReaderErrorCode result0;
-          result0 = code._code;
-          return result0;
+          return code._code;
         }
 
         /// <summary>
@@ -249,7 +241,7 @@ namespace MiplWrapper
         {
           MiplImageLoadResult loadResult = new MiplImageLoadResult();
           mipl.Image* image = null;
-          loadResult.LoadResult = Module1.ReadImage(Module1.ajvf(), fileName, (int)id, &image);
+          loadResult.LoadResult = Module1.ReadImage(Module1.GetImageLoader(), fileName, (int)id, &image);
           if (loadResult.LoadResult == MiplReaderErrorCode.IR_OK)
           {
             loadResult.Image = new MiplImage(new NativeMiplImage(image), this._factory, this._helper);
@@ -262,7 +254,7 @@ namespace MiplWrapper
         {
           // id is cast to int, so a value outside the int range wraps and may name a different
           // load.
-          Module1.akhc(Module1.ajvf(), (int)id);
+          Module1.CancelImageLoad(Module1.GetImageLoader(), (int)id);
           System.GC.KeepAlive(this);
           // Returns this reader rather than a status, so a caller cannot tell whether a load with
           // that id existed.
@@ -271,7 +263,7 @@ namespace MiplWrapper
 
         unsafe public virtual IResult<IImageReader> CancelAllTasks()
         {
-          Module1.akhb(Module1.ajvf());
+          Module1.CancelAllImageLoads(Module1.GetImageLoader());
           System.GC.KeepAlive(this);
           return this._factory.CreateResult<IImageReader>().SetResult(this);
         }

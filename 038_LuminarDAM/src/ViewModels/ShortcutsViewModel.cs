@@ -408,7 +408,7 @@ namespace Luminar.DAM.ViewModels
                 InitShortcuts();
         }
 
-        private void OnShowProgress(ProgressInfo obj)
+        private void OnShowProgress(ProgressInfo progressInfo)
         {
             BlockShortcuts();
         }
@@ -770,8 +770,7 @@ namespace Luminar.DAM.ViewModels
             bool isKeyboardTextbox = keyboardFocusedElement is TextBox;
             bool isKeyboardMenuItem = keyboardFocusedElement is MenuItem;
 
-            bool handled = isTextBox || isMenuItem || isKeyboardTextbox || isKeyboardMenuItem;
-            return handled;
+            return isTextBox || isMenuItem || isKeyboardTextbox || isKeyboardMenuItem;
         }
     }
 }

@@ -104,8 +104,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 		protected override bool GetIsTemplatesTabVisible()
 		{
 			// The recent group never shows its own templates tab.
-			var result = false;
-			return result;
+			return false;
 		}
 
 		protected override void SortChildren()
@@ -133,7 +132,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Templates.UserCollections
 		/// <summary>
 		/// Single deleted templates need no handling here, since this tab lists collections only.
 		/// </summary>
-		protected override void OnTemplateDeleted(INewTemplateModel obj)
+		protected override void OnTemplateDeleted(INewTemplateModel templateModel)
 		{
 		}
 	}

@@ -154,7 +154,7 @@ public class ExportService : IExportService, IExportDialog
 
         FileFormats format = exportParameters.FileFormat;
         var watermark = ExportModeAnalytics.GetWatermarkValue(format, exportParameters.Signature?.IsEnabled ?? false,
-                                                      exportParameters.Signature?.SignatureType ?? default);
+                                                              exportParameters.Signature?.SignatureType ?? default);
 
         ExportModeAnalytics.SendStarted(infoProviders.Count, format, watermark);
 

@@ -66,7 +66,10 @@ namespace Tests.CommonCore
         {
             _processing.EnqueueOperation(new SetImageAsOriginalOperation(Ramp(4)));
             var gate = new ManualResetEventSlim();
-            _processing.EnqueueOperation(new PauseOperation<bool>(_ => gate.Wait(Wait)));
+            var paused = new ManualResetEventSlim();
+            _processing.EnqueueOperation(new PauseOperation<bool>(_ => { paused.Set(); return gate.Wait(Wait); }));
+            // Both renders are queued while the pause runs, so the queue takes them in one batch.
+            Assert.True(paused.Wait(Wait));
             var older = _processing.EnqueueOperationAsync(Render(Rectangle.Empty, Size.Empty, isAbortable: true));
             var newer = _processing.EnqueueOperationAsync(Render(Rectangle.Empty, Size.Empty, isAbortable: true));
 

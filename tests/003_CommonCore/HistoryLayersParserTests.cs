@@ -56,7 +56,7 @@ namespace Tests.CommonCore
         }
 
         [Fact]
-        public void HiddenFirstLayer_IsKeptAsInitialLayer_AndDefaultOrientationIsLeftOut()
+        public void HiddenFirstLayer_IsKeptOnlyAsInitialLayer_AndDefaultOrientationIsLeftOut()
         {
             CoreTestEnvironment.Ensure();
             var state = new ParsedDocumentState
@@ -71,7 +71,9 @@ namespace Tests.CommonCore
             Assert.Null(cropNode);
             Assert.False(root.ContainsKey("kMPHistoryDictionaryOrientationKey"));
             Assert.Equal(ImageOrientationEnum.Default0, parsed.ImageOrientation);
-            Assert.Equal(new[] { "key/o.png", "key/o.png", "key/e.png" }, parsed.Layers.ConvertAll(layer => layer.TexturePath));
+            Assert.Equal(1, PListParseHelper.GetArrayNode(root, "Layers").Count);
+            Assert.Equal(new[] { "Original", "Edited" }, parsed.Layers.ConvertAll(layer => PListParseHelper.GetValueStringNode(layer.Node, "Name")));
+            Assert.Equal(new[] { null, "key/e.png" }, parsed.Layers.ConvertAll(layer => layer.TexturePath));
         }
     }
 }

@@ -45,8 +45,8 @@ namespace Common.Core.Models.History
             rootNode.Add("CreationInfo", SerializeVersion());
             if (parsedDocumentState.Layers != null)
             {
-                // A hidden first layer goes under InitialLayerDictionary and is also written again
-                // as the first entry of Layers.
+                // A hidden first layer goes under InitialLayerDictionary only; Layers holds the
+                // layers after it, as ActiveLayerIndex counts them.
                 var initialLayer = SerializeInitialLayer(parsedDocumentState);
                 if (initialLayer != null)
                 {
@@ -54,7 +54,7 @@ namespace Common.Core.Models.History
                 }
 
                 var layersNode = new ArrayNode();
-                foreach (var layerInfo in parsedDocumentState.Layers)
+                foreach (var layerInfo in parsedDocumentState.Layers.Skip(initialLayer != null ? 1 : 0))
                 {
                     layersNode.Add(SerializeLayer(layerInfo));
                 }

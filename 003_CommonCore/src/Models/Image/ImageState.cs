@@ -125,11 +125,11 @@ namespace Common.Core.Models.Image
         public void UpdateImageState(System.Drawing.Size fullImageSize, Size parentGridSize, bool isUseDpiScale,
             FlipRotateInfo flipRotateInfo)
         {
-            // Starts from a fresh state. The DPI flag must be set before the snapshot, because
-            // Init discards it.
+            // Starts from a fresh state. The snapshot is taken first, so the events compare against
+            // the state shown until now; Init discards the DPI flag, so it is set again.
+            var oldImageStateInfo = ImageStateInfo;
             Init();
             _imageStateInfo.SetIsUseDpiScale(isUseDpiScale);
-            var oldImageStateInfo = ImageStateInfo;
             _imageStateInfo.ImagePixelSize = fullImageSize;
             _imageStateInfo.FlipRotateInfo = flipRotateInfo;
             _imageStateInfo.ParentGridSize = parentGridSize;

@@ -84,6 +84,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.Base
             if (child != null)
             {
                 Children.Remove(child);
+                child.Dispose();
             }
         }
 
@@ -100,6 +101,7 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.Base
             CategoryModel.ChildAdded -= OnChildAdded;
             // Reading Children here builds the collection if it is still null, only to dispose it.
             Children.ForEachNullSafe(x => x.Dispose());
+            _packs.ForEachNullSafe(pack => pack.Children.ForEachNullSafe(x => x.Dispose()));
             // Set to null so a later read rebuilds from the model instead of returning disposed
             // items.
             _children = null;

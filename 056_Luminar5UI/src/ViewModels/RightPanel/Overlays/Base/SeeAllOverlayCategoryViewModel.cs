@@ -89,10 +89,10 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.Base
 
         public override void Dispose()
         {
-            base.Dispose();
-            // Disposes the first six children again through a fresh collection; base.Dispose has
-            // already emptied Children before this runs.
+            // Disposes the first six children before base.Dispose drops Children; read after it,
+            // SortedChildren would build every child anew and leave those past six undisposed.
             SortedChildren.ForEachNullSafe(x => x.Dispose());
+            base.Dispose();
             _detailsTab?.Dispose();
             _detailsTab = null;
         }

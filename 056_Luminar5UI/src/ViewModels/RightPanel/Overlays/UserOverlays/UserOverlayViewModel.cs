@@ -29,8 +29,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.UserOverlays
         /// <inheritdoc />
         public UserOverlayViewModel(IOverlayModel overlayModel, IImageComposerStorage composerStorage) : base(overlayModel)
         {
-            // Neither this nor the composer subscription is ever removed, so the overlay model and
-            // composer storage keep this view model alive.
+            // This and the composer subscription are removed in Dispose, which the category calls
+            // when it discards or rebuilds its children.
             overlayModel.UpdateOverlaysLocks += OverlayModelOnUpdateOverlaysLocks;
             _composerStorage = composerStorage;
             // Enabled state depends on the current composer, so it is re-announced each time a
@@ -76,6 +76,14 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.UserOverlays
         private void OverlayModelOnUpdateOverlaysLocks()
         {
             RaisePropertyChanged(nameof(IsEnable));
+        }
+
+        /// <inheritdoc />
+        public override void Dispose()
+        {
+            OverlayModel.UpdateOverlaysLocks -= OverlayModelOnUpdateOverlaysLocks;
+            _composerStorage.ComposerInit -= OnComposerInit;
+            base.Dispose();
         }
     }
 }

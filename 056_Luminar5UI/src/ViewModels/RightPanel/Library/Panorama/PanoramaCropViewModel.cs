@@ -688,11 +688,11 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama
                     break;
 
                 case CropRatioEnum.Custom:
-                    ratio = CropRatioEnum.Square;
+                    ratio = CropRatioEnum.Custom;
                     break;
 
                 case CropRatioEnum.Square:
-                    ratio = CropRatioEnum.Custom;
+                    ratio = CropRatioEnum.Square;
                     break;
 
                 case CropRatioEnum.Sq135Rect:
@@ -795,8 +795,8 @@ namespace Luminar5.UI.ViewModels.RightPanel.Library.Panorama
                 isResetRatio = true;
             }
 
-            // Skipped when the ratio maps to itself (Original or Φ16Rect), avoiding a redundant
-            // ratio reset.
+            // Skipped when the ratio maps to itself (Original, Custom, Square or Φ16Rect), avoiding
+            // a redundant ratio reset.
             if (CropRatio != ratio)
             {
                 CropInstance?.SetCropRatio(ratio, double.NaN, double.NaN);

@@ -102,9 +102,16 @@ namespace Luminar5.UI.LayerTransform.ViewModels
             }
             var current = _composerStorage.CurrentImageComposer;
             // A null layer or composer is ignored. Selection changes only when the ID differs.
-            if (current?.CurrentLayer?.Id != layer.Id)
+            if (current != null && current.CurrentLayer?.Id != layer.Id)
             {
+                UnsubscribeFromLayerEvents();
                 current?.SetCurrentLayer(layer);  
+                // The layer events, the undo start point and the frame follow the newly selected
+                // layer.
+                SubscribeOnLayerEvents();
+                CurrentMatrix = _model.GetCurrentTransform();
+                OnTransformChanged(null);
+                OnImageChanged();
             }
         }
 

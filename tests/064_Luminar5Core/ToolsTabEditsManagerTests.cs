@@ -10,6 +10,7 @@ using Common.ImageProcessing.Primitives;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageProcessing;
 using Common.Infrastructure.ImageProcessing.Composer;
+using Common.Infrastructure.ImageProcessing.Layers.Edits;
 using Common.Infrastructure.Interfaces;
 using Luminar5.Core.Edits;
 using Luminar5.Core.Extensions;
@@ -30,7 +31,8 @@ namespace Tests.Luminar5Core
     /// filter model closes it (its edit finished and let go) leaves the next tool its own edit, with
     /// none of another tool's unreleased preview; a reset erase edit reads as not done; the layer's
     /// edits stay on it after an erase edit, after another tool's edit is undone, and after a preset
-    /// undone, as a value set while a tool stayed open across the undo does.
+    /// undone, as a value set while a tool stayed open across the undo does; a history entry's remove
+    /// takes away that entry's edit.
     /// </summary>
     public class ToolsTabEditsManagerTests : IDisposable
     {
@@ -213,6 +215,23 @@ namespace Tests.Luminar5Core
             Assert.Equal(3, _layer.GetEdits().Length);
             Assert.Equal(light, _layer.GetEdits()[0].Id);
             Assert.Equal(0.4f, _layer.GetEditParameters(_manager.GetEditId())["Details"].Single(p => p.GetName() == "Amount").GetValue());
+        }
+
+        [Fact]
+        public void AHistoryEntrysRemove_RemovesItsOwnEdit_NotTheOneCurrentOnTheLayer()
+        {
+            _manager.SetEffectParameter(Light, "Exposure", "Amount", 0.5f, 0f, false);
+            var light = _layer.GetEdits().Single(edit => edit.Id == _manager.GetEditId());
+            Close(_manager);
+            _manager.SetEffectParameter(Details, "Details", "Amount", 0.2f, 0f, false);
+            var details = _manager.GetEditId();
+            // As the image composer selects an edit and removes the current one.
+            _composer.Setup(x => x.SetCurrentEdit(It.IsAny<IEditModel>())).Callback<IEditModel>(edit => _layer.SetCurrentEdit(edit));
+            _composer.Setup(x => x.RemoveCurrentEdit()).Callback(() => _layer.RemoveCurrentEdit());
+
+            new HistoryTabEditsManager(Mock.Of<IFiltersDTOFactory>(), light, _storage.Object).RemoveCurrentEdit();
+
+            Assert.Equal(new[] { details }, _layer.GetEdits().Select(edit => edit.Id));
         }
 
         /// <summary>

@@ -10,8 +10,8 @@ using Common.Web.Helpers;
 namespace Luminar5.Core.Edits
 {
 	/// <summary>
-	/// Manager for a history entry. It is bound to one fixed edit model and never creates or clears
-	/// edits.
+	/// Manager for a history entry. It is bound to one fixed edit model: it never creates or clears
+	/// edits, and removes only its own.
 	/// </summary>
 	internal class HistoryTabEditsManager : BaseEditsManager
 	{
@@ -44,6 +44,8 @@ namespace Luminar5.Core.Edits
 
 		public override void RemoveCurrentEdit()
 		{
+			// The bound edit is made current first, so the entry's own edit is the one removed.
+			SetCurrentEdit(_editModel);
 			_composerStorage.CurrentImageComposer?.RemoveCurrentEdit();
 			_composerStorage.CurrentImageComposer?.DumpState();
 		}

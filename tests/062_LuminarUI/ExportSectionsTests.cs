@@ -56,5 +56,19 @@ namespace Tests.LuminarUI
             Assert.Equal((FileFormats.TIFF, CompressionTypes.LZV), (parameters.FileFormat, parameters.CompressionType));
             Assert.Equal((1333, 1000), (parameters.Width, parameters.Height));
         }
+
+        [Fact]
+        public void OriginalSize_WritesTheCurrentImageSizeItShows()
+        {
+            var resize = new ResizeSectionViewModel(new ExportParameters { ResizeType = ResizeTypes.Original }, 4000, 3000, false);
+            resize.UpdateCurrentImageSize(3000, 2000);
+
+            var parameters = new ExportParameters();
+            resize.ApplyTo(parameters);
+
+            var settings = (OriginalSizeViewModel)resize.CurrentSettings;
+            Assert.Equal((3000, 2000), (settings.Width, settings.Height));
+            Assert.Equal((3000, 2000), (parameters.Width, parameters.Height));
+        }
     }
 }

@@ -40,6 +40,13 @@ public class OriginalSizeViewModel : ResizeSettingsViewModel
         _height = defaultHeight;
     }
 
+    public override void Apply(ExportParameters parameters)
+    {
+        base.Apply(parameters);
+        parameters.Width = Width;
+        parameters.Height = Height;
+    }
+
     public void UpdateSize(int width, int height)
     {
         Width = width;

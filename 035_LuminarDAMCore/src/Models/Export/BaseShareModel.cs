@@ -119,14 +119,13 @@ public abstract class BaseShareModel
 
             if (_currentComposer != null)
             {
-                _currentComposer.GenerateDataForExport(size, false, !_applicationInfo.IsChineseVersion, null);
-                // Writes the file, releases the waiting thread, then unsubscribes so a later
-                // ExportRequested does not export again.
+                // Writes the file, unsubscribes so a later ExportRequested does not export again,
+                // then releases the waiting thread, after which a next export may replace
+                // _currentComposer.
                 void Handler(IExportImageInfo imageInfo)
                 {
                     OnExportRequested(imageInfo, useDefaultSettings);
                     var oldComposer = _currentComposer;
-                    _stopWaitHandle.Set();
 
                     if (_currentComposer != null)
                     {
@@ -136,9 +135,14 @@ public abstract class BaseShareModel
                         CleanComposer(oldComposer).DontAwait();
                         oldComposer = null;
                     }
+
+                    _stopWaitHandle.Set();
                 }
 
+                // Attached before generation starts, so an export that completes quickly still
+                // reaches it.
                 _currentComposer.ExportRequested += Handler;
+                _currentComposer.GenerateDataForExport(size, false, !_applicationInfo.IsChineseVersion, null);
                 // Blocks until Handler calls Set; if ExportRequested is never raised, this task
                 // does not finish.
                 _stopWaitHandle.WaitOne();

@@ -371,8 +371,10 @@ namespace Luminar.DAM.Core.Models.Export
                         _composerCreator.CreateComposerForGalleryImage(_damStorage.SelectedModel);
                     }
                 }
-                _composerStorage.CurrentImageComposer.GenerateDataForExport(originalSize, false);
+                // Attached before generation starts, so an export that completes quickly still
+                // reaches it.
                 _composerStorage.CurrentImageComposer.ExportRequested += OnExportRequested;
+                _composerStorage.CurrentImageComposer.GenerateDataForExport(originalSize, false);
 
                 // Blocks this worker thread until OnExportRequested has written the file.
                 _stopWaitHandle.WaitOne();
@@ -405,9 +407,9 @@ namespace Luminar.DAM.Core.Models.Export
                     _composerCreator.CreateComposerForGalleryImage(imageModel);
 
                     Common.ImageProcessing.Primitives.IntSize originalSize = new Common.ImageProcessing.Primitives.IntSize(provider.OriginalImageWidth, provider.OriginalImageHeight);
-                    _composerStorage.CurrentImageComposer.GenerateDataForExport(originalSize, false);
-
                     _composerStorage.CurrentImageComposer.ExportRequested += OnMultiExportRequested;
+
+                    _composerStorage.CurrentImageComposer.GenerateDataForExport(originalSize, false);
 
                     _stopWaitHandle.WaitOne();
                 }
@@ -420,10 +422,11 @@ namespace Luminar.DAM.Core.Models.Export
             {
                 ShareImageJpg(exportImageInfo, _currentExportProvider);
 
+                // The handler detaches itself so that one request produces one file. This comes
+                // before the release, while CurrentImageComposer is still this photo's composer.
+                _composerStorage.CurrentImageComposer.ExportRequested -= OnMultiExportRequested;
                 // Releases the worker loop so it can move on to the next provider.
                 _stopWaitHandle.Set();
-                // The handler detaches itself so that one request produces one file.
-                _composerStorage.CurrentImageComposer.ExportRequested -= OnMultiExportRequested;
             }
             catch (OperationCanceledException)
             {

@@ -87,8 +87,10 @@ namespace Luminar.DAM.Dialogs.Printing
                         }
 
                         var size = new IntSize(model.Width, model.Height);
-                        _currentComposer.GenerateDataForExport(size, false, !_isChineseVersion, cts);
+                        // The handler is attached before generation starts, so an export that
+                        // completes quickly still reaches it.
                         _currentComposer.ExportRequested += OnExportRequested;
+                        _currentComposer.GenerateDataForExport(size, false, !_isChineseVersion, cts);
                         // Blocks this worker thread until the export handler calls SetResult. This
                         // keeps _currentComposer and _exportTaskCompletionSource tied to one image
                         // at a time.

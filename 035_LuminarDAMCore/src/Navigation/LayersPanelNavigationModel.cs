@@ -42,7 +42,7 @@ public abstract class LayersPanelNavigationModel : ILayersPanelNavigationModel
     }
 
     /// <summary>
-    /// This subscribes with a strong reference (keepSubscriberReferenceAlive false means weak), so
+    /// This subscribes with a weak reference (keepSubscriberReferenceAlive is false), so
     /// the subscriber must stay referenced elsewhere for events to arrive.
     /// </summary>
     private void Init()

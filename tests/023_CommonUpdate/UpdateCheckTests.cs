@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Consts;
 using Common.Infrastructure.Interfaces;
 using Common.Update.Helpers;
+using Common.Update.Interfaces;
 using Common.Update.Models;
 using Moq;
 using Unity;
@@ -65,6 +67,7 @@ namespace Tests.CommonUpdate
             var finished = new TaskCompletionSource<bool>();
             var model = new CheckUpdateModel(requestHelper, new VersionHelper());
             model.CheckUpdateFinished += isUpdateAvailable => finished.TrySetResult(isUpdateAvailable);
+            model.CheckForUpdatesAsync();
             _server.Open();
 
             Assert.True(finished.Task.Wait(Timeout));
@@ -102,6 +105,24 @@ namespace Tests.CommonUpdate
         public void Check_FindsNoUpdate_WhenTheServerHasNoVersionDocument()
         {
             Assert.False(Check(new HttpRequestHelper()));
+        }
+
+        [Fact]
+        public void Check_WaitsForItsOwner_SoAnAnswerThatComesAtOnceIsHeard()
+        {
+            var asked = new ManualResetEventSlim();
+            var requestHelper = new Mock<IRequestHelper>();
+            requestHelper.Setup(x => x.GetActualVersion()).Callback(asked.Set).Returns(string.Empty);
+            var model = new CheckUpdateModel(requestHelper.Object, new VersionHelper());
+
+            Assert.False(asked.Wait(TimeSpan.FromMilliseconds(300)));
+
+            var finished = new TaskCompletionSource<bool>();
+            model.CheckUpdateFinished += isUpdateAvailable => finished.TrySetResult(isUpdateAvailable);
+            model.CheckForUpdatesAsync();
+
+            Assert.True(finished.Task.Wait(Timeout));
+            Assert.False(finished.Task.Result);
         }
 
         [Fact]

@@ -22,11 +22,10 @@ namespace Common.Update.Models
         {
             _requestHelper = requestHelper;
             _versionHelper = versionHelper;
-            CheckForUpdatesAsync();
         }
 
 
-        private void CheckForUpdatesAsync()
+        public void CheckForUpdatesAsync()
         {
             Task.Run(() => { CheckForUpdates(); });
         }

@@ -87,6 +87,7 @@ namespace Common.Update.Models
             _canShowDialogAfterCheck = canShowDialogAfterCheck;
             SetDataContext(_checkUpdateView, new CheckUpdateViewModel(_checkUpdateModel));
             CurrentView = _checkUpdateView;
+            _checkUpdateModel.CheckForUpdatesAsync();
         }
 
         private void OnCurrentViewChanged()

@@ -377,8 +377,8 @@ internal partial class Module1
 	{
 		mipl.AIMaskingObject aIMaskingObject = mipl.AIMaskingObject.Background;
 		// Uses the same shift by one as ToPrimitiveMaskingObject, so editor value 1 maps to
-		// Background. Here, though, only nine cases are listed, and editor MainObject, None and any
-		// other value all fall back to Background.
+		// Background and editor MainObject to Eyes. Editor None and any other value fall back to
+		// Background.
 		switch ((int)maskingObject - 1)
 		{
 			case 0:
@@ -424,6 +424,11 @@ internal partial class Module1
 			case 8:
 			{
 				aIMaskingObject = mipl.AIMaskingObject.Lips;
+				break;
+			}
+			case 9:
+			{
+				aIMaskingObject = mipl.AIMaskingObject.Eyes;
 				break;
 			}
 		}

@@ -31,12 +31,23 @@ namespace Tests.MiplWrapper
             api.SetProcessingMode(true);
             api.SetRefinementMode(RefinementMode.Background);
             api.SetColorSelectionRange(0.25f, false);
-            api.AddObjectMask(AIMaskingObject.MainObject);
+            api.AddObjectMask(AIMaskingObject.SelectAll);
 
             Assert.Equal(mipl.ComposerProcessingMode.MiplComposerExport, state.ProcessingMode);
             Assert.Equal(mipl.RefinementMode.RefinementAgainstClean, state.Refinement);
             Assert.Equal(0.25f, state.ColorSelectionRange);
             Assert.Equal(new[] { mipl.AIMaskingObject.Background }, state.Mask);
+        }
+
+        [Fact]
+        public void MainObject_ReachesTheComposerAsTheLastNativeObject_NotAsBackground()
+        {
+            using var api = new MiplApi();
+            mipl.ComposerState state = mipl.Engine.State(api.GetMiplComposer());
+
+            api.AddObjectMask(AIMaskingObject.MainObject);
+
+            Assert.Equal(new[] { mipl.AIMaskingObject.Eyes }, state.Mask);
         }
 
         [Fact]

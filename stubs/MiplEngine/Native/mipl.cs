@@ -8,7 +8,7 @@ namespace mipl
     public unsafe struct Image { public int Width; public int Height; public int LoadState; public byte* Pixels; }
     public struct ImageLoader { }
     public struct LuminositySettings { }
-    public enum AIMaskingObject { None, Background, Foreground, Foreground1, Foreground2, Face, Glasses, Hair, Nails, Lips }
+    public enum AIMaskingObject { None, Background, Foreground, Foreground1, Foreground2, Face, Glasses, Hair, Nails, Lips, Eyes }
     public struct AdjustmentLayer { public BaseLayer Base; }
     public struct Bgra32Pixels { }
     public enum BlendModeType { Normal, Darken, Multiply, ColorBurn, Lighten, Screen, Overlay, SoftLight, HardLight, Difference, Subtract, Hue, Color, Luminosity }

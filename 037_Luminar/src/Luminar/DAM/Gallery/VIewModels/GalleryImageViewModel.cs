@@ -402,8 +402,9 @@ public class GalleryImageViewModel :
             return;
         }
 
-        // Only the explicit Dispose path clears the behavior and detaches the navigation handlers.
-        // The finalizer path leaves them and only disposes the owned children.
+        // Only the explicit Dispose path clears the behavior, detaches the navigation handlers and
+        // disposes the owned children. The finalizer path leaves them: the children may already be
+        // finalized there, and the model has a finalizer of its own.
         if (disposing)
         {
             _galleryImageViewModelBehavior = null;
@@ -413,12 +414,12 @@ public class GalleryImageViewModel :
                 damImageModel.StartNavigateToImage -= OnNavigateToImage;
                 damImageModel.StartNavigateToGallery -= OnNavigateToGallery;
             }
-        }
 
-        // AttributesViewModel was built from Model, so it is disposed before the model it depends
-        // on.
-        AttributesViewModel.Dispose();
-        Model.Dispose();
+            // AttributesViewModel was built from Model, so it is disposed before the model it
+            // depends on.
+            AttributesViewModel.Dispose();
+            Model.Dispose();
+        }
 
         // The flag is set last. If either child Dispose throws, a later call will try again.
         _disposed = true;

@@ -172,8 +172,13 @@ namespace Luminar.PreviewImage.Models
 
         private void OnUpdateColorContext(BitmapFrame preview)
         {
-            // The converted preview replaces the shown one even if selection has changed, as this
-            // path has no guid check.
+            // The preview is converted in place, so its frame shows only while that preview is
+            // still the current one: not after another image is selected or a sharper preview came.
+            if (_currentArgs?.Preview?.Source != preview)
+            {
+                return;
+            }
+
             CurrentPreview = preview;
             var imageSize = GetImageSize(SelectedModel);
             SingleImagePreviewUpdated?.Invoke(preview, imageSize);

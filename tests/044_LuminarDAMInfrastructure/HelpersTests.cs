@@ -36,12 +36,16 @@ namespace Tests.LuminarDAMInfrastructure
         }
 
         [Fact]
-        public void IsSet_MatchesSharedBits_AndNeverNone()
+        public void IsSet_MatchesTheHeaderFiltersBits_TheSequentialMembersByValue_AndNeverNone()
         {
-            Assert.True((FilterTypeEnum.AllPhotos | FilterTypeEnum.Flag).IsSet(FilterTypeEnum.Flag));
+            Assert.True((FilterTypeEnum.FiveStarsFilter | FilterTypeEnum.ColorRedFilter).IsSet(FilterTypeEnum.ColorRedFilter));
+            Assert.False(FilterTypeEnum.FiveStarsFilter.IsSet(FilterTypeEnum.ColorRedFilter));
+            Assert.True(FilterTypeEnum.Rating.IsSet(FilterTypeEnum.Rating));
             Assert.False(FilterTypeEnum.Flag.IsSet(FilterTypeEnum.AllPhotos));
-            // Values are sequential, not single bits: Rating (4) and CaptureDate (5) share a bit.
-            Assert.True(FilterTypeEnum.CaptureDate.IsSet(FilterTypeEnum.Rating));
+            // Values are sequential, not single bits: Rating (4) and CaptureDate (5) share a bit,
+            // and Edit (3) is AllPhotos (1) | Flag (2).
+            Assert.False(FilterTypeEnum.CaptureDate.IsSet(FilterTypeEnum.Rating));
+            Assert.False(FilterTypeEnum.Edit.IsSet(FilterTypeEnum.Flag));
             Assert.False(FilterTypeEnum.Rating.IsSet(FilterTypeEnum.None));
         }
     }

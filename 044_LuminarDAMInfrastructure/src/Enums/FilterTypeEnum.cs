@@ -4,9 +4,9 @@ using System.ComponentModel;
 namespace Luminar.DAM.Infrastructure.Enums
 {
     /// <summary>
-    /// Member values are sequential (0, 1, 2, 3...) rather than single bits, so bitwise tests such
-    /// as IsSet also match members that share bits. For example, Rating (4) shares bit 4 with
-    /// CaptureDate (5).
+    /// Member values up to ResetFilters are sequential (0, 1, 2, 3...) rather than single bits, so
+    /// a bitwise test would match members that share bits: Rating (4) shares bit 4 with
+    /// CaptureDate (5). IsSet tells these members apart by equality.
     /// </summary>
     [Flags]
     public enum FilterTypeEnum

@@ -191,8 +191,9 @@ namespace Luminar.Filters.ViewModels.Filters
             // other parameters keep the auto-develop state.
             if (_autoDevelopViewModel?.IsChecked == true && _autoDevelopParams.Contains(paramName))
             {
-                // Undo turns the button parameter back on, so it restores the on value and passes
-                // the off value as the previous one.
+                // AddActionToTransaction takes the redo first: the handler named UndoAction switches
+                // the button off again and is the step's redo; the one named RedoAction restores the
+                // on value, passing the off value as the previous one, and is the step's undo.
                 Task UndoAction()
                 {
                     _composerStorage?.CurrentImageComposer?.SetEffectParameter(
@@ -212,8 +213,8 @@ namespace Luminar.Filters.ViewModels.Filters
                             _autoDevelopViewModel.ButtonOnValue,
                             _autoDevelopViewModel.ButtonOffValue);
 
-                    // Only redo notifies the instrument. The forward path below does not, and
-                    // relies on the user-driven change that triggered it.
+                    // Only the step's undo notifies the instrument. The forward path below does
+                    // not, and relies on the user-driven change that triggered it.
                     _instrumentCollapser?.CurrentInstrument?.OnEditUpdated();
 
                     return Task.CompletedTask;

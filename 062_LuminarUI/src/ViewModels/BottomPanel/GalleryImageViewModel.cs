@@ -268,8 +268,8 @@ namespace Luminar.UI.ViewModels.BottomPanel
             // throws while disposing, the flag stays false and a later call runs again.
             if (_disposed) return;
 
-            // The event handlers are detached and the behavior is cleared only on the explicit
-            // Dispose path. AttributesViewModel and Model are disposed on both paths.
+            // The event handlers are detached, the behavior is cleared and AttributesViewModel and
+            // Model are disposed only on the explicit Dispose path, not on the finalizer thread.
             if (disposing)
             {
                 _galleryImageViewModelBehavior = null;
@@ -283,9 +283,9 @@ namespace Luminar.UI.ViewModels.BottomPanel
                     damImageModel.VideoDurationChanged -= OnVideoDurationChanged;
                 }
                 
+                AttributesViewModel.Dispose();
+                Model?.Dispose();
             }
-            AttributesViewModel.Dispose();
-            Model?.Dispose();
 
             _disposed = true;
         }

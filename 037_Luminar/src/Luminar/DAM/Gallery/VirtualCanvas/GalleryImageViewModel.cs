@@ -208,7 +208,8 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 
         /// <summary>
         /// Once _disposed is set, further calls return at once. The behaviour references are
-        /// cleared only on an explicit Dispose, not from the finalizer.
+        /// cleared and the owned children disposed only on an explicit Dispose, not from the
+        /// finalizer.
         /// </summary>
         public void Dispose(bool disposing)
         {
@@ -221,10 +222,10 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
             {
                 _galleryImageViewModelBehavior = null;
                 _galleryImageViewModelUIBehavior = null;
-            }
 
-            AttributesViewModel.Dispose();
-            Model.Dispose();
+                AttributesViewModel.Dispose();
+                Model.Dispose();
+            }
 
 
 

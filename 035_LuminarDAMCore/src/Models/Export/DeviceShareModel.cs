@@ -148,36 +148,43 @@ namespace Luminar.DAM.Core.Models.Export
 
             StartExport();
 
-            Analytics.Send(AnalyticsEventsEnum.SharePlugin_Device_ClickToSend, (infoProviders.Count(), _deviceModel.ConnectionHash));
-
-            // Exactly one provider takes the single-image path, which reuses the composer of the
-            // selected model. Zero or several take the multi path. With zero, nothing is exported
-            // or sent and no dialog is shown.
-            if (infoProviders != null && infoProviders.Count() == 1)
+            // Everything after StartExport runs in the try, so an exception still clears the flag
+            // and detaches the FileSent handler before it reaches the caller.
+            try
             {
-                await HandleExport(infoProviders).FreeContext();
-            }
-            else
-            {
-                await HandleMultiExport(infoProviders).FreeContext();
-            }
+                Analytics.Send(AnalyticsEventsEnum.SharePlugin_Device_ClickToSend, (infoProviders.Count(), _deviceModel.ConnectionHash));
 
-            // Nothing is sent after a cancel during export.
-            if (!_isCancel)
-            {
-                await SendImagesAsync(_exportsFiles).FreeContext();
-            }
+                // Exactly one provider takes the single-image path, which reuses the composer of the
+                // selected model. Zero or several take the multi path. With zero, nothing is exported
+                // or sent and no dialog is shown.
+                if (infoProviders != null && infoProviders.Count() == 1)
+                {
+                    await HandleExport(infoProviders).FreeContext();
+                }
+                else
+                {
+                    await HandleMultiExport(infoProviders).FreeContext();
+                }
 
-            // Only files that were actually written are expected. A shortfall that is not caused
-            // by cancel, including a device that stays disconnected, shows the connection-lost
-            // dialog.
-            if (!_isCancel && _filesSent.Count != _exportsFiles.Count)
-            {
-                ShowConnectionLostDialog();
-            }
+                // Nothing is sent after a cancel during export.
+                if (!_isCancel)
+                {
+                    await SendImagesAsync(_exportsFiles).FreeContext();
+                }
 
-            // Reports Success however the export ended.
-            FinishExport();
+                // Only files that were actually written are expected. A shortfall that is not caused
+                // by cancel, including a device that stays disconnected, shows the connection-lost
+                // dialog.
+                if (!_isCancel && _filesSent.Count != _exportsFiles.Count)
+                {
+                    ShowConnectionLostDialog();
+                }
+            }
+            finally
+            {
+                // Reports Success however the export ended.
+                FinishExport();
+            }
         }
 
         #endregion

@@ -517,9 +517,14 @@ namespace Luminar.DAM.Core.Models.Export
 
             try
             {
-                // The extension is replaced, so IMG_01.png becomes IMG_01.jpg. Photos whose names
-                // differ only by extension map to the same file.
+                // The extension is replaced, so IMG_01.png becomes IMG_01.jpg. A name already
+                // written in this export (IMG_01.jpg beside IMG_01.png) takes a numbered suffix,
+                // IMG_01_1.jpg, so neither photo overwrites the other.
                 path = Path.Combine(path, (Path.GetFileNameWithoutExtension(fileName) ?? fileName) + ".jpg");
+                for (int i = 1; _exportsFiles.Contains(path, StringComparer.OrdinalIgnoreCase); i++)
+                {
+                    path = Path.Combine(_exportDirectory, (Path.GetFileNameWithoutExtension(fileName) ?? fileName) + "_" + i + ".jpg");
+                }
                 // A stale file with this name is removed. Errors are ignored, and the path is
                 // still returned.
                 FileSystemHelper.DeleteFile(path);

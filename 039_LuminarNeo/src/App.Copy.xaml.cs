@@ -119,6 +119,7 @@ namespace LuminarNeo
             });
 
             w.SetApartmentState(ApartmentState.STA);
+            w.IsBackground = true;
             w.Start();
 
             return tcs.Task;

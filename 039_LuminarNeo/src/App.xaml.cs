@@ -116,6 +116,7 @@ namespace LuminarNeo
                  System.Windows.Threading.Dispatcher.Run();
              });
             splashThread.SetApartmentState(ApartmentState.STA);
+            splashThread.IsBackground = true;
             splashThread.Start();
 
             return tcs.Task;

@@ -137,9 +137,9 @@ namespace LuminarNeo
                     await Task.Delay(timeRemainToPlay);
                 }
 
+                _isClosedByUser = false;
                 _splashScreenWindow?.Close();
                 _splashScreenWindow = null;
-                _isClosedByUser = false;
 
                 if (isMainWindowShowed)
                 {

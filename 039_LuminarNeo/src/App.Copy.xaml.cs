@@ -119,6 +119,7 @@ namespace LuminarNeo
             });
 
             w.SetApartmentState(ApartmentState.STA);
+            w.IsBackground = true;
             w.Start();
 
             return tcs.Task;
@@ -136,9 +137,9 @@ namespace LuminarNeo
                     await Task.Delay(timeRemainToPlay);
                 }
 
+                _isClosedByUser = false;
                 _splashScreenWindow?.Close();
                 _splashScreenWindow = null;
-                _isClosedByUser = false;
 
                 if (isMainWindowShowed)
                 {

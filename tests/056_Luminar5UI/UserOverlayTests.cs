@@ -8,6 +8,7 @@ using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.ImageProcessing;
 using Common.Web.Licensing;
 using Luminar5.Core.Overlays.Models;
+using Luminar5.Core.Overlays.Serialization;
 using Luminar5.UI.ViewModels.RightPanel.Overlays.Base;
 using Luminar5.UI.ViewModels.RightPanel.Overlays.Factories;
 using Moq;
@@ -91,6 +92,24 @@ namespace Tests.Luminar5UI
 
             Assert.Equal(3, tiles.Count);
             Assert.All(notices, Assert.Empty);
+        }
+
+        [Fact]
+        public void A_pack_category_keeps_its_own_packs_when_the_deserializer_reports_another_category()
+        {
+            IOverlayCategoryModel Model(OverlayType type, string pack) => Mock.Of<IOverlayCategoryModel>(x =>
+                x.OverlayType == type && x.Children == new IOverlayModel[0] && x.Packs == new[] { new OverlayPack(pack, new IOverlayModel[0]) });
+            var deserializer = new Mock<IOverlaysDeserializer>();
+            var byPack = typeof(BaseOverlayCategoryViewModel).Assembly.GetType("Luminar5.UI.ViewModels.RightPanel.Overlays.UserOverlays.OverlayCategoryDetailsByPackViewModel");
+            BaseOverlayCategoryViewModel View(IOverlayCategoryModel model) => (BaseOverlayCategoryViewModel)Activator.CreateInstance(byPack,
+                model, new OverlayViewModelsFactory(), deserializer.Object, null, _composers.Object);
+            var membership = View(Model(OverlayType.Collection, "membership"));
+            var purchased = View(Model(OverlayType.Pack, "purchased"));
+
+            deserializer.Raise(x => x.OverlaysChanged += null, Model(OverlayType.Purchased, "bought"), OverlayType.Purchased);
+
+            Assert.Equal("membership", membership.Packs.Single().Title);
+            Assert.Equal("bought", purchased.Packs.Single().Title);
         }
 
         private class Category : BaseOverlayCategoryViewModel

@@ -29,8 +29,12 @@ namespace Luminar5.UI.ViewModels.RightPanel.Overlays.UserOverlays
 
         private void OnOverlaysChanged(IOverlayCategoryModel categoryModel, OverlayType type)
         {
-            // The category is replaced before the packs are rebuilt so that GetPacks reads the new
-            // model; the overlay type argument is ignored.
+            // Only a change to this view's own category (matched by overlay type) is taken. The
+            // category is replaced before the packs are rebuilt so that GetPacks reads the new model.
+            if (type != CategoryModel.OverlayType)
+            {
+                return;
+            }
             CategoryModel = categoryModel;
             Packs = GetPacks();
         }

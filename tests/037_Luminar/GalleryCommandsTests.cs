@@ -23,6 +23,7 @@ using Luminar.DAM.Core.Models;
 using Luminar.DAM.Infrastructure.DataModels;
 using Luminar.DAM.Infrastructure.Enums;
 using Luminar.DAM.Gallery.MenuItems.Image.Providers;
+using Luminar.DAM.Gallery.VIewModels;
 using Moq;
 using Tests.LuminarDAMCore;
 using Unity;
@@ -257,6 +258,24 @@ namespace Tests.LuminarGallery
 
             pages.Verify(x => x.ShowNewWebPageInfoWindow(null, It.Is<List<IDAMImageModel>>(l => l.SequenceEqual(new[] { images[0], images[2] })), ""));
             await catalogue.CloseAsync();
+        }
+
+        [Fact]
+        public void SurveyBanner_StaysHidden_WhenTheSurveyRequestFails()
+        {
+            var survey = new Mock<ISurveyService>();
+            survey.Setup(x => x.GetCurrentSurveyAsync()).Returns(Task.FromException<Common.Web.DataModels.SurveyBannerData>(new System.Net.Http.HttpRequestException("offline")));
+            // The UI thread: what the banner leaves for it to run is kept and run below.
+            var posted = new List<Action>();
+            var ui = new Mock<SynchronizationContext> { CallBase = true };
+            ui.Setup(x => x.Post(It.IsAny<SendOrPostCallback>(), It.IsAny<object>())).Callback<SendOrPostCallback, object>((c, s) => posted.Add(() => c(s)));
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(ui.Object);
+            var banner = new SurveyBannerViewModel(survey.Object);
+            SynchronizationContext.SetSynchronizationContext(previous);
+
+            Assert.Null(Record.Exception(() => posted.ForEach(x => x())));
+            Assert.False(banner.IsVisible);
         }
     }
 }

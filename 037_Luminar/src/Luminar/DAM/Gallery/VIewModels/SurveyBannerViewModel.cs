@@ -43,11 +43,19 @@ public class SurveyBannerViewModel : ObservableItem
 
     /// <summary>
     /// This is async void and is started from the constructor, so the banner stays hidden until the
-    /// survey arrives. An exception thrown here is not caught.
+    /// survey arrives. A failed request (offline, say) is only logged and the banner stays hidden.
     /// </summary>
     private async void LoadSurvey()
     {
-        SurveyBannerData survey = await _surveyService.GetCurrentSurveyAsync();
+        SurveyBannerData survey = null;
+        try
+        {
+            survey = await _surveyService.GetCurrentSurveyAsync();
+        }
+        catch (Exception e)
+        {
+            Loggers.Log.Warning("Error LoadSurvey: " + e.Message);
+        }
         if (survey != null)
         {
             _currentSurvey = survey;

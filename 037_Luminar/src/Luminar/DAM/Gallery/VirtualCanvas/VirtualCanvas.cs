@@ -101,11 +101,11 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 			foreach (var container in itemsControl.Items.Cast<IVirtualChild>())
 			{
 				var bounds = container.GalleryBounds;
+				// Every item gets its position in Items as its index, the one the generator reads,
+				// also while it has no size yet; only items with a positive size widen the extent.
+				container.Index = index++;
 				if (bounds.Width > 0 && bounds.Height > 0)
 				{
-					// Only items with a positive size get an index, so Index counts laid-out items
-					// and can differ from the position in Items when some items have no size yet.
-					container.Index = index++;
 					extent = Rect.Union(extent, bounds);
 				}
 			}

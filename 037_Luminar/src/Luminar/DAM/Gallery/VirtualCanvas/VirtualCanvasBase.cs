@@ -78,9 +78,9 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
         private IEnumerable<IVirtualChild> GetChildrenIntersecting(Rect bounds) => _index?.GetNodesInside(bounds);
 
         /// <summary>
-        /// Every item must be an IVirtualChild or the foreach cast throws. Index counts only items
-        /// with positive width and height, in Items order. The union starts from an empty Rect at
-        /// the origin, so items spanning 100..500 give an extent width of 500.
+        /// Every item must be an IVirtualChild or the foreach cast throws. Index is the item's
+        /// position in Items, also for an item with no size yet. The union starts from an empty Rect
+        /// at the origin, so items spanning 100..500 give an extent width of 500.
         /// </summary>
         private Size CalculateExtent(System.Windows.Controls.ItemsControl itemsControl)
         {
@@ -89,9 +89,9 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
             foreach (IVirtualChild child in itemsControl.Items)
             {
                 var childBounds = this.GetChildBounds(child);
+                child.Index = itemIndex++;
                 if (childBounds.Width <= 0 || childBounds.Height <= 0)
                     continue;
-                child.Index = itemIndex++;
                 resultExtent = Rect.Union(resultExtent, childBounds);
             }
 

@@ -141,13 +141,13 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 				// the first pass the old height is 0 and the result is NaN or infinity; NaN is
 				// skipped, and an infinite offset is clamped by SetVerticalOffset.
 				var offset = VerticalOffset * extent.Height / _extent.Height;
+				// Stored after the rescale reads the previous extent, and before SetVerticalOffset
+				// clamps the new offset against the extent, which must be the new one.
+				_extent = extent;
 				if (!double.IsNaN(offset))
 				{
 					SetVerticalOffset(offset);
 				}
-				// Must be stored after the offset is rescaled, because the rescale reads the
-				// previous extent through _extent.
-				_extent = extent;
 			    InvalidateScrollInfo();
 			}
 			UpdateScrollInfo(availableSize);

@@ -127,10 +127,11 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
                     // 500 in height 2000. With an old height of 0 the offset is also 0, and 0/0
                     // gives NaN, which is skipped.
                     var newVertiOffset = 1.0 * VerticalOffset * newExtent.Height / _extent.Height;
+                    // Stored before SetVerticalOffset, which clamps against the extent.
+                    _extent = newExtent;
                     if (!double.IsNaN(newVertiOffset))
                         this.SetVerticalOffset(newVertiOffset);
 
-                    _extent = newExtent;
                     this.InvalidateScrollInfo();
                     ScrollIntoView(this.SelectedItem);
                 }

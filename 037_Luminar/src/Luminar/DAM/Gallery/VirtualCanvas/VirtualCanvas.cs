@@ -101,11 +101,11 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 			foreach (var container in itemsControl.Items.Cast<IVirtualChild>())
 			{
 				var bounds = container.GalleryBounds;
+				// Every item gets its position in Items as its index, the one the generator reads,
+				// also while it has no size yet; only items with a positive size widen the extent.
+				container.Index = index++;
 				if (bounds.Width > 0 && bounds.Height > 0)
 				{
-					// Only items with a positive size get an index, so Index counts laid-out items
-					// and can differ from the position in Items when some items have no size yet.
-					container.Index = index++;
 					extent = Rect.Union(extent, bounds);
 				}
 			}
@@ -141,13 +141,13 @@ namespace Luminar.DAM.Gallery.VirtualCanvas
 				// the first pass the old height is 0 and the result is NaN or infinity; NaN is
 				// skipped, and an infinite offset is clamped by SetVerticalOffset.
 				var offset = VerticalOffset * extent.Height / _extent.Height;
+				// Stored after the rescale reads the previous extent, and before SetVerticalOffset
+				// clamps the new offset against the extent, which must be the new one.
+				_extent = extent;
 				if (!double.IsNaN(offset))
 				{
 					SetVerticalOffset(offset);
 				}
-				// Must be stored after the offset is rescaled, because the rescale reads the
-				// previous extent through _extent.
-				_extent = extent;
 			    InvalidateScrollInfo();
 			}
 			UpdateScrollInfo(availableSize);
